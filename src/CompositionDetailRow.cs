@@ -1,0 +1,8 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Declares no members, so it carries no state or behavior of its own.
+/// </summary>
+public class CompositionDetailRow : MonoBehaviour {
+}

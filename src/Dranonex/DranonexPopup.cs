@@ -1,0 +1,9 @@
+namespace Dranonex
+{
+	/// <summary>
+	/// Common base type for this feature's popups.
+	/// </summary>
+	public class DranonexPopup : UIPopup
+	{
+	}
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Gacha
+{
+	/// <summary>
+	/// ガチャ結果：単発表示クラス
+	/// </summary>
+	public class GachaResultSingle : MonoBehaviour
+	{
+		[SerializeField] private GachaCharIcon charIcon;
+
+		public void Init(List<GachaCharIcon.Data> dataList, BonusData.Loaders loaders)
+		{
+			// An empty result leaves the icon as it was.
+			if (dataList.Count < 1)
+			{
+				return;
+			}
+
+			this.charIcon.Init(dataList[0], loaders);
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using Commons;
+
+/// <summary>
+/// Empty component with no behaviour.
+/// </summary>
+public class GuildHomeMenuManager : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

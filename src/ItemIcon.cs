@@ -1,0 +1,28 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Icon whose sprite comes from a bundle atlas; an empty placeholder shows when the sprite is not
+/// found.
+/// </summary>
+public class ItemIcon : MonoBehaviour
+{
+	[SerializeField]
+	UISprite sprite;
+	[SerializeField]
+	GameObject empty;
+
+	public bool isValid {
+		get {
+			return (sprite.GetAtlasSprite() != null);
+		}
+	}
+
+	public virtual void Init(ItemIconAsset itemAsset, BonusData.ITEMCATEGORY category, int type, int id)
+	{
+		sprite.atlas = itemAsset.LoadAtlas(category, type, id);
+		sprite.spriteName = itemAsset.GetSpriteName(category, type, id);
+		empty.SetActive(!isValid);
+		gameObject.SetActive(true);
+	}
+}

@@ -1,0 +1,7 @@
+namespace ProtocolService
+{
+  ///<summary>
+  /// エラーハンドラ
+  ///</summary>
+  public delegate void ErrorHandler();
+}
