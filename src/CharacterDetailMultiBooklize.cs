@@ -401,7 +401,7 @@ public class CharacterDetailMultiBooklize : MonoBehaviour {
 	/// </summary>
 	public void OnFinisheBooklize(){
 		var sceneMgr = MonoSingleton<SceneManager>.instance;
-		var scene_id = SceneId.CHAR_DETAIL;
+		var scene_id = SceneId.CharacterDetail;
 		var data = new CharacterDetailData.BootParam();
 		data.cid = detailData.cid;
 		data.enableGodUp = true;

@@ -877,7 +877,7 @@ public class Gacha : MonoBehaviour
 		SceneRoot sceneRoot = GetComponentInParent<SceneRoot>();
 		// Restores the scene BGM that StopBGM cut off when the effect began, unless the scene has
 		// no BGM.
-		if( sceneRoot != null && sceneRoot.bgmId != BgmId.Stop && sceneRoot.bgmId != BgmId.INVALID )
+		if( sceneRoot != null && sceneRoot.bgmId != BgmId.Stop && sceneRoot.bgmId != BgmId.None )
 		{
 			MonoSingleton<SoundManager>.instance.PlayBGM( sceneRoot.bgmId, true, 1.0f );
 		}

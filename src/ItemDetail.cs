@@ -64,7 +64,7 @@ public class ItemDetail : MonoBehaviour
                 // illustration is never loaded. Without one, the normal item detail is shown.
                 if (response.responseObject.param.TryGetValue("url", out tmp))
                 {
-                    MonoSingleton<SceneManager>.instance.AddScene(SceneId.WebView, new AnnounceWebView.BootParam { url = tmp.ToString() });
+                    MonoSingleton<SceneManager>.instance.AddScene(SceneId.AnnounceWebView, new AnnounceWebView.BootParam { url = tmp.ToString() });
                     MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.ItemDetail);
                     MonoSingleton<SceneManager>.instance.HideLoading(0f, false);
                 }

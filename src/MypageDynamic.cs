@@ -29,7 +29,7 @@ internal class MyPageDynamicNoticeBanner : MonoBehaviour
 		if (!string.IsNullOrEmpty(this.data.announceUrl))
 		{
 			SceneManager instance = MonoSingleton<SceneManager>.instance;
-			SceneId id = SceneId.WebView;
+			SceneId id = SceneId.AnnounceWebView;
 			AnnounceWebView.BootParam b = new AnnounceWebView.BootParam
 			{
 				url = this.data.announceUrl

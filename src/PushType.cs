@@ -17,6 +17,7 @@ internal enum PUSHTYPE
     TowerDestroy,
     TutorialOff,
     GachaTicket,
+    NOTICE,
 };
 
 internal static class PushTypeExt

@@ -747,7 +747,7 @@ public class Quest : PopupParentInterface
 		// does nothing.
 		if (string.IsNullOrEmpty(world.announceUrl)) return;
 
-		SceneManager.instance.AddScene(SceneId.ANNOUNCE_WEB_VIEWER,
+		SceneManager.instance.AddScene(SceneId.AnnounceWebView,
 			new AnnounceWebView.BootParam { url = world.announceUrl });
 	}
 

@@ -372,7 +372,7 @@ public class ShopBase : MonoBehaviour
         if (string.IsNullOrEmpty(this.announceUrl))
             return;
 
-        MonoSingleton<SceneManager>.instance.AddScene(SceneId.AnnounceWeb, new AnnounceWebView.BootParam { url = this.announceUrl });
+        MonoSingleton<SceneManager>.instance.AddScene(SceneId.AnnounceWebView, new AnnounceWebView.BootParam { url = this.announceUrl });
     }
 
     public void OnClickReturn()

@@ -335,7 +335,7 @@ public class Title : MonoBehaviour
 		} else {
 			MypageData.bootFromTitleParam boot = new MypageData.bootFromTitleParam ();
 			boot.isFirstAccess = false;
-			MonoSingleton<SceneManager>.instance.ChangeScene (SceneId.Mypage, boot);
+			MonoSingleton<SceneManager>.instance.ChangeScene (SceneId.MyPage, boot);
 		}
 	}
 
@@ -358,7 +358,7 @@ public class Title : MonoBehaviour
 		MonoSingleton<SceneManager>.instance.HideLoading ();
 		MypageData.bootFromTitleParam boot = new MypageData.bootFromTitleParam ();
 		boot.isFirstAccess = true;
-		MonoSingleton<SceneManager>.instance.ChangeScene (SceneId.Mypage, boot);
+		MonoSingleton<SceneManager>.instance.ChangeScene (SceneId.MyPage, boot);
 	}
 
 	// キャッシュを破棄する

@@ -351,6 +351,6 @@ public class Tutorial : MonoBehaviour
 		// DONE is set only after the server response, so if the request never completes the phase
 		// stays at ENDPHASE and the next start retries completion.
 		MonoSingleton<ProtocolManager>.instance.tutorial = PHASE.DONE;
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Mypage, new MypageData.bootFromTitleParam() { isFirstAccess = true });
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage, new MypageData.bootFromTitleParam() { isFirstAccess = true });
 	}
 }

@@ -1042,7 +1042,7 @@ namespace Gacha
 			SceneRoot sceneRoot = this.GetComponentInParent<SceneRoot>();
 			if (sceneRoot != null)
 			{
-				if (sceneRoot.bgmId != BgmId.Stop && sceneRoot.bgmId != BgmId.NONE)
+				if (sceneRoot.bgmId != BgmId.Stop && sceneRoot.bgmId != BgmId.None)
 				{
 					MonoSingleton<SoundManager>.instance.PlayBGM(sceneRoot.bgmId, true, 1f);
 				}

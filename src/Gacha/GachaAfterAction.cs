@@ -123,19 +123,19 @@ namespace Gacha
                     MonoSingleton<SceneManager>.instance.ChangeScene( SceneId.ShopBasic, new ShopBase.BootParam(ShopData.SHOPTYPE.PACK) );
                     break;
                 case AfterActionIDs.GOTO_MISSION_DAILY:
-                    MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Mypage, new MypageData.bootFromGachaAfterActionParam()
+                    MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage, new MypageData.bootFromGachaAfterActionParam()
                         { missionCategory = MissionData.Category.DAILY, action = MypageData.bootFromGachaAfterActionParam.ActionKind.MISSION });
                     break;
                 case AfterActionIDs.GOTO_MISSION_EVENT:
-                    MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Mypage, new MypageData.bootFromGachaAfterActionParam()
+                    MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage, new MypageData.bootFromGachaAfterActionParam()
                         { missionCategory = MissionData.Category.EVENT, action = MypageData.bootFromGachaAfterActionParam.ActionKind.MISSION });
                     break;
                 case AfterActionIDs.GOTO_MISSION_NORMAL:
-                    MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Mypage, new MypageData.bootFromGachaAfterActionParam()
+                    MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage, new MypageData.bootFromGachaAfterActionParam()
                         { missionCategory = MissionData.Category.NORMAL, action = MypageData.bootFromGachaAfterActionParam.ActionKind.MISSION });
                     break;
                 case AfterActionIDs.GOTO_MISSION_GUILD:
-                    MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Mypage, new MypageData.bootFromGachaAfterActionParam()
+                    MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage, new MypageData.bootFromGachaAfterActionParam()
                         { missionCategory = MissionData.Category.GUILD, action = MypageData.bootFromGachaAfterActionParam.ActionKind.MISSION });
                     break;
                 case AfterActionIDs.GOTO_QUEST_NORMAL:

@@ -200,7 +200,7 @@ public class GachaDetail : MonoBehaviour
 		}
 		selectedIcon.onTapIcon = (data) => {
 			if( data.category == BonusData.ITEMCATEGORY.CARD ) {
-				MonoSingleton<SceneManager>.instance.AddScene(SceneId.ChracterDetail, new
+				MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, new
 						CharacterDetailData.BootParam() {
 							mid = data.mid,
 							isMaster = true,
@@ -266,7 +266,7 @@ public class GachaDetail : MonoBehaviour
 			};
 			item.onLongTapCallback = (itemdata) => {
 				if( itemdata.category == BonusData.ITEMCATEGORY.CARD ) {
-					MonoSingleton<SceneManager>.instance.AddScene(SceneId.ChracterDetail, new
+					MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterDetail, new
 							CharacterDetailData.BootParam() {
 								mid = itemdata.mid,
 								isMaster = true,

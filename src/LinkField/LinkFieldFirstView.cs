@@ -308,7 +308,7 @@ namespace LinkField
             SceneManager instance = MonoSingleton<SceneManager>.instance;
             AnnounceWebView.BootParam param = new AnnounceWebView.BootParam();
             param.url = this.data.prizeAnnonceUrl;
-            instance.AddScene(SceneId.AnnounceWebview, param);
+            instance.AddScene(SceneId.AnnounceWebView, param);
         }
 
         //Animation経由

@@ -322,7 +322,7 @@ namespace Shop {
 				var sceneManager = MonoSingleton<SceneManager>.instance;
 				var param = new AnnounceWebView.BootParam();
 				param.url = announceUrl.announceUrl;
-				sceneManager.AddScene( SceneId.Dialog_WebView, param );
+				sceneManager.AddScene( SceneId.AnnounceWebView, param );
 			}
 		}
 

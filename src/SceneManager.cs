@@ -1,0 +1,373 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The scene stack. A scene is loaded by name (the SceneId member's name) through the engine; its
+/// SceneRoot registers itself in Awake, and the manager then activates it and sends it
+/// OnStartScene(param). Loads run one after another in the order asked. The loading view is kept
+/// here too.
+/// </summary>
+public class SceneManager : MonoSingleton<SceneManager>
+{
+	private class Request
+	{
+		public SceneId id;
+		public object param;
+		public bool change;
+	}
+
+	[SerializeField] private Loading loading;
+	[SerializeField] private Header header;
+	[SerializeField] private Footer footer;
+	[SerializeField] private CameraFade cameraFade;
+
+	/// <summary>The loaded scenes, bottom first; the last one is the current scene.</summary>
+	private List<SceneRoot> scenes = new List<SceneRoot>();
+	private Queue<Request> requests = new Queue<Request>();
+	private bool running;
+	private bool loadingScene;
+	private SceneRoot registered;
+
+	private bool _isLoadingActive;
+	private bool _lastLoadingTrans;
+	private Loading.TYPE _lastLoadingType = Loading.TYPE.CONNECT;
+
+	public SceneId CurrentSceneId
+	{
+		get { return scenes.Count == 0 ? SceneId.None : scenes[scenes.Count - 1].sceneId; }
+	}
+
+	/// <summary>The ids of the loaded scenes, bottom first.</summary>
+	public List<SceneId> sceneIds
+	{
+		get { return scenes.ConvertAll(s => s.sceneId); }
+	}
+
+	public int sceneCount
+	{
+		get { return scenes.Count; }
+	}
+
+	public bool isLoadingActive { get { return _isLoadingActive; } }
+
+	/// <summary>The loading view starts hidden.</summary>
+	public override void OnInitialize()
+	{
+		if (loading != null) loading.Hide();
+		if (header != null) header.gameObject.SetActive(false);
+		if (footer != null) footer.gameObject.SetActive(false);
+	}
+	public bool lastLoadingTrans { get { return _lastLoadingTrans; } }
+	public Loading.TYPE lastLoadingType { get { return _lastLoadingType; } }
+
+	/// <summary>
+	/// Called from SceneRoot.Awake. A scene that registers while nothing is being loaded is the
+	/// first scene, loaded by the engine itself: it is started the same way, with no param.
+	/// </summary>
+	public void RegistScene(SceneId sceneId, SceneRoot root)
+	{
+		scenes.Remove(root);
+		scenes.Add(root);
+		if (loadingScene)
+		{
+			registered = root;
+		}
+		else
+		{
+			StartCoroutine(CoStartFirstScene(root));
+		}
+	}
+
+	private IEnumerator CoStartFirstScene(SceneRoot root)
+	{
+		// Waits for the engine to finish the load (Awake of the root is still running).
+		yield return null;
+		StartScene(root, null);
+	}
+
+	/// <summary>Removes every scene that allows it, then loads the scene.</summary>
+	public void ChangeScene(SceneId sceneId, object param = null)
+	{
+		var top = CurrentScene();
+		if (top != null && top.restrict == SceneRoot.Restrict.Change) return;
+		Enqueue(sceneId, param, true);
+	}
+
+	/// <summary>Loads the scene on top of the current ones.</summary>
+	public void AddScene(SceneId sceneId, object param = null)
+	{
+		var top = CurrentScene();
+		if (top != null && top.restrict == SceneRoot.Restrict.Add) return;
+		Enqueue(sceneId, param, false);
+	}
+
+	/// <summary>Removes the scene and loads it again with the new param.</summary>
+	public void SwapScene(SceneId sceneId, object param)
+	{
+		RemoveScene(sceneId);
+		AddScene(sceneId, param);
+	}
+
+	/// <summary>Removes the listed scenes, then loads the scene on top.</summary>
+	public void SwapScene(List<SceneId> removeScenes, SceneId sceneId, object param)
+	{
+		foreach (var id in removeScenes) RemoveScene(id);
+		AddScene(sceneId, param);
+	}
+
+	/// <summary>Replaces the current scene by the scene.</summary>
+	public void SwapCurrentScene(SceneId sceneId, object param)
+	{
+		RemoveScene(CurrentSceneId);
+		AddScene(sceneId, param);
+	}
+
+	/// <summary>
+	/// Removes the topmost scene of that id: it gets OnRemoveScene, its assets are unloaded, it is
+	/// destroyed (or hidden), and the scene now on top gets OnCloseAddedScene(removed root).
+	/// </summary>
+	public void RemoveScene(SceneId sceneId)
+	{
+		var root = scenes.FindLast(s => s != null && s.sceneId == sceneId);
+		if (root == null) return;
+		Remove(root);
+		var top = CurrentScene();
+		if (top != null) top.SendMessage("OnCloseAddedScene", root, SendMessageOptions.DontRequireReceiver);
+	}
+
+	/// <summary>Sends the message to the root of every loaded scene.</summary>
+	public void SendMessageAll(string methodName, object value = null)
+	{
+		foreach (var s in scenes.ToArray())
+		{
+			if (s != null) s.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	public void ShowLoading(bool isTrans = false, Loading.TYPE type = Loading.TYPE.CONNECT, float time = 0f)
+	{
+		_isLoadingActive = true;
+		_lastLoadingTrans = isTrans;
+		_lastLoadingType = type;
+		if (loading != null) loading.Show(isTrans, type, time);
+	}
+
+	/// <summary>Hides the loading view (fading over time); isClose also closes its message.</summary>
+	public void HideLoading(float time = 0f, bool isClose = true)
+	{
+		_isLoadingActive = false;
+		if (loading == null) return;
+		if (isClose) loading.HideMessage();
+		loading.Hide(time);
+	}
+
+	public Header GetHeader()
+	{
+		return header;
+	}
+
+	public Footer GetFooter()
+	{
+		return footer;
+	}
+
+	/// <summary>Shows the header (sw: with its animation), filled with the player's data.</summary>
+	public void ShowHeader(bool sw = true)
+	{
+		if (header == null) return;
+		var player = MonoSingleton<DataManager>.instance.playerData;
+		if (player != null) header.player = player;
+		header.Show(sw);
+	}
+
+	public void HideHeader(bool sw = true)
+	{
+		if (header != null) header.Hide(sw);
+	}
+
+	public void ShowFooter(bool sw = true)
+	{
+		if (footer != null) footer.Show(sw);
+	}
+
+	public void HideFooter(bool sw = true)
+	{
+		if (footer != null) footer.Hide(sw);
+	}
+
+	/// <summary>The header's mark for a pending multi-battle invitation.</summary>
+	public bool multiAlert
+	{
+		set { if (header != null) header.multiAlert = value; }
+	}
+
+	/// <summary>Shows the loading view playing the Spine animations in order (the last one loops), with its sound.</summary>
+	public void ShowSpineLoading(SpineUtility.SpineAsset asset, List<string> anims, AudioClip sound)
+	{
+		if (loading != null) loading.SetSpine(asset, anims);
+		ShowLoading(false, Loading.TYPE.SPINE, 0f);
+		if (sound != null) MonoSingleton<SoundManager>.instance.PlaySE(sound);
+	}
+
+	public void HideSpineLoading()
+	{
+		HideLoading();
+	}
+
+	/// <summary>Fades the screen out over duration seconds (with the given fade shader), then runs onFinish.</summary>
+	public void CameraFadeOut(float duration, EventDelegate onFinish, Shader shader = null)
+	{
+		if (cameraFade == null) { if (onFinish != null) onFinish.Execute(); return; }
+		if (shader != null) SetCameraFadeShader(shader);
+		cameraFade.onFadeOut.Clear();
+		if (onFinish != null) EventDelegate.Add(cameraFade.onFadeOut, onFinish, true);
+		cameraFade.FadeOut(duration);
+	}
+
+	/// <summary>Fades the screen back in over duration seconds, then runs onFinish.</summary>
+	public void CameraFadeIn(float duration, EventDelegate onFinish)
+	{
+		if (cameraFade == null) { if (onFinish != null) onFinish.Execute(); return; }
+		cameraFade.onFadeIn.Clear();
+		if (onFinish != null) EventDelegate.Add(cameraFade.onFadeIn, onFinish, true);
+		cameraFade.FadeIn(duration);
+	}
+
+	/// <summary>Stops a fade and shows the screen as it is.</summary>
+	public void ResetCameraFade()
+	{
+		if (cameraFade != null) cameraFade.Stop();
+	}
+
+	public void SetCameraFadeShader(Shader shader)
+	{
+		if (cameraFade == null) return;
+		var cs = cameraFade.GetComponent<CameraShader>();
+		if (cs != null) cs.shader = shader;
+	}
+
+	private int motionBlur;
+
+	/// <summary>Turns the camera's motion blur on (at the given strength) or off.</summary>
+	public void enableMotionBlur(bool enable, int strength)
+	{
+		motionBlur = enable ? strength : 0;
+	}
+
+	private List<SceneRoot> hiddenScenes = new List<SceneRoot>();
+
+	/// <summary>Hides every loaded scene but the given one; AllScenesReverseHide shows them again.</summary>
+	public void AllScenesHide(SceneId except)
+	{
+		foreach (var s in scenes)
+		{
+			if (s != null && s.sceneId != except && s.gameObject.activeSelf)
+			{
+				s.gameObject.SetActive(false);
+				hiddenScenes.Add(s);
+			}
+		}
+	}
+
+	public void AllScenesReverseHide()
+	{
+		foreach (var s in hiddenScenes)
+		{
+			if (s != null) s.gameObject.SetActive(true);
+		}
+		hiddenScenes.Clear();
+	}
+
+	private SceneRoot CurrentScene()
+	{
+		scenes.RemoveAll(s => s == null);
+		return scenes.Count == 0 ? null : scenes[scenes.Count - 1];
+	}
+
+	private void Enqueue(SceneId sceneId, object param, bool change)
+	{
+		requests.Enqueue(new Request { id = sceneId, param = param, change = change });
+		if (!running) StartCoroutine(CoRun());
+	}
+
+	private IEnumerator CoRun()
+	{
+		running = true;
+		while (requests.Count > 0)
+		{
+			// As in Unity, a scene loads after the frame that asked for it.
+			yield return null;
+			var r = requests.Dequeue();
+			if (r.change)
+			{
+				foreach (var s in scenes.ToArray())
+				{
+					if (s != null && s.isRemoveOnSceneChange) Remove(s);
+				}
+			}
+			loadingScene = true;
+			registered = null;
+			AsyncOperation op = null;
+			try
+			{
+				op = Application.LoadLevelAdditiveAsync(r.id.ToString());
+			}
+			catch (System.Exception e)
+			{
+				Debug.LogException(e);
+			}
+			while (registered == null && op != null && !op.isDone) yield return null;
+			loadingScene = false;
+			if (registered == null)
+			{
+				Debug.LogError("SceneManager: scene " + r.id + " did not register");
+				continue;
+			}
+			StartScene(registered, r.param);
+			registered = null;
+		}
+		running = false;
+	}
+
+	private void StartScene(SceneRoot root, object param)
+	{
+		if (root == null) return;
+		try
+		{
+			root.gameObject.SetActive(true);
+			root.enabled = true;
+			if (root.header == SceneOperation.Show) ShowHeader(true);
+			else if (root.header == SceneOperation.Hide) HideHeader(true);
+			if (root.footer == SceneOperation.Show) ShowFooter(true);
+			else if (root.footer == SceneOperation.Hide) HideFooter(true);
+			if (root.bgmId == BgmId.Stop)
+			{
+				MonoSingleton<SoundManager>.instance.StopBGM(true, 1f);
+			}
+			else if (root.bgmId != BgmId.None)
+			{
+				var sound = MonoSingleton<SoundManager>.instance;
+				sound.StartCoroutine(sound.CoPlayBGM(root.bgmId, true, 1f));
+			}
+			root.SendMessage("OnStartScene", param, SendMessageOptions.DontRequireReceiver);
+		}
+		catch (System.Exception e)
+		{
+			Debug.LogException(e);
+		}
+	}
+
+	private void Remove(SceneRoot root)
+	{
+		scenes.Remove(root);
+		if (root == null) return;
+		root.SendMessage("OnRemoveScene", SendMessageOptions.DontRequireReceiver);
+		if (root.isUnloadAssetOnRemove)
+		{
+			MonoSingleton<AssetBundleManager>.instance.UnloadAssets(new List<SceneId> { root.sceneId });
+		}
+		if (root.isDestroyOnRemove) Object.Destroy(root.gameObject);
+		else root.gameObject.SetActive(false);
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Counts a number shown by the label on the same object from one value to another (coins, points),
+/// written whole with thousands separators.
+/// </summary>
+public class TweenProgressText : UITweener
+{
+	public float from;
+	public float to;
+
+	private UILabel mLabel;
+	private float mValue;
+
+	public float value
+	{
+		get { return mValue; }
+		set
+		{
+			mValue = value;
+			if (mLabel == null) mLabel = GetComponent<UILabel>();
+			if (mLabel != null) mLabel.text = string.Format("{0:#,0}", Mathf.RoundToInt(value));
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = Mathf.Lerp(from, to, factor);
+	}
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the game's popups: Show opens it with a callback, Close hides it and hands the result
+/// (what the player chose, or null) to that callback once.
+/// </summary>
+public class UIPopup : MonoBehaviour
+{
+	public delegate void Callback(object result);
+
+	private Callback callback;
+
+	public virtual void Show(Callback callback)
+	{
+		this.callback = callback;
+		gameObject.SetActive(true);
+	}
+
+	public void Close(object result = null)
+	{
+		gameObject.SetActive(false);
+		var cb = callback;
+		callback = null;
+		if (cb != null) cb(result);
+	}
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The game's list content: NGUI's UIWrapContent (rows placed one item size apart and filled
+/// through onInitializeItem) plus emptying and refilling the whole list.
+/// </summary>
+public class UIScrollContent : UIWrapContent
+{
+	/// <summary>The rows, in list order.</summary>
+	public List<Transform> childrens
+	{
+		get { return mChildren; }
+	}
+
+	/// <summary>Removes every row.</summary>
+	public void ClearAll()
+	{
+		var rows = new List<Transform>();
+		foreach (Transform child in transform) rows.Add(child);
+		foreach (var row in rows)
+		{
+			row.parent = null;
+			Destroy(row.gameObject);
+		}
+		mChildren.Clear();
+	}
+
+	/// <summary>Places and fills every row again from the top, and scrolls back to the start.</summary>
+	public void ResetAll()
+	{
+		SortBasedOnScrollMovement();
+		var scroll = NGUITools.FindInParents<UIScrollView>(gameObject);
+		if (scroll != null) scroll.ResetPosition();
+	}
+}

@@ -1,0 +1,57 @@
+// Stand-in for the game's CDN (cdn.gameserver.example/game/...): file lists and blank asset bundles.
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+
+namespace GameServer
+{
+	/// <summary>
+	/// Asset bundles are zip archives (as the AssetBundle stand-in reads them). "filelist" and "atlaslist" hold
+	/// one entry "filelist.txt" (lines "Version:N" and "name,hash,crc,length,preload", as AssetManifest parses);
+	/// any other name is a blank bundle: a zip with no entries.
+	/// </summary>
+	public static class Cdn
+	{
+		public const string Version = "1";
+		static readonly string[] bundles = { "voice/1001_710", "mbag/1" };
+
+		public static byte[] Get(string path, out string type)
+		{
+			string file = path.Substring(path.LastIndexOf('/') + 1);
+			if (file == "filelist" || file == "atlaslist")
+			{
+				var sb = new StringBuilder("Version:" + Version + "\n");
+				if (file == "filelist")
+				{
+					foreach (string b in bundles)
+					{
+						sb.AppendFormat("{0},{1},0,{2},0\n", b, Hash(b), b.Length);
+					}
+				}
+				return Zip("filelist.txt", sb.ToString(), out type);
+			}
+			return Zip(null, null, out type);
+		}
+
+		static byte[] Zip(string entry, string text, out string type)
+		{
+			type = "application/octet-stream";
+			var ms = new MemoryStream();
+			using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+			{
+				if (entry != null)
+				{
+					using (var w = new StreamWriter(zip.CreateEntry(entry).Open(), new UTF8Encoding(false))) w.Write(text);
+				}
+			}
+			return ms.ToArray();
+		}
+
+		/// <summary>A 32-digit hex hash of the name (what Hash128.Parse takes).</summary>
+		static string Hash(string name)
+		{
+			return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(name))).ToLowerInvariant();
+		}
+	}
+}
