@@ -1,11 +1,9 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using Torvorio.App;
 using System.Collections.Generic;
 using AcceDetailData;
 using Commons;
-using Torvorio.Network;
 
 public class AcceDetailViewParam : MonoBehaviour {
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Torvorio.App;
 
 public class AcceDetailViewProf : MonoBehaviour {
 

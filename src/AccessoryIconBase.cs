@@ -25,8 +25,14 @@ public class AccessoryIconBase : MonoBehaviour
 		public int rare;
 		public int awake;
 		public int flock;
+		/// <summary>The accessory's kind, its selling price, and whether the list shows it disabled.</summary>
+		public int type;
+		public int price;
+		public bool disable;
 		public STATUS status;
 		public CharacterIconBase.JOIN_PARTY joinParty;
+		/// <summary>The accessory's master row (set by the data classes that look it up).</summary>
+		public MasterData.Equipment master;
 		/// <summary>Set when the data changed and the icon must be drawn again.</summary>
 		public bool dirty;
 
@@ -51,8 +57,12 @@ public class AccessoryIconBase : MonoBehaviour
 			rare = src.rare;
 			awake = src.awake;
 			flock = src.flock;
+			type = src.type;
+			price = src.price;
+			disable = src.disable;
 			status = src.status;
 			joinParty = src.joinParty;
+			master = src.master;
 		}
 	}
 

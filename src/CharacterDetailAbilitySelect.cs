@@ -126,6 +126,6 @@ public class CharacterDetailAbilitySelect : MonoBehaviour
 		this.selectedView.SetActive(true);
 		this.selectedItem.Init(data);
 		this.selectedAttr.spriteName = CommonAtlasSprite.GetAttrMarkSpriteName(data.master.attr);
-		this.selectedDesc.text = data.master.info;
+		this.selectedDesc.text = data.master.GetInfoStringForDetail();
 	}
 }

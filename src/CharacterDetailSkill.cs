@@ -1,5 +1,4 @@
 using UnityEngine;
-using XUI;
 
 public class CharacterDetailSkill : MonoBehaviour {
 

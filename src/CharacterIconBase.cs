@@ -58,6 +58,8 @@ public class CharacterIconBase : MonoBehaviour
 		public int flock;
 		public int skillid;
 		public int level;
+		/// <summary>The character's selling price.</summary>
+		public int price;
 		public STATUS status;
 		public JOIN_PARTY joinParty;
 		/// <summary>Set when the data changed and the icon must be drawn again.</summary>
@@ -65,6 +67,12 @@ public class CharacterIconBase : MonoBehaviour
 
 		public Data()
 		{
+		}
+
+		/// <summary>The master character mid (one not owned).</summary>
+		public Data(long mid)
+		{
+			this.mid = mid;
 		}
 
 		public Data(IDictionary<string, object> data)
@@ -90,6 +98,7 @@ public class CharacterIconBase : MonoBehaviour
 			flock = src.flock;
 			skillid = src.skillid;
 			level = src.level;
+			price = src.price;
 			status = src.status;
 			joinParty = src.joinParty;
 		}
@@ -143,6 +152,12 @@ public class CharacterIconBase : MonoBehaviour
 			}
 		}
 		UpdateAwakeMark();
+	}
+
+	/// <summary>As Init; with no asset given, the atlas comes from loader.</summary>
+	public void Init(Data data, CharacterIconAsset asset, AssetBundleLoader loader, OnClickCallback onClick = null)
+	{
+		Init(data, asset ?? (loader != null ? new CharacterIconAsset(loader) : null), onClick);
 	}
 
 	public CharacterIconAsset GetIconAsset()

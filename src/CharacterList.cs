@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Net;
-using Story;
 using System;
 using MasterData;
 using CharacterListData;

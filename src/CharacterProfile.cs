@@ -81,7 +81,7 @@ public class CharacterProfile : MonoBehaviour
 	CharacterIconAsset			iconAsset;
 	string userID;
 	int mainpid;
-	Guild guildInfo;
+	CharacterProfileData.Guild guildInfo;
 	User userInfo;
 	bool is_same_guild_member;
 	int friend_type;
@@ -291,7 +291,7 @@ public class CharacterProfile : MonoBehaviour
 
 		if( data.TryGetValue("guildinfo", out obj) == true )
 		{
-			guildInfo = new Guild(obj as IDictionary<string, object>);
+			guildInfo = new CharacterProfileData.Guild(obj as IDictionary<string, object>);
 		}
 
 		// guildInfo is read here even when "guildinfo" is missing, so this depends on a Guild

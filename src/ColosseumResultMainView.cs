@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using BattleData;
 using Commons;
-using Cute;
 
 using NaviAction = ColosseumData.NaviAction;
 using CharResultInfo = ColosseumData.CharResultInfo;

@@ -57,7 +57,7 @@ public class FriendInvitation : MonoBehaviour
 					bannerTexture.mainTexture = loader.LoadObject("common/notice/invitation", "invitation.png") as Texture2D;
 				}
 				else{
-					imageLoader.LoadTexture(bannerTexture, invitationData.bannerUrl);
+					imageLoader.LoadTexture(bannerTexture, invitationData.bannerUrl, false);
 				}
 				SceneManager.instance.HideLoading();
 			}));
@@ -65,7 +65,7 @@ public class FriendInvitation : MonoBehaviour
 		};
 		// The loading overlay is handled here by hand and hidden only once the load callback runs.
 		service.isLoading = false;
-		ProtocolService.ProtocolManager.Request(service);
+		ProtocolManager.Request(service);
 		SceneManager.instance.ShowLoading();
 	}
 	

@@ -3,6 +3,7 @@ using UnityEngine.Purchasing;
 
 public class IapManager : MonoSingleton<IapManager>, IStoreListener
 {
+    public enum PurchaseResult { OK = 0 } // status of shop/stone/purchase/ (0: accepted)
     public bool isInitialized = false;
 
     public delegate void OnFinishInit();

@@ -18,6 +18,14 @@ public class ItemIcon : MonoBehaviour
 		}
 	}
 
+	/// <summary>Item kinds by the server's numbers (those of BonusData.ITEMCATEGORY, then QPT).</summary>
+	public enum CATEGORY { ITEM = 1, CARD, GRAN, COIN, TITLE, EQUIPMENT, SKILL, CHATSTAMP, MULTISKILL, QPT }
+
+	public void Init(ItemIconAsset itemAsset, CATEGORY category, int type, int id)
+	{
+		Init(itemAsset, (BonusData.ITEMCATEGORY)category, type, id);
+	}
+
 	public virtual void Init(ItemIconAsset itemAsset, BonusData.ITEMCATEGORY category, int type, int id)
 	{
 		sprite.atlas = itemAsset.LoadAtlas(category, type, id);

@@ -45,7 +45,7 @@ public class PopupGuildConfirm : UIPopup {
 
 		// Only the four guild actions are handled; any other ctrlType returns before base.Show, so
 		// the popup is never opened and no field below is refreshed.
-		switch(data.ctrlType){
+		switch((GuildProfileCtrlStatus)data.ctrlType){
 		case GuildProfileCtrlStatus.CTRL_INVITE:
 			labelMsg.text = Localization.Get("GLD_SOLICITATION");
 			btnOk.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_YES");
@@ -85,7 +85,7 @@ public class PopupGuildConfirm : UIPopup {
 
 		// The bookmark toggle is offered only for invitations; approval, removal and cancel
 		// screens hide it.
-		if(data.ctrlType == GuildProfileCtrlStatus.CTRL_INVITE){
+		if((GuildProfileCtrlStatus)data.ctrlType == GuildProfileCtrlStatus.CTRL_INVITE){
 			spriteBookmark.gameObject.SetActive(true);
 		}else{
 			spriteBookmark.gameObject.SetActive(false);
@@ -206,7 +206,7 @@ public class PopupGuildConfirm : UIPopup {
 				lockStatus = new GuildData.LockStatus(obj as IDictionary<string, object>);
 			}
 
-			switch(gData.ctrlType){
+			switch((GuildProfileCtrlStatus)gData.ctrlType){
 			case GuildProfileCtrlStatus.CTRL_INVITE:
 				SetInviteDialog(statusDetail, lockStatus);
 				break;

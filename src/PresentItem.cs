@@ -12,6 +12,7 @@ public class PresentItem : MonoBehaviour
 		PRESENT,
 		/// <summary>受取履歴で表示するアイテム</summary> 
 		HISTORY,
+		NORMAL = PRESENT,
 	}
 	/// <summary>クリック時のコールバック(取得ボタン(PRESENT)＋詳細ポップアップ表示(HISTORY))</summary> 
 	public delegate void OnClickCallback(PresentItem item);

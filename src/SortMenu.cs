@@ -112,7 +112,9 @@ public class SortMenu : MonoBehaviour
 		[LocalizeText("CMN_ADD_ORDER", 0)]
 		CREATED,
 		[LocalizeText("CMN_NAME", 0)]
-		NAME
+		NAME,
+		[LocalizeText("CMN_SELL_PRICE", 0)]
+		SELL
 	}
 
 	public enum ORDER_TYPE

@@ -1,65 +1,202 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Shows one Spine skeleton taken from an asset bundle and plays its animations: SetAnimation
-/// replaces what plays, AddAnimation queues after it; a looping one stays current.
+/// Shows one Spine skeleton taken from an asset bundle and plays its animations on a
+/// SkeletonAnimation of the same object: SetAnimation replaces what plays, AddAnimation queues
+/// after it. Flip, colour, mix and sorting set before Create are applied when it builds.
 /// </summary>
 public class SpineUtility : MonoBehaviour
 {
-	/// <summary>Where a skeleton is: the bundle's name and the object's name in it.</summary>
-	public class SpineAssetDirect
+	public const string spineShaderame = "Spine/Skeleton";
+	public const string spriteMaskShaderame = "Spine/SpriteMask";
+
+	/// <summary>Where a skeleton is (bundle name, object name in it) and, once loaded, its data.</summary>
+	public class SpineAsset : SkeletonDataAsset
 	{
 		public string assetName;
 		public string objectName;
+		public Object data;
 
+		public SpineAsset()
+		{
+		}
+
+		/// <summary>A numbered skeleton of a category, e.g. ("char", 1001, "motion") is "char/1001".</summary>
+		public SpineAsset(string category, int id, string objectName) : this(category, id.ToString(), objectName)
+		{
+		}
+
+		public SpineAsset(string category, string id, string objectName)
+		{
+			assetName = category + "/" + id;
+			this.objectName = objectName;
+			name = assetName;
+		}
+
+		/// <summary>True once loaded from a bundle that holds it.</summary>
+		public bool enable { get { return data != null; } }
+	}
+
+	/// <summary>A skeleton named by its bundle and object directly.</summary>
+	public class SpineAssetDirect : SpineAsset
+	{
 		public SpineAssetDirect(string assetName, string objectName)
 		{
 			this.assetName = assetName;
 			this.objectName = objectName;
+			name = assetName;
 		}
 	}
 
-	/// <summary>A skeleton loaded from its bundle (data is null when the bundle holds none).</summary>
-	public class SpineAsset
+	/// <summary>Takes the skeleton's object out of its loaded bundle (data stays null when the bundle holds none).</summary>
+	public static SpineAsset Load(SpineAsset asset, AssetBundleLoader loader)
 	{
-		public SpineAssetDirect direct;
-		public Object data;
+		asset.data = loader == null ? null : loader.LoadObject(asset.assetName, asset.objectName);
+		return asset;
 	}
 
-	public static SpineAsset Load(SpineAssetDirect direct, AssetBundleLoader loader)
+	public SpineAsset asset;
+	private SkeletonAnimation anim;
+	private bool flip;
+	private float mix;
+	private Color tint = Color.white;
+	private int order;
+	private float speed = 1f;
+
+	public SkeletonAnimation skeletonAnimation { get { return anim ?? (anim = gameObject.GetComponent<SkeletonAnimation>() ?? gameObject.AddComponent<SkeletonAnimation>()); } }
+	public Spine.AnimationState state { get { return skeletonAnimation.state; } }
+	public bool created { get { return skeletonAnimation.valid; } }
+	public bool isValid { get { return skeletonAnimation.valid; } set { skeletonAnimation.valid = value; } }
+
+	public new Renderer renderer { get { return gameObject.GetComponent<MeshRenderer>() ?? gameObject.AddComponent<MeshRenderer>(); } }
+
+	public int sortingOrder
 	{
-		return new SpineAsset { direct = direct, data = loader == null ? null : loader.LoadObject(direct.assetName, direct.objectName) };
+		get { return order; }
+		set { order = value; renderer.sortingOrder = value; }
 	}
 
-	private SpineAsset asset;
-	private string skin;
-	private List<KeyValuePair<string, bool>> tracks = new List<KeyValuePair<string, bool>>();
+	public bool FlipX
+	{
+		get { return flip; }
+		set { flip = value; if (skeletonAnimation.skeleton != null) skeletonAnimation.skeleton.flipX = value; }
+	}
 
-	public bool created { get { return asset != null; } }
-	public int sortingOrder { get; set; }
+	public float defaultMix
+	{
+		get { return mix; }
+		set { mix = value; if (state != null) state.defaultMix = value; }
+	}
 
-	public void Create(SpineAsset asset, string skin)
+	public Color color
+	{
+		get { return tint; }
+		set { tint = value; if (skeletonAnimation.skeleton != null) skeletonAnimation.skeleton.SetColor(value); }
+	}
+
+	public float timeScale
+	{
+		get { return speed; }
+		set { speed = value; skeletonAnimation.timeScale = value; }
+	}
+
+	public void SetAsset(SpineAsset asset)
 	{
 		this.asset = asset;
-		this.skin = skin;
-		tracks.Clear();
 	}
 
-	public void SetAnimation(string name, bool loop)
+	public void SetAsset(string category, int id, string objectName)
 	{
-		tracks.Clear();
-		tracks.Add(new KeyValuePair<string, bool>(name, loop));
+		asset = new SpineAsset(category, id, objectName);
 	}
 
-	public void AddAnimation(string name, bool loop)
+	public void LoadAsset(AssetBundleLoader loader)
 	{
-		tracks.Add(new KeyValuePair<string, bool>(name, loop));
+		if (asset != null) Load(asset, loader);
 	}
 
-	/// <summary>Stops and forgets the animations.</summary>
+	public void Create(string skin)
+	{
+		Create(asset, skin, null, -1);
+	}
+
+	public void Create(AssetBundleLoader loader, string skin, string shader, int order)
+	{
+		LoadAsset(loader);
+		Create(asset, skin, shader, order);
+	}
+
+	/// <summary>Builds the skeleton from the asset; an order of 0 or more sets the sorting order.</summary>
+	public void Create(SkeletonDataAsset asset, string skin = "", string shader = null, int order = -1)
+	{
+		if (asset is SpineAsset) this.asset = (SpineAsset)asset;
+		var sa = skeletonAnimation;
+		sa.skeletonDataAsset = asset;
+		sa.initialSkinName = skin;
+		sa.Reset();
+		sa.timeScale = speed;
+		if (sa.skeleton != null)
+		{
+			sa.skeleton.flipX = flip;
+			sa.skeleton.SetColor(tint);
+			sa.state.defaultMix = mix;
+		}
+		if (order >= 0) sortingOrder = order;
+	}
+
+	public Spine.TrackEntry SetAnimation(string name, bool loop = false)
+	{
+		return SetAnimation(0, name, loop);
+	}
+
+	public Spine.TrackEntry SetAnimation(int trackIndex, string name, bool loop)
+	{
+		return state == null ? null : state.SetAnimation(trackIndex, name, loop);
+	}
+
+	/// <summary>Plays with the skeleton flipped as asked.</summary>
+	public Spine.TrackEntry SetAnimation(string name, bool loop, bool flipX)
+	{
+		FlipX = flipX;
+		return SetAnimation(0, name, loop);
+	}
+
+	public Spine.TrackEntry SetAnimation(CHRANIM anim, bool loop)
+	{
+		return SetAnimation(0, AnimName(anim), loop);
+	}
+
+	public Spine.TrackEntry SetAnimation(int trackIndex, CHRANIM anim, bool loop)
+	{
+		return SetAnimation(trackIndex, AnimName(anim), loop);
+	}
+
+	public Spine.TrackEntry AddAnimation(CHRANIM anim, bool loop, float delay = 0f)
+	{
+		return AddAnimation(0, AnimName(anim), loop, delay);
+	}
+
+	/// <summary>The skeleton's animation name for a character motion.</summary>
+	protected virtual string AnimName(CHRANIM anim)
+	{
+		return anim.ToText();
+	}
+
+	public Spine.TrackEntry AddAnimation(string name, bool loop, float delay = 0f)
+	{
+		return AddAnimation(0, name, loop, delay);
+	}
+
+	public Spine.TrackEntry AddAnimation(int trackIndex, string name, bool loop, float delay)
+	{
+		return state == null ? null : state.AddAnimation(trackIndex, name, loop, delay);
+	}
+
+	/// <summary>Stops and drops the skeleton (Create builds it again).</summary>
 	public void Reset()
 	{
-		tracks.Clear();
+		var sa = skeletonAnimation;
+		sa.skeletonDataAsset = null;
+		sa.Reset();
 	}
 }

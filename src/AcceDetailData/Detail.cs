@@ -1,9 +1,5 @@
-using Torvorio.App;
-using Torvorio.App.Sound;
-using SecureDataExtensions;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace AcceDetailData
 {
@@ -14,6 +10,7 @@ namespace AcceDetailData
 	public class Detail : AccessoryIconBase.Data
 	{
 		public List<long> evo_materials = new List<long>();
+		public List<HowtoGetInfo> howtoInfos = new List<HowtoGetInfo>();
 		public int level;
 		public int maxlevel;
 		public int offense;

@@ -120,6 +120,7 @@ namespace CharacterDetailData
 		}
 
 		public int type;
+		public List<HowtoGetInfo> howtoInfos = new List<HowtoGetInfo>();
 
 		// レベル
 		public int level;

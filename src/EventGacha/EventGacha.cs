@@ -1,8 +1,6 @@
 using Commons;
-using DeviceKit;
 using EventGacha;
 using ProtocolService;
-using SmartDebug;
 using System.Collections.Generic;
 using UnityEngine;
 

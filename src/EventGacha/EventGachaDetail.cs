@@ -2,7 +2,6 @@ using BonusData;
 using Commons;
 using EventGacha;
 using ProtocolService;
-using SmartDebug;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

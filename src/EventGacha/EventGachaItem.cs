@@ -1,6 +1,5 @@
 using BonusData;
 using EventGacha;
-using SmartDebug;
 using UnityEngine;
 
 namespace EventGacha {

@@ -1,7 +1,6 @@
 using BonusData;
 using EventGacha;
 using GachaData;
-using SmartDebug;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -41,7 +41,7 @@ namespace GachaData
 		#endregion // Constructor
 	}
 
-	class AddBonus
+	public class AddBonus
 	{
 		#region Constant
 		internal readonly List<BonusData.Item> items = new List<BonusData.Item>();
@@ -79,7 +79,7 @@ namespace GachaData
 
 	}
 
-	class BonusGacha
+	public class BonusGacha
 	{
 		#region Constant
 		internal readonly string imgUrl;
@@ -146,7 +146,7 @@ namespace GachaData
 		#endregion // Constructor
 	}
 
-	class SelectGacha
+	public class SelectGacha
 	{
 		#region Constant
 		internal readonly int mid;
@@ -176,7 +176,7 @@ namespace GachaData
 
 	}
 
-	class Gacha
+	public class Gacha
 	{
 		#region Constant
 		internal readonly int id;
@@ -304,7 +304,7 @@ namespace GachaData
 		#endregion // Constructor
 	}
 
-	class GachaTable
+	public class GachaTable
 	{
 		#region Constant
 		internal readonly int gid;
@@ -581,7 +581,7 @@ namespace GachaData
 		#endregion // Constructor
 	}
 
-	class GachaDetailRare
+	public class GachaDetailRare
 	{
 		#region Variable
 		internal int rare = default;

@@ -50,7 +50,13 @@ namespace GachaData
 		COIN = 4
 	}
 
-	internal enum RateType
+	/// <summary>A rate row's pickup mark (SingleRateData.pickupType, an int from the server).</summary>
+	public static class PickupType
+	{
+		public const int NONE = 0, UP = 1, EX = 2;
+	}
+
+	public enum RateType
 	{
 		GROUP_RATE,
 		BORDER,

@@ -7,6 +7,9 @@ namespace Guild
 {
     public class GuildHomeMasterMenu : MonoBehaviour
     {
+        // The "type" of a guild/member/ request that looks for players to invite: by level range, or bookmarked.
+        public static class InviteUserType { public const int RANGE = 4; public const int BOOKMARK = 5; }
+
         [SerializeField]
         private GameObject normalMenu;
 

@@ -5,7 +5,7 @@ namespace ItemList {
 	/// <summary>
 	/// Holds the parsed rows for the item list screen and for the gift recipient list.
 	/// </summary>
-	internal class ItemListData {
+	public class ItemListData {
 		//アイテムデータ
 		internal class Item {
 			internal readonly long     mid;
@@ -75,7 +75,7 @@ namespace ItemList {
 		}
 
 		//送付先候補のユーザー
-		internal class SendUser : CharacterIconBase.Data {
+		public class SendUser : CharacterIconBase.Data {
 			internal readonly string uid  = string.Empty;
 			internal readonly string name = string.Empty;
 			internal readonly int    level;

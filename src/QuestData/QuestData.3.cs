@@ -48,6 +48,7 @@ namespace QuestData
         /// NORMAL is zero, so a default QUESTTYPE reads as a normal quest.
         /// </summary>
         NORMAL = 0,
+        REGULAR = 0,
         EVENT = 1,
         SPECIAL = 2
     }
@@ -65,5 +66,6 @@ namespace QuestData
         FAIL_END = 3,
         ///<summary>「いったん終了」できない(消費スタミナマイナス)</summary>
         SP_END = 4,
+        BEGIN_NEXT = 5,
     }
 }

@@ -1,4 +1,3 @@
-using Garuda.Data.Master;
 using System.Collections.Generic;
 using UnityEngine;
 using Commons;

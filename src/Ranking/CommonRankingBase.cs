@@ -1,4 +1,3 @@
-using Garuda.Data.Master;
 using UnityEngine;
 
 namespace Ranking

@@ -1,4 +1,3 @@
-using Garuda.Data.Master;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 namespace Ranking
 {
 	using System;
-	using SRPG;
 	using System.Linq;
 	using UnityEngine;
 	using System.Collections.Generic;

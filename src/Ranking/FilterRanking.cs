@@ -1,6 +1,5 @@
 namespace Ranking
 {
-	using SRPG;
 	using System;
 	using UnityEngine;
 	using System.Collections.Generic;

@@ -1,6 +1,5 @@
 namespace Ranking
 {
-	using SRPG;
 	using UnityEngine;
 
 	public class RankingAttrItem : RankingSubtypeItem

@@ -103,4 +103,19 @@ namespace ShopData
         ///<summary> 闇メダル </summary>
         DARKMEDAL = 1001
     }
+    ///<summary>Answer status of shop/stone/check/: only OK lets the store purchase start (a missing status, 0, does not).</summary>
+    public enum CHECK_STATUS
+    {
+        OK = 1,
+        MONEY_LIMIT = 2,
+        COUNT_LIMIT = 3,
+        TIME_LIMIT = 4,
+        MAINTENAUNCE = 5
+    }
+
+    ///<summary>Answer status of shop/trade/ as the currency view reads it: OK (SHOPSTATUS.SUCCSES) carries the new amount.</summary>
+    public enum EXCHANGE_STATUS
+    {
+        OK = 1
+    }
 }

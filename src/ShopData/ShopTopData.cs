@@ -174,7 +174,7 @@ namespace ShopData {
 	}
 
 
-	internal class ShopEventData {
+	public class ShopEventData {
 		internal class EventCurrency{
 			internal readonly int mid;
 			internal readonly int num;
@@ -194,7 +194,7 @@ namespace ShopData {
 				if( data.TryGetValue("num", out val)) this.num = int.Parse(val.ToString());
 			}
 		}
-		internal class EventBanner {
+		public class EventBanner {
 			internal readonly int evid;
 			internal readonly long endtime;
 			internal readonly string url;

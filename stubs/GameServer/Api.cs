@@ -10,7 +10,7 @@ using MessagePack.Resolvers;
 namespace GameServer
 {
 	/// <summary>One player's account, kept in memory for the server's life.</summary>
-	public class Account
+	public partial class Account
 	{
 		public string acc, password, token, uuid, hoid, hopass, session;
 		public long uid;
@@ -29,7 +29,7 @@ namespace GameServer
 	/// Answers each url with the keys its client callback reads. Every answer carries "header": {"status": N}
 	/// (0 ok, 2 session unknown, 5 auth failed). Urls are matched without the trailing slash.
 	/// </summary>
-	public class Api
+	public partial class Api
 	{
 		readonly object gate = new object();
 		readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
@@ -137,7 +137,7 @@ namespace GameServer
 						status = 2;
 						break;
 					}
-					if (!Player(url, a, req, res))
+					if (!Player(url, a, req, res) && !Areas(url, a, req, res))
 					{
 						unserved.Add(url);
 						Console.WriteLine("GameServer: not served yet: " + url);
@@ -146,6 +146,22 @@ namespace GameServer
 			}
 			res["header"] = new Dictionary<string, object> { { "status", status } };
 			return res;
+		}
+
+		/// <summary>
+		/// The urls of each area's file (Api.AREA.cs): every method named Area* with the signature of Player,
+		/// asked in turn; false when none serves the url.
+		/// </summary>
+		static readonly System.Reflection.MethodInfo[] areaMethods = typeof(Api).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Where(m => m.Name.StartsWith("Area") && m.Name != "Areas" && m.ReturnType == typeof(bool)).ToArray();
+
+		bool Areas(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		{
+			foreach (var m in areaMethods)
+			{
+				if ((bool)m.Invoke(this, new object[] { url, a, req, res })) return true;
+			}
+			return false;
 		}
 
 		/// <summary>The urls of a logged-in player. False when the url is not served.</summary>

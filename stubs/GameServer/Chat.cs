@@ -33,6 +33,8 @@ namespace GameServer
 		/// <summary>Each event received: "name json-data" (for tests).</summary>
 		public readonly List<string> events = new List<string>();
 		public int pingInterval = 25000;
+		/// <summary>Called with the room and each message passed on (the server keeps personal chats' logs).</summary>
+		public Action<string, Dictionary<string, string>> onMessage;
 
 		public void Serve(Stream stream, Dictionary<string, string> headers, Uri uri)
 		{
@@ -147,6 +149,7 @@ namespace GameServer
 				Client[] room;
 				lock (gate) room = clients.Where(x => x.room == c.room).ToArray();
 				foreach (var x in room) Emit(x, prefix + " message", outgoing);
+				if (onMessage != null) onMessage(c.room, outgoing);
 			}
 			else if (what == "disconnect")
 			{

@@ -21,6 +21,11 @@ namespace GameServer
 		public readonly Chat chat = new Chat();
 		public int Port { get; private set; }
 
+		public Server()
+		{
+			chat.onMessage = api.OnChatMessage;
+		}
+
 		public void Start(int port = 0)
 		{
 			listener = new TcpListener(IPAddress.Loopback, port);

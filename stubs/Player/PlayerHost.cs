@@ -190,10 +190,10 @@ namespace Player
 					}
 					case "send":
 					{
-						if (toks.Count < 3) return "error: send PATH METHOD [ARG]";
+						if (toks.Count < 3) return "error: send PATH METHOD [ARG...]";
 						var go = Find(toks[1]);
 						if (go == null) return "error: no object " + toks[1];
-						string r = Send(go, toks[2], toks.Count > 3 ? Unquote(rests[3]) : null);
+						string r = Send(go, toks[2], toks.Skip(3).ToList(), toks.Count > 3 ? Unquote(rests[3]) : null);
 						Frames(framesPerCommand);
 						return r;
 					}
@@ -225,41 +225,44 @@ namespace Player
 		}
 
 		/// <summary>Calls METHOD on the first of the object's components that has it (private included), as a button's
-		/// EventDelegate would; an IEnumerator result is started as a coroutine of that component.</summary>
-		static string Send(GameObject go, string method, string arg)
+		/// EventDelegate would; an IEnumerator result is started as a coroutine of that component. args are the words
+		/// after METHOD ("null" for no object); a one-parameter method takes the whole rest of the line (rest) as its argument;
+		/// parameters left over get their default.</summary>
+		static string Send(GameObject go, string method, List<string> args, string rest)
 		{
+			int n = args.Count;
 			foreach (var c in go.GetComponents(typeof(MonoBehaviour)))
 			{
 				var ms = new List<MethodInfo>();
 				for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 					ms.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(m => m.Name == method && !m.ContainsGenericParameters));
-				var m0 = arg == null ? ms.FirstOrDefault(m => m.GetParameters().Length == 0) : null;
-				var m1 = ms.FirstOrDefault(m => m.GetParameters().Length == 1);
-				var mi = m0 ?? m1 ?? ms.FirstOrDefault(m => m.GetParameters().All(q => q.IsOptional));
+				var mi = ms.FirstOrDefault(m => m.GetParameters().Length == n)
+					?? (n > 1 ? ms.FirstOrDefault(m => m.GetParameters().Length == 1) : null)
+					?? ms.Where(m => m.GetParameters().Length > n).OrderBy(m => m.GetParameters().Length).FirstOrDefault();
 				if (mi == null) continue;
 				var ps = mi.GetParameters();
-				var args = new object[ps.Length];
-				for (int i = 0; i < ps.Length; i++) args[i] = ps[i].HasDefaultValue ? ps[i].DefaultValue : null;
-				if (ps.Length == 1 && (arg != null || !ps[0].IsOptional))
+				var words = ps.Length == 1 && n >= 1 ? new List<string> { rest } : args;
+				var vals = new object[ps.Length];
+				for (int i = 0; i < ps.Length; i++)
 				{
-					var a = ParseArg(ps[0].ParameterType, arg, out var err);
+					if (i >= words.Count) { vals[i] = ps[i].HasDefaultValue ? ps[i].DefaultValue : ParseArg(ps[i].ParameterType, null, out _); continue; }
+					vals[i] = ParseArg(ps[i].ParameterType, words[i], out var err);
 					if (err != null) return "error: " + err;
-					args[0] = a;
 				}
 				string r = Protect(() =>
 				{
-					var res = mi.Invoke(c, args);
+					var res = mi.Invoke(c, vals);
 					if (res is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
 				});
 				return r ?? "sent " + method + " to " + c.GetType().Name + " on " + PathOf(go);
 			}
-			return "error: no component on " + PathOf(go) + " has a method " + method;
+			return "error: no component on " + PathOf(go) + " has a method " + method + " taking " + n + " argument(s)";
 		}
 
 		static object ParseArg(Type t, string arg, out string err)
 		{
 			err = null;
-			if (arg == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
+			if (arg == null || (arg == "null" && !t.IsValueType && t != typeof(string))) return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
 				var go = Find(arg);

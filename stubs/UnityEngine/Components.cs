@@ -258,6 +258,7 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public Material material { get { return mat ?? (mat = new Material((Shader)null) { name = name }); } set { mat = value; } }
 		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
 	}
 
 	public class MeshRenderer : Renderer { }
