@@ -47,6 +47,12 @@ public class AcceDetail : MonoBehaviour
 	{
 		bootParam = param as BootParam ?? new BootParam();
 		bool master = bootParam.isMaster || string.IsNullOrEmpty(bootParam.eid) || bootParam.eid == "0";
+		if (master && MonoSingleton<DataManager>.instance.GetEquipment(bootParam.mid) == null)
+		{
+			// Neither an owned accessory nor one of the master table: nothing to show.
+			OnClickClose();
+			return;
+		}
 		var service = new ProtocolService.DefaultService();
 		service.url = master ? "equipment/howtoget/" : "equipment/detail/";
 		if (master) service.request.param.Add("mid", bootParam.mid);
@@ -98,7 +104,8 @@ public class AcceDetail : MonoBehaviour
 
 	private void OnReceiveLock(ProtocolService.ProtocolServiceBase service)
 	{
-		detailData.flock = detailData.flock == 1 ? 0 : 1;
+		object flock;
+		detailData.flock = service.responseObject.param.TryGetValue("flock", out flock) ? int.Parse(flock.ToString()) : 0;
 		acceIcon.LockMark(detailData.flock == 1);
 		if (bootParam.parent != null) bootParam.parent.OnChangeLockState(detailData.eid, detailData.flock == 1);
 	}

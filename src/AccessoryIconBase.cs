@@ -29,6 +29,8 @@ public class AccessoryIconBase : MonoBehaviour
 		public int type;
 		public int price;
 		public bool disable;
+		/// <summary>The selection number (0 none).</summary>
+		public int select;
 		public STATUS status;
 		public CharacterIconBase.JOIN_PARTY joinParty;
 		/// <summary>The accessory's master row (set by the data classes that look it up).</summary>
@@ -60,6 +62,7 @@ public class AccessoryIconBase : MonoBehaviour
 			type = src.type;
 			price = src.price;
 			disable = src.disable;
+			select = src.select;
 			status = src.status;
 			joinParty = src.joinParty;
 			master = src.master;

@@ -4,8 +4,9 @@ using UnityEngine;
 /// <summary>
 /// Application-wide state and the default handlers of protocol answers: a failed request opens the
 /// Alert scene with the service, which shows its error and offers a retry or a return to the title.
+/// The shop popup and the header refresh are in ApplicationManager.Shop.cs and ApplicationManager.Header.cs.
 /// </summary>
-public class ApplicationManager : MonoSingleton<ApplicationManager>
+public partial class ApplicationManager : MonoSingleton<ApplicationManager>
 {
 	private static string _language;
 	private static string _platform;
@@ -32,9 +33,6 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
 	/// <summary>Stands for the tap mark shown where a button is tapped.</summary>
 	[SerializeField] private GameObject tapMark;
 
-	/// <summary>The popup that offers to go to the shop when something costs more than the player has.</summary>
-	public GotoShopConfirmPopup gotoShopPopup;
-
 	public bool enableMultiTouch
 	{
 		get { return Input.multiTouchEnabled; }
@@ -48,10 +46,12 @@ public class ApplicationManager : MonoSingleton<ApplicationManager>
 		if (service.responseObject.param.TryGetValue("player", out p))
 		{
 			MonoSingleton<DataManager>.instance.SetPlayerData(p as IDictionary<string, object>);
-			var header = MonoSingleton<SceneManager>.instance.GetHeader();
-			if (header != null && header.gameObject.activeSelf) header.player = MonoSingleton<DataManager>.instance.playerData;
+			ShowPlayerInHeader();
 		}
 	}
+
+	// In ApplicationManager.Header.cs; left out with it.
+	partial void ShowPlayerInHeader();
 
 	/// <summary>Default receiver of a failed request: the Alert scene shows it.</summary>
 	public void OnRecieveResponseError(ProtocolService.ProtocolServiceBase service)

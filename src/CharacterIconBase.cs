@@ -58,8 +58,12 @@ public class CharacterIconBase : MonoBehaviour
 		public int flock;
 		public int skillid;
 		public int level;
-		/// <summary>The character's selling price.</summary>
+		/// <summary>The character's selling price; system: the user is the game's own (server value 1).</summary>
 		public int price;
+		public bool system;
+		/// <summary>The selection number (0 none) and whether the list shows it disabled.</summary>
+		public int select;
+		public bool disable;
 		public STATUS status;
 		public JOIN_PARTY joinParty;
 		/// <summary>Set when the data changed and the icon must be drawn again.</summary>
@@ -99,6 +103,9 @@ public class CharacterIconBase : MonoBehaviour
 			skillid = src.skillid;
 			level = src.level;
 			price = src.price;
+			system = src.system;
+			select = src.select;
+			disable = src.disable;
 			status = src.status;
 			joinParty = src.joinParty;
 		}
@@ -211,6 +218,13 @@ public class CharacterIconBase : MonoBehaviour
 			}
 			else StopFlash();
 		}
+	}
+
+	/// <summary>Clears the selection mark; with fromData shows again the number the data holds (its select).</summary>
+	public void ResetSelect(bool fromData)
+	{
+		DeselectMark();
+		if (fromData && _data != null && _data.select > 0) SelectMark(_data.select);
 	}
 
 	public void DeselectMark()

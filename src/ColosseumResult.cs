@@ -7,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public class ColosseumResult : MonoBehaviour
 {
+    /// <summary>The result shown: lost, won, or the streak milestones (1 and 5 wins, 5 cleared).</summary>
+    public enum ResultType { LOSE, WIN, COLO1, COLO5, COLO5_CLEAR }
 
     public class Action
     {

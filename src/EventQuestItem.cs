@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
-using Marker;
 
 /// <summary>
 /// Banner for one event area: shows the closing countdown, the opening countdown and the lock mask,

@@ -105,7 +105,7 @@ public class ImageLoader : MonoBehaviour
         }
     }
 
-    public Coroutine LoadTexture(UITexture texture, string url, bool resize)
+    public Coroutine LoadTexture(UITexture texture, string url, bool resize = false)
     {
         var t = this.textures.FirstOrDefault(x => x.url.Equals(url));
         if (t != null)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ItemList;
 
 /// <summary>
 /// 贈り相手選択画面のリストの1ユーザー分

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Global = Marker.Global;
 using Commons;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Global = Marker.Global;
 
 /// <summary>
 /// Quest list for an area, with the stamp clear rate and a rotating display of required items.
@@ -194,7 +193,7 @@ public class PopupEventQuestSelect : QuestPopup {
 		}, false);
 		// Unlocked quests can be selected. A locked quest opens the item-unlock flow when that is
 		// allowed, otherwise the lock terms if it has any, otherwise nothing.
-		if(data.status != QuestData.STATUS.LOCKED) {
+		if(data.status != QuestData.Quest.STATUS.LOCKED) {
 			item.onClick = OnSelectQuest;
 			item.GetComponent<Commons.LongTap> ().enabled = true;
 		} else if (data.isEnableUnlock) {

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Quest = QuestData;
-using QBars = QuestInfoBar;
 
 using System;
 using System.Linq;

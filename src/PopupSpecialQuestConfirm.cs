@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Quest = QuestData;
-using QBars = QuestInfoBar;
 
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using QuestData;
-using SaveData;
 
 public class QuestChapterTitle : MonoBehaviour {
 

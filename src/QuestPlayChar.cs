@@ -1,5 +1,4 @@
 using UnityEngine;
-using SMVC.Component;
 
 public class QuestPlayChar : MonoBehaviour {
 

@@ -125,4 +125,5 @@ public enum SceneId
 	TutorialNickname,
 	UserEnquete,
 	WeeklyBonus,
+	ColosseumResult,
 }

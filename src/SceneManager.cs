@@ -5,10 +5,11 @@ using UnityEngine;
 /// <summary>
 /// The scene stack. A scene is loaded by name (the SceneId member's name) through the engine; its
 /// SceneRoot registers itself in Awake, and the manager then activates it and sends it
-/// OnStartScene(param). Loads run one after another in the order asked. The loading view is kept
-/// here too.
+/// OnStartScene(param). Loads run one after another in the order asked. The loading view, the
+/// header, the footer and the screen fade are in the other parts (SceneManager.Loading.cs,
+/// SceneManager.Header.cs, SceneManager.Footer.cs, SceneManager.Fade.cs).
 /// </summary>
-public class SceneManager : MonoSingleton<SceneManager>
+public partial class SceneManager : MonoSingleton<SceneManager>
 {
 	private class Request
 	{
@@ -17,10 +18,6 @@ public class SceneManager : MonoSingleton<SceneManager>
 		public bool change;
 	}
 
-	[SerializeField] private Loading loading;
-	[SerializeField] private Header header;
-	[SerializeField] private Footer footer;
-	[SerializeField] private CameraFade cameraFade;
 
 	/// <summary>The loaded scenes, bottom first; the last one is the current scene.</summary>
 	private List<SceneRoot> scenes = new List<SceneRoot>();
@@ -51,13 +48,28 @@ public class SceneManager : MonoSingleton<SceneManager>
 
 	public bool isLoadingActive { get { return _isLoadingActive; } }
 
-	/// <summary>The loading view starts hidden.</summary>
+	/// <summary>The loading view, header and footer start hidden.</summary>
 	public override void OnInitialize()
 	{
-		if (loading != null) loading.Hide();
-		if (header != null) header.gameObject.SetActive(false);
-		if (footer != null) footer.gameObject.SetActive(false);
+		InitLoadingView();
+		InitHeader();
+		InitFooter();
 	}
+
+	// Implemented by the other parts; a part left out of the build leaves its call out.
+	partial void InitLoadingView();
+	partial void InitHeader();
+	partial void InitFooter();
+	partial void ShowLoadingView(bool isTrans, Loading.TYPE type, float time);
+	partial void HideLoadingView(float time, bool isClose);
+	partial void ApplySceneFooter(SceneRoot root);
+	partial void ShowHeaderView(bool sw);
+	partial void HideHeaderView(bool sw);
+	partial void SetMultiAlertView(bool on);
+	partial void FadeOutView(float duration, EventDelegate onFinish, Shader shader, ref bool started);
+	partial void FadeInView(float duration, EventDelegate onFinish, ref bool started);
+	partial void ResetFadeView();
+	partial void SetFadeShaderView(Shader shader);
 	public bool lastLoadingTrans { get { return _lastLoadingTrans; } }
 	public Loading.TYPE lastLoadingType { get { return _lastLoadingType; } }
 
@@ -150,101 +162,58 @@ public class SceneManager : MonoSingleton<SceneManager>
 		_isLoadingActive = true;
 		_lastLoadingTrans = isTrans;
 		_lastLoadingType = type;
-		if (loading != null) loading.Show(isTrans, type, time);
+		ShowLoadingView(isTrans, type, time);
 	}
 
 	/// <summary>Hides the loading view (fading over time); isClose also closes its message.</summary>
 	public void HideLoading(float time = 0f, bool isClose = true)
 	{
 		_isLoadingActive = false;
-		if (loading == null) return;
-		if (isClose) loading.HideMessage();
-		loading.Hide(time);
-	}
-
-	public Header GetHeader()
-	{
-		return header;
-	}
-
-	public Footer GetFooter()
-	{
-		return footer;
+		HideLoadingView(time, isClose);
 	}
 
 	/// <summary>Shows the header (sw: with its animation), filled with the player's data.</summary>
 	public void ShowHeader(bool sw = true)
 	{
-		if (header == null) return;
-		var player = MonoSingleton<DataManager>.instance.playerData;
-		if (player != null) header.player = player;
-		header.Show(sw);
+		ShowHeaderView(sw);
 	}
 
 	public void HideHeader(bool sw = true)
 	{
-		if (header != null) header.Hide(sw);
-	}
-
-	public void ShowFooter(bool sw = true)
-	{
-		if (footer != null) footer.Show(sw);
-	}
-
-	public void HideFooter(bool sw = true)
-	{
-		if (footer != null) footer.Hide(sw);
+		HideHeaderView(sw);
 	}
 
 	/// <summary>The header's mark for a pending multi-battle invitation.</summary>
 	public bool multiAlert
 	{
-		set { if (header != null) header.multiAlert = value; }
+		set { SetMultiAlertView(value); }
 	}
 
-	/// <summary>Shows the loading view playing the Spine animations in order (the last one loops), with its sound.</summary>
-	public void ShowSpineLoading(SpineUtility.SpineAsset asset, List<string> anims, AudioClip sound)
-	{
-		if (loading != null) loading.SetSpine(asset, anims);
-		ShowLoading(false, Loading.TYPE.SPINE, 0f);
-		if (sound != null) MonoSingleton<SoundManager>.instance.PlaySE(sound);
-	}
-
-	public void HideSpineLoading()
-	{
-		HideLoading();
-	}
-
-	/// <summary>Fades the screen out over duration seconds (with the given fade shader), then runs onFinish.</summary>
+	/// <summary>Fades the screen out over duration seconds (with the given fade shader), then runs onFinish (at once without a fade view).</summary>
 	public void CameraFadeOut(float duration, EventDelegate onFinish, Shader shader = null)
 	{
-		if (cameraFade == null) { if (onFinish != null) onFinish.Execute(); return; }
-		if (shader != null) SetCameraFadeShader(shader);
-		cameraFade.onFadeOut.Clear();
-		if (onFinish != null) EventDelegate.Add(cameraFade.onFadeOut, onFinish, true);
-		cameraFade.FadeOut(duration);
+		bool started = false;
+		FadeOutView(duration, onFinish, shader, ref started);
+		if (!started && onFinish != null) onFinish.Execute();
 	}
 
-	/// <summary>Fades the screen back in over duration seconds, then runs onFinish.</summary>
+	/// <summary>Fades the screen back in over duration seconds, then runs onFinish (at once without a fade view).</summary>
 	public void CameraFadeIn(float duration, EventDelegate onFinish)
 	{
-		if (cameraFade == null) { if (onFinish != null) onFinish.Execute(); return; }
-		cameraFade.onFadeIn.Clear();
-		if (onFinish != null) EventDelegate.Add(cameraFade.onFadeIn, onFinish, true);
-		cameraFade.FadeIn(duration);
+		bool started = false;
+		FadeInView(duration, onFinish, ref started);
+		if (!started && onFinish != null) onFinish.Execute();
 	}
 
 	/// <summary>Stops a fade and shows the screen as it is.</summary>
 	public void ResetCameraFade()
 	{
-		if (cameraFade != null) cameraFade.Stop();
+		ResetFadeView();
 	}
 
 	public void SetCameraFadeShader(Shader shader)
 	{
-		if (cameraFade == null) return;
-		var cs = cameraFade.GetComponent<CameraShader>();
-		if (cs != null) cs.shader = shader;
+		SetFadeShaderView(shader);
 	}
 
 	private int motionBlur;
@@ -339,8 +308,7 @@ public class SceneManager : MonoSingleton<SceneManager>
 			root.enabled = true;
 			if (root.header == SceneOperation.Show) ShowHeader(true);
 			else if (root.header == SceneOperation.Hide) HideHeader(true);
-			if (root.footer == SceneOperation.Show) ShowFooter(true);
-			else if (root.footer == SceneOperation.Hide) HideFooter(true);
+			ApplySceneFooter(root);
 			if (root.bgmId == BgmId.Stop)
 			{
 				MonoSingleton<SoundManager>.instance.StopBGM(true, 1f);

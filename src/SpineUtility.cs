@@ -22,7 +22,7 @@ public class SpineUtility : MonoBehaviour
 		}
 
 		/// <summary>A numbered skeleton of a category, e.g. ("char", 1001, "motion") is "char/1001".</summary>
-		public SpineAsset(string category, int id, string objectName) : this(category, id.ToString(), objectName)
+		public SpineAsset(string category, long id, string objectName) : this(category, id.ToString(), objectName)
 		{
 		}
 
@@ -105,7 +105,7 @@ public class SpineUtility : MonoBehaviour
 		this.asset = asset;
 	}
 
-	public void SetAsset(string category, int id, string objectName)
+	public void SetAsset(string category, long id, string objectName)
 	{
 		asset = new SpineAsset(category, id, objectName);
 	}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Spine.Unity;
-using Stage;
 
 /// <summary>
 /// Screen-wide effects; inProgress stays true from each start call until that effect's end callback

@@ -10,7 +10,7 @@ public class UIPopup : MonoBehaviour
 
 	private Callback callback;
 
-	public virtual void Show(Callback callback)
+	public virtual void Show(Callback callback = null)
 	{
 		this.callback = callback;
 		gameObject.SetActive(true);

@@ -9,7 +9,7 @@ namespace Commons
 	/// </summary>
 	public static class ScrollViewUtility
 	{
-		public static void SetScrollView<T>(UIScrollView scrollView, GameObject prefab, IList<T> list, UIWrapContent.OnInitializeItem onInitializeItem, int maxItems = 10)
+		public static void SetScrollView<T>(this UIScrollView scrollView, GameObject prefab, IList<T> list, UIWrapContent.OnInitializeItem onInitializeItem, int maxItems = 10)
 		{
 			var content = scrollView.GetComponent<UIScrollContent>();
 			if (content == null) content = scrollView.gameObject.AddComponent<UIScrollContent>();

@@ -4,7 +4,7 @@ namespace Guild
 {
 	public class GuildHomeTopMessage : MessageItem
 	{
-		internal override void Init(CharacterIconBase.Data user, string userName, CharacterIconAsset iconAsset, MessageRoomData.MessageData data, bool isSelf, bool isMaster = false, bool isSubmaster = false, Commons.ChatStampUtility chatStamp = null)
+		internal override void Init(CharacterIconBase.Data user, string userName, CharacterIconAsset iconAsset, MessageRoomData.MessageData data, bool isSelf = false, bool isMaster = false, bool isSubmaster = false, Commons.ChatStampUtility chatStamp = null)
 		{
 			base.Init(user, userName, iconAsset, data, isSelf, isMaster, isSubmaster);
 

@@ -83,6 +83,7 @@ namespace QuestData
 		public enum STATUS
 		{
 			LOCK = 0,
+			LOCKED = 0,
 			NEW,
 			NONE,
 			CLEAR,

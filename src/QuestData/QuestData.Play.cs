@@ -32,6 +32,13 @@ namespace QuestData
 			return d != null && d.TryGetValue(key, out v) && v != null ? v.ToString() : def;
 		}
 
+		public static List<int> Ints(IDictionary<string, object> d, string key)
+		{
+			object v;
+			if (d == null || !d.TryGetValue(key, out v) || !(v is object[])) return new List<int>();
+			return ((object[])v).Select(o => int.Parse(o.ToString())).ToList();
+		}
+
 		public static IDictionary<string, object> Map(IDictionary<string, object> d, string key)
 		{
 			object v;
@@ -47,7 +54,7 @@ namespace QuestData
 	}
 
 	/// <summary>A character in a quest party: its icon data, hp (current) and accessory.</summary>
-	public class CharBase : CharacterIconBase.Data
+	public class CharBase : CharacterIcon.Data
 	{
 		public int hp;
 		public int acce;
@@ -70,7 +77,9 @@ namespace QuestData
 		public int agi;
 		public int levelmax;
 		public int skslot;
-		public bool disable;
+		public new bool select;
+		public List<int> skills = new List<int>();
+		public List<int> pskills = new List<int>();
 
 		public Char(Loaders loaders, IDictionary<string, object> data) : base(loaders, data)
 		{
@@ -79,6 +88,8 @@ namespace QuestData
 			agi = Read.Int(data, "agi");
 			levelmax = Read.Int(data, "levelmax");
 			skslot = Read.Int(data, "skslot");
+			skills = Read.Ints(data, "skills");
+			pskills = Read.Ints(data, "pskills");
 		}
 	}
 
@@ -243,8 +254,7 @@ namespace QuestData
 			turn = Read.Int(data, "turn");
 			gran = Read.Int(data, "gran");
 			leaderMid = Read.Long(data, "leader_mid");
-			object v;
-			if (data.TryGetValue("hp_list", out v) && v is object[]) hpList = ((object[])v).Select(h => int.Parse(h.ToString())).ToList();
+			hpList = Read.Ints(data, "hp_list");
 			dropList = Read.List(data, "drop_list").Select(d => new DropItem(d)).ToList();
 			dropNum = data.ContainsKey("drop_num") ? Read.Int(data, "drop_num") : dropList.Sum(d => d.num);
 			var ev = Read.Map(data, "event_info");
@@ -454,5 +464,14 @@ namespace QuestData
 			cardGetExp = Read.Int(data, "card_get_exp");
 			friendPlus = Read.Int(data, "friend_plus");
 		}
+	}
+}
+
+namespace BattleData
+{
+	/// <summary>Kinds of opening-ability effect as the ability show tells them apart: Buff raises or lowers stats (the server's ability type 11).</summary>
+	public static class EffectType
+	{
+		public const ABILITYTYPE Buff = (ABILITYTYPE)11;
 	}
 }

@@ -2,6 +2,7 @@ namespace Ranking
 {
 	using System.Collections.Generic;
 	using UnityEngine;
+	using Commons;
 
 	/// <summary>
 	/// Event ranking list with a personal/guild toggle; each tab's data is fetched once and cached

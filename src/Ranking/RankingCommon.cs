@@ -9,7 +9,7 @@ namespace Ranking
 		/// <summary>
 		/// Maps the scene entry point to the server category; values not listed map to NONE.
 		/// </summary>
-		public static RANKCATEGORY convertToRankCategoryFrom(AddSceneParam sceneParam)
+		public static RANKCATEGORY convertToRankCategoryFrom(this AddSceneParam sceneParam)
 		{
 			switch (sceneParam)
 			{
@@ -74,6 +74,7 @@ namespace Ranking
 
 	public class CategoryInfo
 	{
+		public enum CATEGORY_TYPE { CATEGORY_TOTAL }
 		public string flagName;
 		public string titleName;
 		public Color bottomColor;

@@ -28,6 +28,8 @@ namespace Ranking
         /// </summary>
         ROOKIE_HISTORY = 11,
         ROOKIE_BATTLESHIP = 12,
+        ROOKIE_RANKING_OPEN_BUTTON = 13,
+        ROOKIE_RANKING_CLOSE_BUTTON = 14,
 
         ///<summary>イベント</summary>
         EVENT_PERSONAL = 20,

@@ -109,7 +109,7 @@ namespace Ranking
 			ProtocolManager.Request(service);
 
 			// ローディング開始
-			MonoSingleton<UI.SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
+			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
 		}
 
 		/// <summary>
@@ -173,7 +173,7 @@ namespace Ranking
 		{
 			tutorialGuide.OnLoadFirstGuide(loader, false);
 			
-			MonoSingleton<UI.SceneManager>.instance.HideLoading(0f, false);
+			MonoSingleton<SceneManager>.instance.HideLoading(0f, false);
 
 			// The colosseum tab is the default view each time loading completes.
 			ShowColloseumRanking();

@@ -64,8 +64,8 @@ namespace Ranking
 					// slot holds at that moment.
 					personalList[i].onTap = item =>
 					{
-						MonoSingleton<UI.SceneManager>.instance.AddScene(SceneId.RankingCommon, 
-							new Ranking.CommonRanking.Param(AddSceneParam.EVENT_PERSONAL, 
+						MonoSingleton<SceneManager>.instance.AddScene(SceneId.RankingCommon, 
+							new CommonRanking.Param(AddSceneParam.EVENT_PERSONAL, 
 								item.data.type,
 								item.data.sub_type
 						));
@@ -95,8 +95,8 @@ namespace Ranking
 					guildList[i].gameObject.SetActive(true);
 					guildList[i].onTap = item =>
 					{
-						MonoSingleton<UI.SceneManager>.instance.AddScene(SceneId.RankingCommon, 
-							new Ranking.CommonRanking.Param(AddSceneParam.EVENT_GUILD,
+						MonoSingleton<SceneManager>.instance.AddScene(SceneId.RankingCommon, 
+							new CommonRanking.Param(AddSceneParam.EVENT_GUILD,
 								item.data.type, 
 								item.data.sub_type
 						));

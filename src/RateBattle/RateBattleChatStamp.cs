@@ -185,7 +185,7 @@ namespace RateBattle
 			this.scrolls.SetActive (true);
 			// Owned stamps are laid out four per row.
 			ScrollViewUtility.SetScrollView<IEnumerable<long>> (
-				this.scrollView, this.itemPrefab, this.actualUseStampMids.Chunk (4), this.OnInitializeItem);
+				this.scrollView, this.itemPrefab, this.actualUseStampMids.Chunk (4).ToList<IEnumerable<long>> (), this.OnInitializeItem);
 		}
 
 		void OnInitializeItem (GameObject obj, int wrapIdx, int realIdx)

@@ -23,6 +23,7 @@ namespace RateBattle
     {
         ///<summary>OK, 特に問題なし</summary>
         OK = 0,
+        NONE = OK,
 
         ///<summary>レートバトルが無効状態</summary>
         DISABLE=6,

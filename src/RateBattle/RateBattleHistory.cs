@@ -103,7 +103,7 @@ namespace RateBattle
 			service.isLoading = false;
 			ProtocolManager.Request(service);
 
-			MonoSingleton<SceneManager>.instance.ShowLoading(isModal: true, type: Loading.TYPE.CONNECT);
+			MonoSingleton<SceneManager>.instance.ShowLoading(true, type: Loading.TYPE.CONNECT);
 			// Returns false so the panel waits; readiness continues through OnReceiveBattleList
 			// and the asset load.
 			return false;
@@ -140,7 +140,7 @@ namespace RateBattle
 
 			this.loader.Add("ratebattle/bghome");
 
-			this.loader.Load(loaded: true);
+			this.loader.Load(true);
 		}
 
 		public override void OnLoadAsset()
@@ -239,7 +239,7 @@ namespace RateBattle
 			{
 				if(service.responseObject.param.TryGetValue("battle", out obj))
 				{
-					this.battleDirection = new BattleData.BattleDirection(param:obj as IDictionary<string, object>);
+					this.battleDirection = new BattleData.BattleDirection(obj as IDictionary<string, object>);
 					this.ExecuteBattle(this.battleDirection);
 				}
 			}

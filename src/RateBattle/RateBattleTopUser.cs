@@ -4,7 +4,7 @@ using UnityEngine;
 namespace RateBattle
 {
 	/// <summary>
-	/// The rate battle's player ranking: asks "rate/ranking/" and lists the top players (rank,
+	/// The rate battle's player ranking: asks "rate/ranking/" (mydata, ranking) and lists the top players (rank,
 	/// profile, rate); tapping one opens the profile.
 	/// </summary>
 	public class RateBattleTopUser : MonoBehaviour
@@ -31,16 +31,11 @@ namespace RateBattle
 		{
 			if (iconAsset == null) iconAsset = new CharacterIconAsset(loader);
 			loader.Clear();
-			users.Clear();
-			object obj;
-			if (service.responseObject.param.TryGetValue("users", out obj) && obj is object[])
+			var top = new TopUserData(service.responseObject.param);
+			users = top.ranking;
+			foreach (var user in users)
 			{
-				foreach (var u in (object[])obj)
-				{
-					var user = new UserData(u as IDictionary<string, object>);
-					if (user.favorite != null && user.favorite.mid != 0) iconAsset.AddLoadMasterId(user.favorite.mid);
-					users.Add(user);
-				}
+				if (user.favorite != null && user.favorite.mid != 0) iconAsset.AddLoadMasterId(user.favorite.mid);
 			}
 			EventDelegate.Set(loader.onLoad, OnLoadAsset);
 			loader.Load();

@@ -8,6 +8,6 @@ namespace StoryData
         /// <summary>
         /// NONE is zero, so a default box type reads as NONE.
         /// </summary>
-        NONE, CENTER, LEFT, RIGHT, SQUARE
+        NONE, CENTER, LEFT, RIGHT, SQUARE, BOARD
     };
 }

@@ -24,6 +24,7 @@ namespace GameServer
 		public Server()
 		{
 			chat.onMessage = api.OnChatMessage;
+			chat.onMessage += api.OnGuildChat;
 		}
 
 		public void Start(int port = 0)

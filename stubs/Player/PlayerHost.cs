@@ -31,9 +31,7 @@ namespace Player
 			}
 			EngineHost.sceneBuilder = SceneBuilder.Build;
 			// Singletons made by the game (MonoSingleton) stand for prefabs: the engine hands them to this filler.
-			Action<Component> filler = SceneBuilder.Fill;
-			typeof(EngineHost).GetField("prefabFiller")?.SetValue(null, filler);
-			typeof(EngineHost).GetProperty("prefabFiller")?.SetValue(null, filler);
+			EngineHost.prefabFiller = SceneBuilder.Fill;
 			var game = SceneBuilder.GameAssembly;
 			foreach (var n in new[] { "SubsystemRegistration", "AfterAssembliesLoaded", "BeforeSplashScreen", "BeforeSceneLoad" })
 				if (Enum.TryParse(n, out RuntimeInitializeLoadType t)) EngineHost.RunInitializeOnLoadMethods(game, t);

@@ -268,6 +268,16 @@ namespace UnityEngine
 		public static Camera main { get { var all = FindObjectsOfType<Camera>(); return Array.Find(all, c => c.CompareTag("MainCamera")) ?? (all.Length > 0 ? all[0] : null); } }
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
+		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+		public float orthographicSize { get; set; } = 5f;
+		/// <summary>An orthographic view: the viewport's centre is the camera's position, its half height orthographicSize.</summary>
+		public Vector3 ScreenToWorldPoint(Vector3 position)
+		{
+			float w = Screen.width * rect.width, h = Screen.height * rect.height;
+			if (w <= 0f || h <= 0f) return transform.position;
+			float x = (position.x - Screen.width * rect.x) / w * 2f - 1f, y = (position.y - Screen.height * rect.y) / h * 2f - 1f;
+			return transform.position + new Vector3(x * orthographicSize * w / h, y * orthographicSize, position.z);
+		}
 	}
 
 	public class Collider : Component

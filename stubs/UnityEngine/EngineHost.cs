@@ -11,6 +11,8 @@ namespace UnityEngine
 	{
 		/// <summary>Builds scene NAME and returns its root GameObject, built inactive (set by the Player).</summary>
 		public static Func<string, GameObject> sceneBuilder;
+		/// <summary>Fills a component's null serialized fields as the scene builder does (set by the Player); the game's singletons, prefabs in Unity, get it.</summary>
+		public static Action<Component> prefabFiller;
 		/// <summary>Folder for PlayerPrefs and files (Application.persistentDataPath).</summary>
 		public static string persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "unity_persistent");
 		/// <summary>Fixed time step of one frame, in seconds.</summary>

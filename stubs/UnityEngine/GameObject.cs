@@ -120,7 +120,9 @@ namespace UnityEngine
 
 		// ---- Components ----
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(Type type)
+		public Component AddComponent(Type type) { return AddComponent(type, null); }
+		/// <summary>As AddComponent; fill (the host's prefab filler) fills the new component's fields before its Awake.</summary>
+		Component AddComponent(Type type, Action<Component> fill)
 		{
 			if (destroyed) return null;
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
@@ -128,6 +130,7 @@ namespace UnityEngine
 					if (rt != null && !rt.IsAbstract && GetComponent(rt) == null) AddComponent(rt);
 			var c = (Component)Activator.CreateInstance(type, true);
 			AttachRaw(c);
+			if (fill != null) fill(c);
 			if (activeInHierarchy && c is Behaviour b)
 			{
 				if (b is MonoBehaviour mb && !mb.awoken) { mb.awoken = true; mb.CallMessage("Awake"); }
@@ -142,7 +145,7 @@ namespace UnityEngine
 			if (destroyed) return null;
 			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			if (autoAddComponents && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
-				return AddComponent(type);
+				return AddComponent(type, EngineHost.prefabFiller);
 			return null;
 		}
 		public Component GetComponent(string type)
