@@ -6,7 +6,7 @@ using UnityEngine;
 /// server) or one of the master table (isMaster or no eid: built from mid); its icon, name,
 /// parameters, skills and profile. Closing tells the opener (parent) and removes the scene.
 /// </summary>
-public class AcceDetail : MonoBehaviour
+public partial class AcceDetail : MonoBehaviour
 {
 	public class BootParam
 	{
@@ -22,7 +22,6 @@ public class AcceDetail : MonoBehaviour
 	[SerializeField] private GameObject main;
 	[SerializeField] private AccessoryIconBase acceIcon;
 	[SerializeField] private UILabel acceName;
-	[SerializeField] private AcceDetailViewParam viewParam;
 	[SerializeField] private AcceDetailViewProf viewProf;
 	[SerializeField] private AcceDetailSkillPanel skillPanel;
 	[SerializeField] private AcceDetailViewHowto viewHowto;
@@ -83,12 +82,15 @@ public class AcceDetail : MonoBehaviour
 		acceIcon.Init(detail, iconAsset);
 		acceIcon.LockMark(detail.flock == 1);
 		acceName.text = detail.master != null ? detail.master.name : string.Empty;
-		viewParam.Init(loader, detail, bootParam.isFromAcceList);
+		ShowParam(detail);
 		viewProf.Init(loader, detail);
 		skillPanel.Init(detail.mid);
 		viewHowto.Init(loader, detail);
 		if (bootParam.parent != null) bootParam.parent.OnOpenPopup();
 	}
+
+	/// <summary>The level, parameters, skill and level reset view (AcceDetail.Param.cs, which needs the Party scene's types).</summary>
+	partial void ShowParam(AcceDetailData.Detail detail);
 
 	/// <summary>Locks or unlocks the owned accessory (the server keeps flock); the opener is told.</summary>
 	public void OnClickLock()

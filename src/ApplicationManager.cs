@@ -71,6 +71,12 @@ public partial class ApplicationManager : MonoSingleton<ApplicationManager>
 		MonoSingleton<CommonDebugWindow>.instance.AddMessage("Advertisement ID: none");
 	}
 
+	/// <summary>The push notification token comes from the device's push service, which has none here: nothing is sent.</summary>
+	public void RequestRefreshToken()
+	{
+		MonoSingleton<CommonDebugWindow>.instance.AddMessage("Push token: none");
+	}
+
 	public void ShowButtonTapMark(Transform target)
 	{
 		if (tapMark == null || target == null) return;

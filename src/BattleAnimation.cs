@@ -4,6 +4,16 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
+/// <summary>What kind of battle plays (the tutorial's skips some effects).</summary>
+public static class BattleConstant
+{
+	public enum BattleType
+	{
+		NORMAL,
+		TUTORIAL,
+	}
+}
+
 /// <summary>
 /// Plays a battle from the server's battle data: the fighters of both sides (copies of the
 /// character template), their opening abilities, then each action in turn through the stage
@@ -48,7 +58,7 @@ public class BattleAnimation : MonoBehaviour
 	[NonSerialized] public Dictionary<int, BattleCharacter> enemies = new Dictionary<int, BattleCharacter>();
 	[NonSerialized] public List<BattleData.BattleAction> actions = new List<BattleData.BattleAction>();
 	[NonSerialized] public BattleData.BattleAction curret_action;
-	[NonSerialized] public Battle.BATTLETYPE battleType;
+	[NonSerialized] public BattleConstant.BattleType battleType;
 	[NonSerialized] public bool sortOrder;
 	[NonSerialized] public bool enableSlot = true;
 	[NonSerialized] public float timeScale = 1f;
@@ -71,7 +81,7 @@ public class BattleAnimation : MonoBehaviour
 	{
 		this.loader = loader;
 		direction = param.direction ?? new BattleData.BattleDirection(null);
-		battleType = param.type;
+		battleType = MonoSingleton<ProtocolManager>.instance.isTutorial ? BattleConstant.BattleType.TUTORIAL : BattleConstant.BattleType.NORMAL;
 		actionFinishedHook = param.actionFinishedHook;
 		if (slot != null) slot.hookCallback = param.slotHook;
 		if (abilityAnim != null) abilityAnim.hookCallback = param.abilityHook;
@@ -196,7 +206,13 @@ public class BattleAnimation : MonoBehaviour
 
 	public void PlaySE(SEID id)
 	{
-		MonoSingleton<SoundManager>.instance.PlaySE(((int)id).ToString());
+		PlaySE((int)id);
+	}
+
+	/// <summary>Sound effect number seId (0 or less: none).</summary>
+	public void PlaySE(int seId)
+	{
+		if (seId > 0) MonoSingleton<SoundManager>.instance.PlaySE(seId.ToString());
 	}
 
 	/// <summary>The fighter's voice number voice (0: none), from bundle "voice/MID_VOICE".</summary>

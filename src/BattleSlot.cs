@@ -485,20 +485,20 @@ public class BattleSlot : MonoBehaviour
     {
         wipeAnim.gameObject.SetActive(true);
         string clipName = "wipe";
-        global::AnimationClip animationClip = this.wipeAnim.anim.GetClip(clipName);
+        UnityEngine.AnimationClip animationClip = this.wipeAnim.anim.GetClip(clipName);
         if (animationClip == null)
         {
-            animationClip = new global::AnimationClip();
+            animationClip = new UnityEngine.AnimationClip();
         }
         // AddClip on an Animation component takes only legacy clips. The clip is reused, so its
         // curves are cleared and rebuilt each time.
         animationClip.legacy = true;
         animationClip.ClearCurves();
-        global::AnimationCurve posXCurve = new global::AnimationCurve();
-        global::AnimationCurve posYCurve = new global::AnimationCurve();
-        global::AnimationCurve scaleXCurve = new global::AnimationCurve();
-        global::AnimationCurve scaleYCurve = new global::AnimationCurve();
-        global::AnimationCurve alphaCurve = new global::AnimationCurve();
+        UnityEngine.AnimationCurve posXCurve = new UnityEngine.AnimationCurve();
+        UnityEngine.AnimationCurve posYCurve = new UnityEngine.AnimationCurve();
+        UnityEngine.AnimationCurve scaleXCurve = new UnityEngine.AnimationCurve();
+        UnityEngine.AnimationCurve scaleYCurve = new UnityEngine.AnimationCurve();
+        UnityEngine.AnimationCurve alphaCurve = new UnityEngine.AnimationCurve();
         posXCurve.AddKey(0f, fromPos.x);
         posXCurve.AddKey(duration, toPos.x);
         scaleXCurve.AddKey(0f, fromScale.x);

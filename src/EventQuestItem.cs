@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Events;
 
 /// <summary>
 /// Banner for one event area: shows the closing countdown, the opening countdown and the lock mask,

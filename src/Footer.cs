@@ -196,7 +196,7 @@ public class Footer : MonoBehaviour
 		}
 	}
 
-	public void EnableBattleButton(bool on)
+	public void EnableBattleButton(bool on = true)
 	{
 		if (on) {
 			battleLockMask.SetActive(false);

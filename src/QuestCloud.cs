@@ -17,7 +17,7 @@ public class QuestCloud : MonoBehaviour {
     private bool cyclic;
     private bool active = true;
 
-    public void Init(Vector2 pos, Vector2 move, Vector2 area, bool cyclic) {
+    public void Init(Vector2 pos, Vector2 move, Vector2 area, bool cyclic = false) {
         this.move = move;
         // area is the full visible size; AreaFilter turns it into half extents plus half the
         // sprite so the cloud is fully off screen before it counts as out.

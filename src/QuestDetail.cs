@@ -115,7 +115,7 @@ public class QuestDetail : MonoBehaviour
 		};
 		defaultService.isLoading = false;
 		ProtocolManager.Request(defaultService);
-		MonoSingleton<SceneManager>.instance.ShowLoading(isShow: true, Loading.TYPE.CONNECT);
+		MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
 	}
 
 	private void OnLoadAsset()

@@ -48,7 +48,7 @@ public class QuestDetailPopup : MonoBehaviour
 
 		private DetailData data;
 
-		protected Quest Data => data.questData;
+		protected QuestData.Quest Data => data.questData;
 
 		public void Init(AssetBundleLoader loader, DetailData data)
 		{
@@ -78,10 +78,10 @@ public class QuestDetailPopup : MonoBehaviour
 				}
 				switch (data.questData.status)
 				{
-				case Quest.STATUS.NEW:
+				case QuestData.Quest.STATUS.NEW:
 					newMark.SetActive(value: true);
 					break;
-				case Quest.STATUS.CLEAR:
+				case QuestData.Quest.STATUS.CLEAR:
 					clearMark.SetActive(value: true);
 					break;
 				}
@@ -109,7 +109,7 @@ public class QuestDetailPopup : MonoBehaviour
 				GameObject obj = NGUITools.AddChild(grid.gameObject, dropItemIconPrefab);
 				MultiTypeIcon component = obj.GetComponent<MultiTypeIcon>();
 				component.Init(loaders, drop);
-				component.AddOnTapToShowDetail(isOn: false);
+				component.AddOnTapToShowDetail(false);
 			}
 			// Reposition lays out the new children before the scroll view is reset to its start.
 			grid.Reposition();

@@ -1399,7 +1399,7 @@ public class QuestPlay : MonoBehaviour
             if (this.tutorialGuide.isFirstGuide)
             {
                 this.tutorialGuide.OnLoadFirstGuide(loader);
-                this.tutorialGuide.StartFirstGuide();
+                this.tutorialGuide.StartFirstGuide(0);
             }
         }
         else

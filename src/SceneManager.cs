@@ -157,12 +157,13 @@ public partial class SceneManager : MonoSingleton<SceneManager>
 		}
 	}
 
-	public void ShowLoading(bool isTrans = false, Loading.TYPE type = Loading.TYPE.CONNECT, float time = 0f)
+	/// <summary>Shows the loading view of that type (show: with the see-through cover), fading in over time.</summary>
+	public void ShowLoading(bool show = false, Loading.TYPE loadingType = Loading.TYPE.CONNECT, float time = 0f)
 	{
 		_isLoadingActive = true;
-		_lastLoadingTrans = isTrans;
-		_lastLoadingType = type;
-		ShowLoadingView(isTrans, type, time);
+		_lastLoadingTrans = show;
+		_lastLoadingType = loadingType;
+		ShowLoadingView(show, loadingType, time);
 	}
 
 	/// <summary>Hides the loading view (fading over time); isClose also closes its message.</summary>

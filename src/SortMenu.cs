@@ -114,7 +114,13 @@ public class SortMenu : MonoBehaviour
 		[LocalizeText("CMN_NAME", 0)]
 		NAME,
 		[LocalizeText("CMN_SELL_PRICE", 0)]
-		SELL
+		SELL,
+		[LocalizeText("CMN_ATTRIBUTE", 0)]
+		ATTRIBUTE,
+		[LocalizeText("CMN_DEFAULT", 0)]
+		DEFAULT,
+		[LocalizeText("CMN_TIME_LIMIT", 0)]
+		TIMELIMIT
 	}
 
 	public enum ORDER_TYPE

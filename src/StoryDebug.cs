@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-using ProtocolManager = ProtocolService.ProtocolManager;
 
 /// <summary>
 /// Debug screen listing the server's scenarios; tapping one starts it as a Story scene.

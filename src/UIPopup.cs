@@ -16,6 +16,12 @@ public class UIPopup : MonoBehaviour
 		gameObject.SetActive(true);
 	}
 
+	/// <summary>As Close: hides the popup and hands the result to the Show callback.</summary>
+	public void Hide(object result)
+	{
+		Close(result);
+	}
+
 	public void Close(object result = null)
 	{
 		gameObject.SetActive(false);

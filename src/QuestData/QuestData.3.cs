@@ -29,6 +29,7 @@ namespace QuestData
     {
         ///<summary>戦闘ではなく宝箱を取った、および「あしもと」、戦闘に勝ってクリア</summary>
         CLEAR = 0,
+        NONE = 0,
         ///<summary>ボスに勝った</summary>
         BOSS = 1,
         ///<summary>負けたが敗退ではない</summary>
@@ -37,6 +38,8 @@ namespace QuestData
         LOSE_CLEAR = 3,
         ///<summary>負けて敗退</summary>
         LOSE_RETIRE = 4,
+        CONTINUE = 2,
+        RETIRE = 4,
     }
 
     /// <summary>
@@ -58,6 +61,7 @@ namespace QuestData
     {
         ///<summary>戦闘ではなかったので再戦なし、または戦闘はあったが無理矢理再戦メッセージから来た</summary>
         NOT_BATTLE = 0,
+        NONE = 0,
         ///<summary>戦闘で負けて、ランクが上がり再戦できる状態</summary>
         POSSIBLE = 1,
         ///<summary>戦闘で自動進行、以下、戦闘で負けて、ランクが上がり再戦できない状態。</summary>

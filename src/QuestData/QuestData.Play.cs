@@ -122,8 +122,8 @@ namespace QuestData
 		}
 	}
 
-	/// <summary>A helper player offered for a quest: the leader card's data and the player's profile.</summary>
-	public class SupportUser : CharacterIconBase.Data
+	/// <summary>A helper player offered for a quest: the leader card (its icon data and stats) and the player's profile.</summary>
+	public class SupportUser : CharBase
 	{
 		public string uid = string.Empty;
 		public string name = string.Empty;
@@ -131,12 +131,12 @@ namespace QuestData
 		public int title1;
 		public int title2;
 		public int cardlv;
-		public int hp, atk, def, agi;
+		public int atk, def, agi;
 		public int friend;
 		public int isguild;
 		internal Definition.RateBattleStage stage;
 
-		public SupportUser(Loaders loaders, IDictionary<string, object> data) : base(Read.Map(data, "card") ?? data)
+		public SupportUser(Loaders loaders, IDictionary<string, object> data) : base(loaders, Read.Map(data, "card") ?? data)
 		{
 			uid = Read.Str(data, "uid");
 			name = Read.Str(data, "name");
@@ -145,14 +145,12 @@ namespace QuestData
 			title2 = Read.Int(data, "title2");
 			var card = Read.Map(data, "card") ?? data;
 			cardlv = Read.Int(card, "level");
-			hp = Read.Int(card, "hp");
 			atk = Read.Int(card, "atk");
 			def = Read.Int(card, "def");
 			agi = Read.Int(card, "agi");
 			friend = Read.Int(data, "friend");
 			isguild = Read.Int(data, "isguild");
 			stage = (Definition.RateBattleStage)Read.Int(data, "stage");
-			if (loaders != null && mid != 0) loaders.iconAsset.AddLoadMasterId(mid);
 		}
 	}
 
@@ -397,6 +395,10 @@ namespace QuestData
 		public List<LayerInfo> layerInfos = new List<LayerInfo>();
 		public List<LayerObject> layerObjects = new List<LayerObject>();
 		public ChapterMaster master;
+		/// <summary>Items the player may use in the run (heal, power-up), by master id: how many are held.</summary>
+		public Dictionary<long, int> items = new Dictionary<long, int>();
+		/// <summary>Power-up items in effect for the run.</summary>
+		public List<long> buffs = new List<long>();
 
 		public Play(Loaders loaders, IDictionary<string, object> data)
 		{
@@ -432,6 +434,14 @@ namespace QuestData
 			foreach (var e in Read.List(data, "events")) events.Add(new PlayEvent(loaders, e, events.Count));
 			layerInfos = Read.List(data, "layers").Select(l => new LayerInfo(l)).ToList();
 			layerObjects = Read.List(data, "layer_objects").Select(l => new LayerObject(l)).ToList();
+			UpdateItems(data);
+		}
+
+		/// <summary>Takes the held items ("items": [{mid, num}]) and the power-ups in effect ("buffs": [mid]) when the answer has them.</summary>
+		public void UpdateItems(IDictionary<string, object> data)
+		{
+			if (data.ContainsKey("items")) items = Read.List(data, "items").ToDictionary(i => Read.Long(i, "mid"), i => Read.Int(i, "num"));
+			if (data.ContainsKey("buffs")) buffs = Read.Ints(data, "buffs").Select(b => (long)b).ToList();
 		}
 
 		public void SetMaster(ChapterMaster master)

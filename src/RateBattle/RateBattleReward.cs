@@ -28,7 +28,7 @@ namespace RateBattle
 		private List<RewardItem.ItemInfo> contents = new List<RewardItem.ItemInfo>();
 		private BonusData.Loaders loaders;
 
-		public override void Show(Callback callback)
+		public override void Show(Callback callback = null)
 		{
 			this.callback = callback;
 			var service = new ProtocolService.DefaultService();

@@ -11,6 +11,8 @@ namespace GameServer
 		/// <summary>The quest run in progress (its qcid, qid, pid), null when none.</summary>
 		public Dictionary<string, object> questRun;
 		public int lastQuestPid = 1;
+		/// <summary>Story scenarios this account has seen (story/ asked for them), in order.</summary>
+		public readonly List<string> storiesSeen = new List<string>();
 	}
 
 	public partial class Api
@@ -23,6 +25,24 @@ namespace GameServer
 		};
 
 		static int QuestCost(int qid) { return 5 * (qid / 1000); }
+
+		/// <summary>A scenario name tells its chapter and area: "A" + 2-digit chapter + 2-digit area + ..., e.g. A10105002 is chapter 1 area 1 (defaults 1).</summary>
+		static int StoryChapter(string name) { int n; return name.Length >= 5 && int.TryParse(name.Substring(2, 2), out n) && n > 0 ? n : 1; }
+		static int StoryArea(string name) { int n; return name.Length >= 7 && int.TryParse(name.Substring(4, 2), out n) && n > 0 ? n : 1; }
+
+		/// <summary>A short scenario: two lines of narration, each waiting for a tap.</summary>
+		static Dictionary<string, object> Scenario(string name)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "name", name }, { "character", new object[0] }, { "bgassets", new object[0] },
+				{ "scenario", new object[]
+					{
+						new Dictionary<string, object> { { "command", "monowait" }, { "text", "Story " + name + ": the journey begins." } },
+						new Dictionary<string, object> { { "command", "monowait" }, { "text", "Story " + name + ": to be continued." } },
+					} },
+			};
+		}
 
 		/// <summary>A quest's status: cleared, the next one to play (NEW), or locked until the one before is cleared.</summary>
 		static int QuestStatus(Account a, int qid)
@@ -78,6 +98,39 @@ namespace GameServer
 					res["users"] = new object[0];
 					res["parties"] = a.parties.Cast<object>().ToArray();
 					res["lastusepid"] = a.lastQuestPid;
+					return true;
+				}
+				case "story":
+				case "tutorial/story":
+				{
+					string name = Str(req, "name") ?? string.Empty;
+					if (name.Length > 0 && !a.storiesSeen.Contains(name)) a.storiesSeen.Add(name);
+					foreach (var kv in Scenario(name)) res[kv.Key] = kv.Value;
+					return true;
+				}
+				case "story/checkskip":
+				case "tutorial/story/checkskip":
+					return true;
+				case "book/story/caption":
+				{
+					// The chapters with a story seen (main stories; event stories: none here).
+					var chapters = Int(req, "mode", 0) == 0 ? a.storiesSeen.Select(StoryChapter).Distinct().OrderBy(c => c).ToList() : new List<int>();
+					res["captions"] = chapters.Select(c => (object)new Dictionary<string, object> { { "idname", c.ToString() }, { "name", "Chapter " + c }, { "qcid", c }, { "qaid", 0 } }).ToArray();
+					res["num"] = chapters.Count;
+					res["total"] = questMap.Length;
+					return true;
+				}
+				case "book/story":
+				{
+					int chapter = Int(req, "id", 1);
+					var stories = a.storiesSeen.Where(n => StoryChapter(n) == chapter).ToList();
+					res["stories"] = stories.Select(n => (object)new Dictionary<string, object> { { "idname", n }, { "name", "Story " + n }, { "qaid", chapter * 100 + StoryArea(n) } }).ToArray();
+					res["areas"] = stories.Select(n => chapter * 100 + StoryArea(n)).Distinct().Select(q => (object)new Dictionary<string, object> { { "qaid", q }, { "acapt", "Area " + (q % 100) }, { "aname", "Area " + (q % 100) } }).ToArray();
+					res["num"] = stories.Count;
+					res["total"] = questMap.Length > chapter - 1 && chapter >= 1 ? questMap[chapter - 1].Length : 0;
+					res["cname"] = string.Format("Chapter.{0:00}", chapter);
+					res["ccapt"] = "Chapter " + chapter;
+					res["ctitle"] = "Chapter " + chapter;
 					return true;
 				}
 				case "quest/detail":

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using Xunit;
+
+/// <summary>
+/// The game as the start command runs it: the server stand-in on a free loopback port, reached as the HTTP
+/// proxy (set before the first request, as .NET reads it once), and the Player's host in-process.
+/// Tests that drive the game share one collection, so they run one after another.
+/// </summary>
+public static class GameWorld
+{
+	public static readonly GameServer.Server server = StartServer();
+
+	static GameServer.Server StartServer()
+	{
+		var s = new GameServer.Server();
+		s.Start(0);
+		Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + s.Port);
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + s.Port);
+		return s;
+	}
+
+	/// <summary>Starts the game from Boot with a fresh data folder (no saved account).</summary>
+	public static void Boot()
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+		Player.PlayerHost.Start(dir);
+		Player.PlayerHost.Wait(2f);
+	}
+}
+
+[CollectionDefinition("game", DisableParallelization = true)]
+public class GameCollection
+{
+}
