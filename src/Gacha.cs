@@ -1,7 +1,5 @@
 using UnityEngine;
-using UnityEngine.iOS;
 using UnityEngine.Purchasing;
-using Stores;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -6,7 +6,7 @@ public class GachaRate : MonoBehaviour
 	/// <summary>
 	/// The dictionary is not read; this only shows the panel.
 	/// </summary>
-	public void Show(IDictionary<string, object> dic)
+	public void Show(IDictionary<string, object> dic = null)
 	{
 		this.gameObject.SetActive(true);
 	}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Network;
 using Shop;
 using UnityEngine;
 
@@ -122,7 +121,7 @@ public class ShopBase : MonoBehaviour
 
         service.isLoading = false;
 
-		Network.ProtocolManager.Request(service);
+		ProtocolManager.Request(service);
         MonoSingleton<SceneManager>.instance.ShowLoading();
 	}
 
@@ -357,7 +356,7 @@ public class ShopBase : MonoBehaviour
 
         service.isLoading = false;
 
-		Network.ProtocolManager.Request(service);
+		ProtocolManager.Request(service);
         MonoSingleton<SceneManager>.instance.ShowLoading();
 	}
 

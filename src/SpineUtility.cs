@@ -40,7 +40,7 @@ public class SpineUtility : MonoBehaviour
 	/// <summary>A skeleton named by its bundle and object directly.</summary>
 	public class SpineAssetDirect : SpineAsset
 	{
-		public SpineAssetDirect(string assetName, string objectName)
+		public SpineAssetDirect(string assetName, string objectName = "motion")
 		{
 			this.assetName = assetName;
 			this.objectName = objectName;

@@ -58,6 +58,7 @@ public class TitleData
 	[System.Flags]
 	public enum TYPE
 	{
+		NONE	= 0,
 		FIX		= 1,
 		FRONT	= 2,
 		BACK	= 4,

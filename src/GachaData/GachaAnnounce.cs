@@ -149,7 +149,8 @@ namespace GachaData
 	public class SelectGacha
 	{
 		#region Constant
-		internal readonly int mid;
+		internal int mid;
+		internal CharacterIconBase.Data iconData;
 		internal readonly BonusData.ITEMCATEGORY category;
 		internal readonly Dictionary<string, object> rawData;
 		#endregion // Constant
@@ -196,6 +197,8 @@ namespace GachaData
 		internal readonly string coin_url_format = string.Empty;
 
 		internal readonly bool enableRateBtn;
+		internal bool isWebviewRate { get { return dic_ratewebview == 1; } }
+		private readonly int dic_ratewebview;
 
 		internal readonly int stampId;
 
@@ -253,6 +256,11 @@ namespace GachaData
 			{
 				var no = 0;
 				enableRateBtn = (int.Parse(obj.ToString()) != no);
+			}
+
+			if (dic.TryGetValue("ratewebview", out obj))
+			{
+				dic_ratewebview = int.Parse(obj.ToString());
 			}
 
 			if (dic.TryGetValue("stamp", out obj))
@@ -586,6 +594,7 @@ namespace GachaData
 		#region Variable
 		internal int rare = default;
 		internal List<GachaItemData> dataList = new List<GachaItemData>();
+		internal List<GachaItemData> chars { get { return dataList; } }
 		#endregion // Variable
 
 		#region constructor

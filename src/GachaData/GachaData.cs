@@ -10,6 +10,7 @@ namespace GachaData
 	public enum EXESTATUS
 	{
 		STS_OK,
+		STS_SUCCESS = STS_OK,
 		STS_NOGRAN,
 		STS_NOCOIN,
 		STS_NOITEM,

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Network;
 using Shop;
 using UnityEngine;
 
@@ -48,7 +47,7 @@ public class Shop : MonoBehaviour
         // end of OnLoadAsset.
         service.isLoading = false;
 
-		Network.ProtocolManager.Request(service);
+		ProtocolManager.Request(service);
 		MonoSingleton<SceneManager>.instance.ShowLoading();
 	}
 

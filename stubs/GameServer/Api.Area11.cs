@@ -50,6 +50,18 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>Friend applications waiting for this player's answer (My Page's badge).</summary>
+		internal int FriendApprovalNum(Account a)
+		{
+			return accounts.Values.Count(x => x.applied.Contains(a.uid));
+		}
+
+		/// <summary>Personal messages not yet read (My Page's badge).</summary>
+		internal int MessageUnreadNum(Account a)
+		{
+			return a.unread.Values.Sum();
+		}
+
 		static string RoomKey(long a, long b)
 		{
 			string x = a.ToString(), y = b.ToString();
@@ -87,7 +99,7 @@ namespace GameServer
 
 		void FriendCounts(Account a, Dictionary<string, object> res)
 		{
-			res["friendappnum"] = accounts.Values.Count(x => x.applied.Contains(a.uid));
+			res["friendappnum"] = FriendApprovalNum(a);
 			res["friendmax"] = a.friendMax;
 			res["maxplusneed"] = 1;
 			res["maxplusnum"] = 5;

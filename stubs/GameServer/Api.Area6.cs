@@ -263,7 +263,7 @@ namespace GameServer
 			var m = Record("item", "id", mid);
 			return new Dictionary<string, object>
 			{
-				{ "mid", mid }, { "num", num }, { "ef_val", m["ef_value"] }, { "is_enable", Convert.ToInt32(m["ef_type"]) != 0 ? 1 : 0 }, { "is_gift", 1 },
+				{ "mid", mid }, { "num", num }, { "ef_val", m["ef_value"] }, { "is_enable", Convert.ToInt32(m["ef_type"]) != 0 ? 1 : 0 }, { "is_gift", Convert.ToInt32(m["ef_type"]) == 0 ? 1 : 0 },
 			};
 		}
 

@@ -1,4 +1,5 @@
 // Stand-in for the game server's quest urls (area 8): the world map, a chapter's areas and quests, a quest's detail, a quest run's start.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -13,6 +14,9 @@ namespace GameServer
 		public int lastQuestPid = 1;
 		/// <summary>Story scenarios this account has seen (story/ asked for them), in order.</summary>
 		public readonly List<string> storiesSeen = new List<string>();
+		/// <summary>Battle ship: entered (stage id, 0 = not yet), battles left, score and the battles fought (for the history).</summary>
+		public int shipArea, shipRemain = 3, shipScore;
+		public readonly List<Dictionary<string, object>> shipHistory = new List<Dictionary<string, object>>();
 	}
 
 	public partial class Api
@@ -56,6 +60,23 @@ namespace GameServer
 		static Dictionary<string, object> QuestRecord(Account a, int qid, int no)
 		{
 			return new Dictionary<string, object> { { "qid", qid }, { "qno", no }, { "name", "Quest " + qid }, { "status", QuestStatus(a, qid) }, { "qpt", QuestCost(qid) }, { "bpt", 0 }, { "stamp", new object[0] } };
+		}
+
+		/// <summary>The account's first party member and a monster, as the two sides of a battle.</summary>
+		static Dictionary<string, object> BattleOf(Account a, long enemyMid, bool win)
+		{
+			var party = a.parties.FirstOrDefault();
+			object chars;
+			var first = party != null && party.TryGetValue("chars", out chars) ? ((System.Collections.IEnumerable)chars).Cast<object>().FirstOrDefault() as Dictionary<string, object> : null;
+			long mid = first == null ? 1001 : Int(first, "mid", 1001);
+			int hp = first == null ? 300 : Int(first, "hp", 300), enemyHp = 120;
+			var player = new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "mid", mid }, { "hp", hp }, { "mhp", hp }, { "rarity", 3 }, { "attr", 1 } };
+			var enemy = new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "mid", enemyMid }, { "hp", enemyHp }, { "mhp", enemyHp }, { "type", 2 } };
+			// One blow: the player's for a win, the enemy's for a loss.
+			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 } }
+				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 } };
+			var action = new Dictionary<string, object> { { "party", win ? 1 : 0 }, { "src", 1 }, { "turn", 1 }, { "params", new object[] { new Dictionary<string, object> { { "effects", new object[] { target } } } } } };
+			return new Dictionary<string, object> { { "result", win ? 1 : 0 }, { "players", new object[] { player } }, { "enemies", new object[] { enemy } }, { "actions", new object[] { action } }, { "turnnum", 1 } };
 		}
 
 		bool Area8(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
@@ -133,6 +154,104 @@ namespace GameServer
 					res["ctitle"] = "Chapter " + chapter;
 					return true;
 				}
+				case "quest/area/lastcheck":
+				{
+					int qid = Int(req, "qid", 0);
+					if (a.qpt < QuestCost(qid)) { res["shortage_qpt"] = QuestCost(qid) - a.qpt; res["player"] = PlayerData(a); }
+					return true;
+				}
+				case "quest/play/event":
+				case "tutorial/quest/play/event":
+				{
+					// Event evno of the run: the events quest/play/start named (1: a battle, won; 2: an item).
+					if (a.questRun == null) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					int evno = Int(req, "evno", 1);
+					a.questRun["evno"] = evno;
+					if (evno == 1) res["battle"] = BattleOf(a, 5001, true);
+					else res["drop"] = new Dictionary<string, object> { { "mid", 1 }, { "name", "Stamina Potion" }, { "num", 1 } };
+					a.gran += 10;
+					res["quest_info"] = new Dictionary<string, object> { { "evno", evno + 1 }, { "turn", evno }, { "gran", 10 }, { "drop_num", evno - 1 } };
+					res["player"] = PlayerData(a);
+					return true;
+				}
+				case "quest/play/next":
+					res["events"] = new object[0];
+					res["bossflg"] = 1;
+					return true;
+				case "quest/play/boss":
+				case "tutorial/quest/play/boss":
+				{
+					int qid = a.questRun == null ? 1001 : Int(a.questRun, "qid", 1001);
+					res["qcid"] = qid / 1000; res["qcno"] = qid / 1000; res["qid"] = qid;
+					res["battle"] = BattleOf(a, 5003, true);
+					res["next"] = 0;
+					return true;
+				}
+				case "quest/play/result":
+				case "tutorial/quest/play/result":
+				{
+					// The run ends: its quest counts as cleared (unless retired), experience is given.
+					if (a.questRun != null && Int(req, "retire", 0) == 0) a.questsCleared.Add(Int(a.questRun, "qid", 0));
+					a.questRun = null;
+					a.exp += 50;
+					res["user_info"] = new Dictionary<string, object> { { "exp", 50 }, { "prev_level", a.level }, { "next_level", a.level }, { "prev_exp", (int)a.exp - 50 }, { "next_exp", (int)a.exp }, { "next_exp_max", (int)a.expmax }, { "prev_exp_max", (int)a.expmax } };
+					res["card_get_exp"] = 30;
+					res["player"] = PlayerData(a);
+					return true;
+				}
+				case "quest/play/retire":
+					a.questRun = null;
+					return true;
+				case "quest/play/item":
+				{
+					// Quest items are the master's items; each use takes one of the two the run grants.
+					if (a.questRun == null) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					string key = "item" + Int(req, "mid", 0);
+					int left = a.questRun.ContainsKey(key) ? (int)a.questRun[key] : 2;
+					if (left <= 0) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					a.questRun[key] = left - 1;
+					res["items"] = new object[] { new Dictionary<string, object> { { "mid", Int(req, "mid", 0) }, { "num", left - 1 } } };
+					return true;
+				}
+				case "battleship":
+					res["state"] = 1;
+					res["time_limit"] = DateTimeOffset.UtcNow.AddDays(1).ToUnixTimeSeconds();
+					res["areas"] = new object[] { new Dictionary<string, object> { { "aid", 1 }, { "name", "Stage 1" } }, new Dictionary<string, object> { { "aid", 2 }, { "name", "Stage 2" } } };
+					res["rankers"] = new object[] { new Dictionary<string, object> { { "uid", a.uid.ToString() }, { "name", a.name }, { "rank", 1 }, { "score", a.shipScore.ToString() }, { "unit", "pt" }, { "mid", 1001 } } };
+					res["entered"] = a.shipArea != 0 ? 1 : 0;
+					res["user"] = new Dictionary<string, object> { { "remain", a.shipRemain }, { "rank", 1 }, { "score", a.shipScore.ToString() }, { "unit", "pt" }, { "parties", a.parties.Cast<object>().ToArray() } };
+					return true;
+				case "battleship/entry":
+					a.shipArea = Int(req, "aid", 1);
+					return true;
+				case "battleship/battle":
+				{
+					if (a.shipArea == 0 || a.shipRemain <= 0) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					a.shipRemain--;
+					a.shipScore += 100;
+					var battle = BattleOf(a, 5002, true);
+					a.shipHistory.Add(new Dictionary<string, object> { { "no", a.shipHistory.Count + 1 }, { "uid", a.uid.ToString() }, { "name", a.name }, { "score", "100" }, { "unit", "pt" }, { "result", 1 }, { "replayid", a.shipHistory.Count + 1 }, { "battle", battle } });
+					res["battle"] = battle;
+					return true;
+				}
+				case "battleship/replay":
+				{
+					var h = a.shipHistory.FirstOrDefault(x => Int(x, "replayid", 0) == Int(req, "id", 0));
+					if (h == null) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					res["battle"] = h["battle"];
+					return true;
+				}
+				case "battleship/history":
+					res["data"] = a.shipHistory.Select(h => (object)h.Where(kv => kv.Key != "battle").ToDictionary(kv => kv.Key, kv => kv.Value)).ToArray();
+					return true;
+				case "battleship/ranking":
+					res["shownday"] = 1; res["lastday"] = 1;
+					res["rankers"] = new object[] { new Dictionary<string, object> { { "uid", a.uid.ToString() }, { "name", a.name }, { "rank", 1 }, { "score", a.shipScore.ToString() }, { "unit", "pt" }, { "mid", 1001 } } };
+					res["rank"] = 1; res["score"] = a.shipScore.ToString(); res["unit"] = "pt"; res["mid"] = 1001;
+					return true;
+				case "battleship/reward":
+					res["rewards"] = new object[] { new Dictionary<string, object> { { "name", "1st" }, { "bonus_list", new object[] { new Dictionary<string, object> { { "category", 1 }, { "mid", 0 }, { "num", 1000 } } } } } };
+					return true;
 				case "quest/detail":
 				{
 					int qid = Int(req, "qid", 0);
@@ -159,8 +278,13 @@ namespace GameServer
 					var party = a.parties.FirstOrDefault(p => Int(p, "pid", 0) == pid) ?? a.parties.FirstOrDefault();
 					a.questRun = new Dictionary<string, object> { { "qcid", qid / 1000 }, { "qid", qid }, { "pid", pid } };
 					res["qcid"] = qid / 1000;
+					res["qcno"] = qid / 1000;
 					res["qid"] = qid;
 					res["pid"] = pid;
+					int c = qid / 1000 - 1, ai = c >= 0 && c < questMap.Length ? Array.FindIndex(questMap[c], ar => ar.Contains(qid)) : -1;
+					res["qaid"] = (c + 1) * 100 + ai + 1;
+					res["qano"] = ai + 1;
+					res["items"] = new object[] { new Dictionary<string, object> { { "mid", 1 }, { "num", 2 } } };
 					res["party"] = party;
 					res["events"] = new object[]
 					{

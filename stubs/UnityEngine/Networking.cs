@@ -11,8 +11,16 @@ namespace UnityEngine
 	/// <summary>One HTTP exchange run by the shared HttpClient; polled by the frame loop.</summary>
 	internal sealed class HttpJob
 	{
-		// HttpClient's default proxy reads HTTP_PROXY / HTTPS_PROXY / NO_PROXY from the environment.
-		static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+		// The proxy is read from HTTP_PROXY at each request (a test may start a new server and point HTTP_PROXY at it).
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, Proxy = new EnvProxy() }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+
+		sealed class EnvProxy : System.Net.IWebProxy
+		{
+			static string Current { get { return Environment.GetEnvironmentVariable("HTTP_PROXY") ?? Environment.GetEnvironmentVariable("http_proxy"); } }
+			public System.Net.ICredentials Credentials { get; set; }
+			public Uri GetProxy(Uri destination) { return string.IsNullOrEmpty(Current) ? destination : new Uri(Current); }
+			public bool IsBypassed(Uri host) { return string.IsNullOrEmpty(Current); }
+		}
 		/// <summary>Real time a poll waits for the answer, so a quick server answers within the same frame.</summary>
 		const int pollWaitMs = 250;
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Area 12 (guilds): the rules the guild jobs rest on.</summary>
-[Collection("Engine")]
+[Collection("game")]
 public class Area12Tests
 {
 	[Fact]

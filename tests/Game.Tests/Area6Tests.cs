@@ -1,0 +1,228 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Player;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Area 6 (characters, accessories, skills, items): its scenes after login, as SceneManager opens them.</summary>
+[Collection("game")]
+public class Area6Tests
+{
+	static void Login()
+	{
+		// The server (and the HTTP proxy setting) starts on first use of GameWorld.server, not in Boot.
+		Assert.NotNull(GameWorld.server);
+		GameWorld.Boot();
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send Title StartLogin");
+		PlayerHost.Wait(10f);
+		Assert.NotNull(MonoSingleton<DataManager>.instance.GetEquipment(3001));
+	}
+
+	/// <summary>Opens a scene and steps frames until its root is built; its serialized lists get their entries as the scene file holds them.</summary>
+	static GameObject Open(SceneId id, object param)
+	{
+		MonoSingleton<SceneManager>.instance.AddScene(id, param);
+		return WaitRoot(id);
+	}
+
+	static GameObject WaitRoot(SceneId id)
+	{
+		for (int i = 0; i < 60; i++)
+		{
+			var root = PlayerHost.Find(id.ToString());
+			if (root != null)
+			{
+				FillLists(root);
+				return root;
+			}
+			PlayerHost.Frames(1);
+		}
+		return null;
+	}
+
+	/// <summary>Empty serialized lists of components (tabs, toggles) get five children named 0..4.</summary>
+	static void FillLists(GameObject root)
+	{
+		foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			for (var t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+					if (!f.FieldType.IsGenericType || f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) continue;
+					var et = f.FieldType.GetGenericArguments()[0];
+					if (!typeof(Component).IsAssignableFrom(et) || et.IsAbstract || !(f.GetValue(mb) is IList list) || list.Count > 0) continue;
+					for (int i = 0; i < 5; i++)
+					{
+						var child = new GameObject(i.ToString());
+						child.transform.parent = mb.transform;
+						list.Add(child.AddComponent(et));
+					}
+				}
+			}
+		}
+	}
+
+	static string Text(string path)
+	{
+		var go = PlayerHost.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	static bool Shown(string path)
+	{
+		var go = PlayerHost.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	[Fact]
+	public void AccessoryListOpensTheTappedAccessorysDetail()
+	{
+		Login();
+		Open(SceneId.AcceList, null);
+		PlayerHost.Wait(2f);
+		Assert.Equal("3/100", Text("AcceList/charCount"));
+		var icons = PlayerHost.Find("AcceList/scrollIcon/scrollContent/line00").GetComponent<AccessoryIconContainer>().icons;
+		Assert.Equal(3, icons.Count(i => i.gameObject.activeSelf));
+		icons[0].OnTap();
+		var detail = WaitRoot(SceneId.AcceDetail);
+		PlayerHost.Wait(2f);
+		var shown = detail.GetComponent<AcceDetail>().data;
+		Assert.Equal(icons[0].data.eid, shown.eid);
+		Assert.Equal(shown.master.name, Text("AcceDetail/acceName"));
+		Assert.Equal(shown.master.iltr, Text("AcceDetail/viewProf/illustrator"));
+	}
+
+	[Fact]
+	public void AccessoryLockIsKeptAndAnUnknownOneShowsNothing()
+	{
+		Login();
+		var detail = Open(SceneId.AcceDetail, new AcceDetail.BootParam { eid = "2" });
+		PlayerHost.Wait(2f);
+		Assert.Equal("Iron Bracelet", Text("AcceDetail/acceName"));
+		Assert.False(Shown("AcceDetail/acceIcon/lockMark"));
+		PlayerHost.Execute("send AcceDetail OnClickLock");
+		PlayerHost.Wait(1f);
+		Assert.True(Shown("AcceDetail/acceIcon/lockMark"));
+		PlayerHost.Execute("send AcceDetail OnClickClose");
+		PlayerHost.Wait(1f);
+		Open(SceneId.AcceDetail, new AcceDetail.BootParam { eid = "2" });
+		PlayerHost.Wait(2f);
+		Assert.True(Shown("AcceDetail/acceIcon/lockMark"));
+		PlayerHost.Execute("send AcceDetail OnClickClose");
+		PlayerHost.Wait(1f);
+		// No accessory of that mid: the scene closes at once.
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.AcceDetail, new AcceDetail.BootParam { mid = 9999, isMaster = true });
+		PlayerHost.Wait(1f);
+		Assert.False(Shown("AcceDetail/main"));
+	}
+
+	[Fact]
+	public void CharacterSelectListsTheOwnedCharacters()
+	{
+		Login();
+		Open(SceneId.CharacterSelect, null);
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send CharacterSelect OnLoadAsset");
+		Assert.Equal("3/100", Text("CharacterSelect/charCount"));
+		var icons = PlayerHost.Find("CharacterSelect/scrollIcon/scrollContent/line00").GetComponent<CharacterIconContainer>().icons;
+		Assert.Equal(new long[] { 1001, 1002, 1003 }, icons.Where(i => i.gameObject.activeSelf).Select(i => i.data.mid).OrderBy(m => m));
+	}
+
+	[Fact]
+	public void ItemUseSpendsOneUntilNoneIsLeft()
+	{
+		Login();
+		var root = Open(SceneId.ItemList, null);
+		PlayerHost.Wait(2f);
+		Assert.Equal("4", Text("ItemList/numLabel"));
+		var row = root.GetComponentsInChildren<UILabel>(true).First(l => l.name == "_name" && l.text == "Stamina Potion").transform.parent.gameObject;
+		var num = row.transform.Find("_num").GetComponent<UILabel>();
+		Assert.Equal("2", num.text);
+		int before = GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "item/use");
+		for (int i = 0; i < 3; i++)
+		{
+			row.SendMessage("OnTap");
+			PlayerHost.Execute("send ItemList/detailPopup OnClickUse");
+			PlayerHost.Wait(1f);
+		}
+		// Two in stock: two uses spend them, the third is refused and the count stays at 0.
+		Assert.Equal("0", num.text);
+		Assert.Equal(before + 3, GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "item/use"));
+	}
+
+	[Fact]
+	public void SortMenuHandsBackTheSkillOrder()
+	{
+		Login();
+		SortMenu.Result chosen = null;
+		var param = new SortMenu.BootParam { initStatus = new SortMenu.Result(SortMenu.MODE.SKILL), onSelected = r => chosen = r };
+		Open(SceneId.SortMenu, param);
+		PlayerHost.Wait(1f);
+		var order = new GameObject("asc");
+		order.AddComponent<SortMenuOrderButtonType>().type = SortMenu.ORDER_TYPE.ASC;
+		var view = PlayerHost.Find("SortMenu/skillView").GetComponent<SortMenuSkillView>();
+		view.OnClickSortOrder(order);
+		view.OnClickOk();
+		PlayerHost.Wait(1f);
+		Assert.NotNull(chosen);
+		Assert.Equal(SortMenu.MODE.SKILL, chosen.mode);
+		Assert.Equal(SortMenu.ORDER_TYPE.ASC, chosen.orderType);
+	}
+}
+
+/// <summary>Area 6: the rules its views rest on.</summary>
+[Collection("Engine")]
+public class Area6RuleTests
+{
+	[Fact]
+	public void AtlasNamesFollowAttributeAndRarity()
+	{
+		Assert.Equal("attr_water", CommonAtlasSprite.GetAttrMarkSpriteName(2));
+		Assert.Equal(CommonAtlasSprite.ATTR.GOD, CommonAtlasSprite.GetAttrInfo(6).attr);
+		Assert.Equal("none", CommonAtlasSprite.AttrName(42));
+		Assert.Equal("SSR+", CommonAtlasSprite.CharRarityName(40, true));
+		Assert.Equal("skillrare3_s", CommonAtlasSprite.SkillRareSpriteName(3, true));
+	}
+
+	[Fact]
+	public void VariableContentPlacesRowsWhereTheOwnerSays()
+	{
+		EngineHost.ResetAll();
+		var content = new GameObject("content").AddComponent<UIScrollVariableContent>();
+		for (int i = 0; i < 3; i++) new GameObject("row" + i).transform.parent = content.transform;
+		var filled = new List<int>();
+		content.maxIndex = 2;
+		content.onRealItemPos = i => -150f * i;
+		content.onInitializeItem = (go, wrap, real) => filled.Add(real);
+		content.SortAlphabetically();
+		Assert.Equal(new List<int> { 0, 1 }, filled);
+		Assert.Equal(-150f, content.childrens[1].localPosition.y);
+		Assert.False(content.childrens[2].gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void IconSelectionFollowsTheData()
+	{
+		EngineHost.ResetAll();
+		var go = new GameObject("icon");
+		var icon = go.AddComponent<CharacterIconBase>();
+		var mark = new GameObject("selectMark");
+		mark.transform.parent = go.transform;
+		typeof(CharacterIconBase).GetField("selectMark", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(icon, mark);
+		icon.Init(new CharacterIconBase.Data(1001) { select = 3 }, null);
+		icon.SelectMark(1);
+		Assert.True(icon.IsSelected());
+		icon.ResetSelect(false);
+		Assert.False(icon.IsSelected());
+		Assert.False(mark.activeSelf);
+		icon.ResetSelect(true);
+		Assert.True(icon.IsSelected());
+		Assert.True(mark.activeSelf);
+	}
+}
