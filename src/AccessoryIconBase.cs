@@ -104,6 +104,7 @@ public class AccessoryIconBase : MonoBehaviour
 				icon.spriteName = asset.GetSpriteName(data.mid);
 			}
 		}
+		LockMark(data != null && data.flock == 1);
 		UpdateAwakeMark();
 	}
 

@@ -114,6 +114,13 @@ public class BattleAnimation : MonoBehaviour
 			ch.gameObject.name = (kv.Value.is_player ? "player" : "enemy") + kv.Key;
 			ch.gameObject.SetActive(true);
 			ch.battle = this;
+			// The character prefab lists its animation layers in ANIMTYPE order: the character, the
+			// effect under it, the effect over it.
+			if (ch.animations.Count == 0)
+			{
+				foreach (SpineUtility layer in new SpineUtility[] { ch.character, ch.groundEffect, ch.upperEffect })
+					ch.animations.Add(new BattleCharacter.AnimInfo { anim = layer });
+			}
 			ch.Data = kv.Value;
 			ch.character.LoadAsset(loader);
 			ch.character.Create(string.Empty);

@@ -158,6 +158,7 @@ public class CharacterIconBase : MonoBehaviour
 				icon.spriteName = asset.GetSpriteName(data.mid);
 			}
 		}
+		LockMark(data != null && data.flock == 1);
 		UpdateAwakeMark();
 	}
 

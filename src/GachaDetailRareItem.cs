@@ -17,11 +17,16 @@ public class GachaDetailRareItem : MonoBehaviour {
 
 	public OnTapCharacterCallback onTapCharacter;
 	public OnTapCharacterCallback onLongTapCharacter;
+	// Gacha.GachaDetail (select mode): tap / long tap of a prize, given the prize of the row.
+	internal System.Action<GachaData.GachaItemData> onTapCallback;
+	internal System.Action<GachaData.GachaItemData> onLongTapCallback;
+	private GachaData.GachaDetailRare rowData;
 
 	///<summary>
 	///レア項目の初期化
 	///</summary>
 	public void Init(BonusData.Loaders loaders, GachaData.GachaDetailRare data) {
+		rowData = data;
 		
 		//空っぽの結果ならrareスプライトだけで行を表示する
 		if (data.chars.Count == 0) {
@@ -49,13 +54,13 @@ public class GachaDetailRareItem : MonoBehaviour {
 					charIcon.gameObject.SetActive(true);
 					charIcon.disableSelectNumber = true;
 					
-					charIcon.Init(data.chars[i], loaders.iconAsset);
+					charIcon.Init(new CharacterIconBase.Data { mid = data.chars[i].mid, rare = data.chars[i].rarity }, loaders.iconAsset);
 					// A click goes to the tap callback when one is set, and to the detail screen
 					// otherwise.
 					charIcon.onClickCallback = showCharacterDetail;
 					// The long tap is disabled when no handler is set, so a long press does
 					// nothing.
-					if (onLongTapCharacter != null) {
+					if (onLongTapCharacter != null || onLongTapCallback != null) {
 						charIcon.onLongClickCallback = OnLongTapCharacter;
 					}
 					else {
@@ -68,7 +73,7 @@ public class GachaDetailRareItem : MonoBehaviour {
 					acceIcon.DisableLongTap(true);
 
 					acceIcon.gameObject.SetActive(true);
-					acceIcon.Init(new AccessoryIconBase.Data() { mid = data.chars[i].mid, rare = data.chars[i].rare }, loaders.accsAsset);
+					acceIcon.Init(new AccessoryIconBase.Data() { mid = data.chars[i].mid, rare = data.chars[i].rarity }, loaders.accsAsset);
 				}
 			}
 			//残りは非表示
@@ -92,6 +97,10 @@ public class GachaDetailRareItem : MonoBehaviour {
 	///キャラ詳細を開く
 	///</summary>
 	public void showCharacterDetail(CharacterIconBase charIcon) {
+		if (onTapCallback != null) {
+			onTapCallback(Prize(charIcon));
+			return;
+		}
 		//onTapCharacterが設定されていれば外部処理優先
 		if (onTapCharacter != null) {
 			onTapCharacter(charIcon);
@@ -120,8 +129,25 @@ public class GachaDetailRareItem : MonoBehaviour {
 	/// </summary>
 	/// <param name="charIcon">対象CharacterIcon</param>
 	public void OnLongTapCharacter(CharacterIconBase charIcon){
+		if (onLongTapCallback != null) {
+			onLongTapCallback(Prize(charIcon));
+		}
 		if (onLongTapCharacter != null) {
 			onLongTapCharacter(charIcon);
+		}
+	}
+
+	/// <summary>The row's prize that a character icon shows.</summary>
+	private GachaData.GachaItemData Prize(CharacterIconBase charIcon) {
+		return rowData.chars.Find(c => c.category == BonusData.ITEMCATEGORY.CARD && c.mid == charIcon.data.mid);
+	}
+
+	/// <summary>Marks the icon of the selected prize (the prizes' isSelected) and clears the others.</summary>
+	internal void ResetAllSelect(GachaData.GachaItemData selected) {
+		for (int i = 0; rowData != null && i < rowData.chars.Count && i < container.icons.Count; i++) {
+			var charIcon = container.icons[i].charIcon;
+			if (rowData.chars[i].category != BonusData.ITEMCATEGORY.CARD) continue;
+			if (rowData.chars[i].isSelected) charIcon.SelectMark(1); else charIcon.ResetSelect(false);
 		}
 	}
 }

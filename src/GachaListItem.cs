@@ -353,7 +353,7 @@ public class GachaListItem : MonoBehaviour
 	/// </summary>
 	public void OnTapDetail()
 	{
-		GachaDetail.BootParam param = new GachaDetail.BootParam();
+		var param = new Gacha.GachaDetail.BootParam();
 		param.gid = data.gid;
 		param.mode = GachaData.DetailMode.Contents;
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.GachaDetail, param);
@@ -370,7 +370,7 @@ public class GachaListItem : MonoBehaviour
 			param.urlid = data.gid;
 			MonoSingleton<SceneManager>.instance.AddScene(SceneId.CommonWebView, param);
 		} else {
-			GachaDetail.BootParam param = new GachaDetail.BootParam();
+			var param = new Gacha.GachaDetail.BootParam();
 			param.gid = data.gid;
 			param.mode = GachaData.DetailMode.Rating;
 			MonoSingleton<SceneManager>.instance.AddScene(SceneId.GachaDetail, param);
@@ -382,10 +382,10 @@ public class GachaListItem : MonoBehaviour
 	/// </summary>
 	public void OnTapSelect()
 	{
-		GachaDetail.BootParam param = new GachaDetail.BootParam();
+		var param = new Gacha.GachaDetail.BootParam();
 		param.gid = data.gid;
 		param.mode = GachaData.DetailMode.Select;
-		param.onSelected = this.OnSelected;
+		param.onSelected = item => this.OnSelected(item.mid);
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.GachaDetail, param);
 	}
 

@@ -50,7 +50,7 @@ public class ShopLineupItem : MonoBehaviour
 	/// <summary>
 	/// 初期化
 	/// </summary>
-	public void Init(BonusData.Loaders loaders, ImageLoader imageLoader, ShopData.LineupItem data, ShopData.SHOPTYPE shopType, string descLabel)
+	public void Init(BonusData.Loaders loaders, ImageLoader imageLoader, ShopData.LineupItem data, ShopData.SHOPTYPE shopType = ShopData.SHOPTYPE.COIN, string descLabel = null)
 	{
 		_data = data;
 		_imageLoader = imageLoader;
@@ -235,7 +235,7 @@ public class ShopLineupItem : MonoBehaviour
 		if ( _data.iconData.mid == 0 && _data.iconData.announce_flg == true ) {
 			accouceId = _data.shopId;
 		}
-		SceneManager.instance.AddScene(SceneId.ItemDetail, new ItemDetail.BootParam(_data.iconData.mid, _data.iconData.announce_flg, accouceId));
+		SceneManager.instance.AddScene(SceneId.ItemDetail, new ItemDetail.BootParam((int)_data.iconData.mid, _data.iconData.announce_flg, accouceId));
 
 	}
 }

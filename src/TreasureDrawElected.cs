@@ -22,7 +22,7 @@ public class TreasureDrawElected : MonoBehaviour
 		userData = data;
 		charIcon.Init(data, iconAsset);
 		charIcon.onClickCallback = OnClickCharacter;
-		charIcon.DisableLongTap();
+		charIcon.DisableLongTap(true);
 		titlePrefab.Init(data.title1, data.title2);
 		nameLabel.text = data.name;
 		numberLabel.text = data.number;

@@ -317,7 +317,7 @@ namespace Gacha
 				var item = obj.GetComponent<GachaListItem>();
 				// The item gets both its slot i and the rotated start, so its DataIndex can point
 				// back to the page toggle with the matching name.
-				item.Init(i, this.gachaData, start, data, this.OnClickImage, this.ShowGachaConfirm, imageLoader, loader);
+				item.Init(i, start, data, this.OnClickImage, this.ShowGachaConfirm, imageLoader, loader);
 				item.onClickStamp = this.OnClickStamp;
 				this.gachaItems.Add(item);
 

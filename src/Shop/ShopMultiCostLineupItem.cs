@@ -191,7 +191,7 @@ namespace Shop
 			if(data.isSoldOut)
 				return;
 
-			SceneManager.instance.AddScene(SceneId.ItemDetail, new ItemDetail.BootParam(data.iconData.mid, data.iconData.announce_flg, string.Empty));
+			SceneManager.instance.AddScene(SceneId.ItemDetail, new ItemDetail.BootParam((int)data.iconData.mid, data.iconData.announce_flg, string.Empty));
 		}
 	}
 }

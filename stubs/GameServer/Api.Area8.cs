@@ -134,8 +134,8 @@ namespace GameServer
 					return true;
 				case "book/story/caption":
 				{
-					// The chapters with a story seen (main stories; event stories: none here).
-					var chapters = Int(req, "mode", 0) == 0 ? a.storiesSeen.Select(StoryChapter).Distinct().OrderBy(c => c).ToList() : new List<int>();
+					// The chapters with a story seen (mode 1: main stories; 2: event stories, none here).
+					var chapters = Int(req, "mode", 1) == 1 ? a.storiesSeen.Select(StoryChapter).Distinct().OrderBy(c => c).ToList() : new List<int>();
 					res["captions"] = chapters.Select(c => (object)new Dictionary<string, object> { { "idname", c.ToString() }, { "name", "Chapter " + c }, { "qcid", c }, { "qaid", 0 } }).ToArray();
 					res["num"] = chapters.Count;
 					res["total"] = questMap.Length;

@@ -61,7 +61,9 @@ public class Area6Tests
 					{
 						var child = new GameObject(i.ToString());
 						child.transform.parent = mb.transform;
-						list.Add(child.AddComponent(et));
+						var c = child.AddComponent(et);
+						if (EngineHost.prefabFiller != null) EngineHost.prefabFiller(c);
+						list.Add(c);
 					}
 				}
 			}
@@ -132,6 +134,47 @@ public class Area6Tests
 		Assert.Equal("3/100", Text("CharacterSelect/charCount"));
 		var icons = PlayerHost.Find("CharacterSelect/scrollIcon/scrollContent/line00").GetComponent<CharacterIconContainer>().icons;
 		Assert.Equal(new long[] { 1001, 1002, 1003 }, icons.Where(i => i.gameObject.activeSelf).Select(i => i.data.mid).OrderBy(m => m));
+	}
+
+	[Fact]
+	public void CharacterBookGreysTheCharactersNotOwned()
+	{
+		Login();
+		Open(SceneId.CharacterBook, null);
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send CharacterBook OnLoadAsset");
+		int all = MonoSingleton<DataManager>.instance.AllCharacterList().Count();
+		Assert.Equal("3/" + all, Text("CharacterBook/numCount"));
+		var shown = PlayerHost.Find("CharacterBook/scrollIcon/scrollContent").GetComponentsInChildren<CharacterIcon>().Select(i => i.data).ToList();
+		Assert.Equal(all, shown.Count);
+		Assert.Equal(new long[] { 1004, 1005 }, shown.Where(d => d.disable).Select(d => d.mid).OrderBy(m => m));
+	}
+
+	[Fact]
+	public void AbilityStockShowsTheCharactersAbilitiesAndClosesWithThePicker()
+	{
+		Login();
+		Open(SceneId.AbilityStock, new AbilityStock.Param("1", null));
+		PlayerHost.Wait(2f);
+		var picker = PlayerHost.Find("AbilityStock/abilitySelect");
+		Assert.True(picker.activeInHierarchy);
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "card/carddetail" && r.Value["cid"].ToString() == "1");
+		PlayerHost.Execute("send AbilityStock/abilitySelect OnTapCancel");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("AbilityStock"));
+	}
+
+	[Fact]
+	public void MultiSkillDetailShowsTheSkillOfItsId()
+	{
+		Login();
+		Open(SceneId.MultiSkillDetail, 4001L);
+		PlayerHost.Wait(1f);
+		var skill = MonoSingleton<DataManager>.instance.GetMultiMaster(4001L);
+		Assert.Equal(skill.name, Text("MultiSkillDetail/skillNameLabel"));
+		PlayerHost.Execute("send MultiSkillDetail OnClickCancel");
+		PlayerHost.Wait(1f);
+		Assert.False(Shown("MultiSkillDetail/main"));
 	}
 
 	[Fact]

@@ -11,6 +11,11 @@ public static class GameWorld
 {
 	public static readonly GameServer.Server server = StartServer();
 
+	// A static constructor makes the server start on the first use of GameWorld, before any request.
+	static GameWorld()
+	{
+	}
+
 	static GameServer.Server StartServer()
 	{
 		var s = new GameServer.Server();

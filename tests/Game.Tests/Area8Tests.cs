@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Player;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Area 8 (quests, battles, story): the story scene as the program opens it, and the rules the jobs rest on.</summary>
+[Collection("game")]
+public class Area8Tests
+{
+	static void Login()
+	{
+		Assert.NotNull(GameWorld.server);
+		GameWorld.Boot();
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send Title StartLogin");
+		PlayerHost.Wait(10f);
+		Assert.NotNull(MonoSingleton<DataManager>.instance.GetEquipment(3001));
+	}
+
+	static string Text(string path)
+	{
+		var go = PlayerHost.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	/// <summary>What the story scene's file wires: the loader's onLoad to OnLoadAsset, the mono text's typewriter to
+	/// FinishedShowMonoText, and the header's labels (a serializable block's fields).</summary>
+	static Story WireStory()
+	{
+		GameObject root = null;
+		for (int i = 0; i < 30 && (root = PlayerHost.Find("Story")) == null; i++) PlayerHost.Frames(1);
+		var story = root.GetComponent<Story>();
+		var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+		var loader = (AssetBundleLoader)typeof(Story).GetField("loader", flags).GetValue(story);
+		loader.onLoad.Add(new EventDelegate(story, "OnLoadAsset"));
+		PlayerHost.Find("Story/monoText").GetComponent<TypewriterEffectEx>().onFinished.Add(new EventDelegate(story, "FinishedShowMonoText"));
+		var header = typeof(Story).GetField("headerUI", flags).GetValue(story);
+		foreach (var f in header.GetType().GetFields())
+		{
+			if (f.GetValue(header) != null) continue;
+			var go = new GameObject(f.Name);
+			go.transform.parent = story.transform;
+			f.SetValue(header, go.AddComponent(f.FieldType));
+		}
+		return story;
+	}
+
+	/// <summary>Story: the scenario comes from the server, its lines type out, taps finish a line and go on, and the end hands back.</summary>
+	[Fact]
+	public void StoryPlaysTheServersScenarioToTheEnd()
+	{
+		Login();
+		bool finished = false;
+		var param = new StoryData.BootParam { scenarioName = "A10105002", onFinished = () => finished = true };
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.Story, param);
+		WireStory();
+		for (int i = 0; i < 90 && string.IsNullOrEmpty(Text("Story/monoText")); i++) PlayerHost.Frames(1);
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/').EndsWith("story") && r.Value.ContainsKey("name") && (string)r.Value["name"] == "A10105002");
+		// The typewriter has shown the first line's start; a tap shows it whole.
+		Assert.StartsWith(Text("Story/monoText"), "Story A10105002: the journey begins.");
+		Assert.NotEqual("Story A10105002: the journey begins.", Text("Story/monoText"));
+		PlayerHost.Execute("send Story OnClickBackground");
+		Assert.Equal("Story A10105002: the journey begins.", Text("Story/monoText"));
+		PlayerHost.Execute("send Story OnClickBackground");
+		PlayerHost.Wait(3f);
+		Assert.Equal("Story A10105002: to be continued.", Text("Story/monoText"));
+		Assert.False(finished);
+		PlayerHost.Execute("send Story OnClickBackground");
+		Assert.True(finished);
+	}
+
+	/// <summary>Story book: a story once seen is listed under its chapter (the main stories' counter counts the chapters seen).</summary>
+	[Fact]
+	public void StoryBookListsTheChaptersOfTheStoriesSeen()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.Story, new StoryData.BootParam { scenarioName = "A20105002" });
+		WireStory();
+		PlayerHost.Wait(2f);
+		// As the world map's story button does.
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.StoryBook, null);
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send StoryBook ShowCaptionView MAINSTORY");
+		PlayerHost.Wait(1f);
+		var caption = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "book/story/caption");
+		Assert.Equal((int)StoryBook.MODE.MAINSTORY, System.Convert.ToInt32(caption.Value["mode"]));
+		// One chapter (2) of the two has a story seen.
+		Assert.Equal("1/2", Text("StoryBook/captionView/numCount"));
+	}
+
+	[Fact]
+	public void ScenarioReadsCommandsInOrderWithTheirArguments()
+	{
+		var scenario = new StoryData.Scenario(new Dictionary<string, object>
+		{
+			{ "name", "A1" },
+			{ "character", new object[] { new Dictionary<string, object> { { "idname", "aoi" }, { "name", "Aoi" }, { "assetname", "char/1002" }, { "objname", "motion" } } } },
+			{ "scenario", new object[]
+				{
+					new Dictionary<string, object> { { "command", "char:show" }, { "target", "aoi" }, { "anim", "idle,,walk" }, { "args", "depth=3,boxtype=2" } },
+					new Dictionary<string, object> { { "command", "tapwait" } },
+				} },
+		});
+		var show = scenario.NextCommand();
+		Assert.Equal("char:show", show.name);
+		Assert.Equal(new List<string> { "idle", "walk" }, show.anims);
+		Assert.Equal("3", show.args["depth"]);
+		Assert.Equal("tapwait", scenario.NextCommand().name);
+		Assert.Null(scenario.NextCommand());
+		Assert.Equal("Aoi", scenario.GetChar("aoi").name);
+		Assert.Null(scenario.GetChar("nobody"));
+	}
+
+	[Fact]
+	public void BattleDirectionKeepsBothSidesAndTheActionsTargets()
+	{
+		var direction = new BattleData.BattleDirection(new Dictionary<string, object>
+		{
+			{ "result", 1 },
+			{ "players", new object[] { new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "mid", 1001 }, { "hp", 300 }, { "mhp", 300 } } } },
+			{ "enemies", new object[] { new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "mid", 5001 }, { "hp", 0 }, { "mhp", 120 } } } },
+			{ "actions", new object[] { new Dictionary<string, object> { { "party", 1 }, { "src", 1 }, { "params", new object[] {
+				new Dictionary<string, object> { { "effects", new object[] { new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", 120 } } } } } } } } } },
+		});
+		Assert.Equal(1, direction.result);
+		Assert.Single(direction.actions);
+		var action = direction.actions[0];
+		Assert.True(action.is_player);
+		var target = action.prms[0].target[0];
+		Assert.False(target.is_player);
+		Assert.Equal(120, target.value);
+	}
+
+	/// <summary>Animation completion drives battles and stories: a one-shot ends once its length has passed, then the queued one plays.</summary>
+	[Fact]
+	public void SpineAnimationCompletesThenPlaysTheQueuedOne()
+	{
+		EngineHost.ResetAll();
+		var spine = new GameObject("spine").AddComponent<SpineChara>();
+		spine.Create(new SpineUtility.SpineAssetDirect("char/1001", "motion"));
+		int completes = 0;
+		var entry = spine.SetAnimation(CHRANIM.ATTACK, false);
+		entry.Complete += (state, track, loops) => completes++;
+		spine.AddAnimation(CHRANIM.WAIT, true);
+		Assert.Equal("attack", spine.state.GetCurrent(0).animation.name);
+		EngineHost.RunSeconds(0.5f);
+		Assert.Equal(0, completes);
+		EngineHost.RunSeconds(0.6f);
+		Assert.Equal(1, completes);
+		Assert.Equal("wait", spine.state.GetCurrent(0).animation.name);
+		// The transformed form plays its own names.
+		spine.trans = true;
+		Assert.Equal("trans_idle", spine.SetAnimation(CHRANIM.IDLE, true).animation.name);
+		Assert.True(CharaAnimAttribute.IsEqualAnim(CHRANIM.IDLE, "trans_idle"));
+		Assert.False(CharaAnimAttribute.IsEqualAnim(CHRANIM.IDLE, "wait"));
+	}
+
+	[Fact]
+	public void JsonReadsTheMasterFilesMaps()
+	{
+		var data = Json.Deserialize(new System.IO.StringReader("{\"id\": 3, \"name\": \"Chapter\", \"area\": {\"301\": {\"no\": 1}}, \"list\": [1, 2.5]}")) as Dictionary<string, object>;
+		Assert.Equal(3L, data["id"]);
+		Assert.Equal(1L, ((Dictionary<string, object>)((Dictionary<string, object>)data["area"])["301"])["no"]);
+		Assert.Equal(2.5, ((List<object>)data["list"])[1]);
+		Assert.Null(Json.Deserialize("not json"));
+	}
+}
