@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Unit;
 using UnityEngine;
 
 public class ChangeRarityResult : PopupParentInterface
@@ -154,14 +153,14 @@ public class ChangeRarityResult : PopupParentInterface
         }
 
         if (eventCallback != null) {
-            eventCallback(ChangeRarity.VIEWEVENT.ACTIVATE);
+            eventCallback(ChangeRarity.VIEWEVENT.ACTIVATE, null);
         }
         // Activation must come before StartEffect, because a coroutine cannot start on an inactive
         // object.
         this.gameObject.SetActive(true);
 
         // 背景の色
-        if (resultData.card.master != null && resultData.card.master.type == Card.Type.MASTER) {
+        if (resultData.card.master != null && resultData.card.master.type == MasterData.Character.TYPE.NORMAL) {
             string charAttrStr = CommonAtlasSprite.AttrName(resultData.card.attr);
             // The second argument is true only when the card's rarity differs from its master's
             // base rarity.
@@ -198,7 +197,7 @@ public class ChangeRarityResult : PopupParentInterface
     public void OnTapClose()
     {
         if (eventCallback != null) {
-            eventCallback(ChangeRarity.VIEWEVENT.COMPLETE);
+            eventCallback(ChangeRarity.VIEWEVENT.COMPLETE, null);
         }
     }
 

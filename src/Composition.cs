@@ -1174,7 +1174,7 @@ public class Composition : MonoBehaviour
 			}
 		}
 		
-		foreach( SkillBook current in compData.books ) {
+		foreach( CompositionData.SkillBook current in compData.books ) {
 
 			current.pskillEvoFlag = false; 
 			current.skillEvoFlag = false; 

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using MasterData;
-using Composition;
 using CompositionData;
 
 

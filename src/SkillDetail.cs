@@ -126,8 +126,8 @@ public class SkillDetail : PopupParentInterface
   {
     SceneManager.instance.AddScene(SceneId.SkillBookDetail, new SkillBookDetail.Param(icon.data.skillid, 
                                                                                       this,
-                                                                                      isOpenSkillList: true,
-                                                                                      isOpenAbiList: true));
+                                                                                      isMaster: true,
+                                                                                      reenter: true));
   }
 
   void OnTapSkillDetail(int skid)

@@ -123,6 +123,9 @@ public class SortMenu : MonoBehaviour
 		TIMELIMIT
 	}
 
+	// The order names other versions' callers use for ORDER_TYPE.
+	public static class ORDER { public const ORDER_TYPE ASCENDING = ORDER_TYPE.ASC, ASC = ORDER_TYPE.ASC, DESC = ORDER_TYPE.DESC; }
+
 	public enum ORDER_TYPE
 	{
 		[LocalizeText("MYPG_ASC_ORDER", 0)]

@@ -128,7 +128,7 @@ namespace Alchemy
             };
             request1.isLoading = false;
             SceneManager.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
-            ProtocolManager.Request<ProtocolService.DefaultService>(request1);
+            ProtocolManager.Request(request1);
         }
 
         private void OnClosedConfirm(object obj)
@@ -304,7 +304,7 @@ namespace Alchemy
                     this.loader.Load(true);
                 };
                 request1.isLoading = false;
-                ProtocolManager.Request<ProtocolService.DefaultService>(request1);
+                ProtocolManager.Request(request1);
                 SceneManager.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
             }
             else

@@ -45,17 +45,17 @@ namespace Alchemy
 			switch (result.bookType)
 			{
 				case SortMenu.BOO_KTYPE.SKILL:
-					temp = (result.orderType == SortMenu.ORDER_TYPE.DESCENDING)
+					temp = (result.orderType == SortMenu.ORDER_TYPE.DESC)
 						? bookList.OrderByDescending(b => b.skillid).ThenByDescending(b => b.mid)
 						: temp.OrderBy(b => b.skillid).ThenByDescending(b => b.mid);
 					break;
 				case SortMenu.BOO_KTYPE.NUM:
-					temp = (result.orderType == SortMenu.ORDER_TYPE.DESCENDING)
+					temp = (result.orderType == SortMenu.ORDER_TYPE.DESC)
 						? bookList.OrderByDescending(b => b.num).ThenByDescending(b => b.mid)
 						: temp.OrderBy(b => b.num).ThenByDescending(b => b.mid);
 					break;
 				default:
-					temp = (result.orderType == SortMenu.ORDER_TYPE.DESCENDING)
+					temp = (result.orderType == SortMenu.ORDER_TYPE.DESC)
 						? bookList.OrderByDescending(b => b.rare).ThenByDescending(b => b.mid)
 						: temp.OrderBy(b => b.rare).ThenByDescending(b => b.mid);
 					break;

@@ -7,7 +7,7 @@ namespace Alchemy
 		[SerializeField] UILabel nameLabel;
 		[SerializeField] UILabel rateLabel;
 
-		public ColorInfo data
+		public Alchemy.ColorInfo data
 		{
 			set
 			{

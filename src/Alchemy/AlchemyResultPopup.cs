@@ -6,6 +6,7 @@ namespace Alchemy
 {
 	public class AlchemyResultPopup : UIPopup
 	{
+		Callback onClose;
 		[SerializeField] AssetBundleLoader loader;
 		[SerializeField] SpineUtility spine;
 		[SerializeField] MultiTypeIcon icon;

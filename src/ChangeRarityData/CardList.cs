@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using ChangeRarityData;
-using Coffee.UISoftMask.Common;
-using UI.ItemStore;
 
 namespace ChangeRarityData
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using MiniJSON;
 using System.Linq;
 
 namespace  CompositionData
@@ -80,7 +79,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.RARE:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.rare))
                                 :
@@ -98,7 +97,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.LEVEL:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.level))
                                 :
@@ -114,7 +113,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.HP:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.hp))
                                 :
@@ -131,7 +130,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.OFFENSE:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.offense))
                                 :
@@ -148,7 +147,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.DEFENSE:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.defense))
                                 :
@@ -165,7 +164,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.AGILITY:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.agility))
                                 :
@@ -182,7 +181,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.AWAKE:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.awake))
                                 :
@@ -199,7 +198,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.CREATED:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.created))
                                 :
@@ -219,7 +218,7 @@ namespace  CompositionData
                     case SortMenu.TYPE.NAME:
                         {
                             this.acceList = (
-                               result.orderType == SortMenu.ORDERTYPE.ASC ?
+                               result.orderType == SortMenu.ORDER_TYPE.ASC ?
                                     (this.acceList
                                     .OrderBy(c => c.name))
                                 :

@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 10: gacha, shop, titles and lotteries): shop/*, shop/stone/*, home/title/*.
+// Stand-in for the game server (area 10: gacha, shop, titles and lotteries): shop/*, shop/stone/*, home/title/*, colosseum/treasure/*.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +13,10 @@ namespace GameServer
 		public readonly Dictionary<long, int> titles = new Dictionary<long, int> { { 1, 1 } };
 		public readonly HashSet<string> stoneChecked = new HashSet<string>();
 		public int age;
+		/// <summary>Lottery (colosseum/treasure): the ticket numbers held, visits to the lottery, whether the prize was received.</summary>
+		public List<string> treasureTickets;
+		public int treasureVisits;
+		public bool treasureReceived;
 	}
 
 	public partial class Api
@@ -98,6 +102,37 @@ namespace GameServer
 					res["player"] = PlayerData(a);
 					return true;
 				}
+				case "colosseum/treasure":
+				{
+					// The first visit shows the tickets (status 1); once they have been seen the drawing is announced (status 2),
+					// the player's first ticket holding the first prize.
+					if (a.treasureTickets == null) a.treasureTickets = new List<string> { (a.uid % 1000).ToString("000") + "101", (a.uid % 1000).ToString("000") + "102", (a.uid % 1000).ToString("000") + "103" };
+					a.treasureVisits++;
+					res["status"] = a.treasureVisits > 1 ? 2 : 1;
+					res["owned"] = a.treasureTickets.Count;
+					res["maxnum"] = 300;
+					res["publish_date"] = "2026/12/31";
+					res["ticket_list"] = a.treasureTickets.Select(t => (object)new Dictionary<string, object> { { "number", t } }).ToArray();
+					var winner = new Dictionary<string, object>
+					{
+						{ "uid", a.uid.ToString() }, { "uname", a.name }, { "title1", a.title1 }, { "title2", a.title2 }, { "number", a.treasureTickets[0] },
+						{ "favorite", new Dictionary<string, object> { { "mid", 1001 }, { "attr", 1 }, { "awake", 0 } } },
+					};
+					res["god_prize_list"] = new object[0];
+					res["first_prize_list"] = new object[] { winner };
+					return true;
+				}
+				case "colosseum/treasure/confirm":
+					res["reward_list"] = new object[] { new Dictionary<string, object> { { "category_name", "1st prize" }, { "num", 1 }, { "rewards", new object[] { "1000 gran" } } } };
+					res["total"] = 1000;
+					res["unit"] = "gran";
+					res["is_received"] = a.treasureReceived ? 1 : 0;
+					return true;
+				case "colosseum/treasure/recieve":
+					res["result_list"] = new object[] { a.treasureReceived ? "Already received." : "Received 1000 gran." };
+					if (!a.treasureReceived) { a.treasureReceived = true; a.gran += 1000; }
+					res["player"] = PlayerData(a);
+					return true;
 				case "home/title":
 					res["title1"] = a.title1;
 					res["title2"] = a.title2;

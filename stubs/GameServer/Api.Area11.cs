@@ -79,7 +79,8 @@ namespace GameServer
 			return long.TryParse(Str(d, key), out n) ? n : 0;
 		}
 
-		/// <summary>A user as the friend lists, message lists and gift lists read one: the player and its favourite character.</summary>
+		/// <summary>A user as the friend lists, message lists and gift lists read one: the player and its favourite character
+		/// ("lastplay" in minutes since the last play, as the friend lists show it).</summary>
 		static Dictionary<string, object> UserEntry(Account u, Account viewer)
 		{
 			var fav = u.chars.FirstOrDefault(c => c["cid"].ToString() == u.favcid) ?? u.chars.FirstOrDefault();
@@ -87,7 +88,7 @@ namespace GameServer
 			var d = new Dictionary<string, object>
 			{
 				{ "uid", u.uid }, { "name", u.name }, { "level", u.level }, { "rank", u.level }, { "title1", u.title1 }, { "title2", u.title2 },
-				{ "lastplay", u.lastPlay }, { "created", u.created }, { "recorded", u.created }, { "friendtype", 1 }, { "callable", 0 },
+				{ "lastplay", (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - u.lastPlay) / 60 }, { "created", u.created }, { "recorded", u.created }, { "friendtype", 1 }, { "callable", 0 },
 				{ "isfriend", friend ? 1 : 0 }, { "relation", friend ? 2 : viewer.applied.Contains(u.uid) ? 1 : 0 },
 			};
 			if (fav != null)
@@ -241,8 +242,13 @@ namespace GameServer
 					res["status"] = string.IsNullOrEmpty(Str(req, "code")) ? 1 : 0;
 					return true;
 				case "item/sendlist":
-					res["send_users"] = Users(a.friends, a);
+				{
+					// The gift list reads "lastplay" as a time (unix seconds).
+					var users = Users(a.friends, a);
+					foreach (Dictionary<string, object> u in users) u["lastplay"] = ByUid(Convert.ToInt64(u["uid"])).lastPlay;
+					res["send_users"] = users;
 					return true;
+				}
 				case "item/sendexe":
 				{
 					var to = ByUid(Long(req, "send_uid"));

@@ -30,6 +30,31 @@ namespace GameServer
 
 		static int QuestCost(int qid) { return 5 * (qid / 1000); }
 
+		/// <summary>
+		/// The quest master files of the CDN's bundle "data/master/quest" (entry name -> JSON text), from the quest map:
+		/// worldmap.json (chapters by id) and chapterN.json (the chapter's areas and their quests, by id).
+		/// </summary>
+		public static Dictionary<string, string> QuestMasterFiles()
+		{
+			var files = new Dictionary<string, string>();
+			var world = new Dictionary<string, object>();
+			for (int c = 1; c <= questMap.Length; c++)
+			{
+				world[c.ToString()] = new Dictionary<string, object> { { "id", c }, { "no", c }, { "cname", "Chapter." + c.ToString("00") }, { "name", "Chapter " + c }, { "capt", "Chapter " + c }, { "posx", 200 * c }, { "posy", 300 } };
+				var areas = new Dictionary<string, object>();
+				int no = 1;
+				for (int i = 0; i < questMap[c - 1].Length; i++)
+				{
+					var quests = new Dictionary<string, object>();
+					foreach (int q in questMap[c - 1][i]) quests[q.ToString()] = new Dictionary<string, object> { { "id", q }, { "no", no++ }, { "name", "Quest " + q }, { "capt", "Quest " + q } };
+					areas[(c * 100 + i + 1).ToString()] = new Dictionary<string, object> { { "id", c * 100 + i + 1 }, { "no", i + 1 }, { "name", "Area " + (i + 1) }, { "quest", quests } };
+				}
+				files["chapter" + c + ".json"] = System.Text.Json.JsonSerializer.Serialize(new Dictionary<string, object> { { "id", c }, { "no", c }, { "cname", "Chapter." + c.ToString("00") }, { "name", "Chapter " + c }, { "capt", "Chapter " + c }, { "mapid", c }, { "area", areas } });
+			}
+			files["worldmap.json"] = System.Text.Json.JsonSerializer.Serialize(world);
+			return files;
+		}
+
 		/// <summary>A scenario name tells its chapter and area: "A" + 2-digit chapter + 2-digit area + ..., e.g. A10105002 is chapter 1 area 1 (defaults 1).</summary>
 		static int StoryChapter(string name) { int n; return name.Length >= 5 && int.TryParse(name.Substring(2, 2), out n) && n > 0 ? n : 1; }
 		static int StoryArea(string name) { int n; return name.Length >= 7 && int.TryParse(name.Substring(4, 2), out n) && n > 0 ? n : 1; }
@@ -73,9 +98,9 @@ namespace GameServer
 			var player = new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "mid", mid }, { "hp", hp }, { "mhp", hp }, { "rarity", 3 }, { "attr", 1 } };
 			var enemy = new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "mid", enemyMid }, { "hp", enemyHp }, { "mhp", enemyHp }, { "type", 2 } };
 			// One blow: the player's for a win, the enemy's for a loss.
-			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 } }
-				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 } };
-			var action = new Dictionary<string, object> { { "party", win ? 1 : 0 }, { "src", 1 }, { "turn", 1 }, { "params", new object[] { new Dictionary<string, object> { { "effects", new object[] { target } } } } } };
+			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 }, { "effect", new Dictionary<string, object> { { "id", 1 } } } }
+				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 }, { "effect", new Dictionary<string, object> { { "id", 1 } } } };
+			var action = new Dictionary<string, object> { { "party", win ? 1 : 0 }, { "src", 1 }, { "turn", 1 }, { "slot_no", -1 }, { "action", new Dictionary<string, object> { { "id", 0 }, { "move", 0 } } }, { "params", new object[] { new Dictionary<string, object> { { "effects", new object[] { target } } } } } };
 			return new Dictionary<string, object> { { "result", win ? 1 : 0 }, { "players", new object[] { player } }, { "enemies", new object[] { enemy } }, { "actions", new object[] { action } }, { "turnnum", 1 } };
 		}
 
@@ -291,7 +316,6 @@ namespace GameServer
 						new Dictionary<string, object> { { "type", 2 }, { "trigger", 0.3 }, { "mid", 5001 } },
 						new Dictionary<string, object> { { "type", 1 }, { "trigger", 0.6 }, { "item", 1 } },
 					};
-					res["quest_info"] = new Dictionary<string, object> { { "evno", 1 }, { "turn", 0 }, { "gran", 0 }, { "drop_num", 0 } };
 					res["player"] = PlayerData(a);
 					return true;
 				}

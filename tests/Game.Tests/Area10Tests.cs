@@ -57,20 +57,70 @@ public class Area10Tests
 		var buy = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "home/title/purchase");
 		Assert.Equal("2", buy.Value["tid"].ToString());
 		Assert.Equal(900, MonoSingleton<DataManager>.instance.playerData.gran);
+		// The "purchased" popup's OK closes it, and the scene reloads the titles.
+		var done = PlayerHost.Find("CharacterTitle/titleShop/titlePurchaseConfirm/titlePurchase");
+		Assert.True(done.activeInHierarchy);
+		PlayerHost.Execute("send CharacterTitle/titleShop/titlePurchaseConfirm/titlePurchase Close");
+		PlayerHost.Wait(2f);
+		Assert.True(GameWorld.server.api.requests.Last().Key.Trim('/') == "home/title");
 	}
 
-	/// <summary>A title already owned is masked in the shop and a tap on it opens nothing.</summary>
+	/// <summary>A title already owned is masked when the shop opens again, and a tap on it opens nothing.</summary>
 	[Fact]
 	public void TitleShopRefusesOwnedTitle()
 	{
 		TitleShopListsAndBuys();
 		PlayerHost.Execute("send CharacterTitle OnPressTitleShop");
 		PlayerHost.Wait(1f);
-		PlayerHost.Find("CharacterTitle/titleShop/titlePurchaseConfirm").SetActive(false);
-		System.IO.File.WriteAllText("/tmp/area10/dump.txt", PlayerHost.Dump());
-		Assert.True(PlayerHost.Find("CharacterTitle/titleShop/scrollView/itemPrefab/maskSprite").activeInHierarchy);
-		PlayerHost.Execute("send CharacterTitle/titleShop/scrollView/itemPrefab OnItemTap");
+		var rows = PlayerHost.Find("CharacterTitle/titleShop/scrollView").transform;
+		var row = rows.GetChild(rows.childCount - 1).gameObject;
+		Assert.Equal("1", row.transform.Find("countLabel").GetComponent<UILabel>().text);
+		Assert.True(row.transform.Find("maskSprite").gameObject.activeSelf);
+		row.GetComponent<TitleItem1>().OnItemTap();
 		PlayerHost.Wait(0.5f);
 		Assert.False(PlayerHost.Find("CharacterTitle/titleShop/titlePurchaseConfirm").activeInHierarchy);
+	}
+
+	/// <summary>Opens the lottery as Colosseum does; the loader's onLoad is wired to OnLoadAsset in the scene file, so it is sent.</summary>
+	static void OpenTreasureDraw()
+	{
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.TreasureDraw);
+		PlayerHost.Wait(3f);
+		PlayerHost.Execute("send TreasureDraw OnLoadAsset");
+		PlayerHost.Wait(0.5f);
+	}
+
+	/// <summary>The lottery shows the tickets held; on the next visit the drawing, and the prize is received once.</summary>
+	[Fact]
+	public void TreasureDrawTicketsThenPrize()
+	{
+		Login();
+		OpenTreasureDraw();
+		Assert.True(PlayerHost.Find("TreasureDraw/ticketView").activeInHierarchy);
+		Assert.Equal("3", Label("TreasureDraw/ticketView/numLabel"));
+		OpenTreasureDraw();
+		Assert.True(PlayerHost.Find("TreasureDraw/resultView").activeInHierarchy);
+		int gran = MonoSingleton<DataManager>.instance.playerData.gran;
+		PlayerHost.Execute("send TreasureDraw/resultView OnTapReceive");
+		PlayerHost.Wait(2f);
+		Assert.Equal("1000", Label("TreasureDraw/resultView/confirmPopup/totalLabel"));
+		PlayerHost.Execute("send TreasureDraw/resultView/confirmPopup OnTapDone");
+		PlayerHost.Wait(2f);
+		Assert.Equal("Received 1000 gran.", Label("TreasureDraw/resultView/confirmPopup/prizeLabel"));
+		Assert.Equal(gran + 1000, MonoSingleton<DataManager>.instance.playerData.gran);
+	}
+
+	/// <summary>A prize already received is not asked for again: Done only closes the popup.</summary>
+	[Fact]
+	public void TreasureDrawPrizeReceivedOnce()
+	{
+		TreasureDrawTicketsThenPrize();
+		int asked = GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "colosseum/treasure/recieve");
+		PlayerHost.Execute("send TreasureDraw/resultView OnTapReceive");
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send TreasureDraw/resultView/confirmPopup OnTapDone");
+		PlayerHost.Wait(2f);
+		Assert.Equal(asked, GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "colosseum/treasure/recieve"));
+		Assert.False(PlayerHost.Find("TreasureDraw/resultView/confirmPopup/main").activeSelf);
 	}
 }

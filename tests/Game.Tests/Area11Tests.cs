@@ -116,4 +116,29 @@ public class Area11Tests
 		Assert.DoesNotContain(Events, e => e.StartsWith("p message"));
 		Assert.Equal("CMN_CANT_SAY_NG_WORD", Alert.cautionDesc);
 	}
+
+	[Fact]
+	public void InvitationShowsTheCodeAndSharesIt()
+	{
+		// As My Page's "FriendInvitation" button opens it.
+		SceneManager.instance.AddScene(SceneId.FriendInvitation, null);
+		PlayerHost.Wait(2);
+		Assert.True(PlayerHost.Find("FriendInvitation/main").activeSelf);
+		Assert.Equal("5", Label("FriendInvitation/remainLabel"));
+		int before = SocialConnector.shared.Count;
+		PlayerHost.Execute("send FriendInvitation OnSendInvitation");
+		Assert.Equal("Invitation code: " + MyUid, SocialConnector.shared[before].Key);
+	}
+
+	[Fact]
+	public void StampDetailShowsTheStampsName()
+	{
+		// As a gacha result's stamp icon opens it (ChatStampDetail.BootParam is internal to the game).
+		var param = Activator.CreateInstance(typeof(SceneManager).Assembly.GetType("ChatStampDetail+BootParam"),
+			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { 2L }, null);
+		SceneManager.instance.AddScene(SceneId.ChatStampDetail, param);
+		PlayerHost.Wait(1);
+		Assert.Equal("stamp_thanks", Label("ChatStampDetail/nameLabel"));
+		Assert.Equal("2", PlayerHost.Find("ChatStampDetail/stampSprite").GetComponent<UISprite>().spriteName);
+	}
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Player;
 using UnityEngine;
 using Xunit;
 
@@ -47,5 +49,80 @@ public class Area12Tests
 		list.value = "b";
 		Assert.Equal(new List<string> { "b" }, seen);
 		Assert.False(list.isOpen);
+	}
+
+	static string Text(string path) { return PlayerHost.Find(path).GetComponent<UILabel>().text; }
+
+	static void Run(params string[] lines)
+	{
+		foreach (var l in lines)
+		{
+			var r = PlayerHost.Execute(l);
+			Assert.False(r.StartsWith("error"), l + ": " + r);
+			PlayerHost.Wait(1f);
+		}
+	}
+
+	/// <summary>Logs a new player in and opens guild entry as My Page's guild button does.</summary>
+	static void OpenEntry()
+	{
+		GameWorld.Boot();
+		Run("send Title StartLogin");
+		PlayerHost.Wait(10f);
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildEntry);
+		for (int i = 0; i < 200 && !(PlayerHost.Find("GuildEntry/main")?.activeInHierarchy ?? false); i++) PlayerHost.Wait(1f);
+		Assert.True(PlayerHost.Find("GuildEntry/main")?.activeInHierarchy ?? false, string.Join(",", GameWorld.server.api.requests.Select(q => q.Key)));
+	}
+
+	[Fact]
+	public void EntrySearchesGuildsAndAppliesToOne()
+	{
+		OpenEntry();
+		Run("send GuildEntry OnClickPopupRandamSearch");
+		var rows = PlayerHost.Find("GuildEntry/popupSearchList/grid").GetComponentsInChildren<Guild.GuildSearchList>(true);
+		Assert.True(rows.Length >= 2, string.Join(",", rows.Select(g => g._data.guildName)));
+		Run("press GuildEntry/popupSearchList/grid/guildPrefab",
+			"send GuildEntry/popupSearchList/popupDetail OnClickEntry",
+			"send GuildEntry/popupSearchList/popupDetail/confirmDialog OnTapYes");
+		Assert.Equal("GLD_APPLIED", Text("GuildEntry/popupSearchList/popupDetail/msgDialog/labelMessage"));
+		// The same button then withdraws the application.
+		Run("send GuildEntry/popupSearchList/popupDetail/confirmDialog OnTapYes");
+		Assert.Equal("GLD_CANCELED_APPLY", Text("GuildEntry/popupSearchList/popupDetail/msgDialog/labelMessage"));
+		// A guild that already scouted the player takes no application (the server checks it).
+		PlayerHost.Find("GuildEntry/popupSearchList").GetComponent<Guild.GuildPopupSearchList>().OnClickPopupDetail(rows.First(g => g._data.guildName == "Azure"));
+		Run("send GuildEntry/popupSearchList/popupDetail OnClickEntry", "send GuildEntry/popupSearchList/popupDetail/confirmDialog OnTapYes");
+		Assert.Equal("GLD_IS_INVITE_ALREADY", Text("GuildEntry/popupSearchList/popupDetail/msgDialog/labelMessage"));
+	}
+
+	[Fact]
+	public void EntryCreatesAGuildWithItsNameAndPolicies()
+	{
+		OpenEntry();
+		// The scene file wires the warning's fade to the popup's OnFinishTween.
+		var namePopup = PlayerHost.Find("GuildEntry/popupCreateName").GetComponent<Guild.GuildPopupCreateName>();
+		PlayerHost.Find("GuildEntry/popupCreateName/warning").GetComponent<TweenAlpha>().onFinished.Add(new EventDelegate(namePopup, "OnFinishTween"));
+		Run("send GuildEntry OnClickPopupCreateName", "send GuildEntry/popupCreateName OnClickPopupCreatePolicy");
+		// An empty name is not taken: the warning shows and the policy step stays closed.
+		Assert.Equal("GLD_NAME_NOTHING2", Text("GuildEntry/popupCreateName/warnLabel"));
+		Assert.True(PlayerHost.Find("GuildEntry/popupCreateName").activeSelf);
+		PlayerHost.Wait(2f);
+		Run("type GuildEntry/popupCreateName/guildName Dawn", "send GuildEntry/popupCreateName OnClickPopupCreatePolicy",
+			"type GuildEntry/popupCreatePolicy/popupListPolicyChat GLD_POLICY_CHAT_2", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm");
+		Assert.Equal("Dawn", Text("GuildEntry/popupCreateConfirm/guildName"));
+		Run("send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes");
+		Assert.Equal("GLD_SETUP_DONE", Text("GuildEntry/msgDialog/labelMessage"));
+		var sent = GameWorld.server.api.requests.Last(q => q.Key.StartsWith("guild/create")).Value;
+		Assert.Equal("Dawn", sent["name"]);
+		Assert.Equal(2, Convert.ToInt32(sent["policychat"]));
+	}
+
+	[Fact]
+	public void EntryAnswersAScoutAndJoinsTheGuild()
+	{
+		OpenEntry();
+		Run("send GuildEntry OnClickPopupScoutSearch", "press GuildEntry/popupScoutList/grid/guildPrefab",
+			"send GuildEntry/popupScoutList/popupDetail onClickJoinBtn", "send GuildEntry/popupScoutList/popupDetail/confirmDialog OnTapYes");
+		Assert.EndsWith("GLD_JOINED", Text("GuildEntry/popupScoutList/popupDetail/msgDialog/labelMessage"));
+		Assert.Equal("1", GameWorld.server.api.requests.Last(q => q.Key.StartsWith("guild/approvaluser")).Value["ctrl_flg"].ToString());
 	}
 }
