@@ -426,7 +426,7 @@ public class AccessoryDisposal : PopupParentInterface
 				acc.UpdateState();
 				// Locked items and items whose status is not ENABLE are disabled. They cannot be
 				// selected by tap or by rarity.
-				acc.disable = acc.status != (int)AccessoryIcon.STATUS.ENABLE || acc.flock > 0;
+				acc.disable = acc.status != AccessoryIconBase.STATUS.NONE || acc.flock > 0;
 				acc.sortDispParam = acc.getSecondName(sortStatus.sortType);
 				scrollIcon.AddIconData(acc);
 			}
@@ -465,7 +465,7 @@ public class AccessoryDisposal : PopupParentInterface
 			{
 				acce.flock = lockState ? 1 : 0;
 				acce.UpdateState();
-				acce.disable = acce.status != (int)AccessoryIcon.STATUS.ENABLE || acce.flock > 0;
+				acce.disable = acce.status != AccessoryIconBase.STATUS.NONE || acce.flock > 0;
 				// A newly locked item loses its selection. The icon is reinitialised, then the
 				// count, the total and the numbering are refreshed.
 				acce.select = 0;

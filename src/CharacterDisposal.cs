@@ -358,7 +358,7 @@ public class CharacterDisposal : PopupParentInterface {
 
         ProtocolManager.Request(proto);
 
-        MonoSingleton<SceneManager>.instance.ShowLoading(isOpen: true, time: 0f);
+        MonoSingleton<SceneManager>.instance.ShowLoading(show: true, time: 0f);
     }
 
     private void SellCharaList(List<IDictionary<string, object>> ids, int price)
@@ -398,7 +398,7 @@ public class CharacterDisposal : PopupParentInterface {
 
         ProtocolManager.Request(proto);
 
-        MonoSingleton<SceneManager>.instance.ShowLoading(isOpen: true, time: 0f);
+        MonoSingleton<SceneManager>.instance.ShowLoading(show: true, time: 0f);
     }
 
     /// <summary>
@@ -466,7 +466,7 @@ public class CharacterDisposal : PopupParentInterface {
         if (resultMessage)
         {
             resultMessage = false;
-            confirmPopup.OnClickResult(result: true, book: matType == Composition.MATTYPE.BOOK);
+            confirmPopup.OnClickResult(isChar: true, isBook: matType == Composition.MATTYPE.BOOK);
         }
 
         ClearSelectFilter();
@@ -727,7 +727,7 @@ public class CharacterDisposal : PopupParentInterface {
             {
                 c.flock = lockState ? 1 : 0;
                 c.UpdateState();
-                c.disable = (c.status != StatusInfo.TYPE.NONE || c.flock > 0);
+                c.disable = (c.status != CharacterIconBase.STATUS.NONE || c.flock > 0);
                 c.select = 0;
                 break;
             }
@@ -919,7 +919,7 @@ public class CharacterDisposal : PopupParentInterface {
                 }
 
                 //絞り込み条件: ability continue(×) / action continue(×)
-                if (sortStatus.bookfilter != SortMenu.BOOKTYPE.DEFAULT)
+                if (sortStatus.bookfilter != SortMenu.BOOKTYPE.NONE)
                 {
                     //&(AND)にて該当フィルター以外はcontinueさせる.
                     if ((sortStatus.bookfilter & SortMenu.BOOKTYPE.SKILL) == 0 && item.type == CompositionData.BOOKTYPE.ACTION)
@@ -932,7 +932,7 @@ public class CharacterDisposal : PopupParentInterface {
                     }
                 }
 
-                item.disable = (item.status != StatusInfo.TYPE.NONE || item.flock > 0);
+                item.disable = (item.status != CharacterIconBase.STATUS.NONE || item.flock > 0);
                 item.sortDispParam = item.getSecondName(sortStatus.sortType);
                 itemData.Add(item);
             }
@@ -961,7 +961,7 @@ public class CharacterDisposal : PopupParentInterface {
                     }
                 }
                 item.UpdateState();
-                item.disable = (item.status != StatusInfo.TYPE.NONE || item.flock > 0);
+                item.disable = (item.status != CharacterIconBase.STATUS.NONE || item.flock > 0);
                 item.sortDispParam = item.getSecondName(sortStatus.sortType);
                 if (viewType == VIEWTYPE.LIST)
                 {
@@ -1122,7 +1122,7 @@ public class CharacterDisposal : PopupParentInterface {
             {
                 if (matType == Composition.MATTYPE.BOOK)
                 {
-                    if (result.bookType == SortMenu.BOO_KTYPE.DEFAULT)
+                    if (result.bookType == SortMenu.BOO_KTYPE.NONE)
                     {
                         result.bookType = SortMenu.BOO_KTYPE.RARE;
                         result.orderType = SortMenu.ORDER_TYPE.DESC;
@@ -1219,7 +1219,7 @@ public class CharacterDisposal : PopupParentInterface {
         };
         proto.isLoading = false;
 
-        MonoSingleton<SceneManager>.instance.ShowLoading(isOpen: true, time: 0f);
+        MonoSingleton<SceneManager>.instance.ShowLoading(show: true, time: 0f);
         ProtocolManager.Request(proto);
     }
     public void ChangeSkillBookLockState(CompositionData.SkillBook data)
@@ -1243,7 +1243,7 @@ public class CharacterDisposal : PopupParentInterface {
         };
         proto.isLoading = false;
 
-        MonoSingleton<SceneManager>.instance.ShowLoading(isOpen: true, time: 0f);
+        MonoSingleton<SceneManager>.instance.ShowLoading(show: true, time: 0f);
         ProtocolManager.Request(proto);
     }
 }

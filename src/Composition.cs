@@ -26,7 +26,8 @@ public class Composition : MonoBehaviour
 	{
 		DEFAULT,
 		ITEM,
-		BOOK
+		BOOK,
+		CHARACTER
 	}
 	
 	public enum TYPE

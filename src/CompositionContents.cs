@@ -45,7 +45,7 @@ public class CompositionContents : PopupParentInterface
     public CompositionData.Composition compData { get { return parent.compData; } }
     public CompositionExecute exeData { get { return parent.exeData; } }
     public CompositionConfirm confirmData { get { return parent.confirmData; } }
-    public CompositionAccsConfirm accsConfirmData { get { return parent.accsConfirmData; } }
+    public CompositionData.CompositionAccsConfirm accsConfirmData { get { return parent.accsConfirmData; } }
     public CompositionAccsExecute accExeData { get { return parent.accExeData; } }
 
     public CharacterIconAsset charaAsset { get { return parent.loaders.iconAsset; } }
@@ -140,7 +140,7 @@ public class CompositionContents : PopupParentInterface
         onFinish = callback;
         gameObject.SetActive(true);
 
-        switch (this)
+        switch (content)
         {
             case CONTENT.CONFIRM:
             case CONTENT.ACCSCONFIRM:

@@ -44,6 +44,7 @@ public class HelpButton : MonoBehaviour
 		SHOP_DARKNESS			= 30,			//闇納品
 		LINKFIELD_RULE			= 31,			//リンクフィールドルール
 		TREASUREDRAW			= 32,			//宝箱ガチャ
+		QUEST_EVENT_S			= 33,
 		ENQUETE_PRIVACY_POLICY	= 998,			//アンケートプライバシーポリシー
 		REGULATION				= 999,			//利用規約
     }

@@ -697,7 +697,7 @@ public class LoginBonus : MonoBehaviour
 			// of the data are hidden.
 			if (itemDatas.Count > term_start - 1 + i)
 			{
-				longspanItems[i].Init(loaders, itemDatas[term_start - 1 + i], isLongSpanLB: true);
+				longspanItems[i].Init(loaders, itemDatas[term_start - 1 + i], is_longspan: true);
 				// When paging ahead to the next term, today's and next items must not be
 				// reassigned. They were fixed from the first page.
 				if (!will_change_to_next_items && !itemDatas[term_start - 1 + i].isGotten)
@@ -725,7 +725,7 @@ public class LoginBonus : MonoBehaviour
 		{
 			if (recommendedItemsData.Count > i)
 			{
-				longspanRecommendedItems[i].Init(loaders, recommendedItemsData[i], isLongSpanLB: true, isRecommended: true);
+				longspanRecommendedItems[i].Init(loaders, recommendedItemsData[i], is_longspan: true, isRecommended: true);
 			}
 			else
 			{
@@ -965,7 +965,7 @@ public class LoginBonus : MonoBehaviour
 		longspanPagerLabel.gameObject.SetActive(false);
 		// nextGetItem is expected to be set here. The checks above rule out only the non-looping
 		// end cases.
-		longspanNextItemViewItem.Init(loaders, nextGetItem.data, isLongSpanLB: false, isRecommended: true);
+		longspanNextItemViewItem.Init(loaders, nextGetItem.data, is_longspan: false, isRecommended: true);
 		if (isMiko)
 		{
 			// State 4 is LONG_SPAN_LB_MIKO_POPUP. The mikoJump tween then leads into

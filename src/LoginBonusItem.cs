@@ -62,7 +62,7 @@ public class LoginBonusItem : MonoBehaviour
 	}
 
 	//指定されたデータを持つアイテムを生成する
-	public LoginBonusItem Init (BonusData.Loaders loaders, LoginBonusItem.Data data, bool is_longspan = false, bool will_show_name = false)
+	public LoginBonusItem Init (BonusData.Loaders loaders, LoginBonusItem.Data data, bool is_longspan = false, bool will_show_name = false, bool isRecommended = false)
 	{
 		//アイテムデータ
 		this.data = data;
@@ -78,8 +78,8 @@ public class LoginBonusItem : MonoBehaviour
 		if (is_longspan)
 		{
 			// Exactly one of the two ribbons is shown, picked by isRecommended.
-			this.normalRibbon.SetActive (!data.isRecommended);
-			this.recommendedRibbon.SetActive (data.isRecommended);
+			this.normalRibbon.SetActive (!(data.isRecommended || isRecommended));
+			this.recommendedRibbon.SetActive (data.isRecommended || isRecommended);
 			this.lbdaysLabel.gameObject.SetActive (true);
 			this.lbdaysLabel.text = Localization.Format ("CMN_DAYS_FORMAT", data.lbdays);
 		}

@@ -1,4 +1,4 @@
-using Announce.DynamicNotice;
+using static Announce.DynamicNotice;
 using MypageData;
 using System.Collections.Generic;
 using System.Linq;

@@ -18,6 +18,7 @@ public class PartyEditLoader : UIPopup
 	Commons.PartySelector partySelector;
 	PartyData.Parties dataparties = new PartyData.Parties();
 	public Commons.PartySelector.Data.Party partyData = null;
+	UIPopup.Callback onClose;
 
 	/// <summary>
 	/// The base Show is disabled at compile time, so callers must go through the overload that

@@ -52,6 +52,8 @@ namespace Commons
 			for (int i = 0; i < data.chars.Count; i++)
 			{
 				PartySelector.Data.Char c = data.chars[i];
+				// Rows are numbered here; skill taps report this index back.
+				c.index = i;
 				GameObject row = NGUITools.AddChild(charGrid.gameObject, charPrefab);
 				row.name = "Char" + (i + 1);
 				rows.Add(row);

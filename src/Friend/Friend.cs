@@ -105,7 +105,7 @@ namespace Friend
 		public void OnTapExpandFriendMaxPopup()
 		{
 			MonoSingleton<SceneManager>.instance.AddScene(
-				SceneId.ShopExpandRateLimitEvo,
+				SceneId.ShopExpandLimit,
 				new ShopExpandLimit.BootParam {
 					targetOnly = ShopExpandLimit.ExpandTarget.FRIEND,
 					onFinishExpand = (ShopData.ShopExpandLimitData data) => {

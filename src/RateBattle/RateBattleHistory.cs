@@ -103,7 +103,7 @@ namespace RateBattle
 			service.isLoading = false;
 			ProtocolManager.Request(service);
 
-			MonoSingleton<SceneManager>.instance.ShowLoading(true, type: Loading.TYPE.CONNECT);
+			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
 			// Returns false so the panel waits; readiness continues through OnReceiveBattleList
 			// and the asset load.
 			return false;

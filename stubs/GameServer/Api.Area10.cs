@@ -76,6 +76,7 @@ namespace GameServer
 					{
 						{ "shop_id", "S" + (i + 1) }, { "product_id", s[0] }, { "name", s[1] + " stones" }, { "num", s[1] }, { "trade_price", s[2] },
 						{ "trade_type", 4 }, { "limit", 0 }, { "trade_count", 0 }, { "setflg", 0 },
+						{ "icondata", new Dictionary<string, object> { { "category", 4 }, { "mid", 0 }, { "num", s[1] }, { "name", s[1] + " stones" } } },
 					}).ToArray();
 					if (a.age != 0) res["age"] = a.age;
 					return true;

@@ -10,7 +10,6 @@ namespace GameServer
 		public readonly List<long> friends = new List<long>();
 		/// <summary>Friend applications this account sent, waiting for the other's answer.</summary>
 		public readonly List<long> applied = new List<long>();
-		public int friendMax = 30;
 		public long created = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), lastPlay = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		public readonly List<Dictionary<string, object>> presents = new List<Dictionary<string, object>>();
 		public readonly List<Dictionary<string, object>> presentHistory = new List<Dictionary<string, object>>();
@@ -101,10 +100,10 @@ namespace GameServer
 		void FriendCounts(Account a, Dictionary<string, object> res)
 		{
 			res["friendappnum"] = FriendApprovalNum(a);
-			res["friendmax"] = a.friendMax;
+			res["friendmax"] = a.friendLimit;
 			res["maxplusneed"] = 1;
 			res["maxplusnum"] = 5;
-			res["ismax"] = a.friends.Count >= a.friendMax ? 1 : 0;
+			res["ismax"] = a.friends.Count >= a.friendLimit ? 1 : 0;
 		}
 
 		object[] Users(IEnumerable<long> uids, Account viewer)
@@ -159,7 +158,7 @@ namespace GameServer
 				case "friend/appreq":
 					// 1: already friends or applied (or no such user), 2: own list full, 3: the other's list full.
 					res["status"] = other == null || other == a || a.friends.Contains(target) || a.applied.Contains(target) ? 1
-						: a.friends.Count >= a.friendMax ? 2 : other.friends.Count >= other.friendMax ? 3 : 0;
+						: a.friends.Count >= a.friendLimit ? 2 : other.friends.Count >= other.friendLimit ? 3 : 0;
 					if ((int)res["status"] == 0)
 					{
 						if (other.applied.Contains(a.uid)) MakeFriends(a, other);
@@ -168,7 +167,7 @@ namespace GameServer
 					return true;
 				case "friend/appok":
 					res["status"] = other == null || !other.applied.Contains(a.uid) ? 1
-						: a.friends.Count >= a.friendMax ? 2 : other.friends.Count >= other.friendMax ? 3 : 0;
+						: a.friends.Count >= a.friendLimit ? 2 : other.friends.Count >= other.friendLimit ? 3 : 0;
 					if ((int)res["status"] == 0) MakeFriends(a, other);
 					return true;
 				case "friend/appng":

@@ -144,7 +144,7 @@ namespace GameServer
 			}
 			else if (what == "message" && c.room != null)
 			{
-				var outgoing = new Dictionary<string, string> { { "uid", c.uid }, { "text", data.TryGetValue("text", out v) ? v : string.Empty }, { "date", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") } };
+				var outgoing = new Dictionary<string, string> { { "uid", c.uid }, { "text", data.TryGetValue("text", out v) ? v : string.Empty }, { "date", DateTime.Now.ToString("yyyy-M-d H:m:s", System.Globalization.CultureInfo.InvariantCulture) } };
 				if (data.TryGetValue("stamp", out v)) outgoing["stamp"] = v;
 				Client[] room;
 				lock (gate) room = clients.Where(x => x.room == c.room).ToArray();

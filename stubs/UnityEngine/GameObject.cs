@@ -168,7 +168,8 @@ namespace UnityEngine
 				var c = g.components.FirstOrDefault(x => !x.destroyed && type.IsInstanceOfType(x));
 				if (c != null) return c;
 			}
-			return null;
+			// A prefab stand-in holds what is asked of it, as with GetComponent.
+			return autoAddComponents ? GetComponent(type) : null;
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }

@@ -1,5 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the store answers unpaid. A purchase is refused
 // (OnPurchaseFailed, PaymentDeclined) unless a test has called UnityPurchasing.SetPaid for that product.
+// The store's catalog (product id -> price, as the store console holds it) is filled by the host; ids not in it are not sold.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,7 +46,7 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
 	}
 
-	/// <summary>What the store tells of a product; the stand-in's store knows no prices, so they stay 0.</summary>
+	/// <summary>What the store tells of a product: its title and its price from the store's catalog.</summary>
 	public class ProductMetadata
 	{
 		public string localizedTitle { get; private set; }
@@ -53,7 +54,7 @@ namespace UnityEngine.Purchasing
 		public string isoCurrencyCode { get; private set; }
 		public decimal localizedPrice { get; private set; }
 		public string localizedPriceString { get; private set; }
-		public ProductMetadata(string title) { localizedTitle = title; localizedDescription = ""; isoCurrencyCode = "JPY"; localizedPriceString = "0"; }
+		public ProductMetadata(string title, decimal price) { localizedTitle = title; localizedDescription = ""; isoCurrencyCode = "JPY"; localizedPrice = price; localizedPriceString = "¥" + price.ToString("#,0"); }
 	}
 
 	public class Product
@@ -63,7 +64,13 @@ namespace UnityEngine.Purchasing
 		public bool availableToPurchase { get; private set; }
 		/// <summary>Set when a paid purchase goes through; null before.</summary>
 		public string receipt { get; internal set; }
-		internal Product(ProductDefinition d) { definition = d; metadata = new ProductMetadata(d.id); availableToPurchase = true; }
+		internal Product(ProductDefinition d)
+		{
+			decimal price;
+			definition = d;
+			availableToPurchase = UnityPurchasing.catalog.TryGetValue(d.storeSpecificId, out price);
+			metadata = new ProductMetadata(d.id, price);
+		}
 	}
 
 	public class ProductCollection
@@ -107,6 +114,9 @@ namespace UnityEngine.Purchasing
 	public static class UnityPurchasing
 	{
 		static readonly HashSet<string> paid = new HashSet<string>();
+
+		/// <summary>The store's catalog: product id -> price (yen). Set by the host (the Player, a test).</summary>
+		public static readonly Dictionary<string, decimal> catalog = new Dictionary<string, decimal>();
 		static int transactions;
 
 		/// <summary>For tests only: the next purchase of this product id is paid (once).</summary>

@@ -123,4 +123,59 @@ public class Area10Tests
 		Assert.Equal(asked, GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "colosseum/treasure/recieve"));
 		Assert.False(PlayerHost.Find("TreasureDraw/resultView/confirmPopup/main").activeSelf);
 	}
+
+	/// <summary>Opens the currency shop as the shop top's stone button does, taps the first stone, answers the age question.</summary>
+	static GameObject BuyFirstStone()
+	{
+		// The store's catalog, as the Player fills it.
+		UnityEngine.Purchasing.UnityPurchasing.catalog["stone_10"] = 120m;
+		UnityEngine.Purchasing.UnityPurchasing.catalog["stone_50"] = 600m;
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShopCharge, null);
+		PlayerHost.Wait(3f);
+		var rows = PlayerHost.Find("ShopCharge/scrollView").transform;
+		Assert.True(rows.childCount >= 2);
+		rows.GetChild(0).GetComponent<ShopLineupItem>().OnTapBuyButton();
+		PlayerHost.Wait(0.5f);
+		PlayerHost.Execute("send ShopCharge/ageConfigPopup OnClickConfigUnlimit");
+		PlayerHost.Execute("send ShopCharge/ageConfigPopup/ageConfirmPopup OnClickYes");
+		PlayerHost.Wait(2f);
+		return PlayerHost.Find("ShopCharge/resultPopup");
+	}
+
+	/// <summary>The store stand-in answers unpaid: the purchase is refused and no stone is credited.</summary>
+	[Fact]
+	public void ShopChargePurchaseRefusedUnpaid()
+	{
+		Login();
+		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
+		var result = BuyFirstStone();
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "shop/stone/check");
+		Assert.True(result.activeInHierarchy);
+		Assert.Equal("SHOP_CANCELED_BUY", Label("ShopCharge/resultPopup/msgLabel"));
+		Assert.Equal(coin, MonoSingleton<DataManager>.instance.playerData.coin);
+	}
+
+	/// <summary>A purchase the test sets paid goes through: the receipt reaches the server, the stones are credited.</summary>
+	[Fact]
+	public void ShopChargePurchasePaidByTest()
+	{
+		Login();
+		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
+		UnityEngine.Purchasing.UnityPurchasing.SetPaid("stone_10");
+		BuyFirstStone();
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "shop/stone/purchase");
+		Assert.EndsWith("SHOP_BOUGHT", Label("ShopCharge/resultPopup/msgLabel"));
+		Assert.Equal(coin + 10, MonoSingleton<DataManager>.instance.playerData.coin);
+	}
+
+	/// <summary>The shop top (as ShopCharge's back button opens it) asks shop/top and shows its menu once loaded.</summary>
+	[Fact]
+	public void ShopTopOpens()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Shop, null);
+		PlayerHost.Wait(3f);
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "shop/top");
+		Assert.True(PlayerHost.Find("Shop/main").activeInHierarchy);
+	}
 }

@@ -1,10 +1,50 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using MessagePack;
 using Player;
 using UnityEngine;
 using Xunit;
+
+/// <summary>Area 11 test helpers: a new logged-in player, other players made on the server, labels.</summary>
+static class Area11
+{
+	public static GameServer.Server server { get { return GameWorld.server; } }
+
+	/// <summary>A new player, logged in (its own account, as a first start makes).</summary>
+	public static void Login()
+	{
+		GameWorld.Boot();
+		MonoSingleton<DataManager>.instance.InitAccount();
+		MonoSingleton<ProtocolManager>.instance.Login();
+		PlayerHost.Wait(3);
+	}
+
+	public static long MyUid { get { return long.Parse(MonoSingleton<DataManager>.instance.playerData.uid); } }
+
+	public static Dictionary<string, object> Call(string url, string session, Dictionary<string, object> req)
+	{
+		var raw = (Dictionary<object, object>)MessagePackSerializer.Deserialize<object>(server.api.Handle(url, session, MessagePackSerializer.Serialize<object>(req)));
+		return raw.ToDictionary(k => k.Key.ToString(), k => k.Value);
+	}
+
+	/// <summary>Another player, made on the server as its own client would (new account, logged in, named).</summary>
+	public static (long uid, string session) OtherPlayer(string name = "Other")
+	{
+		string acc = Call("auth/create_user/", null, new Dictionary<string, object> { { "uuid", "other" } })["acc"].ToString();
+		var accounts = (Dictionary<string, GameServer.Account>)typeof(GameServer.Api).GetField("accounts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(server.api);
+		var auth = Call("auth/direct_auth/", null, new Dictionary<string, object> { { "acc", acc }, { "password", accounts[acc].password } });
+		string session = Call("auth/login/", null, new Dictionary<string, object> { { "acc", acc }, { "token", auth["token"] } })["gsessionid"].ToString();
+		Call("tutorial/username/", session, new Dictionary<string, object> { { "name", name } });
+		return (long.Parse(acc.Substring(1)), session);
+	}
+
+	public static string Label(string path)
+	{
+		return PlayerHost.Find(path).GetComponent<UILabel>().text;
+	}
+}
 
 /// <summary>Area 11 (friends, messages, chat, presents): the jobs through their scenes, against the server stand-in.</summary>
 [Collection("game")]
@@ -13,51 +53,25 @@ public class Area11Tests
 	readonly GameServer.Server server = GameWorld.server;
 	readonly int seen;
 
-	/// <summary>A new player, logged in (its own account, as a first start makes).</summary>
 	public Area11Tests()
 	{
-		GameWorld.Boot();
-		MonoSingleton<DataManager>.instance.InitAccount();
-		MonoSingleton<ProtocolManager>.instance.Login();
-		PlayerHost.Wait(3);
+		Area11.Login();
 		seen = server.chat.events.Count;
 	}
 
 	/// <summary>The chat events the server got during this test.</summary>
 	List<string> Events { get { lock (server.chat.events) return server.chat.events.Skip(seen).ToList(); } }
 
-	long MyUid { get { return long.Parse(MonoSingleton<DataManager>.instance.playerData.uid); } }
+	static long MyUid { get { return Area11.MyUid; } }
 
-	/// <summary>Another player, made on the server as its own client would (new account, logged in).</summary>
-	Dictionary<string, object> Call(string url, string session, Dictionary<string, object> req)
-	{
-		var raw = (Dictionary<object, object>)MessagePackSerializer.Deserialize<object>(server.api.Handle(url, session, MessagePackSerializer.Serialize<object>(req)));
-		return raw.ToDictionary(k => k.Key.ToString(), k => k.Value);
-	}
+	static Dictionary<string, object> Call(string url, string session, Dictionary<string, object> req) { return Area11.Call(url, session, req); }
 
-	(long uid, string session) OtherPlayer()
-	{
-		string acc = Call("auth/create_user/", null, new Dictionary<string, object> { { "uuid", "other" } })["acc"].ToString();
-		var created = Call("auth/direct_auth/", null, new Dictionary<string, object> { { "acc", acc }, { "password", Password(acc) } });
-		string session = Call("auth/login/", null, new Dictionary<string, object> { { "acc", acc }, { "token", created["token"] } })["gsessionid"].ToString();
-		return (long.Parse(acc.Substring(1)), session);
-	}
-
-	string Password(string acc)
-	{
-		var f = typeof(GameServer.Api).GetField("accounts", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-		return ((Dictionary<string, GameServer.Account>)f.GetValue(server.api))[acc].password;
-	}
-
-	static string Label(string path)
-	{
-		return PlayerHost.Find(path).GetComponent<UILabel>().text;
-	}
+	static string Label(string path) { return Area11.Label(path); }
 
 	[Fact]
 	public void ChatMessageComesBackThroughTheRoom()
 	{
-		var other = OtherPlayer();
+		var other = Area11.OtherPlayer();
 		SceneManager.instance.AddScene(SceneId.MessageRoom, new MessageRoomData.MessageRoomBootParam { uid = other.uid });
 		PlayerHost.Wait(3);
 		PlayerHost.Execute("type MessageRoom/chatPopup/input Hello there");
@@ -87,8 +101,7 @@ public class Area11Tests
 	[Fact]
 	public void MessageListShowsWhoWroteAndOpensTheRoom()
 	{
-		var other = OtherPlayer();
-		Call("tutorial/username/", other.session, new Dictionary<string, object> { { "name", "Aoi" } });
+		var other = Area11.OtherPlayer("Aoi");
 		OtherSays(other.uid, "Hi from Aoi");
 		int read = 0;
 		SceneManager.instance.AddScene(SceneId.MessageList, new MessageList.BootParam { del = () => read++ });
@@ -107,7 +120,7 @@ public class Area11Tests
 	[Fact]
 	public void NgWordIsNotSent()
 	{
-		var other = OtherPlayer();
+		var other = Area11.OtherPlayer();
 		SceneManager.instance.AddScene(SceneId.MessageRoom, new MessageRoomData.MessageRoomBootParam { uid = other.uid });
 		PlayerHost.Wait(3);
 		PlayerHost.Execute("type MessageRoom/chatPopup/input you cheat");
@@ -140,5 +153,220 @@ public class Area11Tests
 		PlayerHost.Wait(1);
 		Assert.Equal("stamp_thanks", Label("ChatStampDetail/nameLabel"));
 		Assert.Equal("2", PlayerHost.Find("ChatStampDetail/stampSprite").GetComponent<UISprite>().spriteName);
+	}
+
+	static void Set(object o, string field, object value)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+			if (f != null) { f.SetValue(o, value); return; }
+		}
+		throw new ArgumentException(field);
+	}
+
+	/// <summary>
+	/// Opens the present box as My Page's present button does. Its scene file holds the tabs (viewList): the box
+	/// ("present/", list "presents") and the history ("present/history/", list "histories"); laid out here as it would.
+	/// </summary>
+	static void OpenPresentBox()
+	{
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = name =>
+		{
+			var root = build(name);
+			if (name != "Present") return root;
+			var present = root.GetComponent<PresentBox.Present>();
+			var tabs = new List<PresentBox.PresentScrollView>();
+			foreach (var tab in new[] { new[] { "boxView", "present/", "presents", "NORMAL" }, new[] { "historyView", "present/history/", "histories", "HISTORY" } })
+			{
+				var go = new GameObject(tab[0]);
+				go.transform.SetParent(root.transform, false);
+				var view = go.AddComponent<PresentBox.PresentScrollView>();
+				Set(view, "processRoot", present);
+				Set(view, "protocolUrl", tab[1]);
+				Set(view, "receiveName", tab[2]);
+				Set(view, "panelMode", Enum.Parse(typeof(PresentItem.MODE), tab[3]));
+				SceneBuilder.Fill(view);
+				tabs.Add(view);
+				new GameObject(tab[0] + "Tab").AddComponent<UIToggle>().transform.SetParent(root.transform, false);
+			}
+			Set(present, "viewList", tabs);
+			return root;
+		};
+		try
+		{
+			SceneManager.instance.AddScene(SceneId.Present);
+			PlayerHost.Wait(2);
+		}
+		finally { EngineHost.sceneBuilder = build; }
+	}
+
+	static List<string> Rows(string view)
+	{
+		return PlayerHost.Find("Present/" + view).GetComponentsInChildren<PresentItem>(false).Select(i => i.data.name).ToList();
+	}
+
+	[Fact]
+	public void PresentsAreReceivedOneByOneThenAllAndListedInTheHistory()
+	{
+		OpenPresentBox();
+		Assert.Equal(new List<string> { "Coin", "Gran", "Stamina Potion" }, Rows("boxView").OrderBy(n => n).ToList());
+		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
+		PlayerHost.Find("Present/boxView").GetComponentsInChildren<PresentItem>().First(i => i.data.name == "Coin").OnPressButton();
+		PlayerHost.Wait(2);
+		Assert.Equal(2, Rows("boxView").Count);
+		Assert.Equal(coin + 50, MonoSingleton<DataManager>.instance.playerData.coin);
+		// "Receive all" asks first; yes takes the rest.
+		PlayerHost.Execute("send Present OnClickAllGetButton");
+		PlayerHost.Execute("send Present/confirmPopup OnClickYes");
+		PlayerHost.Wait(2);
+		Assert.Empty(Rows("boxView"));
+		PlayerHost.Execute("send Present OnChangeValue Present/historyView Present/historyViewTab");
+		PlayerHost.Wait(2);
+		Assert.Equal(3, Rows("historyView").Count);
+	}
+
+	[Fact]
+	public void APresentIsSoldForItsPrice()
+	{
+		OpenPresentBox();
+		PlayerHost.Execute("send Present/boxView ChangeSellMode");
+		PlayerHost.Find("Present/boxView").GetComponentsInChildren<PresentItem>().First(i => i.data.name == "Stamina Potion").OnPressButton();
+		Assert.Equal("100", Label("Present/boxView/totalGranLabel"));
+		int gran = MonoSingleton<DataManager>.instance.playerData.gran;
+		PlayerHost.Execute("send Present/boxView ShowSellPopup");
+		PlayerHost.Execute("send Present/boxView/sellPopup OnDone");
+		PlayerHost.Wait(2);
+		Assert.Equal(gran + 100, MonoSingleton<DataManager>.instance.playerData.gran);
+		Assert.Equal(new List<string> { "Coin", "Gran" }, Rows("boxView").OrderBy(n => n).ToList());
+	}
+}
+
+[Collection("game")]
+/// <summary>Area 11: the Friend scene's jobs (search, apply, approve, deny, the list and its message button).</summary>
+public class Area11FriendTests
+{
+	public Area11FriendTests()
+	{
+		Area11.Login();
+	}
+
+	static long MyUid { get { return Area11.MyUid; } }
+
+	static Dictionary<string, object> Call(string url, string session, Dictionary<string, object> req) { return Area11.Call(url, session, req); }
+
+	static (long uid, string session) OtherPlayer(string name) { return Area11.OtherPlayer(name); }
+
+	static string Label(string path) { return Area11.Label(path); }
+
+	/// <summary>A tab of the Friend scene as its scene file holds it: the view (inactive until its tab is chosen) and the tab's toggle.</summary>
+	static T Tab<T>(string name) where T : Friend.FriendView
+	{
+		var root = PlayerHost.Find("Friend");
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.SetParent(root.transform, false);
+		var view = go.AddComponent<T>();
+		typeof(Friend.FriendView).GetField("parent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, root.GetComponent<Friend.Friend>());
+		SceneBuilder.Fill(view);
+		var toggle = new GameObject(name + "Tab").AddComponent<UIToggle>();
+		toggle.transform.SetParent(root.transform, false);
+		toggle.value = true;
+		return view;
+	}
+
+	void Open(string view)
+	{
+		Assert.StartsWith("sent", PlayerHost.Execute("send Friend OnTabChange Friend/" + view + "Tab Friend/" + view));
+		PlayerHost.Wait(1);
+	}
+
+	[Fact]
+	public void SearchByIdAppliesAndTheOtherApproves()
+	{
+		var aoi = OtherPlayer("Aoi");
+		int approvals = -1;
+		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam { del = n => approvals = n });
+		PlayerHost.Wait(1);
+		var search = Tab<Friend.FriendSearchView>("searchView");
+		search.userId.gameObject.AddComponent<BoxCollider>();
+		Open("searchView");
+		// The player's own id (the handover id) is shown to copy and share.
+		Assert.Equal(MyUid.ToString(), search.userId.value);
+		PlayerHost.Execute("type Friend/searchView/searchId " + aoi.uid);
+		PlayerHost.Execute("send Friend/searchView OnSearch");
+		PlayerHost.Wait(1);
+		if (!search.friendApp.activeSelf) PlayerHost.Execute("send Friend/searchView OnLoadAsset");
+		Assert.Equal("Aoi", Label("Friend/searchView/applyItem/item/userName"));
+		PlayerHost.Execute("send Friend/searchView/applyItem OnApply");
+		PlayerHost.Wait(1);
+		Assert.Equal("AoiFRND_APPLY", Alert.cautionDesc);
+		// Applying twice is refused.
+		PlayerHost.Execute("send Friend/searchView/applyItem OnApply");
+		PlayerHost.Wait(1);
+		Assert.Equal("FRND_REGISTER_ALREADY", Alert.cautionDesc);
+		// The application waits in the "applied" tab until Aoi approves it.
+		var applied = Tab<Friend.FriendAppView>("appView");
+		Open("appView");
+		Assert.Equal("Aoi", Label("Friend/appView/scrollView/prefabItem/item/userName"));
+		Assert.Equal(0, Convert.ToInt32(Call("friend/appok/", aoi.session, new Dictionary<string, object> { { "friendid", MyUid } })["status"]));
+		var list = Tab<Friend.FriendListView>("listView");
+		Open("listView");
+		Assert.Equal("FRND_NUM 1/30", Label("Friend/friendNumFooterLabel"));
+	}
+
+	[Fact]
+	public void ApprovalsAcceptOneDenyAnotherAndMessageTheFriend()
+	{
+		var hikari = OtherPlayer("Hikari");
+		var kuro = OtherPlayer("Kuro");
+		foreach (var o in new[] { hikari, kuro }) Call("friend/appreq/", o.session, new Dictionary<string, object> { { "friendid", MyUid }, { "friendtype", 1 } });
+		int approvals = -1;
+		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam { del = n => approvals = n });
+		PlayerHost.Wait(1);
+		Tab<Friend.FriendApprovalView>("approvalView");
+		Open("approvalView");
+		Assert.Equal(2, PlayerHost.Find("Friend").GetComponent<Friend.Friend>().ApprovalNum);
+		// Rows in the order shown (last login, ascending); approve Hikari's, deny Kuro's.
+		var rows = PlayerHost.Find("Friend/approvalView/scrollView").GetComponentsInChildren<Friend.FriendApprovalItem>(true);
+		var byName = rows.ToDictionary(r => r.transform.Find("item/userName").GetComponent<UILabel>().text);
+		byName["Hikari"].OnApproval();
+		PlayerHost.Wait(1);
+		Assert.Equal("HikariFRND_APPROVAL", Alert.cautionDesc);
+		Assert.Equal(1, approvals);
+		byName["Kuro"].OnDeny();
+		PlayerHost.Wait(1);
+		Assert.Equal("KuroFRND_APPLY_DENY", Alert.cautionDesc);
+		Assert.Equal(0, approvals);
+		// Denying twice: the application is gone.
+		byName["Kuro"].OnDeny();
+		PlayerHost.Wait(1);
+		Assert.Equal("FRND_APPLY_ERROR", Alert.cautionDesc);
+		Tab<Friend.FriendListView>("listView");
+		Open("listView");
+		Assert.Equal("FRND_NUM 1/30", Label("Friend/friendNumFooterLabel"));
+		Assert.Equal("Hikari", Label("Friend/listView/scrollView/prefabItem/item/userName"));
+		// The friend's message button opens the room with them, in place of the Friend scene.
+		PlayerHost.Execute("send Friend/listView/scrollView/prefabItem OnMessage");
+		PlayerHost.Wait(2);
+		Assert.Null(PlayerHost.Find("Friend"));
+		Assert.NotNull(PlayerHost.Find("MessageRoom/chatPopup"));
+	}
+
+	[Fact]
+	public void TheFriendLimitIsExtendedFromTheFooter()
+	{
+		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam());
+		PlayerHost.Wait(1);
+		Tab<Friend.FriendListView>("listView");
+		Open("listView");
+		Assert.Equal("FRND_NUM 0/30", Label("Friend/friendNumFooterLabel"));
+		PlayerHost.Execute("send Friend OnTapExpandFriendMaxPopup");
+		PlayerHost.Wait(1);
+		PlayerHost.Execute("send ShopExpandLimit ExecExpand");
+		PlayerHost.Wait(1);
+		Assert.Equal("FRND_NUM 0/35", Label("Friend/friendNumFooterLabel"));
+		Assert.Equal(35, Convert.ToInt32(Call("friend/", MonoSingleton<ProtocolManager>.instance.GetSessionId(), new Dictionary<string, object>())["friendmax"]));
 	}
 }

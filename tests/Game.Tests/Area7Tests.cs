@@ -130,4 +130,15 @@ public class Area7Tests
 		Assert.Contains("Platoon 2: " + dm.GetCharacter(1001).name + ", " + dm.GetCharacter(1002).name, labels);
 		Assert.Contains("Platoon 1: -", labels);
 	}
+
+	[Fact]
+	public void ZZExplorePartyEdit()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.PartyEdit, null);
+		PlayerHost.Wait(2f);
+		System.Console.WriteLine("SEND1 " + PlayerHost.Execute("send PartyEdit OnLoadAsset"));
+		PlayerHost.Wait(1f);
+		System.IO.File.WriteAllText("/tmp/area7/dump.txt", PlayerHost.Dump());
+	}
 }

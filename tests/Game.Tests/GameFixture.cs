@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using Xunit;
 
+// The engine stand-in is one static world: no two tests run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// The game as the start command runs it: the server stand-in on a free loopback port, reached as the HTTP
 /// proxy (set before the first request, as .NET reads it once), and the Player's host in-process.

@@ -1,0 +1,58 @@
+using System.Linq;
+using Player;
+using Xunit;
+
+/// <summary>Area 5 (My Page): the start path a new player types, from the title to My Page, and the nickname's checks.</summary>
+[Collection("game")]
+public class Area5Tests
+{
+	/// <summary>New account: tap the title, choose to skip the tutorial, start; ends on the nickname screen.</summary>
+	static void StartToNickname()
+	{
+		Assert.NotNull(GameWorld.server);
+		GameWorld.Boot();
+		PlayerHost.Execute("press Title");
+		PlayerHost.Execute("send Title OnPressTutorialSkip");
+		PlayerHost.Execute("send Title OnPressStart");
+		PlayerHost.Wait(3f);
+		Assert.NotNull(PlayerHost.Find("TutorialNickname/nickname"));
+	}
+
+	static int NameRequests()
+	{
+		return GameWorld.server.api.requests.Count(r => r.Key.StartsWith("tutorial/username"));
+	}
+
+	[Fact]
+	public void TypedNicknameReachesMyPage()
+	{
+		StartToNickname();
+		PlayerHost.Execute("type TutorialNickname/nickname Hana");
+		PlayerHost.Execute("send TutorialNickname OnClickDone");
+		PlayerHost.Wait(3f);
+		Assert.Equal(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+		Assert.Equal("Hana", MonoSingleton<DataManager>.instance.userName);
+		var req = GameWorld.server.api.requests.Last(r => r.Key.StartsWith("tutorial/username"));
+		Assert.Equal("Hana", req.Value["name"]);
+	}
+
+	[Fact]
+	public void NgWordOrEmptyNicknameIsRefused()
+	{
+		StartToNickname();
+		int sent = NameRequests();
+		Alert.cautionDesc = null;
+		PlayerHost.Execute("type TutorialNickname/nickname badword");
+		PlayerHost.Execute("send TutorialNickname OnClickDone");
+		PlayerHost.Wait(1f);
+		Assert.Equal("CMN_CANT_SET_NG_WORD", Alert.cautionDesc);
+		Assert.Equal(sent, NameRequests());
+
+		PlayerHost.Execute("type TutorialNickname/nickname \"\"");
+		PlayerHost.Execute("send TutorialNickname OnClickDone");
+		Assert.Equal("TTRL_NOT_INPUT_NAME", PlayerHost.Find("TutorialNickname/warnLabel").GetComponent<UILabel>().text);
+		PlayerHost.Wait(2f);
+		Assert.Equal(sent, NameRequests());
+		Assert.NotEqual(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
+}
