@@ -115,7 +115,7 @@ public class MypageSubMenu : PopupParentInterface
 		case "ItemList":		MonoSingleton<SceneManager>.instance.ShowLoading( true, Loading.TYPE.CONNECT, 0 ); MonoSingleton<SceneManager>.instance.AddScene( SceneId.ItemList, null );			break;
 		// The scene reports an absolute pending count, so it replaces the stored value rather than
 		// adjusting it, and the listener is told the total has changed.
-		case "Friend":          MonoSingleton<SceneManager>.instance.ShowLoading( true, Loading.TYPE.CONNECT, 0 ); MonoSingleton<SceneManager>.instance.AddScene( SceneId.FriendConfirmApproval, new Friend.Friend.BootParam { del = ( int num ) => { data.friendNoticeNum = num; friendApprovalNum.Init( num ); callbackChangeNoticeNum?.Invoke(); } } );	break;
+		case "Friend":          MonoSingleton<SceneManager>.instance.ShowLoading( true, Loading.TYPE.CONNECT, 0 ); MonoSingleton<SceneManager>.instance.AddScene( SceneId.Friend, new Friend.Friend.BootParam { del = ( int num ) => { data.friendNoticeNum = num; friendApprovalNum.Init( num ); callbackChangeNoticeNum?.Invoke(); } } );	break;
 		case "FriendInvitation":MonoSingleton<SceneManager>.instance.ShowLoading( true, Loading.TYPE.CONNECT, 0 ); MonoSingleton<SceneManager>.instance.AddScene( SceneId.FriendInvitation, null );		break;
 		case "Config":			MonoSingleton<SceneManager>.instance.ShowLoading( true, Loading.TYPE.CONNECT, 0 ); MonoSingleton<SceneManager>.instance.AddScene( SceneId.ConfigMenu, null );		break;
 		// Each call lowers the unread count by exactly one, so the message scene must invoke this

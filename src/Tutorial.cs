@@ -2,8 +2,46 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public partial class Tutorial : MonoBehaviour
+public class Tutorial : MonoBehaviour
 {
+	/// <summary>
+	/// Order is load-bearing: NextPhase advances by incrementing, so each member must directly
+	/// precede the phase that follows it. DONE is 0 and is set only once the server confirms
+	/// completion.
+	/// </summary>
+	public enum PHASE
+	{
+		/// <summary>チュートリアル終了（ホームに移るところ）</summary>
+		DONE,
+		/// <summary>オープニングストーリー / ＰＶ後半</summary>
+		OPENINGSTORY,
+		/// <summary>動画１</summary>
+		MOVIE,
+		/// <summary>チュートリアルストーリー（１）</summary>
+		TUTORIALSTORY1,
+		/// <summary>パーティー編成画面</summary>
+		PARTYEDIT,		
+		/// <summary>クエスト画面（世界）</summary>
+		QUESTWORLD,
+		/// <summary>クエスト画面（エリア）</summary>
+		QUESTAREA1,
+		/// <summary>クエストバトル（エリア１−１）</summary>
+		QUESTPLAY1,
+		/// <summary>クエストボスバトル</summary>
+		QUESTBOSS1,
+		/// <summary>クエストリザルト（チュートリアル用）</summary>
+		QUESTRESULT1,
+		/// <summary>神化チュートリアルストーリー</summary>
+		COMPOSITION_STORY,
+		/// <summary>神化画面</summary>
+		COMPOSITION,
+		/// <summary>ニックネーム入力</summary>
+		NICKNAME,
+		/// <summary>チュートリアルラストストーリー</summary>
+		TUTORIALLASTSTORY,
+		/// <summary>終了フェーズ</summary>
+		ENDPHASE,
+	}
 
 	/// <summary>
 	/// Phases entered here are not reported to the server; both need a boot parameter held only in
@@ -17,6 +55,7 @@ public partial class Tutorial : MonoBehaviour
 	private GameObject main;
 
 	// Movie
+	public static readonly string openingMovieFileName = "opening.mp4";
 	private string movieFilePath;
 	private bool movieAvailable;
 

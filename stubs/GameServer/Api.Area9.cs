@@ -1,10 +1,16 @@
-// Stand-in for the game server (area 9: composition, alchemy, rarity change and selling): card/cardgodup*, equipment/godup*, equipment/selllist, equipment/sell, book/skill.
+// Stand-in for the game server (area 9: composition, alchemy, rarity change and selling): card/cardgodup*, equipment/godup*, equipment/selllist, equipment/sell, card/alchemy*, card/skilllock, book/skill.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace GameServer
 {
+	public partial class Account
+	{
+		/// <summary>Owned skill books (one of each owned character's skill, three copies, given on first use).</summary>
+		public List<Dictionary<string, object>> books;
+	}
+
 	public partial class Api
 	{
 		/// <summary>A rarity change takes one of this item (the first of the master's item table) and raises rarity one step (10; the top is 50), max level by ten.</summary>
@@ -74,6 +80,40 @@ namespace GameServer
 					res["gran"] = a.gran;
 					return true;
 				}
+				case "card/alchemy":
+					res["skillbooks"] = Books(a).Where(b => Convert.ToInt32(b["num"]) > 0).Select(b => (object)new Dictionary<string, object>(b)).ToArray();
+					res["maxskills"] = 100;
+					return true;
+				case "card/alchemy/execute":
+				{
+					// Each book copy fused gives 100 gran; unknown, locked or not-owned copies are skipped.
+					int fused = 0;
+					if (req.TryGetValue("skillid_list", out var list) && list is object[] rows)
+						foreach (var r in rows.OfType<Dictionary<string, object>>())
+						{
+							var b = Books(a).FirstOrDefault(x => x["skillid"].ToString() == Str(r, "id"));
+							int n = Int(r, "num", 0);
+							if (b == null || Convert.ToInt32(b["flock"]) == 1 || n <= 0 || n > Convert.ToInt32(b["num"])) continue;
+							b["num"] = Convert.ToInt32(b["num"]) - n;
+							fused += n;
+						}
+					a.gran += fused * 100;
+					res["skillbooks"] = Books(a).Where(b => Convert.ToInt32(b["num"]) > 0).Select(b => (object)new Dictionary<string, object>(b)).ToArray();
+					res["maxskills"] = 100;
+					res["result"] = new Dictionary<string, object>
+					{
+						{ "bonus", new Dictionary<string, object> { { "category", 3 }, { "type", 0 }, { "mid", 0 }, { "num", fused * 100 }, { "name", "gran" } } },
+						{ "delay", 0 }, { "anim", "bookalresult_1star" }, { "presentflg", 0 },
+					};
+					return true;
+				}
+				case "card/skilllock":
+				{
+					var b = Books(a).FirstOrDefault(x => x["skillid"].ToString() == Str(req, "skillid"));
+					if (b != null) b["flock"] = Int(req, "flock", 0);
+					res["flock"] = b == null ? 0 : b["flock"];
+					return true;
+				}
 				case "book/skill":
 				{
 					// The skills (type 1) or abilities (type 2) the player has met: those of the owned characters.
@@ -85,6 +125,23 @@ namespace GameServer
 				}
 			}
 			return false;
+		}
+
+		static List<Dictionary<string, object>> Books(Account a)
+		{
+			if (a.books != null) return a.books;
+			a.books = new List<Dictionary<string, object>>();
+			foreach (var c in a.chars)
+			{
+				int skill = Convert.ToInt32(((object[])c["skills"])[0]);
+				if (a.books.Any(b => Convert.ToInt32(b["skillid"]) == skill)) continue;
+				a.books.Add(new Dictionary<string, object>
+				{
+					{ "cid", "b" + skill }, { "mid", c["mid"] }, { "skillid", skill }, { "num", 3 }, { "rare", c["rare"] }, { "attr", c["attr"] },
+					{ "flock", 0 }, { "tid", 0 }, { "table_name", "" }, { "type", 1 },
+				});
+			}
+			return a.books;
 		}
 
 		/// <summary>The character (cid) or, for equipment/* urls, the accessory (eid) asked for.</summary>

@@ -42,6 +42,8 @@ namespace GameServer
 		/// <summary>Urls answered with only the header, as nothing here serves them yet.</summary>
 		public readonly List<string> unserved = new List<string>();
 		public bool verbose;
+		/// <summary>The tutorial phase a new account starts in (1: the opening story; 0: done, as for a returning player).</summary>
+		public int newAccountTutorial = 1;
 
 		public static readonly Dictionary<string, object> master = LoadMaster();
 
@@ -81,7 +83,7 @@ namespace GameServer
 					res["status"] = 0;
 					break;
 				case "auth/create_user":
-					a = new Account { uid = nextUid++, uuid = Str(req, "uuid") };
+					a = new Account { uid = nextUid++, uuid = Str(req, "uuid"), tutorial = newAccountTutorial };
 					a.acc = "A" + a.uid;
 					a.password = Hex(16);
 					accounts[a.acc] = a;

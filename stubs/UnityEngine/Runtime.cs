@@ -152,7 +152,7 @@ namespace UnityEngine
 	public static class Handheld
 	{
 		public static void Vibrate() { }
-		public static void PlayFullScreenMovie(string path) { Debug.Log("PlayFullScreenMovie: " + path); }
+		public static void PlayFullScreenMovie(string path, Color bgColor) { Debug.Log("PlayFullScreenMovie: " + path); }
 	}
 
 	/// <summary>Key/value store saved to playerprefs.txt under the persistent data path (written at each change, so a killed run keeps it).</summary>

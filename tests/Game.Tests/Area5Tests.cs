@@ -9,12 +9,14 @@ public class Area5Tests
 	/// <summary>New account: tap the title, choose to skip the tutorial, start; ends on the nickname screen.</summary>
 	static void StartToNickname()
 	{
-		Assert.NotNull(GameWorld.server);
+		// A new player: the account starts in the tutorial.
+		GameWorld.server.api.newAccountTutorial = 1;
 		GameWorld.Boot();
 		PlayerHost.Execute("press Title");
 		PlayerHost.Execute("send Title OnPressTutorialSkip");
 		PlayerHost.Execute("send Title OnPressStart");
 		PlayerHost.Wait(3f);
+		GameWorld.server.api.newAccountTutorial = 0;
 		Assert.NotNull(PlayerHost.Find("TutorialNickname/nickname"));
 	}
 

@@ -131,14 +131,81 @@ public class Area7Tests
 		Assert.Contains("Platoon 1: -", labels);
 	}
 
-	[Fact]
-	public void ZZExplorePartyEdit()
+	static string Text(string path)
 	{
-		Login();
+		var go = PlayerHost.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	/// <summary>Opens PartyEdit as the tutorial does (AddScene) and lets it load its parties.</summary>
+	static void OpenPartyEdit()
+	{
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.PartyEdit, null);
 		PlayerHost.Wait(2f);
-		System.Console.WriteLine("SEND1 " + PlayerHost.Execute("send PartyEdit OnLoadAsset"));
+		Assert.StartsWith("sent", PlayerHost.Execute("send PartyEdit OnLoadAsset"));
+	}
+
+	const string Party1 = "PartyEdit/partySelector/scrollViewContainer/scrollViewPrefab/Party1/";
+
+	[Fact]
+	public void PartyEditShowsTheSavedPartyAndSetsItMain()
+	{
+		Login();
+		Request("party/setup/all/", ("pid", 1), ("cids", new List<string> { "2", "0", "3" }), ("eids", new List<string>()));
+		OpenPartyEdit();
+		var dm = MonoSingleton<DataManager>.instance;
+		Assert.Equal("Party 1", Text("PartyEdit/_partyname"));
+		Assert.StartsWith(dm.GetCharacter(1002).name + " Lv1", Text(Party1 + "charGrid/Char1"));
+		Assert.Equal("-", Text(Party1 + "charGrid/Char2"));
+		Assert.StartsWith(dm.GetCharacter(1003).name + " Lv1", Text(Party1 + "charGrid/Char3"));
+		Assert.Equal(Parties().Get(0).bpt.ToString(), Text(Party1 + "powerLabel"));
+
+		PlayerHost.Execute("send PartyEdit OnTapDefensePartyButton");
 		PlayerHost.Wait(1f);
-		System.IO.File.WriteAllText("/tmp/area7/dump.txt", PlayerHost.Dump());
+		Assert.True(Parties().Get(0).is_defense);
+		Assert.False(Parties().Get(1).is_defense);
+	}
+
+	[Fact]
+	public void PartyEditRenamesThroughItsNamePopup()
+	{
+		Login();
+		OpenPartyEdit();
+		PlayerHost.Execute("send PartyEdit OnTapPartyName");
+		Assert.Equal("Party 1", PlayerHost.Find("PartyEdit/nameEdit/nameInput").GetComponent<UIInputEx>().value);
+		PlayerHost.Execute("type PartyEdit/nameEdit/nameInput ngword");
+		PlayerHost.Execute("send PartyEdit/nameEdit OnPressOk PartyEdit/nameEdit/submitButton");
+		Assert.Equal("CMN_CANT_SET_NG_WORD", Alert.cautionDesc);
+		Assert.Equal("Party 1", Parties().Get(0).name);
+		PlayerHost.Execute("type PartyEdit/nameEdit/nameInput Vanguard");
+		PlayerHost.Execute("send PartyEdit/nameEdit OnPressOk PartyEdit/nameEdit/submitButton");
+		PlayerHost.Wait(1f);
+		Assert.Equal("Vanguard", Parties().Get(0).name);
+		Assert.False(PlayerHost.Find("PartyEdit/nameEdit").activeSelf);
+	}
+
+	[Fact]
+	public void PartyExpandBuysSlotsUntilTheCurrencyRunsOut()
+	{
+		Login();
+		OpenPartyEdit();
+		PlayerHost.Execute("send PartyEdit OnTapPartyExpand");
+		PlayerHost.Wait(1f);
+		Assert.Equal("100", Text("PartyExpandLimit/beforeStone"));
+		Assert.Equal("70", Text("PartyExpandLimit/afterStone"));
+		PlayerHost.Execute("send PartyExpandLimit ExecExpand");
+		PlayerHost.Wait(1f);
+		Assert.Equal("2", Text("PartyExpandLimit/beforeLimit"));
+		Assert.Equal("3", Text("PartyExpandLimit/afterLimit"));
+		for (int i = 0; i < 3; i++)
+		{
+			PlayerHost.Execute("send PartyExpandLimit ExecExpand");
+			PlayerHost.Wait(1f);
+		}
+		// 100 buys three slots at 30; the fourth try is refused and offers the shop.
+		Assert.Equal("5", Text("PartyExpandLimit/afterLimit"));
+		Assert.Equal(5, Parties().parties.Count(p => !p.is_empty));
+		var shop = MonoSingleton<ApplicationManager>.instance.gotoShopPopup;
+		Assert.True(shop.gameObject.activeSelf);
 	}
 }

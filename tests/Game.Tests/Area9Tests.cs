@@ -92,4 +92,28 @@ public class Area9Tests
 		PlayerHost.Wait(1f);
 		Assert.NotNull(PlayerHost.Find("SkillDetail"));
 	}
+
+	[Fact]
+	public void AlchemyFusesTheChosenBooks()
+	{
+		Login();
+		var root = Open(SceneId.Alchemy, null);
+		// The colour meters (a serialized list) get their entries as the scene file holds them.
+		typeof(Area6Tests).GetMethod("FillLists", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { root });
+		PlayerHost.Wait(1f);
+		var alchemy = root.GetComponent<Alchemy.Alchemy>();
+		Send(alchemy, "OnLoadAsset");
+		var spinner = root.GetComponentsInChildren<Alchemy.AlchemyBook>()[0].GetComponentInChildren<Spinner>();
+		// Two copies of the first book (of three owned) fill two of the ten meters.
+		Send(spinner, "OnClickPlus");
+		Send(spinner, "OnClickPlus");
+		Assert.Equal("2/10", PlayerHost.Find("Alchemy/countLabel").GetComponent<UILabel>().text);
+		Send(alchemy, "OnClickExecute");
+		var confirm = root.GetComponentInChildren<Alchemy.AlchemyConfirmPopup>();
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + PlayerHost.PathOf(confirm.gameObject) + " Close yes"));
+		PlayerHost.Wait(1f);
+		var result = root.GetComponentInChildren<Alchemy.AlchemyResultPopup>(true);
+		Send(result, "OnLoadAsset");
+		Assert.Contains("200", Text(root, "itemLabel"));
+	}
 }

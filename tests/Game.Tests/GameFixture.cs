@@ -23,6 +23,8 @@ public static class GameWorld
 	{
 		var s = new GameServer.Server();
 		s.Start(0);
+		// Accounts made in tests start past the tutorial; a test of the tutorial's own path sets it back.
+		s.api.newAccountTutorial = 0;
 		Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + s.Port);
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + s.Port);
 		return s;
