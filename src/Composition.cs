@@ -472,13 +472,13 @@ public class Composition : MonoBehaviour
 			if( this.matType == MATTYPE.BOOK ) {
 				var curdata = new List<string>();
 				foreach( CharacterIcon.Data cur in materials.Cast<CharacterIcon.Data>().ToList() ) {
-					curdata.Add(cur.ID);
+					curdata.Add(cur.cid);
 				}
 				service.request.param.Add( "skillids", curdata );
 			} else {
 				var curdata = new List<string>();
 				foreach( CharacterIcon.Data cur in materials.Cast<CharacterIcon.Data>().ToList() ) {
-					curdata.Add(cur.ID);
+					curdata.Add(cur.cid);
 				}
 				service.request.param.Add( "materials", curdata );
 			}

@@ -44,7 +44,7 @@ public class CompositionContents : PopupParentInterface
     /// </summary>
     public CompositionData.Composition compData { get { return parent.compData; } }
     public CompositionExecute exeData { get { return parent.exeData; } }
-    public CompositionConfirm confirmData { get { return parent.confirmData; } }
+    public CompositionData.CompositionConfirm confirmData { get { return parent.confirmData; } }
     public CompositionData.CompositionAccsConfirm accsConfirmData { get { return parent.accsConfirmData; } }
     public CompositionAccsExecute accExeData { get { return parent.accExeData; } }
 

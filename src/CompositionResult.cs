@@ -112,7 +112,7 @@ public class CompositionResult : CompositionContents {
 
 		// Only REGULAR-type characters get the background effect; other types and unknown ids hide
 		// the spine and the mask.
-		if (baseChar != null && (int)baseChar.type == (int)MasterData.Character.TYPE.REGULAR)
+		if (baseChar != null && (int)baseChar.type == (int)MasterData.Character.TYPE.NORMAL)
 		{
 			string attrname = CommonAtlasSprite.AttrName(exeData.baseChara.attr);
 			string rarityname = CommonAtlasSprite.CharRarityName(exeData.baseChara.rare, false);
@@ -136,7 +136,7 @@ public class CompositionResult : CompositionContents {
 			// レベル進化完了実績判定.
 			GPGSAchievement.CountPlus(GPGSAchievement.AchieveType.CARD_LV_MAX);
 			// 通常の合成成功に対する実績判定.
-			if ( awakeMode == Composition.AWAKE.OFF && cmpMode == Composition.TYPE.CHARA ) {
+			if ( awakeMode == Composition.AWAKE.OFF && cmpMode == Composition.MODE.CHARACTER ) {
 				// 3回焼却実績判定.
 				GPGSAchievement.CountPlus(GPGSAchievement.AchieveType.COMPOSITE_CARD_3_TIMES);
 			}

@@ -45,6 +45,8 @@ public class HelpButton : MonoBehaviour
 		LINKFIELD_RULE			= 31,			//リンクフィールドルール
 		TREASUREDRAW			= 32,			//宝箱ガチャ
 		QUEST_EVENT_S			= 33,
+		COMP					= COMP_STRONG,	//合成
+		AWAKENING				= COMP_AWAKE,	//覚醒
 		ENQUETE_PRIVACY_POLICY	= 998,			//アンケートプライバシーポリシー
 		REGULATION				= 999,			//利用規約
     }

@@ -8,11 +8,11 @@ public class UIPopup : MonoBehaviour
 {
 	public delegate void Callback(object result);
 
-	private Callback callback;
+	protected Callback onClose;
 
 	public virtual void Show(Callback callback = null)
 	{
-		this.callback = callback;
+		onClose = callback;
 		gameObject.SetActive(true);
 	}
 
@@ -25,8 +25,8 @@ public class UIPopup : MonoBehaviour
 	public void Close(object result = null)
 	{
 		gameObject.SetActive(false);
-		var cb = callback;
-		callback = null;
+		var cb = onClose;
+		onClose = null;
 		if (cb != null) cb(result);
 	}
 }

@@ -32,5 +32,22 @@ public class UIScrollContent : UIWrapContent
 		SortBasedOnScrollMovement();
 		var scroll = NGUITools.FindInParents<UIScrollView>(gameObject);
 		if (scroll != null) scroll.ResetPosition();
+		if (scroll != null && savedPosition != null)
+		{
+			scroll.transform.localPosition = savedPosition.Value;
+			scroll.panel.clipOffset = savedClipOffset;
+		}
+	}
+
+	Vector3? savedPosition;
+	Vector2 savedClipOffset;
+
+	/// <summary>Keeps the scroll view's present place; ResetAll goes back to it instead of the start.</summary>
+	public void SaveCurrentPosition()
+	{
+		var scroll = NGUITools.FindInParents<UIScrollView>(gameObject);
+		if (scroll == null) return;
+		savedPosition = scroll.transform.localPosition;
+		savedClipOffset = scroll.panel.clipOffset;
 	}
 }

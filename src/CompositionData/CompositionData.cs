@@ -715,6 +715,7 @@ namespace CompositionData
     {
         public class Skill_and_New
         {
+            public static class INHERITANCE_TYPE { public const int NEW_TO_OLD = 1, OLD_TO_NEW = 2, ULTIMATE = 3; }
             public MasterData.Skill2 master = null;
             public int type = 0;
             public bool check = false;

@@ -11,12 +11,14 @@ namespace CompositionData
 		public int mid;
 		public int num;
 		public int select;
+		public int matrexp;
 
 		public Item(IDictionary<string, object> data)
 		{
 			object v;
 			if (data.TryGetValue("mid", out v)) mid = int.Parse(v.ToString());
 			if (data.TryGetValue("num", out v)) num = int.Parse(v.ToString());
+			if (data.TryGetValue("matrexp", out v)) matrexp = int.Parse(v.ToString());
 		}
 
 		public MasterData.Item master { get { return MonoSingleton<DataManager>.instance.getItemData(mid); } }

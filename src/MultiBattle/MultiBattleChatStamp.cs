@@ -260,7 +260,7 @@ namespace MultiBattle
             scrolls.SetActive(true);
 
             // The full list is laid out in rows of four.
-            ScrollViewUtility.SetScrollView(scrollView, itemPrefab, actualUseStampMids.Chunk(4), OnInitializeItem);
+            ScrollViewUtility.SetScrollView(scrollView, itemPrefab, actualUseStampMids.Chunk(4).ToList(), OnInitializeItem);
         }
 
         private void OnInitializeItem(GameObject obj, int wrapIdx, int realIdx)
@@ -282,8 +282,8 @@ namespace MultiBattle
             chatManager.OnSendMessage(
                 text: string.Format("[stamp:{0}]", stampMid),
                 eventName: "mb message",
-                url: "chat/multibattle/send/",
-                postParam: new Dictionary<string, string>
+                apiUrl: "chat/multibattle/send/",
+                requestParams: new Dictionary<string, string>
                 {
                     { "host_uid", data.roomid.ToString() },
                 });

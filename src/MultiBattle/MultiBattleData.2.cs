@@ -70,5 +70,6 @@ namespace MultiBattle
         READYWAIT,//準備中
         STARTWAIT,//開始待ち
         START,//開始
+        WAIT = -1,//no status received yet
     }
 }

@@ -52,7 +52,7 @@ namespace MultiBattle {
 				if (_data != null) {
 					// A Title entry shows only its heading; every other type shows the icon panel,
 					// which needs a non-null reward.
-					if (_data.type == RewardItem.Type.Title) {
+					if (_data.type == RewardItem.TYPE.TITLE) {
 						titlePanel.SetActive(true);
 						itemPanel.SetActive(false);
 						title.text = _data.title;
