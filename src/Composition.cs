@@ -111,6 +111,8 @@ public class Composition : MonoBehaviour
 	CompositionContents currentContent = null;
 	CompositionContents nextContent    = null;
 
+	public CharacterIconAsset GetCharacterIconAsset() { return loaders.iconAsset; }
+
 	/// <summary>
 	/// Finds a content by its CONTENT value through the explicit cast; returns null when no content
 	/// in the list matches, and callers use the result without checking.

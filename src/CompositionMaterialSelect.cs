@@ -1,5 +1,6 @@
 // Written for area 9 (composition): CompositionMaterialSelect, the Composition screen where the materials (characters, skill books or items) are picked.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class CompositionMaterialSelect : CompositionContents
@@ -23,6 +24,12 @@ public class CompositionMaterialSelect : CompositionContents
 		base.Show(loader, callback);
 		selected.Clear();
 		if (confirmPanel != null) confirmPanel.SetActive(false);
+	}
+
+	// The picked materials that are characters (the fusion direction shows them as icons).
+	public List<CharacterIcon.Data> GetMultiSelected2()
+	{
+		return selected.OfType<CharacterIcon.Data>().ToList();
 	}
 
 	public GameObject GetSkillPlusButton(int index)

@@ -27,4 +27,6 @@ done
 port=$(grep -o "listening on [0-9]*" "$slog" | head -1 | awk '{print $3}')
 echo "GameServer on 127.0.0.1:$port (log: $slog)" >&2
 export HTTP_PROXY="http://127.0.0.1:$port" http_proxy="http://127.0.0.1:$port" NO_PROXY="" no_proxy=""
+# The server stand-in keeps accounts only while it runs, so each start begins with no saved account.
+export PLAYER_DATA_DIR=${PLAYER_DATA_DIR:-$(mktemp -d)}
 dotnet stubs/Player/bin/Debug/net10.0/Player.dll
