@@ -9,7 +9,7 @@ using UnityEngine;
 namespace Player
 {
 	/// <summary>
-	/// Builds scene X: an inactive root GameObject X with SceneRoot (its _sceneId the SceneId member X) and the
+	/// Builds scene X: an inactive root GameObject X with a UIRoot, SceneRoot (its _sceneId the SceneId member X) and the
 	/// MonoBehaviour class named X; every serialized Component/GameObject field left null gets a child object
 	/// named after the field (a prefab stand-in; a prefab asset when the field is named so), filled the same way, breadth first, depth- and size-limited.
 	/// Serialized arrays, Lists, strings and [Serializable] classes are made empty, as Unity's deserializer does.
@@ -65,6 +65,8 @@ namespace Player
 		{
 			var root = new GameObject(name);
 			root.SetActive(false);
+			// Every NGUI scene's widgets sit under a UI root.
+			root.AddComponent<UIRoot>();
 			var sceneRootType = GameType("SceneRoot");
 			var onRoot = new List<Type>();
 			if (sceneRootType != null)

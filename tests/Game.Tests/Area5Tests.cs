@@ -32,7 +32,9 @@ public class Area5Tests
 		PlayerHost.Execute("type TutorialNickname/nickname Hana");
 		PlayerHost.Execute("send TutorialNickname OnClickDone");
 		PlayerHost.Wait(3f);
-		Assert.Equal(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+		// My Page shows the home answer (no guild yet); on a first access the news opens over it.
+		Assert.True(PlayerHost.Find("MyPage").activeSelf);
+		Assert.Equal("GLD_NOT_BELONG", PlayerHost.Find("MyPage/guildNameLabel").GetComponent<UILabel>().text);
 		Assert.Equal("Hana", MonoSingleton<DataManager>.instance.userName);
 		var req = GameWorld.server.api.requests.Last(r => r.Key.StartsWith("tutorial/username"));
 		Assert.Equal("Hana", req.Value["name"]);
