@@ -36,6 +36,11 @@ public class Area5Tests
 		Assert.True(PlayerHost.Find("MyPage").activeSelf);
 		Assert.Equal("GLD_NOT_BELONG", PlayerHost.Find("MyPage/guildNameLabel").GetComponent<UILabel>().text);
 		Assert.Equal("Hana", MonoSingleton<DataManager>.instance.userName);
+		// The header (shown as My Page's scene file asks) carries the nickname and the server's player data.
+		MonoSingleton<SceneManager>.instance.ShowHeader(true);
+		var header = MonoSingleton<SceneManager>.instance.GetHeader();
+		Assert.Equal("Hana", header._name.text);
+		Assert.Equal("100", header._coin.text);
 		var req = GameWorld.server.api.requests.Last(r => r.Key.StartsWith("tutorial/username"));
 		Assert.Equal("Hana", req.Value["name"]);
 	}
