@@ -79,7 +79,7 @@ namespace SocketIO
 	/// </summary>
 	public class SocketIOComponent : MonoBehaviour
 	{
-		public string url = "ws://127.0.0.1:4567/socket.io/?EIO=4&transport=websocket";
+		public string url;
 
 		readonly Dictionary<string, List<Action<SocketIOEvent>>> handlers = new Dictionary<string, List<Action<SocketIOEvent>>>();
 		readonly ConcurrentQueue<SocketIOEvent> received = new ConcurrentQueue<SocketIOEvent>();
