@@ -123,6 +123,8 @@ public class AccessoryIconBase : MonoBehaviour
 	public void SelectMark(int number, bool flash = false, float time = 1f)
 	{
 		selectedNumber = number;
+		// The number is kept as the data's select too: the lists count the picks by it.
+		if (_data != null) _data.select = number;
 		if (selectMark != null) selectMark.SetActive(true);
 		Renumber(number);
 		if (selectFlash != null)
@@ -143,6 +145,7 @@ public class AccessoryIconBase : MonoBehaviour
 	public void DeselectMark()
 	{
 		selectedNumber = 0;
+		if (_data != null) _data.select = 0;
 		StopFlash();
 		if (selectMark != null) selectMark.SetActive(false);
 	}
@@ -174,6 +177,13 @@ public class AccessoryIconBase : MonoBehaviour
 	public void LockMark(bool on)
 	{
 		if (lockMark != null) lockMark.SetActive(on);
+	}
+
+	/// <summary>Turns the icon button's long tap off (true) or on.</summary>
+	public void DisableLongTap(bool disable)
+	{
+		var button = GetComponent<Commons.LongTap>();
+		if (button != null) button.disableLongTap = disable;
 	}
 
 	public void SetDisable(bool disable)

@@ -5,6 +5,8 @@ using System.Linq;
 
 using AnnounceData;
 
+namespace Announce
+{
 /// <summary>
 /// お知らせ.
 /// </summary>
@@ -485,4 +487,5 @@ public class Announce : MonoBehaviour
 		SceneId sceneId = this.GetComponent<SceneRoot>().sceneId;
 		MonoSingleton<SceneManager>.instance.RemoveScene(sceneId);
 	}
+}
 }

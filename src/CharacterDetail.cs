@@ -306,7 +306,7 @@ public class CharacterDetail : MonoBehaviour
 
 		// 背景エフェクトスパイン表示
 		SpineUtility.SpineAssetDirect spineAsset = new SpineUtility.SpineAssetDirect ("common/char_bg_effect_1", "motion");
-		GameObject spineObj = SpineUtility.Load (spineAsset, loader);
+		SpineUtility.SpineAsset spineObj = SpineUtility.Load (spineAsset, loader);
 		backSpine.Create (spineObj);
 		string animationName = BackEffectAnimationName ();
 		// BackEffectAnimationName returns null for anything that isn't a warrior class, so the

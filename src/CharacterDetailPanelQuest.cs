@@ -18,7 +18,7 @@ public class CharacterDetailPanelQuest : CharacterDetailPanel
 	{
 		icon.Init(base.recommendInfo, charAsset);
 		skill.skill = base.recommendInfo.master;
-		descLabel.text = base.recommendInfo.master.info;
+		descLabel.text = base.recommendInfo.master.GetInfoStringForDetail();
 		infoLabel.text = string.Format("『{0}』\nでドロップします！", base.recommendInfo.info.name);
 	}
 

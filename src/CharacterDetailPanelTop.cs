@@ -17,7 +17,7 @@ public class CharacterDetailPanelTop : CharacterDetailPanel
 				plates[i].skill = base.detailData.recommends[i].master;
 				if (i == 0)
 				{
-					descLabel.text = ((base.detailData.recommends[i].master != null) ? base.detailData.recommends[i].master.info : string.Empty);
+					descLabel.text = ((base.detailData.recommends[i].master != null) ? base.detailData.recommends[i].master.GetInfoStringForDetail() : string.Empty);
 				}
 			}
 			else

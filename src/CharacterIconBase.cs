@@ -200,10 +200,12 @@ public class CharacterIconBase : MonoBehaviour
 		if (button != null) button.disableLongTap = disable;
 	}
 
-	/// <summary>Shows the selection mark with its number; with flash it blinks, one blink each time seconds.</summary>
+	/// <summary>Shows the selection mark with its number (kept as the data's select, as the lists count the picks);
+	/// with flash it blinks, one blink each time seconds.</summary>
 	public void SelectMark(int number, bool flash = false, float time = 1f)
 	{
 		selectedNumber = number;
+		if (_data != null) _data.select = number;
 		if (selectMark != null) selectMark.SetActive(true);
 		Renumber(number);
 		if (selectFlash != null)
@@ -224,13 +226,15 @@ public class CharacterIconBase : MonoBehaviour
 	/// <summary>Clears the selection mark; with fromData shows again the number the data holds (its select).</summary>
 	public void ResetSelect(bool fromData)
 	{
+		int number = _data != null ? _data.select : 0;
 		DeselectMark();
-		if (fromData && _data != null && _data.select > 0) SelectMark(_data.select);
+		if (fromData && number > 0) SelectMark(number);
 	}
 
 	public void DeselectMark()
 	{
 		selectedNumber = 0;
+		if (_data != null) _data.select = 0;
 		StopFlash();
 		if (selectMark != null) selectMark.SetActive(false);
 	}

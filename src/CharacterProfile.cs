@@ -77,7 +77,7 @@ public class CharacterProfile : MonoBehaviour
 	[SerializeField]
 	GameObject barObject;
 	CharacterProfileData.Char	favoriteChara;
-	List<Party>					parties = new List<Party>();
+	List<CharacterProfileData.Party>					parties = new List<CharacterProfileData.Party>();
 	CharacterIconAsset			iconAsset;
 	string userID;
 	int mainpid;
@@ -140,7 +140,7 @@ public class CharacterProfile : MonoBehaviour
 			var json = obj as object[];
 			foreach (var one in json)
 			{
-				var party = new Party(one as IDictionary<string, object>);
+				var party = new CharacterProfileData.Party(one as IDictionary<string, object>);
 				foreach (var chr in party.chars)
 				{
 					iconAsset.AddLoadMasterId(chr.mid);
@@ -434,7 +434,7 @@ public class CharacterProfile : MonoBehaviour
 			{
 				pIndex = 0;
 			}
-			Party party = parties[pIndex];
+			CharacterProfileData.Party party = parties[pIndex];
 			for (int i = 0; i < characters.Count; i++)
 			{
 				CharacterIconBase icon = characters[i];
@@ -696,7 +696,7 @@ public class CharacterProfile : MonoBehaviour
 		}
 
 		CharacterProfileData.Char c = null;
-		foreach (Party party in parties)
+		foreach (CharacterProfileData.Party party in parties)
 		{
 			foreach (CharacterProfileData.Char chr in party.chars)
 			{

@@ -74,7 +74,7 @@ public class CompositionAccsAction : CompositionContents
 		// animation object is built and fed from the loaded bundles.
 		base.Show(loader, callback);
 		// BGM停止
-		SoundManager.instance.FadeOutBGM();
+		SoundManager.instance.FadeOutBGM(0.0f, 1.0f);
 		// SE読込
 		LoadSE(loader);
 		// 強化演出を生成
@@ -165,7 +165,7 @@ public class CompositionAccsAction : CompositionContents
 	/// </summary>
 	private void OnFinishAction()
 	{
-		SoundManager.instance.FadeInBGM();
+		SoundManager.instance.FadeInBGM(0.0f, 1.0f);
 		// The animation object is removed before OnFinish, so the next Show starts with an empty
 		// container.
 		NGUITools.DestroyChildren(container.transform);

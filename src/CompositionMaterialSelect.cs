@@ -14,6 +14,10 @@ public class CompositionMaterialSelect : CompositionContents
 	public GameObject confirmOkButtonObj;
 	[SerializeField] GameObject[] skillPlusButtons = new GameObject[0];
 	[SerializeField] GameObject confirmPanel;
+	// The material list: an icon for each owned character (or accessory) but the base, named after its cid (eid).
+	[SerializeField] GameObject iconPrefab;
+	[SerializeField] GameObject accsIconPrefab;
+	[SerializeField] Transform iconRoot;
 
 	readonly List<object> selected = new List<object>();
 
@@ -24,6 +28,26 @@ public class CompositionMaterialSelect : CompositionContents
 		base.Show(loader, callback);
 		selected.Clear();
 		if (confirmPanel != null) confirmPanel.SetActive(false);
+		if (iconRoot == null) return;
+		NGUITools.DestroyChildren(iconRoot);
+		if (cmpMode == Composition.MODE.ACCESSORY)
+		{
+			foreach (var m in compData.accessories.Where(m => compData.baseAccsData == null || m.eid != compData.baseAccsData.eid))
+			{
+				var icon = NGUITools.AddChild(iconRoot.gameObject, accsIconPrefab).GetComponent<AccessoryIcon>();
+				icon.name = m.eid;
+				icon.Init(m, accsAsset);
+				icon.onClickCallback = i => { Toggle(i.data); if (selected.Contains(i.data)) i.SelectMark(selected.Count); else i.DeselectMark(); };
+			}
+			return;
+		}
+		foreach (var m in compData.materials.Where(m => compData.baseCharaData == null || m.cid != compData.baseCharaData.cid))
+		{
+			var icon = NGUITools.AddChild(iconRoot.gameObject, iconPrefab).GetComponent<CharacterIcon>();
+			icon.name = m.cid;
+			icon.Init(m, charaAsset);
+			icon.onClickCallback = i => { Toggle(i.data); if (selected.Contains(i.data)) i.SelectMark(selected.Count); else i.DeselectMark(); };
+		}
 	}
 
 	// The picked materials that are characters (the fusion direction shows them as icons).
@@ -61,6 +85,11 @@ public class CompositionMaterialSelect : CompositionContents
 	public void Toggle(object material)
 	{
 		if (!selected.Remove(material)) selected.Add(material);
+		// The data's select is its place among the picks (0: not picked), as the confirm screens read it.
+		var c = material as CharacterIconBase.Data;
+		if (c != null) c.select = selected.IndexOf(material) + 1;
+		var a = material as AccessoryIconBase.Data;
+		if (a != null) a.select = selected.IndexOf(material) + 1;
 		Picked();
 	}
 

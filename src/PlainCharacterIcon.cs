@@ -4,4 +4,6 @@
 /// </summary>
 public class PlainCharacterIcon : CharacterIconBase
 {
+	/// <summary>Whether taps reach the picture (its collider on), as the fusion animations set it.</summary>
+	public bool enableCollider { get { return enbableCollider; } set { enbableCollider = value; } }
 }

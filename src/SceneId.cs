@@ -126,4 +126,6 @@ public enum SceneId
 	UserEnquete,
 	WeeklyBonus,
 	ColosseumResult,
+	// The guild battle screen: no menu of this version opens it (its finish screen, GuildBattleFinish, is listed above).
+	GuildBattle,
 }

@@ -33,8 +33,13 @@ public class SpineUtility : MonoBehaviour
 			name = assetName;
 		}
 
-		/// <summary>True once loaded from a bundle that holds it.</summary>
-		public bool enable { get { return data != null; } }
+		/// <summary>Loose files a skeleton is built from instead of a bundle (the debug screens' web files): atlas, json, page textures, scale.</summary>
+		public TextAssetEx atlas, json;
+		public System.Collections.Generic.List<Texture2D> textures = new System.Collections.Generic.List<Texture2D>();
+		public float baseScale = 1f;
+
+		/// <summary>True once loaded from a bundle that holds it; set false to drop what was loaded.</summary>
+		public bool enable { get { return data != null; } set { if (!value) data = null; } }
 	}
 
 	/// <summary>A skeleton named by its bundle and object directly.</summary>
@@ -76,6 +81,12 @@ public class SpineUtility : MonoBehaviour
 		set { order = value; renderer.sortingOrder = value; }
 	}
 
+	public string sortingLayerName
+	{
+		get { return renderer.sortingLayerName; }
+		set { renderer.sortingLayerName = value; }
+	}
+
 	public bool FlipX
 	{
 		get { return flip; }
@@ -110,6 +121,11 @@ public class SpineUtility : MonoBehaviour
 		asset = new SpineAsset(category, id, objectName);
 	}
 
+	public void SetAsset(string category, string id, string objectName)
+	{
+		asset = new SpineAsset(category, id, objectName);
+	}
+
 	public void LoadAsset(AssetBundleLoader loader)
 	{
 		if (asset != null) Load(asset, loader);
@@ -120,10 +136,30 @@ public class SpineUtility : MonoBehaviour
 		Create(asset, skin, null, -1);
 	}
 
+	public void Create(string skin, string shader)
+	{
+		Create(asset, skin, shader, -1);
+	}
+
 	public void Create(AssetBundleLoader loader, string skin, string shader, int order)
 	{
 		LoadAsset(loader);
 		Create(asset, skin, shader, order);
+	}
+
+	/// <summary>Takes the asset out of the loader's bundles and builds it; true when a skeleton was built.</summary>
+	public bool Create(SpineAsset asset, AssetBundleLoader loader)
+	{
+		Load(asset, loader);
+		Create(asset);
+		return created;
+	}
+
+	/// <summary>As Create(asset, loader), with the default mix time between animations set first.</summary>
+	public bool Create(SpineAsset asset, AssetBundleLoader loader, float mix)
+	{
+		this.mix = mix;
+		return Create(asset, loader);
 	}
 
 	/// <summary>Builds the skeleton from the asset; an order of 0 or more sets the sorting order.</summary>

@@ -23,6 +23,16 @@ public class TweenProgressText : UITweener
 		}
 	}
 
+	/// <summary>Counts from the value shown now to target over duration seconds.</summary>
+	public void SetValue(float target, float duration)
+	{
+		from = mValue;
+		to = target;
+		this.duration = duration;
+		ResetToBeginning();
+		PlayForward();
+	}
+
 	protected override void OnUpdate(float factor, bool isFinished)
 	{
 		value = Mathf.Lerp(from, to, factor);

@@ -16,10 +16,11 @@ public class UIPopup : MonoBehaviour
 		gameObject.SetActive(true);
 	}
 
-	/// <summary>As Close: hides the popup and hands the result to the Show callback.</summary>
+	/// <summary>As Close; a pressed button is handed on by its name ("ok", "yes"), which the callbacks compare.</summary>
 	public void Hide(object result)
 	{
-		Close(result);
+		var button = result as GameObject;
+		Close(button != null ? button.name : result);
 	}
 
 	public void Close(object result = null)

@@ -26,10 +26,10 @@ public class UIScrollContent : UIWrapContent
 		mChildren.Clear();
 	}
 
-	/// <summary>Places and fills every row again from the top, and scrolls back to the start.</summary>
+	/// <summary>Empties the list for a refill (its callers add the rows again) and scrolls back to the start.</summary>
 	public void ResetAll()
 	{
-		SortBasedOnScrollMovement();
+		ClearAll();
 		var scroll = NGUITools.FindInParents<UIScrollView>(gameObject);
 		if (scroll != null) scroll.ResetPosition();
 		if (scroll != null && savedPosition != null)

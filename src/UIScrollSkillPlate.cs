@@ -72,8 +72,12 @@ public class UIScrollSkillPlate : MonoBehaviour
 		if (onSelect != null) onSelect(plate);
 	}
 
+	// Places the rows again from the top and scrolls back, keeping them (the content's ResetAll empties it for a refill).
 	public void ResetPosition()
 	{
-		if (scrollContent != null) scrollContent.ResetAll();
+		if (scrollContent == null) return;
+		scrollContent.SortBasedOnScrollMovement();
+		var scroll = NGUITools.FindInParents<UIScrollView>(scrollContent.gameObject);
+		if (scroll != null) scroll.ResetPosition();
 	}
 }

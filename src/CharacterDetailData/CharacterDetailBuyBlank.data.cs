@@ -121,6 +121,7 @@ namespace CharacterDetailData
 
 		public int type;
 		public List<HowtoGetInfo> howtoInfos = new List<HowtoGetInfo>();
+		public List<RecommendSkill> recommends = new List<RecommendSkill>();
 
 		// レベル
 		public int level;
@@ -296,6 +297,8 @@ namespace CharacterDetailData
 					}
 				}
 				
+				if(card.TryGetValue("recommends", out tmp))
+					foreach(var r in tmp as object[]) this.recommends.Add(new RecommendSkill(r as IDictionary<string, object>));
 				if(card.TryGetValue("isowned", out tmp))
 				{
 					this.isOwned = (int.Parse(tmp.ToString()) == 1);

@@ -222,7 +222,7 @@ namespace CharacterDetailData
 	{
 		public SkillGetInfo info;
 
-		public MasterData.Skill master;
+		public MasterData.Skill2 master;
 
 		public RecommendSkill(IDictionary<string, object> data)
 		{
@@ -245,7 +245,7 @@ namespace CharacterDetailData
 			}
 			// Rarity and attribute come from skill master data, so a skill that cannot be looked
 			// up keeps the icon defaults.
-			master = MonoSingleton<DataManager>.instance.GetSkill(skillid);
+			master = MonoSingleton<DataManager>.instance.GetSkill2(skillid);
 			if (master != null)
 			{
 				rare = master.rare;

@@ -9,12 +9,12 @@ namespace Commons
 	/// </summary>
 	public static class ScrollViewUtility
 	{
-		public static void SetScrollView<T>(this UIScrollView scrollView, GameObject prefab, IList<T> list, UIWrapContent.OnInitializeItem onInitializeItem, int maxItems = 10)
+		public static void SetScrollView<T>(this UIScrollView scrollView, GameObject prefab, IEnumerable<T> list, UIWrapContent.OnInitializeItem onInitializeItem, int maxItems = 10)
 		{
 			var content = scrollView.GetComponent<UIScrollContent>();
 			if (content == null) content = scrollView.gameObject.AddComponent<UIScrollContent>();
 			content.ClearAll();
-			int count = list == null ? 0 : list.Count;
+			int count = list == null ? 0 : System.Linq.Enumerable.Count(list);
 			content.onInitializeItem = onInitializeItem;
 			content.minIndex = 0;
 			content.maxIndex = count - 1;

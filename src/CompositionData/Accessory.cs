@@ -17,6 +17,10 @@ namespace CompositionData
 		public int agility;
 		public int created;
 		public string name = string.Empty;
+		/// <summary>Its experience, the experience it gives as a material, and its skill (the master row's).</summary>
+		public int exp;
+		public int matrexp;
+		public MasterData.Skill2 skill2;
 
 		public Accessory(IDictionary<string, object> data) : base(data)
 		{
@@ -30,6 +34,10 @@ namespace CompositionData
 			if (data.TryGetValue("agility", out v)) agility = int.Parse(v.ToString());
 			if (data.TryGetValue("created", out v)) created = int.Parse(v.ToString());
 			if (data.TryGetValue("name", out v)) name = v.ToString();
+			if (data.TryGetValue("exp", out v)) exp = int.Parse(v.ToString());
+			if (data.TryGetValue("matrexp", out v)) matrexp = int.Parse(v.ToString());
+			MasterData.Equipment eq = MonoSingleton<DataManager>.instance.GetEquipment(mid);
+			if (eq != null) skill2 = MonoSingleton<DataManager>.instance.GetSkill2(eq.skill);
 		}
 
 		/// <summary>The list's second line for a sort: the sorted status value, else the level.</summary>

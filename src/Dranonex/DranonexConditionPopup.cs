@@ -20,7 +20,7 @@ namespace Dranonex
 		{
 		}
 
-		public virtual void Show(MikoInfo info,UIPopup.Callback callback)
+		public virtual void Show(MikoInfo info,UIPopup.Callback callback = null)
 		{
 			conditionLabel.text = info.condition;
 			messageLabel.text = Localization.Format("SK_CONDITION_MSG_FORMAT", info.name);

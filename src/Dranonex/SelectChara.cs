@@ -1,6 +1,4 @@
 using UnityEngine;
-using UI;
-using Global = Data.Global;
 
 namespace Dranonex
 {

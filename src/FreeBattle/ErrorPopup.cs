@@ -17,7 +17,7 @@ namespace FreeBattle
         {
         }
         
-        public virtual void Show(string msg, Callback callback)
+        public virtual void Show(string msg, Callback callback = null)
         {
             msgLabel.text = msg;
             base.Show(callback);

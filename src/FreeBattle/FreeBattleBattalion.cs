@@ -1,5 +1,4 @@
 using UnityEngine;
-using Battle;
 using ProtocolService;
 using System;
 using System.Collections;

@@ -2,7 +2,6 @@ using UnityEngine;
 using ProtocolService;
 using System;
 using System.Collections.Generic;
-using Battle;
 
 namespace FreeBattle
 {

@@ -703,7 +703,7 @@ namespace FreeBattle
         public bool secret_flg;
         public System.Collections.Generic.IDictionary<string, object> dic;
         public GuildData guild;
-        public System.Collections.Generic.List<BattlePartyData> party_list = new System.Collections.Generic.List<FreeBattle.BattlePartyData>();
+        public System.Collections.Generic.List<BattlePartyData> party_list = new System.Collections.Generic.List<BattlePartyData>();
         public bool battalion_flg;
 
         public FreeBattleData(IDictionary<string, object> data)

@@ -118,7 +118,7 @@ namespace FreeBattle
         {
             MonoSingleton<SceneManager>.instance.HideLoading();
 
-            roomData = new FreeBattle.BattleRoomData(service.responseObject.param);
+            roomData = new BattleRoomData(service.responseObject.param);
             SetContent(CONTENT.ROOM);
         }
     }

@@ -4,7 +4,6 @@
 namespace GuildBattle
 {
 	using UnityEngine;
-	using UnityEngine.UI;
 	using System.Collections.Generic;
 	using System.Linq;
 	using UniRx;

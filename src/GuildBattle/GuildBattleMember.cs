@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using GeneratedEnums;
-using GeneratedMasterEnums;
 
 namespace GuildBattle
 {

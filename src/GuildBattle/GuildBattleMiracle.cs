@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GeneratedEnums;
-using GeneratedMasterEnums;
 
 namespace GuildBattle
 {

@@ -1,9 +1,5 @@
 using System;
 using UnityEngine;
-using GeneratedEnums;
-using GeneratedMasterEnums;
-using Master;
-using Colosseum;
 using Spine;
 using UniRx;
 

@@ -1,9 +1,5 @@
 using System;
 using UnityEngine;
-using GeneratedEnums;
-using GeneratedMasterEnums;
-using Master;
-using Colosseum;
 
 namespace GuildBattle
 {
@@ -76,7 +72,7 @@ namespace GuildBattle
         CharacterIconAsset charAsset;
         
         /// <summary>背景マスタデータ</summary>
-        int backgroundID = Colosseum.Colosseum.defaultBackgroundID;
+        int backgroundID = Colosseum.defaultBackgroundID;
         
         /// <summary>
         /// 表示

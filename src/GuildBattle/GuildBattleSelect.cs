@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using Master;
 using Commons;
-using PartyDetailSkillPanel;
 
 namespace GuildBattle
 {

@@ -296,12 +296,12 @@ namespace LinkField
                 "g message",
                 "chat/guild/send/",
                 null,
-                deleteText:() => {
+                successCallback:() => {
                     // Input is only cleared on the callback, so a failed send keeps the text.
                     input.value = string.Empty;     // 送信に成功したらテキストを削除する
                     chatLogPopup.ClearInput();
                 },
-                pending:() => {
+                connectionFailureCallback:() => {
                     isPending = true;
                 }
             );

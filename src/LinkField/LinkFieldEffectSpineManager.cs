@@ -9,7 +9,6 @@ using Random = UnityEngine.Random;
 using System.IO;
 
 using LinkField;
-using UnityEngine.Events;
 
 namespace LinkField
 {

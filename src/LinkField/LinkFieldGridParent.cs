@@ -104,7 +104,7 @@ namespace LinkField
             }
         }
 
-        internal void Reload(int fieldNo, LinkFieldData.Status data, System.Action<LinkFieldGridChildPrefab> OnTapPrefab)
+        internal void Reload(int fieldNo, LinkFieldData.Status data, System.Action<LinkFieldGridChildPrefab> OnTapPrefab = null)
         {
             foreach (var item in this.frameSprites)
             {
@@ -125,7 +125,7 @@ namespace LinkField
             this.bonusSparkObject.SetActive(isActiveSparkButton);
         }
 
-        internal void UpdateSingleGrid(Spark.Effect data, LinkFieldData parentData, System.Action<LinkFieldGridChildPrefab> OnTapPrefab)
+        internal void UpdateSingleGrid(Spark.Effect data, LinkFieldData parentData, System.Action<LinkFieldGridChildPrefab> OnTapPrefab = null)
         {
             // The cell is found by its 1-based number; if no cell matches, item is null.
             LinkFieldGridChildPrefab item = this.linkList.FirstOrDefault((LinkFieldGridChildPrefab item) => item.no == data.gridNo);

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Cute;
-using Spark;
 using LinkField;
-using ExtensionMethods;
 
 namespace LinkField
 {
@@ -354,7 +351,7 @@ namespace LinkField
 				data.ReloadStatus(res);
 
 				// バトルができない場合は、Alertで警告を出しリロードさせる
-				if (data.rCode != LinkFieldData.RESPONSE_CODE.NORMAL)
+				if (data.rCode != LinkFieldData.RESPONSE_CODE.OK)
 				{
 					string cautionDesc = string.Empty;
 
@@ -418,11 +415,11 @@ namespace LinkField
 							// player.
 							var data = new Dictionary<string, object>();
 							data.Add("grid", selectGrid.no.ToString());
-							data.Add("sts", ((int)GridObject.OBJECT_STATUS.DISCOVERED).ToString());
-							data.Add("newsts", ((int)GridObject.OBJECT_STATUS.BOSS).ToString());
+							data.Add("sts", ((int)Grid.STATUS.UNKNOWN).ToString());
+							data.Add("newsts", ((int)Grid.STATUS.BOSS_DEFEATED).ToString());
 							data.Add("opt", MonoSingleton<DataManager>.instance.playerData.uid);
 							// Sparkを落としたように見せる
-							effectSpineManager.onFinishSparkFall(new Effect(data));
+							effectSpineManager.onFinishSparkFall(new Spark.Effect(data));
 						}
 					}
 				}

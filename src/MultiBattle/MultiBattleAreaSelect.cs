@@ -40,12 +40,12 @@ namespace MultiBattle
 				}
 			}
 			loader.Clear();
-			MonoSingleton<SceneManager>.instance.ShowLoading(immediate: true, Loading.TYPE.CONNECT);
+			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
 			foreach (AreaData content in contents)
 			{
 				loader.Add("multibattle/banner/" + content.areaid.ToString());
 			}
-			loader.Load(immediate: true);
+			loader.Load(true);
 			// Returning false defers showing the panel; OnLoadAsset calls OnShowReady once the
 			// banners have loaded.
 			return false;

@@ -96,7 +96,7 @@ namespace MultiBattle
             obj.request.param.Add("roomid", roomStatus.roomid.ToString());
             obj.isLoading = false;
             ProtocolManager.Request(obj);
-            MonoSingleton<SceneManager>.instance.ShowLoading(immediate: true, Loading.TYPE.CONNECT);
+            MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
             // The panel becomes ready only after the result response and the intro assets arrive,
             // through OnReceiveResult and OnLoadAnimationAsset.
             return false;
@@ -138,8 +138,8 @@ namespace MultiBattle
                 loader.Add("voice/" + objectName);
             }
             EventDelegate.Set(loader.onLoad, OnLoadAnimationAsset);
-            MonoSingleton<SceneManager>.instance.ShowLoading(immediate: true, Loading.TYPE.CONNECT);
-            loader.Load(immediate: true);
+            MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT);
+            loader.Load(true);
         }
 
         private void OnLoadAnimationAsset()
@@ -245,7 +245,7 @@ namespace MultiBattle
             // Replaces the intro handler so that the second load completion goes to
             // OnLoadMainAsset.
             EventDelegate.Set(loader.onLoad, OnLoadMainAsset);
-            loader.Load(immediate: true);
+            loader.Load(true);
         }
 
         private void OnLoadMainAsset()

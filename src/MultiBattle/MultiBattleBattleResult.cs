@@ -203,7 +203,7 @@ namespace MultiBattle
 				anim = string.Format("lose01");
 			}
 			SpineUtility.SpineAssetDirect asset = new SpineUtility.SpineAssetDirect(file, "skeleton");
-			spineEffect.Create(SpineUtility.Load(asset, loader) as GameObject, string.Empty);
+			spineEffect.Create(SpineUtility.Load(asset, loader), string.Empty);
 			spineEffect.sortingOrder = 1;
 			spineEffect.SetAnimation(anim+"_loop");
 

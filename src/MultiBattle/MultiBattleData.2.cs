@@ -40,6 +40,7 @@ namespace MultiBattle
     {
         ///<summary>OK, 特に問題なし</summary>
         OK = 0,
+        SUCCESS = OK, NONE = OK, // the names other panels give OK
 
         ///<summary>ルームがない, 見つからないルームにアクセスした場合</summary>
         NOROOM = 1,

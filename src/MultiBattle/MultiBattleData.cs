@@ -356,6 +356,7 @@ namespace MultiBattle
         public RCODE rcode = RCODE.MAINTENANCE;
 
         public string err_info = string.Empty;
+        public static class Code { public const RCODE NONE = RCODE.OK; }
 
         public RoomInfo(IDictionary<string, object> data)
         {

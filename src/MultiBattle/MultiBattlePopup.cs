@@ -74,7 +74,7 @@ namespace MultiBattle
 			SceneManager.instance.AddScene(SceneId.MultiBattlePopup, param);
 		}
 
-		public static void ShowInfo(long roomid, int index, UIPopup.Callback callback) {
+		public static void ShowInfo(long roomid, int index, UIPopup.Callback callback = null) {
 			var param = new Param(POPUPTYPE.INFO, new MultiBattlePopupInfo.Param(roomid, index), callback);
 			SceneManager.instance.AddScene(SceneId.MultiBattlePopup, param);
 		}

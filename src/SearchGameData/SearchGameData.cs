@@ -80,7 +80,7 @@ namespace SearchGameData {
 			};
 			service.isLoading = false;
 			ProtocolManager.Request( service );
-			MonoSingleton<SceneManager>.instance.ShowLoading( flashType: Loading.TYPE.CONNECT );
+			MonoSingleton<SceneManager>.instance.ShowLoading( loadingType: Loading.TYPE.CONNECT );
 		}
 		#endregion
 
@@ -230,7 +230,7 @@ namespace SearchGameData {
 
 			// The loading overlay stays up until the loader's onLoad handler hides it once the
 			// icons are loaded.
-			MonoSingleton<SceneManager>.instance.ShowLoading( false, flashType: Loading.TYPE.CONNECT );
+			MonoSingleton<SceneManager>.instance.ShowLoading( false, loadingType: Loading.TYPE.CONNECT );
 			if( this.selectedSearchType == SEARCH_TYPE.MASTER_DATA ) {
 				this.ShowMasterData( charMidList, accsMidList, skillIdList );
 			} else {

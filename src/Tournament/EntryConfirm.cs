@@ -1,8 +1,6 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 using Pd;
-using UIPopup = Pd.UIPopupManager.UIPopup;  // --> UIPopupManager 안에 정의된 UIPopup형 타입을 가리킨다는 말
 
 namespace Tournament
 {

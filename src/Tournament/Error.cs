@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using UnityEngine.UI;
 
-using UIPopup = Pd.UIPopupManager.UIPopup;
 using UIPopupManager = Pd.UIPopupManager;
 
 namespace Tournament

@@ -1,8 +1,6 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 using Pd;
-using UIPopup = Pd.UIPopupManager.UIPopup;
 
 namespace Tournament
 {

@@ -289,7 +289,7 @@ namespace Tournament
 						icon.data = finalist;
 						// The final counts as finished only when no finalist still has a NONE
 						// result. An empty finalist list counts as finished.
-						if (finalist.result == ResultStar.TYPE.NONE)
+						if (finalist.result == RESULTTYPE.NONE)
 						{
 							hasUnfinished = true;
 						}

@@ -17,6 +17,8 @@ namespace Tournament
 			// ローカルデータが必ず必要なため使用不可
 		}
 
+		public void Show(TournamentData data) { Show(data, null); }
+
 		public virtual void Show(TournamentData data, UIPopup.Callback callback)
 		{
 			this.tdata = data;

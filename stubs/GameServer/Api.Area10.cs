@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 10: gacha, shop, titles and lotteries): shop/*, shop/stone/*, home/title/*, colosseum/treasure/*.
+// Stand-in for the game server (area 10: gacha, shop, titles and lotteries): gacha/*, shop/*, shop/stone/*, shop/event/*, shop/darkness, shop/luckybox/*, event/itembox/*, home/title/*, colosseum/treasure/*.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +17,19 @@ namespace GameServer
 		public List<string> treasureTickets;
 		public int treasureVisits;
 		public bool treasureReceived;
+		/// <summary>Gacha: draws done per table id, the character picked per select gacha.</summary>
+		public readonly Dictionary<int, int> gachaDraws = new Dictionary<int, int>();
+		public readonly Dictionary<int, long> gachaSelect = new Dictionary<int, long>();
+		/// <summary>Stamps on the Standard Gacha's stamp card (one a multi draw, five to a card).</summary>
+		public int gachaStamps;
+		/// <summary>Event shop: tickets held (its currency, the master's item 3), trades done per shop_id.</summary>
+		public int eventTickets = 100;
+		/// <summary>Event item box: the box number (from 1), prizes left in it per item id (null until first shown), tokens held.</summary>
+		public int itemBoxCount = 1, itemBoxTokens = 30;
+		public Dictionary<int, int> itemBoxLeft;
+		/// <summary>Mystery bag: boxes left in it per box item id (null until first shown).</summary>
+		public Dictionary<int, int> bagLeft;
+		public readonly Dictionary<string, int> eventTrades = new Dictionary<string, int>();
 	}
 
 	public partial class Api
@@ -26,10 +39,315 @@ namespace GameServer
 		// The currency stones sold in shop/stone: product id, stones, price (yen).
 		static readonly object[][] stones = { new object[] { "stone_10", 10, 120 }, new object[] { "stone_50", 50, 600 } };
 
+		// The gachas: gid, name, and its tables (tid, gacha_type 1 single / 2 multi, cost_category 3 gran / 4 coin, price, cards drawn).
+		static readonly object[][] gachas =
+		{
+			new object[] { 1, "Standard Gacha", new[] { new[] { 11, 1, 4, 5, 1 }, new[] { 12, 2, 4, 45, 10 } } },
+			new object[] { 2, "Gran Gacha", new[] { new[] { 21, 1, 3, 600, 1 } } },
+		};
+
+		/// <summary>A character's draw weight out of GachaTotal: the rarer (higher rare), the lighter.</summary>
+		static int GachaWeight(Dictionary<string, object> c) { return 500 / Math.Max(1, Convert.ToInt32(c["rare"]) / 10); }
+		static IEnumerable<Dictionary<string, object>> GachaChars() { return ((object[])master["character"]).Cast<Dictionary<string, object>>(); }
+		static int GachaTotal() { return GachaChars().Sum(GachaWeight); }
+
+		static object[] GachaList(Account a)
+		{
+			return gachas.Select(g => (object)new Dictionary<string, object>
+			{
+				{ "gid", g[0] }, { "gname", g[1] }, { "ratebtn", 1 }, { "stamp", (int)g[0] == 1 ? 1 : 0 }, { "preconfirm", 0 }, { "coin_url_format", "http://app.gameserver.example/game/static/{0}.png" },
+				{ "table_list", ((int[][])g[2]).Select(t => (object)new Dictionary<string, object>
+					{
+						{ "tid", t[0] }, { "gacha_type", t[1] }, { "cost_category", t[2] }, { "cost_id", 0 }, { "cost_name", t[2] == 4 ? "coin" : "gran" },
+						{ "cost_num", t[3] }, { "num", a.gachaDraws.TryGetValue(t[0], out var n) ? n + 1 : 1 }, { "limit_num", 0 }, { "info_text", t[4] + " card(s) a draw" },
+					}).ToArray() },
+			}).ToArray();
+		}
+
+		/// <summary>The stamp card: five squares, each 10 coin, checked as stamped; a full card offers its reset.</summary>
+		static void GachaStampCard(Account a, Dictionary<string, object> res)
+		{
+			res["topmsg"] = "Stamp card";
+			res["shtmsg"] = a.gachaStamps + "/5";
+			res["btmmsg"] = "A multi draw stamps one square.";
+			res["stamps"] = Enumerable.Range(1, 5).Select(i => (object)new Dictionary<string, object>
+			{
+				{ "bonus", new Dictionary<string, object> { { "category", 4 }, { "mid", 0 }, { "num", 10 } } }, { "checked", i <= a.gachaStamps ? 1 : 0 }, { "numstr", i.ToString() },
+			}).ToArray();
+			if (a.gachaStamps >= 5) res["resetpop"] = new Dictionary<string, object> { { "title", "Stamp card" }, { "maintxt", "Start a new card?" }, { "caution", "The full card is put away." }, { "dsblok", 0 } };
+		}
+
+		/// <summary>A drawn character joins the account (as the first ones did), with a new cid.</summary>
+		static Dictionary<string, object> GachaChar(Account a, Dictionary<string, object> m)
+		{
+			int id = a.chars.Count == 0 ? 1 : a.chars.Max(c => Convert.ToInt32(c["id"])) + 1;
+			var c = new Dictionary<string, object>
+			{
+				{ "id", id }, { "cid", id.ToString() }, { "mid", m["id"] }, { "rare", m["rare"] }, { "attr", m["attr"] },
+				{ "level", 1 }, { "maxlevel", m["mlv"] }, { "levelmax", m["mlv"] }, { "hp", m["hp"] }, { "offense", m["atk"] },
+				{ "defense", m["def"] }, { "agility", m["agi"] }, { "awake", 0 }, { "skslot", 1 }, { "created", id },
+				{ "skills", new object[] { m["sk1"] } }, { "pskills", Convert.ToInt32(m["psk1"]) == 0 ? new object[0] : new object[] { m["psk1"] } },
+			};
+			a.chars.Add(c);
+			return c;
+		}
+
+		const int EventShopEvid = 1, EventShopCurrency = 3;
+
+		/// <summary>The event shop's lots (event 1): the master's other items, each 15 tickets per master id, two trades at most.</summary>
+		static object[] EventLineup(Account a)
+		{
+			return ((object[])master["item"]).Cast<Dictionary<string, object>>().Where(it => Convert.ToInt32(it["id"]) != EventShopCurrency).Select(it =>
+			{
+				int mid = Convert.ToInt32(it["id"]);
+				string id = "E" + mid;
+				return (object)new Dictionary<string, object>
+				{
+					{ "shop_id", id }, { "evid", EventShopEvid }, { "name", it["name"] }, { "info", it["info"] }, { "setflg", 0 }, { "limit", 2 },
+					{ "trade_count", a.eventTrades.TryGetValue(id, out var n) ? n : 0 },
+					{ "costs", new object[] { new Dictionary<string, object> { { "category", 1 }, { "mid", EventShopCurrency }, { "num", 15 * mid }, { "sort", 1 } } } },
+					{ "icondata", new Dictionary<string, object> { { "category", 1 }, { "mid", mid }, { "num", 1 }, { "name", it["name"] } } },
+				};
+			}).ToArray();
+		}
+
+		// The item box's prizes: item id and how many a full box holds.
+		static readonly int[][] ItemBoxPrizes = { new[] { 1, 10 }, new[] { 2, 7 }, new[] { 4, 3 } };
+
+		/// <summary>The item box's summary: tokens are the master's item 3, 10 a draw; prizes left of the box's 20.</summary>
+		static Dictionary<string, object> ItemBoxTop(Account a)
+		{
+			if (a.itemBoxLeft == null) a.itemBoxLeft = ItemBoxPrizes.ToDictionary(p => p[0], p => p[1]);
+			return new Dictionary<string, object>
+			{
+				{ "itemid", 3 }, { "num", 10 }, { "ten_num", 100 }, { "owned", a.itemBoxTokens }, { "evid", 107 }, { "remain_sec", 3 * 86400 },
+				{ "boxname", "Box " + a.itemBoxCount }, { "is_share", 0 }, { "total_count", ItemBoxPrizes.Sum(p => p[1]) }, { "remain_count", a.itemBoxLeft.Values.Sum() },
+				{ "reset_info", "Box " + a.itemBoxCount }, { "announce_url", "http://app.gameserver.example/game/static/itembox.html" },
+			};
+		}
+
+		static string ItemName(long mid) { return Record("item", "id", mid)["name"].ToString(); }
+
+		/// <summary>The mystery bag: a box of potions (3 left) and a box of stones (1 left), each named after its item.</summary>
+		static void LuckyBox(Account a, Dictionary<string, object> res)
+		{
+			if (a.bagLeft == null) a.bagLeft = new Dictionary<int, int> { { 1, 3 }, { 4, 1 } };
+			res["name"] = "Mystery Bag";
+			res["cost_num"] = 40;
+			res["diff_price"] = 0;
+			res["top_text"] = "One box a bag.";
+			res["box_list"] = a.bagLeft.Select(b => (object)new Dictionary<string, object>
+			{
+				{ "itemid", b.Key }, { "name", ItemName(b.Key) + " box" }, { "info", "Holds " + ItemName(b.Key) + " x1." }, { "count", b.Value }, { "limit", b.Key == 1 ? 3 : 1 },
+				{ "bonus_list", new object[] { new Dictionary<string, object> { { "category", 1 }, { "mid", b.Key }, { "num", 1 } } } },
+			}).ToArray();
+			res["player"] = PlayerData(a);
+		}
+
+		static void EventShop(Account a, Dictionary<string, object> res)
+		{
+			res["shopdata"] = EventLineup(a);
+			res["currency"] = new object[] { new Dictionary<string, object> { { "mid", EventShopCurrency }, { "num", a.eventTickets } } };
+			res["icon_url_format"] = "http://app.gameserver.example/game/static/item_{0}.png";
+			res["player"] = PlayerData(a);
+		}
+
 		bool Area10(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{
+				case "event/itembox":
+					res["top_info"] = ItemBoxTop(a);
+					return true;
+				case "event/itembox/execute":
+				{
+					// num is the token cost (10 a draw, 100 for ten): refused (status 1) with too few tokens or prizes.
+					var top = ItemBoxTop(a);
+					int cost = Int(req, "num", 10), draws = cost >= 100 ? 10 : 1;
+					if (a.itemBoxTokens < cost || (int)top["remain_count"] < draws) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					a.itemBoxTokens -= cost;
+					var won = new List<object>();
+					for (int i = 0; i < draws; i++)
+					{
+						int roll = random.Next(a.itemBoxLeft.Values.Sum());
+						int mid = a.itemBoxLeft.First(b => (roll -= b.Value) < 0).Key;
+						a.itemBoxLeft[mid]--;
+						if (a.items != null) a.items[mid] = (a.items.TryGetValue(mid, out var have) ? have : 0) + 1;
+						won.Add(new Dictionary<string, object> { { "category", 1 }, { "mid", mid }, { "num", 1 } });
+					}
+					res["top_info"] = ItemBoxTop(a);
+					res["items"] = won.ToArray();
+					res["reset_info"] = "The box can be reset once it is empty.";
+					return true;
+				}
+				case "event/itembox/content":
+				{
+					var top = ItemBoxTop(a);
+					res["count"] = a.itemBoxCount;
+					res["remain"] = top["remain_count"];
+					res["total"] = top["total_count"];
+					res["isreset"] = (int)top["remain_count"] == 0 ? 1 : 0;
+					res["reset_btn"] = (int)top["remain_count"] == 0 ? 1 : 0;
+					res["btn_text"] = "Reset";
+					res["boxname"] = top["boxname"];
+					res["reset_info"] = "Reset to box " + (a.itemBoxCount + 1) + "?";
+					res["reset_caution"] = "Only an empty box can be reset.";
+					res["items"] = ItemBoxPrizes.Select(p => (object)new Dictionary<string, object>
+					{
+						{ "num", a.itemBoxLeft[p[0]] }, { "limit", p[1] }, { "reset", p[0] == 4 ? 1 : 0 },
+						{ "item", new Dictionary<string, object> { { "category", 1 }, { "mid", p[0] }, { "num", 1 } } },
+					}).ToArray();
+					res["dropdown"] = new object[] { new Dictionary<string, object> { { "count", a.itemBoxCount }, { "name", top["boxname"] } } };
+					return true;
+				}
+				case "event/itembox/reset":
+					// Only an empty box is reset (status 1 otherwise): the next box, full again.
+					if ((int)ItemBoxTop(a)["remain_count"] > 0) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					a.itemBoxCount++;
+					a.itemBoxLeft = null;
+					res["top_info"] = ItemBoxTop(a);
+					return true;
+				case "shop/luckybox":
+					LuckyBox(a, res);
+					return true;
+				case "shop/luckybox/exec":
+				{
+					// A bag costs 40 coin: one of the boxes still in it, drawn by the counts left; its items join the account.
+					LuckyBox(a, res);
+					var left = a.bagLeft.Where(b => b.Value > 0).ToList();
+					if (a.coin < 40 || left.Count == 0) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					int roll = random.Next(left.Sum(b => b.Value));
+					var box = left.First(b => (roll -= b.Value) < 0);
+					a.bagLeft[box.Key]--;
+					a.coin -= 40;
+					if (a.items != null) a.items[box.Key] = (a.items.TryGetValue(box.Key, out var have) ? have : 0) + 1;
+					LuckyBox(a, res);
+					res["get_box_itemid"] = box.Key;
+					res["get_box_name"] = ItemName(box.Key) + " box";
+					return true;
+				}
+				case "shop/darkness":
+					// The darkness shop (type 1000): the master's items for coin; trades go through shop/trade.
+					res["shoptype"] = 1000;
+					res["shopdata"] = ShopLineup(a, 1000).ToArray();
+					res["currency"] = a.coin;
+					res["shop_endtime"] = DateTime.UtcNow.AddDays(3).ToString("yyyy/MM/dd HH:mm");
+					res["shop_title_text"] = "Darkness Shop";
+					res["master_text"] = "Welcome, traveller.";
+					res["decoration_type"] = 1;
+					res["bgid"] = 14;
+					res["player"] = PlayerData(a);
+					return true;
+				case "shop/event":
+					res["bgid"] = 14;
+					res["banners"] = new object[] { new Dictionary<string, object> { { "evid", EventShopEvid }, { "endtime", DateTimeOffset.UtcNow.AddDays(7).ToUnixTimeSeconds() }, { "url", "http://app.gameserver.example/game/static/evshop_1.png" }, { "locked", 0 } } };
+					EventShop(a, res);
+					return true;
+				case "shop/event/trade":
+				{
+					// status as ShopResultPopup reads it: 1 success, 2 missing item, 5 too few tickets, 9 limit over.
+					int num = Math.Max(1, Int(req, "trade_num", 1));
+					string id = Str(req, "shop_id") ?? string.Empty;
+					var lot = EventLineup(a).Cast<Dictionary<string, object>>().FirstOrDefault(l => (string)l["shop_id"] == id);
+					int status;
+					if (lot == null) status = 2;
+					else if ((int)lot["trade_count"] + num > (int)lot["limit"]) status = 9;
+					else
+					{
+						int cost = (int)((Dictionary<string, object>)((object[])lot["costs"])[0])["num"] * num;
+						if (a.eventTickets < cost) status = 5;
+						else
+						{
+							a.eventTickets -= cost;
+							a.eventTrades[id] = (int)lot["trade_count"] + num;
+							status = 1;
+						}
+					}
+					res["status"] = status;
+					EventShop(a, res);
+					return true;
+				}
+				case "gacha":
+					res["gacha_list"] = GachaList(a);
+					res["free_coin"] = a.coin;
+					res["paid_coin"] = 0;
+					res["player"] = PlayerData(a);
+					return true;
+				case "gacha/execute/confirm":
+					return true;
+				case "gacha/execute":
+				{
+					// status (GachaData.EXESTATUS): 0 ok, 1 too little gran, 2 too little coin, 6 table unknown (changed).
+					int gid = Int(req, "gid", 0), tid = Int(req, "tid", 0), repeat = Math.Max(1, Int(req, "repeat", 1));
+					var g = gachas.FirstOrDefault(x => (int)x[0] == gid);
+					var t = g == null ? null : ((int[][])g[2]).FirstOrDefault(x => x[0] == tid);
+					int status = 0;
+					if (t == null) status = 6;
+					else
+					{
+						int cost = t[3] * repeat;
+						if (t[2] == 4 && a.coin < cost) status = 2;
+						else if (t[2] == 3 && a.gran < cost) status = 1;
+						else
+						{
+							if (t[2] == 4) a.coin -= cost; else a.gran -= cost;
+							a.gachaDraws[tid] = (a.gachaDraws.TryGetValue(tid, out var n) ? n : 0) + repeat;
+							var cards = new List<object>();
+							for (int i = 0; i < t[4] * repeat; i++)
+							{
+								int roll = random.Next(GachaTotal());
+								var m = GachaChars().First(c => (roll -= GachaWeight(c)) < 0);
+								bool isNew = !a.chars.Any(c => Convert.ToInt64(c["mid"]) == Convert.ToInt64(m["id"]));
+								var c = GachaChar(a, m);
+								cards.Add(new Dictionary<string, object> { { "category", 2 }, { "mid", m["id"] }, { "cid", c["cid"] }, { "fnew", isNew ? 1 : 0 }, { "seed", 1 }, { "frame", 0 } });
+							}
+							// A multi draw of the Standard Gacha stamps its card (the stamp's bonus: 10 coin).
+							if (gid == 1 && t[1] == 2 && a.gachaStamps < 5) { a.gachaStamps++; a.coin += 10; }
+							res["param"] = new Dictionary<string, object> { { "cards", cards.ToArray() }, { "gacha_list", GachaList(a) }, { "nextgid", gid } };
+						}
+					}
+					res["status"] = status;
+					res["free_coin"] = a.coin;
+					res["paid_coin"] = 0;
+					res["player"] = PlayerData(a);
+					return true;
+				}
+				case "gacha/stamp":
+					GachaStampCard(a, res);
+					return true;
+				case "gacha/stamp/reset":
+					// Only a full card is reset (status 1 otherwise); a new card starts empty.
+					if (a.gachaStamps < 5) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					a.gachaStamps = 0;
+					GachaStampCard(a, res);
+					res["resultpop"] = new Dictionary<string, object> { { "title", "Stamp card" }, { "maintxt", "A new card is ready." } };
+					return true;
+				case "gacha/card_list":
+				{
+					// A gacha's contents by rarity (mode 0) and its rates (weights out of the total).
+					res["gid"] = Int(req, "gid", 1);
+					res["mode"] = Int(req, "mode", 0);
+					res["directbanner"] = 0;
+					res["card_list"] = GachaChars().GroupBy(c => Convert.ToInt32(c["rare"])).OrderByDescending(r => r.Key).Select(r => (object)new Dictionary<string, object>
+					{
+						{ "rarity", r.Key }, { "cards", r.Select(c => (object)new Dictionary<string, object> { { "category", 2 }, { "mid", c["id"] }, { "num", 1 } }).ToArray() },
+					}).ToArray();
+					res["rate_info"] = new Dictionary<string, object>
+					{
+						{ "nms_total", GachaTotal() },
+						{ "nms_rates", GachaChars().Select(c => (object)new Dictionary<string, object> { { "id", c["id"] }, { "category", 2 }, { "mid", c["id"] }, { "rate", GachaWeight(c) }, { "mark", 0 } }).ToArray() },
+					};
+					// The pick of a select gacha (mode 2), mid 0 while none is picked.
+					if (Int(req, "mode", 0) == 2) res["selected"] = new Dictionary<string, object> { { "category", 2 }, { "mid", a.gachaSelect.TryGetValue(Int(req, "gid", 1), out var sel) ? sel : 0 } };
+					return true;
+				}
+				case "gacha/select":
+				{
+					long mid = Int(req, "mid", 0);
+					if (GachaChars().Any(c => Convert.ToInt64(c["id"]) == mid)) a.gachaSelect[Int(req, "gid", 0)] = mid;
+					res["mid"] = a.gachaSelect.TryGetValue(Int(req, "gid", 0), out var m2) ? m2 : 0;
+					return true;
+				}
 				case "shop/top":
 					res["item_status"] = 1; res["coin_status"] = 1; res["gem_status"] = 1; res["ore_status"] = 1;
 					res["medal_status"] = 1; res["piece_status"] = 1; res["pack_status"] = 1; res["event_remain"] = 0;

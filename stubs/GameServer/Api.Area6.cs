@@ -171,8 +171,20 @@ namespace GameServer
 					if (owner.commentUpdated != null) res["cmtupdated"] = owner.commentUpdated;
 					var fav = owner.chars.FirstOrDefault(c => c["cid"].ToString() == owner.favcid) ?? owner.chars.FirstOrDefault();
 					if (fav != null) res["favorite"] = CardRow(fav);
-					res["mainpid"] = 1;
-					res["parties"] = new object[] { new Dictionary<string, object> { { "pid", 1 }, { "name", "Party 1" }, { "bpt", 0 }, { "chars", owner.chars.Select(c => (object)CardRow(c)).ToArray() } } };
+					res["exp"] = owner.exp;
+					res["expmax"] = owner.expmax;
+					// Guild button: 1 invite (the viewer's guild, the owner in none), 0 none (own profile, or nothing to do).
+					res["guildinfo"] = new Dictionary<string, object> { { "ctrl", owner != a && a.gid != 0 && owner.gid == 0 ? 1 : 0 },
+						{ "bookmark", a.guildBookmarks.Contains(owner.uid) ? 1 : 0 } };
+					res["g_member"] = owner != a && a.gid != 0 && a.gid == owner.gid ? 1 : 0;
+					// Friends: f_type 1; else f_status 1 applied by the viewer, 2 applied by the owner (to approve).
+					res["f_type"] = a.friends.Contains(owner.uid) ? 1 : 0;
+					res["f_status"] = a.applied.Contains(owner.uid) ? 1 : owner.applied.Contains(a.uid) ? 2 : 0;
+					// The owner's parties as My Page reads them (chars and battle points); the main one is shown.
+					var home = new Dictionary<string, object>();
+					Home(owner, home);
+					res["parties"] = home["parties"];
+					res["mainpid"] = owner.parties.Where(p => Convert.ToInt32(p["main"]) == 1).Select(p => p["pid"]).FirstOrDefault() ?? 1;
 					return true;
 				}
 				case "home/profile/name":

@@ -28,7 +28,11 @@ namespace GameServer
 			new[] { new[] { 2001, 2002 } },
 		};
 
-		static int QuestCost(int qid) { return 5 * (qid / 1000); }
+		/// <summary>The event quests (quest/eventarea): chapter 9, one area, two quests.</summary>
+		static readonly int[][][] eventMap = { new[] { new[] { 9001, 9002 } } };
+		const int EventChapter = 9;
+
+		static int QuestCost(int qid) { return qid / 1000 == EventChapter ? 5 : 5 * (qid / 1000); }
 
 		/// <summary>
 		/// The quest master files of the CDN's bundle "data/master/quest" (entry name -> JSON text), from the quest map:
@@ -38,15 +42,16 @@ namespace GameServer
 		{
 			var files = new Dictionary<string, string>();
 			var world = new Dictionary<string, object>();
-			for (int c = 1; c <= questMap.Length; c++)
+			foreach (int c in Enumerable.Range(1, questMap.Length).Append(EventChapter))
 			{
-				world[c.ToString()] = new Dictionary<string, object> { { "id", c }, { "no", c }, { "cname", "Chapter." + c.ToString("00") }, { "name", "Chapter " + c }, { "capt", "Chapter " + c }, { "posx", 200 * c }, { "posy", 300 } };
+				var map = c == EventChapter ? eventMap[0] : questMap[c - 1];
+				if (c != EventChapter) world[c.ToString()] = new Dictionary<string, object> { { "id", c }, { "no", c }, { "cname", "Chapter." + c.ToString("00") }, { "name", "Chapter " + c }, { "capt", "Chapter " + c }, { "posx", 200 * c }, { "posy", 300 } };
 				var areas = new Dictionary<string, object>();
 				int no = 1;
-				for (int i = 0; i < questMap[c - 1].Length; i++)
+				for (int i = 0; i < map.Length; i++)
 				{
 					var quests = new Dictionary<string, object>();
-					foreach (int q in questMap[c - 1][i]) quests[q.ToString()] = new Dictionary<string, object> { { "id", q }, { "no", no++ }, { "name", "Quest " + q }, { "capt", "Quest " + q } };
+					foreach (int q in map[i]) quests[q.ToString()] = new Dictionary<string, object> { { "id", q }, { "no", no++ }, { "name", "Quest " + q }, { "capt", "Quest " + q } };
 					areas[(c * 100 + i + 1).ToString()] = new Dictionary<string, object> { { "id", c * 100 + i + 1 }, { "no", i + 1 }, { "name", "Area " + (i + 1) }, { "quest", quests } };
 				}
 				files["chapter" + c + ".json"] = System.Text.Json.JsonSerializer.Serialize(new Dictionary<string, object> { { "id", c }, { "no", c }, { "cname", "Chapter." + c.ToString("00") }, { "name", "Chapter " + c }, { "capt", "Chapter " + c }, { "mapid", c }, { "area", areas } });
@@ -77,7 +82,7 @@ namespace GameServer
 		static int QuestStatus(Account a, int qid)
 		{
 			if (a.questsCleared.Contains(qid)) return 3;
-			var all = questMap.SelectMany(c => c.SelectMany(ar => ar)).ToList();
+			var all = (qid / 1000 == EventChapter ? eventMap : questMap).SelectMany(c => c.SelectMany(ar => ar)).ToList();
 			int i = all.IndexOf(qid);
 			return i == 0 || a.questsCleared.Contains(all[i - 1]) ? 1 : 0;
 		}
@@ -122,7 +127,7 @@ namespace GameServer
 					}
 					res["chapters"] = chapters.ToArray();
 					res["mapid"] = 1;
-					res["islocked_event"] = 1;
+					res["islocked_event"] = 0;
 					res["islocked_special"] = 1;
 					return true;
 				}
@@ -141,6 +146,22 @@ namespace GameServer
 					}
 					res["chapter"] = new Dictionary<string, object> { { "id", id }, { "mapid", id }, { "ncid", 1 }, { "ncoffset", 0 }, { "clear", 0 }, { "comp", 0 }, { "compmax", questMap[id - 1].Sum(x => x.Length) } };
 					res["areas"] = areas.ToArray();
+					res["users"] = new object[0];
+					res["parties"] = a.parties.Cast<object>().ToArray();
+					res["lastusepid"] = a.lastQuestPid;
+					return true;
+				}
+				case "quest/eventarea":
+				{
+					// The event chapter's area and its quests (special quests: none), open for a week.
+					long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					res["serverdate"] = now;
+					res["areas"] = Int(req, "special", 0) == 1 ? new object[0] : eventMap[0].Select((qs, i) => (object)new Dictionary<string, object>
+					{
+						{ "id", EventChapter * 100 + i + 1 }, { "ano", i + 1 }, { "qcid", EventChapter }, { "isnew", qs.All(q => a.questsCleared.Contains(q)) ? 0 : 1 },
+						{ "isclear", qs.All(q => a.questsCleared.Contains(q)) ? 1 : 0 }, { "releasedate", now - 86400 }, { "enddate", now + 7 * 86400 }, { "lock", "0" },
+						{ "quests", qs.Select((q, n) => (object)QuestRecord(a, q, n + 1)).ToArray() },
+					}).ToArray();
 					res["users"] = new object[0];
 					res["parties"] = a.parties.Cast<object>().ToArray();
 					res["lastusepid"] = a.lastQuestPid;
@@ -182,7 +203,35 @@ namespace GameServer
 				case "quest/area/lastcheck":
 				{
 					int qid = Int(req, "qid", 0);
-					if (a.qpt < QuestCost(qid)) { res["shortage_qpt"] = QuestCost(qid) - a.qpt; res["player"] = PlayerData(a); }
+					if (a.qpt < QuestCost(qid))
+					{
+						// Too few quest points: what recovers them (coin, 100 for a full refill; Stamina Potions, 10 points each).
+						int potions = Items(a).TryGetValue(1, out var n) ? n : 0;
+						res["shortage_qpt"] = QuestCost(qid) - a.qpt;
+						res["coin_price"] = 100;
+						res["qpt_recovery_items"] = new object[] { new Dictionary<string, object> { { "mid", 1 }, { "num", potions }, { "ef_val", 10 }, { "is_enable", potions > 0 ? 1 : 0 } } };
+						res["player"] = PlayerData(a);
+					}
+					return true;
+				}
+				case "quest/area/recovery":
+				{
+					// mid -1: coin (consume_num of it) refills the quest points; mid 1: potions, 10 points each.
+					// status 1 done, 2 already full; nothing is spent without enough coin or potions (is_enable 0).
+					long mid = Int(req, "mid", -1);
+					int num = Math.Max(1, Int(req, "consume_num", 1)), held = mid == -1 ? a.coin : (Items(a).TryGetValue(mid, out var h) ? h : 0);
+					int status = a.qpt >= a.qptmax ? 2 : held < num || (mid != -1 && mid != 1) ? 0 : 1;
+					if (status == 1)
+					{
+						if (mid == -1) { a.coin -= num; a.qpt = a.qptmax; }
+						else { Items(a)[mid] = held - num; a.qpt = Math.Min(a.qptmax, a.qpt + 10 * num); }
+						held -= num;
+					}
+					res["status"] = status;
+					res["mid"] = mid;
+					res["remains"] = held;
+					res["is_enable"] = mid == -1 ? (held >= 100 ? 1 : 0) : (held > 0 ? 1 : 0);
+					res["player"] = PlayerData(a);
 					return true;
 				}
 				case "quest/play/event":
@@ -316,6 +365,8 @@ namespace GameServer
 						new Dictionary<string, object> { { "type", 2 }, { "trigger", 0.3 }, { "mid", 5001 } },
 						new Dictionary<string, object> { { "type", 1 }, { "trigger", 0.6 }, { "item", 1 } },
 					};
+					// The background's five layers scroll at these speeds relative to the ground (layer 2).
+					res["layers"] = new[] { 0.2, 0.5, 1.0, 1.5, 2.0 }.Select(r => (object)new Dictionary<string, object> { { "rate", r } }).ToArray();
 					res["player"] = PlayerData(a);
 					return true;
 				}

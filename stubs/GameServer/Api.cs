@@ -125,6 +125,7 @@ namespace GameServer
 					else status = 5;
 					break;
 				case "tutorial/util":
+					if (debug) res["debug"] = 1;
 					break;
 				case "tutorial/toc":
 				case "tutorial/report":
@@ -147,6 +148,7 @@ namespace GameServer
 					break;
 			}
 			res["header"] = new Dictionary<string, object> { { "status", status } };
+			Failure(url, res);
 			return res;
 		}
 
@@ -204,6 +206,7 @@ namespace GameServer
 					return true;
 				case "home":
 					a.bgm = Str(req, "bgm");
+					HomeBonus(a, res);
 					Home(a, res);
 					return true;
 				case "home/handover":
@@ -274,9 +277,10 @@ namespace GameServer
 			res["lockstatus"] = 0;
 			res["guildname"] = string.Empty;
 			res["unreadcnt"] = 0;
-			res["announce_cnt"] = 0;
+			res["announce_cnt"] = Unread(a, 0) + Unread(a, 1) + Unread(a, 2);
 			res["miko_present_cnt"] = 0;
 			res["qpt_rec_sec"] = 300;
+			if (debug) res["debug"] = 1;
 			res["player"] = PlayerData(a);
 		}
 

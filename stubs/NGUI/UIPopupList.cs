@@ -13,7 +13,10 @@ public class UIPopupList : MonoBehaviour
 	[SerializeField] protected string mSelectedItem;
 	protected bool mOpen;
 
-	public bool isOpen { get { return mOpen; } }
+	static UIPopupList mOpenList;
+
+	/// <summary>As NGUI: whether a popup list is open now (the one opened last).</summary>
+	public static bool isOpen { get { return mOpenList != null && mOpenList.mOpen; } }
 
 	public string value
 	{
@@ -32,5 +35,5 @@ public class UIPopupList : MonoBehaviour
 
 	public void CloseSelf() { mOpen = false; }
 
-	protected virtual void OnClick() { mOpen = !mOpen; }
+	protected virtual void OnClick() { mOpen = !mOpen; if (mOpen) mOpenList = this; }
 }

@@ -56,7 +56,8 @@ namespace Player
 			}
 		}
 
-		/// <summary>The object at PATH from a scene root (first segment = a root's name), active or not; null when absent.</summary>
+		/// <summary>The object at PATH from a scene root (first segment = a root's name), active or not; null when absent.
+		/// A segment NAME#N takes the Nth child named NAME.</summary>
 		public static GameObject Find(string path)
 		{
 			var parts = path.Trim().Trim('/').Split('/');
@@ -72,6 +73,14 @@ namespace Player
 
 		static Transform Child(Transform t, string name)
 		{
+			// "NAME#N": the Nth child of that name (from 1), for rows made from one prefab.
+			int hash = name.LastIndexOf('#'), nth;
+			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+			{
+				string n = name.Substring(0, hash);
+				for (int i = 0; i < t.childCount; i++) if (t.GetChild(i).name == n && --nth == 0) return t.GetChild(i);
+				return null;
+			}
 			Transform inactive = null;
 			for (int i = 0; i < t.childCount; i++)
 			{
@@ -137,7 +146,7 @@ namespace Player
 		{
 			if (c is Transform) return false;
 			var p = c.GetType().GetProperty("value", BindingFlags.Instance | BindingFlags.Public);
-			if (p != null) return p.PropertyType == typeof(string) && p.CanWrite;
+			if (p != null) return p.PropertyType == typeof(string) && p.CanWrite && p.CanRead;
 			var f = c.GetType().GetField("value", BindingFlags.Instance | BindingFlags.Public);
 			return f != null && f.FieldType == typeof(string);
 		}
@@ -264,6 +273,9 @@ namespace Player
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
 				var go = Find(arg);
+				// A plain name that is no object stands for the scene file's button of that name, for handlers that
+				// read which button was tapped by its name (e.g. MypageSubMenu.OnPressSubMenu "Config"); gone after the frame.
+				if (go == null && t == typeof(GameObject) && arg.IndexOf('/') < 0) { go = new GameObject(arg); UnityEngine.Object.Destroy(go); }
 				if (go == null) { err = "no object " + arg; return null; }
 				if (t == typeof(GameObject)) return go;
 				var c = go.GetComponents(typeof(Component)).FirstOrDefault(t.IsInstanceOfType);

@@ -43,13 +43,17 @@ namespace Player
 		/// <summary>The game's type by full name, or null.</summary>
 		public static Type GameType(string fullName) { return GameAssembly.GetType(fullName); }
 
-		/// <summary>The MonoBehaviour class named after the scene: global namespace first, then namespace X, then any namespace.</summary>
+		/// <summary>The MonoBehaviour class named after the scene: global namespace first, then namespace X, then any namespace,
+		/// then a class N of namespace N whose name ends the scene's name.</summary>
 		public static Type SceneClass(string name)
 		{
 			var candidates = GameTypes.Where(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.IsNested).ToList();
 			return candidates.FirstOrDefault(t => string.IsNullOrEmpty(t.Namespace))
 				?? candidates.FirstOrDefault(t => t.Namespace == name)
-				?? candidates.FirstOrDefault();
+				?? candidates.FirstOrDefault()
+				// A scene named after its place holds a class named by its tail (scene GuildLinkField holds LinkField).
+				?? GameTypes.Where(t => name.EndsWith(t.Name, StringComparison.Ordinal) && t.Name.Length >= 6 && t.Namespace == t.Name && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsNested)
+					.OrderByDescending(t => t.Name.Length).FirstOrDefault();
 		}
 
 		class Pending
@@ -83,6 +87,8 @@ namespace Player
 			{
 				root.AddComponent(sceneType);
 				onRoot.Add(sceneType);
+				// A scene class named after its SceneId may derive from the game's real one: fields of that type refer to it too.
+				for (var b = sceneType.BaseType; b != null && b.Assembly == GameAssembly; b = b.BaseType) onRoot.Add(b);
 			}
 			if (sceneType == null) Debug.LogWarning("Scene " + name + ": no MonoBehaviour class of that name");
 			Fill(root.GetComponents(typeof(MonoBehaviour)), onRoot.ToArray());
@@ -100,8 +106,20 @@ namespace Player
 			var queue = new Queue<Pending>();
 			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path });
 			int made = 0;
-			while (queue.Count > 0) FillFields(queue.Dequeue(), queue, ref made);
+			var outer = held;
+			held = new List<GameObject>();
+			try { while (queue.Count > 0) FillFields(queue.Dequeue(), queue, ref made); }
+			finally
+			{
+				// Children made for component fields wait inactive until every field is filled, as a scene file's objects
+				// are whole before their Awake; deepest first, so each Awake runs once its parent is activated.
+				var mine = held;
+				held = outer;
+				for (int i = mine.Count - 1; i >= 0; i--) if (mine[i] != null) mine[i].SetActive(true);
+			}
 		}
+
+		static List<GameObject> held;
 
 		/// <summary>Fills the serialized fields, declared by the game's types, of one component or serializable object.</summary>
 		static void FillFields(Pending p, Queue<Pending> queue, ref int made)
@@ -147,8 +165,11 @@ namespace Player
 				made++;
 				if (ft == typeof(GameObject)) return child;
 				if (ft.IsAssignableFrom(typeof(Transform))) return child.transform;
+				if (!asset && held != null) { child.SetActive(false); held.Add(child); }
 				var comp = child.AddComponent(ft);
 				if (comp == null) return null;
+				// A prefab's Animation holds its clip (scripts play anim.clip.name).
+				if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = f.Name };
 				queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray() });
 				return comp;
 			}

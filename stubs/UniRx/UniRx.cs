@@ -1,4 +1,4 @@
-// Stand-in for UniRx (Reactive Extensions for Unity): Observable (NextFrame, WhenAll, Concat, FromCoroutine), ScheduledNotifier, Subscribe/First/Take/CatchIgnore.
+// Stand-in for UniRx (Reactive Extensions for Unity): Observable (NextFrame, FrameCountType, WhenAll, Concat, FromCoroutine), ScheduledNotifier, Subscribe/First/Take/CatchIgnore.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -78,6 +78,9 @@ namespace UniRx
 		}
 	}
 
+	/// <summary>Which frame phase NextFrame counts.</summary>
+	public enum FrameCountType { Update }
+
 	public static class Observable
 	{
 		public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) { return new AnonymousObservable<T>(subscribe); }
@@ -92,8 +95,8 @@ namespace UniRx
 			});
 		}
 
-		/// <summary>One Unit on the next frame, then completion.</summary>
-		public static IObservable<Unit> NextFrame()
+		/// <summary>One Unit on the next frame, then completion (the frame loop has one update phase).</summary>
+		public static IObservable<Unit> NextFrame(FrameCountType frameCountType = FrameCountType.Update)
 		{
 			return FromCoroutine<Unit>(o => NextFrameCore(o));
 		}

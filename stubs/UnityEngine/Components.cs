@@ -250,6 +250,9 @@ namespace UnityEngine
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { isPlaying = false; if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) if (p != this) p.Stop(false); }
 		public void Pause() { isPaused = true; }
+		/// <summary>Advances the particles by t seconds (from 0 when restart) and leaves them paused there, as Unity does.</summary>
+		public float time { get; private set; }
+		public void Simulate(float t, bool withChildren, bool restart) { time = (restart ? 0f : time) + t; isPaused = true; if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) if (p != this) p.Simulate(t, false, restart); }
 	}
 
 	public class Renderer : Component

@@ -15,7 +15,7 @@ namespace UnityEngine
 		/// <summary>An asset (prefab loaded from Resources or a bundle): never active in a scene.</summary>
 		internal bool isAsset;
 
-		/// <summary>Stands for a prefab: GetComponent of a missing MonoBehaviour type adds it (set by the host's scene builder).</summary>
+		/// <summary>Stands for a prefab: GetComponent of a missing MonoBehaviour or Collider type adds it (set by the host's scene builder).</summary>
 		public bool autoAddComponents;
 		public int layer;
 		public string tag = "Untagged";
@@ -144,7 +144,8 @@ namespace UnityEngine
 		{
 			if (destroyed) return null;
 			foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-			if (autoAddComponents && typeof(MonoBehaviour).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+			// A collider too: a scene file's tappable widget (button, input) carries one.
+			if (autoAddComponents && (typeof(MonoBehaviour).IsAssignableFrom(type) || typeof(Collider).IsAssignableFrom(type)) && !type.IsAbstract && !type.ContainsGenericParameters)
 				return AddComponent(type, EngineHost.prefabFiller);
 			return null;
 		}

@@ -178,4 +178,330 @@ public class Area10Tests
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "shop/top");
 		Assert.True(PlayerHost.Find("Shop/main").activeInHierarchy);
 	}
+
+	/// <summary>What the gacha scene's prefabs hold: the carousel (a scroll view with a centring grid) and the item's button
+	/// layouts (single + multi, single alone), each button a GachaExecuteButton.</summary>
+	static Gacha.Gacha OpenGacha()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.GetFooter().OnPressGacha();
+		GameObject root = null;
+		for (int i = 0; i < 60 && (root = PlayerHost.Find("Gacha")) == null; i++) PlayerHost.Frames(1);
+		var gacha = root.GetComponent<Gacha.Gacha>();
+		var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		var view = (GameObject)typeof(Gacha.Gacha).GetField("viewPrefab", flags).GetValue(gacha);
+		view.AddComponent<UIPanel>();
+		view.AddComponent<UIScrollView>();
+		var grid = new GameObject("grid");
+		grid.transform.SetParent(view.transform, false);
+		foreach (var t in new[] { typeof(UIGrid), typeof(UIWrapContent), typeof(UICenterOnChild), typeof(SwipeSound) }) grid.AddComponent(t);
+		var item = ((GameObject)typeof(Gacha.Gacha).GetField("itemPrefab", flags).GetValue(gacha)).GetComponent<GachaListItem>();
+		GachaExecuteButton Button(string name)
+		{
+			var go = new GameObject(name) { autoAddComponents = true };
+			go.transform.SetParent(item.transform, false);
+			return go.GetComponent<GachaExecuteButton>();
+		}
+		var single = Button("single");
+		var multi = Button("multi");
+		var layouts = (System.Collections.Generic.List<GachaListItem.GButtonInfo>)typeof(GachaListItem).GetField("buttonInfo", flags).GetValue(item);
+		var both = new GachaListItem.GButtonInfo();
+		both.buttons.Add(new GachaListItem.GButton { type = GachaListItem.GTYPE.Single, btn = single });
+		both.buttons.Add(new GachaListItem.GButton { type = GachaListItem.GTYPE.Multi, btn = multi });
+		var one = new GachaListItem.GButtonInfo();
+		one.buttons.Add(new GachaListItem.GButton { type = GachaListItem.GTYPE.Single, btn = single });
+		layouts.Add(both);
+		layouts.Add(one);
+		// The list is asked again now that the prefabs are whole.
+		PlayerHost.Execute("send Gacha OnRelodeGacha");
+		PlayerHost.Wait(3f);
+		return gacha;
+	}
+
+	const string GachaItems = "Gacha/viewParent/viewPrefab/grid";
+
+	/// <summary>Presses a gacha's button (item index in the carousel, "single" or "multi") and executes the confirmed draw.</summary>
+	static void Draw(int item, string button)
+	{
+		var row = PlayerHost.Find(GachaItems).transform.GetChild(item);
+		row.Find(button).GetComponent<GachaExecuteButton>().OnPressGacha();
+		PlayerHost.Wait(0.5f);
+		PlayerHost.Execute("send Gacha OnClickGachaExecute");
+		PlayerHost.Wait(3f);
+	}
+
+	/// <summary>Gacha: the list comes from the server; a single draw's confirm shows the coin before and after, the draw
+	/// spends it, and the drawn card is shown once the effect has played.</summary>
+	[Fact]
+	public void GachaDrawSpendsCoinAndShowsTheCard()
+	{
+		OpenGacha();
+		Assert.Equal(2, PlayerHost.Find(GachaItems).transform.childCount);
+		Assert.Equal("5個", Label(GachaItems + "/itemPrefab/single/specialPrice"));
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab/single OnPressGacha");
+		PlayerHost.Wait(0.5f);
+		Assert.Equal("Standard Gacha", Label("Gacha/gachaConfirm/gachaNameLabel"));
+		var coins = PlayerHost.Find("Gacha/gachaConfirm").GetComponentsInChildren<UILabel>().Where(l => l.name == "afterLabel").Select(l => l.text);
+		Assert.Contains("95", coins);
+		PlayerHost.Execute("send Gacha OnClickGachaExecute");
+		PlayerHost.Wait(3f);
+		var draw = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/execute");
+		Assert.Equal("11", draw.Value["tid"].ToString());
+		Assert.Equal(95, MonoSingleton<DataManager>.instance.playerData.coin);
+		Assert.True(PlayerHost.Find("Gacha/tapMask").activeInHierarchy);
+		PlayerHost.Execute("send Gacha OnTapMask");
+		PlayerHost.Wait(3f);
+		// The effect is skipped (its skip button), and the drawn card is shown.
+		PlayerHost.Execute("send Gacha OnEffectSkip");
+		PlayerHost.Wait(1f);
+		Assert.False(PlayerHost.Find("Gacha/tapMask").activeInHierarchy);
+		Assert.True(PlayerHost.Find("Gacha/resultView/singleView").activeInHierarchy);
+		var card = PlayerHost.Find("Gacha/resultView/singleView/charIcon").GetComponent<Gacha.GachaCharIcon>();
+		Assert.NotNull(card);
+		// The card joined the account: the result's Done brings the list back.
+		PlayerHost.Execute("send Gacha/resultView OnClickDone");
+		PlayerHost.Wait(3f);
+		Assert.True(PlayerHost.Find(GachaItems).activeInHierarchy);
+	}
+
+	/// <summary>Stamp card: a multi draw of ten (45 coin) stamps the Standard Gacha's card, and its square's bonus (10 coin) is given.</summary>
+	[Fact]
+	public void GachaMultiDrawStampsTheCard()
+	{
+		OpenGacha();
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab OnPressStamp");
+		PlayerHost.Wait(1f);
+		Assert.Equal("0/5", Label("Gacha/stampView/sheetLabel"));
+		Draw(0, "multi");
+		Assert.Equal("12", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/execute").Value["tid"].ToString());
+		PlayerHost.Execute("send Gacha OnTapMask");
+		PlayerHost.Execute("send Gacha OnEffectSkip");
+		PlayerHost.Execute("send Gacha/resultView OnClickDone");
+		PlayerHost.Wait(3f);
+		Assert.Equal(65, MonoSingleton<DataManager>.instance.playerData.coin);
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab OnPressStamp");
+		PlayerHost.Wait(1f);
+		Assert.Equal("1/5", Label("Gacha/stampView/sheetLabel"));
+		Assert.Equal("Stamp card", Label("Gacha/stampView/headLabel"));
+	}
+
+	/// <summary>A draw with too little gran is refused: the error popup says so and nothing is spent.</summary>
+	[Fact]
+	public void GachaDrawRefusedWithTooLittleGran()
+	{
+		OpenGacha();
+		// The carousel turns to the next gacha (the gran one).
+		PlayerHost.Execute("send Gacha OnClickNextButton");
+		PlayerHost.Wait(1f);
+		Draw(1, "single");
+		Assert.Equal(400, MonoSingleton<DataManager>.instance.playerData.gran);
+		PlayerHost.Execute("send Gacha OnTapMask");
+		PlayerHost.Execute("send Gacha OnEffectSkip");
+		PlayerHost.Execute("send Gacha/resultView OnClickDone");
+		PlayerHost.Wait(3f);
+		// The list comes back centred on the gacha just drawn (the server's nextgid), now first.
+		Draw(0, "single");
+		Assert.Equal("600", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/execute").Value["cost_num"].ToString());
+		Assert.True(PlayerHost.Find("Gacha/errorPopup").activeInHierarchy);
+		Assert.Equal("GHA_ERR_NOGRAN", Label("Gacha/errorMsg"));
+		Assert.Equal(400, MonoSingleton<DataManager>.instance.playerData.gran);
+	}
+
+	/// <summary>What GachaDetail's row prefab holds: five icon slots (a character and an accessory icon each).</summary>
+	static void WireGachaDetailRow()
+	{
+		GameObject root = null;
+		for (int i = 0; i < 30 && (root = PlayerHost.Find("GachaDetail")) == null; i++) PlayerHost.Frames(1);
+		var row = ((GameObject)typeof(Gacha.GachaDetail).GetField("itemPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.GetValue(root.GetComponent<Gacha.GachaDetail>())).GetComponent<GachaDetailRareItem>();
+		for (int i = 0; i < 5; i++)
+		{
+			var slot = new GameObject("slot" + i) { autoAddComponents = true };
+			slot.transform.SetParent(row.container.transform, false);
+			var chara = new GameObject("charIcon") { autoAddComponents = true };
+			chara.transform.SetParent(slot.transform, false);
+			var acce = new GameObject("acceIcon") { autoAddComponents = true };
+			acce.transform.SetParent(slot.transform, false);
+			row.container.icons.Add(new GachaDetailIconContainer.DetailIcon { charIcon = chara.GetComponent<CharacterIconBase>(), acceIcon = acce.GetComponent<AccessoryIconBase>() });
+		}
+	}
+
+	/// <summary>GachaDetail (the list item's contents and rates buttons): the server's contents by rarity, then its rates.</summary>
+	[Fact]
+	public void GachaDetailShowsContentsThenRates()
+	{
+		OpenGacha();
+		// The contents button (no frames run in between, so the row prefab is whole before the answer comes).
+		PlayerHost.Find(GachaItems + "/itemPrefab").GetComponent<GachaListItem>().OnTapDetail();
+		WireGachaDetailRow();
+		PlayerHost.Wait(2f);
+		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/card_list");
+		Assert.Equal("1", ask.Value["gid"].ToString());
+		Assert.Equal("GACHA_CONTENTS", Label("GachaDetail/titleLabel"));
+		// One row at least per rarity of the four the server lists.
+		Assert.True(PlayerHost.Find("GachaDetail/scrollView").transform.childCount >= 4);
+		var shown = PlayerHost.Find("GachaDetail/scrollView").GetComponentsInChildren<CharacterIconBase>().Where(i => i.data != null).Select(i => i.data.mid).ToList();
+		Assert.Contains(1004L, shown);
+		Assert.Contains(1005L, shown);
+		PlayerHost.Execute("send GachaDetail OnClickCancel");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("GachaDetail"));
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab OnTapRate");
+		PlayerHost.Wait(2f);
+		Assert.Equal("GACHA_PERCENTAGE", Label("GachaDetail/titleLabel"));
+		Assert.True(PlayerHost.Find("GachaDetail/scrollContent").transform.childCount > 0);
+	}
+
+	/// <summary>Opens the item shop as the shop top's item button (a GotoShopButton of type ITEM) does, and buys the row's item.</summary>
+	static void BuyInItemShop(int row)
+	{
+		var rows = PlayerHost.Find("ShopBasic/scrollView").transform;
+		rows.GetChild(row).GetComponent<ShopLineupItem>().OnTapBuyButton();
+		PlayerHost.Wait(0.5f);
+		PlayerHost.Execute("send ShopBasic/confirmPopup OnClickYes");
+		PlayerHost.Wait(2f);
+	}
+
+	/// <summary>The shop top's button of that shop type (a GotoShopButton, as the scene file holds it) is tapped.</summary>
+	static void OpenShop(ShopData.SHOPTYPE type)
+	{
+		Login();
+		var button = new GameObject("shopButton").AddComponent<GotoShopButton>();
+		typeof(GotoShopButton).GetField("shopType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(button, type);
+		button.OnClickGotoShopButton();
+		PlayerHost.Wait(3f);
+	}
+
+	static void OpenItemShop() { OpenShop(ShopData.SHOPTYPE.ITEM); }
+
+	/// <summary>Event shop: the event's lots priced in tickets; a trade spends them, the next one with too few is refused.</summary>
+	[Fact]
+	public void EventShopTradesTicketsThenRefusesWhenTooFew()
+	{
+		OpenShop(ShopData.SHOPTYPE.EVENT);
+		Assert.Equal("SHP_EVENTSHOP", Label("ShopEvent/titleLabel"));
+		// The event's banner opens its lots.
+		PlayerHost.Execute("send ShopEvent GoToTradeList 1");
+		Assert.Equal("100", Label("ShopEvent/currencyViewer/grid/currency3"));
+		Assert.Equal("Awakening Stone", Label("ShopEvent/itemScrollView/itemPrefab#3/productNameLabel"));
+		for (int i = 0; i < 2; i++)
+		{
+			PlayerHost.Execute("send ShopEvent/itemScrollView/itemPrefab#3 OnTapExchangeButton");
+			PlayerHost.Execute("send ShopEvent/confirmPopup OnClickYes");
+			PlayerHost.Wait(2f);
+			if (i == 0)
+			{
+				Assert.Equal("SHOP_RESULT_MSG_FORMAT Awakening Stone SHOP_EXCHANGE", Label("ShopEvent/resultPopup/msgLabel"));
+				Assert.Equal("40", Label("ShopEvent/currencyViewer/grid/currency3"));
+				Assert.Equal("1/2", Label("ShopEvent/itemScrollView/itemPrefab#3/remainLabel"));
+				PlayerHost.Execute("send ShopEvent/resultPopup OnClickOK");
+			}
+		}
+		Assert.StartsWith("SHOP_NOT_ENOUGH_ITEM_FORMAT", Label("ShopEvent/resultPopup/msgLabel"));
+		Assert.Equal("40", Label("ShopEvent/currencyViewer/grid/currency3"));
+	}
+
+	/// <summary>Shop (ShopBasic): the lineup from the server; an item bought with coin, the coin spent and the result shown.</summary>
+	[Fact]
+	public void ItemShopBuysWithCoin()
+	{
+		OpenItemShop();
+		Assert.Equal("SHP_ITEMSHOP", PlayerHost.Find("ShopBasic/shopTitle").GetComponent<UILocalize>().key);
+		Assert.Equal(4, PlayerHost.Find("ShopBasic/scrollView").GetComponentsInChildren<ShopLineupItem>().Length);
+		BuyInItemShop(3);
+		var trade = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "shop/trade");
+		Assert.Equal("2-4", trade.Value["shop_id"].ToString());
+		Assert.Equal(60, MonoSingleton<DataManager>.instance.playerData.coin);
+		Assert.True(PlayerHost.Find("ShopBasic/resultPopup").activeInHierarchy);
+		Assert.StartsWith("SHOP_RESULT_MSG_FORMAT", Label("ShopBasic/resultPopup/msgLabel"));
+	}
+
+	/// <summary>An item that costs more coin than held is refused: the top-up prompt opens and no coin is spent.</summary>
+	[Fact]
+	public void ItemShopRefusesWithTooLittleCoin()
+	{
+		OpenItemShop();
+		BuyInItemShop(3);
+		PlayerHost.Execute("send ShopBasic/resultPopup OnClickOK");
+		BuyInItemShop(3);
+		Assert.Equal(20, MonoSingleton<DataManager>.instance.playerData.coin);
+		BuyInItemShop(3);
+		Assert.True(PlayerHost.Find("ApplicationManager/gotoShopPopup").activeInHierarchy);
+		Assert.Equal(20, MonoSingleton<DataManager>.instance.playerData.coin);
+	}
+
+	/// <summary>Darkness shop (My Page's entrance opens it): the server's lineup and texts; an item bought with coin.</summary>
+	[Fact]
+	public void DarknessShopBuysWithCoin()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShopDarkness, null);
+		PlayerHost.Wait(3f);
+		Assert.Equal("Darkness Shop", Label("ShopDarkness/shopTitleLabel"));
+		Assert.Equal("10", Label("ShopDarkness/scrollView/itemPrefab/_price"));
+		PlayerHost.Find("ShopDarkness/scrollView").transform.GetChild(0).GetComponent<ShopLineupItem>().OnTapBuyButton();
+		PlayerHost.Execute("send ShopDarkness/confirmPopup OnClickYes");
+		PlayerHost.Wait(2f);
+		Assert.Equal("1000-1", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "shop/trade").Value["shop_id"].ToString());
+		Assert.Equal(90, MonoSingleton<DataManager>.instance.playerData.coin);
+		Assert.Equal("2/3", Label("ShopDarkness/scrollView/itemPrefab/remainLabel"));
+	}
+
+	/// <summary>Mystery bag (My Page adds it with the bag's id): its boxes and counts; two bags bought with coin, each drawing a box;
+	/// with too little coin left the confirm's buy button is off.</summary>
+	[Fact]
+	public void MysteryBagSellsBoxesUntilCoinRunsShort()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.MysteryBag, "100001");
+		PlayerHost.Wait(3f);
+		// The loader's onLoad, as the scene file wires it.
+		PlayerHost.Execute("send MysteryBag OnLoadAsset");
+		Assert.Equal("MYPG_BAG_COIN_FORMAT 40", Label("MysteryBag/priceLabel"));
+		for (int i = 0; i < 2; i++)
+		{
+			PlayerHost.Execute("send MysteryBag OnPressPurchase");
+			PlayerHost.Execute("send MysteryBag/confirmPopup Close yes");
+			PlayerHost.Wait(2f);
+			Assert.StartsWith("MYPG_BAG_BOUGHT_FORMAT", Label("MysteryBag/resultLabel"));
+			PlayerHost.Execute("send MysteryBag/resultPopup Close ok");
+			PlayerHost.Wait(2f);
+			PlayerHost.Execute("send MysteryBag OnLoadAsset");
+		}
+		Assert.Equal(20, MonoSingleton<DataManager>.instance.playerData.coin);
+		var titles = PlayerHost.Find("MysteryBag/table").GetComponentsInChildren<UILabel>().Where(l => l.name == "titleLabel").Select(l => l.text).ToList();
+		// Two of the four boxes are gone.
+		Assert.Equal(2, titles.Sum(t => int.Parse(t.Substring(t.LastIndexOf('(') + 1, 1))));
+		PlayerHost.Execute("send MysteryBag OnPressPurchase");
+		Assert.Equal("-20", Label("MysteryBag/confirmAfterCoin"));
+		Assert.False(PlayerHost.Find("MysteryBag/confirmPurchaseButton").GetComponent<Commons.LongTap>().isEnabled);
+	}
+
+	/// <summary>Event gacha (the home's event popup opens it with the event id): the box's prizes left and the tokens held; single draws
+	/// take 10 tokens and a prize each, until the tokens are spent and the draw button goes off; the ten draw stays off throughout.</summary>
+	[Fact]
+	public void EventGachaDrawsFromTheBoxUntilTokensRunOut()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventGacha, "107");
+		PlayerHost.Wait(3f);
+		Assert.Equal("20/20", Label("EventGacha/numLabel"));
+		Assert.Equal("30", Label("EventGacha/ownedLabel"));
+		Assert.False(PlayerHost.Find("EventGacha/gacha10").GetComponent<Commons.LongTap>().isEnabled);
+		// The single draw button, as the scene file names it.
+		new GameObject("1").transform.SetParent(PlayerHost.Find("EventGacha").transform, false);
+		for (int i = 0; i < 3; i++)
+		{
+			PlayerHost.Execute("send EventGacha OnPressButton EventGacha/1");
+			Assert.Equal((30 - 10 * i - 10).ToString(), Label("EventGacha/confirmPopup/nextLabel"));
+			PlayerHost.Execute("send EventGacha/confirmPopup Close yes");
+			PlayerHost.Wait(2f);
+			PlayerHost.Execute("send EventGacha/resultPopup Close ok");
+			PlayerHost.Wait(2f);
+		}
+		Assert.Equal("10", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "event/itembox/execute").Value["num"].ToString());
+		Assert.Equal("17/20", Label("EventGacha/numLabel"));
+		Assert.Equal("0", Label("EventGacha/ownedLabel"));
+		Assert.False(PlayerHost.Find("EventGacha/gacha1").GetComponent<Commons.LongTap>().isEnabled);
+	}
 }

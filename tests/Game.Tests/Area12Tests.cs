@@ -48,7 +48,7 @@ public class Area12Tests
 		list.value = "b";
 		list.value = "b";
 		Assert.Equal(new List<string> { "b" }, seen);
-		Assert.False(list.isOpen);
+		Assert.False(UIPopupList.isOpen);
 	}
 
 	static string Text(string path) { return PlayerHost.Find(path).GetComponent<UILabel>().text; }
@@ -106,13 +106,13 @@ public class Area12Tests
 		Assert.Equal("GLD_NAME_NOTHING2", Text("GuildEntry/popupCreateName/warnLabel"));
 		Assert.True(PlayerHost.Find("GuildEntry/popupCreateName").activeSelf);
 		PlayerHost.Wait(2f);
-		Run("type GuildEntry/popupCreateName/guildName Dawn", "send GuildEntry/popupCreateName OnClickPopupCreatePolicy",
+		Run("type GuildEntry/popupCreateName/guildName Daybreak", "send GuildEntry/popupCreateName OnClickPopupCreatePolicy",
 			"type GuildEntry/popupCreatePolicy/popupListPolicyChat GLD_POLICY_CHAT_2", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm");
-		Assert.Equal("Dawn", Text("GuildEntry/popupCreateConfirm/guildName"));
+		Assert.Equal("Daybreak", Text("GuildEntry/popupCreateConfirm/guildName"));
 		Run("send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes");
 		Assert.Equal("GLD_SETUP_DONE", Text("GuildEntry/msgDialog/labelMessage"));
 		var sent = GameWorld.server.api.requests.Last(q => q.Key.StartsWith("guild/create")).Value;
-		Assert.Equal("Dawn", sent["name"]);
+		Assert.Equal("Daybreak", sent["name"]);
 		Assert.Equal(2, Convert.ToInt32(sent["policychat"]));
 	}
 
@@ -124,5 +124,67 @@ public class Area12Tests
 			"send GuildEntry/popupScoutList/popupDetail onClickJoinBtn", "send GuildEntry/popupScoutList/popupDetail/confirmDialog OnTapYes");
 		Assert.EndsWith("GLD_JOINED", Text("GuildEntry/popupScoutList/popupDetail/msgDialog/labelMessage"));
 		Assert.Equal("1", GameWorld.server.api.requests.Last(q => q.Key.StartsWith("guild/approvaluser")).Value["ctrl_flg"].ToString());
+	}
+	/// <summary>The parts of GuildHome the scene file holds and the builder leaves out: the top panel's three message slots and
+	/// the labels of dialogs deeper than the builder goes.</summary>
+	static GameObject FillHome(GameObject root)
+	{
+		var home = root.GetComponent<Guild.GuildHome>();
+		for (int i = home.topMessages.Count; i < 3; i++)
+		{
+			var slot = new GameObject("top" + i);
+			slot.transform.SetParent(root.transform, false);
+			var top = slot.AddComponent<Guild.GuildHomeTopMessage>();
+			EngineHost.prefabFiller(top);
+			home.topMessages.Add(top);
+		}
+		foreach (var top in home.topMessages) if (top.icon.GetComponent<BoxCollider>() == null) top.icon.gameObject.AddComponent<BoxCollider>();
+		foreach (var d in root.GetComponentsInChildren<Guild.GuildMessageDialog>(true)) EngineHost.prefabFiller(d);
+		return root;
+	}
+
+	/// <summary>Creates guild NAME from entry; entry's reload hands the player over to the guild home.</summary>
+	static void OpenHome(string name)
+	{
+		OpenEntry();
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = n => n == "GuildHome" ? FillHome(build(n)) : build(n);
+		Run("send GuildEntry OnClickPopupCreateName", "type GuildEntry/popupCreateName/guildName " + name,
+			"send GuildEntry/popupCreateName OnClickPopupCreatePolicy", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm",
+			"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes",
+			"send GuildEntry/msgDialog OnTap");
+		for (int i = 0; i < 200 && !(PlayerHost.Find("GuildHome/main")?.activeInHierarchy ?? false); i++) PlayerHost.Wait(1f);
+		Assert.Equal(SceneId.GuildHome, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
+
+	[Fact]
+	public void HomeShowsTheGuildAndPassesChatMessagesOn()
+	{
+		OpenHome("Twilight");
+		Assert.Equal("Twilight", Text("GuildHome/guildHomeTop/guildName"));
+		Run("type GuildHome/chatRoom/chatPopup/input hello guild", "send GuildHome/chatRoom/chatPopup OnSend");
+		var top = PlayerHost.Find("GuildHome").GetComponent<Guild.GuildHome>().topMessages[2];
+		for (int i = 0; i < 100 && top.msg.text != "hello guild"; i++) PlayerHost.Wait(1f);
+		Assert.Equal("hello guild", top.msg.text);
+		Run("send GuildHome OnClickGuildMember");
+		Assert.Contains(GameWorld.server.api.requests, q => q.Key.StartsWith("guild/member"));
+	}
+
+	[Fact]
+	public void HomeGivesTheDailyGiftOnceAndTheMasterSetsTheNotice()
+	{
+		OpenHome("Midday");
+		// The first tap takes the gift from the server; the second shows the gift kept since.
+		Run("send GuildHome/guildHomeTop OnClickDailyGift", "send GuildHome/guildHomeTop OnClickDailyGift");
+		Assert.Single(GameWorld.server.api.requests, q => q.Key.StartsWith("guild/receivegift"));
+		Assert.True(PlayerHost.Find("GuildHome/guildHomeTop/dailyGiftPopup").activeInHierarchy);
+		Run("send GuildHome OnClickGuildMenu", "send GuildHome/guildHomeMenu OnClickGuildMasterMenu",
+			"send GuildHome/guildHomeMenu/masterMenu OnClickMasterMenuNoticeSetting",
+			"type GuildHome/guildHomeMenu/masterMenu/noticeSetting/input Meet at nine",
+			"send GuildHome/guildHomeMenu/masterMenu/noticeSetting OnClickRenewNotice");
+		Assert.Equal("GLD_UPDATED", Text("GuildHome/guildHomeMenu/masterMenu/noticeSetting/msgDialog/labelMessage"));
+		// The master can't leave the guild (the server refuses it).
+		Run("send GuildHome/guildHomeMenu OnClickLeaveGuildBtn", "send GuildHome/guildHomeMenu/confirmDialog OnTapYes");
+		Assert.Equal("GLD_CANT_LEAVE_MASTER", Text("GuildHome/guildHomeMenu/msgDialog/labelMessage"));
 	}
 }

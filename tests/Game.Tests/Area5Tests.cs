@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using Player;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Area 5 (My Page): the start path a new player types, from the title to My Page, and the nickname's checks.</summary>
@@ -63,5 +65,162 @@ public class Area5Tests
 		PlayerHost.Wait(2f);
 		Assert.Equal(sent, NameRequests());
 		Assert.NotEqual(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
+	/// <summary>A new player named Hana on My Page, reached from the title: a first access, so the news opens over it.</summary>
+	internal static void ToMyPage()
+	{
+		StartToNickname();
+		PlayerHost.Execute("type TutorialNickname/nickname Hana");
+		PlayerHost.Execute("send TutorialNickname OnClickDone");
+		PlayerHost.Wait(4f);
+	}
+
+	static string Label(string path)
+	{
+		return PlayerHost.Find(path).GetComponent<UILabel>().text;
+	}
+
+	static int Requests(string url)
+	{
+		return GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == url);
+	}
+
+	[Fact]
+	public void FirstAccessOpensTheNewsAndATopicOpensInTheWebView()
+	{
+		ToMyPage();
+		// The news genre with unread topics comes first, newest first, five a page.
+		Assert.Equal("News 1", Label("Announce/itemTable/itemPrefab/titleLabel"));
+		Assert.Equal(5, PlayerHost.Find("Announce/itemTable").transform.childCount);
+		Assert.Equal("7", Label("Announce/UnreadNum_Announce/_label"));
+		Assert.Equal("1/2", Label("Announce/pager/countLabel"));
+		PlayerHost.Execute("send Announce/itemTable/itemPrefab OnTap");
+		PlayerHost.Wait(1f);
+		// The topic's page opens in the web view, and once the server has it read one news item fewer is unread.
+		var web = PlayerHost.Find("AnnounceWebView/webViewObject").GetComponent<WebViewObject>();
+		Assert.Equal("https://app.gameserver.example/game/static/announce_1.html", web.url);
+		Assert.Equal("n1", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "announce/read").Value["nid"]);
+		Assert.Equal("6", Label("Announce/UnreadNum_Announce/_label"));
+		Assert.False(PlayerHost.Find("Announce/itemTable/itemPrefab/newMark").activeSelf);
+		// Closing both returns to My Page.
+		PlayerHost.Execute("send AnnounceWebView OnClickCancel");
+		PlayerHost.Execute("send Announce OnClickCancel");
+		Assert.Null(PlayerHost.Find("Announce"));
+		Assert.Equal(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
+
+	[Fact]
+	public void PagerTurnsToTheLastPageAndNoFurther()
+	{
+		ToMyPage();
+		PlayerHost.Execute("send Announce/pager OnTapNext");
+		PlayerHost.Wait(1f);
+		Assert.Equal("News 6", Label("Announce/itemTable/itemPrefab/titleLabel"));
+		Assert.Equal(2, PlayerHost.Find("Announce/itemTable").transform.childCount);
+		Assert.Equal("2/2", Label("Announce/pager/countLabel"));
+		Assert.False(PlayerHost.Find("Announce/pager/nextBtn").activeSelf);
+		// Past the last page nothing is asked; the page picker's choice of the page shown asks nothing either.
+		int asked = Requests("announce");
+		PlayerHost.Execute("send Announce/pager OnTapNext");
+		PlayerHost.Execute("send Announce/pager OnTapCenter");
+		PlayerHost.Execute("send Announce/pager/pagerPopup OnTapDecide");
+		PlayerHost.Wait(1f);
+		Assert.Equal(asked, Requests("announce"));
+		Assert.False(PlayerHost.Find("Announce/pager/pagerPopup").activeSelf);
+		// Picking page 1 in the picker goes back to it.
+		PlayerHost.Execute("send Announce/pager OnTapCenter");
+		PlayerHost.Execute("send Announce/pager/pagerPopup OnTapDown");
+		PlayerHost.Execute("send Announce/pager/pagerPopup OnTapDecide");
+		PlayerHost.Wait(1f);
+		Assert.Equal("News 1", Label("Announce/itemTable/itemPrefab/titleLabel"));
+		Assert.Equal("1/2", Label("Announce/pager/countLabel"));
+	}
+
+	[Fact]
+	public void ServerCancelShowsItsMessageAndSendsThePlayerWhereItSays()
+	{
+		ToMyPage();
+		PlayerHost.Execute("send Announce OnClickCancel");
+		// The server refuses the news (status 8, Cancel): its message, the scene to leave and the scene to go to.
+		GameWorld.server.api.failOnce["announce"] = new KeyValuePair<int, Dictionary<string, object>>(8, new Dictionary<string, object>
+		{
+			{ "title", "News" }, { "msg", "The news is closed for now" }, { "remv", (int)SceneId.Announce }, { "next", (int)SceneId.Title },
+		});
+		PlayerHost.Execute("send MyPage OnPressNews null");
+		PlayerHost.Wait(1f);
+		Assert.Equal("The news is closed for now", Label("Alert/cancelMessage"));
+		Assert.True(PlayerHost.Find("Alert/cancelView").activeSelf);
+		PlayerHost.Execute("send Alert OnPressClose");
+		PlayerHost.Wait(2f);
+		Assert.Null(PlayerHost.Find("Announce"));
+		Assert.Null(PlayerHost.Find("Alert"));
+		Assert.Equal(SceneId.Title, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
+
+	[Fact]
+	public void ServerErrorCodeShowsTheCodeAndHomeGoesToTheTitle()
+	{
+		ToMyPage();
+		PlayerHost.Execute("send Announce OnClickCancel");
+		// Status 1 (server error) with the server's error code: shown, no retry; "home" returns to the title.
+		GameWorld.server.api.failOnce["announce"] = new KeyValuePair<int, Dictionary<string, object>>(1, new Dictionary<string, object> { { "errorcode", "E42" } });
+		PlayerHost.Execute("send MyPage OnPressNews null");
+		PlayerHost.Wait(1f);
+		Assert.True(PlayerHost.Find("Alert/errorCodeView").activeSelf);
+		Assert.Equal("ALERT_UNEXPECTED_ERROR", Label("Alert/errorTitle"));
+		PlayerHost.Execute("send Alert OnPressHome");
+		PlayerHost.Wait(2f);
+		Assert.Equal(SceneId.Title, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
+	[Fact]
+	public void TipsShowTheirPagesSaveTheCheckAndLeadToTheirScreen()
+	{
+		ToMyPage();
+		PlayerHost.Execute("send Announce OnClickCancel");
+		// The rookie ranking's help button on My Page opens its tips: two pages, the second with a button to its screen.
+		PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickHelp");
+		PlayerHost.Wait(2f);
+		Assert.Equal(2, PlayerHost.Find("Tips/centerOnChild").transform.childCount);
+		Assert.Equal("Go", Label("Tips/centerOnChild/contentPrefab#2/buttonLabel"));
+		Assert.False(PlayerHost.Find("Tips/checkBox").GetComponent<UIToggle>().value);
+		// "Don't show again" is saved when the tips close, and shown checked the next time.
+		PlayerHost.Execute("click Tips/checkBox");
+		PlayerHost.Execute("send Tips OnClickCancel");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("Tips"));
+		Assert.Equal(1, GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "tips/save").Value["check"]);
+		PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickHelp");
+		PlayerHost.Wait(2f);
+		Assert.True(PlayerHost.Find("Tips/checkBox").GetComponent<UIToggle>().value);
+		// Closing unchanged saves nothing; the page's button goes to its screen (the colosseum for the rookie ranking).
+		int saves = Requests("tips/save");
+		PlayerHost.Execute("send Tips/centerOnChild/contentPrefab#2 OnTapButton");
+		PlayerHost.Wait(2f);
+		Assert.Equal(saves, Requests("tips/save"));
+		Assert.Equal(SceneId.Colosseum, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
+
+	[Fact]
+	public void ConfigSavesTheVolumeAfterTheServerAnswers()
+	{
+		ToMyPage();
+		PlayerHost.Execute("send Announce OnClickCancel");
+		PlayerHost.Execute("send MyPage OnOpenSubMenu");
+		PlayerHost.Execute("send MyPage/_submenu OnPressSubMenu Config");
+		PlayerHost.Wait(1f);
+		Assert.True(PlayerHost.Find("ConfigMenu/configPopup").activeSelf);
+		// The scene file's BGM bar (named by its sound type, 1) moved to a quarter.
+		var bar = new GameObject("1").AddComponent<UIScrollBar>();
+		bar.transform.SetParent(PlayerHost.Find("ConfigMenu/configPopup").transform, false);
+		bar.value = 0.25f;
+		PlayerHost.Execute("send ConfigMenu/configPopup OnVolumeChange ConfigMenu/configPopup/1");
+		// Heard at once (0..1 maps to 0..0.6), saved only once the server has the settings.
+		Assert.Equal(0.15f, MonoSingleton<SoundManager>.instance.BGMVolume, 3);
+		Assert.Equal(1f, PlayerPrefs.GetFloat("ConfigMenu:Volume:1", 1f));
+		PlayerHost.Execute("send ConfigMenu/configPopup OnPressClose");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("ConfigMenu"));
+		Assert.Equal(0.25f, PlayerPrefs.GetFloat("ConfigMenu:Volume:1", 1f));
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "config/change");
 	}
 }

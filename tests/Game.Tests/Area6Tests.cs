@@ -217,6 +217,84 @@ public class Area6Tests
 		Assert.Equal(SortMenu.MODE.SKILL, chosen.mode);
 		Assert.Equal(SortMenu.ORDER_TYPE.ASC, chosen.orderType);
 	}
+
+	/// <summary>My Page's "MyChar" menu opens the player's own profile (its loader's onLoad is wired in the scene file, so it is sent).</summary>
+	static void OpenOwnProfile()
+	{
+		Login();
+		PlayerHost.Find("MyPage").GetComponent<MyPage>().OnPressMenu(new GameObject("MyChar"));
+		Assert.NotNull(WaitRoot(SceneId.CharacterProfile));
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send CharacterProfile OnLoadAsset");
+	}
+
+	[Fact]
+	public void ProfileNameIsKeptAndAnNgOrEmptyOneIsRefused()
+	{
+		OpenOwnProfile();
+		string before = Text("CharacterProfile/userName");
+		PlayerHost.Execute("send CharacterProfile OnPressNameEdit");
+		Assert.Equal(before, PlayerHost.Find("CharacterProfile/nameEditPopup/nameInput").GetComponent<UIInputEx>().value);
+		// An NG word is refused before anything is sent.
+		int sent = GameWorld.server.api.requests.Count(r => r.Key.StartsWith("home/profile/name"));
+		PlayerHost.Execute("type CharacterProfile/nameEditPopup/nameInput cheatKing");
+		PlayerHost.Execute("send CharacterProfile/nameEditPopup OnPressOk CharacterProfile/nameEditPopup/submitButton");
+		Assert.Equal("CMN_CANT_SET_NG_WORD", Alert.cautionDesc);
+		Assert.Equal(sent, GameWorld.server.api.requests.Count(r => r.Key.StartsWith("home/profile/name")));
+		PlayerHost.Execute("send Alert OnPressClose");
+		// An empty name can't be submitted.
+		PlayerHost.Execute("type CharacterProfile/nameEditPopup/nameInput");
+		PlayerHost.Execute("send CharacterProfile/nameEditPopup OnChange");
+		Assert.False(PlayerHost.Find("CharacterProfile/nameEditPopup/submitButton").GetComponent<Commons.LongTap>().isEnabled);
+		PlayerHost.Execute("type CharacterProfile/nameEditPopup/nameInput Kaede");
+		PlayerHost.Execute("send CharacterProfile/nameEditPopup OnChange");
+		PlayerHost.Execute("send CharacterProfile/nameEditPopup OnPressOk CharacterProfile/nameEditPopup/submitButton");
+		PlayerHost.Wait(1f);
+		Assert.False(PlayerHost.Find("CharacterProfile/nameEditPopup").activeSelf);
+		PlayerHost.Execute("send CharacterProfile RequestProfileData");
+		PlayerHost.Wait(1f);
+		Assert.Equal("Kaede", Text("CharacterProfile/userName"));
+	}
+
+	[Fact]
+	public void ProfileCommentIsKeptWithItsDateAndAnNgOneIsRefused()
+	{
+		OpenOwnProfile();
+		Assert.Equal("CHR_PROFILE_COMMENT", Text("CharacterProfile/commentLabel"));
+		PlayerHost.Execute("send CharacterProfile OnPressTextEdit");
+		PlayerHost.Execute("type CharacterProfile/commentEditPopup/commentInput Hello there");
+		PlayerHost.Execute("send CharacterProfile/commentEditPopup OnPressOk CharacterProfile/commentEditPopup");
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send CharacterProfile RequestProfileData");
+		PlayerHost.Wait(1f);
+		Assert.Equal("Hello there", Text("CharacterProfile/commentLabel"));
+		Assert.EndsWith("CMN_UPDATE", Text("CharacterProfile/commentUpdateLabel"));
+		Alert.cautionDesc = string.Empty;
+		PlayerHost.Execute("send CharacterProfile OnPressTextEdit");
+		PlayerHost.Execute("type CharacterProfile/commentEditPopup/commentInput no cheat here");
+		PlayerHost.Execute("send CharacterProfile/commentEditPopup OnPressOk CharacterProfile/commentEditPopup");
+		Assert.Equal("CMN_CANT_SET_NG_WORD", Alert.cautionDesc);
+		Assert.True(PlayerHost.Find("CharacterProfile/commentEditPopup").activeSelf);
+	}
+
+	[Fact]
+	public void ProfileFavouriteIconOpensTheCharactersDetail()
+	{
+		OpenOwnProfile();
+		// The main party's battle points: hp / 10 + attack + defence + agility of its three characters.
+		var dm = MonoSingleton<DataManager>.instance;
+		Assert.Equal(new long[] { 1001, 1002, 1003 }.Select(dm.GetCharacter).Sum(m => m.hp / 10 + m.atk + m.def + m.agi).ToString(), Text("CharacterProfile/totalPower"));
+		var fav = PlayerHost.Find("CharacterProfile/favIcon").GetComponent<CharacterIconBase>();
+		fav.OnTap();
+		Assert.NotNull(WaitRoot(SceneId.CharacterDetail));
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send CharacterDetail OnLoadAsset");
+		var master = MonoSingleton<DataManager>.instance.GetCharacter(fav.data.mid);
+		Assert.Equal(master.name, Text("CharacterDetail/charName"));
+		Assert.Equal(master.byword, Text("CharacterDetail/charNamePrefix"));
+		Assert.Equal("POP_CHARA_LV_FORMAT 1 " + master.maxlv, Text("CharacterDetail/charLevelLabel"));
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.StartsWith("card/carddetail") && r.Value["cid"].ToString() == fav.data.cid);
+	}
 }
 
 /// <summary>Area 6: the rules its views rest on.</summary>
@@ -259,13 +337,13 @@ public class Area6RuleTests
 		mark.transform.parent = go.transform;
 		typeof(CharacterIconBase).GetField("selectMark", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(icon, mark);
 		icon.Init(new CharacterIconBase.Data(1001) { select = 3 }, null);
-		icon.SelectMark(1);
-		Assert.True(icon.IsSelected());
-		icon.ResetSelect(false);
-		Assert.False(icon.IsSelected());
-		Assert.False(mark.activeSelf);
 		icon.ResetSelect(true);
 		Assert.True(icon.IsSelected());
 		Assert.True(mark.activeSelf);
+		icon.ResetSelect(false);
+		Assert.False(icon.IsSelected());
+		Assert.False(mark.activeSelf);
+		icon.SelectMark(1);
+		Assert.True(icon.IsSelected());
 	}
 }

@@ -68,7 +68,7 @@ public class Area7Tests
 		input.value = "Front";
 		popup.OnPressOk(button);
 		PlayerHost.Wait(1f);
-		Assert.Same(button, result);
+		Assert.Equal(button.name, result);
 		Assert.Equal("Front", Parties().Get(0).name);
 	}
 
@@ -115,20 +115,29 @@ public class Area7Tests
 	}
 
 	[Fact]
-	public void BattalionEditorShowsItsPlatoonsAsSaved()
+	public void BattalionEditorShowsItsPlatoonsAndOpensOneInThePlatoonEditor()
 	{
 		Login();
 		Request("party/setup/all/", ("pgid", "1"), ("pid", 2), ("cids", new List<string> { "1", "2" }), ("eids", new List<string>()));
-		// The PartyBnEdit scene's class (the Player names scenes by class; see the area report).
-		var bn = new GameObject("PartyBnEdit").AddComponent<PartyBn>();
-		EngineHost.prefabFiller(bn);
-		bn.OnStartScene(null);
-		PlayerHost.Wait(1f);
-		var labels = bn.GetComponentsInChildren<UILabel>(true).Select(l => l.text).ToList();
-		Assert.Contains("Battalion 1", labels);
+		// As the party menu's battalion button opens it (scene PartyBnEdit).
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+		PlayerHost.Wait(2f);
+		Assert.StartsWith("sent", PlayerHost.Execute("send Party OnClickPartyBnEdit"));
+		PlayerHost.Wait(2f);
 		var dm = MonoSingleton<DataManager>.instance;
-		Assert.Contains("Platoon 2: " + dm.GetCharacter(1001).name + ", " + dm.GetCharacter(1002).name, labels);
-		Assert.Contains("Platoon 1: -", labels);
+		Assert.Equal("Battalion 1", Text("PartyBnEdit/battalionName"));
+		Assert.Equal("Platoon 2: " + dm.GetCharacter(1001).name + ", " + dm.GetCharacter(1002).name, Text("PartyBnEdit/platoonGrid/Platoon2"));
+		Assert.Equal("Platoon 1: -", Text("PartyBnEdit/platoonGrid/Platoon1"));
+
+		// Its platoon 2 opens in the platoon editor (scene PartyPnEdit), which hands the battalion back when closed.
+		Assert.StartsWith("sent", PlayerHost.Execute("send PartyBnEdit OnClickPlatoon 2"));
+		PlayerHost.Wait(2f);
+		Assert.StartsWith("sent", PlayerHost.Execute("send PartyPnEdit OnLoadAsset"));
+		Assert.True(PlayerHost.Find("PartyPnEdit/main").activeSelf);
+		Assert.StartsWith("sent", PlayerHost.Execute("send PartyPnEdit OnClickReturn"));
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("PartyPnEdit"));
+		Assert.Equal("Platoon 1: -", Text("PartyBnEdit/platoonGrid/Platoon1"));
 	}
 
 	static string Text(string path)

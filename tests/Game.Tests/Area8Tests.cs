@@ -166,4 +166,133 @@ public class Area8Tests
 		Assert.Equal(2.5, ((List<object>)data["list"])[1]);
 		Assert.Null(Json.Deserialize("not json"));
 	}
+
+	/// <summary>Opens a quest run as the area's party popup does (QuestPopupConfirm.OnClickDone), wiring what the scene file
+	/// holds: the background's five strips (each tween restarting its strip), the party's five icons, and the ground atlas's strips.</summary>
+	static QuestPlay StartQuest(int qid)
+	{
+		var boot = new QuestData.QuestPlayBootParam { chapterId = qid / 1000, questId = qid, partyId = 1, supportUserId = "0", qType = QuestData.QUESTTYPE.NORMAL };
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestPlay, boot);
+		for (int i = 0; i < 60 && PlayerHost.Find("QuestPlay") == null; i++) PlayerHost.Frames(1);
+		var play = PlayerHost.Find("QuestPlay").GetComponent<QuestPlay>();
+		var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+		for (int i = 0; i < 5; i++)
+		{
+			var layer = new GameObject("layer" + i) { autoAddComponents = true };
+			layer.transform.SetParent(play._backGround.transform, false);
+			var strip = layer.GetComponent<QuestPlayBackGroundLayer>();
+			play._backGround.layers.Add(strip);
+			var sprite = (UISprite)typeof(QuestPlayBackGroundLayer).GetField("layer", flags).GetValue(strip);
+			sprite.gameObject.AddComponent<TweenPosition>().onFinished.Add(new EventDelegate(strip, "OnFinishedLoop"));
+			var icon = new GameObject("char" + i) { autoAddComponents = true };
+			icon.transform.SetParent(play.party.transform, false);
+			play.chars.Add(icon.GetComponent<QuestPlayChar>());
+		}
+		PlayerHost.Wait(2f);
+		var loader = (AssetBundleLoader)typeof(QuestPlay).GetField("loader", flags).GetValue(play);
+		var ground = loader.LoadObject(QuestPlayBackGround.AssetName(1), QuestPlayBackGround.ObjectName(1)) as GameObject;
+		if (ground != null)
+		{
+			var atlas = ground.GetComponent<UIAtlas>();
+			for (int i = 0; i < 5; i++) atlas.spriteList.Add(new UISpriteData { name = i.ToString(), width = 1000, height = 200 });
+		}
+		// The loader's onLoad, as the scene file wires it.
+		PlayerHost.Execute("send QuestPlay OnLoadAsset");
+		return play;
+	}
+
+	/// <summary>Quest run: started with the server (quest points spent), a battle then an item on the road, each continued
+	/// by a tap, and the result scene with the experience the server gave.</summary>
+	[Fact]
+	public void QuestRunsThroughItsEventsToTheResult()
+	{
+		Login();
+		int qpt = MonoSingleton<DataManager>.instance.playerData.qpt, seen = GameWorld.server.api.requests.Count;
+		StartQuest(1001);
+		var start = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start");
+		Assert.Equal("1001", start.Value["qid"].ToString());
+		Assert.Equal(qpt - 5, MonoSingleton<DataManager>.instance.playerData.qpt);
+		for (int i = 0; i < 4 && PlayerHost.Find("QuestResult") == null; i++)
+		{
+			PlayerHost.Wait(3f);
+			PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		}
+		PlayerHost.Wait(2f);
+		var events = GameWorld.server.api.requests.Skip(seen).Where(r => r.Key.Trim('/') == "quest/play/event").Select(r => r.Value["evno"].ToString()).ToList();
+		Assert.Contains("1", events);
+		Assert.Contains("2", events);
+		Assert.Equal("QST_TOTAL_TURN_FORMAT 2", Text("QuestPlay/turnLabel"));
+		Assert.NotNull(PlayerHost.Find("QuestResult"));
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "quest/play/result");
+		Assert.Equal("50", Text("QuestResult/userView/rankupPopup/nextExpLabel"));
+	}
+
+	/// <summary>A quest still locked (chapter 2 before chapter 1 is cleared) is refused by the server: no run starts.</summary>
+	[Fact]
+	public void LockedQuestIsRefused()
+	{
+		Login();
+		int qpt = MonoSingleton<DataManager>.instance.playerData.qpt, seen = GameWorld.server.api.requests.Count;
+		StartQuest(2001);
+		PlayerHost.Wait(2f);
+		Assert.Equal(qpt, MonoSingleton<DataManager>.instance.playerData.qpt);
+		Assert.DoesNotContain(GameWorld.server.api.requests.Skip(seen), r => r.Key.Trim('/') == "quest/play/event");
+	}
+
+	/// <summary>Event quests (the world map's event button opens EventQuestSelect): the server's event area is listed with its days left.</summary>
+	[Fact]
+	public void EventQuestSelectListsTheServersEventArea()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false });
+		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
+		PlayerHost.Wait(2f);
+		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/eventarea");
+		Assert.Equal("0", ask.Value["special"].ToString());
+		// The loader's onLoad, as the scene file wires it.
+		PlayerHost.Execute("send EventQuestSelect OnLoadAsset");
+		PlayerHost.Wait(1f);
+		Assert.Equal("EQUEST_SELECT_QUEST", Text("EventQuestSelect/topTitle"));
+		Assert.Equal("CMN_REMAIN_DAYS_FORMAT 7", Text("EventQuestSelect/startPopup/scrollView/prefab/endDateLabel"));
+	}
+
+	/// <summary>Sends a request the way the quest scenes do and returns the server's answer.</summary>
+	static System.Collections.Generic.IDictionary<string, object> Ask(string url, int qid)
+	{
+		System.Collections.Generic.IDictionary<string, object> answer = null;
+		var service = new ProtocolService.DefaultService { url = url };
+		service.request.param.Add("qid", qid);
+		service.request.param.Add("pid", 1);
+		service.onRecieveResponse += s => answer = s.responseObject.param;
+		ProtocolManager.Request(service);
+		for (int i = 0; i < 90 && answer == null; i++) PlayerHost.Frames(1);
+		return answer;
+	}
+
+	/// <summary>Quest points run short: the area's last check answers what recovers them, the recovery popup (as the party popup
+	/// opens it) lists coin first, and 100 coin refill the quest points.</summary>
+	[Fact]
+	public void QuestPointsRecoveredWithCoinWhenShort()
+	{
+		Login();
+		// Four runs started spend the 20 quest points.
+		for (int i = 0; i < 4; i++) Ask("quest/play/start/", 1001);
+		var check = Ask("quest/area/lastcheck/", 1001);
+		Assert.True(check.ContainsKey("shortage_qpt"));
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.QuestAreaRecoveryQuestPointPopup,
+			new QuestAreaRecoveryQuestPointPopup.BootParam { returnBtn = new GameObject("returnBtn"), questId = 1001, data = check });
+		PlayerHost.Wait(2f);
+		Assert.Equal(0, MonoSingleton<DataManager>.instance.playerData.qpt);
+		PlayerHost.Execute("send QuestAreaRecoveryQuestPointPopup OnClickToGoItemList");
+		var rows = PlayerHost.Find("QuestAreaRecoveryQuestPointPopup").GetComponentsInChildren<MonoBehaviour>(true).Where(c => c.GetType().Name == "ItemListPrefab").ToList();
+		// The coin row and the potions held (2).
+		Assert.Equal(2, rows.Count);
+		PlayerHost.Execute("send " + PlayerHost.PathOf(rows[0].gameObject) + " OnTap");
+		PlayerHost.Execute("send QuestAreaRecoveryQuestPointPopup OnClickUseItem");
+		PlayerHost.Wait(2f);
+		var use = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/area/recovery");
+		Assert.Equal("100", use.Value["consume_num"].ToString());
+		Assert.Equal(20, MonoSingleton<DataManager>.instance.playerData.qpt);
+		Assert.Equal(0, MonoSingleton<DataManager>.instance.playerData.coin);
+	}
 }

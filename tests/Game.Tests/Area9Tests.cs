@@ -116,4 +116,260 @@ public class Area9Tests
 		Send(result, "OnLoadAsset");
 		Assert.Contains("200", Text(root, "itemLabel"));
 	}
+
+	static void Set(object o, string field, object value)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(o, value); return; }
+		}
+		throw new System.ArgumentException(field);
+	}
+
+	/// <summary>
+	/// Opens the Composition scene from the party menu (Party.OnClickComposition or OnClickAwake). Its scene file holds
+	/// the screens (contents: one of each CompositionContents, its CONTENT set) and wires the loader to OnLoadAsset:
+	/// laid out here as it would.
+	/// </summary>
+	static GameObject OpenComposition(string partyButton)
+	{
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = name =>
+		{
+			var root = build(name);
+			if (name != "Composition") return root;
+			var comp = root.GetComponent<Composition>();
+			var screens = new System.Collections.Generic.List<CompositionContents>();
+			var types = new[] { typeof(CompositionBaseSelect), typeof(CompositionMaterialSelect), typeof(CompositionConfirm), typeof(CompositionSkillConfirm),
+				typeof(CompositionAccsConfirm), typeof(CompositionAwakeConfirm), typeof(CompositionAction), typeof(CompositionAccsAction),
+				typeof(CompositionAwakeCharaAction), typeof(CompositionAwakeAccsAction), typeof(CompositionResult), typeof(CompositionAccsResult) };
+			for (int i = 0; i < types.Length; i++)
+			{
+				var go = new GameObject(((CompositionContents.CONTENT)i).ToString());
+				go.transform.SetParent(root.transform, false);
+				var screen = (CompositionContents)go.AddComponent(types[i]);
+				Set(screen, "content", (CompositionContents.CONTENT)i);
+				SceneBuilder.Fill(screen);
+				screens.Add(screen);
+			}
+			Set(comp, "contents", screens);
+			// The result screen's skill and ability slots.
+			foreach (var list in new[] { "abilities", "skills" })
+			{
+				var slots = new System.Collections.Generic.List<CompositionResultItem>();
+				for (int i = 1; i <= 3; i++)
+				{
+					var slot = new GameObject((list == "skills" ? "skill" : "ability") + i).AddComponent<CompositionResultItem>();
+					slot.transform.SetParent(root.transform.Find("CHARRESULT"), false);
+					SceneBuilder.Fill(slot);
+					slots.Add(slot);
+				}
+				Set(screens[(int)CompositionContents.CONTENT.CHARRESULT], list, slots);
+			}
+			root.GetComponentInChildren<AssetBundleLoader>(true).onLoad.Add(new EventDelegate(comp.OnLoadAsset));
+			return root;
+		};
+		try
+		{
+			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+			PlayerHost.Wait(2f);
+			Assert.StartsWith("sent", PlayerHost.Execute("send Party " + partyButton));
+			PlayerHost.Wait(2f);
+		}
+		finally { EngineHost.sceneBuilder = build; }
+		return PlayerHost.Find("Composition");
+	}
+
+	static void Do(string line)
+	{
+		Assert.StartsWith("sent", PlayerHost.Execute(line));
+		PlayerHost.Wait(1f);
+	}
+
+	static string Label(string path)
+	{
+		return PlayerHost.Find(path).GetComponent<UILabel>().text;
+	}
+
+	static bool Shown(string path)
+	{
+		var go = PlayerHost.Find(path);
+		return go != null && go.activeInHierarchy;
+	}
+
+	[Fact]
+	public void CompositionFeedsAMaterialToTheBaseUntilGranRunsShort()
+	{
+		Login();
+		var root = OpenComposition("OnClickComposition");
+		Assert.True(Shown("Composition/BASE"));
+		// Base 1 (Akane) eats 2 (Aoi: rare 30, Lv1 = 750 exp for 750 gran): Lv1 -> Lv5.
+		Do("send Composition/BASE/iconRoot/1 OnTap");
+		Assert.True(Shown("Composition/MATERIAL"));
+		Assert.Null(PlayerHost.Find("Composition/MATERIAL/iconRoot/1"));
+		Do("send Composition/MATERIAL/iconRoot/2 OnTap");
+		Do("send Composition/MATERIAL OnClickOK");
+		Do("send Composition/MATERIAL OnClickConfirmOK");
+		Assert.Equal("1,000", Text(root, "granLabel"));
+		Do("send Composition/CONFIRM OnClickExe");
+		Do("send Composition/SKILLCONFIRM OnClickExe");
+		Assert.True(Shown("Composition/CHARACTION"));
+		Do("send Composition/CHARACTION OnClick");
+		Assert.True(Shown("Composition/CHARRESULT"));
+		Assert.Equal("Lv.5/", Text(root, "lv"));
+		Assert.Equal("(+4)", Text(root, "upLv"));
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Contains("composition/setskill"));
+
+		// Again with the same base: 3 (Midori: 500 gran) is more than the 250 left; nothing is spent or taken.
+		Do("send Composition/CHARRESULT OnClickRestart");
+		Assert.Null(PlayerHost.Find("Composition/MATERIAL/iconRoot/2"));
+		Do("send Composition/MATERIAL/iconRoot/3 OnTap");
+		Do("send Composition/MATERIAL OnClickOK");
+		Do("send Composition/MATERIAL OnClickConfirmOK");
+		Assert.Equal("250", Text(root, "granLabel"));
+		Do("send Composition/CONFIRM OnClickExe");
+		Do("send Composition/SKILLCONFIRM OnClickExe");
+		Assert.True(Shown("Composition/exeError"));
+		Assert.Equal("CMPS_NOT_ENOUGH_GRAN", Text(root, "checkLabel"));
+		Assert.True(Shown("Composition/SKILLCONFIRM"));
+	}
+
+	[Fact]
+	public void AwakeningRaisesTheMaxLevelAndIsBarredWhenGranIsShort()
+	{
+		Login();
+		var root = OpenComposition("OnClickAwake");
+		// Akane (max Lv40) awakened with Aoi for 600 gran: max Lv50.
+		Do("send Composition/BASE/iconRoot/1 OnTap");
+		Do("send Composition/MATERIAL/iconRoot/2 OnTap");
+		Do("send Composition/MATERIAL OnClickOK");
+		Do("send Composition/MATERIAL OnClickConfirmOK");
+		Assert.True(Shown("Composition/AWAKECONFIRM"));
+		Assert.Equal("600", Label("Composition/AWAKECONFIRM/need_gran"));
+		Assert.True(root.GetComponentInChildren<CompositionAwakeConfirm>().execButton.isEnabled);
+		Do("send Composition/AWAKECONFIRM OnClickExec");
+		Do("send Composition/AWAKECHARACTION OnClick");
+		Assert.True(Shown("Composition/CHARRESULT"));
+		Assert.Equal("50", Label("Composition/CHARRESULT/maxLv"));
+
+		// Again with Midori: 600 is more than the 400 left, so the confirm's execute button is off.
+		Do("send Composition/CHARRESULT OnClickRestart");
+		Do("send Composition/MATERIAL/iconRoot/3 OnTap");
+		Do("send Composition/MATERIAL OnClickOK");
+		Do("send Composition/MATERIAL OnClickConfirmOK");
+		Assert.Equal("400", Label("Composition/AWAKECONFIRM/granNum"));
+		Assert.False(root.GetComponentInChildren<CompositionAwakeConfirm>().execButton.isEnabled);
+	}
+
+	[Fact]
+	public void AccessoryCompositionLevelsTheBaseAccessory()
+	{
+		Login();
+		var root = OpenComposition("OnClickComposition");
+		// The accessory tab: accessory 1 (rare 20) eats 2 and 3 (rare 10 and 30: 100 + 300 exp for 400 gran): Lv1 -> Lv3.
+		Do("send Composition/BASE OnClickAccessory");
+		Do("send Composition/BASE/iconRoot/1 OnTap");
+		Do("send Composition/MATERIAL/iconRoot/2 OnTap");
+		Do("send Composition/MATERIAL/iconRoot/3 OnTap");
+		Do("send Composition/MATERIAL OnClickOK");
+		Do("send Composition/MATERIAL OnClickConfirmOK");
+		Assert.True(Shown("Composition/ACCSCONFIRM"));
+		Assert.Equal("400", Label("Composition/ACCSCONFIRM/need_gran"));
+		Do("send Composition/ACCSCONFIRM OnClickExec");
+		Do("send Composition/ACCSACTION OnClick");
+		Assert.True(Shown("Composition/ACCSRESULT"));
+		Assert.Equal("Lv3/", Label("Composition/ACCSRESULT/lv"));
+		// The base comes back with no material left to pick.
+		Do("send Composition/ACCSRESULT OnClickNext");
+		Assert.Empty(PlayerHost.Find("Composition/MATERIAL/iconRoot").GetComponentsInChildren<AccessoryIcon>());
+	}
+
+	[Fact]
+	public void CharacterDisposalSellsThePickedCharactersOnceARareOneIsConfirmed()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+		PlayerHost.Wait(2f);
+		Do("send Party OnClickCharacterDisposal");
+		Do("send CharacterDisposal OnLoadAsset");
+		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 3 100", Label("CharacterDisposal/charCount"));
+		// Rarest first: Aoi (rare 30, 300 gran) and Midori (rare 20, 200 gran) picked.
+		const string icons = "CharacterDisposal/variableContent/ItemContainer/iconPrefab#";
+		Do("send " + icons + "1 OnTap");
+		Do("send " + icons + "3 OnTap");
+		Assert.Equal("500", Label("CharacterDisposal/gran"));
+		int sales = GameWorld.server.api.requests.Count(r => r.Key.Contains("card/cardsell/execute"));
+		Do("send CharacterDisposal OnClickSell");
+		// A rare one among them: Yes does nothing until the warning is ticked.
+		Assert.True(Shown("CharacterDisposal/confirmPopup/attentionLabel"));
+		Do("send CharacterDisposal/confirmPopup OnPressYes");
+		Assert.True(Shown("CharacterDisposal/confirmPopup"));
+		Assert.Equal(sales, GameWorld.server.api.requests.Count(r => r.Key.Contains("card/cardsell/execute")));
+		Do("send CharacterDisposal/confirmPopup OnPressUserOK");
+		Do("send CharacterDisposal/confirmPopup OnPressYes");
+		Do("send CharacterDisposal OnLoadAsset");
+		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 1 100", Label("CharacterDisposal/charCount"));
+		Assert.Equal("CMN_CHARACTERCHR_DETAIL_SOLD", Label("CharacterDisposal/confirmPopup/resultText"));
+		var sold = GameWorld.server.api.requests.Last(r => r.Key.Contains("card/cardsell/execute")).Value;
+		Assert.Equal(500, System.Convert.ToInt32(sold["price"]));
+	}
+
+	[Fact]
+	public void AccessoryDisposalSellsThePickedAccessories()
+	{
+		Login();
+		// The scene file gives the accessory view the screen's one confirm popup (it calls back into the view).
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = name =>
+		{
+			var root = build(name);
+			if (name == "CharacterDisposal")
+				Set(root.GetComponentInChildren<AccessoryDisposal>(true), "confirmPopup", root.transform.Find("confirmPopup").GetComponent<CharacterDisposalConfirmPopup>());
+			return root;
+		};
+		try
+		{
+			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+			PlayerHost.Wait(2f);
+			Do("send Party OnClickCharacterDisposal");
+		}
+		finally { EngineHost.sceneBuilder = build; }
+		Do("send CharacterDisposal OnLoadAsset");
+		Do("send CharacterDisposal OnClickShowAccesoryView");
+		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 3 100", Label("CharacterDisposal/accesoryView/accsCount"));
+		// Rarest first: the second and third (rare 20 and 10: 100 + 50 gran) picked and sold.
+		const string icons = "CharacterDisposal/accesoryView/scrollIcon/scrollContent/line00/iconPrefab#";
+		Do("send " + icons + "2 OnTap");
+		Do("send " + icons + "3 OnTap");
+		Assert.Equal("150", Label("CharacterDisposal/accesoryView/gran"));
+		Do("send CharacterDisposal/accesoryView OnClickSell");
+		Do("send CharacterDisposal/confirmPopup OnPressYes");
+		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 1 100", Label("CharacterDisposal/accesoryView/accsCount"));
+		Assert.Equal("CMN_ACCESSORYCHR_DETAIL_SOLD", Label("CharacterDisposal/confirmPopup/resultText"));
+	}
+
+	[Fact]
+	public void CompositionTeachesTheBaseTheSkillOfABook()
+	{
+		Login();
+		var root = OpenComposition("OnClickComposition");
+		// Akane takes Water Shot from its book (the second book: Aoi's skill) for 100 gran.
+		Do("send Composition/BASE/iconRoot/1 OnTap");
+		Do("send Composition/MATERIAL OnClickBook");
+		Do("send Composition/MATERIAL OnClickSkillPlus 1");
+		Do("send Composition/MATERIAL OnClickOK");
+		Do("send Composition/MATERIAL OnClickConfirmOK");
+		Do("send Composition/CONFIRM OnClickExe");
+		Do("send Composition/SKILLCONFIRM OnClickExe");
+		Do("send Composition/CHARACTION OnClick");
+		Assert.Equal("Fire Slash", Label("Composition/CHARRESULT/skill1/nameLabel"));
+		Assert.Equal("Water Shot", Label("Composition/CHARRESULT/skill2/nameLabel"));
+		Assert.Equal("Vitality", Label("Composition/CHARRESULT/ability1/nameLabel"));
+		// Back to the materials: one copy of the book's three used.
+		Do("send Composition/CHARRESULT OnClickRestart");
+		var books = root.GetComponent<Composition>().compData.books;
+		Assert.Equal(2, books.First(b => b.skillid == 2003).num);
+		Assert.Equal(3, books.First(b => b.skillid == 2001).num);
+	}
 }
