@@ -16,7 +16,7 @@ namespace Player
 	/// </summary>
 	public static class SceneBuilder
 	{
-		public const int MaxDepth = 4;
+		public const int MaxDepth = 6;
 		public const int MaxObjects = 2000;
 		const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
