@@ -116,6 +116,17 @@ public partial class AcceDetail : MonoBehaviour
 	{
 		main.SetActive(false);
 		if (bootParam != null && bootParam.parent != null) bootParam.parent.OnClosePopup();
-		MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.AcceDetail);
+		// The scene it was opened as: AcceDetail, or the gacha's AccessoryDetail and the disposal's AcceSpecialDetail.
+		var root = GetComponent<SceneRoot>();
+		MonoSingleton<SceneManager>.instance.RemoveScene(root != null ? root.sceneId : SceneId.AcceDetail);
 	}
+}
+
+/// <summary>The scenes the gacha detail (a prize accessory) and the accessory disposal open with an AcceDetail.BootParam hold the accessory detail.</summary>
+public class AccessoryDetail : AcceDetail
+{
+}
+
+public class AcceSpecialDetail : AcceDetail
+{
 }

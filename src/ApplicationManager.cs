@@ -50,7 +50,7 @@ public partial class ApplicationManager : MonoSingleton<ApplicationManager>
 		}
 	}
 
-	// In ApplicationManager.Header.cs; left out with it.
+	// In ApplicationManager.Header.cs.
 	partial void ShowPlayerInHeader();
 
 	/// <summary>Default receiver of a failed request: the Alert scene shows it.</summary>

@@ -915,7 +915,7 @@ public class LoginBonus : MonoBehaviour
 				{
 					MonoSingleton<SceneManager>.instance.SendMessageAll("OnCloseAddedScene", GetComponent<SceneRoot>());
 				}
-				MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.LoginBonus);
+				MonoSingleton<SceneManager>.instance.RemoveScene(GetComponent<SceneRoot>().sceneId);
 			}
 		}
 	}

@@ -374,7 +374,7 @@ public class ShopCharge : MonoBehaviour
 	}
 	public void OnClickClose()
 	{
-		SceneManager.instance.RemoveScene(SceneId.ShopChargePopup);
+		SceneManager.instance.RemoveScene(GetComponent<SceneRoot>().sceneId);
 		// ダイヤモンド交換所以外からもこの画面に繋がってきているかもしれないので
 		//　ここ必ず戻る処理はいれないでね！
 		if (this.onReloadStone != null)

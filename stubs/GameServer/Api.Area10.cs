@@ -12,6 +12,8 @@ namespace GameServer
 		public readonly Dictionary<int, int> shopCurrency = new Dictionary<int, int>();
 		public readonly Dictionary<long, int> titles = new Dictionary<long, int> { { 1, 1 } };
 		public readonly HashSet<string> stoneChecked = new HashSet<string>();
+		/// <summary>Trades and stone purchases done, oldest first, each with its shop_type (shop/history).</summary>
+		public readonly List<Dictionary<string, object>> shopHistory = new List<Dictionary<string, object>>();
 		public int age;
 		/// <summary>Lottery (colosseum/treasure): the ticket numbers held, visits to the lottery, whether the prize was received.</summary>
 		public List<string> treasureTickets;
@@ -150,6 +152,13 @@ namespace GameServer
 			res["currency"] = new object[] { new Dictionary<string, object> { { "mid", EventShopCurrency }, { "num", a.eventTickets } } };
 			res["icon_url_format"] = "http://app.gameserver.example/game/static/item_{0}.png";
 			res["player"] = PlayerData(a);
+		}
+
+		/// <summary>A history row: what was got (icon's category, mid and name), how many, the price and when.</summary>
+		static Dictionary<string, object> History(int type, Dictionary<string, object> icon, int num, int price)
+		{
+			return new Dictionary<string, object> { { "shop_type", type }, { "category", icon["category"] }, { "mid", icon["mid"] }, { "name", icon["name"] }, { "num", num },
+				{ "price", price }, { "tradetime", DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm") } };
 		}
 
 		bool Area10(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
@@ -379,6 +388,7 @@ namespace GameServer
 							a.tradeCounts[id] = (a.tradeCounts.TryGetValue(id, out var n) ? n : 0) + num;
 							var icon = (Dictionary<string, object>)row["icondata"];
 							if (a.items != null) a.items[Convert.ToInt64(icon["mid"])] = (a.items.TryGetValue(Convert.ToInt64(icon["mid"]), out var have) ? have : 0) + (int)icon["num"] * num;
+							a.shopHistory.Add(History(type, icon, (int)icon["num"] * num, cost));
 							status = 1;
 						}
 					}
@@ -386,6 +396,15 @@ namespace GameServer
 					res["shopdata"] = ShopLineup(a, type).ToArray();
 					res["currency"] = ShopMoney(a, type);
 					res["player"] = PlayerData(a);
+					return true;
+				}
+				case "shop/history":
+				{
+					// The trades of one shop type, newest first, and the stones held (the stand-in keeps no free ones).
+					int type = Int(req, "shop_type", 1);
+					res["history"] = a.shopHistory.Where(h => (int)h["shop_type"] == type).Reverse().Cast<object>().ToArray();
+					res["num_paid"] = a.coin;
+					res["num_free"] = 0;
 					return true;
 				}
 				case "shop/stone":
@@ -416,6 +435,7 @@ namespace GameServer
 					{
 						a.stoneChecked.Remove((string)stone[0]);
 						a.coin += (int)stone[1];
+						a.shopHistory.Add(History(1, new Dictionary<string, object> { { "category", 4 }, { "mid", 0 }, { "name", stone[1] + " stones" } }, (int)stone[1], (int)stone[2]));
 					}
 					res["status"] = stone != null ? 0 : 2;
 					res["player"] = PlayerData(a);

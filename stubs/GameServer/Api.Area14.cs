@@ -16,6 +16,8 @@ namespace GameServer
 		public readonly HashSet<int> colFavoriteOpen = new HashSet<int>();
 		public int rateWins = 0, rateLoses = 0, rate = 1500, rateMax = 1500, rateSwins = 0, rateSwinsMax = 0;
 		public readonly List<Dictionary<string, object>> rateHistory = new List<Dictionary<string, object>>();
+		/// <summary>The opponent of the last rate battle match.</summary>
+		public long rateRoomUid;
 	}
 
 	public partial class Api
@@ -255,6 +257,7 @@ namespace GameServer
 					res["wcpuser"] = users[0];
 					res["dcpuser"] = users[0];
 					res["ruser"] = users[0];
+					res["mtopuser"] = new Dictionary<string, object> { { "category", 1 }, { "type", 13 }, { "data", users[0] } };
 					res["elist"] = new object[0];
 					res["eglist"] = new object[0];
 					res["flg_sk"] = 0; res["flg_av"] = 0; res["flg_rbs"] = 0;
@@ -264,7 +267,6 @@ namespace GameServer
 				case "ranking/category/mine":
 				case "ranking/category/detail":
 				case "ranking/category/rookie":
-				case "ranking/guild/inside":
 				{
 					// The colosseum wins ranking of the stand-in's players and this one, for the asked category and term.
 					var users = RankingUsers(a);
@@ -277,11 +279,34 @@ namespace GameServer
 					res["status"] = 0; res["evid"] = Str(req, "evid") ?? "0";
 					return true;
 				}
+				case "ranking/guild/inside":
+				{
+					// The members of the player's guild ranked by colosseum wins; outside a guild: status 1 and its message.
+					var g = GuildOf(a);
+					if (g == null)
+					{
+						res["status"] = 1;
+						res["stsmsg"] = "You are not in a guild.";
+						return true;
+					}
+					var rows = g.members.Select(GuildUser).Where(u => u != null).OrderByDescending(u => u.colWins).Select((u, i) => (object)new Dictionary<string, object>
+					{
+						{ "uid", u.uid.ToString() }, { "uname", u.name }, { "level", u.level }, { "score", u.colWins }, { "favorite", FavCard(u) }, { "rank", i + 1 },
+						{ "title1", u.title1 }, { "title2", u.title2 }, { "gname", g.name }, { "pt_name", "wins" },
+					}).ToList();
+					res["status"] = 0;
+					res["evid"] = Str(req, "evid") ?? "0";
+					res["banner"] = new Dictionary<string, object> { { "type", 0 }, { "url", string.Empty }, { "jump", string.Empty } };
+					res["user_list"] = rows.ToArray();
+					res["my_data"] = rows.Cast<Dictionary<string, object>>().First(r => r["uid"].ToString() == a.uid.ToString());
+					return true;
+				}
 				case "ranking/event/announce":
 					res["url"] = "http://app.gameserver.example/game/static/ranking_event_announce.html";
 					return true;
 				case "rate":
 					res["interval"] = 5;
+					res["navi"] = new Dictionary<string, object> { { "navi_id", 11 }, { "pos", "0" }, { "actions", new object[0] } };
 					res["rateinfo"] = RateInfo(a);
 					res["topusers"] = colOpponents.Select(o => (object)RateUser(o)).ToArray();
 					res["pid"] = a.colLastPid;
@@ -314,11 +339,20 @@ namespace GameServer
 					return true;
 				}
 				case "rate/matching":
-					// The stand-in has no other players waiting: matching is refused with the "disabled" code.
-					res["status"] = 1;
-					res["rcode"] = 6;
-					res["err_info"] = "No opponent is waiting.";
+				{
+					// A match with the waiting player whose rate is nearest the account's; the room is kept for the session.
+					var opp = colOpponents.OrderBy(o => Math.Abs(1500 + 10 * (int)o[2] - a.rate)).First();
+					a.rateRoomUid = (long)opp[0];
+					var me = ColSelf(a);
+					res["rcode"] = 0;
+					res["status"] = new Dictionary<string, object>
+					{
+						{ "roomsts", 1 }, { "mattime", 0 }, { "remain", 30 }, { "vsdata", RateUser(opp) },
+						{ "mydata", new Dictionary<string, object> { { "uid", a.uid.ToString() }, { "name", a.name }, { "level", a.level }, { "rate", a.rate }, { "stage", 1 },
+							{ "title1", a.title1 }, { "title2", a.title2 }, { "favcard", new Dictionary<string, object> { { "uid", a.uid.ToString() }, { "mid", me.TryGetValue("mid", out var mid) ? mid : 0 }, { "attr", me.TryGetValue("attr", out var at) ? at : 0 }, { "awake", 0 } } } } },
+					};
 					return true;
+				}
 			}
 			return false;
 		}

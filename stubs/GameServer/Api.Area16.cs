@@ -31,6 +31,8 @@ namespace GameServer
 		/// <summary>Cross-promotion: campaigns entered (app key) and mission rewards received ("app:trigger").</summary>
 		public readonly HashSet<string> croproEntered = new HashSet<string>();
 		public readonly HashSet<string> croproRewarded = new HashSet<string>();
+		/// <summary>Arena events (evid) this player entered from the event popup.</summary>
+		public readonly HashSet<int> arenaEventsEntered = new HashSet<int>();
 	}
 
 	public partial class Api
@@ -65,6 +67,11 @@ namespace GameServer
 				{ "info", "Keep the shrine above half its HP" }, { "bname", "Protect the shrine" }, { "targetname", wave["scorename"] }, { "score", wave["score"] },
 				{ "total", wave["total"] }, { "wave", 1 }, { "remain", ProtectRemain() },
 			};
+			HomeNotices(res);
+			// The running events' banners (My Page's carousel): each event's summary.
+			string[] summary = { "type", "val", "scene", "banner_asset", "banner_name", "period", "num" };
+			res["events"] = events.Select(e => (object)e.Where(kv => summary.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value)).ToArray();
+			res["expire"] = 4;
 			if (!dailyBonus || a.bonusSession == a.session) return;
 			a.bonusSession = a.session;
 			int today = a.loginDays % loginCalendar.Length;
@@ -103,6 +110,13 @@ namespace GameServer
 		};
 
 		static Dictionary<string, object> Opt(int no, string desc) { return new Dictionary<string, object> { { "no", no }, { "desc", desc } }; }
+
+		/// <summary>A mission row: its name, progress done/need and rate; get_flg once done; a survey mission names its enquete.</summary>
+		static object MissionRow(string name, int done, int need, int enqueteid = 0)
+		{
+			done = Math.Min(done, need);
+			return new Dictionary<string, object> { { "name", name }, { "progress", done + "/" + need }, { "rate", done * 100 / need }, { "get_flg", done >= need ? 1 : 0 }, { "enqueteid", enqueteid } };
+		}
 
 		/// <summary>When the stand-in's protect event started (two days before the server) and how long it runs.</summary>
 		static readonly DateTime protectStart = DateTime.UtcNow.Date.AddDays(-2);
@@ -242,10 +256,30 @@ namespace GameServer
 			};
 		}
 
+		/// <summary>The running events (home/event/ rows; home/ carries their summaries): EVTYPE (10 lucky box, 15 event gacha, 0 other:
+		/// its screen by SceneId number, "scene"), the value the screen takes, banner, title, text, jump button, rankings.</summary>
+		public readonly List<Dictionary<string, object>> events = new List<Dictionary<string, object>>
+		{
+			new Dictionary<string, object> { { "type", 15 }, { "val", 1 }, { "banner_asset", "event/banner/1" }, { "banner_name", "banner.png" }, { "period", "12/11-12/24" }, { "num", 1 },
+				{ "title", "Winter gacha" }, { "info", "Winter characters appear more often" }, { "bt_sprite", "btn_go" }, { "bt_label", "To the gacha" } },
+			new Dictionary<string, object> { { "type", 10 }, { "val", 2 }, { "banner_asset", "event/banner/2" }, { "banner_name", "banner.png" }, { "period", "12/13-12/20" }, { "num", 0 },
+				{ "title", "Mystery bags" }, { "info", "Open a bag a day" }, { "bt_sprite", "btn_go" }, { "bt_label", "Open" },
+				{ "ranking", new Dictionary<string, object> { { "rank", 12 }, { "point", 12345 }, { "category", 1 }, { "type", 1 }, { "subtype", "" } } } },
+			new Dictionary<string, object> { { "type", 11 }, { "val", 3 }, { "banner_asset", "event/banner/3" }, { "banner_name", "banner.png" }, { "period", "12/15-12/22" }, { "num", 0 },
+				{ "title", "Arena tournament" }, { "info", "Entry open until 12/15" }, { "bt_sprite", "btn_entry" }, { "bt_label", "Enter" } },
+		};
+
 		bool Area16(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{
+				case "colosseum/event/entry":
+					// ShinouInfo.Status: 0 entered now, 1 entered already.
+					res["shinou_info"] = new Dictionary<string, object> { { "status", a.arenaEventsEntered.Add(Int(req, "evid", 0)) ? 0 : 1 } };
+					return true;
+				case "home/event":
+					res["events"] = events.Select(e => (object)new Dictionary<string, object>(e)).ToArray();
+					return true;
 				case "home/enquete":
 				{
 					int id = Int(req, "enqueteid", 0);
@@ -274,6 +308,20 @@ namespace GameServer
 					Grant(a, 3, 100);
 					res["error"] = 0;
 					res["msg"] = "Thank you for answering! 100 gran were sent.";
+					return true;
+				}
+				case "mission":
+				{
+					// The missions of one category (1 daily, 2 normal, 3 event, 4 guild); the surveys are normal missions.
+					var list = new List<object>();
+					int category = Int(req, "category", 1);
+					if (category == 1) list.Add(MissionRow("Log in today", 1, 1));
+					if (category == 2)
+					{
+						list.Add(MissionRow("Clear 3 quests", a.questsCleared.Count, 3));
+						foreach (int id in enquetes.Keys) list.Add(MissionRow("Answer the survey", a.enqueteAnswers.ContainsKey(id) ? 1 : 0, 1, id));
+					}
+					res["missions"] = list.ToArray();
 					return true;
 				}
 				case "protect":

@@ -24,6 +24,10 @@ namespace GameServer
 					// The debug screen's practice battle (party pid1): the player's party against a monster, won.
 					foreach (var kv in BattleOf(a, 5001, true)) res[kv.Key] = kv.Value;
 					return true;
+				case "book/accessory":
+					// The accessory book: the master ids of the accessories the player owns.
+					res["own_ids"] = Equipments(a).Select(e => Convert.ToInt64(e["mid"])).Distinct().Select(m => (object)m).ToArray();
+					return true;
 				case "debug/backgrounds":
 					res["quest"] = debugBackgrounds.Cast<object>().ToArray();
 					res["battle"] = debugBackgrounds.Cast<object>().ToArray();

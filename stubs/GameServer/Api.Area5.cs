@@ -32,6 +32,19 @@ namespace GameServer
 		/// </summary>
 		public readonly Dictionary<string, KeyValuePair<int, Dictionary<string, object>>> failOnce = ParseFail(Environment.GetEnvironmentVariable("GAME_SERVER_FAIL"));
 
+		/// <summary>My Page's dynamic notice banners (home/ "dn_banners"): a notice screen of its own (dnid, title, text) or a web page (url).</summary>
+		public readonly List<Dictionary<string, object>> dynamicNotices = new List<Dictionary<string, object>>
+		{
+			new Dictionary<string, object> { { "dnid", 1 }, { "collabo", 0 }, { "title", "Winter festival" }, { "text", "Events every day until 12/24" } },
+			new Dictionary<string, object> { { "dnid", 2 }, { "collabo", 0 }, { "url", "http://app.gameserver.example/game/static/notice_2.html" } },
+		};
+
+		/// <summary>home/'s dynamic notice banners.</summary>
+		void HomeNotices(Dictionary<string, object> res)
+		{
+			res["dn_banners"] = dynamicNotices.Select(d => (object)d.Where(kv => kv.Key != "title" && kv.Key != "text").ToDictionary(kv => kv.Key, kv => kv.Value)).ToArray();
+		}
+
 		static List<Dictionary<string, object>> MakeAnnounces()
 		{
 			var list = new List<Dictionary<string, object>>();
@@ -153,6 +166,23 @@ namespace GameServer
 					if (Int(req, "check", 0) == 1) a.tipsChecked.Add(Int(req, "cont", 0));
 					else a.tipsChecked.Remove(Int(req, "cont", 0));
 					return true;
+				case "announce/dynamic":
+				{
+					// A dynamic notice's layout: its title and text, its images (sprites "0".."n-1" of its atlas), its background.
+					int dnid = Int(req, "dnid", 0);
+					var n = dynamicNotices.FirstOrDefault(d => (int)d["dnid"] == dnid && !d.ContainsKey("url"));
+					if (n == null) return true;
+					res["dnid"] = dnid;
+					res["collabo"] = Int(req, "collabo", 0);
+					res["bgid_texture"] = 1;
+					res["img_num"] = 2;
+					res["labels"] = new object[]
+					{
+						new Dictionary<string, object> { { "text", n["title"] }, { "x", 0 }, { "y", 300 }, { "fontsize", 36 }, { "pivot", 4 }, { "color1", "#FFFFFF" }, { "efcolor", "#4C1D00" } },
+						new Dictionary<string, object> { { "text", n["text"] }, { "x", 0 }, { "y", 200 }, { "fontsize", 24 }, { "pivot", 4 }, { "color1", "#4C1D00" } },
+					};
+					return true;
+				}
 				case "announce/read":
 					string nid = Str(req, "nid");
 					if (!string.IsNullOrEmpty(nid) && announces.Any(t => (string)t["nid"] == nid)) a.announceRead.Add(nid);

@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 6: characters, accessories, skills and items): card/*, equipment/*, item/*, home/profile/*, book/*.
+// Stand-in for the game server (area 6: characters, accessories, skills and items): card/* (booklize, blank books, latent skills too), equipment/*, item/*, home/profile/*, book/*.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,9 @@ namespace GameServer
 		public Dictionary<long, int> items;
 		public string comment = string.Empty;
 		public string commentUpdated;
+		/// <summary>Blank books held by type (1 skill, 2 ability; 2 of each to start), the cids whose latent skill is unlocked, and those of them switched off.</summary>
+		public Dictionary<int, int> blanks;
+		public readonly HashSet<string> uskillOpen = new HashSet<string>(), uskillOff = new HashSet<string>();
 	}
 
 	public partial class Api
@@ -42,10 +45,17 @@ namespace GameServer
 					card["max_agility"] = card["agility"];
 					int slot = 1;
 					card["pskills"] = ((object[])c["pskills"]).Select(id => (object)new Dictionary<string, object> { { "skid", id }, { "slot", slot }, { "use_flg", slot++ == 1 ? 1 : 0 } }).ToArray();
+					// The latent skill (master usk1): locked until unlocked with stones, then used unless switched off.
+					int usk = Convert.ToInt32(Record("character", "id", Convert.ToInt64(c["mid"]))["usk1"]);
+					string cid = c["cid"].ToString();
+					if (usk != 0) card["uskill"] = new Dictionary<string, object> { { "skid", usk }, { "lock", owner.uskillOpen.Contains(cid) ? 0 : 1 }, { "use_flg", owner.uskillOpen.Contains(cid) && !owner.uskillOff.Contains(cid) ? 1 : 0 } };
 					res["card"] = card;
 					res["user"] = UserRow(owner);
 					Voices(res);
 					res["flg_composite"] = 1;
+					res["sblank"] = BlankRow(owner, 1);
+					res["ablank"] = BlankRow(owner, 2);
+					res["book_format"] = "{1} makes a book{0}of {2}'s {4} {3}.";
 					return true;
 				}
 				case "card/howtoget":
@@ -70,6 +80,99 @@ namespace GameServer
 					if (c != null && slots.Count > 0) c["pskill_used"] = slots[0];
 					int used = c != null && c.TryGetValue("pskill_used", out var u) ? Convert.ToInt32(u) : 1, slot = 1;
 					res["pskills"] = c == null ? new object[0] : ((object[])c["pskills"]).Select(id => (object)new Dictionary<string, object> { { "skid", id }, { "slot", slot }, { "use_flg", slot++ == used ? 1 : 0 } }).ToArray();
+					return true;
+				}
+				case "card/booklize/some/precheck":
+				{
+					// Enough blank books for the skills (1) and abilities (2) named: status 0; else the type short, with its price.
+					var ids = IntList(req, "skillids");
+					int abil = ids.Count(IsAbility), skill = ids.Count - abil;
+					int type = skill > Blanks(a)[1] ? 1 : abil > Blanks(a)[2] ? 2 : 0;
+					res["status"] = type;
+					if (type != 0)
+					{
+						int num = (type == 1 ? skill : abil) - Blanks(a)[type];
+						res["item"] = BlankRow(a, type);
+						res["num"] = num;
+						res["price"] = BlankPrice * num;
+					}
+					return true;
+				}
+				case "card/buyblank":
+				case "card/booklize/buyitem":
+				{
+					// num blank books of a type (buyitem: one, of the skill's type) for BlankPrice coin each; too little coin: nothing bought.
+					bool one = url.EndsWith("buyitem");
+					int type = one ? (IsAbility(Int(req, "skillid", 0)) ? 2 : 1) : Int(req, "type", 1), num = one ? 1 : Math.Max(1, Int(req, "num", 1));
+					bool ok = (type == 1 || type == 2) && a.coin >= BlankPrice * num;
+					if (ok)
+					{
+						a.coin -= BlankPrice * num;
+						Blanks(a)[type] += num;
+					}
+					res["status"] = ok ? 0 : 1;
+					if (ok) res[one ? "success" : "owned"] = Blanks(a)[type];
+					res["player"] = PlayerData(a);
+					return true;
+				}
+				case "card/booklize":
+				case "card/booklize/execute":
+				{
+					// A book of each skill slot (s_slot_ids, 1-based) and ability slot (a_slot_ids) named, a blank book each, while blanks last.
+					var c = a.chars.FirstOrDefault(x => x["cid"].ToString() == Str(req, "cid"));
+					var picked = new List<int>();
+					if (c != null && url.EndsWith("execute")) picked.Add(Int(req, "skillid", 0));
+					else if (c != null)
+					{
+						foreach (var pair in new[] { ("s_slot_ids", "skills"), ("a_slot_ids", "pskills") })
+						{
+							var have = ((object[])c[pair.Item2]).Select(Convert.ToInt32).ToList();
+							picked.AddRange(IntList(req, pair.Item1).Where(n => n >= 1 && n <= have.Count).Select(n => have[n - 1]));
+						}
+					}
+					var made = new List<object>();
+					foreach (int skid in picked)
+					{
+						int type = IsAbility(skid) ? 2 : 1;
+						if (Blanks(a)[type] <= 0 || !((object[])c["skills"]).Concat((object[])c["pskills"]).Any(o => Convert.ToInt32(o) == skid)) continue;
+						Blanks(a)[type]--;
+						var b = Books(a).FirstOrDefault(x => Convert.ToInt32(x["skillid"]) == skid);
+						if (b == null) Books(a).Add(b = new Dictionary<string, object> { { "cid", "b" + skid }, { "mid", c["mid"] }, { "skillid", skid }, { "num", 0 }, { "rare", c["rare"] }, { "attr", c["attr"] }, { "flock", 0 }, { "tid", 0 }, { "table_name", "" }, { "type", type } });
+						b["num"] = Convert.ToInt32(b["num"]) + 1;
+						made.Add(new Dictionary<string, object> { { "mid", b["mid"] }, { "cid", b["cid"] }, { "skillid", skid }, { "name", Record("skill", "id", skid)["name"] } });
+					}
+					res["books"] = made.ToArray();
+					if (made.Count > 0) res["bookdata"] = made[0];
+					res["status"] = made.Count > 0 ? 0 : 1;
+					res["player"] = PlayerData(a);
+					return true;
+				}
+				case "card/uskill/unlock":
+				case "card/uskill/unlock/execute":
+				{
+					// A latent skill is unlocked with UskillStones Awakening Stones (item 4); too few: status 1, nothing spent.
+					var c = a.chars.FirstOrDefault(x => x["cid"].ToString() == Str(req, "cid"));
+					int have = Items(a).TryGetValue(4, out var n) ? n : 0;
+					res["materials"] = new object[] { new Dictionary<string, object> { { "category", 1 }, { "type", 3 }, { "mid", 4 }, { "need", UskillStones }, { "owned", have } } };
+					if (!url.EndsWith("execute")) return true;
+					bool ok = c != null && have >= UskillStones && !a.uskillOpen.Contains(c["cid"].ToString()) && Convert.ToInt32(Record("character", "id", Convert.ToInt64(c["mid"]))["usk1"]) != 0;
+					if (ok)
+					{
+						Items(a)[4] = have - UskillStones;
+						a.uskillOpen.Add(c["cid"].ToString());
+					}
+					res["status"] = ok ? 0 : 1;
+					res["seids"] = new object[0];
+					return true;
+				}
+				case "card/uskillset":
+				{
+					// An unlocked latent skill is switched on or off; a locked one: status 1.
+					string cid = Str(req, "cid") ?? string.Empty;
+					bool open = a.uskillOpen.Contains(cid);
+					if (open && !a.uskillOff.Remove(cid)) a.uskillOff.Add(cid);
+					res["status"] = open ? 0 : 1;
+					res["isselect"] = open && !a.uskillOff.Contains(cid) ? 1 : 0;
 					return true;
 				}
 				case "book/character":
@@ -208,6 +311,30 @@ namespace GameServer
 					return true;
 			}
 			return false;
+		}
+
+		const int BlankPrice = 10, UskillStones = 2;
+
+		static Dictionary<int, int> Blanks(Account a)
+		{
+			return a.blanks ?? (a.blanks = new Dictionary<int, int> { { 1, 2 }, { 2, 2 } });
+		}
+
+		/// <summary>A blank book as the client reads it (no master item stands for it: see the README).</summary>
+		static Dictionary<string, object> BlankRow(Account a, int type)
+		{
+			return new Dictionary<string, object> { { "category", 1 }, { "type", type }, { "mid", 0 }, { "num", Blanks(a)[type] }, { "name", type == 1 ? "Skill Blank Book" : "Ability Blank Book" } };
+		}
+
+		/// <summary>An ability: a skill some master character has as its psk1.</summary>
+		static bool IsAbility(int skid)
+		{
+			return ((object[])master["character"]).Cast<Dictionary<string, object>>().Any(m => Convert.ToInt32(m["psk1"]) == skid);
+		}
+
+		static List<int> IntList(Dictionary<string, object> d, string key)
+		{
+			return d.TryGetValue(key, out var v) && v is object[] arr ? arr.Select(o => Convert.ToInt32(o)).ToList() : new List<int>();
 		}
 
 		/// <summary>The account of uid ("0", empty or unknown: the asking one).</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the game server's quest urls (area 8): the world map, a chapter's areas and quests, a quest's detail, a quest run's start.
+// Stand-in for the game server's quest urls (area 8): the world map, a chapter's areas and quests, a quest's detail, a quest run (start, restart, a lost boss's continue and retry), event quest unlocks.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +17,10 @@ namespace GameServer
 		/// <summary>Battle ship: entered (stage id, 0 = not yet), battles left, score and the battles fought (for the history).</summary>
 		public int shipArea, shipRemain = 3, shipScore;
 		public readonly List<Dictionary<string, object>> shipHistory = new List<Dictionary<string, object>>();
+		/// <summary>Event quests unlocked with their item, event areas opened for a time (qaid -> until), and the area-unlock items held.</summary>
+		public readonly HashSet<int> eventUnlocked = new HashSet<int>();
+		public readonly Dictionary<int, long> eventOpenUntil = new Dictionary<int, long>();
+		public int eventUnlockItems = 1;
 	}
 
 	public partial class Api
@@ -82,6 +86,7 @@ namespace GameServer
 		static int QuestStatus(Account a, int qid)
 		{
 			if (a.questsCleared.Contains(qid)) return 3;
+			if (a.eventUnlocked.Contains(qid)) return 1;
 			var all = (qid / 1000 == EventChapter ? eventMap : questMap).SelectMany(c => c.SelectMany(ar => ar)).ToList();
 			int i = all.IndexOf(qid);
 			return i == 0 || a.questsCleared.Contains(all[i - 1]) ? 1 : 0;
@@ -90,6 +95,48 @@ namespace GameServer
 		static Dictionary<string, object> QuestRecord(Account a, int qid, int no)
 		{
 			return new Dictionary<string, object> { { "qid", qid }, { "qno", no }, { "name", "Quest " + qid }, { "status", QuestStatus(a, qid) }, { "qpt", QuestCost(qid) }, { "bpt", 0 }, { "stamp", new object[0] } };
+		}
+
+		const int EventUnlockStones = 1, EventOpenMinutes = 60, RetryCoin = 10, RetryItem = 1;
+
+		/// <summary>An event quest; a locked one names what unlocks it: EventUnlockStones Awakening Stones (item 4).</summary>
+		static Dictionary<string, object> EventQuestRecord(Account a, int qid, int no)
+		{
+			var q = QuestRecord(a, qid, no);
+			if (QuestStatus(a, qid) != 0) return q;
+			q["unlock_necessary_item_info"] = new Dictionary<string, object> { { "item_mid", 4 }, { "item_name", "Awakening Stone" }, { "necessary_num", EventUnlockStones } };
+			q["is_enable_unlock"] = 1;
+			return q;
+		}
+
+		/// <summary>The boss of an area's last quest wins the run's first fight; a retry (or another quest's boss) is won.</summary>
+		static bool BossWins(Account a, int qid)
+		{
+			var areas = (qid / 1000 == EventChapter ? eventMap : questMap).SelectMany(c => c);
+			return areas.Any(ar => ar.Last() == qid) && a.questRun != null && !a.questRun.ContainsKey("retried");
+		}
+
+		/// <summary>What quest/play/start (and restart, for the run kept) answers: the run's quest, party, items, events and background.</summary>
+		void PlayStart(Account a, int qid, int pid, Dictionary<string, object> res)
+		{
+			var party = a.parties.FirstOrDefault(p => Int(p, "pid", 0) == pid) ?? a.parties.FirstOrDefault();
+			res["qcid"] = qid / 1000;
+			res["qcno"] = qid / 1000;
+			res["qid"] = qid;
+			res["pid"] = pid;
+			int c = qid / 1000 - 1, ai = c >= 0 && c < questMap.Length ? Array.FindIndex(questMap[c], ar => ar.Contains(qid)) : -1;
+			res["qaid"] = (c + 1) * 100 + ai + 1;
+			res["qano"] = ai + 1;
+			res["items"] = new object[] { new Dictionary<string, object> { { "mid", 1 }, { "num", 2 } } };
+			res["party"] = party;
+			res["events"] = new object[]
+			{
+				new Dictionary<string, object> { { "type", 2 }, { "trigger", 0.3 }, { "mid", 5001 } },
+				new Dictionary<string, object> { { "type", 1 }, { "trigger", 0.6 }, { "item", 1 } },
+			};
+			// The background's five layers scroll at these speeds relative to the ground (layer 2).
+			res["layers"] = new[] { 0.2, 0.5, 1.0, 1.5, 2.0 }.Select(r => (object)new Dictionary<string, object> { { "rate", r } }).ToArray();
+			res["player"] = PlayerData(a);
 		}
 
 		/// <summary>The account's first party member and a monster, as the two sides of a battle.</summary>
@@ -160,8 +207,11 @@ namespace GameServer
 					{
 						{ "id", EventChapter * 100 + i + 1 }, { "ano", i + 1 }, { "qcid", EventChapter }, { "isnew", qs.All(q => a.questsCleared.Contains(q)) ? 0 : 1 },
 						{ "isclear", qs.All(q => a.questsCleared.Contains(q)) ? 1 : 0 }, { "releasedate", now - 86400 }, { "enddate", now + 7 * 86400 }, { "lock", "0" },
-						{ "quests", qs.Select((q, n) => (object)QuestRecord(a, q, n + 1)).ToArray() },
+						{ "quests", qs.Select((q, n) => (object)EventQuestRecord(a, q, n + 1)).ToArray() },
 					}).ToArray();
+					res["unlock_item_num"] = a.eventUnlockItems;
+					res["unlock_minutes"] = EventOpenMinutes;
+					res["user_item_info_list"] = new object[] { new Dictionary<string, object> { { "item_mid", 4 }, { "user_item_num", Items(a).TryGetValue(4, out var stones) ? stones : 0 } } };
 					res["users"] = new object[0];
 					res["parties"] = a.parties.Cast<object>().ToArray();
 					res["lastusepid"] = a.lastQuestPid;
@@ -257,8 +307,9 @@ namespace GameServer
 				{
 					int qid = a.questRun == null ? 1001 : Int(a.questRun, "qid", 1001);
 					res["qcid"] = qid / 1000; res["qcno"] = qid / 1000; res["qid"] = qid;
-					res["battle"] = BattleOf(a, 5003, true);
-					res["next"] = 0;
+					bool lost = BossWins(a, qid);
+					res["battle"] = BattleOf(a, 5003, !lost);
+					res["next"] = lost ? 2 : 0;
 					return true;
 				}
 				case "quest/play/result":
@@ -349,25 +400,88 @@ namespace GameServer
 					}
 					a.qpt -= QuestCost(qid);
 					a.lastQuestPid = pid;
-					var party = a.parties.FirstOrDefault(p => Int(p, "pid", 0) == pid) ?? a.parties.FirstOrDefault();
 					a.questRun = new Dictionary<string, object> { { "qcid", qid / 1000 }, { "qid", qid }, { "pid", pid } };
-					res["qcid"] = qid / 1000;
-					res["qcno"] = qid / 1000;
-					res["qid"] = qid;
-					res["pid"] = pid;
-					int c = qid / 1000 - 1, ai = c >= 0 && c < questMap.Length ? Array.FindIndex(questMap[c], ar => ar.Contains(qid)) : -1;
-					res["qaid"] = (c + 1) * 100 + ai + 1;
-					res["qano"] = ai + 1;
-					res["items"] = new object[] { new Dictionary<string, object> { { "mid", 1 }, { "num", 2 } } };
-					res["party"] = party;
-					res["events"] = new object[]
-					{
-						new Dictionary<string, object> { { "type", 2 }, { "trigger", 0.3 }, { "mid", 5001 } },
-						new Dictionary<string, object> { { "type", 1 }, { "trigger", 0.6 }, { "item", 1 } },
-					};
-					// The background's five layers scroll at these speeds relative to the ground (layer 2).
-					res["layers"] = new[] { 0.2, 0.5, 1.0, 1.5, 2.0 }.Select(r => (object)new Dictionary<string, object> { { "rate", r } }).ToArray();
+					PlayStart(a, qid, pid, res);
+					return true;
+				}
+				case "quest/play/restart":
+				{
+					// The run kept goes on where it was (no quest points spent again); none kept: refused.
+					if (a.questRun == null) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					PlayStart(a, Int(a.questRun, "qid", 1001), Int(a.questRun, "pid", 1), res);
+					int evno = Int(a.questRun, "evno", 0);
+					if (evno > 0) res["quest_info"] = new Dictionary<string, object> { { "evno", evno + 1 }, { "turn", evno }, { "gran", 0 }, { "drop_num", evno - 1 } };
+					return true;
+				}
+				case "quest/play/continue":
+				{
+					// After a lost boss: a retry costs RetryCoin coin or RetryItem Stamina Potion (item 1); the drops so far stay.
+					res["retrystatus"] = 1;
+					res["item"] = Items(a).TryGetValue(1, out var n) ? n : 0;
+					res["retry_item"] = RetryItem;
+					res["retry_coin"] = RetryCoin;
+					int drops = a.questRun == null ? 0 : Math.Max(0, Int(a.questRun, "evno", 1) - 1);
+					res["drop_list"] = drops == 0 ? new object[0] : new object[] { new Dictionary<string, object> { { "mid", 1 }, { "rare", 1 }, { "num", drops } } };
+					return true;
+				}
+				case "quest/play/retry":
+				{
+					// type 0: coin, 1: the item, 2: free (auto); too little of it: refused. The boss is fought again, and won.
+					int type = Int(req, "type", 0), held = type == 0 ? a.coin : type == 1 ? (Items(a).TryGetValue(1, out var h) ? h : 0) : 0;
+					int cost = type == 0 ? RetryCoin : type == 1 ? RetryItem : 0;
+					if (a.questRun == null || held < cost) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
+					if (type == 0) a.coin -= cost; else if (type == 1) Items(a)[1] = held - cost;
+					a.questRun["retried"] = 1;
+					res["battle"] = BattleOf(a, 5003, true);
+					res["next"] = 0;
 					res["player"] = PlayerData(a);
+					return true;
+				}
+				case "quest/play/losesp":
+				{
+					// A special quest lost: the run ends uncleared, with what the result shows.
+					int qid = a.questRun == null ? 1001 : Int(a.questRun, "qid", 1001);
+					a.questRun = null;
+					res["qcid"] = qid / 1000; res["qcno"] = qid / 1000; res["qid"] = qid;
+					res["user_info"] = new Dictionary<string, object> { { "exp", 0 }, { "prev_level", a.level }, { "next_level", a.level }, { "prev_exp", (int)a.exp }, { "next_exp", (int)a.exp }, { "next_exp_max", (int)a.expmax }, { "prev_exp_max", (int)a.expmax } };
+					res["card_get_exp"] = 0;
+					res["player"] = PlayerData(a);
+					return true;
+				}
+				case "quest/eventarea/unlockbyitem":
+				{
+					// A locked event quest opens for its item (status 0); too few items: 1; not an event quest or not locked: 3.
+					int qid = Int(req, "qid", 0), num = EventUnlockStones, have = Items(a).TryGetValue(4, out var n) ? n : 0;
+					int status = qid / 1000 != EventChapter || QuestStatus(a, qid) != 0 ? 3 : have < num ? 1 : 0;
+					if (status == 0)
+					{
+						Items(a)[4] = have -= num;
+						a.eventUnlocked.Add(qid);
+					}
+					res["status"] = status;
+					res["quest_status"] = QuestStatus(a, qid);
+					res["unlock_item_mid"] = 4;
+					res["unlock_item_num"] = have;
+					res["quest_openlimit"] = 0;
+					return true;
+				}
+				case "quest/eventarea/unlocktemp":
+				{
+					// An event area opened for EventOpenMinutes for one unlock item: 0 done, 1 already open, 2 no item left.
+					int qaid = Int(req, "qaid", 0);
+					long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+					bool open = a.eventOpenUntil.TryGetValue(qaid, out var until) && until > now;
+					int status = open ? 1 : a.eventUnlockItems <= 0 ? 2 : 0;
+					if (status == 0)
+					{
+						a.eventUnlockItems--;
+						a.eventOpenUntil[qaid] = until = now + EventOpenMinutes * 60;
+					}
+					res["status"] = status;
+					res["serverdate"] = now;
+					res["releasedate"] = now - 86400;
+					res["enddate"] = open || status == 0 ? until : now + 7 * 86400;
+					res["unlock_item_num"] = a.eventUnlockItems;
 					return true;
 				}
 			}

@@ -155,6 +155,19 @@ public class Area10Tests
 		Assert.Equal(coin, MonoSingleton<DataManager>.instance.playerData.coin);
 	}
 
+	/// <summary>The header's plus button adds the stone shop over the screen; its close button takes it away again.</summary>
+	[Fact]
+	public void StoneShopAddedByTheHeaderClosesItself()
+	{
+		Login();
+		MonoSingleton<ApplicationManager>.instance.gotoShopPopup.GotoShop();
+		PlayerHost.Wait(3f);
+		Assert.Equal(SceneId.ShopCharge, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+		PlayerHost.Execute("send ShopCharge OnClickClose");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("ShopCharge"));
+	}
+
 	/// <summary>A purchase the test sets paid goes through: the receipt reaches the server, the stones are credited.</summary>
 	[Fact]
 	public void ShopChargePurchasePaidByTest()
@@ -166,6 +179,23 @@ public class Area10Tests
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "shop/stone/purchase");
 		Assert.EndsWith("SHOP_BOUGHT", Label("ShopCharge/resultPopup/msgLabel"));
 		Assert.Equal(coin + 10, MonoSingleton<DataManager>.instance.playerData.coin);
+	}
+
+	/// <summary>The stone shop's history button lists the stones bought, under the stones held; closing it takes it away.</summary>
+	[Fact]
+	public void StoneShopHistoryListsThePurchase()
+	{
+		Login();
+		UnityEngine.Purchasing.UnityPurchasing.SetPaid("stone_10");
+		BuyFirstStone();
+		PlayerHost.Execute("send ShopCharge OnClickHistory");
+		PlayerHost.Wait(2f);
+		var rows = PlayerHost.Find("ShopHistory/grid").GetComponentsInChildren<UILabel>();
+		Assert.StartsWith("10 stones x10 120 ", rows.Single().text);
+		Assert.Equal(MonoSingleton<DataManager>.instance.playerData.coin.ToString("#,0"), Label("ShopHistory/paidLabel"));
+		PlayerHost.Execute("send ShopHistory OnClickClose");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("ShopHistory"));
 	}
 
 	/// <summary>The shop top (as ShopCharge's back button opens it) asks shop/top and shows its menu once loaded.</summary>

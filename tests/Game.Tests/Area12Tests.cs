@@ -187,4 +187,26 @@ public class Area12Tests
 		Run("send GuildHome/guildHomeMenu OnClickLeaveGuildBtn", "send GuildHome/guildHomeMenu/confirmDialog OnTapYes");
 		Assert.Equal("GLD_CANT_LEAVE_MASTER", Text("GuildHome/guildHomeMenu/msgDialog/labelMessage"));
 	}
+
+	[Fact]
+	public void MissionListShowsEachTabsMissionsAndCloses()
+	{
+		GameWorld.Boot();
+		Run("send Title StartLogin");
+		PlayerHost.Wait(10f);
+		// My Page's menu opens the list on the daily tab.
+		var button = new GameObject("Mission");
+		PlayerHost.Find("MyPage").GetComponent<MyPage>().OnPressMenu(button);
+		UnityEngine.Object.DestroyImmediate(button);
+		PlayerHost.Wait(3f);
+		var rows = PlayerHost.Find("Mission/grid").GetComponentsInChildren<MissionListItem>(true);
+		Assert.Equal("Log in today", rows.Single().data.name);
+		Run("send Mission OnClickTab 2");
+		rows = PlayerHost.Find("Mission/grid").GetComponentsInChildren<MissionListItem>(true);
+		Assert.Equal(new[] { "Clear 3 quests", "Answer the survey" }, rows.Select(r => r.data.name));
+		Assert.Equal(1, rows[1].data.enqueteid);
+		Assert.False(rows[1].data.get_flg);
+		Run("send Mission OnClickClose");
+		Assert.Null(PlayerHost.Find("Mission"));
+	}
 }

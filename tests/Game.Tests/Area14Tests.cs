@@ -218,3 +218,260 @@ public class Area14SceneTests
 		Assert.True(slots[0].notData.activeSelf);
 	}
 }
+
+/// <summary>Area 14: rankings and rate battles, as the program opens them.</summary>
+[Collection("game")]
+public class Area14JobTests
+{
+	static void Login()
+	{
+		Assert.NotNull(GameWorld.server);
+		GameWorld.Boot();
+		Player.PlayerHost.Wait(1f);
+		Player.PlayerHost.Execute("send Title StartLogin");
+		Player.PlayerHost.Wait(10f);
+	}
+
+	static void Set(object o, string field, object value)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(o, value); return; }
+		}
+		throw new ArgumentException(field);
+	}
+
+	static object Get(object o, string field)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (f != null) return f.GetValue(o);
+		}
+		throw new ArgumentException(field);
+	}
+
+	static T Child<T>(Component parent, string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		var c = go.AddComponent<T>();
+		Player.SceneBuilder.Fill(c);
+		return c;
+	}
+
+	/// <summary>
+	/// What the scene files hold and the builder can't know: Ranking's dialog is a RankingTop with its monthly rankers and
+	/// an open button for the monthly ranking; RankingCommon's views have their term toggles (named 0..4) and scroll contents.
+	/// </summary>
+	static GameObject Layout(string name, GameObject root)
+	{
+		if (name == "Ranking")
+		{
+			var top = Child<Ranking.RankingTop>(root.transform, "top");
+			var colosseum = (Ranking.RankingTopColosseumList)Get(top, "colosseumList");
+			var list = (List<Ranking.RankingRankerUserPrefab>)Get(colosseum, "monthlyRankerList");
+			for (int i = 0; i < 3; i++) list.Add(Child<Ranking.RankingRankerUserPrefab>(colosseum, "ranker" + i));
+			var open = Child<Ranking.RankingOpenButton>(colosseum, "monthlyButton");
+			Set(open, "show", Ranking.AddSceneParam.COLOSSEUM_MONTHLY);
+			Set(root.GetComponents<MonoBehaviour>().First(m => m.GetType().FullName == "Ranking.Ranking"), "mainPanel", top);
+		}
+		if (name == "RankingCommon")
+		{
+			var detail = root.GetComponent<Ranking.CommonRanking>();
+			var panel = (Ranking.CommonRankingDetail)Get(detail, "detailPanel");
+			var insidePanel = Get(detail, "guildInsidePanel");
+			var inside = (UIScrollView)Get(insidePanel, "scrollView");
+			if (inside.GetComponent<UIScrollContent>() == null) inside.gameObject.AddComponent<UIScrollContent>();
+			// Its term toggles 0..2 (month, total, this month).
+			var infos = (System.Collections.IList)Get(insidePanel, "toggles");
+			var infoType = infos.GetType().GetGenericArguments()[0];
+			for (int i = 0; i < 3; i++)
+			{
+				var info = Activator.CreateInstance(infoType);
+				var toggle = Child<UIToggle>((Component)insidePanel, i.ToString());
+				Set(info, "toggle", toggle);
+				Set(info, "back", Child<UISprite>(toggle, "back"));
+				Set(info, "check", Child<UISprite>(toggle, "check"));
+				infos.Add(info);
+			}
+			foreach (var view in new[] { "colosseumView", "rookieView" })
+			{
+				var v = Get(panel, view);
+				var toggles = (List<UIToggle>)Get(v, "toggles");
+				var scroll = (UIScrollView)Get(v, "scrollView");
+				if (scroll.GetComponent<UIScrollContent>() == null) scroll.gameObject.AddComponent<UIScrollContent>();
+				for (int i = 0; view == "colosseumView" && i < 5; i++) toggles.Add(Child<UIToggle>(((GameObject)Get(v, "root")).transform, i.ToString()));
+			}
+		}
+		if (name == "RateBattle")
+		{
+			var battle = root.GetComponent<RateBattle.RateBattle>();
+			var panels = (List<RateBattle.BattlePanel>)Get(battle, "panels");
+			var home = Child<RateBattle.RateBattleHome>(root.transform, "home");
+			var users = (List<RateBattle.RankItem>)Get(home, "users");
+			for (int i = 0; i < 3; i++) users.Add(Child<RateBattle.RankItem>(home, "user" + i));
+			var history = Child<RateBattle.RateBattleHistory>(root.transform, "history");
+			history.content = RateBattle.BattlePanel.CONTENT.HISTORY;
+			panels.Add(home);
+			panels.Add(history);
+		}
+		if (name == "GuildHome")
+		{
+			var home = root.GetComponent<Guild.GuildHome>();
+			for (int i = home.topMessages.Count; i < 3; i++) home.topMessages.Add(Child<Guild.GuildHomeTopMessage>(root.transform, "top" + i));
+			foreach (var top in home.topMessages) if (top.icon.GetComponent<BoxCollider>() == null) top.icon.gameObject.AddComponent<BoxCollider>();
+			foreach (var d in root.GetComponentsInChildren<Guild.GuildMessageDialog>(true)) EngineHost.prefabFiller(d);
+		}
+		return root;
+	}
+
+	static void WithLayout(Action run)
+	{
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = name => Layout(name, build(name));
+		try { run(); }
+		finally { EngineHost.sceneBuilder = build; }
+	}
+
+	static string Text(string path)
+	{
+		var go = Player.PlayerHost.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	static List<string> Names(GameObject root)
+	{
+		return root.GetComponentsInChildren<Ranking.RankingRankerUserPrefab>().Where(r => r.data != null).Select(r => r.data.uname).ToList();
+	}
+
+	/// <summary>My Page's menu button "Ranking" opens the ranking dialog: the colosseum's rankers, from the server's ranking.</summary>
+	[Fact]
+	public void RankingListsTheColosseumRankersAndItsMonthlyRankingFiltersByTerm()
+	{
+		Login();
+		WithLayout(() =>
+		{
+			Player.PlayerHost.Find("MyPage").GetComponent<MyPage>().OnPressMenu(new GameObject("Ranking"));
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send Ranking/top OnLoadAsset");
+			Player.PlayerHost.Wait(1f);
+			Assert.Equal(new[] { "Rival C", "Rival B", "Rival A" }, Enumerable.Range(0, 3).Select(i => Text("Ranking/top/colosseumList/ranker" + i + "/nameLabel")));
+			Assert.Equal("80", Text("Ranking/top/colosseumList/ranker0/pointLabel"));
+			// The monthly ranking: every ranker and the player's own place (no wins yet: last).
+			Assert.StartsWith("sent", Player.PlayerHost.Execute("send Ranking/top/colosseumList/monthlyButton OpenRanking"));
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send RankingCommon/detailPanel OnLoadAsset");
+			Player.PlayerHost.Wait(1f);
+			var panel = Player.PlayerHost.Find("RankingCommon/detailPanel");
+			Assert.Equal(new[] { "Rival C", "Rival B", "Rival A", string.Empty }, Names(panel));
+			Assert.Equal("4CMN_RANK_UNIT", panel.GetComponentsInChildren<UILabel>().Last(l => l.name == "rankLabel").text);
+			var sent = GameWorld.server.api.requests.Last(r => r.Key.StartsWith("ranking/category/detail")).Value;
+			Assert.Equal(((int)Ranking.TERMTYPE.MONTH).ToString(), sent["term"].ToString());
+			// The weekly term toggle asks again for that term.
+			var weekly = ((List<UIToggle>)Get(Get(panel.GetComponent<Ranking.CommonRankingDetail>(), "colosseumView"), "toggles"))[1];
+			weekly.value = true;
+			panel.GetComponent<Ranking.CommonRankingDetail>().OnValueChange(weekly);
+			Player.PlayerHost.Wait(1f);
+			sent = GameWorld.server.api.requests.Last(r => r.Key.StartsWith("ranking/category/detail")).Value;
+			Assert.Equal(((int)Ranking.TERMTYPE.WEEKLY).ToString(), sent["term"].ToString());
+			Assert.Equal("1", sent["category"].ToString());
+		});
+	}
+
+	/// <summary>My Page's rookie ranking block opens the rookie ranking (this week's, weekday 0).</summary>
+	[Fact]
+	public void RookieRankingFromMyPageListsTheRookiesOfTheWeek()
+	{
+		Login();
+		WithLayout(() =>
+		{
+			Assert.StartsWith("sent", Player.PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickRanking"));
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send RankingCommon/detailPanel OnLoadAsset");
+			Player.PlayerHost.Wait(1f);
+			var rookie = Player.PlayerHost.Find("RankingCommon/detailPanel");
+			var detail = rookie.GetComponent<Ranking.CommonRankingDetail>();
+			Assert.True(((GameObject)Get(Get(detail, "rookieView"), "root")).activeSelf);
+			Assert.False(((GameObject)Get(Get(detail, "colosseumView"), "root")).activeSelf);
+			Assert.Equal(new[] { "Rival C", "Rival B", "Rival A", string.Empty }, Names(rookie));
+			var sent = GameWorld.server.api.requests.Last(r => r.Key.StartsWith("ranking/category/detail")).Value;
+			Assert.Equal("0", sent["weekday"].ToString());
+			Assert.Equal(((int)Ranking.RANKCATEGORY.ROOKIE).ToString(), sent["category"].ToString());
+		});
+	}
+
+	/// <summary>The guild's event list (guild home's event button): an event's ranking button opens the ranking inside the guild.</summary>
+	[Fact]
+	public void GuildEventRankingListsTheGuildsMembers()
+	{
+		Login();
+		WithLayout(() =>
+		{
+			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildEntry);
+			for (int i = 0; i < 20 && !(Player.PlayerHost.Find("GuildEntry/main")?.activeInHierarchy ?? false); i++) Player.PlayerHost.Wait(1f);
+			foreach (var line in new[] { "send GuildEntry OnClickPopupCreateName", "type GuildEntry/popupCreateName/guildName Dawn",
+				"send GuildEntry/popupCreateName OnClickPopupCreatePolicy", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm",
+				"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes", "send GuildEntry/msgDialog OnTap" })
+			{
+				Assert.False(Player.PlayerHost.Execute(line).StartsWith("error"), line);
+				Player.PlayerHost.Wait(1f);
+			}
+			for (int i = 0; i < 20 && !(Player.PlayerHost.Find("GuildHome/main")?.activeInHierarchy ?? false); i++) Player.PlayerHost.Wait(1f);
+			Assert.StartsWith("sent", Player.PlayerHost.Execute("send GuildHome OnClickEventButton"));
+			Player.PlayerHost.Wait(2f);
+			var item = Player.PlayerHost.Find("GuildHome").GetComponentsInChildren<Guild.GuildEventItem>().First();
+			item.OnTapRanking();
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send RankingCommon/guildInsidePanel OnLoadAsset");
+			Player.PlayerHost.Wait(1f);
+			Assert.Equal("1", GameWorld.server.api.requests.Last(r => r.Key.StartsWith("ranking/guild/inside")).Value["evid"].ToString());
+			// The guild's one member, the player: first, with no wins yet; the first term toggle is on.
+			Assert.Equal("1CMN_RANK_UNIT", Text("RankingCommon/guildInsidePanel/rankLabel"));
+			Assert.Equal("0", Text("RankingCommon/guildInsidePanel/pointLabel"));
+			Assert.True(Player.PlayerHost.Find("RankingCommon/guildInsidePanel/0").GetComponent<UIToggle>().value);
+			Assert.Equal(string.Empty, Text("RankingCommon/guildInsidePanel/errorPopMsg"));
+		});
+	}
+
+	/// <summary>
+	/// The rate battle, from the footer's battle menu (BattleTop): its home shows the rate and the top players, the records, rewards and ranking popups; matching pairs the player with
+	/// the waiting player of the nearest rate.
+	/// </summary>
+	[Fact]
+	public void RateBattleShowsRateRecordsRewardsAndMatchesTheNearestRate()
+	{
+		Login();
+		WithLayout(() =>
+		{
+			Assert.StartsWith("sent", Player.PlayerHost.Execute("send SceneManager ShowFooter true"));
+			Assert.StartsWith("sent", Player.PlayerHost.Execute("send SceneManager/footer OnPressBattle"));
+			Player.PlayerHost.Wait(2f);
+			Assert.StartsWith("sent", Player.PlayerHost.Execute("send BattleTop OnClickRateBattle"));
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send RateBattle OnLoadAsset");
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send RateBattle/home OnLoadAsset");
+			Player.PlayerHost.Wait(1f);
+			Assert.Equal("1500", Text("RateBattle/home/rateLabel"));
+			Assert.Equal("Season 1", Text("RateBattle/home/infoLabel"));
+			Assert.Equal(new[] { "Rival A", "Rival B", "Rival C" }, Enumerable.Range(0, 3).Select(i => Text("RateBattle/home/user" + i + "/nameLabel")));
+			Player.PlayerHost.Execute("send RateBattle/home OnPressButton detail");
+			Player.PlayerHost.Wait(1f);
+			Assert.Equal("0", Text("RateBattle/home/recordPopup/battleLabel"));
+			Assert.Equal("--", Text("RateBattle/home/recordPopup/winRateLabel"));
+			Player.PlayerHost.Execute("send RateBattle/home OnPressButton reward");
+			Player.PlayerHost.Wait(1f);
+			Player.PlayerHost.Execute("send RateBattle/home/rewardPopup OnLoadAsset");
+			Assert.Equal("Rewards are given at the end of the season.", Text("RateBattle/home/rewardPopup/infoLabel"));
+			Assert.Contains(Player.PlayerHost.Find("RateBattle/home/rewardPopup").GetComponentsInChildren<UILabel>(), l => l.text == "Item 1 x1");
+			Player.PlayerHost.Execute("send RateBattle/home OnPressButton matching");
+			Player.PlayerHost.Wait(1f);
+			var status = Player.PlayerHost.Find("RateBattle").GetComponent<RateBattle.RateBattle>().battleStatus;
+			Assert.Equal(RateBattle.RCODE.NONE, status.rcode);
+			Assert.Equal(RateBattle.ROOMSTATUS.WAITREADY, status.status.roomsts);
+			Assert.Equal("Rival A", status.status.vsdata.uname);
+		});
+	}
+}

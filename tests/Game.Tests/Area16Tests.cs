@@ -491,4 +491,137 @@ public class Area16Tests
 		// Closing the post view closed the scene.
 		Assert.Null(PlayerHost.Find("LobiPost"));
 	}
+
+	static void ToMyPage()
+	{
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage);
+		PlayerHost.Wait(3);
+	}
+
+	/// <summary>The search screen's row prefab (five character and five equipment icon slots) and its two source buttons.</summary>
+	static void SearchLayout(GameObject root)
+	{
+		var search = root.GetComponent<SearchGameData.SearchGameData>();
+		var prefab = Area16.Get<GameObject>(search, "prefab");
+		var row = prefab.AddComponent<SearchGameData.SearchGameDataResultListItemPrefab>();
+		for (int i = 0; i < 5; i++)
+		{
+			Area16.Get<List<CharacterIconBase>>(row, "charIcons").Add(Area16.Child<CharacterIconBase>(prefab, "char" + i));
+			Area16.Get<List<AccessoryIconBase>>(row, "accsIcons").Add(Area16.Child<AccessoryIconBase>(prefab, "accs" + i));
+		}
+		var buttons = Area16.Get<System.Collections.IList>(search, "selectSearchModeButtons");
+		foreach (var (name, type) in new[] { ("master", 1), ("user", 2) })
+		{
+			var b = Area16.Child<SearchGameData.SearchGameDataTypeToggleButton>(root, name);
+			var f = b.GetType().GetField("searchType", BindingFlags.Instance | BindingFlags.NonPublic);
+			f.SetValue(b, Enum.ToObject(f.FieldType, type));
+			buttons.Add(b);
+		}
+	}
+
+	static long[] SearchResult()
+	{
+		return PlayerHost.Find("SearchGameData/scrollView").GetComponentsInChildren<CharacterIconBase>().Where(c => c.data != null).Select(c => c.data.mid).ToArray();
+	}
+
+	[Fact]
+	public void SearchGameDataFindsByNameAndUserDataOnlyWhatThePlayerOwns()
+	{
+		ToMyPage();
+		Area16.WithLayout("SearchGameData", SearchLayout, () =>
+		{
+			PlayerHost.Execute("send MyPage OnOpenSubMenu");
+			PlayerHost.Execute("send MyPage/_submenu OnPressSubMenu SearchGameData");
+			PlayerHost.Wait(2);
+		});
+		Assert.True(PlayerHost.Find("SearchGameData/main").activeSelf);
+		// The game's data: any character by name, asking the server nothing.
+		int asked = Area16.api.requests.Count(r => r.Key.Trim('/') == "book/search");
+		PlayerHost.Execute("type SearchGameData/input Hikari");
+		PlayerHost.Execute("send SearchGameData OnTapSearchExecuteButton");
+		PlayerHost.Wait(1);
+		Assert.Equal(new long[] { 1004 }, SearchResult());
+		// The player's data: the server answers only what the player owns (the starting three, not Hikari).
+		PlayerHost.Execute("send SearchGameData/user OnTapThisButton");
+		PlayerHost.Wait(1);
+		Assert.Equal(asked + 1, Area16.api.requests.Count(r => r.Key.Trim('/') == "book/search"));
+		Assert.Empty(SearchResult());
+		PlayerHost.Execute("type SearchGameData/input Aoi");
+		PlayerHost.Execute("send SearchGameData OnTapSearchExecuteButton");
+		PlayerHost.Wait(1);
+		Assert.Equal(new long[] { 1002 }, SearchResult());
+		// An empty search asks nothing and keeps the rows.
+		PlayerHost.Execute("type SearchGameData/input \"\"");
+		PlayerHost.Execute("send SearchGameData OnTapSearchExecuteButton");
+		PlayerHost.Wait(1);
+		Assert.Equal(asked + 2, Area16.api.requests.Count(r => r.Key.Trim('/') == "book/search"));
+		Assert.Equal(new long[] { 1002 }, SearchResult());
+	}
+
+	[Fact]
+	public void CroProCampaignIsEnteredAndItsMissionRewardReceivedOnce()
+	{
+		Area16.api.debug = true;
+		try
+		{
+			ToMyPage();
+			// The debug menu's last entry opens the cross-promotion.
+			PlayerHost.Execute("send MyPage OnOpenSubMenu");
+			PlayerHost.Execute("send MyPage/_submenu ShowDebugMenu");
+			PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#13");
+			PlayerHost.Wait(2);
+		}
+		finally { Area16.api.debug = false; }
+		Assert.True(PlayerHost.Find("CroProCampaign/main").activeSelf);
+		PlayerHost.Execute("send CroProCampaign/scrollView/prefab OnTapThis");
+		PlayerHost.Wait(2);
+		Assert.Equal("CRPR_ENTRY_YET", Area16.Label("CroProCampaign/statusLabel"));
+		Assert.Equal("CRPR_MISSION_NOT_ACHIEVED", Area16.Label("CroProCampaign/scrollView#2/prefab/recieveButtonLabel"));
+		// Entering: the server's message, then the campaign reloaded as started, its missions achieved.
+		PlayerHost.Execute("send CroProCampaign OnTapUpdateButton");
+		PlayerHost.Wait(1);
+		Assert.Equal("You entered the campaign.", Alert.cautionDesc);
+		PlayerHost.Execute("send Alert OnPressClose");
+		PlayerHost.Wait(2);
+		Assert.Equal("CRPR_ENTRY_ALREADY", Area16.Label("CroProCampaign/statusLabel"));
+		Assert.Equal("CRPR_MISSION_ACHIEVED", Area16.Label("CroProCampaign/scrollView#2/prefab/recieveButtonLabel"));
+		var acc = Area16.Account;
+		int gran = acc.gran;
+		PlayerHost.Execute("send CroProCampaign/scrollView#2/prefab OnTapReceiveButton");
+		PlayerHost.Wait(1);
+		Assert.Equal("Gran×300", Area16.Label("CroProCampaign/rewardLabel"));
+		Assert.Equal(gran + 300, acc.gran);
+		PlayerHost.Execute("send CroProCampaign OnTapCloseRewardPopupButton");
+		PlayerHost.Wait(2);
+		Assert.Equal("CRPR_MISSION_RECEIVED_REWARD", Area16.Label("CroProCampaign/scrollView#2/prefab/recieveButtonLabel"));
+		// Asked again, the reward is not given twice.
+		PlayerHost.Execute("send CroProCampaign/scrollView#2/prefab OnTapReceiveButton");
+		PlayerHost.Wait(1);
+		Assert.Equal(gran + 300, acc.gran);
+	}
+
+	[Fact]
+	public void MyPageEventPopupShowsOnceLoadedAndCloses()
+	{
+		ToMyPage();
+		// The older event popup (MyPageEventPopup) as scene EventPopup's class, in place of Home.EventPopup.
+		Area16.WithLayout("EventPopup", root =>
+		{
+			UnityEngine.Object.DestroyImmediate(root.GetComponent<Home.EventPopup>());
+			foreach (Transform t in root.transform.Cast<Transform>().ToArray()) UnityEngine.Object.DestroyImmediate(t.gameObject);
+			SceneBuilder.Fill(root.AddComponent<MyPageEventPopup>());
+		}, () =>
+		{
+			PlayerHost.Execute("send MyPage OnPressEvent null");
+			PlayerHost.Wait(1);
+		});
+		Assert.Contains(Area16.api.requests, r => r.Key.Trim('/') == "home/event");
+		Assert.False(PlayerHost.Find("EventPopup/main").activeSelf);
+		PlayerHost.Execute("send EventPopup OnLoadAsset");
+		Assert.True(PlayerHost.Find("EventPopup/main").activeSelf);
+		PlayerHost.Execute("send EventPopup OnPressClose");
+		PlayerHost.Wait(1);
+		Assert.Null(PlayerHost.Find("EventPopup"));
+		Assert.Equal(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
 }

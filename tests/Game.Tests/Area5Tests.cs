@@ -223,4 +223,127 @@ public class Area5Tests
 		Assert.Equal(0.25f, PlayerPrefs.GetFloat("ConfigMenu:Volume:1", 1f));
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "config/change");
 	}
+
+	/// <summary>On My Page with the news closed.</summary>
+	static void OnMyPage()
+	{
+		ToMyPage();
+		PlayerHost.Execute("send Announce OnClickCancel");
+	}
+
+	[Fact]
+	public void MyPageShowsTheMainPartyAndATappedMembersStatus()
+	{
+		// The scene file's character stands (MyPage.characters), three in a row under _chara.
+		StartToNickname();
+		Area16.WithLayout("MyPage", root =>
+		{
+			var page = root.GetComponent<MyPage>();
+			for (int i = 0; i < 3; i++)
+			{
+				var go = new GameObject("chara" + i) { autoAddComponents = true };
+				go.transform.SetParent(page._chara.transform, false);
+				var chara = go.AddComponent<MypageCharacter>();
+				Area16.Set(chara, "parent", page);
+				Player.SceneBuilder.Fill(chara);
+				page.characters.Add(new MyPage.CharaInfo { index = i, chara = chara });
+			}
+		}, () =>
+		{
+			PlayerHost.Execute("type TutorialNickname/nickname Hana");
+			PlayerHost.Execute("send TutorialNickname OnClickDone");
+			PlayerHost.Wait(4f);
+		});
+		PlayerHost.Execute("send Announce OnClickCancel");
+		var my = PlayerHost.Find("MyPage").GetComponent<MyPage>();
+		// The main party (the server's party 1: the three starting characters) stands on the page.
+		Assert.True(my._chara.activeSelf);
+		Assert.Equal(new long[] { 1001, 1002, 1003 }, my.characters.Select(c => c.chara.data.mid).ToArray());
+		// Tapping one shows its status in place of the sub header.
+		PlayerHost.Execute("click MyPage/_chara/chara1");
+		var master = MonoSingleton<DataManager>.instance.GetCharacter(1002);
+		Assert.Equal(master.name, Label("MyPage/_chardata/_name"));
+		Assert.Equal("1", Label("MyPage/_chardata/_level"));
+		Assert.Equal(my.characters[1].chara.data.hp.ToString(), Label("MyPage/_chardata/_hp"));
+		Assert.True(my._charInfo.activeSelf);
+		Assert.False(PlayerHost.Find("MyPage/_subHeader").activeSelf);
+		PlayerHost.Execute("send MyPage DeselectCharacter");
+		Assert.False(my._charInfo.activeSelf);
+	}
+
+	[Fact]
+	public void EventPopupListsTheEventsAndJumpsToTheOnePicked()
+	{
+		OnMyPage();
+		// My Page's carousel holds the running events' banners (their periods).
+		Assert.Equal("12/11-12/24", Label("MyPage/eventPopupView/grid/0/label"));
+		PlayerHost.Execute("send MyPage OnPressEvent null");
+		PlayerHost.Wait(1f);
+		// The scene file wires the loader's onLoad to OnLoadAsset.
+		PlayerHost.Execute("send EventPopup OnLoadAsset");
+		Assert.Equal(3, PlayerHost.Find("EventPopup/table").transform.childCount);
+		Assert.Equal("Winter gacha", Label("EventPopup/table/defaultPrefab/title"));
+		Assert.Equal("To the gacha", Label("EventPopup/table/defaultPrefab/buttonLabel"));
+		Assert.Equal("12,345pt", Label("EventPopup/table/defaultPrefab#2/personal/point"));
+		Assert.False(PlayerHost.Find("EventPopup/noEvent").activeSelf);
+		// The mystery bags' jump button: the popup goes and the bag screen opens with the event's value.
+		PlayerHost.Execute("send EventPopup/table/defaultPrefab#2 OnPressJump");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("EventPopup"));
+		Assert.NotNull(PlayerHost.Find("MysteryBag"));
+	}
+
+	[Fact]
+	public void ArenaEventEntryIsTakenOnceAndRefusedTheSecondTime()
+	{
+		OnMyPage();
+		PlayerHost.Execute("send MyPage OnPressEvent null");
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send EventPopup OnLoadAsset");
+		Alert.cautionDesc = null;
+		PlayerHost.Execute("send EventPopup/table/defaultPrefab#3 OnPressJump");
+		PlayerHost.Wait(1f);
+		Assert.Equal("MYPG_SHINOU_ENTRIED", Alert.cautionDesc);
+		Assert.Equal(3, GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "colosseum/event/entry").Value["evid"]);
+		PlayerHost.Execute("send EventPopup OnLoadAsset");
+		PlayerHost.Execute("send EventPopup/table/defaultPrefab#3 OnPressJump");
+		PlayerHost.Wait(1f);
+		Assert.Equal("MYPG_SHINOU_ENTRY_ALREADY", Alert.cautionDesc);
+	}
+
+	[Fact]
+	public void DynamicNoticeBannerOpensItsNoticeAndAUrlBannerItsPage()
+	{
+		OnMyPage();
+		// home/ named two banners: a notice of its own and a web page.
+		Assert.Equal(2, PlayerHost.Find("MyPage/_subHeader/dnBannerTable/table").transform.childCount);
+		PlayerHost.Execute("send MyPage/_subHeader/dnBannerTable/table/prefab OnTapThis");
+		PlayerHost.Wait(2f);
+		Assert.Equal(SceneId.DynamicNotice, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+		Assert.Equal(1, GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "announce/dynamic").Value["dnid"]);
+		Assert.True(PlayerHost.Find("DynamicNotice/main").activeSelf);
+		var labels = PlayerHost.Find("DynamicNotice/scrollView").GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray();
+		Assert.Equal(new[] { "Winter festival", "Events every day until 12/24" }, labels);
+		Assert.Equal(2, PlayerHost.Find("DynamicNotice/imageTable").transform.childCount);
+		// Back goes to My Page; the second banner opens its page in the web view.
+		PlayerHost.Execute("send DynamicNotice OnBackKey");
+		PlayerHost.Wait(3f);
+		PlayerHost.Execute("send MyPage/_subHeader/dnBannerTable/table/prefab#2 OnTapThis");
+		PlayerHost.Wait(1f);
+		Assert.Equal("https://app.gameserver.example/game/static/notice_2.html", PlayerHost.Find("AnnounceWebView/webViewObject").GetComponent<WebViewObject>().url);
+	}
+
+	[Fact]
+	public void TermsOpenInTheCommonWebView()
+	{
+		OnMyPage();
+		PlayerHost.Execute("send MyPage OnOpenSubMenu");
+		PlayerHost.Execute("send MyPage/_submenu OnPressSubMenu UserPolicy");
+		PlayerHost.Wait(1f);
+		var web = PlayerHost.Find("CommonWebView").GetComponent<CommonWebView>();
+		Assert.Equal("TITLE_TERMS", Label("CommonWebView/titleLabel"));
+		Assert.EndsWith(".html", web.url);
+		PlayerHost.Execute("send CommonWebView OnClickClose");
+		Assert.Null(PlayerHost.Find("CommonWebView"));
+	}
 }

@@ -295,6 +295,91 @@ public class Area6Tests
 		Assert.Equal("POP_CHARA_LV_FORMAT 1 " + master.maxlv, Text("CharacterDetail/charLevelLabel"));
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.StartsWith("card/carddetail") && r.Value["cid"].ToString() == fav.data.cid);
 	}
+
+	/// <summary>The logged-in player's account on the server stand-in.</summary>
+	static GameServer.Account Me()
+	{
+		var accounts = (Dictionary<string, GameServer.Account>)typeof(GameServer.Api).GetField("accounts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameWorld.server.api);
+		return accounts.Values.First(a => a.uid.ToString() == MonoSingleton<DataManager>.instance.playerData.uid);
+	}
+
+	/// <summary>A character's detail as the character list opens it (book making and god-up enabled); the loader's onLoad is the scene file's.</summary>
+	static CharacterDetail OpenDetail(string cid)
+	{
+		var root = Open(SceneId.CharacterDetail, new CharacterDetailData.BootParam { cid = cid, enableGodUp = true, enableCreateSkillbook = true });
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send CharacterDetail OnLoadAsset");
+		return root.GetComponent<CharacterDetail>();
+	}
+
+	/// <summary>Booklize: the skill tab's button opens the book maker; the skill picked becomes a book for one blank book, as the server keeps.</summary>
+	[Fact]
+	public void BooklizeMakesABookOfThePickedSkillForABlankBook()
+	{
+		Login();
+		var detail = OpenDetail("1");
+		detail.viewSkill.OnTapBooklizeButton();
+		PlayerHost.Wait(1f);
+		var popup = detail.GetComponentInChildren<CharacterDetailMultiBooklize>(true);
+		var plates = (List<CharacterDetailSkillPlate>)typeof(CharacterDetailMultiBooklize).GetField("skills", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+		Assert.Equal("Skill Blank Book" + "CMN_POSSESSION_NUM", Text(PlayerHost.PathOf(popup.gameObject) + "/skNameLabel"));
+		// The plates' selected and disabled marks start hidden, as the scene file holds them.
+		foreach (var plate in popup.GetComponentsInChildren<CharacterDetailSkillPlate>(true))
+			foreach (var mark in new[] { "selected", "disable" })
+				((GameObject)typeof(CharacterDetailSkillPlate).GetField(mark, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(plate)).SetActive(false);
+		plates[0].OnTap();
+		Assert.Equal("1", Text(PlayerHost.PathOf(popup.gameObject) + "/nextSkillItem"));
+		var shelf = (List<Dictionary<string, object>>)typeof(GameServer.Api).GetMethod("Books", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { Me() });
+		int books = Convert.ToInt32(shelf.First(b => Convert.ToInt32(b["skillid"]) == 2001)["num"]);
+		popup.OnExecute();
+		PlayerHost.Wait(2f);
+		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "card/booklize");
+		Assert.Equal("1", ((object[])ask.Value["s_slot_ids"])[0].ToString());
+		Assert.Equal(1, Me().blanks[1]);
+		Assert.Equal(books + 1, Convert.ToInt32(Me().books.First(b => Convert.ToInt32(b["skillid"]) == 2001)["num"]));
+		var made = popup.GetComponentsInChildren<CompositionSkillBookItem>(true).Where(i => i.data != null).ToList();
+		Assert.Single(made);
+		Assert.Equal("Fire Slash", made[0].data.master.name);
+	}
+
+	/// <summary>Latent skill: too few Awakening Stones keep the unlock button off (and the server refuses); with enough, it is unlocked and kept, then switched off.</summary>
+	[Fact]
+	public void LatentSkillIsUnlockedWithStonesAndBarredWhenShort()
+	{
+		Login();
+		var me = Me();
+		var give = typeof(GameServer.Api).GetMethod("GachaChar", BindingFlags.Static | BindingFlags.NonPublic);
+		var c = (Dictionary<string, object>)give.Invoke(null, new object[] { me, ((object[])GameServer.Api.master["character"]).Cast<Dictionary<string, object>>().First(m => Convert.ToInt32(m["id"]) == 1004) });
+		string cid = c["cid"].ToString();
+		var items = (Dictionary<long, int>)typeof(GameServer.Api).GetMethod("Items", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { me });
+		items[4] = 1;
+		var detail = OpenDetail(cid);
+		var view = detail.viewSkill;
+		view.OnEnableLatentSkill();
+		PlayerHost.Wait(1f);
+		var unlock = detail.unlockPopup;
+		var button = (Commons.LongTap)typeof(CharacterDetailUnlock).GetField("button", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unlock);
+		Assert.True(unlock.gameObject.activeSelf);
+		Assert.False(button.isEnabled);
+		unlock.OnClickExecute();
+		PlayerHost.Wait(1f);
+		Assert.DoesNotContain(cid, me.uskillOpen);
+		unlock.OnClickClose();
+		items[4] = 2;
+		view.OnEnableLatentSkill();
+		PlayerHost.Wait(1f);
+		Assert.True(button.isEnabled);
+		unlock.OnClickExecute();
+		PlayerHost.Wait(2f);
+		Assert.Contains(cid, me.uskillOpen);
+		Assert.Equal(0, me.items[4]);
+		Assert.False(unlock.gameObject.activeSelf);
+		// Unlocked: the latent button now switches it off and on, as the server keeps it.
+		view.OnEnableLatentSkill();
+		PlayerHost.Wait(1f);
+		Assert.Contains(cid, me.uskillOff);
+		Assert.False(PlayerHost.Find(PlayerHost.PathOf(view.gameObject) + "/enableMark").activeSelf);
+	}
 }
 
 /// <summary>Area 6: the rules its views rest on.</summary>

@@ -295,4 +295,91 @@ public class Area8Tests
 		Assert.Equal(20, MonoSingleton<DataManager>.instance.playerData.qpt);
 		Assert.Equal(0, MonoSingleton<DataManager>.instance.playerData.coin);
 	}
+	static GameServer.Account Me()
+	{
+		var accounts = (Dictionary<string, GameServer.Account>)typeof(GameServer.Api).GetField("accounts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameWorld.server.api);
+		return accounts.Values.First(a => a.uid.ToString() == MonoSingleton<DataManager>.instance.playerData.uid);
+	}
+
+	static Dictionary<long, int> Items(GameServer.Account a)
+	{
+		return (Dictionary<long, int>)typeof(GameServer.Api).GetMethod("Items", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { a });
+	}
+
+	/// <summary>A lost boss (an area's last quest: its boss wins the run's first fight) opens the continue scene: no Stamina Potion held,
+	/// so the item choice is locked and coin chosen; the coin retry (10) wins the boss again and the quest is cleared.</summary>
+	[Fact]
+	public void LostBossIsRetriedWithCoinAndTheQuestCleared()
+	{
+		Login();
+		var me = Me();
+		me.questsCleared.Add(1001);
+		Items(me)[1] = 0;
+		Ask("quest/play/start/", 1002);
+		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
+		// As QuestPlay opens the boss at the end of the road.
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestBoss, new QuestData.QuestBossBootParam { chapterId = 1, questId = 1002, partyId = 1, supportUserId = "0", cids = new List<string> { "1", "2", "3" } });
+		GameObject root = null;
+		for (int i = 0; i < 60 && (root = PlayerHost.Find("QuestBoss")) == null; i++) PlayerHost.Frames(1);
+		var boss = root.GetComponent<QuestBoss>();
+		// What the scene file wires: the loader's onLoad, and the battle's end to OnBattleFinished with the retry holder.
+		var loader = (AssetBundleLoader)typeof(QuestBoss).GetField("loader", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(boss);
+		loader.onLoad.Add(new EventDelegate(boss, "OnLoadAsset"));
+		var finish = new EventDelegate(boss, "OnBattleFinished");
+		finish.parameters[0].obj = new GameObject("retryParam").AddComponent<QuestRetryParam>();
+		boss.battleLoader.onFinish.Add(finish);
+		for (int i = 0; i < 40 && PlayerHost.Find("QuestContinue") == null; i++) PlayerHost.Wait(0.5f);
+		PlayerHost.Wait(1f);
+		var cont = PlayerHost.Find("QuestContinue").GetComponent<QuestContinue>();
+		Assert.True(cont.itemLock.activeSelf);
+		Assert.True(cont.coinToggle.value);
+		Assert.Equal((coin - 10).ToString("#,0"), cont.afterCoin.text);
+		cont.OnClickContinue();
+		Assert.True(cont.coinContinueConfirmView.activeSelf);
+		cont.OnExecuteCoinContinue();
+		for (int i = 0; i < 40 && PlayerHost.Find("QuestResult") == null; i++) PlayerHost.Wait(0.5f);
+		Assert.Equal("0", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/retry").Value["type"].ToString());
+		Assert.Equal(coin - 10, MonoSingleton<DataManager>.instance.playerData.coin);
+		Assert.NotNull(PlayerHost.Find("QuestResult"));
+		Assert.Contains(1002, me.questsCleared);
+	}
+	/// <summary>Event quest unlocked by item: the locked second quest names its price (an Awakening Stone); with none held the server
+	/// refuses (not enough), with one it is spent and the quest opens (NEW), as the server keeps for the next run's start.</summary>
+	[Fact]
+	public void EventQuestIsUnlockedByItemAndRefusedWithoutIt()
+	{
+		Login();
+		var me = Me();
+		Items(me)[4] = 0;
+		// The event area picked (as on coming back to it): its quest list opens.
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false, qcidSelected = 9, qaidSelected = 901 });
+		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
+		PlayerHost.Wait(2f);
+		// The scene file's links: the area list leads to the quest list; the loader's onLoad.
+		var area = PlayerHost.Find("EventQuestSelect").GetComponent<EventQuestArea>();
+		area.startPopup.next = PlayerHost.Find("EventQuestSelect/questPopup").GetComponent<PopupEventQuestSelect>();
+		PlayerHost.Execute("send EventQuestSelect OnLoadAsset");
+		PlayerHost.Wait(1f);
+		var row = area.GetComponentsInChildren<QuestSelectItem>(true).First(r => r.Data != null && r.Data.questId == 9002);
+		var quest = row.Data;
+		Assert.Equal(QuestData.Quest.STATUS.LOCKED, quest.status);
+		Assert.True(quest.isEnableUnlock);
+		var popup = area.GetComponentInChildren<EventQuestUnlockByItemConfirmPopup>(true);
+		var result = (UILabel)typeof(EventQuestUnlockByItemConfirmPopup).GetField("resultDesc", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+		row.OnClickLock();
+		Assert.Equal("0", Text(PlayerHost.PathOf(popup.gameObject) + "/beforeNumLabel"));
+		popup.OnClickExecuteUnlockByItem();
+		PlayerHost.Wait(1f);
+		Assert.Equal("EQUEST_UNLOCK_BY_ITEM_NOT_ENOUGH", result.text);
+		Assert.DoesNotContain(9002, me.eventUnlocked);
+		popup.OnCloseTempUnlockResult();
+		Items(me)[4] = 1;
+		row.OnClickLock();
+		popup.OnClickExecuteUnlockByItem();
+		PlayerHost.Wait(1f);
+		Assert.Equal("EQUEST_UNLOCK_QUEST_BY_ITEM", result.text);
+		Assert.Equal(QuestData.Quest.STATUS.NEW, quest.status);
+		Assert.Equal(0, Items(me)[4]);
+		Assert.Contains(9002, me.eventUnlocked);
+	}
 }

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Player;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Area 6: the character list, a character's detail, a skill's detail and an item's detail, as the program opens them.</summary>
+[Collection("game")]
+public class Area6JobsTests
+{
+	static void Login()
+	{
+		Assert.NotNull(GameWorld.server);
+		GameWorld.Boot();
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send Title StartLogin");
+		PlayerHost.Wait(10f);
+	}
+
+	static void Set(object o, string field, object value)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(o, value); return; }
+		}
+		throw new ArgumentException(field);
+	}
+
+	static object Get(object o, string field)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (f != null) return f.GetValue(o);
+		}
+		throw new ArgumentException(field);
+	}
+
+	static string Text(string path)
+	{
+		var go = PlayerHost.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	static void Do(string line)
+	{
+		Assert.StartsWith("sent", PlayerHost.Execute(line));
+		PlayerHost.Wait(1f);
+	}
+
+	/// <summary>
+	/// The party menu's character list button (Party.OnClickCharacterList), as the footer's party button opens the party
+	/// menu. The list's scene file holds its attribute filter toggles, named by attribute: laid out here as it would.
+	/// </summary>
+	static GameObject OpenCharacterList()
+	{
+		Login();
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = name =>
+		{
+			var root = build(name);
+			if (name != "CharacterList") return root;
+			var toggles = (List<UIToggle>)Get(root.GetComponent<CharacterList>(), "toggles");
+			for (int attr = 1; attr <= 5; attr++)
+			{
+				var go = new GameObject(attr.ToString());
+				go.transform.SetParent(root.transform, false);
+				toggles.Add(go.AddComponent<UIToggle>());
+			}
+			return root;
+		};
+		try
+		{
+			Do("send SceneManager ShowFooter true");
+			Do("send SceneManager/footer OnPressParty");
+			PlayerHost.Wait(1f);
+			Do("send Party OnClickCharacterList");
+			PlayerHost.Wait(2f);
+		}
+		finally { EngineHost.sceneBuilder = build; }
+		return PlayerHost.Find("CharacterList");
+	}
+
+	static List<long> Shown(GameObject list)
+	{
+		return list.GetComponentsInChildren<CharacterIcon>().Where(i => i.data != null).Select(i => i.data.mid).ToList();
+	}
+
+	static GameObject Button<T>(string name, Action<T> set) where T : Component
+	{
+		var go = new GameObject(name);
+		set(go.AddComponent<T>());
+		return go;
+	}
+
+	[Fact]
+	public void CharacterListIsSortedAndFilteredBySortMenu()
+	{
+		var list = OpenCharacterList();
+		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 3 100", Text("CharacterList/charCount"));
+		// Rarity, descending: the two rare-30 characters before Midori (rare 20).
+		Assert.Equal(1003L, Shown(list).Last());
+		// SortMenu: agility, ascending (Aoi 110, Akane 120, Midori 160).
+		Do("send CharacterList OnClickSortMenu");
+		var view = PlayerHost.Find("SortMenu/charView").GetComponent<SortMenuCharView>();
+		view.OnClickSortMenu(Button<SortMenuButtonType>("agility", b => b.type = SortMenu.TYPE.AGILITY));
+		view.OnClickSortOrder(Button<SortMenuOrderButtonType>("asc", b => b.type = SortMenu.ORDER_TYPE.ASC));
+		view.OnClickOk();
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("SortMenu"));
+		Assert.Equal(new long[] { 1002, 1001, 1003 }, Shown(list));
+		Assert.Equal("CMN_AGI/MYPG_ASC_ORDER", Text("CharacterList/sortButtonLabel"));
+		// The water filter keeps Aoi only; the count stays the number owned.
+		PlayerHost.Find("CharacterList/2").GetComponent<UIToggle>().value = true;
+		Do("send CharacterList OnValueChange");
+		Assert.Equal(new long[] { 1002 }, Shown(list));
+		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 3 100", Text("CharacterList/charCount"));
+	}
+
+	[Fact]
+	public void CharacterDetailShowsTheTappedCharactersStatusAndOpensItsSkill()
+	{
+		var list = OpenCharacterList();
+		var icon = list.GetComponentsInChildren<CharacterIcon>().First(i => i.data != null && i.data.mid == 1003);
+		icon.OnTap();
+		PlayerHost.Wait(2f);
+		Do("send CharacterDetail OnLoadAsset");
+		Assert.Equal("Midori", Text("CharacterDetail/charName"));
+		Assert.Equal("POP_CHARA_LV_FORMAT 1 30", Text("CharacterDetail/charLevelLabel"));
+		var status = PlayerHost.Find("CharacterDetail/viewParam").GetComponentsInChildren<UILabel>().Where(l => l.name == "hpLabel" || l.name == "atkLabel").Select(l => l.text).ToList();
+		Assert.Contains("1000", status);
+		Assert.Contains("260", status);
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.StartsWith("card/carddetail") && r.Value["cid"].ToString() == icon.data.cid);
+		Assert.Equal("Guard Up", Text("CharacterDetail/viewBase/skill1/nameLabel"));
+		// The skill plate shows the scene's one skill info (the scene file shares it), whose book button opens the skill's detail.
+		var detail = PlayerHost.Find("CharacterDetail").GetComponent<CharacterDetail>();
+		var viewBase = PlayerHost.Find("CharacterDetail/viewBase").GetComponent<CharacterDetailViewBase>();
+		viewBase.skillInfo = (CharacterDetailSkillInfo)Get(detail, "skillInfo");
+		viewBase.OnClickSkillDetail(MonoSingleton<DataManager>.instance.GetSkill2(2002));
+		viewBase.skillInfo.OnClickBookButton();
+		PlayerHost.Wait(2f);
+		Assert.Null(PlayerHost.Find("CharacterDetail"));
+		Assert.Equal("2002", GameWorld.server.api.requests.Last(r => r.Key.StartsWith("book/skill/detail")).Value["id"].ToString());
+		// Guard Up is of the second type: the ability view shows it.
+		Assert.Equal("ENCYCLOPEDIA_ABILITY", Text("SkillDetail/titleLabel"));
+		Assert.StartsWith("Raises defense of the party.", Text("SkillDetail/abilityView/abiDescLabel"));
+	}
+
+	[Fact]
+	public void SkillDetailShowsTheSkillTappedInTheListAndWhoHasIt()
+	{
+		var list = OpenCharacterList();
+		Do("send CharacterList OnChangeViewType");
+		var frame = list.GetComponentsInChildren<CompositionCharItemFrame>().First(f => f.data != null && f.data.mid == 1002);
+		frame.OnClickSkill(0);
+		PlayerHost.Wait(2f);
+		Assert.Equal("2003", GameWorld.server.api.requests.Last(r => r.Key.StartsWith("book/skill/detail")).Value["id"].ToString());
+		Assert.Equal("ENCYCLOPEDIA_SKILL", Text("SkillDetail/titleLabel"));
+		Assert.Equal("Water Shot", Text("SkillDetail/skillInfo/nameLabel"));
+		Assert.Equal("Deals water damage to one enemy.", Text("SkillDetail/skillView/skillDescLabel"));
+		// Aoi and Kuro learn Water Shot.
+		var holders = PlayerHost.Find("SkillDetail/skillView/charGrid").GetComponentsInChildren<CharacterIconBase>().Select(i => i.data.mid).OrderBy(m => m);
+		Assert.Equal(new long[] { 1002, 1005 }, holders);
+	}
+
+	/// <summary>My Page's present button; the box's tab is laid out as its scene file holds it (as Area11Tests does).</summary>
+	static void OpenPresentBox()
+	{
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = name =>
+		{
+			var root = build(name);
+			if (name != "Present") return root;
+			var go = new GameObject("boxView");
+			go.transform.SetParent(root.transform, false);
+			var view = go.AddComponent<PresentBox.PresentScrollView>();
+			Set(view, "processRoot", root.GetComponent<PresentBox.Present>());
+			Set(view, "protocolUrl", "present/");
+			Set(view, "receiveName", "presents");
+			Set(view, "panelMode", PresentItem.MODE.NORMAL);
+			SceneBuilder.Fill(view);
+			new GameObject("boxViewTab").AddComponent<UIToggle>().transform.SetParent(root.transform, false);
+			Set(root.GetComponent<PresentBox.Present>(), "viewList", new List<PresentBox.PresentScrollView> { view });
+			return root;
+		};
+		try
+		{
+			Do("send MyPage OnPressBox box");
+			PlayerHost.Wait(1f);
+		}
+		finally { EngineHost.sceneBuilder = build; }
+	}
+
+	[Fact]
+	public void ItemDetailShowsTheItemOfAPresentGivenToThePlayer()
+	{
+		Login();
+		OpenPresentBox();
+		var row = PlayerHost.Find("Present/boxView").GetComponentsInChildren<PresentItem>().First(i => i.data.name == "Stamina Potion");
+		row.GetComponentInChildren<MultiTypeIcon>().OnTap();
+		PlayerHost.Wait(1f);
+		Do("send ItemDetail OnLoadAsset");
+		var item = MonoSingleton<DataManager>.instance.getItemData((int)row.data.mid);
+		Assert.Equal("Stamina Potion", Text("ItemDetail/nameLabel"));
+		Assert.Equal(item.desc, Text("ItemDetail/descLabel"));
+		Do("send ItemDetail OnClickCancel");
+		Assert.Null(PlayerHost.Find("ItemDetail"));
+		// Coins have no detail: their icon takes no tap.
+		var coin = PlayerHost.Find("Present/boxView").GetComponentsInChildren<PresentItem>().First(i => i.data.name == "Coin");
+		coin.GetComponentInChildren<MultiTypeIcon>().OnTap();
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("ItemDetail"));
+	}
+}

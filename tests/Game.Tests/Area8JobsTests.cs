@@ -1,0 +1,220 @@
+using System.Linq;
+using System.Reflection;
+using Player;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Area 8's jobs with no test of their own before: the world map, a quest's detail, the boss, a battle, the battle ship.</summary>
+[Collection("game")]
+public class Area8JobsTests
+{
+	const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+	static void Login()
+	{
+		GameWorld.Boot();
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send Title StartLogin");
+		PlayerHost.Wait(10f);
+	}
+
+	static string Text(string path)
+	{
+		var go = PlayerHost.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+
+	static T Field<T>(object o, string name)
+	{
+		return (T)o.GetType().GetField(name, Flags).GetValue(o);
+	}
+
+	static GameObject Open(string scene)
+	{
+		GameObject root = null;
+		for (int i = 0; i < 60 && (root = PlayerHost.Find(scene)) == null; i++) PlayerHost.Frames(1);
+		return root;
+	}
+
+	/// <summary>World map (the footer's quest button): the chapters open to the player are listed, the plate shows the last;
+	/// a tap on the plate shows the chapter's title, which at its end opens the chapter's areas.</summary>
+	[Fact]
+	public void QuestWorldMapOpensTheChosenChaptersAreas()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.GetFooter().OnPressQuest();
+		var quest = Open("Quest").GetComponent<Quest>();
+		PlayerHost.Wait(2f);
+		// The scene file's title animation (one clip), its inga effect hidden until shown, and the loader's onLoad -> OnLoadAsset.
+		Field<SpineUtility>(quest, "ingaSpine").gameObject.SetActive(false);
+		var anim = Field<Animation>(Field<QuestChapterTitle>(quest, "chapterTitle"), "anim");
+		anim.clip = new AnimationClip { name = "title" };
+		PlayerHost.Execute("send Quest OnLoadAsset");
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "quest");
+		// Only chapter 1 is open (chapter 2 waits for chapter 1's quests).
+		var world = Field<QuestData.WorldData>(quest, "world");
+		Assert.Equal(new[] { 1 }, world.chapters.Select(c => c.id));
+		Assert.Equal("Chapter.01", Text("Quest/chapterSelector/chapterName"));
+		Assert.Equal("0%", Text("Quest/chapterSelector/completeRate"));
+		PlayerHost.Execute("send Quest/chapterSelector OnClick");
+		PlayerHost.Wait(1f);
+		Assert.Equal("Chapter 1", Text("Quest/chapterTitle/chapterName"));
+		PlayerHost.Execute("send Quest/chapterTitle OnEndAnimation");
+		Open("QuestArea");
+		PlayerHost.Wait(2f);
+		Assert.Equal(SceneId.QuestArea, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+		Assert.Equal("1", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/area").Value["id"].ToString());
+	}
+
+	/// <summary>A chapter's areas (as the world map opens them), with the area popup's next page, the quest list, as the scene file links them.</summary>
+	static QuestArea OpenQuestArea(int chapter)
+	{
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestArea, new QuestData.QuestAreaBootParam(chapter, 0, 0));
+		var area = Open("QuestArea").GetComponent<QuestArea>();
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send QuestArea OnLoadAsset");
+		var list = new GameObject("questPopup") { autoAddComponents = true };
+		list.transform.SetParent(area.popupLayer.transform, false);
+		var select = list.GetComponent<QuestPopupQuestSelect>();
+		Field<GameObject>(select, "listPrefab").name = "quest";
+		area.startPopup.next = select;
+		select.prev = area.startPopup;
+		area.GetType().GetField("questPopup", Flags).SetValue(area, select);
+		return area;
+	}
+
+	/// <summary>Quest detail (a quest row's detail button): the server's enemies of the quest fill the popup's enemy slots;
+	/// the reward button turns to the rewards page and back.</summary>
+	[Fact]
+	public void QuestDetailShowsTheQuestsEnemies()
+	{
+		Login();
+		var area = OpenQuestArea(1);
+		area.OnClickArea(area.GetChapterData().areas[0]);
+		// The area popup's go button.
+		area.NextPopup(area.startPopup);
+		PlayerHost.Wait(0.5f);
+		var rows = area.GetComponentsInChildren<QuestSelectItem>(true);
+		Assert.Equal(new[] { 1001, 1002 }, rows.Select(r => r.Data.questId));
+		PlayerHost.Execute("send " + PlayerHost.PathOf(rows[1].gameObject) + "#2 OnClickQuestDetail");
+		var detail = Open("QuestDetail").GetComponent<QuestDetail>();
+		// The popup's three enemy slots (scene file).
+		var popup = Field<QuestDetailPopup>(detail, "normalDetail");
+		var slots = Field<System.Collections.Generic.List<MonsterIcon>>(popup, "monsterIcons");
+		for (int i = 0; i < 3; i++)
+		{
+			var slot = new GameObject("enemy" + i) { autoAddComponents = true };
+			slot.transform.SetParent(popup.transform, false);
+			slots.Add(slot.GetComponent<MonsterIcon>());
+		}
+		PlayerHost.Wait(2f);
+		Assert.Equal("1002", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/detail").Value["qid"].ToString());
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal(SceneId.QuestDetail, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+		// Rewards, then back to the detail (shown again with the slots): one enemy.
+		PlayerHost.Execute("send QuestDetail ShowRewardPopup");
+		Assert.False(popup.gameObject.activeSelf);
+		PlayerHost.Execute("send QuestDetail OnReturn");
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal(new[] { true, false, false }, slots.Select(x => x.gameObject.activeSelf));
+		PlayerHost.Execute("send QuestDetail OnReturn");
+		PlayerHost.Wait(0.5f);
+		Assert.Null(PlayerHost.Find("QuestDetail"));
+	}
+
+	/// <summary>Starts a quest run on the server as the quest's party popup does (quest/play/start).</summary>
+	static void StartRun(int qid)
+	{
+		bool done = false;
+		var service = new ProtocolService.DefaultService { url = "quest/play/start/" };
+		service.request.param.Add("qid", qid);
+		service.request.param.Add("pid", 1);
+		service.onRecieveResponse += x => done = true;
+		ProtocolManager.Request(service);
+		for (int i = 0; i < 90 && !done; i++) PlayerHost.Frames(1);
+	}
+
+	/// <summary>The boss (QuestPlay opens QuestBoss at the stage's end): the server's boss battle is played by the Battle
+	/// scene, action by action (the blow takes the enemy's HP bar to 0), then the battle's end (the loader's onFinish,
+	/// scene wiring) opens the result.</summary>
+	[Fact]
+	public void QuestBossPlaysTheBossBattleThenTheResult()
+	{
+		Login();
+		StartRun(1001);
+		var boot = new QuestData.QuestBossBootParam { chapterId = 1, questId = 1001, partyId = 1, supportUserId = "0", cids = new System.Collections.Generic.List<string>(), qType = QuestData.QUESTTYPE.NORMAL };
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestBoss, boot);
+		var boss = Open("QuestBoss").GetComponent<QuestBoss>();
+		var battleLoader = Field<BattleLoader>(boss, "battleLoader");
+		battleLoader.onFinish.Add(new EventDelegate(() => boss.OnBattleFinished(null)));
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send QuestBoss OnLoadAsset");
+		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/boss");
+		Assert.Equal("1001", ask.Value["qid"].ToString());
+		var battle = Open("Battle");
+		Assert.NotNull(battle);
+		PlayerHost.Execute("send Battle OnLoadAssets");
+		var anim = Field<BattleAnimation>(battle.GetComponent<Battle>(), "battleAnimation");
+		BattleCharacter enemy = null;
+		for (int i = 0; i < 600 && PlayerHost.Find("QuestResult") == null; i++)
+		{
+			PlayerHost.Frames(1);
+			if (enemy == null && anim.enemies.Count > 0) enemy = anim.enemies[1];
+		}
+		// The boss (5003) took the blow: HP 0 of 120.
+		Assert.Equal(5003, enemy.Data.mid);
+		Assert.Equal(0, enemy.Data.hp);
+		Assert.Equal(120, enemy.Data.mhp);
+		Assert.NotNull(PlayerHost.Find("QuestResult"));
+		Assert.Null(PlayerHost.Find("Battle"));
+	}
+
+	/// <summary>Battle ship (My Page's banner): entry on a chosen stage, a battle with the chosen party (one of three a day,
+	/// played by the Battle scene, back to the ship's top), its history, the rewards; with no battle left the battle is refused.</summary>
+	[Fact]
+	public void BattleShipEntersFightsAndListsTheHistory()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.BattleShip, BattleShip.BattleShip.BattleShipType.NORMAL);
+		Open("BattleShip");
+		PlayerHost.Wait(2f);
+		Assert.True(PlayerHost.Find("BattleShip/entryView").activeSelf);
+		PlayerHost.Execute("type BattleShip/entryView/areaList Stage 2");
+		PlayerHost.Execute("send BattleShip/entryView OnTapEntryButton");
+		PlayerHost.Wait(2f);
+		Assert.Equal("2", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "battleship/entry").Value["aid"].ToString());
+		Assert.True(PlayerHost.Find("BattleShip/mainView").activeSelf);
+		Assert.Equal("CMN_MORE_TIMES_FORMAT 3", Text("BattleShip/mainView/battleRemainLabel"));
+		PlayerHost.Execute("send BattleShip OnTapBattleButton");
+		PlayerHost.Execute("send BattleShip/partyView OnTapExecuteBattleButton");
+		Assert.NotNull(Open("Battle"));
+		PlayerHost.Execute("send Battle OnLoadAssets");
+		for (int i = 0; i < 900 && PlayerHost.Find("Battle") != null; i++) PlayerHost.Frames(1);
+		Assert.Null(PlayerHost.Find("Battle"));
+		PlayerHost.Wait(1f);
+		Assert.Equal("CMN_MORE_TIMES_FORMAT 2", Text("BattleShip/mainView/battleRemainLabel"));
+		Assert.Equal("100", Text("BattleShip/mainView/myScoreLabel"));
+		PlayerHost.Execute("send BattleShip OnTapHistoryButton");
+		PlayerHost.Wait(1f);
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "battleship/history");
+		Assert.Single(PlayerHost.Find("BattleShip/historyView").GetComponentsInChildren<MonoBehaviour>(), c => c.GetType().Name == "BattleShipHistoryViewPrefab");
+		PlayerHost.Execute("send BattleShip OnTapRewardButton");
+		PlayerHost.Wait(1f);
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "battleship/reward");
+	}
+
+	/// <summary>Sudden battle (the debug menu's BattleMock): a battle with no direction ends at once, and the loader's onFinish
+	/// (scene wiring to OnBattleFinish) goes back to My Page.</summary>
+	[Fact]
+	public void BattleMockReturnsToMyPageAtTheBattlesEnd()
+	{
+		Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.BattleMock, null);
+		var mock = Open("BattleMock").GetComponent<BattleMock>();
+		mock.battleLoader.onFinish.Add(new EventDelegate(mock, "OnBattleFinish"));
+		for (int i = 0; i < 300 && MonoSingleton<SceneManager>.instance.CurrentSceneId != SceneId.MyPage; i++) PlayerHost.Frames(1);
+		Assert.Equal("test", mock == null ? "test" : mock.battleLoader.groundId);
+		Assert.Equal(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+		Assert.Null(PlayerHost.Find("Battle"));
+	}
+}
