@@ -155,6 +155,8 @@ namespace Player
 			{
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
 				if (p.depth >= MaxDepth || made >= MaxObjects) return null;
+				// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
+				if (ft == typeof(UITweener)) ft = typeof(TweenAlpha);
 				if (ft.IsAbstract || ft.IsInterface || ft.ContainsGenericParameters) return null;
 				if (ft == typeof(MonoBehaviour) || ft == typeof(Behaviour)) return null;
 				// A field named like a prefab refers to a prefab asset (outside the scene, never awoken); others to a child.

@@ -92,4 +92,124 @@ public class Area17Tests
 		Assert.Null(camera.GetComponent<CameraFilterPackEffect>());
 		Assert.Equal(0, PlayerHost.Find("DebugEffect/grid").transform.childCount);
 	}
+
+	[Fact]
+	public void AccessoryDetailOpenedByTheGachaDetailsNameShowsAndClosesItself()
+	{
+		Area5Tests.ToMyPage();
+		// GachaDetail opens a prize accessory of the master table as SceneId.AccessoryDetail.
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.AccessoryDetail, new AcceDetail.BootParam { mid = 3001, isMaster = true });
+		PlayerHost.Wait(3f);
+		Assert.Equal("Wind Charm", Label("AccessoryDetail/acceName"));
+		PlayerHost.Execute("send AccessoryDetail OnClickClose");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("AccessoryDetail"));
+	}
+
+	[Fact]
+	public void ConfirmShowsTheShopsErrorCodeAndClosesItself()
+	{
+		Area5Tests.ToMyPage();
+		// ShopCharge refuses a purchase priced at zero before asking the store.
+		var service = new ProtocolService.DefaultService();
+		service.errorCode = ErrorCode.SHOP_COST_MONEY_ZERO.ToText();
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.Confirm, service);
+		PlayerHost.Wait(2f);
+		Assert.Equal("ALERT_ERRORCODE_FORMAT E200", Label("Confirm/errorCodeLabel"));
+		PlayerHost.Execute("send Confirm OnPressClose");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("Confirm"));
+	}
+
+	[Fact]
+	public void FootersBattleButtonOpensTheBattleMenuWhichOpensTheRateBattle()
+	{
+		Area5Tests.ToMyPage();
+		MonoSingleton<SceneManager>.instance.GetFooter().OnPressBattle();
+		PlayerHost.Wait(2f);
+		Assert.Equal(SceneId.BattleTop, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+		PlayerHost.Execute("send BattleTop OnClickRateBattle");
+		PlayerHost.Wait(3f);
+		Assert.Equal(SceneId.RateBattle, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
+
+	[Fact]
+	public void SubMenusAccessoryBookListsTheAccessoriesAndOpensAnOwnedOne()
+	{
+		Area5Tests.ToMyPage();
+		PlayerHost.Execute("send Announce OnClickCancel");
+		PlayerHost.Execute("send MyPage OnOpenSubMenu");
+		var button = new GameObject("AcceBook");
+		PlayerHost.Find("MyPage/_submenu").GetComponent<MypageSubMenu>().OnPressBookMenu(button);
+		UnityEngine.Object.DestroyImmediate(button);
+		PlayerHost.Wait(3f);
+		var icons = PlayerHost.Find("AcceBook/grid").GetComponentsInChildren<AccessoryIconBase>();
+		Assert.Equal(new[] { "3001", "3002", "3003" }, icons.Select(i => i.name));
+		// The new player owns all three.
+		Assert.DoesNotContain(icons, i => i.IsDisable());
+		icons[0].OnTap();
+		PlayerHost.Wait(3f);
+		Assert.Equal("Wind Charm", Label("AcceDetail/acceName"));
+		PlayerHost.Execute("send AcceDetail OnClickClose");
+		PlayerHost.Execute("send AcceBook OnClickReturn");
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("AcceBook"));
+	}
+
+	[Fact]
+	public void DebugCharaListsTheCharactersAndFadesAndBuildsTheChosenOne()
+	{
+		OpenDebugMenu();
+		// The scene file holds the fade shaders (an empty list stops OnReceiveCharaList at shaderNames[0]); laid out here.
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = name =>
+		{
+			var root = build(name);
+			if (name == "DebugChara") typeof(DebugChara).GetField("shaders", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.SetValue(root.GetComponent<DebugChara>(), new System.Collections.Generic.List<Shader> { Shader.Find("Fade/Circle"), Shader.Find("Fade/Wipe") });
+			return root;
+		};
+		try
+		{
+			PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#1");
+			PlayerHost.Wait(2f);
+		}
+		finally { EngineHost.sceneBuilder = build; }
+		Assert.Equal(new[] { "Circle", "Wipe" }, PlayerHost.Find("DebugChara/fadeList").GetComponent<UIPopupList>().items);
+		Assert.Equal(new[] { "none" }, PlayerHost.Find("DebugChara/effectList").GetComponent<UIPopupList>().items);
+		// The loader's onLoad (scene wiring) fills the character list from the server's master ids.
+		PlayerHost.Execute("send DebugChara OnLoadAsset");
+		var chara = PlayerHost.Find("DebugChara/charaList").GetComponent<UIPopupList>();
+		Assert.Equal("1001", chara.value);
+		Assert.Contains("1002", chara.items);
+		PlayerHost.Execute("type DebugChara/charaList 1002");
+		PlayerHost.Execute("send DebugChara OnCharaSelect");
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send DebugChara OnLoadChara");
+		Assert.True(PlayerHost.Find("DebugChara/main").activeSelf);
+		var character = PlayerHost.Find("DebugChara/character").GetComponent<SpineUtility>();
+		Assert.True(character.created);
+		Assert.Equal("char/1002", character.asset.assetName);
+	}
+
+	[Fact]
+	public void DebugSpineListsItsSpinesAndBuildsTheChosenSkeleton()
+	{
+		OpenDebugMenu();
+		PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#3");
+		PlayerHost.Wait(2f);
+		Assert.True(PlayerHost.Find("DebugSpine/main").activeSelf);
+		var list = PlayerHost.Find("DebugSpine/spineList").GetComponent<UIPopupList>().items;
+		Assert.Equal(10, list.Count);
+		Assert.Equal("Battle Cutin", list[0]);
+		Assert.Equal(list.OrderBy(x => x).ToList(), list);
+		PlayerHost.Execute("type DebugSpine/spineList QuestClear");
+		PlayerHost.Execute("send DebugSpine OnChangeSpineList");
+		PlayerHost.Wait(1f);
+		// Built from its (blank) bundle: a skeleton with no animations, so the animation list stays empty.
+		var spine = PlayerHost.Find("DebugSpine/spine").GetComponent<SpineUtility>();
+		Assert.True(spine.created);
+		Assert.Equal("quest/result/clear", spine.skeletonAnimation.skeletonDataAsset.name);
+		Assert.Empty(PlayerHost.Find("DebugSpine/animationList").GetComponent<UIPopupList>().items);
+	}
 }
