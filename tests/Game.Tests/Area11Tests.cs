@@ -1,3 +1,4 @@
+using static GameWorld;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -153,16 +154,6 @@ public class Area11Tests
 		PlayerHost.Wait(1);
 		Assert.Equal("stamp_thanks", Label("ChatStampDetail/nameLabel"));
 		Assert.Equal("2", PlayerHost.Find("ChatStampDetail/stampSprite").GetComponent<UISprite>().spriteName);
-	}
-
-	static void Set(object o, string field, object value)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new ArgumentException(field);
 	}
 
 	/// <summary>

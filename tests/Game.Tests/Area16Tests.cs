@@ -1,3 +1,4 @@
+using static GameWorld;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,24 +35,9 @@ static class Area16
 		return PlayerHost.Find(path).GetComponent<UILabel>().text;
 	}
 
-	public static void Set(object o, string field, object value)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new ArgumentException(field);
-	}
-
 	public static T Get<T>(object o, string field)
 	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(o);
-		}
-		throw new ArgumentException(field);
+		return (T)GameWorld.Get(o, field);
 	}
 
 	/// <summary>A child of parent holding a T, filled as the scene builder fills a scene's objects.</summary>
@@ -388,7 +374,7 @@ public class Area16Tests
 	{
 		var scene = root.GetComponent<Dranonex.Dranonex>();
 		var top = Area16.Child<Dranonex.DranonexTop>(Area16.Get<GameObject>(scene, "mainPanel"), "top");
-		Area16.Set(scene, "topPanel", top);
+		GameWorld.Set(scene, "topPanel", top);
 		var hearts = Area16.Get<List<Dranonex.DranonexHeart>>(top, "hearts");
 		for (int i = 0; i < 3; i++) hearts.Add(Area16.Child<Dranonex.DranonexHeart>(top.gameObject, "heart" + (i + 1)));
 		EventDelegate.Set(Area16.Get<AssetBundleLoader>(top, "loader").onLoad, top.OnLoadAsset);

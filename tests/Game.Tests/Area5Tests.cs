@@ -244,7 +244,7 @@ public class Area5Tests
 				var go = new GameObject("chara" + i) { autoAddComponents = true };
 				go.transform.SetParent(page._chara.transform, false);
 				var chara = go.AddComponent<MypageCharacter>();
-				Area16.Set(chara, "parent", page);
+				GameWorld.Set(chara, "parent", page);
 				Player.SceneBuilder.Fill(chara);
 				page.characters.Add(new MyPage.CharaInfo { index = i, chara = chara });
 			}

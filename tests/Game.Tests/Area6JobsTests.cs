@@ -1,3 +1,4 @@
+using static GameWorld;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,26 +18,6 @@ public class Area6JobsTests
 		PlayerHost.Wait(1f);
 		PlayerHost.Execute("send Title StartLogin");
 		PlayerHost.Wait(10f);
-	}
-
-	static void Set(object o, string field, object value)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new ArgumentException(field);
-	}
-
-	static object Get(object o, string field)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) return f.GetValue(o);
-		}
-		throw new ArgumentException(field);
 	}
 
 	static string Text(string path)

@@ -1,3 +1,4 @@
+using static GameWorld;
 using System.Linq;
 using Player;
 using UnityEngine;
@@ -115,16 +116,6 @@ public class Area9Tests
 		var result = root.GetComponentInChildren<Alchemy.AlchemyResultPopup>(true);
 		Send(result, "OnLoadAsset");
 		Assert.Contains("200", Text(root, "itemLabel"));
-	}
-
-	static void Set(object o, string field, object value)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new System.ArgumentException(field);
 	}
 
 	/// <summary>

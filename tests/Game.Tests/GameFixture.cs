@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 // The engine stand-in is one static world: no two tests run at once.
@@ -28,6 +29,28 @@ public static class GameWorld
 		Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + s.Port);
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + s.Port);
 		return s;
+	}
+
+	/// <summary>Sets a field (private ones and a base class's included) as the scene file would.</summary>
+	public static void Set(object o, string field, object value)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (f != null) { f.SetValue(o, value); return; }
+		}
+		throw new ArgumentException(field);
+	}
+
+	/// <summary>Reads a field (private ones and a base class's included).</summary>
+	public static object Get(object o, string field)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (f != null) return f.GetValue(o);
+		}
+		throw new ArgumentException(field);
 	}
 
 	/// <summary>Starts the game from Boot with a fresh data folder (no saved account).</summary>
