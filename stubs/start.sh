@@ -3,10 +3,12 @@
 # free loopback port, points HTTP_PROXY at it and runs the Player with standard input passed through.
 # Usage: bash stubs/start.sh            (type commands: click PATH, press PATH, send PATH METHOD [ARG], type PATH TEXT, wait S, dump, quit)
 #        bash stubs/start.sh < commands.txt
+#        NO_BUILD=1 skips the build (the last one is run)
 set -euo pipefail
 cd "$(dirname "$0")/.."
 blog=$(mktemp)
 for p in stubs/GameServer/GameServer.csproj stubs/Player/Player.csproj; do
+	[ -n "${NO_BUILD:-}" ] && break
 	if ! dotnet build "$p" -nologo -v q >"$blog" 2>&1; then
 		grep -E "error" "$blog" | sort -u | head -40 >&2
 		echo "build failed: $p" >&2
