@@ -121,12 +121,3 @@ public partial class AcceDetail : MonoBehaviour
 		MonoSingleton<SceneManager>.instance.RemoveScene(root != null ? root.sceneId : SceneId.AcceDetail);
 	}
 }
-
-/// <summary>The scenes the gacha detail (a prize accessory) and the accessory disposal open with an AcceDetail.BootParam hold the accessory detail.</summary>
-public class AccessoryDetail : AcceDetail
-{
-}
-
-public class AcceSpecialDetail : AcceDetail
-{
-}

@@ -86,7 +86,8 @@ public class ColosseumEntry : MonoBehaviour
 
 	public void OnClickStartShinou(int pgid)
 	{
-		RequestBattle(new Dictionary<string, object> { { "type", "shinou" }, { "pgid", pgid }, { "uid", Colosseum.bootParam.uid } });
+		// The leader's uid goes only with a leader challenge (a SELECT entry); a random entry names no opponent.
+		RequestBattle(new Dictionary<string, object> { { "type", "shinou" }, { "pgid", pgid }, { "uid", param.type == ColosseumData.ENTRYTYPE.SELECT ? Colosseum.bootParam.uid : 0 } });
 	}
 
 	private void RequestBattle(Dictionary<string, object> values)
@@ -149,6 +150,14 @@ public class ColosseumEntry : MonoBehaviour
 		result.ticketMessage = current != null ? current.GetTicketMessage() : null;
 		result.cardGetExp = Int(p, "card_get_exp");
 		result.backgroundId = param.backgroundID;
+		// The SHINOU event's points got, total, place, group, the points' detail and the group-up action.
+		result.evpoint = Int(p, "evpoint");
+		result.evtotalpoint = Int(p, "evtotalpoint");
+		result.evrank = Int(p, "evrank");
+		object text;
+		if (p.TryGetValue("evgname", out text) && text != null) result.evgname = text.ToString();
+		if (p.TryGetValue("evpoint_detail", out text) && text != null) result.evpointDetail = text.ToString();
+		if (Map(p, "group_action") != null) result.groupAction = new ColosseumResult.Action(Map(p, "group_action"));
 		return result;
 	}
 
@@ -168,9 +177,4 @@ public class ColosseumEntry : MonoBehaviour
 		object v;
 		return p.TryGetValue(key, out v) ? v as IDictionary<string, object> : null;
 	}
-}
-
-/// <summary>The scene that Colosseum opens for an entry (SceneId.BattleMulti) holds the colosseum entry.</summary>
-public class BattleMulti : ColosseumEntry
-{
 }

@@ -95,8 +95,3 @@ public class PartyBn : MonoBehaviour
 		MonoSingleton<SceneManager>.instance.ChangeScene(bootParam.returnScene, bootParam.returnParam);
 	}
 }
-
-/// <summary>The scene SceneId.PartyBnEdit holds the battalion editor.</summary>
-public class PartyBnEdit : PartyBn
-{
-}

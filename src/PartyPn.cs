@@ -393,8 +393,3 @@ public class PartyPn : MonoBehaviour
 		return partyId_Key;
 	}
 }
-
-/// <summary>The scene SceneId.PartyPnEdit holds the platoon editor.</summary>
-public class PartyPnEdit : PartyPn
-{
-}

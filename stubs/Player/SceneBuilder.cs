@@ -43,17 +43,27 @@ namespace Player
 		/// <summary>The game's type by full name, or null.</summary>
 		public static Type GameType(string fullName) { return GameAssembly.GetType(fullName); }
 
-		/// <summary>The MonoBehaviour class named after the scene: global namespace first, then namespace X, then any namespace,
-		/// then a class N of namespace N whose name ends the scene's name.</summary>
+		/// <summary>Scenes whose file holds a class of another name (what their scene files would say).</summary>
+		static readonly Dictionary<string, string> sceneScripts = new Dictionary<string, string>
+		{
+			{ "AccessoryDetail", "AcceDetail" }, { "AcceSpecialDetail", "AcceDetail" }, { "BattleMulti", "ColosseumEntry" },
+			{ "ColosseumFavoriteBattleDelete", "PopupFavoriteBattle" }, { "DarknessLoginBonus", "LoginBonus" },
+			{ "Event", "EventQuestArea" }, { "EventQuest", "EventQuestArea" }, { "EventQuestSelect", "EventQuestArea" },
+			{ "GuildLinkField", "LinkField.LinkField" }, { "PartyBnEdit", "PartyBn" }, { "PartyPnEdit", "PartyPn" },
+			{ "QuestAreaRecoveryQuestPoint", "QuestAreaRecoveryQuestPointPopup" }, { "RankingCommon", "Ranking.CommonRanking" },
+			{ "ShopBasic", "ShopBase" },
+		};
+
+		/// <summary>The MonoBehaviour class the scene's file holds: the one of the table above, else the class named after the
+		/// scene: global namespace first, then namespace X, then any namespace.</summary>
 		public static Type SceneClass(string name)
 		{
+			string script;
+			if (sceneScripts.TryGetValue(name, out script)) return GameType(script);
 			var candidates = GameTypes.Where(t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !t.IsNested).ToList();
 			return candidates.FirstOrDefault(t => string.IsNullOrEmpty(t.Namespace))
 				?? candidates.FirstOrDefault(t => t.Namespace == name)
-				?? candidates.FirstOrDefault()
-				// A scene named after its place holds a class named by its tail (scene GuildLinkField holds LinkField).
-				?? GameTypes.Where(t => name.EndsWith(t.Name, StringComparison.Ordinal) && t.Name.Length >= 6 && t.Namespace == t.Name && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.IsNested)
-					.OrderByDescending(t => t.Name.Length).FirstOrDefault();
+				?? candidates.FirstOrDefault();
 		}
 
 		class Pending
@@ -87,7 +97,7 @@ namespace Player
 			{
 				root.AddComponent(sceneType);
 				onRoot.Add(sceneType);
-				// A scene class named after its SceneId may derive from the game's real one: fields of that type refer to it too.
+				// The scene's class may derive from another of the game's: fields of that type refer to it too.
 				for (var b = sceneType.BaseType; b != null && b.Assembly == GameAssembly; b = b.BaseType) onRoot.Add(b);
 			}
 			if (sceneType == null) Debug.LogWarning("Scene " + name + ": no MonoBehaviour class of that name");
