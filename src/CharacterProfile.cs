@@ -658,9 +658,8 @@ public class CharacterProfile : MonoBehaviour
 				Alert.cautionDesc = Localization.Get("FRND_CANCELED_REGISTER");
 				MonoSingleton<SceneManager>.instance.AddScene(SceneId.Alert);
 				HideRemoveConfirmPopup();
-				// After removal the state is set to friend_type 1; changeFriendBtn treats 1 as a
-				// friend, so the button still shows the release label.
-				this.friend_type = 1;
+				// After removal the two are no longer friends: the button asks to apply again.
+				this.friend_type = 0;
 				this.friend_status = 0;
 				changeFriendBtn();
 			};

@@ -29,18 +29,18 @@ public class CompositionResultSkillItem : MonoBehaviour
 			gameObject.SetActive(value != null);
 			if (value == null) return;
 			if (nameLabel != null) nameLabel.text = value.master != null ? value.master.name : string.Empty;
-			if (selectMark != null) selectMark.SetActive(isSelectable && value.check);
+			if (selectMark != null) selectMark.SetActive(isSelectable && value.isSalvage);
 		}
 	}
 
-	// Tapping the row flips its check when it is selectable, then tells the owner which skill it is.
+	// Tapping a selectable row (the skills about to be lost) marks it for salvage, then tells the owner which skill it is.
 	public void OnClick()
 	{
 		if (_data == null) return;
 		if (isSelectable)
 		{
-			_data.check = !_data.check;
-			if (selectMark != null) selectMark.SetActive(_data.check);
+			_data.isSalvage = !_data.isSalvage;
+			if (selectMark != null) selectMark.SetActive(_data.isSalvage);
 		}
 		if (onClickThis != null && _data.master != null) onClickThis(_data.master);
 	}

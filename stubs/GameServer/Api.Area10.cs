@@ -246,6 +246,7 @@ namespace GameServer
 					res["decoration_type"] = 1;
 					res["bgid"] = 14;
 					res["player"] = PlayerData(a);
+					DarknessWelcome(a, res);
 					return true;
 				case "shop/event":
 					res["bgid"] = 14;

@@ -253,8 +253,10 @@ namespace GameServer
 					var to = ByUid(Long(req, "send_uid"));
 					long mid = Long(req, "mid");
 					var item = ((object[])master["item"]).Cast<Dictionary<string, object>>().FirstOrDefault(r => Convert.ToInt64(r["id"]) == mid);
-					res["status"] = to == null || item == null ? 1 : 0;
-					if (to != null && item != null) to.presents.Add(Present(1, mid, Int(req, "consume_num", 1), item["name"].ToString(), "From " + a.name, 0));
+					int num = Int(req, "consume_num", 1), have = Items(a).TryGetValue(mid, out var h) ? h : 0;
+					bool ok = to != null && to != a && item != null && num > 0 && have >= num;
+					res["status"] = ok ? 0 : 1;
+					if (ok) { Items(a)[mid] = have - num; to.presents.Add(Present(1, mid, num, item["name"].ToString(), "From " + a.name, 0)); }
 					return true;
 				}
 			}

@@ -16,13 +16,52 @@ namespace GameServer
 		public readonly HashSet<int> colFavoriteOpen = new HashSet<int>();
 		public int rateWins = 0, rateLoses = 0, rate = 1500, rateMax = 1500, rateSwins = 0, rateSwinsMax = 0;
 		public readonly List<Dictionary<string, object>> rateHistory = new List<Dictionary<string, object>>();
-		/// <summary>The opponent of the last rate battle match.</summary>
+		/// <summary>The opponent of the last rate battle match (0: no room held), and a settled battle's result not yet shown.</summary>
 		public long rateRoomUid;
+		public Dictionary<string, object> rateResult;
+		/// <summary>SHINOU (battalion) event state: event points, tickets, wins, losses and the leader's challenges left.</summary>
+		public int shPoint = 0, shTickets = 3, shWins = 0, shLoses = 0, shTopCount = 3;
 	}
 
 	public partial class Api
 	{
-		const int ColTicketPrice = 5, ColFavoriteMax = 3, ColNeedPt = 100;
+		const int ColTicketPrice = 5, ColFavoriteMax = 3, ColNeedPt = 100, ShGroupPt = 100, ClassupGran = 100;
+		/// <summary>The SHINOU event points of the stand-in's opponents (the first leads the event).</summary>
+		static readonly int[] shOpponentPoints = { 500, 200, 100 };
+
+		/// <summary>The SHINOU group an account's event points reach (one group every ShGroupPt points).</summary>
+		static string ShGroup(Account a)
+		{
+			return "shinou_rank_" + (1 + a.shPoint / ShGroupPt);
+		}
+
+		/// <summary>The account's place in the SHINOU event by points (0: no points yet, unranked).</summary>
+		static int ShRank(Account a)
+		{
+			return a.shPoint <= 0 ? 0 : 1 + shOpponentPoints.Count(p => p > a.shPoint);
+		}
+
+		/// <summary>
+		/// A colosseum battle's experience for the player: a rank up when exp reaches expmax (the next rank needs 50 more,
+		/// and raises quest points, friends and characters held). Answers the result's user_result.
+		/// </summary>
+		static Dictionary<string, object> ColUserResult(Account a, int gain)
+		{
+			var res = new Dictionary<string, object> { { "money", 0 }, { "prev_level", a.level }, { "prev_exp", a.exp }, { "prev_exp_max", a.expmax },
+				{ "before_qptmax", a.qptmax }, { "before_friendmax", a.friendLimit }, { "before_charamax", a.cardLimit } };
+			for (a.exp += gain; a.exp >= a.expmax; )
+			{
+				a.exp -= a.expmax;
+				a.expmax += 50;
+				a.level++;
+				a.qptmax++;
+				a.friendLimit++;
+				a.cardLimit += 5;
+			}
+			res["next_level"] = a.level; res["next_exp"] = a.exp; res["next_exp_max"] = a.expmax;
+			res["after_qptmax"] = a.qptmax; res["after_friendmax"] = a.friendLimit; res["after_charamax"] = a.cardLimit;
+			return res;
+		}
 		static readonly string[] colGroups = { "F", "E", "D", "C", "B", "A", "S" };
 
 		/// <summary>The stand-in's opponents: uid, name, rank, the leader card's mid.</summary>
@@ -116,10 +155,13 @@ namespace GameServer
 					res["voice"] = new Dictionary<string, object> { { "ranking", "11_710" }, { "record", "11_711" } };
 					if (Int(req, "evid", 0) != 0)
 					{
-						res["ev_num"] = 1; res["ev_period"] = "1/1 - 1/31"; res["ev_point"] = a.colPoint; res["ev_rank"] = a.colWins > 0 ? 1 : 0;
-						res["ev_type"] = 3; res["ev_subtype"] = Int(req, "evid", 0).ToString(); res["evgname"] = "shinou_rank_1";
+						// The SHINOU event: its own tickets and wins, the account's points, place and group, and the leader with the challenges left.
+						int shTotal = a.shWins + a.shLoses;
+						res["ticket_num"] = a.shTickets; res["win"] = a.shWins; res["win_rate"] = shTotal == 0 ? 0f : a.shWins * 100f / shTotal; res["swins"] = 0;
+						res["ev_num"] = 1; res["ev_period"] = "1/1 - 1/31"; res["ev_point"] = a.shPoint; res["ev_rank"] = ShRank(a);
+						res["ev_type"] = 3; res["ev_subtype"] = Int(req, "evid", 0).ToString(); res["evgname"] = ShGroup(a);
 						var top = ColOpponent(colOpponents[0]);
-						top["uid"] = colOpponents[0][0].ToString(); top["point"] = 500; top["count"] = 3; top["gname"] = string.Empty; top["favcard"] = ColCard((long)colOpponents[0][3]);
+						top["uid"] = colOpponents[0][0].ToString(); top["point"] = shOpponentPoints[0]; top["count"] = a.shTopCount; top["gname"] = string.Empty; top["favcard"] = ColCard((long)colOpponents[0][3]);
 						res["top_user"] = top;
 					}
 					return true;
@@ -146,9 +188,19 @@ namespace GameServer
 					res["energy"] = a.colEnergy;
 					res["energy_flg"] = 0;
 					res["message"] = "1 ticket is used.";
+					if (Int(req, "evid", 0) != 0)
+					{
+						// The SHINOU entry: the account's battalion and the event's tickets.
+						var bn = new Dictionary<string, object>();
+						Area7("party/battalion", a, new Dictionary<string, object>(), bn);
+						res["bnparties"] = bn["bnparties"];
+						res["lastusepgid"] = 1;
+						res["ticket_num"] = a.shTickets;
+					}
 					return true;
 				case "colosseum/battle":
 				{
+					if (Str(req, "type") == "shinou") return ShinouBattle(a, req, res);
 					// One battle uses a ticket (or energy when out of tickets); none left: no battle, status 1.
 					if (a.colTickets <= 0 && a.colEnergy <= 0)
 					{
@@ -161,10 +213,11 @@ namespace GameServer
 					a.colLastPid = Int(req, "pid", a.colLastPid);
 					// The stand-in's rule: the player beats opponents of lower rank than twice their own level plus ten.
 					bool win = (int)opp[2] < a.level * 2 + 10;
-					int pt = win ? 30 : 5, before = a.colClass, beforePt = a.colPoint;
+					int pt = win ? 30 : 5, before = a.colClass;
 					if (win) { a.colWins++; a.colSwins++; a.colSwinsMax = Math.Max(a.colSwinsMax, a.colSwins); } else { a.colLoses++; a.colSwins = 0; }
 					a.colPoint += pt;
-					if (a.colPoint >= ColNeedPt) { a.colPoint -= ColNeedPt; a.colClass = a.colClass % 10 == 5 ? (a.colClass / 10 + 1) * 10 + 1 : a.colClass + 1; }
+					// The class goes up on a win that fills the bar (the result plays the class-up after a win only); a loss waits at the top.
+					if (win && a.colPoint >= ColNeedPt) { a.colPoint -= ColNeedPt; a.colClass = a.colClass % 10 == 5 ? (a.colClass / 10 + 1) * 10 + 1 : a.colClass + 1; }
 					int no = a.colHistory.Count + 1;
 					a.colHistory.Add(new Dictionary<string, object> { { "no", no }, { "win", win ? 1 : 0 }, { "uid", uid }, { "pt", pt }, { "damage", win ? 1200 : 300 }, { "turn", 5 } });
 					res["status"] = 0;
@@ -173,8 +226,15 @@ namespace GameServer
 					res["swins"] = a.colSwins;
 					res["navi_id"] = 11;
 					res["result_type"] = win ? 1 : 0;
-					res["class_result"] = new Dictionary<string, object> { { "point_get", pt }, { "point_current", a.colPoint }, { "point_max", ColNeedPt }, { "info_before", ColClass(before) }, { "info_after", ColClass(a.colClass) } };
-					res["user_result"] = new Dictionary<string, object> { { "money", 0 }, { "prev_level", a.level }, { "next_level", a.level }, { "prev_exp", a.exp }, { "prev_exp_max", a.expmax }, { "next_exp", a.exp }, { "next_exp_max", a.expmax } };
+					var classResult = new Dictionary<string, object> { { "point_get", pt }, { "point_current", a.colPoint }, { "point_max", ColNeedPt }, { "info_before", ColClass(before) }, { "info_after", ColClass(a.colClass) } };
+					if (before != a.colClass)
+					{
+						// A class up gives ClassupGran gran.
+						a.gran += ClassupGran;
+						classResult["classup_bonus"] = new Dictionary<string, object> { { "category", 3 }, { "type", 0 }, { "mid", 0 }, { "num", ClassupGran }, { "name", "Gran" } };
+					}
+					res["class_result"] = classResult;
+					res["user_result"] = ColUserResult(a, win ? 60 : 20);
 					res["ticket_num"] = a.colTickets;
 					res["energy"] = a.colEnergy;
 					return true;
@@ -248,6 +308,11 @@ namespace GameServer
 					res["dmg_max"] = a.colHistory.Count == 0 ? 0 : a.colHistory.Max(h => (int)h["damage"]);
 					res["leader"] = ColSelf(a);
 					res["attrpt_list"] = new object[0];
+					if (Int(req, "evid", 0) != 0)
+					{
+						res["win"] = a.shWins; res["evpoint"] = a.shPoint; res["evrank"] = ShRank(a); res["battle_num"] = a.shWins + a.shLoses;
+						res["win_rate"] = a.shWins + a.shLoses == 0 ? 0f : a.shWins * 100f / (a.shWins + a.shLoses);
+					}
 					return true;
 				}
 				case "ranking":
@@ -338,8 +403,23 @@ namespace GameServer
 					if (h != null) res["battle"] = ColBattle((Dictionary<string, object>)h["right"], (int)h["win"] == 1);
 					return true;
 				}
+				case "rate/result":
+					// The settled battle's result, once.
+					res["rcode"] = a.rateResult == null ? 6 : 0;
+					if (a.rateResult != null) res["result"] = a.rateResult;
+					a.rateResult = null;
+					return true;
 				case "rate/matching":
 				{
+					if (a.rateRoomUid != 0)
+					{
+						// The room matched before was never fought by the client (src has no room panel); the stand-in settles it now
+						// and answers RCODE.RESULT (8): the client then asks rate/result for it.
+						RateSettle(a);
+						res["rcode"] = 8;
+						res["err_info"] = "The result of your last battle is in.";
+						return true;
+					}
 					// A match with the waiting player whose rate is nearest the account's; the room is kept for the session.
 					var opp = colOpponents.OrderBy(o => Math.Abs(1500 + 10 * (int)o[2] - a.rate)).First();
 					a.rateRoomUid = (long)opp[0];
@@ -355,6 +435,60 @@ namespace GameServer
 				}
 			}
 			return false;
+		}
+
+		/// <summary>A SHINOU battle (type "shinou"): an event ticket each; uid names the leader when challenged (refused with no challenges left).
+		/// Points: a win 40 (the leader 100), a loss 10; every ShGroupPt points the group goes up (the result's group action).</summary>
+		bool ShinouBattle(Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		{
+			long uid = long.TryParse(Str(req, "uid"), out long u) ? u : 0;
+			bool top = uid == (long)colOpponents[0][0];
+			if (a.shTickets <= 0 || (top && a.shTopCount <= 0))
+			{
+				res["status"] = 1;
+				return true;
+			}
+			a.shTickets--;
+			if (top) a.shTopCount--;
+			var opp = top ? colOpponents[0] : colOpponents[(a.shWins + a.shLoses) % colOpponents.Length];
+			bool win = (int)opp[2] < a.level * 2 + 10;
+			int ep = win ? (top ? 100 : 40) : 10;
+			string before = ShGroup(a);
+			a.shPoint += ep;
+			if (win) a.shWins++; else a.shLoses++;
+			res["status"] = 0;
+			res["battle"] = ColBattle(ColOpponent(opp), win);
+			res["win"] = win ? 1 : 0;
+			res["navi_id"] = 11;
+			res["result_type"] = win ? 1 : 0;
+			res["user_result"] = ColUserResult(a, win ? 60 : 20);
+			res["ticket_num"] = a.shTickets;
+			res["evpoint"] = ep; res["evtotalpoint"] = a.shPoint; res["evrank"] = ShRank(a); res["evgname"] = ShGroup(a);
+			res["evpoint_detail"] = (win ? "Win" : "Loss") + " +" + ep + "EP";
+			if (before != ShGroup(a)) res["group_action"] = new Dictionary<string, object> { { "asset", "colosseum/shinou/classup" }, { "objname", "skeleton" }, { "anims", "in" }, { "seids", new object[0] } };
+			return true;
+		}
+
+		/// <summary>Settles the held rate battle room: the colosseum's rule decides it, the rate moves 20 up or 15 down, the history keeps it.</summary>
+		void RateSettle(Account a)
+		{
+			var opp = colOpponents.First(o => (long)o[0] == a.rateRoomUid);
+			a.rateRoomUid = 0;
+			bool win = (int)opp[2] < a.level * 2 + 10;
+			int change = win ? 20 : -15;
+			a.rate += change;
+			a.rateMax = Math.Max(a.rateMax, a.rate);
+			if (win) { a.rateWins++; a.rateSwins++; a.rateSwinsMax = Math.Max(a.rateSwinsMax, a.rateSwins); } else { a.rateLoses++; a.rateSwins = 0; }
+			var right = ColOpponent(opp);
+			a.rateHistory.Add(new Dictionary<string, object>
+			{
+				{ "no", a.rateHistory.Count + 1 }, { "win", win ? 1 : 0 }, { "pickup", 0 }, { "rate", change }, { "total_damage", win ? 1200 : 300 }, { "total_turn", 5 },
+				{ "rectime", 0 }, { "group_name", string.Empty }, { "left", ColSelf(a) }, { "right", right },
+			});
+			var info = RateInfo(a);
+			info["change_rate"] = change;
+			info["isplace"] = 0;
+			a.rateResult = new Dictionary<string, object> { { "win", win ? "1" : "0" }, { "replay", ColBattle(right, win) }, { "naviid", 11 }, { "rateinfo", info }, { "vsdata", RateUser(opp) } };
 		}
 
 		/// <summary>The stand-in's players and this account ranked by colosseum wins (opponents count as rank * 2 wins).</summary>

@@ -10,6 +10,9 @@ namespace GameServer
 		/// <summary>The multi battle room this player is in (0: none) and the party it takes there.</summary>
 		public long mbRoom;
 		public int mbParty = 1;
+		/// <summary>The multi battle abilities (master "multiskill") the player owns (a new player the first) and the one set (0: none).</summary>
+		public List<long> mbSkills;
+		public long mbSkill;
 		/// <summary>The player's free battles (guild duels), the latest last: opponent, win, the battle to replay.</summary>
 		public readonly List<Dictionary<string, object>> freeHistory = new List<Dictionary<string, object>>();
 		/// <summary>The battalion (party group) last sent to a battalion battle.</summary>
@@ -66,7 +69,7 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "uid", u.uid.ToString() }, { "level", u.level }, { "uname", u.name }, { "title1", u.title1 }, { "title2", u.title2 },
-				{ "bpt", party.Length * 100 }, { "ready", r.ready.Contains(u.uid) ? 1 : 0 }, { "isuser", 1 }, { "isfriend", 0 },
+				{ "bpt", party.Length * 100 }, { "ready", r.ready.Contains(u.uid) ? 1 : 0 }, { "msid", u.mbSkill }, { "isuser", 1 }, { "isfriend", 0 },
 				{ "favorite", new Dictionary<string, object> { { "mid", fav["mid"] }, { "rare", fav["rare"] }, { "attr", fav["attr"] }, { "awake", fav["awake"] } } },
 				{ "party", new Dictionary<string, object> { { "pid", u.mbParty }, { "chars", party } } },
 			};
@@ -433,6 +436,24 @@ namespace GameServer
 					}
 					RoomAnswer(a, room, 0, null, res);
 					return true;
+				case "multibattle/skill":
+				case "multibattle/skill/set":
+				{
+					// Every ability of the master, marked owned and set; setting one not owned (or none, msid 0) keeps none set.
+					var all = ((object[])master["multiskill"]).Cast<Dictionary<string, object>>().Select(x => Convert.ToInt64(x["msid"])).ToList();
+					if (a.mbSkills == null) a.mbSkills = all.Take(1).ToList();
+					if (url == "multibattle/skill/set")
+					{
+						long msid = GLong(req, "msid");
+						a.mbSkill = a.mbSkills.Contains(msid) ? msid : 0;
+						res["msid"] = a.mbSkill;
+						return true;
+					}
+					res["msnum"] = a.mbSkills.Count;
+					res["msmax"] = all.Count;
+					res["skills"] = all.Select(id => (object)new Dictionary<string, object> { { "msid", id }, { "isowned", a.mbSkills.Contains(id) ? 1 : 0 }, { "isset", id == a.mbSkill ? 1 : 0 } }).ToArray();
+					return true;
+				}
 				case "multibattle/room/leave":
 					LeaveRoom(a);
 					res["rcode"] = 0;

@@ -12,6 +12,9 @@ namespace GameServer
 		/// <summary>Login bonus days received, and the session that last received them (one bonus a login).</summary>
 		public int loginDays;
 		public string bonusSession;
+		/// <summary>The darkness shop's welcome bonus days received and the session that last received one.</summary>
+		public int welcomeDays;
+		public string welcomeSession;
 		/// <summary>Surveys answered: enquete id -> the answer JSON sent.</summary>
 		public readonly Dictionary<int, string> enqueteAnswers = new Dictionary<int, string>();
 		/// <summary>Protect event history (one entry a day), made on the first look at the event.</summary>
@@ -38,11 +41,17 @@ namespace GameServer
 	public partial class Api
 	{
 		/// <summary>Hand the day's login bonus and the weekly revolver with the first home/ of each login (tests and
-		/// GAME_SERVER_DAILY_BONUS=1 turn it on; off by default so other screens open without the bonus chain).</summary>
-		public bool dailyBonus = Environment.GetEnvironmentVariable("GAME_SERVER_DAILY_BONUS") == "1";
+		/// GAME_SERVER_DAILY_BONUS=1 or special turn it on; off by default so other screens open without the bonus chain).</summary>
+		public bool dailyBonus = Environment.GetEnvironmentVariable("GAME_SERVER_DAILY_BONUS") is "1" or "special";
+		/// <summary>The other kinds, chosen by GAME_SERVER_DAILY_BONUS: "special" also flags the special login bonus (sp_loginbonus),
+		/// shown before the weekly one; "darkness" (alone) the darkness shop's welcome bonus on its first visit of a login.</summary>
+		public bool specialBonus = Environment.GetEnvironmentVariable("GAME_SERVER_DAILY_BONUS") == "special";
+		public bool darknessBonus = Environment.GetEnvironmentVariable("GAME_SERVER_DAILY_BONUS") == "darkness";
 
 		/// <summary>The login bonus calendar: day i's reward (category 3 gran, 4 coin), ten days a round.</summary>
 		static readonly int[][] loginCalendar = { new[] { 3, 50 }, new[] { 4, 100 }, new[] { 3, 100 }, new[] { 4, 200 }, new[] { 3, 150 }, new[] { 4, 300 }, new[] { 3, 200 }, new[] { 4, 400 }, new[] { 3, 300 }, new[] { 3, 500 } };
+		/// <summary>The darkness shop's welcome calendar (category, amount).</summary>
+		static readonly int[][] welcomeCalendar = { new[] { 4, 300 }, new[] { 3, 200 }, new[] { 4, 500 }, new[] { 3, 500 } };
 		/// <summary>The weekly revolver's slots (category, amount).</summary>
 		static readonly int[][] weeklySlots = { new[] { 3, 100 }, new[] { 4, 500 }, new[] { 3, 300 }, new[] { 4, 1000 }, new[] { 3, 1000 } };
 
@@ -72,8 +81,10 @@ namespace GameServer
 			string[] summary = { "type", "val", "scene", "banner_asset", "banner_name", "period", "num" };
 			res["events"] = events.Select(e => (object)e.Where(kv => summary.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value)).ToArray();
 			res["expire"] = 4;
-			if (!dailyBonus || a.bonusSession == a.session) return;
+			if (!(dailyBonus || specialBonus) || a.bonusSession == a.session) return;
 			a.bonusSession = a.session;
+			if (specialBonus) res["sp_loginbonus"] = 1;
+			if (!dailyBonus) return;
 			int today = a.loginDays % loginCalendar.Length;
 			var bonuses = new List<object>();
 			for (int i = 0; i < loginCalendar.Length; i++)
@@ -95,6 +106,19 @@ namespace GameServer
 				{ "slots", weeklySlots.Select(s => (object)RewardName(s[0], s[1])).ToArray() }, { "index", won }, { "is_event", 0 },
 				{ "result", new Dictionary<string, object> { { "category", weeklySlots[won][0] }, { "num", weeklySlots[won][1] }, { "name", RewardName(weeklySlots[won][0], weeklySlots[won][1]) } } },
 			};
+		}
+
+		/// <summary>The darkness shop's welcome bonus (shop/darkness's "welcome_bonus"), on the first visit of a login: the calendar
+		/// with the days received marked, today's granted, and how many welcomes this is.</summary>
+		void DarknessWelcome(Account a, Dictionary<string, object> res)
+		{
+			if (!darknessBonus || a.welcomeSession == a.session) return;
+			a.welcomeSession = a.session;
+			int today = a.welcomeDays % welcomeCalendar.Length;
+			Grant(a, welcomeCalendar[today][0], welcomeCalendar[today][1]);
+			a.welcomeDays++;
+			res["welcome_bonus"] = new Dictionary<string, object> { { "is_miko", 0 }, { "is_loop", 1 }, { "welcome_count", a.welcomeDays },
+				{ "bonuses", welcomeCalendar.Select((r, i) => (object)new Dictionary<string, object> { { "category", r[0] }, { "type", 0 }, { "mid", 0 }, { "num", r[1] }, { "name", RewardName(r[0], r[1]) }, { "is_gotten", i < today ? 1 : 0 } }).ToArray() } };
 		}
 
 		/// <summary>The surveys: id -> (explanation, questions: no, type 1 text / 2 select / 3 check, required, limit, options).</summary>
@@ -267,6 +291,8 @@ namespace GameServer
 				{ "ranking", new Dictionary<string, object> { { "rank", 12 }, { "point", 12345 }, { "category", 1 }, { "type", 1 }, { "subtype", "" } } } },
 			new Dictionary<string, object> { { "type", 11 }, { "val", 3 }, { "banner_asset", "event/banner/3" }, { "banner_name", "banner.png" }, { "period", "12/15-12/22" }, { "num", 0 },
 				{ "title", "Arena tournament" }, { "info", "Entry open until 12/15" }, { "bt_sprite", "btn_entry" }, { "bt_label", "Enter" } },
+			new Dictionary<string, object> { { "type", 2 }, { "val", 5 }, { "banner_asset", "event/banner/5" }, { "banner_name", "banner.png" }, { "period", "12/13-12/27" }, { "num", 1 },
+				{ "title", "Shine orb arena" }, { "info", "Battalion battles for event points" }, { "bt_sprite", "btn_go" }, { "bt_label", "To the arena" } },
 		};
 
 		bool Area16(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)

@@ -12,8 +12,7 @@ namespace GameServer
 		public Dictionary<long, int> items;
 		public string comment = string.Empty;
 		public string commentUpdated;
-		/// <summary>Blank books held by type (1 skill, 2 ability; 2 of each to start), the cids whose latent skill is unlocked, and those of them switched off.</summary>
-		public Dictionary<int, int> blanks;
+		/// <summary>The cids whose latent skill is unlocked, and those of them switched off.</summary>
 		public readonly HashSet<string> uskillOpen = new HashSet<string>(), uskillOff = new HashSet<string>();
 	}
 
@@ -87,11 +86,11 @@ namespace GameServer
 					// Enough blank books for the skills (1) and abilities (2) named: status 0; else the type short, with its price.
 					var ids = IntList(req, "skillids");
 					int abil = ids.Count(IsAbility), skill = ids.Count - abil;
-					int type = skill > Blanks(a)[1] ? 1 : abil > Blanks(a)[2] ? 2 : 0;
+					int type = skill > Blanks(a, 1) ? 1 : abil > Blanks(a, 2) ? 2 : 0;
 					res["status"] = type;
 					if (type != 0)
 					{
-						int num = (type == 1 ? skill : abil) - Blanks(a)[type];
+						int num = (type == 1 ? skill : abil) - Blanks(a, type);
 						res["item"] = BlankRow(a, type);
 						res["num"] = num;
 						res["price"] = BlankPrice * num;
@@ -108,10 +107,10 @@ namespace GameServer
 					if (ok)
 					{
 						a.coin -= BlankPrice * num;
-						Blanks(a)[type] += num;
+						Items(a)[BlankMid(type)] += num;
 					}
 					res["status"] = ok ? 0 : 1;
-					if (ok) res[one ? "success" : "owned"] = Blanks(a)[type];
+					if (ok) res[one ? "success" : "owned"] = Blanks(a, type);
 					res["player"] = PlayerData(a);
 					return true;
 				}
@@ -134,8 +133,8 @@ namespace GameServer
 					foreach (int skid in picked)
 					{
 						int type = IsAbility(skid) ? 2 : 1;
-						if (Blanks(a)[type] <= 0 || !((object[])c["skills"]).Concat((object[])c["pskills"]).Any(o => Convert.ToInt32(o) == skid)) continue;
-						Blanks(a)[type]--;
+						if (Blanks(a, type) <= 0 || !((object[])c["skills"]).Concat((object[])c["pskills"]).Any(o => Convert.ToInt32(o) == skid)) continue;
+						Items(a)[BlankMid(type)]--;
 						var b = Books(a).FirstOrDefault(x => Convert.ToInt32(x["skillid"]) == skid);
 						if (b == null) Books(a).Add(b = new Dictionary<string, object> { { "cid", "b" + skid }, { "mid", c["mid"] }, { "skillid", skid }, { "num", 0 }, { "rare", c["rare"] }, { "attr", c["attr"] }, { "flock", 0 }, { "tid", 0 }, { "table_name", "" }, { "type", type } });
 						b["num"] = Convert.ToInt32(b["num"]) + 1;
@@ -315,15 +314,22 @@ namespace GameServer
 
 		const int BlankPrice = 10, UskillStones = 2;
 
-		static Dictionary<int, int> Blanks(Account a)
+		/// <summary>Blank books held by type (1 skill, 2 ability): the master's items 5 and 6, held like any item.</summary>
+		static int Blanks(Account a, int type)
 		{
-			return a.blanks ?? (a.blanks = new Dictionary<int, int> { { 1, 2 }, { 2, 2 } });
+			return Items(a).TryGetValue(BlankMid(type), out var n) ? n : 0;
 		}
 
-		/// <summary>A blank book as the client reads it (no master item stands for it: see the README).</summary>
+		static long BlankMid(int type)
+		{
+			return type == 1 ? 5 : 6;
+		}
+
+		/// <summary>A blank book as the client reads it: an item (category 1) of the master, by mid.</summary>
 		static Dictionary<string, object> BlankRow(Account a, int type)
 		{
-			return new Dictionary<string, object> { { "category", 1 }, { "type", type }, { "mid", 0 }, { "num", Blanks(a)[type] }, { "name", type == 1 ? "Skill Blank Book" : "Ability Blank Book" } };
+			var m = Record("item", "id", BlankMid(type));
+			return new Dictionary<string, object> { { "category", 1 }, { "type", m["type"] }, { "mid", m["id"] }, { "num", Blanks(a, type) }, { "name", m["name"] } };
 		}
 
 		/// <summary>An ability: a skill some master character has as its psk1.</summary>

@@ -128,7 +128,7 @@ namespace GameServer
 			res["qaid"] = (c + 1) * 100 + ai + 1;
 			res["qano"] = ai + 1;
 			res["items"] = new object[] { new Dictionary<string, object> { { "mid", 1 }, { "num", 2 } } };
-			res["party"] = party;
+			res["party"] = PartyRow(a, party);
 			res["events"] = new object[]
 			{
 				new Dictionary<string, object> { { "type", 2 }, { "trigger", 0.3 }, { "mid", 5001 } },

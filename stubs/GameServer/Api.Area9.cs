@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 9: composition, alchemy, rarity change and selling): card/cardgodup*, equipment/godup*, equipment/selllist, equipment/sell, card/alchemy*, card/skilllock, book/skill, composition/* (characters and accessories, awakening), card/cardsell*.
+// Stand-in for the game server (area 9: composition, alchemy, rarity change and selling): card/cardgodup*, equipment/godup*, equipment/selllist, equipment/sell, card/alchemy*, card/skilllock, card/skilldetail, book/skill, composition/* (characters and accessories, awakening), card/cardsell*.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,10 +110,18 @@ namespace GameServer
 					return true;
 				}
 				case "card/skilllock":
+				case "card/skilldetail":
 				{
-					var b = Books(a).FirstOrDefault(x => x["skillid"].ToString() == Str(req, "skillid"));
-					if (b != null) b["flock"] = Int(req, "flock", 0);
+					// A skill book's detail (SkillBookDetail): its skill, copies owned, lock; skilllock sets the lock first.
+					int skid = Int(req, "skillid", 0);
+					var b = Books(a).FirstOrDefault(x => Convert.ToInt32(x["skillid"]) == skid);
+					if (b != null && url == "card/skilllock") b["flock"] = Int(req, "flock", 0);
+					var owner = a.chars.FirstOrDefault(c => ((object[])c["skills"]).Concat((object[])c["pskills"]).Any(o => Convert.ToInt32(o) == skid));
+					res["skillid"] = skid;
+					res["mid"] = b != null ? b["mid"] : owner != null ? owner["mid"] : 0;
+					res["num"] = b == null ? 0 : b["num"];
 					res["flock"] = b == null ? 0 : b["flock"];
+					res["tid"] = b == null ? 0 : b["tid"];
 					return true;
 				}
 				case "book/skill":
@@ -262,14 +270,18 @@ namespace GameServer
 					if (st != Exe.OK) return true;
 					if (coin) a.coin -= price; else a.gran -= price;
 					foreach (var m in mats) (equip ? Equipments(a) : a.chars).Remove(m);
-					// A skill book (one copy) teaches its skill (type 1) or ability (type 2) to the base.
+					// A skill book (one copy) teaches its skill (type 1) or ability (type 2) to the base. A character holds as many
+					// skills as its master lists (sk1..sk3): a skill past that is offered (init_flg 0), kept only if setskill names it.
 					var learnt = new List<int>();
+					var offered = new List<int>();
+					int slots = equip ? 0 : new[] { "sk1", "sk2", "sk3" }.Count(k => Convert.ToInt32(Record("character", "id", Convert.ToInt64(b["mid"]))[k]) != 0);
 					foreach (var k in books)
 					{
 						k["num"] = Convert.ToInt32(k["num"]) - 1;
 						string own = Convert.ToInt32(k["type"]) == 2 ? "pskills" : "skills";
 						int id = Convert.ToInt32(k["skillid"]);
-						if (((object[])b[own]).Any(x => Convert.ToInt32(x) == id)) continue;
+						if (((object[])b[own]).Any(x => Convert.ToInt32(x) == id) || offered.Contains(id)) continue;
+						if (own == "skills" && ((object[])b[own]).Length >= slots) { offered.Add(id); continue; }
 						b[own] = ((object[])b[own]).Append(id).ToArray();
 						learnt.Add(id);
 					}
@@ -293,16 +305,21 @@ namespace GameServer
 					if (equip) param["equip"] = CompEquip(b);
 					else
 					{
-						// The base's skills, all kept (init_flg: their place), those just learnt marked as inherited; nothing to choose.
+						// The base's skills, all kept (init_flg: their place), those just learnt marked as inherited; the offered ones
+						// follow unchosen (init_flg 0): then the skills are chosen (skill_skip 0), with the blank books held for salvage.
 						param["card"] = CompChar(b);
 						foreach (var key in new[] { "abilities", "skills" })
 						{
 							var ids = ((object[])b[key == "abilities" ? "pskills" : "skills"]).Select(Convert.ToInt32).ToList();
-							param[key] = ids.Select((id, i) => (object)new Dictionary<string, object> { { "skillid", id }, { "type", learnt.Contains(id) ? 2 : 0 }, { "init_flg", i + 1 } }).ToArray();
+							var rows = ids.Select((id, i) => (object)new Dictionary<string, object> { { "skillid", id }, { "type", learnt.Contains(id) ? 2 : 0 }, { "init_flg", i + 1 } });
+							if (key == "skills") rows = rows.Concat(offered.Select(id => (object)new Dictionary<string, object> { { "skillid", id }, { "type", 2 }, { "init_flg", 0 } }));
+							param[key] = rows.ToArray();
 							param[key == "abilities" ? "ability_slot_num" : "skill_slot_num"] = ids.Count;
 						}
 						param["ability_skip"] = 1;
-						param["skill_skip"] = 1;
+						param["skill_skip"] = offered.Count > 0 ? 0 : 1;
+						param["sblank"] = Blanks(a, 1);
+						param["ablank"] = Blanks(a, 2);
 						a.lastComposition = param;
 					}
 					res["param"] = param;
@@ -323,6 +340,23 @@ namespace GameServer
 						if (ids.Length > 0) c[own] = ids.Select(i => (object)int.Parse(i)).ToArray();
 						res[key] = ((object[])c[own]).Select(i => (object)new Dictionary<string, object> { { "skillid", i }, { "type", 0 } }).ToArray();
 					}
+					// Salvage (blanks): each skill of the last fusion left out becomes a copy of its book for a blank book of its kind,
+					// while blanks last.
+					if (!req.ContainsKey("blanks")) return true;
+					var made = new List<object>();
+					var offered = a.lastComposition == null ? new List<int>() : new[] { "skills", "abilities" }.SelectMany(k => ((object[])a.lastComposition[k]).Cast<Dictionary<string, object>>())
+						.Select(r => Convert.ToInt32(r["skillid"])).ToList();
+					foreach (int id in IntList(req, "blanks"))
+					{
+						int type = IsAbility(id) ? 2 : 1;
+						if (!offered.Contains(id) || ((object[])c["skills"]).Concat((object[])c["pskills"]).Any(o => Convert.ToInt32(o) == id) || Blanks(a, type) <= 0) continue;
+						Items(a)[BlankMid(type)]--;
+						var book = Books(a).FirstOrDefault(x => Convert.ToInt32(x["skillid"]) == id);
+						if (book == null) Books(a).Add(book = new Dictionary<string, object> { { "cid", "b" + id }, { "mid", c["mid"] }, { "skillid", id }, { "num", 0 }, { "rare", c["rare"] }, { "attr", c["attr"] }, { "flock", 0 }, { "tid", 0 }, { "table_name", "" }, { "type", type } });
+						book["num"] = Convert.ToInt32(book["num"]) + 1;
+						made.Add(id);
+					}
+					res["books"] = made.ToArray();
 					return true;
 				}
 				case "card/cardsell":

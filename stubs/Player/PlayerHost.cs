@@ -100,7 +100,8 @@ namespace Player
 			return s;
 		}
 
-		/// <summary>The active hierarchy, indented, with each UILabel's text and each UIToggle's value.</summary>
+		/// <summary>The active hierarchy, indented, with each UILabel's text, each UIToggle's value, what a skeleton plays and a
+		/// disabled button.</summary>
 		public static string Dump()
 		{
 			var sb = new StringBuilder();
@@ -115,6 +116,8 @@ namespace Player
 			{
 				if (Is(c, "UILabel")) sb.Append(" [label \"").Append(Get(c, "text")).Append("\"]");
 				else if (Is(c, "UIToggle")) sb.Append(" [toggle ").Append(Get(c, "value")).Append(']');
+				else if (Is(c, "SkeletonAnimation")) sb.Append(" [spine \"").Append(Get(c, "state")).Append("\"]");
+				else if (Is(c, "UIButton") && Equals(Get(c, "isEnabled"), false)) sb.Append(" [disabled]");
 				else if (HasStringValue(c)) sb.Append(" [input \"").Append(Get(c, "value")).Append("\"]");
 			}
 			sb.Append('\n');

@@ -437,7 +437,7 @@ public class Area10Tests
 	{
 		OpenItemShop();
 		Assert.Equal("SHP_ITEMSHOP", PlayerHost.Find("ShopBasic/shopTitle").GetComponent<UILocalize>().key);
-		Assert.Equal(4, PlayerHost.Find("ShopBasic/scrollView").GetComponentsInChildren<ShopLineupItem>().Length);
+		Assert.Equal(6, PlayerHost.Find("ShopBasic/scrollView").GetComponentsInChildren<ShopLineupItem>().Length);
 		BuyInItemShop(3);
 		var trade = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "shop/trade");
 		Assert.Equal("2-4", trade.Value["shop_id"].ToString());

@@ -1,5 +1,8 @@
+using static GameWorld;
+using System.Collections.Generic;
 using System.Linq;
 using Player;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -46,5 +49,168 @@ public class Area11JobsTests
 		Assert.Equal("", LastRequest()["code"]);
 		Assert.Null(PlayerHost.Find("CampaignPresent"));
 		Assert.Null(MonoSingleton<DataManager>.instance.campaignData);
+	}
+}
+
+/// <summary>
+/// Area 11, the Friend scene's jobs left: an application cancelled, a friend removed (from the friend's profile, which the
+/// row opens), the list sorted by the sort popup. The tab views, their tab toggles and the sort popup's buttons are scene-file
+/// content, laid out here as the scene file would.
+/// </summary>
+[Collection("game")]
+public class Area11JobsFriendTests
+{
+	public Area11JobsFriendTests()
+	{
+		Area11.Login();
+	}
+
+	static string MySession { get { return MonoSingleton<ProtocolManager>.instance.GetSessionId(); } }
+
+	static Dictionary<string, object> Call(string url, string session, object friendid)
+	{
+		return Area11.Call(url, session, new Dictionary<string, object> { { "friendid", friendid }, { "friendtype", 1 } });
+	}
+
+	/// <summary>A friend of the player: they applied, the player approved (as the approval tab does).</summary>
+	static (long uid, string session) MakeFriend(string name)
+	{
+		var other = Area11.OtherPlayer(name);
+		Call("friend/appreq/", other.session, Area11.MyUid);
+		Call("friend/appok/", MySession, other.uid);
+		return other;
+	}
+
+	/// <summary>Opens the Friend scene (as My Page's "Friend" menu does) and one tab of it: the view and its toggle.</summary>
+	static T OpenTab<T>(string name) where T : Friend.FriendView
+	{
+		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam());
+		PlayerHost.Wait(1);
+		var root = PlayerHost.Find("Friend");
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.SetParent(root.transform, false);
+		var view = go.AddComponent<T>();
+		Set(view, "parent", root.GetComponent<Friend.Friend>());
+		SceneBuilder.Fill(view);
+		var toggle = new GameObject(name + "Tab").AddComponent<UIToggle>();
+		toggle.transform.SetParent(root.transform, false);
+		toggle.value = true;
+		Assert.StartsWith("sent", PlayerHost.Execute("send Friend OnTabChange Friend/" + name + "Tab Friend/" + name));
+		PlayerHost.Wait(1);
+		return view;
+	}
+
+	static List<string> Rows(string view)
+	{
+		return PlayerHost.Find("Friend/" + view + "/scrollView").GetComponentsInChildren<Friend.FriendItem>(false).Select(i => i.transform.Find("userName").GetComponent<UILabel>().text).ToList();
+	}
+
+	[Fact]
+	public void CancelWithdrawsTheApplicationSent()
+	{
+		var aoi = Area11.OtherPlayer("Aoi");
+		Call("friend/appreq/", MySession, aoi.uid);
+		OpenTab<Friend.FriendAppView>("appView");
+		Assert.Equal(new List<string> { "Aoi" }, Rows("appView"));
+		// The row's cancel button asks first, naming who the application went to; yes withdraws it and reloads the tab.
+		PlayerHost.Execute("send Friend/appView/scrollView/prefabItem OnCancel");
+		Assert.Equal("AoiFRND_APPLY_CANCEL", Area11.Label("Friend/appView/cancelPopup/descLabel"));
+		PlayerHost.Execute("send Friend/appView/cancelPopup OnYes");
+		PlayerHost.Wait(1);
+		Assert.False(PlayerHost.Find("Friend/appView/cancelPopup").activeSelf);
+		Assert.Empty(Rows("appView"));
+		Assert.Empty((object[])Area11.Call("friend/apprecvlist/", aoi.session, new Dictionary<string, object>())["friendapps"]);
+	}
+
+	[Fact]
+	public void RemoveEndsTheFriendshipFromTheFriendsProfile()
+	{
+		var aoi = MakeFriend("Aoi");
+		OpenTab<Friend.FriendListView>("listView");
+		Assert.Equal("FRND_NUM 1/30", Area11.Label("Friend/friendNumFooterLabel"));
+		// The row's detail opens Aoi's profile, whose friend button (a friend: "release") asks first and sends nothing yet.
+		PlayerHost.Execute("send Friend/listView/scrollView/prefabItem/item OnDetail");
+		PlayerHost.Wait(1);
+		Assert.Equal("FRND_RELEASE", Area11.Label("CharacterProfile/friendBtnLabel"));
+		int sent = GameWorld.server.api.requests.Count;
+		PlayerHost.Execute("send CharacterProfile OnPressFriend");
+		Assert.True(PlayerHost.Find("CharacterProfile/removeConfirmPopup").activeSelf);
+		Assert.Equal(sent, GameWorld.server.api.requests.Count);
+		PlayerHost.Execute("send CharacterProfile OnConfirmRemove");
+		PlayerHost.Wait(1);
+		Assert.Equal("FRND_CANCELED_REGISTER", Alert.cautionDesc);
+		Assert.False(PlayerHost.Find("CharacterProfile/removeConfirmPopup").activeSelf);
+		Assert.Equal("FRND_REQUEST", Area11.Label("CharacterProfile/friendBtnLabel"));
+		Assert.Empty((object[])Area11.Call("friend/", aoi.session, new Dictionary<string, object>())["friends"]);
+		// Back on the list (the profile closed, the tab chosen again): no friend left.
+		PlayerHost.Execute("send Alert OnPressClose");
+		PlayerHost.Execute("send CharacterProfile OnClose");
+		PlayerHost.Execute("send Friend OnTabChange Friend/listViewTab Friend/listView");
+		PlayerHost.Wait(1);
+		Assert.Empty(Rows("listView"));
+		Assert.Equal("FRND_NUM 0/30", Area11.Label("Friend/friendNumFooterLabel"));
+	}
+
+	/// <summary>The sort popup's buttons as its scene file holds them: ascending/descending, then one a sort key (toggle group 2).</summary>
+	static void SortButtons()
+	{
+		var popup = (Component)Get(PlayerHost.Find("Friend").GetComponent<Friend.Friend>(), "sortPopup");
+		foreach (var (list, type, field, values) in new[] { ("orderBtns", "Commons.SortOrderButton", "_value", new[] { "ACC", "DESC" }),
+			("sortBtns", "Friend.FriendSortType", "type", new[] { "RECORD_DATE", "USER_RANK", "LAST_LOGIN", "USER_CREATED" }) })
+		{
+			foreach (var v in values)
+			{
+				var go = new GameObject(v);
+				go.transform.SetParent(popup.transform, false);
+				// The button's toggle sits on the button itself (OnClickOk reads the button from the active toggle's object).
+				var toggle = go.AddComponent<UIToggle>();
+				var b = go.AddComponent(SceneBuilder.GameType(type));
+				Set(b, "toggle", toggle);
+				SceneBuilder.Fill(b);
+				Set(b, field, System.Enum.Parse(Get(b, field).GetType(), v));
+				if (list == "sortBtns") toggle.group = 2;
+				((System.Collections.IList)Get(popup, list)).Add(b);
+			}
+		}
+	}
+
+	[Fact]
+	public void SortOrdersTheFriendsByTheKeyAndOrderChosen()
+	{
+		MakeFriend("Aoi");
+		MakeFriend("Kuro");
+		var levels = new Dictionary<string, int> { { "Aoi", 12 }, { "Kuro", 30 } };
+		foreach (var acc in ((Dictionary<string, GameServer.Account>)Get(GameWorld.server.api, "accounts")).Values.Where(x => levels.ContainsKey(x.name)))
+			acc.level = levels[acc.name];
+		OpenTab<Friend.FriendListView>("listView");
+		SortButtons();
+		// By rank, highest first.
+		PlayerHost.Execute("send Friend/listView OnClickSortButton");
+		Assert.True(PlayerHost.Find("Friend/sortPopup").activeSelf);
+		PlayerHost.Execute("click Friend/sortPopup/USER_RANK");
+		PlayerHost.Execute("click Friend/sortPopup/DESC");
+		PlayerHost.Execute("send Friend/sortPopup OnClickOk");
+		Assert.False(PlayerHost.Find("Friend/sortPopup").activeSelf);
+		Assert.Equal(new List<string> { "Kuro", "Aoi" }, Rows("listView"));
+		Assert.Equal("FRND_SORT_RANKFRND_SORT_DESC_ORDER", Area11.Label("Friend/listView/sortButtonLabel"));
+		// The popup opens on the choice made; ascending turns the list round.
+		PlayerHost.Execute("send Friend/listView OnClickSortButton");
+		Assert.True(PlayerHost.Find("Friend/sortPopup/USER_RANK").GetComponent<UIToggle>().value);
+		PlayerHost.Execute("click Friend/sortPopup/ACC");
+		PlayerHost.Execute("send Friend/sortPopup OnClickOk");
+		Assert.Equal(new List<string> { "Aoi", "Kuro" }, Rows("listView"));
+	}
+
+	[Fact]
+	public void TheRecordDateIsNoSortKeyBeforeFriendship()
+	{
+		var aoi = Area11.OtherPlayer("Aoi");
+		Call("friend/appreq/", MySession, aoi.uid);
+		OpenTab<Friend.FriendAppView>("appView");
+		SortButtons();
+		PlayerHost.Execute("send Friend/appView OnClickSortButton");
+		Assert.False(PlayerHost.Find("Friend/sortPopup/RECORD_DATE").activeSelf);
+		Assert.True(PlayerHost.Find("Friend/sortPopup/USER_CREATED").activeSelf);
 	}
 }

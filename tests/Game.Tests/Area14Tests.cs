@@ -455,4 +455,57 @@ public class Area14JobTests
 			Assert.Equal("Rival A", status.status.vsdata.uname);
 		});
 	}
+
+	/// <summary>
+	/// After a match src opens the rate battle room panel (SetContent(ROOM)), which src does not have: the home stays. The next
+	/// matching finds the room settled (RCODE.RESULT): its error popup, then rate/result's result popup (opponent, rate change, new
+	/// rate); the history lists the battle and its replay plays it in the battle scene.
+	/// </summary>
+	[Fact]
+	public void RateBattleMatchIsSettledShownAndReplayedFromTheHistory()
+	{
+		Login();
+		WithLayout(() =>
+		{
+			Player.PlayerHost.Execute("send SceneManager ShowFooter true");
+			Player.PlayerHost.Execute("send SceneManager/footer OnPressBattle");
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send BattleTop OnClickRateBattle");
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send RateBattle OnLoadAsset");
+			Player.PlayerHost.Wait(2f);
+			Player.PlayerHost.Execute("send RateBattle/home OnLoadAsset");
+			Player.PlayerHost.Wait(1f);
+			var battle = Player.PlayerHost.Find("RateBattle").GetComponent<RateBattle.RateBattle>();
+			Player.PlayerHost.Execute("send RateBattle/home OnPressButton matching");
+			Player.PlayerHost.Wait(1f);
+			Assert.Equal(RateBattle.ROOMSTATUS.WAITREADY, battle.battleStatus.status.roomsts);
+			Assert.DoesNotContain((List<RateBattle.BattlePanel>)Get(battle, "panels"), p => p.content == RateBattle.BattlePanel.CONTENT.ROOM);
+			Assert.True(Player.PlayerHost.Find("RateBattle/home").activeSelf);
+			Player.PlayerHost.Execute("send RateBattle/home OnPressButton matching");
+			Player.PlayerHost.Wait(1f);
+			Assert.Equal(RateBattle.RCODE.RESULT, battle.battleStatus.rcode);
+			Assert.Equal("The result of your last battle is in.", Text("RateBattle/home/errorPopup/msgLabel"));
+			Player.PlayerHost.Find("RateBattle/home/errorPopup").GetComponent<RateBattle.ErrorPopup>().Close("ok");
+			Player.PlayerHost.Wait(1f);
+			Player.PlayerHost.Execute("send RateBattle/home/resultPopup OnLoadAsset");
+			Assert.True(battle.battleResult.result.win);
+			Assert.Equal("Rival A", Text("RateBattle/home/resultPopup/vsName"));
+			Assert.Equal("[0000bb]+20[-]", Text("RateBattle/home/resultPopup/rateLabel"));
+			Assert.Equal("1520", Text("RateBattle/home/resultPopup/nowRateLabel"));
+			Player.PlayerHost.Find("RateBattle/home/resultPopup").GetComponent<RateBattle.RateBattleResult>().OnPressButton(new GameObject("ok"));
+			// The history: the battle, replayed through the rate battle's player (the scene file wires its loader's onFinish).
+			Player.PlayerHost.Execute("send RateBattle/home OnPressButton history");
+			Player.PlayerHost.Wait(1f);
+			Player.PlayerHost.Execute("send RateBattle/history OnLoadAsset");
+			Player.PlayerHost.Wait(1f);
+			var item = Player.PlayerHost.Find("RateBattle/history").GetComponentsInChildren<RateBattle.RateBattleHistoryItem>().First(i => i.data != null && !i.data.spacer);
+			Assert.Equal("Rival A", item.data.right.name);
+			Assert.Equal(1, item.data.win);
+			item.OnPressButton();
+			Player.PlayerHost.Wait(1f);
+			Assert.Equal("1", GameWorld.server.api.requests.Last(r => r.Key.StartsWith("rate/replay")).Value["no"].ToString());
+			Assert.NotNull(Player.PlayerHost.Find("Battle"));
+		});
+	}
 }

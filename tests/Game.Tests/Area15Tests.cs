@@ -8,9 +8,9 @@ using Xunit;
 [Collection("game")]
 public class Area15Tests
 {
-	static string Text(string path) { return PlayerHost.Find(path).GetComponent<UILabel>().text; }
+	internal static string Text(string path) { return PlayerHost.Find(path).GetComponent<UILabel>().text; }
 
-	static void Run(params string[] lines)
+	internal static void Run(params string[] lines)
 	{
 		foreach (var l in lines)
 		{
@@ -20,17 +20,17 @@ public class Area15Tests
 		}
 	}
 
-	static void Until(Func<bool> done)
+	internal static void Until(Func<bool> done)
 	{
 		for (int i = 0; i < 100 && !done(); i++) PlayerHost.Wait(0.5f);
 		Assert.True(done(), string.Join(",", GameWorld.server.api.requests.Select(q => q.Key)) + "\n" + PlayerHost.Dump());
 	}
 
-	static bool Active(string path) { return PlayerHost.Find(path)?.activeInHierarchy ?? false; }
+	internal static bool Active(string path) { return PlayerHost.Find(path)?.activeInHierarchy ?? false; }
 
 	/// <summary>What the scene file holds and the builder leaves out: each panel's loader wired to its OnLoadAsset, and the
 	/// buttons named as the panels' OnPressButton reads them.</summary>
-	static GameObject WireMulti(GameObject root)
+	internal static GameObject WireMulti(GameObject root)
 	{
 		foreach (var p in root.GetComponentsInChildren<MultiBattle.MultiBattlePanel>(true))
 		{
@@ -62,7 +62,7 @@ public class Area15Tests
 	}
 
 	/// <summary>The popup scene's alert, as its scene file lists it.</summary>
-	static GameObject WirePopup(GameObject root)
+	internal static GameObject WirePopup(GameObject root)
 	{
 		var alert = new GameObject("alert");
 		alert.transform.SetParent(root.transform, false);

@@ -166,6 +166,58 @@ public class Area16Tests
 		Assert.Equal(1, acc.loginDays);
 	}
 
+	[Fact]
+	public void SpecialLoginBonusOpensFirstThenTheWeeklyBonusFollows()
+	{
+		// GAME_SERVER_DAILY_BONUS=special: home/ flags the special bonus besides the daily ones.
+		Area16.api.dailyBonus = Area16.api.specialBonus = true;
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage);
+		PlayerHost.Wait(3);
+		Area16.api.dailyBonus = Area16.api.specialBonus = false;
+		// It opens over My Page first, alone.
+		Assert.NotNull(PlayerHost.Find("SpecialLoginBonus"));
+		Assert.Null(PlayerHost.Find("WeeklyBonus"));
+		// Closed, My Page goes on with the weekly bonus.
+		PlayerHost.Execute("send SpecialLoginBonus OnClickClose");
+		PlayerHost.Wait(2);
+		Assert.Null(PlayerHost.Find("SpecialLoginBonus"));
+		Assert.NotNull(PlayerHost.Find("WeeklyBonus"));
+	}
+
+	[Fact]
+	public void DarknessShopWelcomeBonusCountsTheVisitAndMarksTodaysReward()
+	{
+		// GAME_SERVER_DAILY_BONUS=darkness: the darkness shop's first visit of a login carries its welcome bonus.
+		Area16.api.darknessBonus = true;
+		var acc = Area16.Account;
+		int coin = acc.coin;
+		Area16.WithLayout("DarknessLoginBonus", LoginBonusLayout, () =>
+		{
+			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShopDarkness, null);
+			PlayerHost.Wait(3);
+		});
+		// Over the shop (its mask up): the welcome count in place of the login day, day 1 got, its reward named and granted.
+		Assert.True(PlayerHost.Find("ShopDarkness/welcomeBonusMask").activeSelf);
+		Assert.Equal("1", Area16.Label("DarknessLoginBonus/welcomeCountLabel"));
+		Assert.False(PlayerHost.Find("DarknessLoginBonus/loginDayGroup").activeSelf);
+		Assert.True(PlayerHost.Find("DarknessLoginBonus/itemsArea/day1/alreadyGetMask").activeSelf);
+		Assert.False(PlayerHost.Find("DarknessLoginBonus/itemsArea/day2/alreadyGetMask").activeSelf);
+		Assert.False(PlayerHost.Find("DarknessLoginBonus/itemsArea/day5").activeSelf);
+		Assert.Equal("CMN_ITEMS_FORMAT Coin x300 300", Area16.Label("DarknessLoginBonus/bonusNameLabel"));
+		Assert.Equal(coin + 300, acc.coin);
+		PlayerHost.Execute("send DarknessLoginBonus OnTapToHidePopup");
+		PlayerHost.Execute("send DarknessLoginBonus OnTapToFinish");
+		PlayerHost.Wait(1);
+		Assert.Null(PlayerHost.Find("DarknessLoginBonus"));
+		Assert.False(PlayerHost.Find("ShopDarkness/welcomeBonusMask").activeSelf);
+		// Back in the shop in the same login: no second welcome.
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShopDarkness, null);
+		PlayerHost.Wait(3);
+		Area16.api.darknessBonus = false;
+		Assert.Null(PlayerHost.Find("DarknessLoginBonus"));
+		Assert.Equal(1, acc.welcomeDays);
+	}
+
 	/// <summary>A survey mission's row of the mission list (enquete 1 of the server stand-in), tapped: it opens the survey.</summary>
 	static MissionListItem OpenSurvey()
 	{

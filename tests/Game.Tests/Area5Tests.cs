@@ -281,7 +281,7 @@ public class Area5Tests
 		PlayerHost.Wait(1f);
 		// The scene file wires the loader's onLoad to OnLoadAsset.
 		PlayerHost.Execute("send EventPopup OnLoadAsset");
-		Assert.Equal(3, PlayerHost.Find("EventPopup/table").transform.childCount);
+		Assert.Equal(4, PlayerHost.Find("EventPopup/table").transform.childCount);
 		Assert.Equal("Winter gacha", Label("EventPopup/table/defaultPrefab/title"));
 		Assert.Equal("To the gacha", Label("EventPopup/table/defaultPrefab/buttonLabel"));
 		Assert.Equal("12,345pt", Label("EventPopup/table/defaultPrefab#2/personal/point"));

@@ -195,4 +195,69 @@ public class Area6JobsTests
 		PlayerHost.Wait(1f);
 		Assert.Null(PlayerHost.Find("ItemDetail"));
 	}
+
+	/// <summary>My Page's item list, the row of an item that can be given (Gacha Ticket, 2 held); its gift popup as the row's tap opens it.</summary>
+	static ItemList.ItemGiftDetailPopup OpenGift()
+	{
+		Do("send MyPage/_submenu OnPressSubMenu ItemList");
+		PlayerHost.Wait(1f);
+		Assert.Equal("Gacha Ticket", Text("ItemList/scrollView/itemPrefab#3/_name"));
+		Do("send ItemList/scrollView/itemPrefab#3 OnTap");
+		var gift = (ItemList.ItemGiftDetailPopup)Get(PlayerHost.Find("ItemList").GetComponent<ItemList.ItemList>(), "giftPopup");
+		Assert.True(gift.gameObject.activeInHierarchy);
+		return gift;
+	}
+
+	/// <summary>Gift: two tickets to a friend picked from the server's list; they reach the friend's present box and leave the giver's stock.</summary>
+	[Fact]
+	public void ItemListGivesAGiftItemToAFriend()
+	{
+		Login();
+		var aoi = Area11.OtherPlayer("Aoi");
+		Area6Tests.Me().friends.Add(aoi.uid);
+		var gift = OpenGift();
+		string path = PlayerHost.PathOf(gift.gameObject);
+		Assert.Equal("1", Text(path + "/countLabel"));
+		Do("send " + path + " OnDownPlus");
+		Do("send " + path + " OnUpPlus");
+		Assert.Equal("2", Text(path + "/countLabel"));
+		Do("send " + path + " OnClickUse");
+		// The user list's loader calls OnLoadAsset, as the scene file wires it.
+		var select = (ItemList.ItemSelectUserPopup)Get(gift, "selectPopup");
+		Do("send " + PlayerHost.PathOf(select.gameObject) + " OnLoadAsset");
+		var user = select.GetComponentsInChildren<ItemSendUser>().Single();
+		Assert.Equal("Aoi", user.userName.text);
+		user.OnTap();
+		var message = (ItemList.ItemMessagePopup)Get(select, "messagePopup");
+		Do("send " + PlayerHost.PathOf(message.gameObject) + " OnClickButton yes");
+		Assert.Contains("Aoi Gacha Ticket 2", ((UILabel)Get(message, "resultLabel")).text);
+		Do("send " + PlayerHost.PathOf(message.gameObject) + " OnClickButton ok");
+		PlayerHost.Wait(1f);
+		Assert.False(gift.gameObject.activeSelf);
+		var present = Area6Tests.Account(aoi.uid).presents.Last();
+		Assert.Equal("3", present["mid"].ToString());
+		Assert.Equal("2", present["num"].ToString());
+		Assert.Equal(0, Area6Tests.Items(Area6Tests.Me())[3]);
+		// The list is asked again: the tickets are gone from it.
+		Assert.Equal("5", Text("ItemList/numLabel"));
+	}
+
+	/// <summary>The count to give stays within the stock: more than held is cut to the stock; none leaves the next step shut.</summary>
+	[Fact]
+	public void GiftCountStaysWithinTheStock()
+	{
+		Login();
+		var gift = OpenGift();
+		string path = PlayerHost.PathOf(gift.gameObject);
+		var input = (UIInputEx)Get(gift, "giftNumInput");
+		input.value = "9";
+		Do("send " + path + " OnInputValueChange");
+		Assert.Equal("2", input.value);
+		input.value = "0";
+		Do("send " + path + " OnInputValueChange");
+		Assert.False(((Commons.LongTap)Get(gift, "useButton")).isEnabled);
+		int asked = GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "item/sendlist");
+		Do("send " + path + " OnClickUse");
+		Assert.Equal(asked, GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "item/sendlist"));
+	}
 }

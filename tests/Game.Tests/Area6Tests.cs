@@ -183,7 +183,7 @@ public class Area6Tests
 		Login();
 		var root = Open(SceneId.ItemList, null);
 		PlayerHost.Wait(2f);
-		Assert.Equal("4", Text("ItemList/numLabel"));
+		Assert.Equal("6", Text("ItemList/numLabel"));
 		var row = root.GetComponentsInChildren<UILabel>(true).First(l => l.name == "_name" && l.text == "Stamina Potion").transform.parent.gameObject;
 		var num = row.transform.Find("_num").GetComponent<UILabel>();
 		Assert.Equal("2", num.text);
@@ -297,10 +297,14 @@ public class Area6Tests
 	}
 
 	/// <summary>The logged-in player's account on the server stand-in.</summary>
-	static GameServer.Account Me()
+	internal static GameServer.Account Me()
 	{
-		var accounts = (Dictionary<string, GameServer.Account>)typeof(GameServer.Api).GetField("accounts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameWorld.server.api);
-		return accounts.Values.First(a => a.uid.ToString() == MonoSingleton<DataManager>.instance.playerData.uid);
+		return Account(long.Parse(MonoSingleton<DataManager>.instance.playerData.uid));
+	}
+
+	internal static GameServer.Account Account(long uid)
+	{
+		return ((Dictionary<string, GameServer.Account>)GameWorld.Get(GameWorld.server.api, "accounts")).Values.First(a => a.uid == uid);
 	}
 
 	/// <summary>A character's detail as the character list opens it (book making and god-up enabled); the loader's onLoad is the scene file's.</summary>
@@ -335,11 +339,52 @@ public class Area6Tests
 		PlayerHost.Wait(2f);
 		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "card/booklize");
 		Assert.Equal("1", ((object[])ask.Value["s_slot_ids"])[0].ToString());
-		Assert.Equal(1, Me().blanks[1]);
+		Assert.Equal(1, Me().items[5]);
 		Assert.Equal(books + 1, Convert.ToInt32(Me().books.First(b => Convert.ToInt32(b["skillid"]) == 2001)["num"]));
 		var made = popup.GetComponentsInChildren<CompositionSkillBookItem>(true).Where(i => i.data != null).ToList();
 		Assert.Single(made);
 		Assert.Equal("Fire Slash", made[0].data.master.name);
+	}
+
+	/// <summary>The items the server holds for an account (given on first use).</summary>
+	internal static Dictionary<long, int> Items(GameServer.Account a)
+	{
+		return (Dictionary<long, int>)typeof(GameServer.Api).GetMethod("Items", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { a });
+	}
+
+	/// <summary>Booklize with no skill blank book (master item 5): the precheck refuses, the buy popup names the item and its price,
+	/// no book is made; buying one (coin spent) brings the count back to the book maker.</summary>
+	[Fact]
+	public void BooklizeWithNoBlankBookOffersToBuyOne()
+	{
+		Login();
+		Items(Me())[5] = 0;
+		var detail = OpenDetail("1");
+		detail.viewSkill.OnTapBooklizeButton();
+		PlayerHost.Wait(1f);
+		var popup = detail.GetComponentInChildren<CharacterDetailMultiBooklize>(true);
+		string path = PlayerHost.PathOf(popup.gameObject);
+		foreach (var plate in popup.GetComponentsInChildren<CharacterDetailSkillPlate>(true))
+			foreach (var mark in new[] { "selected", "disable" })
+				((GameObject)GameWorld.Get(plate, mark)).SetActive(false);
+		((List<CharacterDetailSkillPlate>)GameWorld.Get(popup, "skills"))[0].OnTap();
+		Assert.Equal("-1", Text(path + "/nextSkillItem"));
+		int asked = GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "card/booklize");
+		popup.OnExecute();
+		PlayerHost.Wait(1f);
+		// The buy popup's loader calls OnLoadAsset, as the scene file wires it.
+		var buy = (CharacterDetailBuyBlank)GameWorld.Get(popup, "buyBlankPopup");
+		buy.OnLoadAsset();
+		Assert.Equal(asked, GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "card/booklize"));
+		Assert.Contains("Skill Blank Book", ((UILabel)GameWorld.Get(buy, "confirmLabel")).text);
+		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
+		Assert.Equal((coin - 10).ToString(), ((UILabel)GameWorld.Get(buy, "afterCoin")).text);
+		buy.OnPressYes();
+		PlayerHost.Wait(1f);
+		buy.OnResultClose();
+		Assert.Equal(1, Me().items[5]);
+		Assert.Equal(coin - 10, MonoSingleton<DataManager>.instance.playerData.coin);
+		Assert.Equal("0", Text(path + "/nextSkillItem"));
 	}
 
 	/// <summary>Latent skill: too few Awakening Stones keep the unlock button off (and the server refuses); with enough, it is unlocked and kept, then switched off.</summary>
@@ -351,7 +396,7 @@ public class Area6Tests
 		var give = typeof(GameServer.Api).GetMethod("GachaChar", BindingFlags.Static | BindingFlags.NonPublic);
 		var c = (Dictionary<string, object>)give.Invoke(null, new object[] { me, ((object[])GameServer.Api.master["character"]).Cast<Dictionary<string, object>>().First(m => Convert.ToInt32(m["id"]) == 1004) });
 		string cid = c["cid"].ToString();
-		var items = (Dictionary<long, int>)typeof(GameServer.Api).GetMethod("Items", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { me });
+		var items = Items(me);
 		items[4] = 1;
 		var detail = OpenDetail(cid);
 		var view = detail.viewSkill;

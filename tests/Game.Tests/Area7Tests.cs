@@ -217,4 +217,248 @@ public class Area7Tests
 		var shop = MonoSingleton<ApplicationManager>.instance.gotoShopPopup;
 		Assert.True(shop.gameObject.activeSelf);
 	}
+
+	// ---- PartyEditCharSelect: members and accessories placed by drag and drop, as NGUI's UICamera delivers a touch ----
+
+	const string CharSelect = "PartyEdit/charSelect";
+
+	/// <summary>
+	/// Opens PartyEdit from the party menu with its member picker laid out as its scene file holds it: five member slots
+	/// and five accessory slots (the drag icons' dropTarget lists, 120 apart on a row), the list pages (the panel prefabs'
+	/// icons: four on a row below the slots, each with its LongTap and IconDragObject) and the picker's loader wired to OnLoadAsset.
+	/// </summary>
+	static PartyEditCharSelect OpenCharSelect()
+	{
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = name =>
+		{
+			var root = build(name);
+			if (name != "PartyEdit") return root;
+			var select = root.GetComponentInChildren<PartyEditCharSelect>(true);
+			foreach (var kind in new[] { "char", "accs" })
+			{
+				var drag = (PartyDragIcon)GameWorld.Get(select, kind + "Icon");
+				var row = (GameObject)GameWorld.Get(select, kind + "DropPanel");
+				for (int i = 0; i < 5; i++)
+				{
+					var go = new GameObject(kind + "Slot" + (i + 1));
+					go.transform.SetParent(row.transform, false);
+					go.transform.localPosition = new Vector3(i * 120, 200, 0);
+					go.AddComponent<UIWidget>();
+					var slot = kind == "char" ? (PartyDropIcon)go.AddComponent<PartyDropCharacter>() : go.AddComponent<PartyDropAccessory>();
+					SceneBuilder.Fill(slot);
+					drag.dropTarget.Add(slot);
+				}
+				var prefab = (GameObject)GameWorld.Get(select, kind + "PanelPrefab");
+				var panel = prefab.GetComponent<IconDragPanel>();
+				for (int i = 0; i < 4; i++)
+				{
+					var icon = new GameObject("icon" + (i + 1));
+					icon.transform.SetParent(prefab.transform, false);
+					icon.transform.localPosition = new Vector3(i * 120, -300, 0);
+					SceneBuilder.Fill(kind == "char" ? icon.AddComponent<CharacterIcon>() : (Component)icon.AddComponent<AccessoryIcon>());
+					icon.AddComponent<Commons.LongTap>();
+					icon.AddComponent<IconDragObject>();
+					panel.icons.Add(icon);
+				}
+			}
+			((AssetBundleLoader)GameWorld.Get(select, "loader")).onLoad.Add(new EventDelegate(select.OnLoadAsset));
+			return root;
+		};
+		try
+		{
+			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+			PlayerHost.Wait(2f);
+			Assert.StartsWith("sent", PlayerHost.Execute("send Party OnClickPartyEdit"));
+			PlayerHost.Wait(2f);
+		}
+		finally { EngineHost.sceneBuilder = build; }
+		Assert.StartsWith("sent", PlayerHost.Execute("send PartyEdit OnLoadAsset"));
+		Assert.StartsWith("sent", PlayerHost.Execute("send PartyEdit OnClickEditButton"));
+		PlayerHost.Wait(1f);
+		var charSelect = PlayerHost.Find(CharSelect).GetComponent<PartyEditCharSelect>();
+		Assert.True(charSelect.gameObject.activeSelf);
+		return charSelect;
+	}
+
+	static UICamera.MouseOrTouch touch;
+
+	/// <summary>The screen point the UI camera sees at world point w (its ScreenToWorldPoint backwards).</summary>
+	static Vector2 ScreenAt(Vector3 w)
+	{
+		var cam = UICamera.currentCamera;
+		float width = Screen.width, height = Screen.height;
+		var p = cam.transform.position;
+		return new Vector2(((w.x - p.x) / (cam.orthographicSize * width / height) + 1f) / 2f * width, ((w.y - p.y) / cam.orthographicSize + 1f) / 2f * height);
+	}
+
+	static void At(Vector3 w)
+	{
+		UICamera.currentTouch = touch;
+		UICamera.lastEventPosition = touch.pos = ScreenAt(w);
+	}
+
+	/// <summary>
+	/// One finger, as UICamera sends it: OnPress(true) to the object under it; the first move makes it the dragged object
+	/// (OnDragStart), every move sends OnDrag to the dragged one (a handler may hand the touch to another object);
+	/// the release sends OnDragEnd to the dragged object, OnPress(false) to the pressed one and OnDrop to the one under it.
+	/// </summary>
+	static void DragAndDrop(GameObject from, params Vector3[] path)
+	{
+		DragAndDrop(from, null, path);
+	}
+
+	/// <summary>As above, with the object under the finger after it leaves its start (UICamera.hoveredObject).</summary>
+	static void DragAndDrop(GameObject from, GameObject over, params Vector3[] path)
+	{
+		UICamera.hoveredObject = from;
+		touch = new UICamera.MouseOrTouch { current = from, pressed = from };
+		At(from.transform.position);
+		from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		PlayerHost.Frames(1);
+		for (int i = 0; i < path.Length; i++)
+		{
+			At(path[i]);
+			UICamera.hoveredObject = over;
+			if (touch.dragged == null)
+			{
+				touch.dragged = touch.pressed;
+				touch.dragged.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+			}
+			touch.dragged.SendMessage("OnDrag", Vector2.zero, SendMessageOptions.DontRequireReceiver);
+			PlayerHost.Frames(1);
+		}
+		touch.current = UICamera.hoveredObject;
+		touch.dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+		touch.pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		if (touch.current != null) touch.current.SendMessage("OnDrop", touch.dragged, SendMessageOptions.DontRequireReceiver);
+		PlayerHost.Wait(0.5f);
+	}
+
+	static GameObject Slot(string kind, int n)
+	{
+		return PlayerHost.Find(CharSelect + "/" + kind + "DropPanel/" + kind + "Slot" + n);
+	}
+
+	/// <summary>A character (or accessory) icon of the list page, by its cid (eid), pulled up out of the list onto a slot.</summary>
+	static void DragFromList(PartyEditCharSelect select, string id, GameObject slot)
+	{
+		GameObject icon = null;
+		for (int i = 0; i < 4 && icon == null; i++)
+		{
+			var c = select.GetCharIcon(i);
+			var a = select.GetAcceIcon(i);
+			if (c != null && c.gameObject.activeSelf && c.data != null && c.data.cid == id) icon = c.gameObject;
+			if (a != null && a.gameObject.activeSelf && a.data != null && a.data.eid == id) icon = a.gameObject;
+		}
+		Assert.NotNull(icon);
+		DragAndDrop(icon, icon.transform.position + new Vector3(0, 120, 0), slot.transform.position);
+	}
+
+	static string[] Members(PartyDragIcon drag)
+	{
+		return drag.dropTarget.Select(t => t.GetID() ?? "0").ToArray();
+	}
+
+	[Fact]
+	public void PartyEditPlacesMembersAndAnAccessoryByDragAndDropAndSavesThem()
+	{
+		Login();
+		Request("party/setup/all/", ("pid", 1), ("cids", new List<string> { "1" }), ("eids", new List<string>()));
+		var select = OpenCharSelect();
+		var chars = select.GetDragCharacter();
+		Assert.Equal(new[] { "1", "0", "0", "0", "0" }, Members(chars));
+
+		// Aoi pulled up out of the list onto slot 3; then the leader's slot dragged onto it: the two swap.
+		DragFromList(select, "2", Slot("char", 3));
+		Assert.Equal(new[] { "1", "0", "2", "0", "0" }, Members(chars));
+		DragAndDrop(Slot("char", 1), Slot("char", 1).transform.position + new Vector3(0, 30, 0), Slot("char", 3).transform.position);
+		Assert.Equal(new[] { "2", "0", "1", "0", "0" }, Members(chars));
+		// Akane, already in slot 3, dropped from the list onto slot 2: a character is in one slot only, so it moves.
+		DragFromList(select, "1", Slot("char", 2));
+		Assert.Equal(new[] { "2", "1", "0", "0", "0" }, Members(chars));
+
+		// The accessory page: accessory 3 onto the leader's accessory slot.
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
+		var accs = select.GetDragAccessory();
+		DragFromList(select, "3", Slot("accs", 1));
+		Assert.Equal(new[] { "3", "0", "0", "0", "0" }, Members(accs));
+
+		// Done shows the confirm; its OK saves the party (party/setup/all) and PartyEdit shows what the server kept.
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
+		Assert.True(PlayerHost.Find(CharSelect + "/confirmPopup").activeSelf);
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + "/confirmPopup Close ok"));
+		PlayerHost.Wait(2f);
+		Assert.False(select.gameObject.activeSelf);
+		var saved = Parties().Get(0);
+		Assert.Equal(new[] { "2", "1", "0", "0", "0" }, saved.chars.Select(c => c.cid));
+		Assert.Equal("3", saved.chars[0].eid);
+		var dm = MonoSingleton<DataManager>.instance;
+		Assert.StartsWith(dm.GetCharacter(1002).name + " Lv1", Text(Party1 + "charGrid/Char1"));
+		Assert.StartsWith(dm.GetCharacter(1001).name + " Lv1", Text(Party1 + "charGrid/Char2"));
+	}
+
+	[Fact]
+	public void PartyEditRefusesAPartyWithoutLeaderAndAccessoriesOnEmptySlots()
+	{
+		Login();
+		Request("party/setup/all/", ("pid", 1), ("cids", new List<string> { "1", "2" }), ("eids", new List<string>()));
+		var select = OpenCharSelect();
+		var chars = select.GetDragCharacter();
+		// The leader dragged off the slots (dropped on no slot) leaves the party; Done then refuses: no leader.
+		DragAndDrop(Slot("char", 1), Slot("char", 1).transform.position + new Vector3(0, -200, 0));
+		Assert.Equal(new[] { "0", "2", "0", "0", "0" }, Members(chars));
+		int saves = GameWorld.server.api.requests.Count(r => r.Key.Contains("party/setup/all"));
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
+		Assert.True(PlayerHost.Find(CharSelect + "/errorPopup").activeSelf);
+		Assert.Equal("PARTY_NO_EXISTS_LEADER", Text(CharSelect + "/errorMsg"));
+		Assert.False(PlayerHost.Find(CharSelect + "/accsDropPanel").activeSelf);
+
+		// With Aoi moved to the leader's slot the accessory page opens; only slot 1 has a member, so its accessory slot
+		// alone takes one: accessory 1 dropped on slot 2 lands in slot 1, and dropped again it is not placed twice.
+		DragAndDrop(Slot("char", 2), Slot("char", 2).transform.position + new Vector3(0, 30, 0), Slot("char", 1).transform.position);
+		Assert.Equal(new[] { "2", "0", "0", "0", "0" }, Members(chars));
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
+		var accs = select.GetDragAccessory();
+		Assert.Equal(new[] { true, false, false, false, false }, accs.dropTarget.Select(t => t.isEnable));
+		DragFromList(select, "1", Slot("accs", 2));
+		Assert.Equal(new[] { "1", "0", "0", "0", "0" }, Members(accs));
+		DragFromList(select, "1", Slot("accs", 3));
+		Assert.Equal(new[] { "1", "0", "0", "0", "0" }, Members(accs));
+		Assert.Equal(saves, GameWorld.server.api.requests.Count(r => r.Key.Contains("party/setup/all")));
+	}
+
+	/// <summary>
+	/// DragDropIcon (UIDragDropItem) orders the party during a quest run: the scene's party icons carry it. The first member
+	/// dropped on the second swaps their places, and the next event sends the server the party in the new order.
+	/// </summary>
+	[Fact]
+	public void QuestPartyIconsSwapPlacesByDragAndDropAndTheEventSendsTheNewOrder()
+	{
+		Login();
+		var play = (QuestPlay)typeof(Area8Tests).GetMethod("StartQuest", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { 1001 });
+		GameObject first = play.chars[0].gameObject, second = play.chars[1].gameObject;
+		// The scene's icons stand in a row (laid out here 120 apart).
+		second.transform.localPosition = new Vector3(120, 0, 0);
+		var before = play.GetCids();
+		Assert.NotEqual(before[0], before[1]);
+		DragAndDrop(first, second, second.transform.position);
+		Assert.Equal(2, first.GetComponent<DragDropIcon>().param);
+		Assert.Equal(1, second.GetComponent<DragDropIcon>().param);
+		// Both icons slide to the other's place.
+		PlayerHost.Wait(0.5f);
+		Assert.Equal(new Vector3(120, 0, 0), first.transform.localPosition);
+		Assert.Equal(Vector3.zero, second.transform.localPosition);
+		var after = new[] { before[1], before[0] }.Concat(before.Skip(2)).ToList();
+		Assert.Equal(after, play.GetCids());
+		int seen = GameWorld.server.api.requests.Count;
+		// The run goes on at a tap (as after the first event) to the next one.
+		for (int i = 0; i < 6 && !GameWorld.server.api.requests.Skip(seen).Any(r => r.Key.Trim('/') == "quest/play/event"); i++)
+		{
+			PlayerHost.Execute("send QuestPlay OnClickBackGround");
+			PlayerHost.Wait(1f);
+		}
+		var ev = GameWorld.server.api.requests.Skip(seen).First(r => r.Key.Trim('/') == "quest/play/event").Value;
+		Assert.Equal(after, ((object[])ev["cids"]).Select(c => c.ToString()));
+	}
 }

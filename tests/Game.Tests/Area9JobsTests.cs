@@ -98,4 +98,102 @@ public class Area9JobsTests
 		Assert.True(PlayerHost.Find("Composition/ACCSRESULT").activeInHierarchy);
 		Assert.Equal("Lv3/", PlayerHost.Find("Composition/ACCSRESULT/lv").GetComponent<UILabel>().text);
 	}
+
+	const string Result = "Composition/CHARRESULT/";
+	const string Salvage = Result + "skillWarningPopup/salvagePopup";
+
+	/// <summary>
+	/// Akane (Fire Slash; her master lists two skills) fed two books: Water Shot takes her second slot, Guard Up is offered.
+	/// Her skills kept as they are (the select popup's OK, then its confirm), Guard Up would be lost: the warning lists it.
+	/// </summary>
+	static GameObject FuseTwoBooksAndKeepTheSkills(params string[] requests)
+	{
+		const BindingFlags f = BindingFlags.Static | BindingFlags.NonPublic;
+		typeof(Area9Tests).GetMethod("Login", f).Invoke(null, null);
+		// Requests made first (url?key=value&...), as another screen would make them.
+		foreach (var r in requests)
+		{
+			var parts = r.Split('?');
+			var param = parts[1].Split('&').Select(kv => kv.Split('=')).Select(kv => (kv[0], (object)kv[1])).ToArray();
+			typeof(Area7Tests).GetMethod("Request", f).Invoke(null, new object[] { parts[0], param });
+		}
+		var root = (GameObject)typeof(Area9Tests).GetMethod("OpenComposition", f).Invoke(null, new object[] { "OnClickComposition" });
+		Do("send Composition/BASE/iconRoot/1 OnTap");
+		Do("send Composition/MATERIAL OnClickBook");
+		Do("send Composition/MATERIAL OnClickSkillPlus 1");
+		Do("send Composition/MATERIAL OnClickSkillPlus 2");
+		Do("send Composition/MATERIAL OnClickOK");
+		Do("send Composition/MATERIAL OnClickConfirmOK");
+		Do("send Composition/CONFIRM OnClickExe");
+		Do("send Composition/SKILLCONFIRM OnClickExe");
+		Do("send Composition/CHARACTION OnClick");
+		Do("send " + Result + "skillSelectPopup OnClickOK");
+		Do("send " + Result + "skillSelectConfirmPopup OnClickOK");
+		Assert.True(PlayerHost.Find(Result + "skillWarningPopup").activeSelf);
+		return root;
+	}
+
+	static int Books(GameObject root, int skillid)
+	{
+		var b = root.GetComponent<Composition>().compData.books.FirstOrDefault(x => x.skillid == skillid);
+		return b == null ? 0 : b.num;
+	}
+
+	[Fact]
+	public void SalvageTurnsASkillLeftOutIntoItsBook()
+	{
+		var root = FuseTwoBooksAndKeepTheSkills();
+		var row = PlayerHost.Find(Result + "skillWarningPopup/scrollView/itemPrefab");
+		Assert.Equal("Guard Up", row.GetComponentInChildren<UILabel>(true).text);
+		// Guard Up marked for salvage; the salvage popup counts one of the two blank books held and lets it go ahead.
+		Do("send " + PlayerHost.PathOf(row) + " OnClick");
+		Do("send " + Result + "skillWarningPopup OnPressButton yes");
+		Assert.True(PlayerHost.Find(Salvage + "/salvageGroup").activeSelf);
+		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Contains("card/booklize/some/precheck"));
+		Assert.True(PlayerHost.Find(Salvage + "/yesButton").GetComponent<Commons.LongTap>().isEnabled);
+		Assert.False(PlayerHost.Find(Salvage + "/buyBlankbookButton").activeSelf);
+		Assert.Equal(" 2", PlayerHost.Find(Salvage + "/beforeCount/_numLabel").GetComponent<UILabel>().text);
+		Assert.Equal(" 1", PlayerHost.Find(Salvage + "/afterCount/_numLabel").GetComponent<UILabel>().text);
+		// Its row opens the book's detail (SkillBookDetail, served by card/skilldetail).
+		Do("send " + PlayerHost.PathOf(PlayerHost.Find(Salvage + "/scrollView/prefab")) + " OnClick");
+		Assert.True(PlayerHost.Find("SkillBookDetail/main").activeSelf);
+		Assert.Equal("Guard Up", PlayerHost.Find("SkillBookDetail/nameLabel").GetComponent<UILabel>().text);
+		Do("send SkillBookDetail OnPressClose");
+		Do("send " + Salvage + " OnPressButton yes");
+		// setskill kept Fire Slash and Water Shot and made a Guard Up book of a blank one: the books' confirm shows it, and the
+		// Guard Up book used in the fusion (three copies, two left) is back to three.
+		var setskill = GameWorld.server.api.requests.Last(r => r.Key.Contains("composition/setskill")).Value;
+		Assert.Equal(new object[] { 2002 }, ((object[])setskill["blanks"]).Select(o => (object)System.Convert.ToInt32(o)).ToArray());
+		Assert.Equal("Water Shot", PlayerHost.Find(Result + "skill2/nameLabel").GetComponent<UILabel>().text);
+		Assert.True(PlayerHost.Find(Result + "skillBooktConfirmPopup").activeSelf);
+		Do("send Composition/CHARRESULT OnClickRestart");
+		Assert.Equal(3, Books(root, 2002));
+	}
+
+	[Fact]
+	public void SalvageIsHeldBackUntilABlankBookIsBought()
+	{
+		// Both skill blank books spent first (two books of Fire Slash made at the character's detail).
+		var root = FuseTwoBooksAndKeepTheSkills("card/booklize/execute/?cid=1&skillid=2001", "card/booklize/execute/?cid=1&skillid=2001");
+		Do("send " + PlayerHost.PathOf(PlayerHost.Find(Result + "skillWarningPopup/scrollView/itemPrefab")) + " OnClick");
+		Do("send " + Result + "skillWarningPopup OnPressButton yes");
+		// None held: the precheck refuses, so Yes is off and the blank book is offered for coin.
+		var yes = PlayerHost.Find(Salvage + "/yesButton").GetComponent<Commons.LongTap>();
+		Assert.False(yes.isEnabled);
+		Assert.True(PlayerHost.Find(Salvage + "/buyBlankbookButton").activeSelf);
+		Assert.Equal(" 0", PlayerHost.Find(Salvage + "/beforeCount/_numLabel").GetComponent<UILabel>().text);
+		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
+		// The buy confirm's item icon lies deeper than the scene builder fills: its sprite laid out as the scene file holds it.
+		foreach (var icon in PlayerHost.Find(Salvage).GetComponentsInChildren<ItemIcon>(true)) SceneBuilder.Fill(icon);
+		Do("send " + Salvage + " OnClickBuyBlankbookButton");
+		Assert.True(PlayerHost.Find(Salvage + "/confirm").activeInHierarchy);
+		Do("send " + Salvage + "/confirm OnClickYes");
+		// One bought (10 coin): the popup counts it and lets the salvage go ahead.
+		Assert.True(yes.isEnabled);
+		Assert.Equal(" 1", PlayerHost.Find(Salvage + "/beforeCount/_numLabel").GetComponent<UILabel>().text);
+		Assert.Equal(coin - 10, MonoSingleton<DataManager>.instance.playerData.coin);
+		Do("send " + Salvage + " OnPressButton yes");
+		Do("send Composition/CHARRESULT OnClickRestart");
+		Assert.Equal(3, Books(root, 2002));
+	}
 }

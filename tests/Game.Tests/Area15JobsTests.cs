@@ -1,0 +1,256 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Player;
+using UnityEngine;
+using Xunit;
+using static Area15Tests;
+
+/// <summary>Area 15, inside a multi battle room: the waiting room's order swap, the room's stamps and the abilities.</summary>
+[Collection("game")]
+public class Area15JobsTests
+{
+	static readonly Type ChatStamp = typeof(SceneManager).Assembly.GetType("MultiBattle.MultiBattleChatStamp");
+
+	static void Child<T>(GameObject parent, string name, IList list) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		var c = go.AddComponent<T>();
+		EngineHost.prefabFiller(c);
+		list.Add(c);
+	}
+
+	/// <summary>What the scene file holds besides WireMulti's: the room's three member slots, and on the chat prefab the
+	/// lobby's stamp balloons (one per slot) and the quick bar's four stamp buttons.</summary>
+	static GameObject WireRoom(GameObject root)
+	{
+		var ready = root.GetComponentInChildren<MultiBattle.MultiBattleBattleReady>(true);
+		var chat = ((GameObject)GameWorld.Get(root.GetComponent<MultiBattle.MultiBattle>(), "chatPrefab")).GetComponent(ChatStamp);
+		var bar = (Component)GameWorld.Get(chat, "latestUseStamps");
+		for (int i = 0; i < 4; i++)
+		{
+			if (i < 3) Child<MultiBattle.MultiBattleMember>(ready.gameObject, "member" + i, (IList)GameWorld.Get(ready, "members"));
+			if (i < 3) Child<MultiBattle.MultiBattleStampViewer>(chat.gameObject, "viewer" + i, (IList)GameWorld.Get(chat, "viewersOnReady"));
+			var b = new GameObject("stamp" + i);
+			b.transform.SetParent(bar.transform, false);
+			var c = b.AddComponent(typeof(SceneManager).Assembly.GetType("Commons.ChatStampSelectButton"));
+			EngineHost.prefabFiller(c);
+			((IList)GameWorld.Get(bar, "stamps")).Add(c);
+		}
+		return root;
+	}
+
+	/// <summary>The popup scene's ability list, as its scene file lists it.</summary>
+	static GameObject WireAbility(GameObject root)
+	{
+		var go = new GameObject("ability");
+		go.transform.SetParent(root.transform, false);
+		var a = go.AddComponent<MultiBattle.MultiBattlePopupAbility>();
+		a.popupType = MultiBattle.POPUPTYPE.ABILITY;
+		EngineHost.prefabFiller(a);
+		((IList)GameWorld.Get(root.GetComponent<MultiBattle.MultiBattlePopup>(), "popups")).Add(a);
+		return root;
+	}
+
+	/// <summary>Logs a new player in and opens multi battles as the footer's battle menu does.</summary>
+	static MultiBattle.MultiBattle OpenHome()
+	{
+		GameWorld.Boot();
+		Run("send Title StartLogin");
+		PlayerHost.Wait(10f);
+		var build = EngineHost.sceneBuilder;
+		EngineHost.sceneBuilder = n => n == "MultiBattle" ? WireRoom(WireMulti(build(n))) : n == "MultiBattlePopup" ? WireAbility(WirePopup(build(n))) : build(n);
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MultiBattle);
+		Until(() => Active("MultiBattle/home"));
+		return PlayerHost.Find("MultiBattle").GetComponent<MultiBattle.MultiBattle>();
+	}
+
+	/// <summary>Opens multi battles and makes a room there (the player its owner).</summary>
+	static MultiBattle.MultiBattle OpenRoom()
+	{
+		var scene = OpenHome();
+		scene.areaData = scene.battleData.normals[0];
+		scene.battleLevel = scene.areaData.levels[0];
+		scene.roomName = "Dusk";
+		scene.SetContent(null, MultiBattle.MultiBattlePanel.CONTENT.ROOMCREATE, null);
+		Until(() => Active("MultiBattle/roomCreate"));
+		Run("send MultiBattle/roomCreate OnPressButton MultiBattle/roomCreate/execButton");
+		Until(() => Active("MultiBattle/battleReady"));
+		return scene;
+	}
+
+	/// <summary>Another player joins the room from their own client, and gets ready.</summary>
+	static (long uid, string session) Joins(MultiBattle.MultiBattle scene, string name)
+	{
+		var other = Area11.OtherPlayer(name);
+		var room = new Dictionary<string, object> { { "roomid", scene.roomStatus.roomid.ToString() } };
+		Assert.Equal("0", Area11.Call("multibattle/room/entry/", other.session, room)["rcode"].ToString());
+		Area11.Call("multibattle/ready/", other.session, room);
+		return other;
+	}
+
+	/// <summary>The owner's "ready" matches the room (with the confirm taken) and the waiting room opens.</summary>
+	static void Match()
+	{
+		Run("send MultiBattle/battleReady OnPressButton MultiBattle/battleReady/ready");
+		Until(() => Active("MultiBattle/battleWait") && Text("MultiBattle/battleWait/1/player/nameLabel") != "");
+	}
+
+	/// <summary>The uid of the member shown in the waiting room's pairing I.</summary>
+	static long Slot(int i) { return long.Parse(PlayerHost.Find("MultiBattle/battleWait/" + i + "/player").GetComponent<MultiBattle.MultiBattleMember>().data.uid); }
+
+	static int Orders(int seen) { return GameWorld.server.api.requests.Skip(seen).Count(q => q.Key.Trim('/') == "multibattle/order"); }
+
+	[Fact]
+	public void PartySwapTradesTwoSlotsOfTheWaitingRoom()
+	{
+		var scene = OpenRoom();
+		var aoi = Joins(scene, "Aoi");
+		Match();
+		Assert.Equal(new[] { Area11.MyUid, aoi.uid }, new[] { Slot(0), Slot(1) });
+		int seen = GameWorld.server.api.requests.Count;
+		Run("send MultiBattle/battleWait OnPressButton change");
+		Assert.True(Active("MultiBattle/battleWait/partySwap/swapPanel"));
+		Run("send MultiBattle/battleWait/partySwap OnPressSlot 0", "send MultiBattle/battleWait/partySwap OnPressSlot 1");
+		Assert.False(Active("MultiBattle/battleWait/partySwap/swapPanel"));
+		Until(() => Text("MultiBattle/battleWait/0/player/nameLabel") == "Aoi");
+		Assert.Equal(new[] { aoi.uid, Area11.MyUid }, new[] { Slot(0), Slot(1) });
+		var sent = GameWorld.server.api.requests.Skip(seen).Single(q => q.Key.Trim('/') == "multibattle/order").Value;
+		Assert.Equal(("1", "2"), (sent["before"].ToString(), sent["after"].ToString()));
+	}
+
+	[Fact]
+	public void PartySwapOfASlotWithItselfSendsNothing()
+	{
+		var scene = OpenRoom();
+		Joins(scene, "Aoi");
+		Match();
+		int seen = GameWorld.server.api.requests.Count;
+		Run("send MultiBattle/battleWait OnPressButton change", "send MultiBattle/battleWait/partySwap OnPressSlot 1", "send MultiBattle/battleWait/partySwap OnPressSlot 1");
+		Assert.False(Active("MultiBattle/battleWait/partySwap/swapPanel"));
+		Assert.Equal(0, Orders(seen));
+		Assert.Equal("Aoi", Text("MultiBattle/battleWait/1/player/nameLabel"));
+	}
+
+	[Fact]
+	public void PartySwapIsTheOwnersOnly()
+	{
+		OpenHome();
+		// Ren makes a public room; the player finds it and joins; Ren matches it.
+		var ren = Area11.OtherPlayer("Ren");
+		var made = Area11.Call("multibattle/room/create/", ren.session, new Dictionary<string, object> { { "name", "Ren's room" }, { "areaid", "1" }, { "level", "1" }, { "type", "2" } });
+		string roomid = ((Dictionary<object, object>)made["status"])["roomid"].ToString();
+		Run("send MultiBattle/home OnPressButton MultiBattle/home/any", "send MultiBattle/roomSelect OnPressButton MultiBattle/roomSelect/find");
+		Until(() => Active("MultiBattle/roomFind"));
+		PlayerHost.Find("MultiBattle/roomFind").GetComponentsInChildren<MultiBattle.MultiBattleRoomItem>().First(r => r.data.roomid.ToString() == roomid).OnPressButton();
+		Until(() => Active("MultiBattle/battleReady"));
+		Area11.Call("multibattle/matching/", ren.session, new Dictionary<string, object> { { "roomid", roomid } });
+		// The room's next status takes the guest to the waiting room, where the order change (and the start) are the owner's.
+		Until(() => Active("MultiBattle/battleWait") && Text("MultiBattle/battleWait/0/player/nameLabel") == "Ren");
+		Assert.False(((Commons.LongTap)GameWorld.Get(PlayerHost.Find("MultiBattle/battleWait").GetComponent<MultiBattle.MultiBattleBattleWait>(), "changeButton")).isEnabled);
+		Assert.False(((Commons.LongTap)GameWorld.Get(PlayerHost.Find("MultiBattle/battleWait").GetComponent<MultiBattle.MultiBattleBattleWait>(), "startButton")).isEnabled);
+	}
+
+	/// <summary>The lobby's balloons: the one of member slot I (its stamp sprite when shown, else null).</summary>
+	static string Balloon(int i)
+	{
+		var s = PlayerHost.Find("MultiBattle/chatPrefab/viewer" + i + "/stampSprite");
+		return s != null && s.activeInHierarchy ? s.GetComponent<UISprite>().spriteName : null;
+	}
+
+	List<string> ChatEvents(int seen) { lock (GameWorld.server.chat.events) return GameWorld.server.chat.events.Skip(seen).ToList(); }
+
+	/// <summary>The other member's own chat client says TEXT in the room's chat.</summary>
+	void OtherSays((long uid, string session) other, long roomid, string text)
+	{
+		int seen = GameWorld.server.chat.events.Count;
+		var socket = new GameObject("otherClient").AddComponent<SocketIO.SocketIOComponent>();
+		socket.url = MonoSingleton<SystemSetting>.instance.chaturl;
+		socket.On("connect", e => socket.Emit("mb connected", new JSONObject(new Dictionary<string, string> { { "uid", other.uid.ToString() }, { "host_uid", roomid.ToString() } })));
+		socket.On("mb connected", e => socket.Emit("mb message", new JSONObject(new Dictionary<string, string> { { "text", text }, { "stamp", "0" } })));
+		socket.Connect();
+		for (int i = 0; i < 60 && !ChatEvents(seen).Any(e => e.StartsWith("mb message")); i++) PlayerHost.Wait(0.1f);
+		PlayerHost.Wait(0.5f);
+		UnityEngine.Object.DestroyImmediate(socket.gameObject);
+	}
+
+	/// <summary>A room of the player and Aoi, once the lobby's status shows Aoi (the next poll) and the chat has joined the room.</summary>
+	(long uid, string session) RoomWithAoi(out long roomid)
+	{
+		int seen = GameWorld.server.chat.events.Count;
+		var scene = OpenRoom();
+		var other = Joins(scene, "Aoi");
+		Until(() => Text("MultiBattle/battleReady/member1/nameLabel") == "Aoi" && ChatEvents(seen).Any(e => e.StartsWith("mb connected")));
+		roomid = scene.roomStatus.roomid;
+		return other;
+	}
+
+	[Fact]
+	public void StampsGoThroughTheRoomToTheSendersBalloon()
+	{
+		var other = RoomWithAoi(out long roomid);
+		int seen = GameWorld.server.chat.events.Count;
+		// The quick bar holds the player's stamps; its first sends stamp 1 to the room, which hands it back to everyone.
+		Run("send MultiBattle/chatPrefab/latestUseStamps/stamp0 OnTapThis");
+		Until(() => Balloon(0) == "1");
+		Assert.Contains(ChatEvents(seen), e => e.StartsWith("mb message {\"text\":\"[stamp:1]\",\"stamp\":\"1\"}"));
+		Assert.Null(Balloon(1));
+		OtherSays(other, roomid, "[stamp:2]");
+		Until(() => Balloon(1) == "2");
+	}
+
+	[Fact]
+	public void TextThatIsNoStampShowsNoBalloon()
+	{
+		var other = RoomWithAoi(out long roomid);
+		var sprite = PlayerHost.Find("MultiBattle/chatPrefab/viewer1/stampSprite").GetComponent<UISprite>();
+		Assert.NotEqual(2, sprite.height);
+		OtherSays(other, roomid, "hello");
+		// Aoi's balloon read it, found no stamp in it (its sprite emptied to 2x2) and stays hidden.
+		Until(() => sprite.height == 2);
+		Assert.Null(Balloon(1));
+		Assert.Null(Balloon(0));
+	}
+
+	static string Skill(int slot) { return Text("MultiBattle/battleReady/member" + slot + "/skillLabel"); }
+
+	static MultiBattle.MultiBattleAbilityItem[] OpenAbilities()
+	{
+		Assert.Equal("MULTI_BTL_NOABILITY", Skill(0));
+		Run("send MultiBattle/battleReady/member0 OnClickAbility");
+		Until(() => Active("MultiBattlePopup/ability"));
+		return PlayerHost.Find("MultiBattlePopup/ability/scrollView").GetComponentsInChildren<MultiBattle.MultiBattleAbilityItem>();
+	}
+
+	[Fact]
+	public void AbilityChosenInTheRoomIsSetOnThePlayersSlot()
+	{
+		OpenRoom();
+		var items = OpenAbilities();
+		// Every ability listed, the first owned (a new player's), none set.
+		Assert.Equal(new[] { "Link Attack", "Link Guard" }, items.Select(i => i.data.master.name).ToArray());
+		Assert.Equal("1/2", Text("MultiBattlePopup/ability/numLabel"));
+		items[0].OnPressItem();
+		Assert.Equal("Link Attack", Text("MultiBattlePopup/ability/nameLabel"));
+		Run("send MultiBattlePopup/ability OnPressExec");
+		Until(() => Skill(0) == "Link Attack");
+		Assert.Equal("4001", GameWorld.server.api.requests.Last(q => q.Key.Trim('/') == "multibattle/skill/set").Value["msid"].ToString());
+		// The room's next status keeps it (the server holds it for the player).
+		PlayerHost.Wait(16f);
+		Assert.Equal("Link Attack", Skill(0));
+	}
+
+	[Fact]
+	public void AbilityNotOwnedIsNotSet()
+	{
+		OpenRoom();
+		var items = OpenAbilities();
+		items[1].OnPressItem();
+		Run("send MultiBattlePopup/ability OnPressExec");
+		Until(() => !Active("MultiBattlePopup/ability"));
+		Assert.Equal("0", GameWorld.server.api.requests.Last(q => q.Key.Trim('/') == "multibattle/skill/set").Value["msid"].ToString());
+		Assert.Equal("MULTI_BTL_NOABILITY", Skill(0));
+	}
+}
