@@ -57,6 +57,7 @@ public class SpineUtility : MonoBehaviour
 	public static SpineAsset Load(SpineAsset asset, AssetBundleLoader loader)
 	{
 		asset.data = loader == null ? null : loader.LoadObject(asset.assetName, asset.objectName);
+		asset.skeletonJSON = asset.data as TextAsset;
 		return asset;
 	}
 

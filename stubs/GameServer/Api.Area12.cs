@@ -61,7 +61,8 @@ namespace GameServer
 			return g;
 		}
 
-		/// <summary>Two guilds of other players, so that a new player has guilds to search, and one of them scouts the player.</summary>
+		/// <summary>Two guilds of other players, so that a new player has guilds to search, and one of them scouts the player;
+		/// a third player is in no guild.</summary>
 		void SeedGuilds(Account a)
 		{
 			if (guilds.Count == 0)
@@ -74,6 +75,10 @@ namespace GameServer
 					accounts[bot.acc] = bot;
 					NewGuild(bot, names[i], new[] { 0, i, 0, i }).msg = "Welcome to " + names[i];
 				}
+				// And a player in no guild, for a master to find and scout.
+				var free = new Account { uid = nextUid++, acc = "GUILDBOT3", name = "Kai", level = 5 };
+				NewPlayer(free);
+				accounts[free.acc] = free;
 			}
 			if (!a.guildScoutSeeded && a.gid == 0)
 			{
@@ -137,6 +142,19 @@ namespace GameServer
 				{ "avglv", members.Count == 0 ? 0 : (int)members.Average(u => u.level) }, { "member_cnt", members.Count }, { "member_max", GuildMemberMax },
 				{ "policyprm", g.policy[0] }, { "policybtl", g.policy[1] }, { "policytens", g.policy[2] }, { "policychat", g.policy[3] },
 			};
+		}
+
+		/// <summary>The guild button of OWNER's profile seen by VIEWER (home/profile's guildinfo "ctrl"): 2 approve an applicant,
+		/// 4 cancel a scout, 3 drop a member (a sub master only by the master), 1 invite a player in no guild; 0 none.
+		/// Only a master or a sub master of a guild gets one.</summary>
+		public int GuildProfileCtrl(Account viewer, Account owner)
+		{
+			var g = GuildOf(viewer);
+			if (owner == viewer || !CanManage(viewer, g)) return 0;
+			if (g.applicants.Contains(owner.uid)) return 2;
+			if (g.scouts.Contains(owner.uid)) return 4;
+			if (owner.gid == g.gid) return owner.uid == g.master || (g.subs.Contains(owner.uid) && g.master != viewer.uid) ? 0 : 3;
+			return owner.gid == 0 ? 1 : 0;
 		}
 
 		/// <summary>The answer of a url opened from guild entry when the player is in a guild after all: status 1 and the guild.</summary>

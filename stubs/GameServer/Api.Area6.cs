@@ -276,7 +276,7 @@ namespace GameServer
 					res["exp"] = owner.exp;
 					res["expmax"] = owner.expmax;
 					// Guild button: 1 invite (the viewer's guild, the owner in none), 0 none (own profile, or nothing to do).
-					res["guildinfo"] = new Dictionary<string, object> { { "ctrl", owner != a && a.gid != 0 && owner.gid == 0 ? 1 : 0 },
+					res["guildinfo"] = new Dictionary<string, object> { { "ctrl", GuildProfileCtrl(a, owner) },
 						{ "bookmark", a.guildBookmarks.Contains(owner.uid) ? 1 : 0 } };
 					res["g_member"] = owner != a && a.gid != 0 && a.gid == owner.gid ? 1 : 0;
 					// Friends: f_type 1; else f_status 1 applied by the viewer, 2 applied by the owner (to approve).

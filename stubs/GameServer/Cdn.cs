@@ -1,8 +1,10 @@
-// Stand-in for the game's CDN (cdn.gameserver.example/game/...): file lists and blank asset bundles.
+// Stand-in for the game's CDN (cdn.gameserver.example/game/...): file lists, blank asset bundles and blank Spine skeletons.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Text;
 
 namespace GameServer
@@ -11,15 +13,45 @@ namespace GameServer
 	/// Asset bundles are zip archives (as the AssetBundle stand-in reads them). "filelist" and "atlaslist" hold
 	/// one entry "filelist.txt" (lines "Version:N" and "name,hash,crc,length,preload", as AssetManifest parses);
 	/// "data/master/quest" holds the quest master files (Api.QuestMasterFiles: worldmap.json, chapterN.json);
-	/// any other name is a blank bundle: a zip with no entries.
+	/// a bundle of a Spine skeleton (skeletons) holds the blank skeleton "OBJECT.json"; any other name is a blank
+	/// bundle: a zip with no entries.
 	/// </summary>
 	public static class Cdn
 	{
 		public const string Version = "1";
 		static readonly string[] bundles = { "voice/1001_710", "mbag/1", "data/master/quest" };
 
+		/// <summary>
+		/// Blank Spine skeletons: bundle name (pattern), the skeleton's object name, and the animations the game plays
+		/// on it. Each animation holds the root bone still for one second.
+		/// </summary>
+		static readonly (string bundle, string obj, string[] anims)[] skeletons =
+		{
+			(@"char/\d+", "motion", new[] { "idle", "wait", "run", "attack", "aim", "aim_loop", "aria", "aria_in", "aria_loop", "ability", "damage", "dead", "trans_in", "trans_loop", "trans_out" }
+				.SelectMany(m => m.StartsWith("trans_") ? new[] { m } : new[] { m, "trans_" + m }).ToArray()),
+			(@"quest/play_cursor_\d+", "motion", new[] { "quest_move", "quest_move_touch" }),
+			(@"common/char_bg_effect_\d+", "motion", new[] { "fire", "water", "tree", "light", "dark", "god" }
+				.SelectMany(a => new[] { "N", "R", "SR", "SSR", "UR", "GOD", "SGOD" }.SelectMany(r => new[] { r, r + "+" }).Select(r => "detail_" + a + "_" + r)).ToArray()),
+			(@"battle_start/\d+", "skeleton", new[] { "vs_in", "vs_loop" }),
+			(@"battle/result/(win|bosswin|enemywin)_\d+", "skeleton", new[] { "win01_in", "win01_loop" }),
+			(@"battle/result/lose_\d+", "skeleton", new[] { "lose01_in", "lose01_loop" }),
+			(@"home_bg/shop_dr_ef(/\d+|fect)", "motion", new[] { "yamishop" }),
+		};
+
+		/// <summary>Spine JSON of a skeleton with a root bone and the named animations.</summary>
+		static string BlankSkeleton(string[] anims)
+		{
+			const string still = "{\"bones\":{\"root\":{\"rotate\":[{\"time\":0,\"angle\":0},{\"time\":1,\"angle\":0}]}}}";
+			return "{\"skeleton\":{},\"bones\":[{\"name\":\"root\"}],\"animations\":{" + string.Join(",", anims.Select(a => "\"" + a + "\":" + still)) + "}}";
+		}
+
 		public static byte[] Get(string path, out string type)
 		{
+			string bundle = path.Split('?')[0];
+			foreach (var sk in skeletons)
+			{
+				if (Regex.IsMatch(bundle, "(^|/)" + sk.bundle + "$")) return Zip(new Dictionary<string, string> { { sk.obj + ".json", BlankSkeleton(sk.anims) } }, out type);
+			}
 			string file = path.Substring(path.LastIndexOf('/') + 1);
 			if (file == "filelist" || file == "atlaslist")
 			{

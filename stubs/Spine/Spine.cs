@@ -1,4 +1,4 @@
-// Stand-in for Spine's runtime (spine-csharp): Skeleton, SkeletonData, Animation, AnimationState, TrackEntry, Event, EventData, Slot, Attachment, AtlasPage.
+// Stand-in for Spine's runtime (spine-csharp): Skeleton, SkeletonData, SkeletonJson, Animation, AnimationState, TrackEntry, Event, EventData, Slot, Attachment, AtlasPage.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -123,6 +123,58 @@ namespace Spine
 			var a = FindAnimation(animationName);
 			if (a == null) animations.Add(a = new Animation(animationName, defaultDuration));
 			return a;
+		}
+	}
+
+	/// <summary>
+	/// Reads a skeleton's Spine JSON: each entry of "animations" becomes an animation as long as its last key's
+	/// time (0 with no keys), with the keys of its "events" timeline as its events. Bones, slots and skins are not kept.
+	/// </summary>
+	public static class SkeletonJson
+	{
+		public static SkeletonData ReadSkeletonData(string name, string json)
+		{
+			var data = new SkeletonData { name = name };
+			using (var doc = System.Text.Json.JsonDocument.Parse(json))
+			{
+				System.Text.Json.JsonElement anims;
+				if (!doc.RootElement.TryGetProperty("animations", out anims)) return data;
+				foreach (var a in anims.EnumerateObject())
+				{
+					var anim = new Animation(a.Name, LastTime(a.Value));
+					System.Text.Json.JsonElement keys;
+					if (a.Value.TryGetProperty("events", out keys))
+						foreach (var k in keys.EnumerateArray())
+						{
+							var e = new Event(Number(k, "time"), new EventData(k.GetProperty("name").GetString()));
+							System.Text.Json.JsonElement v;
+							if (k.TryGetProperty("int", out v)) e.Int = v.GetInt32();
+							if (k.TryGetProperty("float", out v)) e.Float = v.GetSingle();
+							if (k.TryGetProperty("string", out v)) e.String = v.GetString();
+							anim.events.Add(e);
+						}
+					data.animations.Add(anim);
+				}
+			}
+			return data;
+		}
+
+		static float Number(System.Text.Json.JsonElement key, string name)
+		{
+			System.Text.Json.JsonElement v;
+			return key.TryGetProperty(name, out v) ? v.GetSingle() : 0f;
+		}
+
+		/// <summary>The greatest "time" of any key under the element.</summary>
+		static float LastTime(System.Text.Json.JsonElement e)
+		{
+			float t = 0f;
+			if (e.ValueKind == System.Text.Json.JsonValueKind.Object)
+				foreach (var p in e.EnumerateObject())
+					t = Math.Max(t, p.Name == "time" && p.Value.ValueKind == System.Text.Json.JsonValueKind.Number ? p.Value.GetSingle() : LastTime(p.Value));
+			else if (e.ValueKind == System.Text.Json.JsonValueKind.Array)
+				foreach (var v in e.EnumerateArray()) t = Math.Max(t, LastTime(v));
+			return t;
 		}
 	}
 

@@ -2,14 +2,21 @@
 using Spine;
 using UnityEngine;
 
-/// <summary>A skeleton's data as an asset (the bundle's skeleton object); the data holds its animations.</summary>
+/// <summary>A skeleton's data as an asset: read from skeletonJSON (the bundle's skeleton object) once it is set; without it, a skeleton with no animations.</summary>
 public class SkeletonDataAsset : ScriptableObject
 {
+	public TextAsset skeletonJSON;
 	SkeletonData skeletonData;
+	TextAsset readFrom;
 
 	public SkeletonData GetSkeletonData(bool quiet)
 	{
-		return skeletonData ?? (skeletonData = new SkeletonData { name = name });
+		if (skeletonData == null || readFrom != skeletonJSON)
+		{
+			readFrom = skeletonJSON;
+			skeletonData = skeletonJSON == null ? new SkeletonData { name = name } : SkeletonJson.ReadSkeletonData(name, skeletonJSON.text);
+		}
+		return skeletonData;
 	}
 }
 

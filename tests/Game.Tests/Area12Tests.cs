@@ -51,9 +51,9 @@ public class Area12Tests
 		Assert.False(UIPopupList.isOpen);
 	}
 
-	static string Text(string path) { return PlayerHost.Find(path).GetComponent<UILabel>().text; }
+	internal static string Text(string path) { return PlayerHost.Find(path).GetComponent<UILabel>().text; }
 
-	static void Run(params string[] lines)
+	internal static void Run(params string[] lines)
 	{
 		foreach (var l in lines)
 		{
@@ -64,7 +64,7 @@ public class Area12Tests
 	}
 
 	/// <summary>Logs a new player in and opens guild entry as My Page's guild button does.</summary>
-	static void OpenEntry()
+	internal static void OpenEntry()
 	{
 		GameWorld.Boot();
 		Run("send Title StartLogin");
@@ -126,8 +126,8 @@ public class Area12Tests
 		Assert.Equal("1", GameWorld.server.api.requests.Last(q => q.Key.StartsWith("guild/approvaluser")).Value["ctrl_flg"].ToString());
 	}
 	/// <summary>The parts of GuildHome the scene file holds and the builder leaves out: the top panel's three message slots and
-	/// the labels of dialogs deeper than the builder goes.</summary>
-	static GameObject FillHome(GameObject root)
+	/// the labels of dialogs and user panels deeper than the builder goes.</summary>
+	internal static GameObject FillHome(GameObject root)
 	{
 		var home = root.GetComponent<Guild.GuildHome>();
 		for (int i = home.topMessages.Count; i < 3; i++)
@@ -140,11 +140,16 @@ public class Area12Tests
 		}
 		foreach (var top in home.topMessages) if (top.icon.GetComponent<BoxCollider>() == null) top.icon.gameObject.AddComponent<BoxCollider>();
 		foreach (var d in root.GetComponentsInChildren<Guild.GuildMessageDialog>(true)) EngineHost.prefabFiller(d);
+		foreach (var u in root.GetComponentsInChildren<Guild.GuildMemberUserInfo>(true))
+		{
+			EngineHost.prefabFiller(u);
+			EngineHost.prefabFiller((Component)GameWorld.Get(u, "titlePrefab"));
+		}
 		return root;
 	}
 
 	/// <summary>Creates guild NAME from entry; entry's reload hands the player over to the guild home.</summary>
-	static void OpenHome(string name)
+	internal static void OpenHome(string name)
 	{
 		OpenEntry();
 		var build = EngineHost.sceneBuilder;

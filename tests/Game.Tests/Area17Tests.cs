@@ -157,7 +157,7 @@ public class Area17Tests
 	}
 
 	[Fact]
-	public void DebugCharaListsTheCharactersAndFadesAndBuildsTheChosenOne()
+	public void DebugCharaBuildsTheChosenCharacterAndPlaysAMotionOfIt()
 	{
 		OpenDebugMenu();
 		// The scene file holds the fade shaders (an empty list stops OnReceiveCharaList at shaderNames[0]); laid out here.
@@ -165,8 +165,7 @@ public class Area17Tests
 		EngineHost.sceneBuilder = name =>
 		{
 			var root = build(name);
-			if (name == "DebugChara") typeof(DebugChara).GetField("shaders", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-				.SetValue(root.GetComponent<DebugChara>(), new System.Collections.Generic.List<Shader> { Shader.Find("Fade/Circle"), Shader.Find("Fade/Wipe") });
+			if (name == "DebugChara") GameWorld.Set(root.GetComponent<DebugChara>(), "shaders", new System.Collections.Generic.List<Shader> { Shader.Find("Fade/Circle"), Shader.Find("Fade/Wipe") });
 			return root;
 		};
 		try
@@ -176,24 +175,35 @@ public class Area17Tests
 		}
 		finally { EngineHost.sceneBuilder = build; }
 		Assert.Equal(new[] { "Circle", "Wipe" }, PlayerHost.Find("DebugChara/fadeList").GetComponent<UIPopupList>().items);
-		Assert.Equal(new[] { "none" }, PlayerHost.Find("DebugChara/effectList").GetComponent<UIPopupList>().items);
 		// The loader's onLoad (scene wiring) fills the character list from the server's master ids.
 		PlayerHost.Execute("send DebugChara OnLoadAsset");
 		var chara = PlayerHost.Find("DebugChara/charaList").GetComponent<UIPopupList>();
 		Assert.Equal("1001", chara.value);
-		Assert.Contains("1002", chara.items);
 		PlayerHost.Execute("type DebugChara/charaList 1002");
 		PlayerHost.Execute("send DebugChara OnCharaSelect");
 		PlayerHost.Wait(1f);
 		PlayerHost.Execute("send DebugChara OnLoadChara");
-		Assert.True(PlayerHost.Find("DebugChara/main").activeSelf);
 		var character = PlayerHost.Find("DebugChara/character").GetComponent<SpineUtility>();
-		Assert.True(character.created);
 		Assert.Equal("char/1002", character.asset.assetName);
+		// The motion list holds the (blank) skeleton's animations; the one ticked plays, looped.
+		var items = PlayerHost.Find("DebugChara/motionGrid").GetComponentsInChildren<DebugMosionItem>();
+		Assert.Contains(items, i => i.animName == "idle");
+		var dead = items.Single(i => i.animName == "dead");
+		dead.GetComponent<UIToggle>().value = true;
+		dead.OnCheck();
+		Assert.Equal("dead", character.state.GetCurrent(0).animation.name);
+		PlayerHost.Wait(0.5f);
+		Assert.Matches(@"^0\.[45]\ds$", Label("DebugChara/timeLabel"));
+		// The dead motion fades the character to grey from 40% of its length; each loop's Complete starts it white again.
+		PlayerHost.Wait(0.3f);
+		Assert.True(character.skeletonAnimation.skeleton.r < 1f);
+		PlayerHost.Wait(0.3f);
+		Assert.Equal(1f, character.skeletonAnimation.skeleton.r);
+		Assert.Matches(@"^0\.[01]\ds$", Label("DebugChara/timeLabel"));
 	}
 
 	[Fact]
-	public void DebugSpineListsItsSpinesAndBuildsTheChosenSkeleton()
+	public void DebugSpinePlaysAnAnimationOfTheChosenSkeletonUntilItCompletes()
 	{
 		OpenDebugMenu();
 		PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#3");
@@ -201,15 +211,21 @@ public class Area17Tests
 		Assert.True(PlayerHost.Find("DebugSpine/main").activeSelf);
 		var list = PlayerHost.Find("DebugSpine/spineList").GetComponent<UIPopupList>().items;
 		Assert.Equal(10, list.Count);
-		Assert.Equal("Battle Cutin", list[0]);
 		Assert.Equal(list.OrderBy(x => x).ToList(), list);
-		PlayerHost.Execute("type DebugSpine/spineList QuestClear");
+		PlayerHost.Execute("type DebugSpine/spineList Battle Win");
 		PlayerHost.Execute("send DebugSpine OnChangeSpineList");
 		PlayerHost.Wait(1f);
-		// Built from its (blank) bundle: a skeleton with no animations, so the animation list stays empty.
+		// Built from its (blank) bundle's skeleton: the animations the battle's finish plays.
+		var anims = PlayerHost.Find("DebugSpine/animationList").GetComponent<UIPopupList>();
+		Assert.Equal(new[] { "win01_in", "win01_loop" }, anims.items);
+		PlayerHost.Execute("type DebugSpine/animationList win01_loop");
+		PlayerHost.Execute("send DebugSpine OnPlay");
 		var spine = PlayerHost.Find("DebugSpine/spine").GetComponent<SpineUtility>();
-		Assert.True(spine.created);
-		Assert.Equal("quest/result/clear", spine.skeletonAnimation.skeletonDataAsset.name);
-		Assert.Empty(PlayerHost.Find("DebugSpine/animationList").GetComponent<UIPopupList>().items);
+		Assert.Equal("win01_loop", spine.state.ToString());
+		// Play stays off until the animation completes.
+		var button = PlayerHost.Find("DebugSpine/button").GetComponent<UIButton>();
+		Assert.False(button.isEnabled);
+		PlayerHost.Wait(1.2f);
+		Assert.True(button.isEnabled);
 	}
 }

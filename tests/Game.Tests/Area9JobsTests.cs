@@ -104,9 +104,8 @@ public class Area9JobsTests
 
 	/// <summary>
 	/// Akane (Fire Slash; her master lists two skills) fed two books: Water Shot takes her second slot, Guard Up is offered.
-	/// Her skills kept as they are (the select popup's OK, then its confirm), Guard Up would be lost: the warning lists it.
 	/// </summary>
-	static GameObject FuseTwoBooksAndKeepTheSkills(params string[] requests)
+	static GameObject FuseTwoBooks(params string[] requests)
 	{
 		const BindingFlags f = BindingFlags.Static | BindingFlags.NonPublic;
 		typeof(Area9Tests).GetMethod("Login", f).Invoke(null, null);
@@ -127,6 +126,13 @@ public class Area9JobsTests
 		Do("send Composition/CONFIRM OnClickExe");
 		Do("send Composition/SKILLCONFIRM OnClickExe");
 		Do("send Composition/CHARACTION OnClick");
+		return root;
+	}
+
+	/// <summary>FuseTwoBooks, then her skills kept as they are (the select popup's OK, then its confirm): Guard Up would be lost, the warning lists it.</summary>
+	static GameObject FuseTwoBooksAndKeepTheSkills(params string[] requests)
+	{
+		var root = FuseTwoBooks(requests);
 		Do("send " + Result + "skillSelectPopup OnClickOK");
 		Do("send " + Result + "skillSelectConfirmPopup OnClickOK");
 		Assert.True(PlayerHost.Find(Result + "skillWarningPopup").activeSelf);
@@ -195,5 +201,46 @@ public class Area9JobsTests
 		Do("send " + Salvage + " OnPressButton yes");
 		Do("send Composition/CHARRESULT OnClickRestart");
 		Assert.Equal(3, Books(root, 2002));
+	}
+
+	[Fact]
+	public void SkillSelectKeepsTheNewSkillInPlaceOfAnOldOne()
+	{
+		var root = FuseTwoBooks();
+		// The popup's rows (the result's skills: Fire Slash and Water Shot kept in her two slots, Guard Up offered) and
+		// their kept marks, laid out as the scene file holds them.
+		var popup = root.GetComponentInChildren<CompositionAbilitySelect>();
+		var rows = new CompositionResultItem[3];
+		var marks = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			rows[i] = new GameObject("row" + i).AddComponent<CompositionResultItem>();
+			rows[i].transform.SetParent(popup.transform, false);
+			SceneBuilder.Fill(rows[i]);
+			marks[i] = new GameObject("kept");
+			marks[i].transform.SetParent(rows[i].transform, false);
+		}
+		GameWorld.Set(popup, "items", rows);
+		GameWorld.Set(popup, "keptMarks", marks);
+		const string Popup = Result + "skillSelectPopup";
+		// Both slots taken: Guard Up is not kept; Water Shot let go, OK waits for the free slot; Guard Up takes it.
+		Do("send " + Popup + " Select 2");
+		Assert.Equal("Guard Up", PlayerHost.Find(Popup + "/row2/nameLabel").GetComponent<UILabel>().text);
+		Assert.Equal(new[] { true, true, false }, marks.Select(m => m.activeSelf).ToArray());
+		Do("send " + Popup + " Select 1");
+		Do("send " + Popup + " OnClickOK");
+		Assert.True(PlayerHost.Find(Popup).activeSelf);
+		Do("send " + Popup + " Select 2");
+		Assert.Equal(new[] { true, false, true }, marks.Select(m => m.activeSelf).ToArray());
+		Do("send " + Popup + " OnClickOK");
+		Do("send " + Result + "skillSelectConfirmPopup OnClickOK");
+		// Water Shot, dropped, is what the warning lists; on (nothing salvaged) setskill keeps Fire Slash and Guard Up.
+		var row = PlayerHost.Find(Result + "skillWarningPopup/scrollView/itemPrefab");
+		Assert.Equal("Water Shot", row.GetComponentInChildren<UILabel>(true).text);
+		Do("send " + Result + "skillWarningPopup OnPressButton yes");
+		Do("send " + Salvage + " OnPressButton yes");
+		var setskill = GameWorld.server.api.requests.Last(r => r.Key.Contains("composition/setskill")).Value;
+		Assert.Equal(new[] { "2001", "2002" }, ((object[])setskill["skills"]).Select(System.Convert.ToString).ToArray());
+		Assert.Equal("Guard Up", PlayerHost.Find(Result + "skill2/nameLabel").GetComponent<UILabel>().text);
 	}
 }
