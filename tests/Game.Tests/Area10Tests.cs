@@ -7,16 +7,6 @@ using Xunit;
 [Collection("game")]
 public class Area10Tests
 {
-	static void Login()
-	{
-		Assert.NotNull(GameWorld.server);
-		GameWorld.Boot();
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send Title StartLogin");
-		PlayerHost.Wait(10f);
-		Assert.NotNull(MonoSingleton<DataManager>.instance.playerData);
-	}
-
 	static GameObject Open(SceneId id, object param = null)
 	{
 		MonoSingleton<SceneManager>.instance.AddScene(id, param);
@@ -29,7 +19,7 @@ public class Area10Tests
 
 	static GameObject OpenTitleShop()
 	{
-		Login();
+		GameWorld.Login();
 		Assert.NotNull(Open(SceneId.CharacterTitle));
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "home/title");
 		PlayerHost.Execute("send CharacterTitle OnPressTitleShop");
@@ -94,7 +84,7 @@ public class Area10Tests
 	[Fact]
 	public void TreasureDrawTicketsThenPrize()
 	{
-		Login();
+		GameWorld.Login();
 		OpenTreasureDraw();
 		Assert.True(PlayerHost.Find("TreasureDraw/ticketView").activeInHierarchy);
 		Assert.Equal("3", Label("TreasureDraw/ticketView/numLabel"));
@@ -146,7 +136,7 @@ public class Area10Tests
 	[Fact]
 	public void ShopChargePurchaseRefusedUnpaid()
 	{
-		Login();
+		GameWorld.Login();
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
 		var result = BuyFirstStone();
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "shop/stone/check");
@@ -159,7 +149,7 @@ public class Area10Tests
 	[Fact]
 	public void StoneShopAddedByTheHeaderClosesItself()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<ApplicationManager>.instance.gotoShopPopup.GotoShop();
 		PlayerHost.Wait(3f);
 		Assert.Equal(SceneId.ShopCharge, MonoSingleton<SceneManager>.instance.CurrentSceneId);
@@ -172,7 +162,7 @@ public class Area10Tests
 	[Fact]
 	public void ShopChargePurchasePaidByTest()
 	{
-		Login();
+		GameWorld.Login();
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
 		UnityEngine.Purchasing.UnityPurchasing.SetPaid("stone_10");
 		BuyFirstStone();
@@ -185,7 +175,7 @@ public class Area10Tests
 	[Fact]
 	public void StoneShopHistoryListsThePurchase()
 	{
-		Login();
+		GameWorld.Login();
 		UnityEngine.Purchasing.UnityPurchasing.SetPaid("stone_10");
 		BuyFirstStone();
 		PlayerHost.Execute("send ShopCharge OnClickHistory");
@@ -202,7 +192,7 @@ public class Area10Tests
 	[Fact]
 	public void ShopTopOpens()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Shop, null);
 		PlayerHost.Wait(3f);
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "shop/top");
@@ -213,7 +203,7 @@ public class Area10Tests
 	/// layouts (single + multi, single alone), each button a GachaExecuteButton.</summary>
 	static Gacha.Gacha OpenGacha()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.GetFooter().OnPressGacha();
 		GameObject root = null;
 		for (int i = 0; i < 60 && (root = PlayerHost.Find("Gacha")) == null; i++) PlayerHost.Frames(1);
@@ -395,7 +385,7 @@ public class Area10Tests
 	/// <summary>The shop top's button of that shop type (a GotoShopButton, as the scene file holds it) is tapped.</summary>
 	static void OpenShop(ShopData.SHOPTYPE type)
 	{
-		Login();
+		GameWorld.Login();
 		var button = new GameObject("shopButton").AddComponent<GotoShopButton>();
 		typeof(GotoShopButton).GetField("shopType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(button, type);
 		button.OnClickGotoShopButton();
@@ -464,7 +454,7 @@ public class Area10Tests
 	[Fact]
 	public void DarknessShopBuysWithCoin()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShopDarkness, null);
 		PlayerHost.Wait(3f);
 		Assert.Equal("Darkness Shop", Label("ShopDarkness/shopTitleLabel"));
@@ -482,7 +472,7 @@ public class Area10Tests
 	[Fact]
 	public void MysteryBagSellsBoxesUntilCoinRunsShort()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.MysteryBag, "100001");
 		PlayerHost.Wait(3f);
 		// The loader's onLoad, as the scene file wires it.
@@ -512,7 +502,7 @@ public class Area10Tests
 	[Fact]
 	public void EventGachaDrawsFromTheBoxUntilTokensRunOut()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventGacha, "107");
 		PlayerHost.Wait(3f);
 		Assert.Equal("20/20", Label("EventGacha/numLabel"));

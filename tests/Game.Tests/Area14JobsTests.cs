@@ -11,17 +11,6 @@ using static GameWorld;
 [Collection("game")]
 public class Area14ShinouAndRankTests
 {
-	static GameServer.Account Login()
-	{
-		Assert.NotNull(server);
-		Boot();
-		Player.PlayerHost.Wait(1f);
-		Player.PlayerHost.Execute("send Title StartLogin");
-		Player.PlayerHost.Wait(10f);
-		string uid = MonoSingleton<DataManager>.instance.playerData.uid;
-		return ((Dictionary<string, GameServer.Account>)Get(server.api, "accounts")).Values.First(a => a.uid.ToString() == uid);
-	}
-
 	static bool WaitFor(string path, float seconds)
 	{
 		for (float t = 0; t < seconds; t += 0.5f)
@@ -61,7 +50,7 @@ public class Area14ShinouAndRankTests
 	[Fact]
 	public void ShinouEventChallengesTheLeaderWithTheBattalionAndGroupsUp()
 	{
-		var account = Login();
+		var account = GameWorld.Login();
 		var colosseum = OpenShinou(account);
 		var info = Get(colosseum, "shinouInfo");
 		var top = Get(info, "top");
@@ -127,7 +116,7 @@ public class Area14ShinouAndRankTests
 	[Fact]
 	public void ShinouRandomEntryAsksForTheTicketAndNamesNoOpponent()
 	{
-		var account = Login();
+		var account = GameWorld.Login();
 		OpenShinou(account);
 		Player.PlayerHost.Execute("send Colosseum OnClickRandomEntry");
 		Assert.True(WaitFor("BattleMulti/entryShinou", 10f));
@@ -149,7 +138,7 @@ public class Area14ShinouAndRankTests
 	[Fact]
 	public void ShinouRefusesWithoutTicketsOrChallengesLeft()
 	{
-		var account = Login();
+		var account = GameWorld.Login();
 		var colosseum = OpenShinou(account, a => { a.shTickets = 0; a.shTopCount = 0; });
 		Assert.False(((Commons.LongTap)Get(colosseum, "randomButton")).isEnabled);
 		Assert.False(((Commons.LongTap)Get(Get(Get(colosseum, "shinouInfo"), "top"), "challengeButton")).isEnabled);
@@ -184,7 +173,7 @@ public class Area14ShinouAndRankTests
 	[Fact]
 	public void WinAtTheClassEdgeClimbsAClassAndARank()
 	{
-		var account = Login();
+		var account = GameWorld.Login();
 		account.colPoint = 80;
 		account.exp = 90;
 		int gran = account.gran;
@@ -236,7 +225,7 @@ public class Area14ShinouAndRankTests
 	[Fact]
 	public void LossAtTheClassEdgeClimbsNoClassAndSameRankShowsNoRankup()
 	{
-		var account = Login();
+		var account = GameWorld.Login();
 		account.colPoint = 95;
 		OpenColosseum();
 		Player.PlayerHost.Execute("send Colosseum OnClickSelectEntry");

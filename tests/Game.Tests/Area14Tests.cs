@@ -224,15 +224,6 @@ public class Area14SceneTests
 [Collection("game")]
 public class Area14JobTests
 {
-	static void Login()
-	{
-		Assert.NotNull(GameWorld.server);
-		GameWorld.Boot();
-		Player.PlayerHost.Wait(1f);
-		Player.PlayerHost.Execute("send Title StartLogin");
-		Player.PlayerHost.Wait(10f);
-	}
-
 	static T Child<T>(Component parent, string name) where T : Component
 	{
 		var go = new GameObject(name);
@@ -331,7 +322,7 @@ public class Area14JobTests
 	[Fact]
 	public void RankingListsTheColosseumRankersAndItsMonthlyRankingFiltersByTerm()
 	{
-		Login();
+		GameWorld.Login();
 		WithLayout(() =>
 		{
 			Player.PlayerHost.Find("MyPage").GetComponent<MyPage>().OnPressMenu(new GameObject("Ranking"));
@@ -365,7 +356,7 @@ public class Area14JobTests
 	[Fact]
 	public void RookieRankingFromMyPageListsTheRookiesOfTheWeek()
 	{
-		Login();
+		GameWorld.Login();
 		WithLayout(() =>
 		{
 			Assert.StartsWith("sent", Player.PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickRanking"));
@@ -387,7 +378,7 @@ public class Area14JobTests
 	[Fact]
 	public void GuildEventRankingListsTheGuildsMembers()
 	{
-		Login();
+		GameWorld.Login();
 		WithLayout(() =>
 		{
 			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildEntry);
@@ -423,7 +414,7 @@ public class Area14JobTests
 	[Fact]
 	public void RateBattleShowsRateRecordsRewardsAndMatchesTheNearestRate()
 	{
-		Login();
+		GameWorld.Login();
 		WithLayout(() =>
 		{
 			Assert.StartsWith("sent", Player.PlayerHost.Execute("send SceneManager ShowFooter true"));
@@ -464,7 +455,7 @@ public class Area14JobTests
 	[Fact]
 	public void RateBattleMatchIsSettledShownAndReplayedFromTheHistory()
 	{
-		Login();
+		GameWorld.Login();
 		WithLayout(() =>
 		{
 			Player.PlayerHost.Execute("send SceneManager ShowFooter true");

@@ -11,15 +11,6 @@ using Xunit;
 [Collection("game")]
 public class Area6JobsTests
 {
-	static void Login()
-	{
-		Assert.NotNull(GameWorld.server);
-		GameWorld.Boot();
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send Title StartLogin");
-		PlayerHost.Wait(10f);
-	}
-
 	static string Text(string path)
 	{
 		var go = PlayerHost.Find(path);
@@ -38,7 +29,7 @@ public class Area6JobsTests
 	/// </summary>
 	static GameObject OpenCharacterList()
 	{
-		Login();
+		GameWorld.Login();
 		var build = EngineHost.sceneBuilder;
 		EngineHost.sceneBuilder = name =>
 		{
@@ -178,7 +169,7 @@ public class Area6JobsTests
 	[Fact]
 	public void ItemDetailShowsTheItemOfAPresentGivenToThePlayer()
 	{
-		Login();
+		GameWorld.Login();
 		OpenPresentBox();
 		var row = PlayerHost.Find("Present/boxView").GetComponentsInChildren<PresentItem>().First(i => i.data.name == "Stamina Potion");
 		row.GetComponentInChildren<MultiTypeIcon>().OnTap();
@@ -212,7 +203,7 @@ public class Area6JobsTests
 	[Fact]
 	public void ItemListGivesAGiftItemToAFriend()
 	{
-		Login();
+		GameWorld.Login();
 		var aoi = Area11.OtherPlayer("Aoi");
 		Area6Tests.Me().friends.Add(aoi.uid);
 		var gift = OpenGift();
@@ -246,7 +237,7 @@ public class Area6JobsTests
 	[Fact]
 	public void GiftCountStaysWithinTheStock()
 	{
-		Login();
+		GameWorld.Login();
 		var gift = OpenGift();
 		string path = PlayerHost.PathOf(gift.gameObject);
 		var input = (UIInputEx)Get(gift, "giftNumInput");

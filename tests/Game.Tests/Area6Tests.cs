@@ -11,17 +11,6 @@ using Xunit;
 [Collection("game")]
 public class Area6Tests
 {
-	static void Login()
-	{
-		// The server (and the HTTP proxy setting) starts on first use of GameWorld.server, not in Boot.
-		Assert.NotNull(GameWorld.server);
-		GameWorld.Boot();
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send Title StartLogin");
-		PlayerHost.Wait(10f);
-		Assert.NotNull(MonoSingleton<DataManager>.instance.GetEquipment(3001));
-	}
-
 	/// <summary>Opens a scene and steps frames until its root is built; its serialized lists get their entries as the scene file holds them.</summary>
 	static GameObject Open(SceneId id, object param)
 	{
@@ -85,7 +74,7 @@ public class Area6Tests
 	[Fact]
 	public void AccessoryListOpensTheTappedAccessorysDetail()
 	{
-		Login();
+		GameWorld.Login();
 		Open(SceneId.AcceList, null);
 		PlayerHost.Wait(2f);
 		Assert.Equal("3/100", Text("AcceList/charCount"));
@@ -103,7 +92,7 @@ public class Area6Tests
 	[Fact]
 	public void AccessoryLockIsKeptAndAnUnknownOneShowsNothing()
 	{
-		Login();
+		GameWorld.Login();
 		var detail = Open(SceneId.AcceDetail, new AcceDetail.BootParam { eid = "2" });
 		PlayerHost.Wait(2f);
 		Assert.Equal("Iron Bracelet", Text("AcceDetail/acceName"));
@@ -127,7 +116,7 @@ public class Area6Tests
 	[Fact]
 	public void CharacterSelectListsTheOwnedCharacters()
 	{
-		Login();
+		GameWorld.Login();
 		Open(SceneId.CharacterSelect, null);
 		PlayerHost.Wait(2f);
 		PlayerHost.Execute("send CharacterSelect OnLoadAsset");
@@ -139,7 +128,7 @@ public class Area6Tests
 	[Fact]
 	public void CharacterBookGreysTheCharactersNotOwned()
 	{
-		Login();
+		GameWorld.Login();
 		Open(SceneId.CharacterBook, null);
 		PlayerHost.Wait(2f);
 		PlayerHost.Execute("send CharacterBook OnLoadAsset");
@@ -153,7 +142,7 @@ public class Area6Tests
 	[Fact]
 	public void AbilityStockShowsTheCharactersAbilitiesAndClosesWithThePicker()
 	{
-		Login();
+		GameWorld.Login();
 		Open(SceneId.AbilityStock, new AbilityStock.Param("1", null));
 		PlayerHost.Wait(2f);
 		var picker = PlayerHost.Find("AbilityStock/abilitySelect");
@@ -167,7 +156,7 @@ public class Area6Tests
 	[Fact]
 	public void MultiSkillDetailShowsTheSkillOfItsId()
 	{
-		Login();
+		GameWorld.Login();
 		Open(SceneId.MultiSkillDetail, 4001L);
 		PlayerHost.Wait(1f);
 		var skill = MonoSingleton<DataManager>.instance.GetMultiMaster(4001L);
@@ -180,7 +169,7 @@ public class Area6Tests
 	[Fact]
 	public void ItemUseSpendsOneUntilNoneIsLeft()
 	{
-		Login();
+		GameWorld.Login();
 		var root = Open(SceneId.ItemList, null);
 		PlayerHost.Wait(2f);
 		Assert.Equal("6", Text("ItemList/numLabel"));
@@ -202,7 +191,7 @@ public class Area6Tests
 	[Fact]
 	public void SortMenuHandsBackTheSkillOrder()
 	{
-		Login();
+		GameWorld.Login();
 		SortMenu.Result chosen = null;
 		var param = new SortMenu.BootParam { initStatus = new SortMenu.Result(SortMenu.MODE.SKILL), onSelected = r => chosen = r };
 		Open(SceneId.SortMenu, param);
@@ -221,7 +210,7 @@ public class Area6Tests
 	/// <summary>My Page's "MyChar" menu opens the player's own profile (its loader's onLoad is wired in the scene file, so it is sent).</summary>
 	static void OpenOwnProfile()
 	{
-		Login();
+		GameWorld.Login();
 		PlayerHost.Find("MyPage").GetComponent<MyPage>().OnPressMenu(new GameObject("MyChar"));
 		Assert.NotNull(WaitRoot(SceneId.CharacterProfile));
 		PlayerHost.Wait(2f);
@@ -320,7 +309,7 @@ public class Area6Tests
 	[Fact]
 	public void BooklizeMakesABookOfThePickedSkillForABlankBook()
 	{
-		Login();
+		GameWorld.Login();
 		var detail = OpenDetail("1");
 		detail.viewSkill.OnTapBooklizeButton();
 		PlayerHost.Wait(1f);
@@ -357,7 +346,7 @@ public class Area6Tests
 	[Fact]
 	public void BooklizeWithNoBlankBookOffersToBuyOne()
 	{
-		Login();
+		GameWorld.Login();
 		Items(Me())[5] = 0;
 		var detail = OpenDetail("1");
 		detail.viewSkill.OnTapBooklizeButton();
@@ -391,7 +380,7 @@ public class Area6Tests
 	[Fact]
 	public void LatentSkillIsUnlockedWithStonesAndBarredWhenShort()
 	{
-		Login();
+		GameWorld.Login();
 		var me = Me();
 		var give = typeof(GameServer.Api).GetMethod("GachaChar", BindingFlags.Static | BindingFlags.NonPublic);
 		var c = (Dictionary<string, object>)give.Invoke(null, new object[] { me, ((object[])GameServer.Api.master["character"]).Cast<Dictionary<string, object>>().First(m => Convert.ToInt32(m["id"]) == 1004) });

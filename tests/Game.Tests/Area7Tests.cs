@@ -8,15 +8,6 @@ using Xunit;
 [Collection("game")]
 public class Area7Tests
 {
-	static void Login()
-	{
-		Assert.NotNull(GameWorld.server);
-		GameWorld.Boot();
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send Title StartLogin");
-		PlayerHost.Wait(10f);
-	}
-
 	/// <summary>Sends one request as the party screens do and returns the answer's param.</summary>
 	static IDictionary<string, object> Request(string url, params (string, object)[] param)
 	{
@@ -42,7 +33,7 @@ public class Area7Tests
 	[Fact]
 	public void PartyNameIsRefusedWhenEmptyOrNgAndKeptOtherwise()
 	{
-		Login();
+		GameWorld.Login();
 		var popup = new GameObject("PartyNameEdit").AddComponent<PartyNameEdit>();
 		EngineHost.prefabFiller(popup);
 		var input = popup.GetComponentsInChildren<UIInputEx>(true).First();
@@ -75,7 +66,7 @@ public class Area7Tests
 	[Fact]
 	public void PartySetupKeepsItsMembersAndRefusesUnknownOnes()
 	{
-		Login();
+		GameWorld.Login();
 		var answer = Request("party/setup/all/", ("pid", 2), ("cids", new List<string> { "3", "0", "1" }), ("eids", new List<string> { "1", "0", "0" }));
 		var party = new PartyData.Party(null, (IDictionary<string, object>)answer["party"]);
 		Assert.Equal(new[] { "3", "0", "1", "0", "0" }, party.chars.Select(c => c.cid));
@@ -97,7 +88,7 @@ public class Area7Tests
 	[Fact]
 	public void PartyExpansionAddsASlotUntilTheCurrencyRunsOut()
 	{
-		Login();
+		GameWorld.Login();
 		var limits = new ShopData.ShopExpandLimitData(Request("shop/expand/"));
 		int before = limits.party_limit;
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
@@ -117,7 +108,7 @@ public class Area7Tests
 	[Fact]
 	public void BattalionEditorShowsItsPlatoonsAndOpensOneInThePlatoonEditor()
 	{
-		Login();
+		GameWorld.Login();
 		Request("party/setup/all/", ("pgid", "1"), ("pid", 2), ("cids", new List<string> { "1", "2" }), ("eids", new List<string>()));
 		// As the party menu's battalion button opens it (scene PartyBnEdit).
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
@@ -159,7 +150,7 @@ public class Area7Tests
 	[Fact]
 	public void PartyEditShowsTheSavedPartyAndSetsItMain()
 	{
-		Login();
+		GameWorld.Login();
 		Request("party/setup/all/", ("pid", 1), ("cids", new List<string> { "2", "0", "3" }), ("eids", new List<string>()));
 		OpenPartyEdit();
 		var dm = MonoSingleton<DataManager>.instance;
@@ -178,7 +169,7 @@ public class Area7Tests
 	[Fact]
 	public void PartyEditRenamesThroughItsNamePopup()
 	{
-		Login();
+		GameWorld.Login();
 		OpenPartyEdit();
 		PlayerHost.Execute("send PartyEdit OnTapPartyName");
 		Assert.Equal("Party 1", PlayerHost.Find("PartyEdit/nameEdit/nameInput").GetComponent<UIInputEx>().value);
@@ -196,7 +187,7 @@ public class Area7Tests
 	[Fact]
 	public void PartyExpandBuysSlotsUntilTheCurrencyRunsOut()
 	{
-		Login();
+		GameWorld.Login();
 		OpenPartyEdit();
 		PlayerHost.Execute("send PartyEdit OnTapPartyExpand");
 		PlayerHost.Wait(1f);
@@ -363,7 +354,7 @@ public class Area7Tests
 	[Fact]
 	public void PartyEditPlacesMembersAndAnAccessoryByDragAndDropAndSavesThem()
 	{
-		Login();
+		GameWorld.Login();
 		Request("party/setup/all/", ("pid", 1), ("cids", new List<string> { "1" }), ("eids", new List<string>()));
 		var select = OpenCharSelect();
 		var chars = select.GetDragCharacter();
@@ -401,7 +392,7 @@ public class Area7Tests
 	[Fact]
 	public void PartyEditRefusesAPartyWithoutLeaderAndAccessoriesOnEmptySlots()
 	{
-		Login();
+		GameWorld.Login();
 		Request("party/setup/all/", ("pid", 1), ("cids", new List<string> { "1", "2" }), ("eids", new List<string>()));
 		var select = OpenCharSelect();
 		var chars = select.GetDragCharacter();
@@ -435,7 +426,7 @@ public class Area7Tests
 	[Fact]
 	public void QuestPartyIconsSwapPlacesByDragAndDropAndTheEventSendsTheNewOrder()
 	{
-		Login();
+		GameWorld.Login();
 		var play = (QuestPlay)typeof(Area8Tests).GetMethod("StartQuest", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { 1001 });
 		GameObject first = play.chars[0].gameObject, second = play.chars[1].gameObject;
 		// The scene's icons stand in a row (laid out here 120 apart).

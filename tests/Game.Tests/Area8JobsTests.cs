@@ -10,14 +10,6 @@ public class Area8JobsTests
 {
 	const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-	static void Login()
-	{
-		GameWorld.Boot();
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send Title StartLogin");
-		PlayerHost.Wait(10f);
-	}
-
 	static string Text(string path)
 	{
 		var go = PlayerHost.Find(path);
@@ -41,7 +33,7 @@ public class Area8JobsTests
 	[Fact]
 	public void QuestWorldMapOpensTheChosenChaptersAreas()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.GetFooter().OnPressQuest();
 		var quest = Open("Quest").GetComponent<Quest>();
 		PlayerHost.Wait(2f);
@@ -88,7 +80,7 @@ public class Area8JobsTests
 	[Fact]
 	public void QuestDetailShowsTheQuestsEnemies()
 	{
-		Login();
+		GameWorld.Login();
 		var area = OpenQuestArea(1);
 		area.OnClickArea(area.GetChapterData().areas[0]);
 		// The area popup's go button.
@@ -140,7 +132,7 @@ public class Area8JobsTests
 	[Fact]
 	public void QuestBossPlaysTheBossBattleThenTheResult()
 	{
-		Login();
+		GameWorld.Login();
 		StartRun(1001);
 		var boot = new QuestData.QuestBossBootParam { chapterId = 1, questId = 1001, partyId = 1, supportUserId = "0", cids = new System.Collections.Generic.List<string>(), qType = QuestData.QUESTTYPE.NORMAL };
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestBoss, boot);
@@ -174,7 +166,7 @@ public class Area8JobsTests
 	[Fact]
 	public void BattleShipEntersFightsAndListsTheHistory()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.BattleShip, BattleShip.BattleShip.BattleShipType.NORMAL);
 		Open("BattleShip");
 		PlayerHost.Wait(2f);
@@ -208,7 +200,7 @@ public class Area8JobsTests
 	[Fact]
 	public void BattleMockReturnsToMyPageAtTheBattlesEnd()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.BattleMock, null);
 		var mock = Open("BattleMock").GetComponent<BattleMock>();
 		mock.battleLoader.onFinish.Add(new EventDelegate(mock, "OnBattleFinish"));

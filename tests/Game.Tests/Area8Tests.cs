@@ -9,16 +9,6 @@ using Xunit;
 [Collection("game")]
 public class Area8Tests
 {
-	static void Login()
-	{
-		Assert.NotNull(GameWorld.server);
-		GameWorld.Boot();
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send Title StartLogin");
-		PlayerHost.Wait(10f);
-		Assert.NotNull(MonoSingleton<DataManager>.instance.GetEquipment(3001));
-	}
-
 	static string Text(string path)
 	{
 		var go = PlayerHost.Find(path);
@@ -51,7 +41,7 @@ public class Area8Tests
 	[Fact]
 	public void StoryPlaysTheServersScenarioToTheEnd()
 	{
-		Login();
+		GameWorld.Login();
 		bool finished = false;
 		var param = new StoryData.BootParam { scenarioName = "A10105002", onFinished = () => finished = true };
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.Story, param);
@@ -75,7 +65,7 @@ public class Area8Tests
 	[Fact]
 	public void StoryBookListsTheChaptersOfTheStoriesSeen()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.Story, new StoryData.BootParam { scenarioName = "A20105002" });
 		WireStory();
 		PlayerHost.Wait(2f);
@@ -206,7 +196,7 @@ public class Area8Tests
 	[Fact]
 	public void QuestRunsThroughItsEventsToTheResult()
 	{
-		Login();
+		GameWorld.Login();
 		int qpt = MonoSingleton<DataManager>.instance.playerData.qpt, seen = GameWorld.server.api.requests.Count;
 		StartQuest(1001);
 		var start = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start");
@@ -231,7 +221,7 @@ public class Area8Tests
 	[Fact]
 	public void LockedQuestIsRefused()
 	{
-		Login();
+		GameWorld.Login();
 		int qpt = MonoSingleton<DataManager>.instance.playerData.qpt, seen = GameWorld.server.api.requests.Count;
 		StartQuest(2001);
 		PlayerHost.Wait(2f);
@@ -243,7 +233,7 @@ public class Area8Tests
 	[Fact]
 	public void EventQuestSelectListsTheServersEventArea()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false });
 		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
 		PlayerHost.Wait(2f);
@@ -274,7 +264,7 @@ public class Area8Tests
 	[Fact]
 	public void QuestPointsRecoveredWithCoinWhenShort()
 	{
-		Login();
+		GameWorld.Login();
 		// Four runs started spend the 20 quest points.
 		for (int i = 0; i < 4; i++) Ask("quest/play/start/", 1001);
 		var check = Ask("quest/area/lastcheck/", 1001);
@@ -311,7 +301,7 @@ public class Area8Tests
 	[Fact]
 	public void LostBossIsRetriedWithCoinAndTheQuestCleared()
 	{
-		Login();
+		GameWorld.Login();
 		var me = Me();
 		me.questsCleared.Add(1001);
 		Items(me)[1] = 0;
@@ -348,7 +338,7 @@ public class Area8Tests
 	[Fact]
 	public void EventQuestIsUnlockedByItemAndRefusedWithoutIt()
 	{
-		Login();
+		GameWorld.Login();
 		var me = Me();
 		Items(me)[4] = 0;
 		// The event area picked (as on coming back to it): its quest list opens.

@@ -16,7 +16,7 @@ public class Area9JobsTests
 	static GameObject Open()
 	{
 		const BindingFlags f = BindingFlags.Static | BindingFlags.NonPublic;
-		typeof(Area9Tests).GetMethod("Login", f).Invoke(null, null);
+		GameWorld.Login();
 		return (GameObject)typeof(Area9Tests).GetMethod("OpenComposition", f).Invoke(null, new object[] { "OnClickComposition" });
 	}
 
@@ -108,7 +108,7 @@ public class Area9JobsTests
 	static GameObject FuseTwoBooks(params string[] requests)
 	{
 		const BindingFlags f = BindingFlags.Static | BindingFlags.NonPublic;
-		typeof(Area9Tests).GetMethod("Login", f).Invoke(null, null);
+		GameWorld.Login();
 		// Requests made first (url?key=value&...), as another screen would make them.
 		foreach (var r in requests)
 		{

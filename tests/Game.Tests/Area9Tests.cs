@@ -8,15 +8,6 @@ using Xunit;
 [Collection("game")]
 public class Area9Tests
 {
-	static void Login()
-	{
-		Assert.NotNull(GameWorld.server);
-		GameWorld.Boot();
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send Title StartLogin");
-		PlayerHost.Wait(10f);
-	}
-
 	static GameObject Open(SceneId id, object param)
 	{
 		MonoSingleton<SceneManager>.instance.AddScene(id, param);
@@ -53,7 +44,7 @@ public class Area9Tests
 	[Fact]
 	public void ChangeRarityRaisesTheChosenCharacterUntilMaterialRunsOut()
 	{
-		Login();
+		GameWorld.Login();
 		var root = Open(SceneId.ChangeRarity, null);
 		PlayerHost.Wait(1f);
 		Send(root.GetComponent<ChangeRarity>(), "OnLoadAsset");
@@ -80,7 +71,7 @@ public class Area9Tests
 	[Fact]
 	public void SkillBookListsTheSkillsMetAndOpensOne()
 	{
-		Login();
+		GameWorld.Login();
 		var root = Open(SceneId.SkillBook, new SkillBook.BootParam { type = SkillBook.TYPE.SKILL });
 		PlayerHost.Wait(1f);
 		Send(root.GetComponent<SkillBook>(), "OnLoadAsset");
@@ -97,7 +88,7 @@ public class Area9Tests
 	[Fact]
 	public void AlchemyFusesTheChosenBooks()
 	{
-		Login();
+		GameWorld.Login();
 		var root = Open(SceneId.Alchemy, null);
 		// The colour meters (a serialized list) get their entries as the scene file holds them.
 		typeof(Area6Tests).GetMethod("FillLists", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { root });
@@ -192,7 +183,7 @@ public class Area9Tests
 	[Fact]
 	public void CompositionFeedsAMaterialToTheBaseUntilGranRunsShort()
 	{
-		Login();
+		GameWorld.Login();
 		var root = OpenComposition("OnClickComposition");
 		Assert.True(Shown("Composition/BASE"));
 		// Base 1 (Akane) eats 2 (Aoi: rare 30, Lv1 = 750 exp for 750 gran): Lv1 -> Lv5.
@@ -229,7 +220,7 @@ public class Area9Tests
 	[Fact]
 	public void AwakeningRaisesTheMaxLevelAndIsBarredWhenGranIsShort()
 	{
-		Login();
+		GameWorld.Login();
 		var root = OpenComposition("OnClickAwake");
 		// Akane (max Lv40) awakened with Aoi for 600 gran: max Lv50.
 		Do("send Composition/BASE/iconRoot/1 OnTap");
@@ -256,7 +247,7 @@ public class Area9Tests
 	[Fact]
 	public void AccessoryCompositionLevelsTheBaseAccessory()
 	{
-		Login();
+		GameWorld.Login();
 		var root = OpenComposition("OnClickComposition");
 		// The accessory tab: accessory 1 (rare 20) eats 2 and 3 (rare 10 and 30: 100 + 300 exp for 400 gran): Lv1 -> Lv3.
 		Do("send Composition/BASE OnClickAccessory");
@@ -279,7 +270,7 @@ public class Area9Tests
 	[Fact]
 	public void CharacterDisposalSellsThePickedCharactersOnceARareOneIsConfirmed()
 	{
-		Login();
+		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
 		PlayerHost.Wait(2f);
 		Do("send Party OnClickCharacterDisposal");
@@ -309,7 +300,7 @@ public class Area9Tests
 	[Fact]
 	public void AccessoryDisposalSellsThePickedAccessories()
 	{
-		Login();
+		GameWorld.Login();
 		// The scene file gives the accessory view the screen's one confirm popup (it calls back into the view).
 		var build = EngineHost.sceneBuilder;
 		EngineHost.sceneBuilder = name =>
@@ -343,7 +334,7 @@ public class Area9Tests
 	[Fact]
 	public void CompositionTeachesTheBaseTheSkillOfABook()
 	{
-		Login();
+		GameWorld.Login();
 		var root = OpenComposition("OnClickComposition");
 		// Akane takes Water Shot from its book (the second book: Aoi's skill) for 100 gran.
 		Do("send Composition/BASE/iconRoot/1 OnTap");

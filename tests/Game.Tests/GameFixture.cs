@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -59,6 +60,17 @@ public static class GameWorld
 		var dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Player.PlayerHost.Start(dir);
 		Player.PlayerHost.Wait(2f);
+	}
+
+	/// <summary>Boots and logs in from Title as a new player (past the tutorial); returns the server's account of that player.</summary>
+	public static GameServer.Account Login()
+	{
+		Boot();
+		Player.PlayerHost.Wait(1f);
+		Player.PlayerHost.Execute("send Title StartLogin");
+		Player.PlayerHost.Wait(10f);
+		var uid = long.Parse(MonoSingleton<DataManager>.instance.playerData.uid);
+		return ((System.Collections.Generic.Dictionary<string, GameServer.Account>)Get(server.api, "accounts")).Values.First(a => a.uid == uid);
 	}
 }
 
