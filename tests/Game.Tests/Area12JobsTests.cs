@@ -24,11 +24,6 @@ public class Area12JobsTests
 
 	static string Session { get { return MonoSingleton<ProtocolManager>.instance.GetSessionId(); } }
 
-	static GameServer.Account Account(long uid)
-	{
-		return ((Dictionary<string, GameServer.Account>)GameWorld.Get(GameWorld.server.api, "accounts")).Values.First(a => a.uid == uid);
-	}
-
 	static Dictionary<string, object> Sent(string url)
 	{
 		return GameWorld.server.api.requests.Last(q => q.Key.StartsWith(url)).Value;
@@ -234,7 +229,7 @@ public class Area12JobsTests
 	{
 		OpenHome(NewName());
 		var noa = Area11.OtherPlayer("Noa");
-		Account(noa.uid).level = 77;
+		GameWorld.Account(noa.uid).level = 77;
 		OpenMasterMenu();
 		// A range typed the wrong way round is searched the right way round.
 		Run("send " + M + " OnClickMasterMenuInviteUser", "type " + M + "/searchUser/rankMin 78", "type " + M + "/searchUser/rankMax 76",
@@ -282,7 +277,7 @@ public class Area12JobsTests
 		Assert.Equal("GLD_RECEIVE_APPLY_SUBSCRIPTION", Text("CharacterProfile/guildConfirmPopup/labelMsg"));
 		Run("send CharacterProfile/guildConfirmPopup OnClickOk");
 		Assert.Equal("RinGLD_MEMBER_JOINED", Text("CharacterProfile/guildConfirmPopup/msgDialog/labelMessage"));
-		Assert.Equal(Account(rin).gid.ToString(), HomeData.gid);
+		Assert.Equal(GameWorld.Account(rin).gid.ToString(), HomeData.gid);
 	}
 
 	[Fact]
@@ -297,7 +292,7 @@ public class Area12JobsTests
 		Area11.Call("guild/apply/", rin.session, new Dictionary<string, object> { { "gid", HomeData.gid }, { "ctrl_flg", "0" } });
 		Run("send CharacterProfile OnLoadAsset", "send CharacterProfile OnPressGuild", "send CharacterProfile/guildConfirmPopup OnClickOk");
 		Assert.Equal("GLD_APPLY_CANCELD", Text("CharacterProfile/guildConfirmPopup/msgDialog/labelMessage"));
-		Assert.Equal(0L, Account(rin.uid).gid);
+		Assert.Equal(0L, GameWorld.Account(rin.uid).gid);
 	}
 
 	[Fact]

@@ -11,17 +11,6 @@ using static GameWorld;
 [Collection("game")]
 public class Area14ShinouAndRankTests
 {
-	static bool WaitFor(string path, float seconds)
-	{
-		for (float t = 0; t < seconds; t += 0.5f)
-		{
-			var go = Player.PlayerHost.Find(path);
-			if (go != null && go.activeInHierarchy) return true;
-			Player.PlayerHost.Wait(0.5f);
-		}
-		return false;
-	}
-
 	static string Text(object owner, string field)
 	{
 		return ((UILabel)Get(owner, field)).text;

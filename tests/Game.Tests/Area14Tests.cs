@@ -83,17 +83,6 @@ public class Area14SceneTests
 		return go == null ? null : go.GetComponent<UILabel>().text;
 	}
 
-	static bool WaitFor(string root, float seconds)
-	{
-		for (float t = 0; t < seconds; t += 0.5f)
-		{
-			var go = Player.PlayerHost.Find(root);
-			if (go != null && go.activeInHierarchy) return true;
-			Player.PlayerHost.Wait(0.5f);
-		}
-		return false;
-	}
-
 	static void OpenColosseum()
 	{
 		Assert.NotNull(GameWorld.server);

@@ -57,28 +57,13 @@ public class Area15JobsTests
 	/// <summary>Logs a new player in and opens multi battles as the footer's battle menu does.</summary>
 	static MultiBattle.MultiBattle OpenHome()
 	{
-		GameWorld.Boot();
-		Run("send Title StartLogin");
-		PlayerHost.Wait(10f);
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = n => n == "MultiBattle" ? WireRoom(WireMulti(build(n))) : n == "MultiBattlePopup" ? WireAbility(WirePopup(build(n))) : build(n);
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MultiBattle);
-		Until(() => Active("MultiBattle/home"));
-		return PlayerHost.Find("MultiBattle").GetComponent<MultiBattle.MultiBattle>();
+		return OpenMulti(WireRoom, WireAbility);
 	}
 
 	/// <summary>Opens multi battles and makes a room there (the player its owner).</summary>
 	static MultiBattle.MultiBattle OpenRoom()
 	{
-		var scene = OpenHome();
-		scene.areaData = scene.battleData.normals[0];
-		scene.battleLevel = scene.areaData.levels[0];
-		scene.roomName = "Dusk";
-		scene.SetContent(null, MultiBattle.MultiBattlePanel.CONTENT.ROOMCREATE, null);
-		Until(() => Active("MultiBattle/roomCreate"));
-		Run("send MultiBattle/roomCreate OnPressButton MultiBattle/roomCreate/execButton");
-		Until(() => Active("MultiBattle/battleReady"));
-		return scene;
+		return MakeRoom(OpenHome());
 	}
 
 	/// <summary>Another player joins the room from their own client, and gets ready.</summary>

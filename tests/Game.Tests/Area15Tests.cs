@@ -76,15 +76,32 @@ public class Area15Tests
 	}
 
 	/// <summary>Logs a new player in and opens the multi battle scene as the footer's battle menu does.</summary>
-	static void OpenMulti()
+	/// <summary>Logs in and opens multi battles, its scenes laid out (and, when given, laid out further by moreMulti/morePopup).</summary>
+	internal static MultiBattle.MultiBattle OpenMulti(Func<GameObject, GameObject> moreMulti = null, Func<GameObject, GameObject> morePopup = null)
 	{
 		GameWorld.Boot();
 		Run("send Title StartLogin");
 		PlayerHost.Wait(10f);
 		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = n => n == "MultiBattle" ? WireMulti(build(n)) : n == "MultiBattlePopup" ? WirePopup(build(n)) : build(n);
+		moreMulti = moreMulti ?? (r => r);
+		morePopup = morePopup ?? (r => r);
+		EngineHost.sceneBuilder = n => n == "MultiBattle" ? moreMulti(WireMulti(build(n))) : n == "MultiBattlePopup" ? morePopup(WirePopup(build(n))) : build(n);
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MultiBattle);
 		Until(() => Active("MultiBattle/home"));
+		return PlayerHost.Find("MultiBattle").GetComponent<MultiBattle.MultiBattle>();
+	}
+
+	/// <summary>Makes a room "Dusk" in the first normal area at its first level, the player its owner.</summary>
+	internal static MultiBattle.MultiBattle MakeRoom(MultiBattle.MultiBattle scene)
+	{
+		scene.areaData = scene.battleData.normals[0];
+		scene.battleLevel = scene.areaData.levels[0];
+		scene.roomName = "Dusk";
+		scene.SetContent(null, MultiBattle.MultiBattlePanel.CONTENT.ROOMCREATE, null);
+		Until(() => Active("MultiBattle/roomCreate"));
+		Run("send MultiBattle/roomCreate OnPressButton MultiBattle/roomCreate/execButton");
+		Until(() => Active("MultiBattle/battleReady"));
+		return scene;
 	}
 
 	[Fact]
@@ -112,16 +129,9 @@ public class Area15Tests
 	[Fact]
 	public void MultiBattleMatchesStartsAndShowsTheResult()
 	{
-		OpenMulti();
+		var multi = OpenMulti();
 		int seen = GameWorld.server.api.requests.Count;
-		var scene = PlayerHost.Find("MultiBattle").GetComponent<MultiBattle.MultiBattle>();
-		scene.areaData = scene.battleData.normals[0];
-		scene.battleLevel = scene.areaData.levels[0];
-		scene.roomName = "Dusk";
-		scene.SetContent(null, MultiBattle.MultiBattlePanel.CONTENT.ROOMCREATE, null);
-		Until(() => Active("MultiBattle/roomCreate"));
-		Run("send MultiBattle/roomCreate OnPressButton MultiBattle/roomCreate/execButton");
-		Until(() => Active("MultiBattle/battleReady"));
+		MakeRoom(multi);
 		Run("send MultiBattle/battleReady OnPressButton MultiBattle/battleReady/ready");
 		Until(() => Active("MultiBattle/battleWait"));
 		Assert.Equal("Slime", Text("MultiBattle/battleWait/0/enemiy/nameLabel"));

@@ -20,15 +20,7 @@ static class Area16
 		PlayerHost.Wait(3);
 	}
 
-	public static GameServer.Account Account
-	{
-		get
-		{
-			long uid = long.Parse(MonoSingleton<DataManager>.instance.playerData.uid);
-			var accounts = (Dictionary<string, GameServer.Account>)typeof(GameServer.Api).GetField("accounts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(api);
-			return accounts.Values.First(a => a.uid == uid);
-		}
-	}
+	public static GameServer.Account Account { get { return GameWorld.Me(); } }
 
 	public static string Label(string path)
 	{

@@ -205,7 +205,7 @@ public class Area6JobsTests
 	{
 		GameWorld.Login();
 		var aoi = Area11.OtherPlayer("Aoi");
-		Area6Tests.Me().friends.Add(aoi.uid);
+		GameWorld.Me().friends.Add(aoi.uid);
 		var gift = OpenGift();
 		string path = PlayerHost.PathOf(gift.gameObject);
 		Assert.Equal("1", Text(path + "/countLabel"));
@@ -225,10 +225,10 @@ public class Area6JobsTests
 		Do("send " + PlayerHost.PathOf(message.gameObject) + " OnClickButton ok");
 		PlayerHost.Wait(1f);
 		Assert.False(gift.gameObject.activeSelf);
-		var present = Area6Tests.Account(aoi.uid).presents.Last();
+		var present = GameWorld.Account(aoi.uid).presents.Last();
 		Assert.Equal("3", present["mid"].ToString());
 		Assert.Equal("2", present["num"].ToString());
-		Assert.Equal(0, Area6Tests.Items(Area6Tests.Me())[3]);
+		Assert.Equal(0, Area6Tests.Items(GameWorld.Me())[3]);
 		// The list is asked again: the tickets are gone from it.
 		Assert.Equal("5", Text("ItemList/numLabel"));
 	}

@@ -285,17 +285,6 @@ public class Area6Tests
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.StartsWith("card/carddetail") && r.Value["cid"].ToString() == fav.data.cid);
 	}
 
-	/// <summary>The logged-in player's account on the server stand-in.</summary>
-	internal static GameServer.Account Me()
-	{
-		return Account(long.Parse(MonoSingleton<DataManager>.instance.playerData.uid));
-	}
-
-	internal static GameServer.Account Account(long uid)
-	{
-		return ((Dictionary<string, GameServer.Account>)GameWorld.Get(GameWorld.server.api, "accounts")).Values.First(a => a.uid == uid);
-	}
-
 	/// <summary>A character's detail as the character list opens it (book making and god-up enabled); the loader's onLoad is the scene file's.</summary>
 	static CharacterDetail OpenDetail(string cid)
 	{
@@ -322,14 +311,14 @@ public class Area6Tests
 				((GameObject)typeof(CharacterDetailSkillPlate).GetField(mark, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(plate)).SetActive(false);
 		plates[0].OnTap();
 		Assert.Equal("1", Text(PlayerHost.PathOf(popup.gameObject) + "/nextSkillItem"));
-		var shelf = (List<Dictionary<string, object>>)typeof(GameServer.Api).GetMethod("Books", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { Me() });
+		var shelf = (List<Dictionary<string, object>>)typeof(GameServer.Api).GetMethod("Books", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { GameWorld.Me() });
 		int books = Convert.ToInt32(shelf.First(b => Convert.ToInt32(b["skillid"]) == 2001)["num"]);
 		popup.OnExecute();
 		PlayerHost.Wait(2f);
 		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "card/booklize");
 		Assert.Equal("1", ((object[])ask.Value["s_slot_ids"])[0].ToString());
-		Assert.Equal(1, Me().items[5]);
-		Assert.Equal(books + 1, Convert.ToInt32(Me().books.First(b => Convert.ToInt32(b["skillid"]) == 2001)["num"]));
+		Assert.Equal(1, GameWorld.Me().items[5]);
+		Assert.Equal(books + 1, Convert.ToInt32(GameWorld.Me().books.First(b => Convert.ToInt32(b["skillid"]) == 2001)["num"]));
 		var made = popup.GetComponentsInChildren<CompositionSkillBookItem>(true).Where(i => i.data != null).ToList();
 		Assert.Single(made);
 		Assert.Equal("Fire Slash", made[0].data.master.name);
@@ -347,7 +336,7 @@ public class Area6Tests
 	public void BooklizeWithNoBlankBookOffersToBuyOne()
 	{
 		GameWorld.Login();
-		Items(Me())[5] = 0;
+		Items(GameWorld.Me())[5] = 0;
 		var detail = OpenDetail("1");
 		detail.viewSkill.OnTapBooklizeButton();
 		PlayerHost.Wait(1f);
@@ -371,7 +360,7 @@ public class Area6Tests
 		buy.OnPressYes();
 		PlayerHost.Wait(1f);
 		buy.OnResultClose();
-		Assert.Equal(1, Me().items[5]);
+		Assert.Equal(1, GameWorld.Me().items[5]);
 		Assert.Equal(coin - 10, MonoSingleton<DataManager>.instance.playerData.coin);
 		Assert.Equal("0", Text(path + "/nextSkillItem"));
 	}
@@ -381,7 +370,7 @@ public class Area6Tests
 	public void LatentSkillIsUnlockedWithStonesAndBarredWhenShort()
 	{
 		GameWorld.Login();
-		var me = Me();
+		var me = GameWorld.Me();
 		var give = typeof(GameServer.Api).GetMethod("GachaChar", BindingFlags.Static | BindingFlags.NonPublic);
 		var c = (Dictionary<string, object>)give.Invoke(null, new object[] { me, ((object[])GameServer.Api.master["character"]).Cast<Dictionary<string, object>>().First(m => Convert.ToInt32(m["id"]) == 1004) });
 		string cid = c["cid"].ToString();

@@ -285,16 +285,6 @@ public class Area8Tests
 		Assert.Equal(20, MonoSingleton<DataManager>.instance.playerData.qpt);
 		Assert.Equal(0, MonoSingleton<DataManager>.instance.playerData.coin);
 	}
-	static GameServer.Account Me()
-	{
-		var accounts = (Dictionary<string, GameServer.Account>)typeof(GameServer.Api).GetField("accounts", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameWorld.server.api);
-		return accounts.Values.First(a => a.uid.ToString() == MonoSingleton<DataManager>.instance.playerData.uid);
-	}
-
-	static Dictionary<long, int> Items(GameServer.Account a)
-	{
-		return (Dictionary<long, int>)typeof(GameServer.Api).GetMethod("Items", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { a });
-	}
 
 	/// <summary>A lost boss (an area's last quest: its boss wins the run's first fight) opens the continue scene: no Stamina Potion held,
 	/// so the item choice is locked and coin chosen; the coin retry (10) wins the boss again and the quest is cleared.</summary>
@@ -302,9 +292,9 @@ public class Area8Tests
 	public void LostBossIsRetriedWithCoinAndTheQuestCleared()
 	{
 		GameWorld.Login();
-		var me = Me();
+		var me = GameWorld.Me();
 		me.questsCleared.Add(1001);
-		Items(me)[1] = 0;
+		Area6Tests.Items(me)[1] = 0;
 		Ask("quest/play/start/", 1002);
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
 		// As QuestPlay opens the boss at the end of the road.
@@ -339,8 +329,8 @@ public class Area8Tests
 	public void EventQuestIsUnlockedByItemAndRefusedWithoutIt()
 	{
 		GameWorld.Login();
-		var me = Me();
-		Items(me)[4] = 0;
+		var me = GameWorld.Me();
+		Area6Tests.Items(me)[4] = 0;
 		// The event area picked (as on coming back to it): its quest list opens.
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false, qcidSelected = 9, qaidSelected = 901 });
 		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
@@ -363,13 +353,13 @@ public class Area8Tests
 		Assert.Equal("EQUEST_UNLOCK_BY_ITEM_NOT_ENOUGH", result.text);
 		Assert.DoesNotContain(9002, me.eventUnlocked);
 		popup.OnCloseTempUnlockResult();
-		Items(me)[4] = 1;
+		Area6Tests.Items(me)[4] = 1;
 		row.OnClickLock();
 		popup.OnClickExecuteUnlockByItem();
 		PlayerHost.Wait(1f);
 		Assert.Equal("EQUEST_UNLOCK_QUEST_BY_ITEM", result.text);
 		Assert.Equal(QuestData.Quest.STATUS.NEW, quest.status);
-		Assert.Equal(0, Items(me)[4]);
+		Assert.Equal(0, Area6Tests.Items(me)[4]);
 		Assert.Contains(9002, me.eventUnlocked);
 	}
 }

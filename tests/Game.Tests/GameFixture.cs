@@ -69,7 +69,30 @@ public static class GameWorld
 		Player.PlayerHost.Wait(1f);
 		Player.PlayerHost.Execute("send Title StartLogin");
 		Player.PlayerHost.Wait(10f);
-		var uid = long.Parse(MonoSingleton<DataManager>.instance.playerData.uid);
+		return Me();
+	}
+
+	/// <summary>Steps the game half a second at a time until object path is active, for seconds at most.</summary>
+	public static bool WaitFor(string path, float seconds)
+	{
+		for (float t = 0; t < seconds; t += 0.5f)
+		{
+			var go = Player.PlayerHost.Find(path);
+			if (go != null && go.activeInHierarchy) return true;
+			Player.PlayerHost.Wait(0.5f);
+		}
+		return false;
+	}
+
+	/// <summary>The logged-in player's account on the server stand-in.</summary>
+	public static GameServer.Account Me()
+	{
+		return Account(long.Parse(MonoSingleton<DataManager>.instance.playerData.uid));
+	}
+
+	/// <summary>The server stand-in's account of player uid.</summary>
+	public static GameServer.Account Account(long uid)
+	{
 		return ((System.Collections.Generic.Dictionary<string, GameServer.Account>)Get(server.api, "accounts")).Values.First(a => a.uid == uid);
 	}
 }
