@@ -342,6 +342,7 @@ namespace GameServer
 					res["my_data"] = users.Cast<Dictionary<string, object>>().First(u => u["uid"].ToString() == a.uid.ToString());
 					res["user_list"] = users.ToArray();
 					res["status"] = 0; res["evid"] = Str(req, "evid") ?? "0";
+					res["banner"] = new Dictionary<string, object> { { "type", 0 }, { "url", string.Empty }, { "jump", string.Empty } };
 					return true;
 				}
 				case "ranking/guild/inside":
