@@ -277,8 +277,9 @@ namespace Player
 			{
 				var go = Find(arg);
 				// A plain name that is no object stands for the scene file's button of that name, for handlers that
-				// read which button was tapped by its name (e.g. MypageSubMenu.OnPressSubMenu "Config"); gone after the frame.
-				if (go == null && t == typeof(GameObject) && arg.IndexOf('/') < 0) { go = new GameObject(arg); UnityEngine.Object.Destroy(go); }
+				// read which button was tapped by its name (e.g. MypageSubMenu.OnPressSubMenu "Config"); outside the
+				// scene, it lasts while the game holds it (a popup hands it back later).
+				if (go == null && t == typeof(GameObject) && arg.IndexOf('/') < 0) { go = EngineHost.CreatePrefab(arg); go.autoAddComponents = false; }
 				if (go == null) { err = "no object " + arg; return null; }
 				if (t == typeof(GameObject)) return go;
 				var c = go.GetComponents(typeof(Component)).FirstOrDefault(t.IsInstanceOfType);

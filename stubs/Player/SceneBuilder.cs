@@ -12,7 +12,9 @@ namespace Player
 	/// Builds scene X: an inactive root GameObject X with a UIRoot, SceneRoot (its _sceneId the SceneId member X) and the
 	/// MonoBehaviour class named X; every serialized Component/GameObject field left null gets a child object
 	/// named after the field (a prefab stand-in; a prefab asset when the field is named so), filled the same way, breadth first, depth- and size-limited.
-	/// Serialized arrays, Lists, strings and [Serializable] classes are made empty, as Unity's deserializer does.
+	/// Serialized arrays, Lists, strings and [Serializable] classes are made empty, as Unity's deserializer does; [Serializable]
+	/// objects that a class makes itself are filled too. What a scene file holds beyond these rules (a list's entries, the
+	/// concrete class of a base-typed field, a shared object, a hidden one) is in the table `parts`.
 	/// </summary>
 	public static class SceneBuilder
 	{
@@ -54,6 +56,49 @@ namespace Player
 			{ "ShopBasic", "ShopBase" },
 		};
 
+		/// <summary>What a scene file holds for one serialized field that no general rule gives.</summary>
+		public class Part
+		{
+			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path).</summary>
+			public int count;
+			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length).</summary>
+			public string[] names;
+			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
+			public string type;
+			/// <summary>The object (each entry) starts inactive: the code shows it when needed.</summary>
+			public bool hidden;
+			/// <summary>Built under this object instead of its holder: "/" the scene root, "/a/b" from the scene root, "a/b"
+			/// from the object of the key's first class.</summary>
+			public string parent;
+			/// <summary>The field refers to the object at this path (as parent's) instead of a new one.</summary>
+			public string link;
+			/// <summary>"member=v0|v1|..." (or "Class.member=..." on the object's component Class, added if missing): entry i
+			/// gets value i, a single value every entry.</summary>
+			public string[] set;
+		}
+
+		/// <summary>The scene files' content that no rule gives, by "Class.field" or "Class.field.field..." (a chain of fields
+		/// from an object of Class: one instance); the longest key wins.</summary>
+		static readonly Dictionary<string, Part> parts = new Dictionary<string, Part>
+		{
+			// issue 23: My Page and the home screens
+			// (end of issue 23)
+			// issue 24: characters, accessories, skills and items
+			// (end of issue 24)
+			// issue 25: parties and quest selection
+			// (end of issue 25)
+			// issue 26: quest play, battles and stories
+			// (end of issue 26)
+			// issue 27: composition, gacha and shops
+			// (end of issue 27)
+			// issue 28: friends, messages, presents and guilds
+			// (end of issue 28)
+			// issue 29: guild battles, colosseum, rankings, multi and free battles
+			// (end of issue 29)
+			// issue 30: login bonuses, events and debug screens
+			// (end of issue 30)
+		};
+
 		/// <summary>The MonoBehaviour class the scene's file holds: the one of the table above, else the class named after the
 		/// scene: global namespace first, then namespace X, then any namespace.</summary>
 		public static Type SceneClass(string name)
@@ -72,6 +117,9 @@ namespace Player
 			public GameObject host;
 			public int depth;
 			public Type[] path;
+			/// <summary>The keys that name this object in the table: its classes, and field chains from the objects above it,
+			/// each with the object of its first class.</summary>
+			public List<(string key, GameObject host)> keys;
 		}
 
 		/// <summary>Builds scene NAME (inactive); the engine activates it.</summary>
@@ -114,13 +162,21 @@ namespace Player
 		static void Fill(IEnumerable<Component> components, Type[] path)
 		{
 			var queue = new Queue<Pending>();
-			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path });
+			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path, keys = Keys(c.GetType(), c.gameObject, null, null) });
 			int made = 0;
 			var outer = held;
+			var outerLater = later;
 			held = new List<GameObject>();
-			try { while (queue.Count > 0) FillFields(queue.Dequeue(), queue, ref made); }
+			later = new List<Action>();
+			try
+			{
+				while (queue.Count > 0) FillFields(queue.Dequeue(), queue, ref made);
+				// Moves and links once every object is there, before any Awake.
+				foreach (var a in later) a();
+			}
 			finally
 			{
+				later = outerLater;
 				// Children made for component fields wait inactive until every field is filled, as a scene file's objects
 				// are whole before their Awake; deepest first, so each Awake runs once its parent is activated.
 				var mine = held;
@@ -130,6 +186,34 @@ namespace Player
 		}
 
 		static List<GameObject> held;
+		static List<Action> later;
+
+		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it.</summary>
+		static List<(string, GameObject)> Keys(Type t, GameObject host, List<(string key, GameObject host)> above, string field)
+		{
+			var keys = new List<(string, GameObject)>();
+			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host));
+			for (; t != null && t.Assembly == GameAssembly; t = t.BaseType)
+			{
+				keys.Add((t.Name, host));
+				if (t.FullName != t.Name) keys.Add((t.FullName, host));
+			}
+			return keys;
+		}
+
+		/// <summary>The table's part for field f of the pending object (the longest key), with the object of its first class.</summary>
+		static Part PartOf(Pending p, string field, out GameObject keyHost)
+		{
+			Part best = null;
+			int len = 0;
+			keyHost = null;
+			foreach (var k in p.keys)
+			{
+				var key = k.key + "." + field;
+				if (key.Length > len && parts.TryGetValue(key, out var part)) { best = part; len = key.Length; keyHost = k.host; }
+			}
+			return best;
+		}
 
 		/// <summary>Fills the serialized fields, declared by the game's types, of one component or serializable object.</summary>
 		static void FillFields(Pending p, Queue<Pending> queue, ref int made)
@@ -141,11 +225,25 @@ namespace Player
 				{
 					if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
-					if (f.GetValue(p.target) != null) continue;
 					try
 					{
-						var v = MakeValue(f, p, queue, ref made);
-						if (v != null) f.SetValue(p.target, v);
+						var part = PartOf(p, f.Name, out var keyHost);
+						var cur = f.GetValue(p.target);
+						if (cur == null)
+						{
+							var v = MakeValue(f, p, queue, ref made, part, keyHost);
+							if (v != null) f.SetValue(p.target, v);
+						}
+						// A list that its class makes empty still gets the scene's entries.
+						else if (cur is IList l && l.Count == 0 && Entries(part) > 0)
+						{
+							var v = MakeValue(f, p, queue, ref made, part, keyHost);
+							if (cur is Array) f.SetValue(p.target, v);
+							else foreach (var e in (IList)v) l.Add(e);
+						}
+						// A serializable object that its class makes itself holds the scene's values too.
+						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
+							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur.GetType(), p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
 					{
@@ -155,45 +253,167 @@ namespace Player
 			}
 		}
 
-		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made)
+		static int Entries(Part part) { return part == null ? 0 : part.names != null ? part.names.Length : part.count; }
+
+		static bool IsSerializable(Type ft)
+		{
+			return ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
+				&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly == GameAssembly;
+		}
+
+		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost)
 		{
 			var ft = f.FieldType;
 			if (ft == typeof(string)) return "";
-			if (ft.IsArray) return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
-			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+			var et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+			if (et != null)
+			{
+				if (ft.IsArray && ft.GetArrayRank() != 1) return null;
+				var items = new List<object>();
+				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
+					for (int i = 0; i < Entries(part); i++)
+						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost));
+				if (ft.IsArray)
+				{
+					var a = Array.CreateInstance(et, items.Count);
+					for (int i = 0; i < items.Count; i++) a.SetValue(items[i], i);
+					return a;
+				}
+				var list = (IList)Activator.CreateInstance(ft);
+				foreach (var o in items) list.Add(o);
+				return list;
+			}
 			if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
 			{
+				if (part != null && part.link != null)
+				{
+					var owner = p.target;
+					later.Add(() =>
+					{
+						var go = Resolve(part.link, keyHost);
+						if (go == null) { Debug.LogWarning("Scene builder: " + f.Name + ": no object " + part.link); return; }
+						f.SetValue(owner, ft == typeof(GameObject) ? (object)go : ft.IsAssignableFrom(typeof(Transform)) ? go.transform : go.GetComponent(ft) ?? go.AddComponent(ft));
+					});
+					return null;
+				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
-				if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-				// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
-				if (ft == typeof(UITweener)) ft = typeof(TweenAlpha);
-				if (ft.IsAbstract || ft.IsInterface || ft.ContainsGenericParameters) return null;
-				if (ft == typeof(MonoBehaviour) || ft == typeof(Behaviour)) return null;
-				// A field named like a prefab refers to a prefab asset (outside the scene, never awoken); others to a child.
-				bool asset = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-				var child = asset ? EngineHost.CreatePrefab(f.Name) : new GameObject(f.Name);
-				if (!asset) child.transform.SetParent(p.host.transform, false);
-				child.autoAddComponents = true;
-				made++;
-				if (ft == typeof(GameObject)) return child;
-				if (ft.IsAssignableFrom(typeof(Transform))) return child.transform;
-				if (!asset && held != null) { child.SetActive(false); held.Add(child); }
-				var comp = child.AddComponent(ft);
-				if (comp == null) return null;
-				// A prefab's Animation holds its clip (scripts play anim.clip.name).
-				if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = f.Name };
-				queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray() });
-				return comp;
+				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost);
 			}
-			if (ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
-				&& ft.IsDefined(typeof(SerializableAttribute), false) && !p.path.Contains(ft) && p.depth < MaxDepth
+			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var o = Activator.CreateInstance(ft, true);
-				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray() });
+				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ft, p.host, p.keys, f.Name) });
 				return o;
 			}
 			return null;
+		}
+
+		/// <summary>One object of a field (or one entry of a list field): a child of the holder named NAME, or a prefab asset
+		/// when the field is named so, with its component, filled in turn.</summary>
+		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost)
+		{
+			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
+			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
+			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
+			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
+			if (ct.IsAbstract && ct.Assembly == GameAssembly)
+			{
+				// The one concrete class of the game's that the field can hold.
+				var subs = GameTypes.Where(x => ct.IsAssignableFrom(x) && !x.IsAbstract && !x.ContainsGenericParameters).Take(2).ToList();
+				if (subs.Count == 1) ct = subs[0];
+			}
+			if (ct.IsAbstract || ct.IsInterface || ct.ContainsGenericParameters) return null;
+			if (ct == typeof(MonoBehaviour) || ct == typeof(Behaviour)) return null;
+			// A field named like a prefab refers to a prefab asset (outside the scene, never awoken); others to a child.
+			bool asset = field.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+			var child = asset ? EngineHost.CreatePrefab(name) : new GameObject(name);
+			if (!asset) child.transform.SetParent(p.host.transform, false);
+			child.autoAddComponents = true;
+			made++;
+			bool hidden = part != null && part.hidden;
+			if (part != null && part.parent != null && !asset)
+				later.Add(() =>
+				{
+					var to = Resolve(part.parent, keyHost);
+					if (to != null) child.transform.SetParent(to.transform, false);
+					else Debug.LogWarning("Scene builder: " + field + ": no object " + part.parent);
+				});
+			if (ft == typeof(GameObject) || ct.IsAssignableFrom(typeof(Transform)))
+			{
+				if (hidden) child.SetActive(false);
+				Set(child, null, part, index);
+				return ft == typeof(GameObject) ? (object)child : child.transform;
+			}
+			if (!asset)
+			{
+				child.SetActive(false);
+				if (!hidden && held != null) held.Add(child);
+			}
+			var comp = child.AddComponent(ct);
+			if (comp == null) return null;
+			// A prefab's Animation holds its clip (scripts play anim.clip.name).
+			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
+			Set(child, comp, part, index);
+			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ct, child, p.keys, field) });
+			return comp;
+		}
+
+		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
+		/// component Class (added if missing).</summary>
+		static void Set(GameObject go, Component comp, Part part, int index)
+		{
+			if (part == null || part.set == null) return;
+			foreach (var s in part.set)
+			{
+				int eq = s.IndexOf('=');
+				var member = s.Substring(0, eq);
+				var values = s.Substring(eq + 1).Split('|');
+				if (values.Length > 1 && index >= values.Length) continue;
+				var value = values[values.Length == 1 ? 0 : index];
+				object target = comp ?? (object)go;
+				int dot = member.LastIndexOf('.');
+				if (dot > 0)
+				{
+					var cn = member.Substring(0, dot);
+					var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
+					target = go.GetComponent(type) ?? go.AddComponent(type);
+					member = member.Substring(dot + 1);
+				}
+				for (var t = target.GetType(); t != null; t = t.BaseType)
+				{
+					var fi = t.GetField(member, InstanceFields);
+					if (fi != null) { fi.SetValue(target, Parse(fi.FieldType, value)); break; }
+					var pi = t.GetProperty(member, InstanceFields);
+					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
+				}
+			}
+		}
+
+		static object Parse(Type t, string v)
+		{
+			if (t == typeof(string) || t == typeof(object)) return v;
+			if (t.IsEnum) return Enum.Parse(t, v, true);
+			return Convert.ChangeType(v, Nullable.GetUnderlyingType(t) ?? t, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>The object at PATH: "/" the scene root, "/a/b" from the scene root, "a/b" from the given object; a segment
+		/// NAME#N is the Nth child of that name.</summary>
+		static GameObject Resolve(string path, GameObject from)
+		{
+			var t = from.transform;
+			if (path.StartsWith("/")) while (t.parent != null) t = t.parent;
+			foreach (var seg in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int hash = seg.LastIndexOf('#'), nth = 1;
+				var n = hash > 0 && int.TryParse(seg.Substring(hash + 1), out nth) ? seg.Substring(0, hash) : seg;
+				if (hash <= 0 || n == seg) nth = 1;
+				Transform next = null;
+				for (int i = 0; i < t.childCount && next == null; i++) if (t.GetChild(i).name == n && --nth == 0) next = t.GetChild(i);
+				if (next == null) return null;
+				t = next;
+			}
+			return t.gameObject;
 		}
 
 		/// <summary>A component of the type on the host or its parents (a reference back up the tree), not the field's owner
