@@ -32,17 +32,23 @@ namespace GameServer
 			(@"quest/play_cursor_\d+", "motion", new[] { "quest_move", "quest_move_touch" }),
 			(@"common/char_bg_effect_\d+", "motion", new[] { "fire", "water", "tree", "light", "dark", "god" }
 				.SelectMany(a => new[] { "N", "R", "SR", "SSR", "UR", "GOD", "SGOD" }.SelectMany(r => new[] { r, r + "+" }).Select(r => "detail_" + a + "_" + r)).ToArray()),
-			(@"battle_start/\d+", "skeleton", new[] { "vs_in", "vs_loop" }),
+			(@"battle_start/\d+", "skeleton", new[] { "vs_in:vs_in@0,vs_out@0.8,vs_end@1", "vs_loop" }),
 			(@"battle/result/(win|bosswin|enemywin)_\d+", "skeleton", new[] { "win01_in", "win01_loop" }),
 			(@"battle/result/lose_\d+", "skeleton", new[] { "lose01_in", "lose01_loop" }),
 			(@"home_bg/shop_dr_ef(/\d+|fect)", "motion", new[] { "yamishop" }),
 		};
 
-		/// <summary>Spine JSON of a skeleton with a root bone and the named animations.</summary>
+		/// <summary>Spine JSON of a skeleton with a root bone and the named animations; "NAME:EVENT@TIME,..." is an animation
+		/// with the events the game waits for.</summary>
 		static string BlankSkeleton(string[] anims)
 		{
-			const string still = "{\"bones\":{\"root\":{\"rotate\":[{\"time\":0,\"angle\":0},{\"time\":1,\"angle\":0}]}}}";
-			return "{\"skeleton\":{},\"bones\":[{\"name\":\"root\"}],\"animations\":{" + string.Join(",", anims.Select(a => "\"" + a + "\":" + still)) + "}}";
+			const string still = "\"bones\":{\"root\":{\"rotate\":[{\"time\":0,\"angle\":0},{\"time\":1,\"angle\":0}]}}";
+			return "{\"skeleton\":{},\"bones\":[{\"name\":\"root\"}],\"animations\":{" + string.Join(",", anims.Select(a =>
+			{
+				var p = a.Split(':');
+				var events = p.Length == 1 ? "" : ",\"events\":[" + string.Join(",", p[1].Split(',').Select(e => "{\"time\":" + e.Split('@')[1] + ",\"name\":\"" + e.Split('@')[0] + "\"}")) + "]";
+				return "\"" + p[0] + "\":{" + still + events + "}";
+			})) + "}}";
 		}
 
 		public static byte[] Get(string path, out string type)

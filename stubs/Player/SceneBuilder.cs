@@ -70,6 +70,11 @@ namespace Player
 			/// <summary>Built under this object instead of its holder: "/" the scene root, "/a/b" from the scene root, "a/b"
 			/// from the object of the key's first class.</summary>
 			public string parent;
+			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad) calls METHOD of the
+			/// object of the key's first class, as the scene file wires it.</summary>
+			public string[] on;
+			/// <summary>The scene file leaves the field empty, where a rule would make it.</summary>
+			public bool none;
 			/// <summary>The field refers to the object at this path (as parent's) instead of a new one.</summary>
 			public string link;
 			/// <summary>"member=v0|v1|..." (or "Class.member=..." on the object's component Class, added if missing): entry i
@@ -97,6 +102,12 @@ namespace Player
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
 			// (end of issue 30)
+			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
+			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
+			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
+			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
+			{ "Alert.busyView", new Part { hidden = true } }, { "Alert.cancelView", new Part { hidden = true } },
+			{ "Alert.confirmView", new Part { hidden = true } },
 		};
 
 		/// <summary>The MonoBehaviour class the scene's file holds: the one of the table above, else the class named after the
@@ -119,7 +130,7 @@ namespace Player
 			public Type[] path;
 			/// <summary>The keys that name this object in the table: its classes, and field chains from the objects above it,
 			/// each with the object of its first class.</summary>
-			public List<(string key, GameObject host)> keys;
+			public List<(string key, GameObject host, object owner)> keys;
 		}
 
 		/// <summary>Builds scene NAME (inactive); the engine activates it.</summary>
@@ -162,7 +173,7 @@ namespace Player
 		static void Fill(IEnumerable<Component> components, Type[] path)
 		{
 			var queue = new Queue<Pending>();
-			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path, keys = Keys(c.GetType(), c.gameObject, null, null) });
+			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path, keys = Keys(c, c.gameObject, null, null) });
 			int made = 0;
 			var outer = held;
 			var outerLater = later;
@@ -189,28 +200,29 @@ namespace Player
 		static List<Action> later;
 
 		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it.</summary>
-		static List<(string, GameObject)> Keys(Type t, GameObject host, List<(string key, GameObject host)> above, string field)
+		static List<(string, GameObject, object)> Keys(object o, GameObject host, List<(string key, GameObject host, object owner)> above, string field)
 		{
-			var keys = new List<(string, GameObject)>();
-			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host));
-			for (; t != null && t.Assembly == GameAssembly; t = t.BaseType)
+			var keys = new List<(string, GameObject, object)>();
+			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host, k.owner));
+			for (var t = o.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
 			{
-				keys.Add((t.Name, host));
-				if (t.FullName != t.Name) keys.Add((t.FullName, host));
+				keys.Add((t.Name, host, o));
+				if (t.FullName != t.Name) keys.Add((t.FullName, host, o));
 			}
 			return keys;
 		}
 
 		/// <summary>The table's part for field f of the pending object (the longest key), with the object of its first class.</summary>
-		static Part PartOf(Pending p, string field, out GameObject keyHost)
+		static Part PartOf(Pending p, string field, out GameObject keyHost, out object keyOwner)
 		{
 			Part best = null;
 			int len = 0;
 			keyHost = null;
+			keyOwner = null;
 			foreach (var k in p.keys)
 			{
 				var key = k.key + "." + field;
-				if (key.Length > len && parts.TryGetValue(key, out var part)) { best = part; len = key.Length; keyHost = k.host; }
+				if (key.Length > len && parts.TryGetValue(key, out var part)) { best = part; len = key.Length; keyHost = k.host; keyOwner = k.owner; }
 			}
 			return best;
 		}
@@ -227,23 +239,23 @@ namespace Player
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					try
 					{
-						var part = PartOf(p, f.Name, out var keyHost);
+						var part = PartOf(p, f.Name, out var keyHost, out var keyOwner);
 						var cur = f.GetValue(p.target);
 						if (cur == null)
 						{
-							var v = MakeValue(f, p, queue, ref made, part, keyHost);
+							var v = MakeValue(f, p, queue, ref made, part, keyHost, keyOwner);
 							if (v != null) f.SetValue(p.target, v);
 						}
 						// A list that its class makes empty still gets the scene's entries.
 						else if (cur is IList l && l.Count == 0 && Entries(part) > 0)
 						{
-							var v = MakeValue(f, p, queue, ref made, part, keyHost);
+							var v = MakeValue(f, p, queue, ref made, part, keyHost, keyOwner);
 							if (cur is Array) f.SetValue(p.target, v);
 							else foreach (var e in (IList)v) l.Add(e);
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
 						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
-							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur.GetType(), p.host, p.keys, f.Name) });
+							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
 					{
@@ -261,10 +273,11 @@ namespace Player
 				&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly == GameAssembly;
 		}
 
-		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost)
+		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost, object keyOwner)
 		{
 			var ft = f.FieldType;
 			if (ft == typeof(string)) return "";
+			if (part != null && part.none) return null;
 			var et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 			if (et != null)
 			{
@@ -272,7 +285,7 @@ namespace Player
 				var items = new List<object>();
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
-						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost));
+						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost, keyOwner));
 				if (ft.IsArray)
 				{
 					var a = Array.CreateInstance(et, items.Count);
@@ -297,13 +310,13 @@ namespace Player
 					return null;
 				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
-				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost);
+				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost, keyOwner);
 			}
 			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var o = Activator.CreateInstance(ft, true);
-				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ft, p.host, p.keys, f.Name) });
+				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(o, p.host, p.keys, f.Name) });
 				return o;
 			}
 			return null;
@@ -311,7 +324,7 @@ namespace Player
 
 		/// <summary>One object of a field (or one entry of a list field): a child of the holder named NAME, or a prefab asset
 		/// when the field is named so, with its component, filled in turn.</summary>
-		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost)
+		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
 			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
@@ -355,7 +368,15 @@ namespace Player
 			// A prefab's Animation holds its clip (scripts play anim.clip.name).
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
-			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ct, child, p.keys, field) });
+			if (part != null && part.on != null && keyOwner is MonoBehaviour mb)
+				foreach (var w in part.on)
+				{
+					// The scene file's wiring: the object's event list (a button's onClick, a tween's onFinished, a loader's
+					// onLoad) calls a method of the key's first object.
+					var list = Member(comp, w.Substring(0, w.IndexOf('='))) as List<EventDelegate>;
+					if (list != null) list.Add(new EventDelegate(mb, w.Substring(w.IndexOf('=') + 1)));
+				}
+			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field) });
 			return comp;
 		}
 
@@ -388,6 +409,18 @@ namespace Player
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
 				}
 			}
+		}
+
+		static object Member(object o, string member)
+		{
+			for (var t = o.GetType(); t != null; t = t.BaseType)
+			{
+				var fi = t.GetField(member, InstanceFields);
+				if (fi != null) return fi.GetValue(o);
+				var pi = t.GetProperty(member, InstanceFields);
+				if (pi != null && pi.CanRead) return pi.GetValue(o);
+			}
+			return null;
 		}
 
 		static object Parse(Type t, string v)

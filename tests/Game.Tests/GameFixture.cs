@@ -84,6 +84,23 @@ public static class GameWorld
 		return false;
 	}
 
+	/// <summary>Steps the game until a battle's ending waits for its tap, then taps it as a player would; for seconds at most.</summary>
+	public static bool TapBattleEnding(float seconds = 30f)
+	{
+		for (float t = 0; t < seconds; t += 0.5f)
+		{
+			foreach (var r in UnityEngine.EngineHost.rootObjects)
+				foreach (var e in r.GetComponentsInChildren<BattleEndingDefault>())
+					if ((bool)Get(e, "isWait"))
+					{
+						e.SendMessage("OnPress", true);
+						return true;
+					}
+			Player.PlayerHost.Wait(0.5f);
+		}
+		return false;
+	}
+
 	/// <summary>The logged-in player's account on the server stand-in.</summary>
 	public static GameServer.Account Me()
 	{
