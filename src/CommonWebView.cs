@@ -44,8 +44,37 @@ public class CommonWebView : MonoBehaviour
 	private void OnStartScene(object param)
 	{
 		bootParam = param as BootParam ?? new BootParam();
-		url = string.IsNullOrEmpty(bootParam.directUrl) ? string.Empty : CommonURL.Filter(bootParam.directUrl);
-		if (titleLabel != null) titleLabel.text = bootParam.title ?? string.Empty;
+		if (string.IsNullOrEmpty(bootParam.directUrl) && bootParam.type != TYPE.NONE)
+		{
+			// A help or rates page: the server names its address and title by type and id, as for the inquiry form.
+			var service = new ProtocolService.DefaultService();
+			service.url = "announce/url/";
+			service.request.param.Add("type", (int)bootParam.type);
+			service.request.param.Add("urlid", bootParam.urlid);
+			service.request.param.Add("subid", bootParam.subid);
+			service.onRecieveResponse += OnReceiveUrl;
+			service.isLoading = false;
+			ProtocolManager.Request(service);
+			MonoSingleton<SceneManager>.instance.ShowLoading(true, Loading.TYPE.CONNECT, 0f);
+			return;
+		}
+		Open(bootParam.directUrl, bootParam.title);
+	}
+
+	private void OnReceiveUrl(ProtocolService.ProtocolServiceBase service)
+	{
+		MonoSingleton<SceneManager>.instance.HideLoading(0f, false);
+		object url, title;
+		var param = service.responseObject.param;
+		param.TryGetValue("url", out url);
+		param.TryGetValue("title", out title);
+		Open(url as string, bootParam.title ?? title as string);
+	}
+
+	private void Open(string directUrl, string title)
+	{
+		url = string.IsNullOrEmpty(directUrl) ? string.Empty : CommonURL.Filter(directUrl);
+		if (titleLabel != null) titleLabel.text = title ?? string.Empty;
 		MonoSingleton<CommonDebugWindow>.instance.AddMessage("WebView: " + url);
 		if (bootParam.onOpen != null) bootParam.onOpen();
 	}

@@ -1,4 +1,4 @@
-// Stand-in for the game server's news urls (area 5: announce/, announce/read/) and its error answers (Alert).
+// Stand-in for the game server's news urls (area 5: announce/, announce/read/, announce/url/) and its error answers (Alert).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -101,6 +101,15 @@ namespace GameServer
 		/// 5 awakening, 6 close); by Tips.CONTENT number, quest for the others.
 		/// </summary>
 		static readonly int[] tipsButtons = { 0, 1, 5, 3, 1, 1, 2, 6, 2, 1, 2, 2, 2, 1 };
+
+		/// <summary>announce/url/: the page of a type (CommonWebView.TYPE: 1 help, 2 gacha rates; 100 the inquiry form) and id,
+		/// and the title of a help or rates page.</summary>
+		static void WebPage(Dictionary<string, object> req, Dictionary<string, object> res)
+		{
+			int type = Int(req, "type", 0), id = Int(req, "urlid", 0);
+			res["url"] = "http://app.gameserver.example/game/static/announce_url" + (type == 100 ? "" : "_" + type + "_" + id) + ".html";
+			if (type == 1 || type == 2) res["title"] = (type == 1 ? "Help " : "Gacha rates ") + id;
+		}
 
 		int Unread(Account a, int genre)
 		{

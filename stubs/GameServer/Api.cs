@@ -130,8 +130,10 @@ namespace GameServer
 				case "tutorial/toc":
 				case "tutorial/report":
 				case "tutorial/official":
-				case "announce/url":
 					res["url"] = "http://app.gameserver.example/game/static/" + url.Replace('/', '_') + ".html";
+					break;
+				case "announce/url":
+					WebPage(req, res);
 					break;
 				default:
 					if (a == null)
@@ -271,11 +273,11 @@ namespace GameServer
 			{
 				res["favchar"] = new Dictionary<string, object> { { "cid", fav["cid"] }, { "mid", fav["mid"] }, { "rare", fav["rare"] }, { "attr", fav["attr"] }, { "awake", fav["awake"] } };
 			}
-			res["friend_approval_num"] = 0;
-			res["message_unread_num"] = 0;
+			res["friend_approval_num"] = FriendApprovalNum(a);
+			res["message_unread_num"] = MessageUnreadNum(a);
 			res["needwins"] = 0;
 			res["lockstatus"] = 0;
-			res["guildname"] = string.Empty;
+			res["guildname"] = GuildOf(a)?.name ?? string.Empty;
 			res["unreadcnt"] = 0;
 			res["announce_cnt"] = Unread(a, 0) + Unread(a, 1) + Unread(a, 2);
 			res["miko_present_cnt"] = 0;

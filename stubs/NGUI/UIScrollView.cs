@@ -444,7 +444,6 @@ public class UICenterOnChild : MonoBehaviour
 			Vector3[] corners = mScrollView.panel.worldCorners;
 			CenterOn(target, (corners[2] + corners[0]) * 0.5f);
 		}
-		else CenterOn(target, Vector3.zero);
 	}
 
 	void CenterOn(Transform target, Vector3 panelCenter)
