@@ -48,7 +48,7 @@ namespace GameServer
 		static List<Dictionary<string, object>> MakeAnnounces()
 		{
 			var list = new List<Dictionary<string, object>>();
-			int[] counts = { 7, 1, 2 };
+			int[] counts = { 7, 2, 2 };
 			int n = 1;
 			for (int genre = 0; genre < counts.Length; genre++)
 			{

@@ -119,6 +119,7 @@ namespace Player
 				else if (Is(c, "SkeletonAnimation")) sb.Append(" [spine \"").Append(Get(c, "state")).Append("\"]");
 				else if (Is(c, "UIButton") && Equals(Get(c, "isEnabled"), false)) sb.Append(" [disabled]");
 				else if (HasStringValue(c)) sb.Append(" [input \"").Append(Get(c, "value")).Append("\"]");
+				else if (Is(c, "UISlider")) sb.Append(" [slider ").Append(Get(c, "value")).Append(']');
 			}
 			sb.Append('\n');
 			for (int i = 0; i < go.transform.childCount; i++)
@@ -213,12 +214,13 @@ namespace Player
 						var go = Find(toks[1]);
 						if (go == null) return "error: no object " + toks[1];
 						string text = toks.Count > 2 ? Unquote(rests[2]) : "";
-						var c = go.GetComponents(typeof(Component)).FirstOrDefault(HasStringValue);
+						// A slider (scroll bar) takes a number from 0 to 1, as a drag of its thumb would leave it.
+						var c = go.GetComponents(typeof(Component)).FirstOrDefault(x => HasStringValue(x) || Is(x, "UISlider"));
 						if (c == null) return "error: " + toks[1] + " has no input field";
 						string r = Protect(() =>
 						{
 							var p = c.GetType().GetProperty("value", BindingFlags.Instance | BindingFlags.Public);
-							if (p != null) p.SetValue(c, text);
+							if (p != null) p.SetValue(c, p.PropertyType == typeof(float) ? (object)float.Parse(text, CultureInfo.InvariantCulture) : text);
 							else c.GetType().GetField("value", BindingFlags.Instance | BindingFlags.Public).SetValue(c, text);
 						});
 						Frames(framesPerCommand);

@@ -82,6 +82,17 @@ namespace Player
 		static readonly Dictionary<string, Part> parts = new Dictionary<string, Part>
 		{
 			// issue 23: My Page and the home screens
+			{ "MyPage.characters", new Part { count = 3, set = new[] { "index=0|1|2" } } },
+			{ "MyPage.characters.chara", new Part { names = new[] { "chara0", "chara1", "chara2" }, parent = "_chara" } },
+			{ "Announce.toggles", new Part { count = 3, set = new[] { "genre=ANNOUNCEMENT|MAINTENANCE|PLAYGUIDE" } } },
+			{ "Announce.toggles.root", new Part { names = new[] { "newsTab", "mainteTab", "guideTab" } } },
+			{ "ConfigPopup.soundToggles", new Part { names = new[] { "4", "5" } } },
+			{ "ConfigPopup.notifyToggles", new Part { names = new[] { "12" } } },
+			{ "ConfigPopup.volumeBar", new Part { names = new[] { "1", "2", "3" } } },
+			{ "ConfigPopup.noticeLabel", new Part { hidden = true } },
+			{ "Tips.scrollView", new Part { parent = "main" } },
+			{ "Tips.centerOnChild", new Part { parent = "main/scrollView" } },
+			{ "Tips.togglePrefab", new Part { set = new[] { "UIToggle.group=23" } } },
 			// (end of issue 23)
 			// issue 24: characters, accessories, skills and items
 			// (end of issue 24)
@@ -120,6 +131,8 @@ namespace Player
 			/// <summary>The keys that name this object in the table: its classes, and field chains from the objects above it,
 			/// each with the object of its first class.</summary>
 			public List<(string key, GameObject host)> keys;
+			/// <summary>An entry of a list of serializable objects: its number, for the names and values of its fields' parts.</summary>
+			public int index;
 		}
 
 		/// <summary>Builds scene NAME (inactive); the engine activates it.</summary>
@@ -273,6 +286,15 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost));
+				// Entries of serializable objects (a row's parts), filled in turn; entry i's fields take their parts' i-th names and values.
+				else if (IsSerializable(et) && p.depth < MaxDepth && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					for (int i = 0; i < Entries(part); i++)
+					{
+						var o = Activator.CreateInstance(et, true);
+						Set(null, o, part, i);
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(et).ToArray(), keys = Keys(et, p.host, p.keys, f.Name), index = i });
+						items.Add(o);
+					}
 				if (ft.IsArray)
 				{
 					var a = Array.CreateInstance(et, items.Count);
@@ -297,7 +319,7 @@ namespace Player
 					return null;
 				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
-				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost);
+				return MakeObject(ft, part != null && part.names != null ? part.names[p.index] : f.Name, f.Name, p, queue, ref made, part, p.index, keyHost);
 			}
 			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -361,7 +383,7 @@ namespace Player
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
 		/// component Class (added if missing).</summary>
-		static void Set(GameObject go, Component comp, Part part, int index)
+		static void Set(GameObject go, object comp, Part part, int index)
 		{
 			if (part == null || part.set == null) return;
 			foreach (var s in part.set)
