@@ -180,8 +180,8 @@ public class Area5Tests
 		// The rookie ranking's help button on My Page opens its tips: two pages, the second with a button to its screen.
 		PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickHelp");
 		PlayerHost.Wait(2f);
-		Assert.Equal(2, PlayerHost.Find("Tips/centerOnChild").transform.childCount);
-		Assert.Equal("Go", Label("Tips/centerOnChild/contentPrefab#2/buttonLabel"));
+		Assert.Equal(2, PlayerHost.Find("Tips/main/scrollView/centerOnChild").transform.childCount);
+		Assert.Equal("Go", Label("Tips/main/scrollView/centerOnChild/contentPrefab#2/buttonLabel"));
 		Assert.False(PlayerHost.Find("Tips/checkBox").GetComponent<UIToggle>().value);
 		// "Don't show again" is saved when the tips close, and shown checked the next time.
 		PlayerHost.Execute("click Tips/checkBox");
@@ -194,34 +194,41 @@ public class Area5Tests
 		Assert.True(PlayerHost.Find("Tips/checkBox").GetComponent<UIToggle>().value);
 		// Closing unchanged saves nothing; the page's button goes to its screen (the colosseum for the rookie ranking).
 		int saves = Requests("tips/save");
-		PlayerHost.Execute("send Tips/centerOnChild/contentPrefab#2 OnTapButton");
+		PlayerHost.Execute("send Tips/main/scrollView/centerOnChild/contentPrefab#2 OnTapButton");
 		PlayerHost.Wait(2f);
 		Assert.Equal(saves, Requests("tips/save"));
 		Assert.Equal(SceneId.Colosseum, MonoSingleton<SceneManager>.instance.CurrentSceneId);
 	}
 
-	[Fact]
-	public void ConfigSavesTheVolumeAfterTheServerAnswers()
+	static void OpenConfig()
 	{
-		ToMyPage();
-		PlayerHost.Execute("send Announce OnClickCancel");
 		PlayerHost.Execute("send MyPage OnOpenSubMenu");
 		PlayerHost.Execute("send MyPage/_submenu OnPressSubMenu Config");
 		PlayerHost.Wait(1f);
-		Assert.True(PlayerHost.Find("ConfigMenu/configPopup").activeSelf);
-		// The scene file's BGM bar (named by its sound type, 1) moved to a quarter.
-		var bar = new GameObject("1").AddComponent<UIScrollBar>();
-		bar.transform.SetParent(PlayerHost.Find("ConfigMenu/configPopup").transform, false);
-		bar.value = 0.25f;
+	}
+
+	[Fact]
+	public void SettingsAreKeptAndTheSoundFollows()
+	{
+		OnMyPage();
+		OpenConfig();
+		var bgm = PlayerHost.Find("ConfigMenu/configPopup/1").GetComponent<UIScrollBar>();
+		Assert.Equal(1f, bgm.value);
+		// The BGM bar to zero is heard at once, saved only once the server has the settings; the push notice off.
+		PlayerHost.Execute("type ConfigMenu/configPopup/1 0");
 		PlayerHost.Execute("send ConfigMenu/configPopup OnVolumeChange ConfigMenu/configPopup/1");
-		// Heard at once (0..1 maps to 0..0.6), saved only once the server has the settings.
-		Assert.Equal(0.15f, MonoSingleton<SoundManager>.instance.BGMVolume, 3);
+		Assert.Equal(0f, MonoSingleton<SoundManager>.instance.BGMVolume);
 		Assert.Equal(1f, PlayerPrefs.GetFloat("ConfigMenu:Volume:1", 1f));
+		PlayerHost.Execute("click ConfigMenu/configPopup/12");
 		PlayerHost.Execute("send ConfigMenu/configPopup OnPressClose");
 		PlayerHost.Wait(1f);
 		Assert.Null(PlayerHost.Find("ConfigMenu"));
-		Assert.Equal(0.25f, PlayerPrefs.GetFloat("ConfigMenu:Volume:1", 1f));
-		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "config/change");
+		Assert.False(GameWorld.Me().push[12]);
+		// Opened again: both kept, and the sound stays off.
+		OpenConfig();
+		Assert.Equal(0f, PlayerHost.Find("ConfigMenu/configPopup/1").GetComponent<UIScrollBar>().value);
+		Assert.False(PlayerHost.Find("ConfigMenu/configPopup/12").GetComponent<UIToggle>().value);
+		Assert.Equal(0f, MonoSingleton<SoundManager>.instance.BGMVolume);
 	}
 
 	/// <summary>On My Page with the news closed.</summary>
@@ -234,41 +241,106 @@ public class Area5Tests
 	[Fact]
 	public void MyPageShowsTheMainPartyAndATappedMembersStatus()
 	{
-		// The scene file's character stands (MyPage.characters), three in a row under _chara.
-		StartToNickname();
-		Area16.WithLayout("MyPage", root =>
-		{
-			var page = root.GetComponent<MyPage>();
-			for (int i = 0; i < 3; i++)
-			{
-				var go = new GameObject("chara" + i) { autoAddComponents = true };
-				go.transform.SetParent(page._chara.transform, false);
-				var chara = go.AddComponent<MypageCharacter>();
-				GameWorld.Set(chara, "parent", page);
-				Player.SceneBuilder.Fill(chara);
-				page.characters.Add(new MyPage.CharaInfo { index = i, chara = chara });
-			}
-		}, () =>
-		{
-			PlayerHost.Execute("type TutorialNickname/nickname Hana");
-			PlayerHost.Execute("send TutorialNickname OnClickDone");
-			PlayerHost.Wait(4f);
-		});
-		PlayerHost.Execute("send Announce OnClickCancel");
+		OnMyPage();
 		var my = PlayerHost.Find("MyPage").GetComponent<MyPage>();
 		// The main party (the server's party 1: the three starting characters) stands on the page.
 		Assert.True(my._chara.activeSelf);
 		Assert.Equal(new long[] { 1001, 1002, 1003 }, my.characters.Select(c => c.chara.data.mid).ToArray());
 		// Tapping one shows its status in place of the sub header.
 		PlayerHost.Execute("click MyPage/_chara/chara1");
-		var master = MonoSingleton<DataManager>.instance.GetCharacter(1002);
-		Assert.Equal(master.name, Label("MyPage/_chardata/_name"));
+		var name = MonoSingleton<DataManager>.instance.GetCharacter(1002).name;
+		Assert.Equal(name, Label("MyPage/_chardata/_name"));
 		Assert.Equal("1", Label("MyPage/_chardata/_level"));
 		Assert.Equal(my.characters[1].chara.data.hp.ToString(), Label("MyPage/_chardata/_hp"));
 		Assert.True(my._charInfo.activeSelf);
 		Assert.False(PlayerHost.Find("MyPage/_subHeader").activeSelf);
+		// Another is refused while one is selected; once deselected it shows.
+		PlayerHost.Execute("click MyPage/_chara/chara2");
+		Assert.Equal(name, Label("MyPage/_chardata/_name"));
 		PlayerHost.Execute("send MyPage DeselectCharacter");
 		Assert.False(my._charInfo.activeSelf);
+		PlayerHost.Execute("click MyPage/_chara/chara2");
+		Assert.Equal(MonoSingleton<DataManager>.instance.GetCharacter(1003).name, Label("MyPage/_chardata/_name"));
+	}
+
+	[Fact]
+	public void MyPageShowsTheGuildNameAndTheSubMenuCounts()
+	{
+		OnMyPage();
+		PlayerHost.Execute("send MyPage OnPressMenu Guild");
+		PlayerHost.Wait(3f);
+		foreach (var line in new[] { "send GuildEntry OnClickPopupCreateName", "type GuildEntry/popupCreateName/guildName Dawn",
+			"send GuildEntry/popupCreateName OnClickPopupCreatePolicy", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm",
+			"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes" })
+			Assert.DoesNotContain("error", PlayerHost.Execute(line));
+		PlayerHost.Wait(1f);
+		// Another player applies to be a friend and one message waits unread.
+		var me = GameWorld.Me();
+		var others = ((Dictionary<string, GameServer.Account>)GameWorld.Get(GameWorld.server.api, "accounts")).Values.Where(a => a.uid != me.uid).ToList();
+		others[0].applied.Add(me.uid);
+		me.unread[others[1].uid] = 1;
+		PlayerHost.Execute("send SceneManager ShowFooter true");
+		PlayerHost.Execute("send SceneManager/footer OnPressHome");
+		PlayerHost.Wait(4f);
+		Assert.Equal("Dawn", Label("MyPage/guildNameLabel"));
+		PlayerHost.Execute("send MyPage OnOpenSubMenu");
+		Assert.Equal("1", Label("MyPage/_submenu/friendApprovalNum/_label"));
+		Assert.Equal("1", Label("MyPage/_submenu/messageNoticeNum/_label"));
+	}
+
+	[Fact]
+	public void GenreTabsListTheirTopics()
+	{
+		ToMyPage();
+		string[] Titles() => PlayerHost.Find("Announce/itemTable").GetComponentsInChildren<UILabel>().Where(l => l.name == "titleLabel").Select(l => l.text).ToArray();
+		PlayerHost.Execute("send Announce OnChangeGenre Announce/mainteTab");
+		PlayerHost.Wait(1f);
+		Assert.Equal(new[] { "Maintenance 1", "Maintenance 2" }, Titles());
+		PlayerHost.Execute("send Announce OnChangeGenre Announce/guideTab");
+		PlayerHost.Wait(1f);
+		Assert.Equal(new[] { "How to play 1", "How to play 2" }, Titles());
+		Assert.Equal("2", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "announce").Value["genre"].ToString());
+		// What is no tab falls back to the news.
+		PlayerHost.Execute("send Announce OnChangeGenre Announce/pager");
+		PlayerHost.Wait(1f);
+		Assert.Equal("News 1", Titles()[0]);
+	}
+
+	[Fact]
+	public void TipsPagesTurnAndTheMarkerFollows()
+	{
+		OnMyPage();
+		PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickHelp");
+		PlayerHost.Wait(2f);
+		bool On(int page) => PlayerHost.Find("Tips/pageGrid/" + page).GetComponent<UIToggle>().value;
+		Assert.True(On(0) && !On(1));
+		Assert.False(PlayerHost.Find("Tips/prevArrow").activeSelf);
+		PlayerHost.Execute("send Tips OnTapNext");
+		Assert.True(!On(0) && On(1));
+		Assert.False(PlayerHost.Find("Tips/nextArrow").activeSelf);
+		// Past the last page nothing turns; previous goes back.
+		PlayerHost.Execute("send Tips OnTapNext");
+		Assert.True(On(1));
+		PlayerHost.Execute("send Tips OnTapPrev");
+		Assert.True(On(0) && !On(1));
+		Assert.True(PlayerHost.Find("Tips/nextArrow").activeSelf);
+	}
+
+	[Fact]
+	public void HelpButtonsAskTheServerForTheirPageAndShowItsTitle()
+	{
+		OnMyPage();
+		PlayerHost.Execute("send SceneManager ShowFooter true");
+		PlayerHost.Execute("send SceneManager/footer OnPressBattle");
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send BattleTop OnClickColosseum");
+		PlayerHost.Wait(3f);
+		PlayerHost.Execute("send Colosseum/helpButton OnTap");
+		PlayerHost.Wait(1f);
+		var sent = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "announce/url").Value;
+		Assert.Equal("1/14", sent["type"] + "/" + sent["urlid"]);
+		Assert.Equal("Help 14", Label("CommonWebView/titleLabel"));
+		Assert.EndsWith("announce_url_1_14.html", PlayerHost.Find("CommonWebView").GetComponent<CommonWebView>().url);
 	}
 
 	[Fact]
