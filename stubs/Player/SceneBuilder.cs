@@ -59,9 +59,11 @@ namespace Player
 		/// <summary>What a scene file holds for one serialized field that no general rule gives.</summary>
 		public class Part
 		{
-			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path).</summary>
+			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a
+			/// serializable class are objects whose fields' parts (key "Class.list.field") take the entry's number.</summary>
 			public int count;
-			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length).</summary>
+			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
+			/// serializable entries, entry i's object gets name i.</summary>
 			public string[] names;
 			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
 			public string type;
