@@ -59,9 +59,11 @@ namespace Player
 		/// <summary>What a scene file holds for one serialized field that no general rule gives.</summary>
 		public class Part
 		{
-			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path).</summary>
+			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a
+			/// serializable class are objects whose fields' parts (key "Class.list.field") take the entry's number.</summary>
 			public int count;
-			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length).</summary>
+			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
+			/// serializable entries, entry i's object gets name i.</summary>
 			public string[] names;
 			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
 			public string type;
@@ -87,6 +89,17 @@ namespace Player
 		static readonly Dictionary<string, Part> parts = new Dictionary<string, Part>
 		{
 			// issue 23: My Page and the home screens
+			{ "MyPage.characters", new Part { count = 3, set = new[] { "index=0|1|2" } } },
+			{ "MyPage.characters.chara", new Part { names = new[] { "chara0", "chara1", "chara2" }, parent = "_chara" } },
+			{ "Announce.toggles", new Part { count = 3, set = new[] { "genre=ANNOUNCEMENT|MAINTENANCE|PLAYGUIDE" } } },
+			{ "Announce.toggles.root", new Part { names = new[] { "newsTab", "mainteTab", "guideTab" } } },
+			{ "ConfigPopup.soundToggles", new Part { names = new[] { "4", "5" } } },
+			{ "ConfigPopup.notifyToggles", new Part { names = new[] { "12" } } },
+			{ "ConfigPopup.volumeBar", new Part { names = new[] { "1", "2", "3" } } },
+			{ "ConfigPopup.noticeLabel", new Part { hidden = true } },
+			{ "Tips.scrollView", new Part { parent = "main" } },
+			{ "Tips.centerOnChild", new Part { parent = "main/scrollView" } },
+			{ "Tips.togglePrefab", new Part { set = new[] { "UIToggle.group=23" } } },
 			// (end of issue 23)
 			// issue 24: characters, accessories, skills and items
 			// (end of issue 24)
@@ -131,6 +144,8 @@ namespace Player
 			/// <summary>The keys that name this object in the table: its classes, and field chains from the objects above it,
 			/// each with the object of its first class.</summary>
 			public List<(string key, GameObject host, object owner)> keys;
+			/// <summary>An entry of a list of serializable objects: its number, for the names and values of its fields' parts.</summary>
+			public int index;
 		}
 
 		/// <summary>Builds scene NAME (inactive); the engine activates it.</summary>
@@ -286,6 +301,15 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost, keyOwner));
+				// Entries of serializable objects (a row's parts), filled in turn; entry i's fields take their parts' i-th names and values.
+				else if (IsSerializable(et) && p.depth < MaxDepth && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					for (int i = 0; i < Entries(part); i++)
+					{
+						var o = Activator.CreateInstance(et, true);
+						Set(null, o, part, i);
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name), index = i });
+						items.Add(o);
+					}
 				if (ft.IsArray)
 				{
 					var a = Array.CreateInstance(et, items.Count);
@@ -310,7 +334,7 @@ namespace Player
 					return null;
 				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
-				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost, keyOwner);
+				return MakeObject(ft, part != null && part.names != null ? part.names[p.index] : f.Name, f.Name, p, queue, ref made, part, p.index, keyHost, keyOwner);
 			}
 			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -382,7 +406,7 @@ namespace Player
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
 		/// component Class (added if missing).</summary>
-		static void Set(GameObject go, Component comp, Part part, int index)
+		static void Set(GameObject go, object comp, Part part, int index)
 		{
 			if (part == null || part.set == null) return;
 			foreach (var s in part.set)
