@@ -105,6 +105,7 @@ public class AccessoryIconBase : MonoBehaviour
 			}
 		}
 		LockMark(data != null && data.flock == 1);
+		SetDisable(data != null && data.disable);
 		UpdateAwakeMark();
 	}
 

@@ -159,6 +159,7 @@ public class CharacterIconBase : MonoBehaviour
 			}
 		}
 		LockMark(data != null && data.flock == 1);
+		SetDisable(data != null && data.disable);
 		UpdateAwakeMark();
 	}
 

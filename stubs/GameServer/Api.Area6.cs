@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 6: characters, accessories, skills and items): card/* (booklize, blank books, latent skills too), equipment/*, item/*, home/profile/*, book/*.
+// Stand-in for the game server (area 6: characters, accessories, skills and items): card/* (booklize, blank books, latent skills, an alchemy table's rewards too), equipment/*, item/*, home/profile/*, book/*.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -308,6 +308,18 @@ namespace GameServer
 				case "home/profile/favorite":
 					if (a.chars.Any(c => c["cid"].ToString() == Str(req, "cid"))) a.favcid = Str(req, "cid");
 					return true;
+				case "card/alchemy/detail":
+				{
+					// An alchemy table's rewards by stars: the gran a fused copy gives, the master's items, its multi skills.
+					Func<int, string, IEnumerable<object>, object> tier = (stars, name, bonuses) => new Dictionary<string, object> { { "stars", stars }, { "name", name }, { "bonuses", bonuses.ToArray() } };
+					res["bonus_list"] = new[]
+					{
+						tier(1, "1 star", new object[] { new Dictionary<string, object> { { "category", 3 }, { "type", 0 }, { "mid", 0 }, { "num", 100 }, { "name", "Gran" } } }),
+						tier(2, "2 stars", ((object[])master["item"]).Cast<Dictionary<string, object>>().Take(2).Select(i => (object)new Dictionary<string, object> { { "category", 1 }, { "type", 0 }, { "mid", i["id"] }, { "num", 1 }, { "name", i["name"] } })),
+						tier(3, "3 stars", ((object[])master["multiskill"]).Cast<Dictionary<string, object>>().Select(s => (object)new Dictionary<string, object> { { "category", 9 }, { "type", 0 }, { "mid", s["msid"] }, { "num", 1 }, { "name", s["name"] } })),
+					};
+					return true;
+				}
 			}
 			return false;
 		}
