@@ -84,6 +84,18 @@ namespace Player
 			// issue 23: My Page and the home screens
 			// (end of issue 23)
 			// issue 24: characters, accessories, skills and items
+			{ "SortMenuCharView.sortToggles", new Part { names = new[] { "rare", "level", "hp", "atk", "def", "agi", "awake", "created", "name" }, set = new[] { "SortMenuButtonType.type=RARE|LEVEL|HP|OFFENSE|DEFENSE|AGILITY|AWAKE|CREATED|NAME" } } },
+			{ "SortMenuCharView.orderToggles", new Part { names = new[] { "asc", "desc" }, set = new[] { "SortMenuOrderButtonType.type=ASC|DESC" } } },
+			{ "SortMenu.guildView", new Part { hidden = true } }, { "SortMenu.bookView", new Part { hidden = true } }, { "SortMenu.alchemyView", new Part { hidden = true } },
+			{ "CharacterList.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } },
+			{ "CharacterDetailMultiBooklize.skills", new Part { count = 3 } },
+			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
+			{ "CharacterDetailSkillPlate.selected", new Part { hidden = true } },
+			{ "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
+			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
+			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
+			{ "AcceDetailSkillPanel.awakeToggleButtons", new Part { names = new[] { "0", "1", "2", "3", "4" } } },
+			{ "SkillDetailAbilityView.toggleBtnList", new Part { names = new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" } } },
 			// (end of issue 24)
 			// issue 25: parties and quest selection
 			// (end of issue 25)
