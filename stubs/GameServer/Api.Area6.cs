@@ -187,6 +187,12 @@ namespace GameServer
 						.Where(m => new[] { "sk1", "sk2", "sk3", "psk1" }.Any(k => Convert.ToInt32(m[k]) == id)).Select(m => m["id"]).ToArray();
 					res["evos"] = new object[0];
 					res["abilis"] = new object[0];
+					// The material characters that raise it in a fusion: those whose master lists a skill of its group.
+					var groups = ((object[])master["skill"]).Cast<Dictionary<string, object>>().ToDictionary(k => Convert.ToInt32(k["id"]), k => Convert.ToInt32(k["grp"]));
+					int grp = groups.TryGetValue(id, out var g) ? g : -1;
+					res["evo_materials"] = ((object[])master["character"]).Cast<Dictionary<string, object>>()
+						.Where(m => new[] { "sk1", "sk2", "sk3", "psk1" }.Any(k => groups.TryGetValue(Convert.ToInt32(m[k]), out var h) && h == grp))
+						.Select(m => (object)new Dictionary<string, object> { { "mid", m["id"] }, { "rare", m["rare"] }, { "attr", m["attr"] } }).ToArray();
 					return true;
 				}
 				case "equipment":
