@@ -23,49 +23,20 @@ public class Area6JobsTests
 		PlayerHost.Wait(1f);
 	}
 
-	/// <summary>
-	/// The party menu's character list button (Party.OnClickCharacterList), as the footer's party button opens the party
-	/// menu. The list's scene file holds its attribute filter toggles, named by attribute: laid out here as it would.
-	/// </summary>
+	/// <summary>The party menu's character list button (Party.OnClickCharacterList), as the footer's party button opens the party menu.</summary>
 	static GameObject OpenCharacterList()
 	{
 		GameWorld.Login();
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = name =>
-		{
-			var root = build(name);
-			if (name != "CharacterList") return root;
-			var toggles = (List<UIToggle>)Get(root.GetComponent<CharacterList>(), "toggles");
-			for (int attr = 1; attr <= 5; attr++)
-			{
-				var go = new GameObject(attr.ToString());
-				go.transform.SetParent(root.transform, false);
-				toggles.Add(go.AddComponent<UIToggle>());
-			}
-			return root;
-		};
-		try
-		{
-			Do("send SceneManager ShowFooter true");
-			Do("send SceneManager/footer OnPressParty");
-			PlayerHost.Wait(1f);
-			Do("send Party OnClickCharacterList");
-			PlayerHost.Wait(2f);
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		Do("send SceneManager ShowFooter true");
+		Do("send SceneManager/footer OnPressParty");
+		Do("send Party OnClickCharacterList");
+		PlayerHost.Wait(1f);
 		return PlayerHost.Find("CharacterList");
 	}
 
 	static List<long> Shown(GameObject list)
 	{
 		return list.GetComponentsInChildren<CharacterIcon>().Where(i => i.data != null).Select(i => i.data.mid).ToList();
-	}
-
-	static GameObject Button<T>(string name, Action<T> set) where T : Component
-	{
-		var go = new GameObject(name);
-		set(go.AddComponent<T>());
-		return go;
 	}
 
 	[Fact]
@@ -75,21 +46,23 @@ public class Area6JobsTests
 		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 3 100", Text("CharacterList/charCount"));
 		// Rarity, descending: the two rare-30 characters before Midori (rare 20).
 		Assert.Equal(1003L, Shown(list).Last());
-		// SortMenu: agility, ascending (Aoi 110, Akane 120, Midori 160).
+		// SortMenu: agility, ascending (Aoi 110, Akane 120, Midori 160), as its buttons are tapped.
 		Do("send CharacterList OnClickSortMenu");
-		var view = PlayerHost.Find("SortMenu/charView").GetComponent<SortMenuCharView>();
-		view.OnClickSortMenu(Button<SortMenuButtonType>("agility", b => b.type = SortMenu.TYPE.AGILITY));
-		view.OnClickSortOrder(Button<SortMenuOrderButtonType>("asc", b => b.type = SortMenu.ORDER_TYPE.ASC));
-		view.OnClickOk();
-		PlayerHost.Wait(1f);
+		Do("send SortMenu/charView OnClickSortMenu SortMenu/charView/agi");
+		Do("send SortMenu/charView OnClickSortOrder SortMenu/charView/asc");
+		Do("send SortMenu/charView OnClickOk");
 		Assert.Null(PlayerHost.Find("SortMenu"));
 		Assert.Equal(new long[] { 1002, 1001, 1003 }, Shown(list));
 		Assert.Equal("CMN_AGI/MYPG_ASC_ORDER", Text("CharacterList/sortButtonLabel"));
 		// The water filter keeps Aoi only; the count stays the number owned.
-		PlayerHost.Find("CharacterList/2").GetComponent<UIToggle>().value = true;
+		Assert.StartsWith("clicked", PlayerHost.Execute("click CharacterList/2"));
 		Do("send CharacterList OnValueChange");
 		Assert.Equal(new long[] { 1002 }, Shown(list));
 		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 3 100", Text("CharacterList/charCount"));
+		// The order is kept when the list opens again (the filters are not).
+		Do("send CharacterList OnClickCancel");
+		Do("send Party OnClickCharacterList");
+		Assert.Equal(new long[] { 1002, 1001, 1003 }, Shown(PlayerHost.Find("CharacterList")));
 	}
 
 	[Fact]
@@ -107,18 +80,21 @@ public class Area6JobsTests
 		Assert.Contains("260", status);
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.StartsWith("card/carddetail") && r.Value["cid"].ToString() == icon.data.cid);
 		Assert.Equal("Guard Up", Text("CharacterDetail/viewBase/skill1/nameLabel"));
-		// The skill plate shows the scene's one skill info (the scene file shares it), whose book button opens the skill's detail.
-		var detail = PlayerHost.Find("CharacterDetail").GetComponent<CharacterDetail>();
-		var viewBase = PlayerHost.Find("CharacterDetail/viewBase").GetComponent<CharacterDetailViewBase>();
-		viewBase.skillInfo = (CharacterDetailSkillInfo)Get(detail, "skillInfo");
-		viewBase.OnClickSkillDetail(MonoSingleton<DataManager>.instance.GetSkill2(2002));
-		viewBase.skillInfo.OnClickBookButton();
-		PlayerHost.Wait(2f);
+		// The skill plate shows the scene's one skill info, whose book button opens the skill's detail.
+		Do("send CharacterDetail/viewBase/skill1 OnTap");
+		Do("send CharacterDetail/skillInfo OnClickBookButton");
+		PlayerHost.Wait(1f);
 		Assert.Null(PlayerHost.Find("CharacterDetail"));
 		Assert.Equal("2002", GameWorld.server.api.requests.Last(r => r.Key.StartsWith("book/skill/detail")).Value["id"].ToString());
 		// Guard Up is of the second type: the ability view shows it.
 		Assert.Equal("ENCYCLOPEDIA_ABILITY", Text("SkillDetail/titleLabel"));
 		Assert.StartsWith("Raises defense of the party.", Text("SkillDetail/abilityView/abiDescLabel"));
+		// Its level tabs, its material characters and those who learn it (Akane and Midori); a level it lacks shows nothing.
+		var rows = PlayerHost.Find("SkillDetail/abilityView/iconScrollGrid").GetComponentsInChildren<SkillDetailHorizontalScrollViewPrefab>();
+		Assert.Equal(new[] { "BOOK_SKILL_PROSSESSION_MAT1", "BOOK_ABILITY_FIRST_CHARA" }, rows.Select(r => r.GetComponentInChildren<UILabel>().text));
+		foreach (var row in rows) Assert.Equal(new long[] { 1001, 1003 }, row.GetComponentsInChildren<CharacterIconBase>().Select(i => i.data.mid).OrderBy(m => m));
+		Do("send SkillDetail/abilityView OnClickToggleButton SkillDetail/abilityView/3");
+		Assert.Equal("", Text("SkillDetail/abilityView/abiDescLabel"));
 	}
 
 	[Fact]
@@ -138,53 +114,47 @@ public class Area6JobsTests
 		Assert.Equal(new long[] { 1002, 1005 }, holders);
 	}
 
-	/// <summary>My Page's present button; the box's tab is laid out as its scene file holds it (as Area11Tests does).</summary>
-	static void OpenPresentBox()
+	/// <summary>The party menu's alchemy; a book's skill button opens the rewards of its table (the popup's loader calls OnLoadAsset).</summary>
+	static void OpenAlchemyRewards()
 	{
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = name =>
-		{
-			var root = build(name);
-			if (name != "Present") return root;
-			var go = new GameObject("boxView");
-			go.transform.SetParent(root.transform, false);
-			var view = go.AddComponent<PresentBox.PresentScrollView>();
-			Set(view, "processRoot", root.GetComponent<PresentBox.Present>());
-			Set(view, "protocolUrl", "present/");
-			Set(view, "receiveName", "presents");
-			Set(view, "panelMode", PresentItem.MODE.NORMAL);
-			SceneBuilder.Fill(view);
-			new GameObject("boxViewTab").AddComponent<UIToggle>().transform.SetParent(root.transform, false);
-			Set(root.GetComponent<PresentBox.Present>(), "viewList", new List<PresentBox.PresentScrollView> { view });
-			return root;
-		};
-		try
-		{
-			Do("send MyPage OnPressBox box");
-			PlayerHost.Wait(1f);
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		GameWorld.Login();
+		Do("send SceneManager ShowFooter true");
+		Do("send SceneManager/footer OnPressParty");
+		Do("send Party OnClickAlchemy");
+		Do("send Alchemy OnLoadAsset");
+		Do("send Alchemy/bookScrollView/bookPrefab#2 OnSkillClick");
+		Do("send Alchemy/rewardPopup OnLoadAsset");
+		Assert.Equal("0", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "card/alchemy/detail").Value["tid"].ToString());
 	}
 
 	[Fact]
-	public void ItemDetailShowsTheItemOfAPresentGivenToThePlayer()
+	public void ItemDetailShowsTheItemOfAnAlchemyReward()
 	{
-		GameWorld.Login();
-		OpenPresentBox();
-		var row = PlayerHost.Find("Present/boxView").GetComponentsInChildren<PresentItem>().First(i => i.data.name == "Stamina Potion");
-		row.GetComponentInChildren<MultiTypeIcon>().OnTap();
-		PlayerHost.Wait(1f);
+		OpenAlchemyRewards();
+		string rows = "Alchemy/rewardPopup/table/itemPrefab";
+		Assert.Equal("Stamina Potion", Text(rows + "#2/nameLabel"));
+		Do("send " + rows + "#2/icon OnTap");
 		Do("send ItemDetail OnLoadAsset");
-		var item = MonoSingleton<DataManager>.instance.getItemData((int)row.data.mid);
 		Assert.Equal("Stamina Potion", Text("ItemDetail/nameLabel"));
-		Assert.Equal(item.desc, Text("ItemDetail/descLabel"));
+		Assert.Equal(MonoSingleton<DataManager>.instance.getItemData(1).desc, Text("ItemDetail/descLabel"));
 		Do("send ItemDetail OnClickCancel");
 		Assert.Null(PlayerHost.Find("ItemDetail"));
-		// Coins have no detail: their icon takes no tap.
-		var coin = PlayerHost.Find("Present/boxView").GetComponentsInChildren<PresentItem>().First(i => i.data.name == "Coin");
-		coin.GetComponentInChildren<MultiTypeIcon>().OnTap();
-		PlayerHost.Wait(1f);
+		// Gran has no detail: its icon takes no tap.
+		Assert.Equal("Gran", Text(rows + "#1/nameLabel"));
+		Do("send " + rows + "#1/icon OnTap");
 		Assert.Null(PlayerHost.Find("ItemDetail"));
+	}
+
+	[Fact]
+	public void MultiSkillDetailShowsTheMultiSkillOfAnAlchemyReward()
+	{
+		OpenAlchemyRewards();
+		Do("send Alchemy/rewardPopup/table/itemPrefab#4/icon OnTap");
+		Assert.Equal("Link Attack", Text("MultiSkillDetail/skillNameLabel"));
+		Assert.Equal("Attack together.", Text("MultiSkillDetail/effectInfoLabel"));
+		Do("send MultiSkillDetail OnClickCancel");
+		var main = PlayerHost.Find("MultiSkillDetail/main");
+		Assert.True(main == null || !main.activeInHierarchy);
 	}
 
 	/// <summary>My Page's item list, the row of an item that can be given (Gacha Ticket, 2 held); its gift popup as the row's tap opens it.</summary>

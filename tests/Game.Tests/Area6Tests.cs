@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -11,7 +10,7 @@ using Xunit;
 [Collection("game")]
 public class Area6Tests
 {
-	/// <summary>Opens a scene and steps frames until its root is built; its serialized lists get their entries as the scene file holds them.</summary>
+	/// <summary>Opens a scene and steps frames until its root is built.</summary>
 	static GameObject Open(SceneId id, object param)
 	{
 		MonoSingleton<SceneManager>.instance.AddScene(id, param);
@@ -23,40 +22,16 @@ public class Area6Tests
 		for (int i = 0; i < 60; i++)
 		{
 			var root = PlayerHost.Find(id.ToString());
-			if (root != null)
-			{
-				FillLists(root);
-				return root;
-			}
+			if (root != null) return root;
 			PlayerHost.Frames(1);
 		}
 		return null;
 	}
 
-	/// <summary>Empty serialized lists of components (tabs, toggles) get five children named 0..4.</summary>
-	static void FillLists(GameObject root)
+	static void Do(string line)
 	{
-		foreach (var mb in root.GetComponentsInChildren<MonoBehaviour>(true))
-		{
-			for (var t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-			{
-				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
-					if (!f.FieldType.IsGenericType || f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) continue;
-					var et = f.FieldType.GetGenericArguments()[0];
-					if (!typeof(Component).IsAssignableFrom(et) || et.IsAbstract || !(f.GetValue(mb) is IList list) || list.Count > 0) continue;
-					for (int i = 0; i < 5; i++)
-					{
-						var child = new GameObject(i.ToString());
-						child.transform.parent = mb.transform;
-						var c = child.AddComponent(et);
-						if (EngineHost.prefabFiller != null) EngineHost.prefabFiller(c);
-						list.Add(c);
-					}
-				}
-			}
-		}
+		Assert.StartsWith("sent", PlayerHost.Execute(line));
+		PlayerHost.Wait(1f);
 	}
 
 	static string Text(string path)
@@ -71,22 +46,31 @@ public class Area6Tests
 		return go != null && go.activeInHierarchy;
 	}
 
+	/// <summary>The party menu's accessory list; a tapped icon opens its detail, whose skill tabs show the accessory's skills.</summary>
 	[Fact]
 	public void AccessoryListOpensTheTappedAccessorysDetail()
 	{
 		GameWorld.Login();
-		Open(SceneId.AcceList, null);
-		PlayerHost.Wait(2f);
+		Do("send SceneManager ShowFooter true");
+		Do("send SceneManager/footer OnPressParty");
+		Do("send Party OnClickAccessory");
+		PlayerHost.Wait(1f);
 		Assert.Equal("3/100", Text("AcceList/charCount"));
-		var icons = PlayerHost.Find("AcceList/scrollIcon/scrollContent/line00").GetComponent<AccessoryIconContainer>().icons;
-		Assert.Equal(3, icons.Count(i => i.gameObject.activeSelf));
-		icons[0].OnTap();
-		var detail = WaitRoot(SceneId.AcceDetail);
-		PlayerHost.Wait(2f);
-		var shown = detail.GetComponent<AcceDetail>().data;
-		Assert.Equal(icons[0].data.eid, shown.eid);
-		Assert.Equal(shown.master.name, Text("AcceDetail/acceName"));
-		Assert.Equal(shown.master.iltr, Text("AcceDetail/viewProf/illustrator"));
+		Do("send AcceList/scrollIcon/scrollContent/line00/iconPrefab#3 OnTap");
+		PlayerHost.Wait(1f);
+		Assert.Equal("Wind Charm", Text("AcceDetail/acceName"));
+		Assert.Equal("Illustrator C", Text("AcceDetail/viewProf/illustrator"));
+		Assert.Equal("Charm of Speed", Text("AcceDetail/skillPanel/skillName"));
+		// One skill: the first tab stays, the others hide; a tab past the skills shows none.
+		Assert.True(Shown("AcceDetail/skillPanel/0"));
+		Assert.False(Shown("AcceDetail/skillPanel/1"));
+		Do("send AcceDetail/skillPanel OnClickTabButton AcceDetail/skillPanel/1");
+		Assert.Equal("", Text("AcceDetail/skillPanel/skillName"));
+		Do("send AcceDetail OnClickClose");
+		Do("send AcceList/scrollIcon/scrollContent/line00/iconPrefab#1 OnTap");
+		PlayerHost.Wait(1f);
+		Assert.Equal("Red Ribbon", Text("AcceDetail/acceName"));
+		Assert.False(Shown("AcceDetail/skillPanel/0"));
 	}
 
 	[Fact]
@@ -125,45 +109,64 @@ public class Area6Tests
 		Assert.Equal(new long[] { 1001, 1002, 1003 }, icons.Where(i => i.gameObject.activeSelf).Select(i => i.data.mid).OrderBy(m => m));
 	}
 
+	/// <summary>My Page's book menu: the characters not owned are covered and their icons open no detail; an owned one's does.</summary>
 	[Fact]
-	public void CharacterBookGreysTheCharactersNotOwned()
+	public void CharacterBookCoversTheCharactersNotOwned()
 	{
 		GameWorld.Login();
-		Open(SceneId.CharacterBook, null);
-		PlayerHost.Wait(2f);
-		PlayerHost.Execute("send CharacterBook OnLoadAsset");
+		Do("send MyPage/_submenu OnPressBookMenu CharacterBook");
+		Do("send CharacterBook OnLoadAsset");
 		int all = MonoSingleton<DataManager>.instance.AllCharacterList().Count();
 		Assert.Equal("3/" + all, Text("CharacterBook/numCount"));
-		var shown = PlayerHost.Find("CharacterBook/scrollIcon/scrollContent").GetComponentsInChildren<CharacterIcon>().Select(i => i.data).ToList();
-		Assert.Equal(all, shown.Count);
-		Assert.Equal(new long[] { 1004, 1005 }, shown.Where(d => d.disable).Select(d => d.mid).OrderBy(m => m));
+		var icons = PlayerHost.Find("CharacterBook/scrollIcon/scrollContent").GetComponentsInChildren<CharacterIcon>().ToList();
+		Assert.Equal(all, icons.Count);
+		var covered = icons.Where(i => i.transform.Find("iconBase/disableCover").gameObject.activeSelf).ToList();
+		Assert.Equal(new long[] { 1004, 1005 }, covered.Select(i => i.data.mid).OrderBy(m => m));
+		covered[0].OnTap();
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("CharacterDetail"));
+		icons.First(i => i.data.mid == 1001).OnTap();
+		PlayerHost.Wait(1f);
+		Assert.NotNull(PlayerHost.Find("CharacterDetail"));
 	}
 
+	/// <summary>The party menu's sale: a character locked in lock mode is covered and can't be picked; another one can.</summary>
 	[Fact]
-	public void AbilityStockShowsTheCharactersAbilitiesAndClosesWithThePicker()
+	public void ALockedCharacterIsNotPickedForSale()
 	{
 		GameWorld.Login();
-		Open(SceneId.AbilityStock, new AbilityStock.Param("1", null));
-		PlayerHost.Wait(2f);
-		var picker = PlayerHost.Find("AbilityStock/abilitySelect");
-		Assert.True(picker.activeInHierarchy);
+		Do("send SceneManager ShowFooter true");
+		Do("send SceneManager/footer OnPressParty");
+		Do("send Party OnClickCharacterDisposal");
+		Do("send CharacterDisposal OnLoadAsset");
+		string row = "CharacterDisposal/variableContent/ItemContainer/iconPrefab";
+		Do("send CharacterDisposal OnTapLockModeButton");
+		Do("send " + row + "#1 OnTap");
+		Do("send CharacterDisposal OnTapLockModeButton");
+		Do("send " + row + "#1 OnTap");
+		Do("send " + row + "#3 OnTap");
+		Assert.True(Shown(row + "#1/iconBase/disableCover"));
+		Assert.False(Shown(row + "#1/iconBase/selectMark"));
+		Assert.Equal("1", Text(row + "#3/iconBase/selectNumber"));
+		Assert.Equal("ACCE_DISPO_LUMP_RELEASE_FORMAT 1 25", Text("CharacterDisposal/selectedCount"));
+	}
+
+	/// <summary>The skill tab's ability button opens AbilityStock with the character's abilities; the one in use, picked again, sends nothing.</summary>
+	[Fact]
+	public void AbilityStockShowsTheCharactersAbilities()
+	{
+		GameWorld.Login();
+		OpenDetail("1");
+		Do("send CharacterDetail/viewSkill OnTapAbilitySelect");
+		PlayerHost.Wait(1f);
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "card/carddetail" && r.Value["cid"].ToString() == "1");
-		PlayerHost.Execute("send AbilityStock/abilitySelect OnTapCancel");
-		PlayerHost.Wait(1f);
+		Assert.Equal("Vitality", Text("AbilityStock/abilitySelect/abilis#1/name"));
+		Assert.False(Shown("AbilityStock/abilitySelect/abilis#2/name"));
+		Assert.Equal("HP up 10%.", Text("AbilityStock/abilitySelect/selectedDesc"));
+		Do("send AbilityStock/abilitySelect/abilis#1 OnTap");
+		Do("send AbilityStock/abilitySelect OnTapDone");
+		Assert.DoesNotContain(GameWorld.server.api.requests, r => r.Key.Trim('/') == "card/pskillset");
 		Assert.Null(PlayerHost.Find("AbilityStock"));
-	}
-
-	[Fact]
-	public void MultiSkillDetailShowsTheSkillOfItsId()
-	{
-		GameWorld.Login();
-		Open(SceneId.MultiSkillDetail, 4001L);
-		PlayerHost.Wait(1f);
-		var skill = MonoSingleton<DataManager>.instance.GetMultiMaster(4001L);
-		Assert.Equal(skill.name, Text("MultiSkillDetail/skillNameLabel"));
-		PlayerHost.Execute("send MultiSkillDetail OnClickCancel");
-		PlayerHost.Wait(1f);
-		Assert.False(Shown("MultiSkillDetail/main"));
 	}
 
 	[Fact]
@@ -188,32 +191,13 @@ public class Area6Tests
 		Assert.Equal(before + 3, GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "item/use"));
 	}
 
-	[Fact]
-	public void SortMenuHandsBackTheSkillOrder()
-	{
-		GameWorld.Login();
-		SortMenu.Result chosen = null;
-		var param = new SortMenu.BootParam { initStatus = new SortMenu.Result(SortMenu.MODE.SKILL), onSelected = r => chosen = r };
-		Open(SceneId.SortMenu, param);
-		PlayerHost.Wait(1f);
-		var order = new GameObject("asc");
-		order.AddComponent<SortMenuOrderButtonType>().type = SortMenu.ORDER_TYPE.ASC;
-		var view = PlayerHost.Find("SortMenu/skillView").GetComponent<SortMenuSkillView>();
-		view.OnClickSortOrder(order);
-		view.OnClickOk();
-		PlayerHost.Wait(1f);
-		Assert.NotNull(chosen);
-		Assert.Equal(SortMenu.MODE.SKILL, chosen.mode);
-		Assert.Equal(SortMenu.ORDER_TYPE.ASC, chosen.orderType);
-	}
-
 	/// <summary>My Page's "MyChar" menu opens the player's own profile (its loader's onLoad is wired in the scene file, so it is sent).</summary>
 	static void OpenOwnProfile()
 	{
 		GameWorld.Login();
-		PlayerHost.Find("MyPage").GetComponent<MyPage>().OnPressMenu(new GameObject("MyChar"));
+		Do("send MyPage OnPressMenu MyChar");
 		Assert.NotNull(WaitRoot(SceneId.CharacterProfile));
-		PlayerHost.Wait(2f);
+		PlayerHost.Wait(1f);
 		PlayerHost.Execute("send CharacterProfile OnLoadAsset");
 	}
 
@@ -237,11 +221,9 @@ public class Area6Tests
 		Assert.False(PlayerHost.Find("CharacterProfile/nameEditPopup/submitButton").GetComponent<Commons.LongTap>().isEnabled);
 		PlayerHost.Execute("type CharacterProfile/nameEditPopup/nameInput Kaede");
 		PlayerHost.Execute("send CharacterProfile/nameEditPopup OnChange");
-		PlayerHost.Execute("send CharacterProfile/nameEditPopup OnPressOk CharacterProfile/nameEditPopup/submitButton");
-		PlayerHost.Wait(1f);
+		// The popup's OK button closes it; the profile shows the new name at once.
+		Do("send CharacterProfile/nameEditPopup OnPressOk ok");
 		Assert.False(PlayerHost.Find("CharacterProfile/nameEditPopup").activeSelf);
-		PlayerHost.Execute("send CharacterProfile RequestProfileData");
-		PlayerHost.Wait(1f);
 		Assert.Equal("Kaede", Text("CharacterProfile/userName"));
 	}
 
@@ -252,18 +234,39 @@ public class Area6Tests
 		Assert.Equal("CHR_PROFILE_COMMENT", Text("CharacterProfile/commentLabel"));
 		PlayerHost.Execute("send CharacterProfile OnPressTextEdit");
 		PlayerHost.Execute("type CharacterProfile/commentEditPopup/commentInput Hello there");
-		PlayerHost.Execute("send CharacterProfile/commentEditPopup OnPressOk CharacterProfile/commentEditPopup");
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send CharacterProfile RequestProfileData");
-		PlayerHost.Wait(1f);
+		Do("send CharacterProfile/commentEditPopup OnPressOk ok");
 		Assert.Equal("Hello there", Text("CharacterProfile/commentLabel"));
 		Assert.EndsWith("CMN_UPDATE", Text("CharacterProfile/commentUpdateLabel"));
 		Alert.cautionDesc = string.Empty;
 		PlayerHost.Execute("send CharacterProfile OnPressTextEdit");
 		PlayerHost.Execute("type CharacterProfile/commentEditPopup/commentInput no cheat here");
-		PlayerHost.Execute("send CharacterProfile/commentEditPopup OnPressOk CharacterProfile/commentEditPopup");
+		PlayerHost.Execute("send CharacterProfile/commentEditPopup OnPressOk ok");
 		Assert.Equal("CMN_CANT_SET_NG_WORD", Alert.cautionDesc);
 		Assert.True(PlayerHost.Find("CharacterProfile/commentEditPopup").activeSelf);
+	}
+
+	/// <summary>The profile's title button: Veteran bought in the title shop and chosen for the front slot shows in that slot,
+	/// and once confirmed, on the profile.</summary>
+	[Fact]
+	public void TheChosenTitleShowsInItsSlotAndOnTheProfile()
+	{
+		OpenOwnProfile();
+		Do("send CharacterProfile OnPressTitleEdit");
+		Do("send CharacterTitle OnPressTitleShop");
+		Do("send CharacterTitle/titleShop/scrollView/itemPrefab OnItemTap");
+		Do("send CharacterTitle/titleShop/titlePurchaseConfirm OnPressButton yes");
+		Do("send CharacterTitle/titleShop/titlePurchaseConfirm/titlePurchase Hide ok");
+		Do("send CharacterTitle/titleShop Hide close");
+		Do("send CharacterTitle OnPressTitleSelect front");
+		Assert.Equal("Veteran", Text("CharacterTitle/titleSelect/scrollView/itemPrefab#2/titleLabel"));
+		Do("send CharacterTitle/titleSelect/scrollView/itemPrefab#2 OnItemTap");
+		var title = PlayerHost.Find("CharacterTitle").GetComponent<CharacterTitle>();
+		Assert.Equal("Veteran", ((CharacterTitle.TitleInfo)GameWorld.Get(title, "frontTitle")).title);
+		Do("send CharacterTitle OnPressTitleSubmit");
+		Do("send CharacterTitle/titleConfirm OnPressButton yes");
+		Do("send CharacterTitle OnPressClose");
+		Assert.Null(PlayerHost.Find("CharacterTitle"));
+		Assert.Contains("Veteran", Text("CharacterProfile/userTitle/userTitleLable"));
 	}
 
 	[Fact]
@@ -299,22 +302,23 @@ public class Area6Tests
 	public void BooklizeMakesABookOfThePickedSkillForABlankBook()
 	{
 		GameWorld.Login();
-		var detail = OpenDetail("1");
-		detail.viewSkill.OnTapBooklizeButton();
-		PlayerHost.Wait(1f);
-		var popup = detail.GetComponentInChildren<CharacterDetailMultiBooklize>(true);
-		var plates = (List<CharacterDetailSkillPlate>)typeof(CharacterDetailMultiBooklize).GetField("skills", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
-		Assert.Equal("Skill Blank Book" + "CMN_POSSESSION_NUM", Text(PlayerHost.PathOf(popup.gameObject) + "/skNameLabel"));
-		// The plates' selected and disabled marks start hidden, as the scene file holds them.
-		foreach (var plate in popup.GetComponentsInChildren<CharacterDetailSkillPlate>(true))
-			foreach (var mark in new[] { "selected", "disable" })
-				((GameObject)typeof(CharacterDetailSkillPlate).GetField(mark, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(plate)).SetActive(false);
-		plates[0].OnTap();
-		Assert.Equal("1", Text(PlayerHost.PathOf(popup.gameObject) + "/nextSkillItem"));
+		OpenDetail("1");
+		Do("send CharacterDetail/viewSkill OnTapBooklizeButton");
+		string path = "CharacterDetail/viewSkill/multiBooklizePopup";
+		var popup = PlayerHost.Find(path).GetComponent<CharacterDetailMultiBooklize>();
+		Assert.Equal("Skill Blank Book" + "CMN_POSSESSION_NUM", Text(path + "/skNameLabel"));
+		Assert.Equal("Fire Slash", Text(path + "/skills#1/nameLabel"));
+		// The ability in use is marked and takes no tap.
+		Assert.True(Shown(path + "/abilis#1/disable"));
+		Do("send " + path + "/abilis#1 OnTap");
+		Assert.Equal("2", Text(path + "/nextAbilityItem"));
+		Do("send " + path + "/skills#1 OnTap");
+		Assert.True(Shown(path + "/skills#1/selected"));
+		Assert.Equal("1", Text(path + "/nextSkillItem"));
 		var shelf = (List<Dictionary<string, object>>)typeof(GameServer.Api).GetMethod("Books", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { GameWorld.Me() });
 		int books = Convert.ToInt32(shelf.First(b => Convert.ToInt32(b["skillid"]) == 2001)["num"]);
-		popup.OnExecute();
-		PlayerHost.Wait(2f);
+		Do("send " + path + " OnExecute");
+		PlayerHost.Wait(1f);
 		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "card/booklize");
 		Assert.Equal("1", ((object[])ask.Value["s_slot_ids"])[0].ToString());
 		Assert.Equal(1, GameWorld.Me().items[5]);
@@ -337,29 +341,21 @@ public class Area6Tests
 	{
 		GameWorld.Login();
 		Items(GameWorld.Me())[5] = 0;
-		var detail = OpenDetail("1");
-		detail.viewSkill.OnTapBooklizeButton();
-		PlayerHost.Wait(1f);
-		var popup = detail.GetComponentInChildren<CharacterDetailMultiBooklize>(true);
-		string path = PlayerHost.PathOf(popup.gameObject);
-		foreach (var plate in popup.GetComponentsInChildren<CharacterDetailSkillPlate>(true))
-			foreach (var mark in new[] { "selected", "disable" })
-				((GameObject)GameWorld.Get(plate, mark)).SetActive(false);
-		((List<CharacterDetailSkillPlate>)GameWorld.Get(popup, "skills"))[0].OnTap();
+		OpenDetail("1");
+		Do("send CharacterDetail/viewSkill OnTapBooklizeButton");
+		string path = "CharacterDetail/viewSkill/multiBooklizePopup";
+		Do("send " + path + "/skills#1 OnTap");
 		Assert.Equal("-1", Text(path + "/nextSkillItem"));
 		int asked = GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "card/booklize");
-		popup.OnExecute();
-		PlayerHost.Wait(1f);
+		Do("send " + path + " OnExecute");
 		// The buy popup's loader calls OnLoadAsset, as the scene file wires it.
-		var buy = (CharacterDetailBuyBlank)GameWorld.Get(popup, "buyBlankPopup");
-		buy.OnLoadAsset();
+		Do("send " + path + "/buyBlankPopup OnLoadAsset");
 		Assert.Equal(asked, GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "card/booklize"));
-		Assert.Contains("Skill Blank Book", ((UILabel)GameWorld.Get(buy, "confirmLabel")).text);
+		Assert.Contains("Skill Blank Book", Text(path + "/buyBlankPopup/confirmLabel"));
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
-		Assert.Equal((coin - 10).ToString(), ((UILabel)GameWorld.Get(buy, "afterCoin")).text);
-		buy.OnPressYes();
-		PlayerHost.Wait(1f);
-		buy.OnResultClose();
+		Assert.Equal((coin - 10).ToString(), Text(path + "/buyBlankPopup/afterCoin"));
+		Do("send " + path + "/buyBlankPopup OnPressYes");
+		Do("send " + path + "/buyBlankPopup OnResultClose");
 		Assert.Equal(1, GameWorld.Me().items[5]);
 		Assert.Equal(coin - 10, MonoSingleton<DataManager>.instance.playerData.coin);
 		Assert.Equal("0", Text(path + "/nextSkillItem"));
@@ -376,32 +372,26 @@ public class Area6Tests
 		string cid = c["cid"].ToString();
 		var items = Items(me);
 		items[4] = 1;
-		var detail = OpenDetail(cid);
-		var view = detail.viewSkill;
-		view.OnEnableLatentSkill();
-		PlayerHost.Wait(1f);
-		var unlock = detail.unlockPopup;
-		var button = (Commons.LongTap)typeof(CharacterDetailUnlock).GetField("button", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unlock);
-		Assert.True(unlock.gameObject.activeSelf);
+		OpenDetail(cid);
+		Do("send CharacterDetail/viewSkill OnEnableLatentSkill");
+		var button = PlayerHost.Find("CharacterDetail/unlockPopup/button").GetComponent<Commons.LongTap>();
+		Assert.True(Shown("CharacterDetail/unlockPopup"));
 		Assert.False(button.isEnabled);
-		unlock.OnClickExecute();
-		PlayerHost.Wait(1f);
+		Do("send CharacterDetail/unlockPopup OnClickExecute");
 		Assert.DoesNotContain(cid, me.uskillOpen);
-		unlock.OnClickClose();
+		Do("send CharacterDetail/unlockPopup OnClickClose");
 		items[4] = 2;
-		view.OnEnableLatentSkill();
-		PlayerHost.Wait(1f);
+		Do("send CharacterDetail/viewSkill OnEnableLatentSkill");
 		Assert.True(button.isEnabled);
-		unlock.OnClickExecute();
-		PlayerHost.Wait(2f);
+		Do("send CharacterDetail/unlockPopup OnClickExecute");
+		PlayerHost.Wait(1f);
 		Assert.Contains(cid, me.uskillOpen);
 		Assert.Equal(0, me.items[4]);
-		Assert.False(unlock.gameObject.activeSelf);
+		Assert.False(Shown("CharacterDetail/unlockPopup"));
 		// Unlocked: the latent button now switches it off and on, as the server keeps it.
-		view.OnEnableLatentSkill();
-		PlayerHost.Wait(1f);
+		Do("send CharacterDetail/viewSkill OnEnableLatentSkill");
 		Assert.Contains(cid, me.uskillOff);
-		Assert.False(PlayerHost.Find(PlayerHost.PathOf(view.gameObject) + "/enableMark").activeSelf);
+		Assert.False(Shown("CharacterDetail/viewSkill/enableMark"));
 	}
 }
 
