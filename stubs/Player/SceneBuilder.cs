@@ -88,6 +88,8 @@ namespace Player
 			{ "SortMenuCharView.orderToggles", new Part { names = new[] { "asc", "desc" }, set = new[] { "SortMenuOrderButtonType.type=ASC|DESC" } } },
 			{ "SortMenu.guildView", new Part { hidden = true } }, { "SortMenu.bookView", new Part { hidden = true } }, { "SortMenu.alchemyView", new Part { hidden = true } },
 			{ "CharacterIconBase.selectMark", new Part { hidden = true } }, { "AccessoryIconBase.selectMark", new Part { hidden = true } },
+			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } }, { "CharacterDisposal.confirmPopup", new Part { hidden = true } },
+			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { hidden = true } },
 			{ "CharacterList.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } },
 			{ "CharacterDetailMultiBooklize.skills", new Part { count = 3 } },
 			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
