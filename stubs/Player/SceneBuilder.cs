@@ -102,6 +102,25 @@ namespace Player
 			{ "Tips.togglePrefab", new Part { set = new[] { "UIToggle.group=23" } } },
 			// (end of issue 23)
 			// issue 24: characters, accessories, skills and items
+			{ "SortMenuCharView.sortToggles", new Part { names = new[] { "rare", "level", "hp", "atk", "def", "agi", "awake", "created", "name" }, set = new[] { "SortMenuButtonType.type=RARE|LEVEL|HP|OFFENSE|DEFENSE|AGILITY|AWAKE|CREATED|NAME" } } },
+			{ "SortMenuCharView.orderToggles", new Part { names = new[] { "asc", "desc" }, set = new[] { "SortMenuOrderButtonType.type=ASC|DESC" } } },
+			{ "SortMenu.guildView", new Part { hidden = true } }, { "SortMenu.bookView", new Part { hidden = true } }, { "SortMenu.alchemyView", new Part { hidden = true } },
+			{ "CharacterIconBase.selectMark", new Part { hidden = true } }, { "AccessoryIconBase.selectMark", new Part { hidden = true } },
+			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } }, { "CharacterDisposal.confirmPopup", new Part { hidden = true } },
+			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "CharacterList.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } },
+			{ "CharacterDetailMultiBooklize.skills", new Part { count = 3 } },
+			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
+			{ "CharacterDetailSkillPlate.selected", new Part { hidden = true } },
+			{ "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
+			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
+			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
+			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
+			{ "CharacterTitle.titleList", new Part { hidden = true } }, { "CharacterTitle.titleSelect", new Part { hidden = true } }, { "CharacterTitle.titleShop", new Part { hidden = true } }, { "CharacterTitle.titleConfirm", new Part { hidden = true } }, { "PopupTitleSelect.titleList", new Part { hidden = true } },
+			{ "PopupTitleList.titleDetail", new Part { hidden = true } }, { "PopupTitleList.titleShop", new Part { hidden = true } }, { "PopupTitleList.titleConfirm", new Part { hidden = true } }, { "PopupTitleList.titleSort", new Part { hidden = true } }, { "PopupTitleShop.titleDetail", new Part { hidden = true } }, { "PopupTitleShop.titlePurchaseConfirm", new Part { hidden = true } },
+			{ "PopupTitleShop.titleSort", new Part { hidden = true } }, { "PopupTitlePurchaseConfirm.titlePurchase", new Part { hidden = true } },
+			{ "AcceDetailSkillPanel.awakeToggleButtons", new Part { names = new[] { "0", "1", "2", "3", "4" } } },
+			{ "SkillDetailAbilityView.toggleBtnList", new Part { names = new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" } } },
 			// (end of issue 24)
 			// issue 25: parties and quest selection
 			// (end of issue 25)
