@@ -65,7 +65,7 @@ namespace Player
 			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
 			/// serializable entries, entry i's object gets name i.</summary>
 			public string[] names;
-			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
+			/// <summary>The concrete class (full name) that the field or its entries hold; "A|B|...": entry i holds class i.</summary>
 			public string type;
 			/// <summary>The object (each entry) starts inactive: the code shows it when needed.</summary>
 			public bool hidden;
@@ -131,6 +131,19 @@ namespace Player
 			// issue 28: friends, messages, presents and guilds
 			// (end of issue 28)
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
+			{ "RateBattle.RateBattle.panels", new Part { names = new[] { "home", "history" }, type = "RateBattle.RateBattleHome|RateBattle.RateBattleHistory", set = new[] { "content=HOME|HISTORY" } } },
+			{ "RateBattle.RateBattleHome.users", new Part { count = 3 } },
+			{ "Ranking.Ranking.mainPanel", new Part { type = "Ranking.RankingTop" } },
+			{ "Ranking.RankingTopColosseumList.monthlyRankerList", new Part { count = 3 } },
+			{ "GuildBattle.GuildBattle.guilds", new Part { names = new[] { "0", "1", "2", "3", "4" }, set = new[] { "homeType=PLAYER|ENEMY|ENEMY|ENEMY|ENEMY" } } },
+			{ "GuildBattle.GuildBattle.confirmPopup", new Part { hidden = true } }, { "GuildBattle.GuildBattle.selectPopup", new Part { hidden = true } },
+			{ "GuildBattle.GuildBattle.resultPopup", new Part { hidden = true } },
+			{ "GuildBattle.GuildBattle.battleLoader", new Part { on = new[] { "onFinish=OnEndBattle" } } },
+			{ "PopupFavoriteBattle.battles", new Part { count = 3 } },
+			{ "PopupFavoriteBattle.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "Ranking.CommonRankingDetail.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "ColosseumShinouRecord.items", new Part { count = 2 } },
+			{ "MyPage.main", new Part { set = new[] { "MyPageLinkField.enabled=true" } } },
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
 			// (end of issue 30)
@@ -370,7 +383,8 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
+			var types = part != null && part.type != null ? part.type.Split('|') : null;
+			var ct = types != null ? GameType(types[Math.Min(index, types.Length - 1)]) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)

@@ -52,33 +52,10 @@ public class Area13Tests
 		return me;
 	}
 
-	/// <summary>Fills a component's null fields, and those of the components it holds, as the scene file holds them.</summary>
-	static void FillDeep(Component c, int levels = 2)
-	{
-		EngineHost.prefabFiller(c);
-		if (levels == 0) return;
-		foreach (var f in c.GetType().GetFields(Any))
-			if (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) && f.GetValue(c) is Component held) FillDeep(held, levels - 1);
-	}
-
-	/// <summary>Opens the link field as My Page's link field button does; the chat log's popup and the result's title,
-	/// deeper than the builder goes, are filled as the scene file holds them.</summary>
+	/// <summary>Opens the link field from My Page's link field button.</summary>
 	static void OpenLinkField()
 	{
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = n =>
-		{
-			var root = build(n);
-			var deep = new[] { "ChatRoomPopupPrefab", "ColosseumEntryVSUser" };
-			if (n == "GuildLinkField") foreach (var c in root.GetComponentsInChildren<MonoBehaviour>(true).Where(c => deep.Contains(c.GetType().Name))) FillDeep(c);
-			return root;
-		};
-		try
-		{
-			new GameObject("MyPageLinkField").AddComponent<MyPageLinkField>().OnClickEntryButton();
-			PlayerHost.Wait(1f);
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		Run("send MyPage/main OnClickEntryButton");
 		WaitFor(() => PlayerHost.Find("GuildLinkField/main")?.activeInHierarchy ?? false);
 		Assert.True(PlayerHost.Find("GuildLinkField/main")?.activeInHierarchy ?? false, string.Join(",", GameWorld.server.api.requests.Select(q => q.Key)));
 	}
@@ -190,38 +167,13 @@ public class Area13Tests
 		Assert.Equal("1", Sent("linkfield/result/ranking").Single()["round"].ToString());
 	}
 
-	/// <summary>Opens the guild battle (no menu of this version opens it: SceneManager as a scene's change would) with its
-	/// five guild slots "0" to "4", the effect popup's item and the bonus's icon as the scene file holds them; the loader's finish is wired
-	/// to OnLoadAsset there.</summary>
+	/// <summary>Opens the guild battle (no menu of this version opens it: SceneManager as a scene's change would); the
+	/// loader's finish is wired to OnLoadAsset in the scene file.</summary>
 	static GameObject OpenGuildBattle()
 	{
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = n =>
-		{
-			var root = build(n);
-			if (n != "GuildBattle") return root;
-			var battle = root.GetComponent<GuildBattle.GuildBattle>();
-			var slots = (List<GuildBattle.GuildIcon>)typeof(GuildBattle.GuildBattle).GetField("guilds", Any).GetValue(battle);
-			for (int i = 0; i < 5; i++)
-			{
-				var go = new GameObject(i.ToString());
-				go.transform.SetParent(root.transform, false);
-				var icon = go.AddComponent<GuildBattle.GuildIcon>();
-				icon.homeType = i == 0 ? GuildBattle.GuildIcon.HOME.PLAYER : GuildBattle.GuildIcon.HOME.ENEMY;
-				EngineHost.prefabFiller(icon);
-				slots.Add(icon);
-			}
-			foreach (var c in root.GetComponentsInChildren<GuildBattle.GuildBattleUseMiracle>(true)) FillDeep(c);
-			foreach (var c in root.GetComponentsInChildren<GuildBattle.GuildBattleSlotBonus>(true)) FillDeep(c);
-			return root;
-		};
-		try
-		{
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildBattle, null);
-			WaitFor(() => PlayerHost.Find("GuildBattle") != null, 5f);
-			PlayerHost.Wait(2f);
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildBattle, null);
+		WaitFor(() => PlayerHost.Find("GuildBattle") != null, 5f);
+		PlayerHost.Wait(2f);
 		return PlayerHost.Find("GuildBattle");
 	}
 
@@ -229,33 +181,34 @@ public class Area13Tests
 	public void GuildBattleAgainstARivalGuildScoresPoints()
 	{
 		var me = Login("Dawn");
-		var root = OpenGuildBattle();
+		OpenGuildBattle();
 		Run("send GuildBattle OnLoadAsset");
 		Assert.Equal("Dawn", Label("GuildBattle/0/nameLabel"));
 		Assert.Equal("Crimson", Label("GuildBattle/1/nameLabel"));
 		// The rival's slot: its confirm popup, then the party select, then the battle.
 		Run("click GuildBattle/1");
 		Assert.Equal("Crimson", Label("GuildBattle/confirmPopup/guildName"));
-		root.GetComponentInChildren<GuildBattle.GuildBattleConfirm>(true).OnPressButton(new GameObject("battle"));
-		PlayerHost.Wait(2f);
-		Run("send GuildBattle/selectPopup OnLoadAsset");
+		Run("send GuildBattle/confirmPopup OnPressButton battle", "send GuildBattle/selectPopup OnLoadAsset");
 		Assert.Equal("GLD_BATTLE_START", Label("GuildBattle/selectPopup/buttonLabel"));
-		root.GetComponentInChildren<GuildBattle.GuildBattleSelect>(true).OnPressButton(new GameObject("battle"));
+		Run("send GuildBattle/selectPopup OnPressButton battle");
 		WaitFor(() => PlayerHost.Find("Battle") != null, 10f);
-		var sent = Sent("guildbattle/battle").Single();
-		Assert.Equal("1", sent["pid"].ToString());
+		Assert.Equal("1", Sent("guildbattle/battle").Single()["pid"].ToString());
 		Assert.Equal(1, me.gbWins);
 		Assert.True(me.gbCool.ContainsKey(1));
-		// The battle's end (the battle loader's finish, wired in the scene file) shows the result.
-		Run("send GuildBattle OnEndBattle");
+		// The battle's end (its ending tapped) shows the result.
+		Assert.False(PlayerHost.Find("GuildBattle/resultPopup").activeSelf);
+		Assert.True(GameWorld.TapBattleEnding());
+		WaitFor(() => PlayerHost.Find("GuildBattle/resultPopup").activeSelf);
 		Assert.True(PlayerHost.Find("GuildBattle/resultPopup").activeSelf);
 		// Closing it polls the standings at once: the points won fly from the rival to the player's guild.
-		root.GetComponentInChildren<GuildBattle.GuildBattleResult>(true).OnPressButton(new GameObject("close"));
-		PlayerHost.Frames(3);
+		Run("send GuildBattle/resultPopup OnPressButton close");
 		Assert.Equal("100pt", Label("GuildBattle/0/pointLabel"));
-		Assert.NotNull(root.GetComponentInChildren<GuildBattle.ParticleAnimation>());
-		PlayerHost.Wait(1.5f);
-		Assert.Null(root.GetComponentInChildren<GuildBattle.ParticleAnimation>());
+		// Once the server says the battle is over, the finish screen shows the points it kept.
+		api.failOnce["guildbattle/item"] = new KeyValuePair<int, Dictionary<string, object>>(0, new Dictionary<string, object> { { "rcode", 2 } });
+		Run("send GuildBattle OnPressButton item");
+		WaitFor(() => PlayerHost.Find("GuildBattleFinish") != null, 10f);
+		Run("send GuildBattleFinish OnLoadAsset");
+		Assert.Equal("100pt", Label("GuildBattleFinish/scoreLabel"));
 	}
 
 	GameServer.GbGuild Gb(long gid) { return (GameServer.GbGuild)typeof(GameServer.Api).GetMethod("Gb", Any).Invoke(api, new object[] { gid }); }

@@ -56,6 +56,7 @@ public class Area14ShinouAndRankTests
 		Player.PlayerHost.Wait(1f);
 		Assert.Equal("Battalion 1", ((UILabel)Get(Get(Player.PlayerHost.Find("BattleMulti/entryShinou").GetComponent<ColosseumEntryShinou>(), "selector"), "currentName")).text);
 		Player.PlayerHost.Execute("send BattleMulti/entryShinou OnClickStart");
+		Assert.True(TapBattleEnding());
 		Assert.True(WaitFor("ColosseumResult/mainView", 30f));
 		var sent = server.api.requests.Last(r => r.Key.StartsWith("colosseum/battle")).Value;
 		Assert.Equal("200001", sent["uid"].ToString());
@@ -86,13 +87,6 @@ public class Area14ShinouAndRankTests
 		// The event's record: wins, and its rows (the scene file's first two: the event points and the place).
 		var record = (ColosseumShinouRecord)Get(colosseum, "shinouRecordPopup");
 		var rows = (List<ColosseumShinouRecordItem>)Get(record, "items");
-		for (int i = 0; i < 2; i++)
-		{
-			var row = new GameObject("row" + i).AddComponent<ColosseumShinouRecordItem>();
-			row.transform.SetParent(record.transform, false);
-			Player.SceneBuilder.Fill(row);
-			rows.Add(row);
-		}
 		Player.PlayerHost.Execute("send Colosseum OnClickRecord");
 		Player.PlayerHost.Wait(1f);
 		Assert.True(record.gameObject.activeSelf);
@@ -113,6 +107,7 @@ public class Area14ShinouAndRankTests
 		Player.PlayerHost.Execute("send BattleMulti/entryShinou OnClickStart");
 		Assert.True(WaitFor("BattleMulti/entryShinou/confirmPopup", 2f));
 		Player.PlayerHost.Execute("send BattleMulti/entryShinou/confirmPopup OnClickYes");
+		Assert.True(TapBattleEnding());
 		Assert.True(WaitFor("ColosseumResult/mainView", 30f));
 		var sent = server.api.requests.Last(r => r.Key.StartsWith("colosseum/battle")).Value;
 		Assert.Equal("0", sent["uid"].ToString());
@@ -168,6 +163,7 @@ public class Area14ShinouAndRankTests
 		int gran = account.gran;
 		OpenColosseum();
 		Player.PlayerHost.Execute("send Colosseum OnClickRandomEntry");
+		Assert.True(TapBattleEnding());
 		Assert.True(WaitFor("ColosseumResult/mainView", 30f));
 		var view = Player.PlayerHost.Find("ColosseumResult/mainView").GetComponent<ColosseumResultMainView>();
 		var classup = (ColosseumResultClassup)Get(view, "classupEffect");
@@ -224,6 +220,7 @@ public class Area14ShinouAndRankTests
 		select.OnSelectUser(select.GetComponentsInChildren<ColosseumEntryVSUser>().First(u => u.Data != null && u.Data.name == "Rival C"));
 		select.OnClickStart();
 		Player.PlayerHost.Execute("send BattleMulti/entrySelect/confirmPopup OnClickYes");
+		Assert.True(TapBattleEnding());
 		Assert.True(WaitFor("ColosseumResult/mainView", 30f));
 		var view = Player.PlayerHost.Find("ColosseumResult/mainView").GetComponent<ColosseumResultMainView>();
 		Player.PlayerHost.Wait(2f);
