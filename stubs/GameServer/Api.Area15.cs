@@ -61,6 +61,9 @@ namespace GameServer
 			}
 		}
 
+		/// <summary>Each player's (uid) multi battle companions: their uid to the time of the last result fought together.</summary>
+		readonly Dictionary<long, Dictionary<long, long>> multiMet = new Dictionary<long, Dictionary<long, long>>();
+
 		Dictionary<string, object> MultiMember(Account me, Account u, MultiRoom r)
 		{
 			if (u == null) return new Dictionary<string, object> { { "uid", "0" } };
@@ -430,6 +433,8 @@ namespace GameServer
 					else if (url == "multibattle/start") room.status = 2;
 					else
 					{
+						if (!multiMet.ContainsKey(a.uid)) multiMet[a.uid] = new Dictionary<long, long>();
+						foreach (var m in room.members.Where(m => m != a.uid)) multiMet[a.uid][m] = Now();
 						res["rcode"] = 0;
 						res["result"] = MultiResult(a, room);
 						return true;
@@ -452,6 +457,19 @@ namespace GameServer
 					res["msnum"] = a.mbSkills.Count;
 					res["msmax"] = all.Count;
 					res["skills"] = all.Select(id => (object)new Dictionary<string, object> { { "msid", id }, { "isowned", a.mbSkills.Contains(id) ? 1 : 0 }, { "isset", id == a.mbSkill ? 1 : 0 } }).ToArray();
+					return true;
+				}
+				case "multibattle/history":
+				{
+					// The players fought beside, the latest first, with the minutes since.
+					Dictionary<long, long> met;
+					multiMet.TryGetValue(a.uid, out met);
+					res["users"] = (met ?? new Dictionary<long, long>()).OrderByDescending(m => m.Value).Select(m =>
+					{
+						var u = MultiMember(a, GuildUser(m.Key), new MultiRoom());
+						u["lastplay"] = (Now() - m.Value) / 60;
+						return (object)u;
+					}).ToArray();
 					return true;
 				}
 				case "multibattle/room/leave":

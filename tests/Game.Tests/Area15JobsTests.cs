@@ -13,51 +13,10 @@ public class Area15JobsTests
 {
 	static readonly Type ChatStamp = typeof(SceneManager).Assembly.GetType("MultiBattle.MultiBattleChatStamp");
 
-	static void Child<T>(GameObject parent, string name, IList list) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		var c = go.AddComponent<T>();
-		EngineHost.prefabFiller(c);
-		list.Add(c);
-	}
-
-	/// <summary>What the scene file holds besides WireMulti's: the room's three member slots, and on the chat prefab the
-	/// lobby's stamp balloons (one per slot) and the quick bar's four stamp buttons.</summary>
-	static GameObject WireRoom(GameObject root)
-	{
-		var ready = root.GetComponentInChildren<MultiBattle.MultiBattleBattleReady>(true);
-		var chat = ((GameObject)GameWorld.Get(root.GetComponent<MultiBattle.MultiBattle>(), "chatPrefab")).GetComponent(ChatStamp);
-		var bar = (Component)GameWorld.Get(chat, "latestUseStamps");
-		for (int i = 0; i < 4; i++)
-		{
-			if (i < 3) Child<MultiBattle.MultiBattleMember>(ready.gameObject, "member" + i, (IList)GameWorld.Get(ready, "members"));
-			if (i < 3) Child<MultiBattle.MultiBattleStampViewer>(chat.gameObject, "viewer" + i, (IList)GameWorld.Get(chat, "viewersOnReady"));
-			var b = new GameObject("stamp" + i);
-			b.transform.SetParent(bar.transform, false);
-			var c = b.AddComponent(typeof(SceneManager).Assembly.GetType("Commons.ChatStampSelectButton"));
-			EngineHost.prefabFiller(c);
-			((IList)GameWorld.Get(bar, "stamps")).Add(c);
-		}
-		return root;
-	}
-
-	/// <summary>The popup scene's ability list, as its scene file lists it.</summary>
-	static GameObject WireAbility(GameObject root)
-	{
-		var go = new GameObject("ability");
-		go.transform.SetParent(root.transform, false);
-		var a = go.AddComponent<MultiBattle.MultiBattlePopupAbility>();
-		a.popupType = MultiBattle.POPUPTYPE.ABILITY;
-		EngineHost.prefabFiller(a);
-		((IList)GameWorld.Get(root.GetComponent<MultiBattle.MultiBattlePopup>(), "popups")).Add(a);
-		return root;
-	}
-
 	/// <summary>Logs a new player in and opens multi battles as the footer's battle menu does.</summary>
 	static MultiBattle.MultiBattle OpenHome()
 	{
-		return OpenMulti(WireRoom, WireAbility);
+		return OpenMulti();
 	}
 
 	/// <summary>Opens multi battles and makes a room there (the player its owner).</summary>
@@ -79,7 +38,7 @@ public class Area15JobsTests
 	/// <summary>The owner's "ready" matches the room (with the confirm taken) and the waiting room opens.</summary>
 	static void Match()
 	{
-		Run("send MultiBattle/battleReady OnPressButton MultiBattle/battleReady/ready");
+		Run("send MultiBattle/battleReady OnPressButton ready");
 		Until(() => Active("MultiBattle/battleWait") && Text("MultiBattle/battleWait/1/player/nameLabel") != "");
 	}
 
@@ -107,6 +66,20 @@ public class Area15JobsTests
 	}
 
 	[Fact]
+	public void HistoryListsThePlayersFoughtBeside()
+	{
+		var scene = OpenRoom();
+		Joins(scene, "Aoi");
+		Match();
+		Run("send MultiBattle/battleWait OnPressButton start");
+		Assert.True(GameWorld.TapBattleEnding());
+		Until(() => Active("MultiBattle/battleResult"));
+		Run("send MultiBattle/home OnPressButton history");
+		Until(() => Active("MultiBattlePopup/history"));
+		Assert.Equal("Aoi", PlayerHost.Find("MultiBattlePopup/history/scrollView").GetComponentInChildren<MultiBattle.MultiBattleHistoryItem>().data.uname);
+	}
+
+	[Fact]
 	public void PartySwapOfASlotWithItselfSendsNothing()
 	{
 		var scene = OpenRoom();
@@ -127,7 +100,7 @@ public class Area15JobsTests
 		var ren = Area11.OtherPlayer("Ren");
 		var made = Area11.Call("multibattle/room/create/", ren.session, new Dictionary<string, object> { { "name", "Ren's room" }, { "areaid", "1" }, { "level", "1" }, { "type", "2" } });
 		string roomid = ((Dictionary<object, object>)made["status"])["roomid"].ToString();
-		Run("send MultiBattle/home OnPressButton MultiBattle/home/any", "send MultiBattle/roomSelect OnPressButton MultiBattle/roomSelect/find");
+		Run("send MultiBattle/home OnPressButton any", "send MultiBattle/roomSelect OnPressButton find");
 		Until(() => Active("MultiBattle/roomFind"));
 		PlayerHost.Find("MultiBattle/roomFind").GetComponentsInChildren<MultiBattle.MultiBattleRoomItem>().First(r => r.data.roomid.ToString() == roomid).OnPressButton();
 		Until(() => Active("MultiBattle/battleReady"));
@@ -141,7 +114,7 @@ public class Area15JobsTests
 	/// <summary>The lobby's balloons: the one of member slot I (its stamp sprite when shown, else null).</summary>
 	static string Balloon(int i)
 	{
-		var s = PlayerHost.Find("MultiBattle/chatPrefab/viewer" + i + "/stampSprite");
+		var s = PlayerHost.Find("MultiBattle/chatPrefab/viewersOnReady#" + (i + 1) + "/stampSprite");
 		return s != null && s.activeInHierarchy ? s.GetComponent<UISprite>().spriteName : null;
 	}
 
@@ -167,7 +140,7 @@ public class Area15JobsTests
 		int seen = GameWorld.server.chat.events.Count;
 		var scene = OpenRoom();
 		var other = Joins(scene, "Aoi");
-		Until(() => Text("MultiBattle/battleReady/member1/nameLabel") == "Aoi" && ChatEvents(seen).Any(e => e.StartsWith("mb connected")));
+		Until(() => Text("MultiBattle/battleReady/members#2/nameLabel") == "Aoi" && ChatEvents(seen).Any(e => e.StartsWith("mb connected")));
 		roomid = scene.roomStatus.roomid;
 		return other;
 	}
@@ -178,7 +151,7 @@ public class Area15JobsTests
 		var other = RoomWithAoi(out long roomid);
 		int seen = GameWorld.server.chat.events.Count;
 		// The quick bar holds the player's stamps; its first sends stamp 1 to the room, which hands it back to everyone.
-		Run("send MultiBattle/chatPrefab/latestUseStamps/stamp0 OnTapThis");
+		Run("send MultiBattle/chatPrefab/latestUseStamps/stamps#1 OnTapThis");
 		Until(() => Balloon(0) == "1");
 		Assert.Contains(ChatEvents(seen), e => e.StartsWith("mb message {\"text\":\"[stamp:1]\",\"stamp\":\"1\"}"));
 		Assert.Null(Balloon(1));
@@ -190,7 +163,7 @@ public class Area15JobsTests
 	public void TextThatIsNoStampShowsNoBalloon()
 	{
 		var other = RoomWithAoi(out long roomid);
-		var sprite = PlayerHost.Find("MultiBattle/chatPrefab/viewer1/stampSprite").GetComponent<UISprite>();
+		var sprite = PlayerHost.Find("MultiBattle/chatPrefab/viewersOnReady#2/stampSprite").GetComponent<UISprite>();
 		Assert.NotEqual(2, sprite.height);
 		OtherSays(other, roomid, "hello");
 		// Aoi's balloon read it, found no stamp in it (its sprite emptied to 2x2) and stays hidden.
@@ -199,12 +172,12 @@ public class Area15JobsTests
 		Assert.Null(Balloon(0));
 	}
 
-	static string Skill(int slot) { return Text("MultiBattle/battleReady/member" + slot + "/skillLabel"); }
+	static string Skill(int slot) { return Text("MultiBattle/battleReady/members#" + (slot + 1) + "/skillLabel"); }
 
 	static MultiBattle.MultiBattleAbilityItem[] OpenAbilities()
 	{
 		Assert.Equal("MULTI_BTL_NOABILITY", Skill(0));
-		Run("send MultiBattle/battleReady/member0 OnClickAbility");
+		Run("send MultiBattle/battleReady/members#1 OnClickAbility");
 		Until(() => Active("MultiBattlePopup/ability"));
 		return PlayerHost.Find("MultiBattlePopup/ability/scrollView").GetComponentsInChildren<MultiBattle.MultiBattleAbilityItem>();
 	}

@@ -28,65 +28,13 @@ public class Area15Tests
 
 	internal static bool Active(string path) { return PlayerHost.Find(path)?.activeInHierarchy ?? false; }
 
-	/// <summary>What the scene file holds and the builder leaves out: each panel's loader wired to its OnLoadAsset, and the
-	/// buttons named as the panels' OnPressButton reads them.</summary>
-	internal static GameObject WireMulti(GameObject root)
-	{
-		foreach (var p in root.GetComponentsInChildren<MultiBattle.MultiBattlePanel>(true))
-		{
-			var l = p.transform.Find("loader");
-			if (l != null) l.GetComponent<AssetBundleLoader>().onLoad.Add(new EventDelegate(p.OnLoadAsset));
-			foreach (var b in new[] { "any", "friend", "create", "find", "normal", "return", "ready", "start" }) new GameObject(b).transform.SetParent(p.transform, false);
-		}
-		// The waiting room's three pairings (named by their number) and the play panel's three fights; its fade starts hidden.
-		var wait = root.GetComponentInChildren<MultiBattle.MultiBattleBattleWait>(true);
-		var play = root.GetComponentInChildren<MultiBattle.MultiBattleBattlePlay>(true);
-		Field<Component>(play, "tween").gameObject.SetActive(false);
-		// The battle player's loader reports the battle's end to it.
-		var player = Field<MultiBattle.MultiBattlePlay>(root.GetComponent<MultiBattle.MultiBattle>(), "play");
-		Field<BattleLoader>(player, "battleLoader").onFinish.Add(new EventDelegate(player.OnBattleFinished));
-		for (int i = 0; i < 3; i++)
-		{
-			var a = new GameObject(i.ToString());
-			a.transform.SetParent(wait.transform, false);
-			var anim = a.AddComponent<MultiBattle.MultiBattleStartAnim>();
-			EngineHost.prefabFiller(anim);
-			Field<System.Collections.Generic.List<MultiBattle.MultiBattleStartAnim>>(wait, "anims").Add(anim);
-			var f = new GameObject("fight" + i);
-			f.transform.SetParent(play.transform, false);
-			var fight = f.AddComponent<MultiBattle.BattlePanel>();
-			EngineHost.prefabFiller(fight);
-			Field<System.Collections.Generic.List<MultiBattle.BattlePanel>>(play, "panels").Add(fight);
-		}
-		return root;
-	}
-
-	/// <summary>The popup scene's alert, as its scene file lists it.</summary>
-	internal static GameObject WirePopup(GameObject root)
-	{
-		var alert = new GameObject("alert");
-		alert.transform.SetParent(root.transform, false);
-		var a = alert.AddComponent<MultiBattle.MultiBattlePopupAlert>();
-		a.popupType = MultiBattle.POPUPTYPE.ALERT;
-		EngineHost.prefabFiller(a);
-		var list = (System.Collections.Generic.List<MultiBattle.MultiBattlePopupBase>)typeof(MultiBattle.MultiBattlePopup)
-			.GetField("popups", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(root.GetComponent<MultiBattle.MultiBattlePopup>());
-		list.Add(a);
-		return root;
-	}
-
-	/// <summary>Logs a new player in and opens the multi battle scene as the footer's battle menu does.</summary>
-	/// <summary>Logs in and opens multi battles, its scenes laid out (and, when given, laid out further by moreMulti/morePopup).</summary>
-	internal static MultiBattle.MultiBattle OpenMulti(Func<GameObject, GameObject> moreMulti = null, Func<GameObject, GameObject> morePopup = null)
+	/// <summary>Logs a new player in and opens multi battles as the footer's battle menu does.</summary>
+	internal static MultiBattle.MultiBattle OpenMulti()
 	{
 		GameWorld.Boot();
 		Run("send Title StartLogin");
 		PlayerHost.Wait(10f);
-		var build = EngineHost.sceneBuilder;
-		moreMulti = moreMulti ?? (r => r);
-		morePopup = morePopup ?? (r => r);
-		EngineHost.sceneBuilder = n => n == "MultiBattle" ? moreMulti(WireMulti(build(n))) : n == "MultiBattlePopup" ? morePopup(WirePopup(build(n))) : build(n);
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MultiBattle);
+		Run("send SceneManager ShowFooter true", "send SceneManager/footer OnPressBattle", "send BattleTop OnClickMultiBattle");
 		Until(() => Active("MultiBattle/home"));
 		return PlayerHost.Find("MultiBattle").GetComponent<MultiBattle.MultiBattle>();
 	}
@@ -99,7 +47,7 @@ public class Area15Tests
 		scene.roomName = "Dusk";
 		scene.SetContent(null, MultiBattle.MultiBattlePanel.CONTENT.ROOMCREATE, null);
 		Until(() => Active("MultiBattle/roomCreate"));
-		Run("send MultiBattle/roomCreate OnPressButton MultiBattle/roomCreate/execButton");
+		Run("send MultiBattle/roomCreate OnPressButton execButton");
 		Until(() => Active("MultiBattle/battleReady"));
 		return scene;
 	}
@@ -108,8 +56,8 @@ public class Area15Tests
 	public void MultiBattleCreatesARoomInAnAreaAndLevel()
 	{
 		OpenMulti();
-		Run("send MultiBattle/home OnPressButton MultiBattle/home/friend", "send MultiBattle/roomSelect OnPressButton MultiBattle/roomSelect/create",
-			"send MultiBattle/modeSelect OnPressButton MultiBattle/modeSelect/normal");
+		Run("send MultiBattle/home OnPressButton friend", "send MultiBattle/roomSelect OnPressButton create",
+			"send MultiBattle/modeSelect OnPressButton normal");
 		Until(() => Active("MultiBattle/areaSelect"));
 		var areas = PlayerHost.Find("MultiBattle/areaSelect").GetComponentsInChildren<MultiBattle.MultiBattleAreaItem>();
 		Assert.Equal(new[] { 1, 2 }, areas.Select(a => a.data.areaid).OrderBy(x => x).ToArray());
@@ -118,7 +66,7 @@ public class Area15Tests
 		Assert.Equal("Lv1 1000\nLv2 2000\nLv3 3000", Text("MultiBattle/typeSelect/levelsLabel"));
 		Run("send MultiBattle/typeSelect OnSelectLevel 3");
 		Until(() => Active("MultiBattle/roomCreate"));
-		Run("type MultiBattle/roomCreate/nameInput Night raid", "send MultiBattle/roomCreate OnPressButton MultiBattle/roomCreate/execButton");
+		Run("type MultiBattle/roomCreate/nameInput Night raid", "send MultiBattle/roomCreate OnPressButton execButton");
 		Until(() => Active("MultiBattle/battleReady"));
 		var sent = GameWorld.server.api.requests.Last(q => q.Key.Trim('/') == "multibattle/room/create").Value;
 		Assert.Equal(("2", "3", "1"), (sent["areaid"].ToString(), sent["level"].ToString(), sent["type"].ToString()));
@@ -132,22 +80,25 @@ public class Area15Tests
 		var multi = OpenMulti();
 		int seen = GameWorld.server.api.requests.Count;
 		MakeRoom(multi);
-		Run("send MultiBattle/battleReady OnPressButton MultiBattle/battleReady/ready");
+		Run("send MultiBattle/battleReady OnPressButton ready");
 		Until(() => Active("MultiBattle/battleWait"));
 		Assert.Equal("Slime", Text("MultiBattle/battleWait/0/enemiy/nameLabel"));
-		Run("send MultiBattle/battleWait OnPressButton MultiBattle/battleWait/start");
+		Run("send MultiBattle/battleWait OnPressButton start");
+		Assert.True(GameWorld.TapBattleEnding());
 		Until(() => Active("MultiBattle/battleResult"));
 		// The room was matched with one opponent for its one member, started, and its result fetched; the fight was played.
 		var urls = GameWorld.server.api.requests.Skip(seen).Select(q => q.Key.Trim('/')).Where(u => u == "multibattle/matching" || u == "multibattle/start" || u == "multibattle/result");
 		Assert.Equal(new[] { "multibattle/matching", "multibattle/start", "multibattle/result" }, urls.ToArray());
-		Assert.Equal("Slime", Text("MultiBattle/battlePlay/fight0/npcName"));
+		Assert.Equal("Slime", Text("MultiBattle/battlePlay/panels#1/npcName"));
+		// The result lists the opponent.
+		Assert.Equal("Slime", Text("MultiBattle/battleResult/enemies#1/nameLabel"));
 	}
 
 	[Fact]
 	public void MultiBattleFindsRoomsAndJoinsOneButNotAFullOne()
 	{
 		OpenMulti();
-		Run("send MultiBattle/home OnPressButton MultiBattle/home/any", "send MultiBattle/roomSelect OnPressButton MultiBattle/roomSelect/find");
+		Run("send MultiBattle/home OnPressButton any", "send MultiBattle/roomSelect OnPressButton find");
 		Until(() => Active("MultiBattle/roomFind"));
 		var rooms = PlayerHost.Find("MultiBattle/roomFind").GetComponentsInChildren<MultiBattle.MultiBattleRoomItem>();
 		Assert.Contains(rooms, r => r.data.name == "Full room");
@@ -170,7 +121,7 @@ public class Area15Tests
 		scene.areaData = scene.battleData.normals[0];
 		scene.SetContent(null, MultiBattle.MultiBattlePanel.CONTENT.ROOMCREATE, null);
 		Until(() => Active("MultiBattle/roomCreate"));
-		Run("type MultiBattle/roomCreate/nameInput badword", "send MultiBattle/roomCreate OnPressButton MultiBattle/roomCreate/execButton");
+		Run("type MultiBattle/roomCreate/nameInput badword", "send MultiBattle/roomCreate OnPressButton execButton");
 		Assert.Equal("CMN_CANT_SET_NG_WORD", Alert.cautionDesc);
 		Assert.DoesNotContain(GameWorld.server.api.requests.Skip(seen), q => q.Key.Trim('/') == "multibattle/room/create");
 	}
@@ -178,52 +129,6 @@ public class Area15Tests
 	static T Field<T>(object o, string name)
 	{
 		return (T)o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
-	}
-
-	static void Wire(AssetBundleLoader loader, EventDelegate.Callback onLoad) { loader.onLoad.Add(new EventDelegate(onLoad)); }
-
-	/// <summary>What the free battle scene file holds: its guild panel in the panel list, and each loader wired to its handler.</summary>
-	static GameObject WireFree(GameObject root)
-	{
-		var scene = root.GetComponent<FreeBattle.FreeBattle>();
-		var go = new GameObject("guild");
-		go.transform.SetParent(root.transform, false);
-		var guild = go.AddComponent<FreeBattle.FreeBattleGuild>();
-		guild.content = FreeBattle.BattlePanel.CONTENT.GUILD;
-		EngineHost.prefabFiller(guild);
-		Field<System.Collections.Generic.List<FreeBattle.BattlePanel>>(scene, "panels").Add(guild);
-		Wire(Field<AssetBundleLoader>(scene, "loader"), scene.OnLoadAsset);
-		Wire(Field<AssetBundleLoader>(guild, "guildLoader"), guild.OnGuildLoadAsset);
-		Wire(Field<AssetBundleLoader>(guild, "battleLoader"), guild.OnLoadAsset);
-		var popup = Field<FreeBattle.SelectGuildMember>(guild, "selectMemberPopup");
-		Wire(Field<AssetBundleLoader>(popup, "loader"), popup.OnLoadAsset);
-		var hgo = new GameObject("choiceHistory");
-		hgo.transform.SetParent(root.transform, false);
-		var history = hgo.AddComponent<FreeBattle.FreeBattleChoiceHistory>();
-		history.content = FreeBattle.BattlePanel.CONTENT.CHOICEHISTORY;
-		EngineHost.prefabFiller(history);
-		Field<System.Collections.Generic.List<FreeBattle.BattlePanel>>(scene, "panels").Add(history);
-		Wire(Field<AssetBundleLoader>(history, "loader"), history.OnLoadAsset);
-		var bgo = new GameObject("battalion");
-		bgo.transform.SetParent(root.transform, false);
-		var battalion = bgo.AddComponent<FreeBattle.FreeBattleBattalion>();
-		battalion.content = FreeBattle.BattlePanel.CONTENT.BATTALION;
-		EngineHost.prefabFiller(battalion);
-		Field<System.Collections.Generic.List<FreeBattle.BattlePanel>>(scene, "panels").Add(battalion);
-		Wire(Field<AssetBundleLoader>(battalion, "loader"), battalion.OnLoadAsset);
-		var entry = Field<FreeBattle.FreeBattleBattalionEntry>(battalion, "selectPopup");
-		Wire(Field<AssetBundleLoader>(entry, "loader"), entry.OnLoadAsset);
-		var result = Field<FreeBattle.FreeBattleBattalionResult>(battalion, "resultPopup");
-		EngineHost.prefabFiller(result);
-		Wire(Field<AssetBundleLoader>(result, "loader"), result.OnLoadAsset);
-		// The result's tween (a fade in the scene file) and the battalion's popups, hidden at first.
-		typeof(FreeBattle.FreeBattleBattalionResult).GetField("tween", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.SetValue(result, result.gameObject.AddComponent<TweenAlpha>());
-		result.gameObject.SetActive(false);
-		entry.gameObject.SetActive(false);
-		var play = Field<FreeBattle.FreeBattlePlay>(scene, "battlePlay");
-		Field<BattleLoader>(play, "battleLoader").onFinish.Add(new EventDelegate(play.OnBattleFinished));
-		return root;
 	}
 
 	/// <summary>Logs a new player in, has them join (or not) the guild that scouted them, and opens free battles on the guild
@@ -240,8 +145,6 @@ public class Area15Tests
 			Run("send GuildEntry OnClickPopupScoutSearch", "press GuildEntry/popupScoutList/grid/guildPrefab",
 				"send GuildEntry/popupScoutList/popupDetail onClickJoinBtn", "send GuildEntry/popupScoutList/popupDetail/confirmDialog OnTapYes");
 		}
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = n => n == "FreeBattle" ? WireFree(build(n)) : build(n);
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.FreeBattle, new FreeBattle.BootParam(content));
 		Until(() => Active(content == FreeBattle.BattlePanel.CONTENT.GUILD ? "FreeBattle/guild" : "FreeBattle/battalion"));
 	}
@@ -267,7 +170,7 @@ public class Area15Tests
 		Assert.Equal(member.data.uid.ToString(), sent["uid2"].ToString());
 		Assert.Equal("1", sent["pid1"].ToString());
 		// The duel plays in the battle scene.
-		Until(() => PlayerHost.Find("Battle") != null);
+		Assert.True(GameWorld.TapBattleEnding());
 		Until(() => PlayerHost.Find("Battle") == null);
 		// The free battle history (the home's "choice" button) lists it, and replays it.
 		var scene = PlayerHost.Find("FreeBattle").GetComponent<FreeBattle.FreeBattle>();

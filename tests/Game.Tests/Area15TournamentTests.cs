@@ -54,18 +54,10 @@ public class Area15TournamentTests
 	/// <summary>Fights the battle the battle panel shows, with the main party, through to the result's points.</summary>
 	static void Fight()
 	{
-		Type("send Tournament/battle OnPressBattle", "wait 3",
-			// The scene file wires the battle loader's onFinish to the battle player.
-			"send Tournament/battlePlay OnBattleFinished", "wait 1");
-		// The result's enemy row holds a title prefab whose label the scene file has (past the builder's depth).
-		FillTitle(PlayerHost.Find("Tournament/battle/battleResult/enemyInfo").GetComponent<ColosseumEntryVSUser>());
-		Type("send Tournament/battle/battleResult OnLoadAssets");
-	}
-
-	/// <summary>A user row's title prefab holds a label in the scene file, deeper than the builder fills: filled as it holds it.</summary>
-	static void FillTitle(Component row)
-	{
-		SceneBuilder.Fill((Component)row.GetType().GetField("titlePrefab", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(row));
+		Type("send Tournament/battle OnPressBattle", "wait 3");
+		Assert.True(GameWorld.TapBattleEnding());
+		// The scene file wires the battle loader's onFinish to the battle player.
+		Type("send Tournament/battlePlay OnBattleFinished", "wait 2");
 	}
 
 	[Fact]
@@ -99,9 +91,9 @@ public class Area15TournamentTests
 		Home();
 		Battle();
 		// The main party (2285 battle points) beats Rival A (100): 100 win + 30 alive + 22 hp + 5 turn points.
-		Assert.Equal("+100", Label("Tournament/battle/battleResult/winPt"));
-		Assert.Equal("157pt", Label("Tournament/battle/battleResult/totlaPoint"));
-		Type("send Tournament/battle/battleResult OnClickDone", "wait 2");
+		Assert.Equal("+100", Label("Tournament/battleResult/winPt"));
+		Assert.Equal("157pt", Label("Tournament/battleResult/totlaPoint"));
+		Type("send Tournament/battleResult OnClickDone", "wait 2");
 		Home();
 		Assert.Equal("157", Label("Tournament/home/pointLabel"));
 		Assert.Equal("1", Label("Tournament/home/resultGrid/resultPrefab/winLabel"));
@@ -128,9 +120,9 @@ public class Area15TournamentTests
 		Assert.True(Active("Tournament/battle/mainPanel"));
 		// Rival C's 5000 battle points beat the party: no win points, 10 alive + 22 hp + 5 turn.
 		Fight();
-		Assert.Equal("37pt", Label("Tournament/battle/battleResult/totlaPoint"));
-		Assert.False(PlayerHost.Find("Tournament/battle/battleResult/winPanel").activeSelf);
-		Type("send Tournament/battle/battleResult OnClickDone", "wait 2");
+		Assert.Equal("37pt", Label("Tournament/battleResult/totlaPoint"));
+		Assert.False(PlayerHost.Find("Tournament/battleResult/winPanel").activeSelf);
+		Type("send Tournament/battleResult OnClickDone", "wait 2");
 		Home();
 		Assert.Equal("0", Label("Tournament/home/winLabel"));
 		Assert.Equal("1", Label("Tournament/home/loseLabel"));
@@ -144,17 +136,11 @@ public class Area15TournamentTests
 		Enter(1);
 		Home();
 		Battle();
-		Type("send Tournament/battle/battleResult OnClickDone", "wait 2");
+		Type("send Tournament/battleResult OnClickDone", "wait 2");
 		Home();
-		// The history's tabs (named by round) are the scene file's; the first round's tab is added as it holds it.
-		var tab = new GameObject("1").AddComponent<Commons.LongTap>();
-		tab.transform.SetParent(PlayerHost.Find("Tournament/history").transform, false);
-		((List<Commons.LongTap>)typeof(Tournament.TournamentBattleHistory).GetField("buttons", BindingFlags.Instance | BindingFlags.NonPublic)
-			.GetValue(PlayerHost.Find("Tournament/history").GetComponent<Tournament.TournamentBattleHistory>())).Add(tab);
 		Type("send Tournament/home OnPressHistory", "wait 2", "send Tournament/history OnLoadAsset", "wait 1");
 		Assert.Equal("157BP", Label("Tournament/history/grid/historyItemPrefab#2/pointLabel"));
 		Type("send Tournament/history OnPressReturn", "wait 2", "send Tournament/home OnLoadAsset", "send Tournament/home OnPressCurrentRanking", "wait 2");
-		FillTitle(PlayerHost.Find("Tournament/home/rankingPopup/myChara").GetComponent<Tournament.RankCharaIcon>());
 		Type("send Tournament/home/rankingPopup OnLoadAsset");
 		// The player's 157 points lead: first (the top badge), Rival A (150) second.
 		Assert.Equal("ranking_batch_a", PlayerHost.Find("Tournament/home/rankingPopup/myChara/rankSprite").GetComponent<UISprite>().spriteName);
@@ -171,7 +157,7 @@ public class Area15TournamentTests
 		for (int i = 0; i < 3; i++)
 		{
 			Battle();
-			Type("send Tournament/battle/battleResult OnClickDone", "wait 2");
+			Type("send Tournament/battleResult OnClickDone", "wait 2");
 			Home();
 		}
 		// All three fought: the battle buttons are off, and a battle asked for anyway answers the changed-date error.
@@ -180,23 +166,14 @@ public class Area15TournamentTests
 		Assert.Equal("TNMT_CHANGED_DATE", Label("Tournament/battle/errorPopup/msgLabel"));
 	}
 
-	static T Field<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-	}
-
-	/// <summary>Free battle's closed-tournament panel (its scene file's six digit labels), a code typed and sent; the answer's popup.</summary>
+	/// <summary>Free battle's closed-tournament panel (from the battle menu's free battle home), a code typed and sent; the answer's popup.</summary>
 	static FreeBattle.ErrorPopup SendCode(string code)
 	{
-		var closed = new GameObject("closed").AddComponent<FreeBattle.FreeBattleClosed>();
-		SceneBuilder.Fill(closed);
-		var digits = Field<List<UILabel>>(closed, "numbers");
-		for (int i = 0; i < 6; i++) digits.Add(new GameObject("n" + i).AddComponent<UILabel>());
-		foreach (char d in code) closed.OnPressNumber(new GameObject(d.ToString()));
-		closed.OnPressOk();
-		Field<UIPopup>(closed, "findConfirmPopup").Close("yes");
-		PlayerHost.Wait(2);
-		return Field<FreeBattle.ErrorPopup>(closed, "messagePopup");
+		Type("send SceneManager ShowFooter true", "send SceneManager/footer OnPressBattle", "wait 2", "send BattleTop OnClickFreeBattle", "wait 3",
+			"send FreeBattle/home OnPressButton closed", "wait 2");
+		foreach (char d in code) Type("send FreeBattle/closed OnPressNumber " + d);
+		Type("send FreeBattle/closed OnPressOk", "send FreeBattle/closed/findConfirmPopup Close yes", "wait 2");
+		return PlayerHost.Find("FreeBattle/closed/messagePopup").GetComponent<FreeBattle.ErrorPopup>();
 	}
 
 	[Fact]
