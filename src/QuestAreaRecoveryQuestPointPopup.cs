@@ -287,7 +287,7 @@ public class QuestAreaRecoveryQuestPointPopup : MonoBehaviour {
 	public void OnClickClose()
 	{
 		parentReturnBtn.SetActive(true);
-		MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.QuestPointRecovery);
+		MonoSingleton<SceneManager>.instance.RemoveScene(GetComponentInParent<SceneRoot>().sceneId);
 	}
 
 	public void OnDownPlus()

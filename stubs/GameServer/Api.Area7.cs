@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 7: parties): party/*, tutorial/party/*, shop/expand/*.
+// Stand-in for the game server (area 7: parties): party/*, tutorial/party/*, shop/expand/*; the helpers offered for a quest.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -116,6 +116,24 @@ namespace GameServer
 			res["party_limit"] = a.parties.Count;
 			foreach (string t in new[] { "card", "accs", "book", "friend" }) res["is_enable_expand_" + t] = 1;
 			res["is_enable_expand_party"] = a.parties.Count < PartyLimitMax ? 1 : 0;
+		}
+
+		/// <summary>The helpers offered for a quest: the server's other players, friends first, each with its favourite card
+		/// (a player "Ren" joins the server when there is no other).</summary>
+		object[] Helpers(Account a)
+		{
+			if (accounts.Values.All(x => x == a))
+			{
+				var bot = new Account { uid = nextUid++, acc = "HELPERBOT", name = "Ren", level = 7 };
+				NewPlayer(bot);
+				accounts[bot.acc] = bot;
+			}
+			return accounts.Values.Where(x => x != a).OrderBy(x => a.friends.Contains(x.uid) ? 0 : 1).Take(3).Select(u =>
+			{
+				var card = new Dictionary<string, object>(u.chars.FirstOrDefault(c => c["cid"].ToString() == u.favcid) ?? u.chars[0]);
+				card["atk"] = card["offense"]; card["def"] = card["defense"]; card["agi"] = card["agility"];
+				return (object)new Dictionary<string, object> { { "uid", u.uid.ToString() }, { "name", u.name }, { "rank", u.level }, { "title1", u.title1 }, { "title2", u.title2 }, { "friend", a.friends.Contains(u.uid) ? 1 : 0 }, { "card", card } };
+			}).ToArray();
 		}
 
 		static List<Dictionary<string, object>> BnParties(Account a)

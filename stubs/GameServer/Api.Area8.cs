@@ -193,8 +193,8 @@ namespace GameServer
 					}
 					res["chapter"] = new Dictionary<string, object> { { "id", id }, { "mapid", id }, { "ncid", 1 }, { "ncoffset", 0 }, { "clear", 0 }, { "comp", 0 }, { "compmax", questMap[id - 1].Sum(x => x.Length) } };
 					res["areas"] = areas.ToArray();
-					res["users"] = new object[0];
-					res["parties"] = a.parties.Cast<object>().ToArray();
+					res["users"] = Helpers(a);
+					res["parties"] = a.parties.Select(p => (object)PartyRow(a, p)).ToArray();
 					res["lastusepid"] = a.lastQuestPid;
 					return true;
 				}
@@ -212,8 +212,8 @@ namespace GameServer
 					res["unlock_item_num"] = a.eventUnlockItems;
 					res["unlock_minutes"] = EventOpenMinutes;
 					res["user_item_info_list"] = new object[] { new Dictionary<string, object> { { "item_mid", 4 }, { "user_item_num", Items(a).TryGetValue(4, out var stones) ? stones : 0 } } };
-					res["users"] = new object[0];
-					res["parties"] = a.parties.Cast<object>().ToArray();
+					res["users"] = Helpers(a);
+					res["parties"] = a.parties.Select(p => (object)PartyRow(a, p)).ToArray();
 					res["lastusepid"] = a.lastQuestPid;
 					return true;
 				}
@@ -380,12 +380,22 @@ namespace GameServer
 				case "quest/detail":
 				{
 					int qid = Int(req, "qid", 0);
+					// The quest's chapter and area (as the master names them), and what its run meets: the road's battle (5001,
+					// dropping the run's item), the boss (5003) after an area's last quest, and the item found on the road.
+					int c = qid / 1000, ai = Array.FindIndex(c == EventChapter ? eventMap[0] : c >= 1 && c <= questMap.Length ? questMap[c - 1] : new int[0][], ar => ar.Contains(qid));
 					res["quest_id"] = qid;
-					res["qc_id"] = qid / 1000;
+					res["qc_id"] = c;
+					res["qc_no"] = "Chapter." + c.ToString("00");
+					res["qc_capt"] = res["qc_name"] = "Chapter " + c;
+					res["qa_id"] = c * 100 + ai + 1;
+					res["qa_name"] = "Area " + (ai + 1);
 					res["clear_num"] = a.questsCleared.Contains(qid) ? 1 : 0;
-					res["enemies"] = new object[] { new Dictionary<string, object> { { "mid", 5001 }, { "attr", 1 }, { "acquired", 0 }, { "drops", new object[0] } } };
-					res["boss"] = new object[0];
-					res["drops"] = new object[0];
+					var drop = new Dictionary<string, object> { { "category", 1 }, { "mid", 1 }, { "num", 1 }, { "name", "Stamina Potion" } };
+					Func<long, object> enemy = mid => new Dictionary<string, object> { { "mid", mid }, { "attr", Record("monster", "id", mid)["attr"] }, { "acquired", a.questsCleared.Contains(qid) ? 1 : 0 }, { "drops", new object[] { drop } } };
+					bool last = (c == EventChapter ? eventMap : questMap).SelectMany(x => x).Any(ar => ar.Last() == qid);
+					res["enemies"] = new[] { enemy(5001) };
+					res["boss"] = last ? new[] { enemy(5003) } : new object[0];
+					res["drops"] = new object[] { drop };
 					return true;
 				}
 				case "quest/play/start":

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player (host side): starts the game, steps frames and plays typed input (taps, presses, text).
+// Stand-in for the Unity player (host side): starts the game, steps frames and plays typed input (taps, presses, drags, text).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -154,7 +154,7 @@ namespace Player
 			return f != null && f.FieldType == typeof(string);
 		}
 
-		/// <summary>Runs one typed command (click, press, send, type, wait, dump, frames) and returns what it printed.
+		/// <summary>Runs one typed command (click, press, drag, send, type, wait, dump, frames) and returns what it printed.
 		/// Commands other than wait/dump are followed by framesPerCommand frames.</summary>
 		public static string Execute(string line)
 		{
@@ -207,6 +207,16 @@ namespace Player
 						Frames(framesPerCommand);
 						return r;
 					}
+					case "drag":
+					{
+						if (toks.Count < 3) return "error: drag PATH TARGET_PATH";
+						GameObject go = Find(toks[1]), over = Find(toks[2]);
+						if (go == null || over == null) return "error: no object " + (go == null ? toks[1] : toks[2]);
+						if (!go.activeInHierarchy) return "error: " + toks[1] + " is not active";
+						string r = Protect(() => Drag(go, over));
+						Frames(framesPerCommand);
+						return r ?? "dragged " + PathOf(go) + " to " + PathOf(over);
+					}
 					case "type":
 					{
 						if (toks.Count < 2) return "error: type PATH TEXT";
@@ -225,13 +235,45 @@ namespace Player
 						return r ?? "typed \"" + text + "\" into " + PathOf(go);
 					}
 					default:
-						return "error: unknown command " + toks[0] + " (click, press, send, type, wait, frames, dump, quit)";
+						return "error: unknown command " + toks[0] + " (click, press, drag, send, type, wait, frames, dump, quit)";
 				}
 			}
 			catch (Exception e)
 			{
 				return "error: " + (e.InnerException ?? e).Message;
 			}
+		}
+
+		/// <summary>
+		/// One finger, as NGUI's UICamera delivers it: OnPress(true) to the object; a pull of 120 upwards (out of a list, as a
+		/// list's icon is pulled onto the party), then a move over the target: the first move makes the pressed object the
+		/// dragged one (OnDragStart), each move sends OnDrag to the dragged one (a handler may hand the touch on); the release
+		/// sends OnDragEnd to the dragged object, OnPress(false) to the pressed one and OnDrop to the target.
+		/// </summary>
+		static void Drag(GameObject from, GameObject over)
+		{
+			var touch = new UICamera.MouseOrTouch { current = from, pressed = from };
+			Action<Vector3> at = w => { UICamera.currentTouch = touch; UICamera.lastEventPosition = touch.pos = UICamera.currentCamera.WorldToScreenPoint(w); };
+			UICamera.hoveredObject = from;
+			at(from.transform.position);
+			from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Frames(1);
+			foreach (var w in new[] { from.transform.position + new Vector3(0, 120, 0), over.transform.position })
+			{
+				at(w);
+				UICamera.hoveredObject = over;
+				if (touch.dragged == null)
+				{
+					touch.dragged = touch.pressed;
+					touch.dragged.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+				}
+				touch.dragged.SendMessage("OnDrag", Vector2.zero, SendMessageOptions.DontRequireReceiver);
+				Frames(1);
+			}
+			touch.current = over;
+			touch.dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+			touch.pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			over.SendMessage("OnDrop", touch.dragged, SendMessageOptions.DontRequireReceiver);
 		}
 
 		/// <summary>Calls METHOD on the first of the object's components that has it (private included), as a button's

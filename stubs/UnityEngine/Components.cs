@@ -281,6 +281,13 @@ namespace UnityEngine
 			float x = (position.x - Screen.width * rect.x) / w * 2f - 1f, y = (position.y - Screen.height * rect.y) / h * 2f - 1f;
 			return transform.position + new Vector3(x * orthographicSize * w / h, y * orthographicSize, position.z);
 		}
+		/// <summary>The screen point of a world point (ScreenToWorldPoint backwards).</summary>
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			float w = Screen.width * rect.width, h = Screen.height * rect.height;
+			var d = position - transform.position;
+			return new Vector3(Screen.width * rect.x + (d.x / (orthographicSize * w / h) + 1f) / 2f * w, Screen.height * rect.y + (d.y / orthographicSize + 1f) / 2f * h, d.z);
+		}
 	}
 
 	public class Collider : Component
