@@ -86,6 +86,15 @@ namespace Player
 			// issue 24: characters, accessories, skills and items
 			// (end of issue 24)
 			// issue 25: parties and quest selection
+			// The member picker: five slots a row (dragged onto), the list's pages of icons (pulled up out of a page).
+			{ "PartyEditCharSelect.charIcon.dropTarget", new Part { count = 5, type = "PartyDropCharacter", parent = "charDropPanel" } },
+			{ "PartyEditCharSelect.accsIcon.dropTarget", new Part { count = 5, type = "PartyDropAccessory", parent = "accsDropPanel" } },
+			{ "PartyEditCharSelect.charDropPanel", new Part { set = new[] { "UIGrid.cellWidth=120" } } },
+			{ "PartyEditCharSelect.accsDropPanel", new Part { set = new[] { "UIGrid.cellWidth=120" } } },
+			{ "PartyEditCharSelect.charPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
+			{ "PartyEditCharSelect.accsPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
+			{ "PartyEditCharSelect.charPanelPrefab.icons", new Part { count = 4, type = "CharacterIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
+			{ "PartyEditCharSelect.accsPanelPrefab.icons", new Part { count = 4, type = "AccessoryIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
 			// (end of issue 25)
 			// issue 26: quest play, battles and stories
 			// (end of issue 26)
@@ -339,7 +348,8 @@ namespace Player
 					if (to != null) child.transform.SetParent(to.transform, false);
 					else Debug.LogWarning("Scene builder: " + field + ": no object " + part.parent);
 				});
-			if (ft == typeof(GameObject) || ct.IsAssignableFrom(typeof(Transform)))
+			// A GameObject field with a type holds a prefab of that component (filled as a component field's).
+			if (ft == typeof(GameObject) && ct == ft || ct.IsAssignableFrom(typeof(Transform)))
 			{
 				if (hidden) child.SetActive(false);
 				Set(child, null, part, index);
@@ -356,7 +366,7 @@ namespace Player
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
 			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ct, child, p.keys, field) });
-			return comp;
+			return ft == typeof(GameObject) ? (object)child : comp;
 		}
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
