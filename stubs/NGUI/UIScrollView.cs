@@ -15,6 +15,22 @@ public class UIScrollView : MonoBehaviour
 	public UIWidget.Pivot contentPivot = UIWidget.Pivot.TopLeft;
 
 	UIPanel mPanel;
+	bool mIgnoreCallbacks;
+
+	/// <summary>The scroll bars drive the view: a bar's change scrolls to its value.</summary>
+	void Start()
+	{
+		if (horizontalScrollBar != null) EventDelegate.Add(horizontalScrollBar.onChange, OnScrollBar);
+		if (verticalScrollBar != null) EventDelegate.Add(verticalScrollBar.onChange, OnScrollBar);
+	}
+
+	public void OnScrollBar()
+	{
+		if (mIgnoreCallbacks) return;
+		mIgnoreCallbacks = true;
+		SetDragAmount(horizontalScrollBar != null ? horizontalScrollBar.value : 0f, verticalScrollBar != null ? verticalScrollBar.value : 0f, false);
+		mIgnoreCallbacks = false;
+	}
 
 	public UIPanel panel { get { if (mPanel == null) mPanel = GetComponent<UIPanel>(); return mPanel; } }
 
@@ -63,7 +79,8 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>Moves the scroll bars to where the content now stands.</summary>
 	public void UpdateScrollbars(bool recalculateBounds)
 	{
-		if (panel == null) return;
+		if (panel == null || mIgnoreCallbacks) return;
+		mIgnoreCallbacks = true;
 		Bounds b = bounds;
 		Vector4 clip = panel.finalClipRegion;
 		if (horizontalScrollBar != null && b.size.x > clip.z)
@@ -76,6 +93,7 @@ public class UIScrollView : MonoBehaviour
 			float spare = b.size.y - clip.w;
 			verticalScrollBar.value = Mathf.Clamp01((b.max.y - (clip.y + clip.w * 0.5f)) / spare);
 		}
+		mIgnoreCallbacks = false;
 	}
 
 	public void UpdatePosition()

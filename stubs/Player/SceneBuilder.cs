@@ -95,6 +95,36 @@ namespace Player
 			{ "PartyEditCharSelect.accsPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
 			{ "PartyEditCharSelect.charPanelPrefab.icons", new Part { count = 4, type = "CharacterIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
 			{ "PartyEditCharSelect.accsPanelPrefab.icons", new Part { count = 4, type = "AccessoryIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
+			// A party selector's scroll bar drives its scroll view (a scene object that its parties are made from).
+			{ "PartySelector.scrollViewPrefab", new Part { type = "UIScrollView" } },
+			{ "PartySelector.scrollViewPrefab.horizontalScrollBar", new Part { link = "scrollBar" } },
+			// The world map's inga effect shows when the code plays it.
+			{ "Quest.ingaSpine", new Part { hidden = true } },
+			// A quest area's popups, in its popup layer, each shown in turn: area -> quests -> helpers -> party.
+			{ "QuestArea.startPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.questPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.supportPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.decidePartyPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.startPopup.next", new Part { link = "popupLayer/questPopup" } },
+			{ "QuestArea.questPopup.prev", new Part { link = "popupLayer/startPopup" } },
+			{ "QuestArea.questPopup.next", new Part { link = "popupLayer/supportPopup" } },
+			{ "QuestArea.supportPopup.prev", new Part { link = "popupLayer/questPopup" } },
+			{ "QuestArea.supportPopup.next", new Part { link = "popupLayer/decidePartyPopup" } },
+			{ "QuestArea.decidePartyPopup.prev", new Part { link = "popupLayer/supportPopup" } },
+			// A quest's detail: its enemies and its boss.
+			{ "QuestDetailPopup.monsterIcons", new Part { count = 3 } },
+			{ "QuestDetailPopup.bossIcons", new Part { count = 1 } },
+			// The event quests' popups: areas -> quests -> helpers -> party (shown when chosen); the unlock popups update them.
+			{ "EventQuestArea.questPopup", new Part { hidden = true } },
+			{ "EventQuestArea.decidePartyPopup", new Part { hidden = true } },
+			{ "EventQuestArea.startPopup.next", new Part { link = "questPopup" } },
+			{ "EventQuestArea.questPopup.prev", new Part { link = "startPopup" } },
+			{ "EventQuestArea.questPopup.next", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.supportPopup.prev", new Part { link = "questPopup" } },
+			{ "EventQuestArea.supportPopup.next", new Part { link = "decidePartyPopup" } },
+			{ "EventQuestArea.decidePartyPopup.prev", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
+			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
 			// issue 26: quest play, battles and stories
 			// (end of issue 26)
@@ -229,9 +259,11 @@ namespace Player
 		{
 			for (var t = p.target.GetType(); t != null && t != typeof(object); t = t.BaseType)
 			{
-				if (t.Assembly != GameAssembly) continue;
+				bool own = t.Assembly == GameAssembly;
 				foreach (var f in t.GetFields(InstanceFields))
 				{
+					// A stand-in's (NGUI's) fields: only those the table names.
+					if (!own && PartOf(p, f.Name, out _) == null) continue;
 					if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					try
