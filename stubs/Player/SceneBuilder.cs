@@ -123,6 +123,10 @@ namespace Player
 			{ "EventQuestArea.supportPopup.prev", new Part { link = "questPopup" } },
 			{ "EventQuestArea.supportPopup.next", new Part { link = "decidePartyPopup" } },
 			{ "EventQuestArea.decidePartyPopup.prev", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.unlockConfirmPopup", new Part { hidden = true } },
+			{ "EventQuestArea.unlockConfirmByItemPopup", new Part { hidden = true } },
+			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { hidden = true } },
 			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
 			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
