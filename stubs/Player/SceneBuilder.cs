@@ -95,8 +95,8 @@ namespace Player
 			{ "PartyEditCharSelect.accsPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
 			{ "PartyEditCharSelect.charPanelPrefab.icons", new Part { count = 4, type = "CharacterIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
 			{ "PartyEditCharSelect.accsPanelPrefab.icons", new Part { count = 4, type = "AccessoryIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
-			// A party selector's scroll bar drives its scroll view (a scene object that its parties are made from).
-			{ "PartySelector.scrollViewPrefab", new Part { type = "UIScrollView" } },
+			// A party selector's scroll bar drives its scroll view (a scene object that its parties are made from, one a page).
+			{ "PartySelector.scrollViewPrefab", new Part { type = "UIScrollView", set = new[] { "UIPanel.clipping=SoftClip", "UIGrid.cellWidth=1200" } } },
 			{ "PartySelector.scrollViewPrefab.horizontalScrollBar", new Part { link = "scrollBar" } },
 			// The world map's inga effect shows when the code plays it.
 			{ "Quest.ingaSpine", new Part { hidden = true } },
@@ -359,7 +359,7 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
+			var ct = part != null && part.type != null ? GameType(part.type) ?? typeof(UIRoot).Assembly.GetType(part.type) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)

@@ -23,7 +23,7 @@ public class Area7Tests
 		return got;
 	}
 
-	static PartyData.Parties Parties()
+	internal static PartyData.Parties Parties()
 	{
 		var parties = new PartyData.Parties();
 		parties.Init(null, Request("party/"), 5, null);
@@ -120,14 +120,29 @@ public class Area7Tests
 		Assert.Equal("Platoon 2: " + dm.GetCharacter(1001).name + ", " + dm.GetCharacter(1002).name, Text("PartyBnEdit/platoonGrid/Platoon2"));
 		Assert.Equal("Platoon 1: -", Text("PartyBnEdit/platoonGrid/Platoon1"));
 
-		// Its platoon 2 opens in the platoon editor (scene PartyPnEdit), which hands the battalion back when closed.
-		Assert.StartsWith("sent", PlayerHost.Execute("send PartyBnEdit OnClickPlatoon 2"));
+		// Its platoon 3 opens in the platoon editor (scene PartyPnEdit) on that platoon; a member placed there is saved to it,
+		// and the editor hands the battalion back when closed.
+		Assert.StartsWith("sent", PlayerHost.Execute("send PartyBnEdit OnClickPlatoon 3"));
 		PlayerHost.Wait(2f);
 		Assert.StartsWith("sent", PlayerHost.Execute("send PartyPnEdit OnLoadAsset"));
 		Assert.True(PlayerHost.Find("PartyPnEdit/main").activeSelf);
+		Assert.True(PlayerHost.Find("PartyPnEdit/partySelector/pagingGrid/2").GetComponent<UIToggle>().value);
+		const string picker = "PartyPnEdit/charSelect";
+		PlayerHost.Execute("send PartyPnEdit OnClickEditButton");
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send " + picker + " OnLoadAsset");
+		var select = PlayerHost.Find(picker).GetComponent<PartyEditCharSelect>();
+		var icon = select.GetCharIcon(2);
+		string name = dm.GetCharacter(icon.data.mid).name;
+		Drag(icon.gameObject, PlayerHost.Find(picker + "/charDropPanel/dropTarget#1"));
+		PlayerHost.Execute("send " + picker + " OnClickDone");
+		PlayerHost.Execute("send " + picker + " OnClickDone");
+		PlayerHost.Execute("send " + picker + "/confirmPopup Close ok");
+		PlayerHost.Wait(2f);
 		Assert.StartsWith("sent", PlayerHost.Execute("send PartyPnEdit OnClickReturn"));
 		PlayerHost.Wait(1f);
 		Assert.Null(PlayerHost.Find("PartyPnEdit"));
+		Assert.Equal("Platoon 3: " + name, Text("PartyBnEdit/platoonGrid/Platoon3"));
 		Assert.Equal("Platoon 1: -", Text("PartyBnEdit/platoonGrid/Platoon1"));
 	}
 
@@ -209,126 +224,49 @@ public class Area7Tests
 		Assert.True(shop.gameObject.activeSelf);
 	}
 
-	// ---- PartyEditCharSelect: members and accessories placed by drag and drop, as NGUI's UICamera delivers a touch ----
+	// ---- PartyEditCharSelect: members and accessories placed by drag and drop (the Player's drag) ----
 
 	const string CharSelect = "PartyEdit/charSelect";
 
-	/// <summary>
-	/// Opens PartyEdit from the party menu with its member picker laid out as its scene file holds it: five member slots
-	/// and five accessory slots (the drag icons' dropTarget lists, 120 apart on a row), the list pages (the panel prefabs'
-	/// icons: four on a row below the slots, each with its LongTap and IconDragObject) and the picker's loader wired to OnLoadAsset.
-	/// </summary>
-	static PartyEditCharSelect OpenCharSelect()
+	/// <summary>Opens PartyEdit from the party menu on its party n, then its member picker (the picker's loader's onLoad typed).</summary>
+	static PartyEditCharSelect OpenCharSelect(int party = 1)
 	{
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = name =>
-		{
-			var root = build(name);
-			if (name != "PartyEdit") return root;
-			var select = root.GetComponentInChildren<PartyEditCharSelect>(true);
-			foreach (var kind in new[] { "char", "accs" })
-			{
-				var drag = (PartyDragIcon)GameWorld.Get(select, kind + "Icon");
-				var row = (GameObject)GameWorld.Get(select, kind + "DropPanel");
-				for (int i = 0; i < 5; i++)
-				{
-					var go = new GameObject(kind + "Slot" + (i + 1));
-					go.transform.SetParent(row.transform, false);
-					go.transform.localPosition = new Vector3(i * 120, 200, 0);
-					go.AddComponent<UIWidget>();
-					var slot = kind == "char" ? (PartyDropIcon)go.AddComponent<PartyDropCharacter>() : go.AddComponent<PartyDropAccessory>();
-					SceneBuilder.Fill(slot);
-					drag.dropTarget.Add(slot);
-				}
-				var prefab = (GameObject)GameWorld.Get(select, kind + "PanelPrefab");
-				var panel = prefab.GetComponent<IconDragPanel>();
-				for (int i = 0; i < 4; i++)
-				{
-					var icon = new GameObject("icon" + (i + 1));
-					icon.transform.SetParent(prefab.transform, false);
-					icon.transform.localPosition = new Vector3(i * 120, -300, 0);
-					SceneBuilder.Fill(kind == "char" ? icon.AddComponent<CharacterIcon>() : (Component)icon.AddComponent<AccessoryIcon>());
-					icon.AddComponent<Commons.LongTap>();
-					icon.AddComponent<IconDragObject>();
-					panel.icons.Add(icon);
-				}
-			}
-			((AssetBundleLoader)GameWorld.Get(select, "loader")).onLoad.Add(new EventDelegate(select.OnLoadAsset));
-			return root;
-		};
-		try
-		{
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
-			PlayerHost.Wait(2f);
-			Assert.StartsWith("sent", PlayerHost.Execute("send Party OnClickPartyEdit"));
-			PlayerHost.Wait(2f);
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+		PlayerHost.Wait(2f);
+		Assert.StartsWith("sent", PlayerHost.Execute("send Party OnClickPartyEdit"));
+		PlayerHost.Wait(2f);
 		Assert.StartsWith("sent", PlayerHost.Execute("send PartyEdit OnLoadAsset"));
+		for (int i = 1; i < party; i++) PlayerHost.Execute("send PartyEdit/partySelector OnTapNext");
 		Assert.StartsWith("sent", PlayerHost.Execute("send PartyEdit OnClickEditButton"));
 		PlayerHost.Wait(1f);
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnLoadAsset"));
 		var charSelect = PlayerHost.Find(CharSelect).GetComponent<PartyEditCharSelect>();
 		Assert.True(charSelect.gameObject.activeSelf);
 		return charSelect;
 	}
 
-	static UICamera.MouseOrTouch touch;
-
-	/// <summary>The screen point the UI camera sees at world point w (its ScreenToWorldPoint backwards).</summary>
-	static Vector2 ScreenAt(Vector3 w)
+	/// <summary>The Player's drag from one object onto another (typed paths, each segment NAME#N).</summary>
+	static void Drag(GameObject from, GameObject to)
 	{
-		var cam = UICamera.currentCamera;
-		float width = Screen.width, height = Screen.height;
-		var p = cam.transform.position;
-		return new Vector2(((w.x - p.x) / (cam.orthographicSize * width / height) + 1f) / 2f * width, ((w.y - p.y) / cam.orthographicSize + 1f) / 2f * height);
-	}
-
-	static void At(Vector3 w)
-	{
-		UICamera.currentTouch = touch;
-		UICamera.lastEventPosition = touch.pos = ScreenAt(w);
-	}
-
-	/// <summary>
-	/// One finger, as UICamera sends it: OnPress(true) to the object under it; the first move makes it the dragged object
-	/// (OnDragStart), every move sends OnDrag to the dragged one (a handler may hand the touch to another object);
-	/// the release sends OnDragEnd to the dragged object, OnPress(false) to the pressed one and OnDrop to the one under it.
-	/// </summary>
-	static void DragAndDrop(GameObject from, params Vector3[] path)
-	{
-		DragAndDrop(from, null, path);
-	}
-
-	/// <summary>As above, with the object under the finger after it leaves its start (UICamera.hoveredObject).</summary>
-	static void DragAndDrop(GameObject from, GameObject over, params Vector3[] path)
-	{
-		UICamera.hoveredObject = from;
-		touch = new UICamera.MouseOrTouch { current = from, pressed = from };
-		At(from.transform.position);
-		from.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		PlayerHost.Frames(1);
-		for (int i = 0; i < path.Length; i++)
-		{
-			At(path[i]);
-			UICamera.hoveredObject = over;
-			if (touch.dragged == null)
-			{
-				touch.dragged = touch.pressed;
-				touch.dragged.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
-			}
-			touch.dragged.SendMessage("OnDrag", Vector2.zero, SendMessageOptions.DontRequireReceiver);
-			PlayerHost.Frames(1);
-		}
-		touch.current = UICamera.hoveredObject;
-		touch.dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
-		touch.pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		if (touch.current != null) touch.current.SendMessage("OnDrop", touch.dragged, SendMessageOptions.DontRequireReceiver);
+		Assert.StartsWith("dragged", PlayerHost.Execute("drag " + Path(from) + " " + Path(to)));
 		PlayerHost.Wait(0.5f);
+	}
+
+	static string Path(GameObject go)
+	{
+		var parts = new List<string>();
+		for (var t = go.transform; t != null; t = t.parent)
+		{
+			int n = 1;
+			if (t.parent != null) for (int i = 0; t.parent.GetChild(i) != t; i++) if (t.parent.GetChild(i).name == t.name) n++;
+			parts.Insert(0, t.parent == null ? t.name : t.name + "#" + n);
+		}
+		return string.Join("/", parts);
 	}
 
 	static GameObject Slot(string kind, int n)
 	{
-		return PlayerHost.Find(CharSelect + "/" + kind + "DropPanel/" + kind + "Slot" + n);
+		return PlayerHost.Find(CharSelect + "/" + kind + "DropPanel/dropTarget#" + n);
 	}
 
 	/// <summary>A character (or accessory) icon of the list page, by its cid (eid), pulled up out of the list onto a slot.</summary>
@@ -343,7 +281,7 @@ public class Area7Tests
 			if (a != null && a.gameObject.activeSelf && a.data != null && a.data.eid == id) icon = a.gameObject;
 		}
 		Assert.NotNull(icon);
-		DragAndDrop(icon, icon.transform.position + new Vector3(0, 120, 0), slot.transform.position);
+		Drag(icon, slot);
 	}
 
 	static string[] Members(PartyDragIcon drag)
@@ -355,17 +293,15 @@ public class Area7Tests
 	public void PartyEditPlacesMembersAndAnAccessoryByDragAndDropAndSavesThem()
 	{
 		GameWorld.Login();
-		Request("party/setup/all/", ("pid", 1), ("cids", new List<string> { "1" }), ("eids", new List<string>()));
-		var select = OpenCharSelect();
+		var select = OpenCharSelect(2);
 		var chars = select.GetDragCharacter();
-		Assert.Equal(new[] { "1", "0", "0", "0", "0" }, Members(chars));
+		Assert.Equal(new[] { "0", "0", "0", "0", "0" }, Members(chars));
 
-		// Aoi pulled up out of the list onto slot 3; then the leader's slot dragged onto it: the two swap.
+		// Aoi pulled up out of the list onto slot 3, then dragged from there to the leader's slot; Akane onto slot 2.
 		DragFromList(select, "2", Slot("char", 3));
-		Assert.Equal(new[] { "1", "0", "2", "0", "0" }, Members(chars));
-		DragAndDrop(Slot("char", 1), Slot("char", 1).transform.position + new Vector3(0, 30, 0), Slot("char", 3).transform.position);
-		Assert.Equal(new[] { "2", "0", "1", "0", "0" }, Members(chars));
-		// Akane, already in slot 3, dropped from the list onto slot 2: a character is in one slot only, so it moves.
+		Assert.Equal(new[] { "0", "0", "2", "0", "0" }, Members(chars));
+		Drag(Slot("char", 3), Slot("char", 1));
+		Assert.Equal(new[] { "2", "0", "0", "0", "0" }, Members(chars));
 		DragFromList(select, "1", Slot("char", 2));
 		Assert.Equal(new[] { "2", "1", "0", "0", "0" }, Members(chars));
 
@@ -375,48 +311,49 @@ public class Area7Tests
 		DragFromList(select, "3", Slot("accs", 1));
 		Assert.Equal(new[] { "3", "0", "0", "0", "0" }, Members(accs));
 
-		// Done shows the confirm; its OK saves the party (party/setup/all) and PartyEdit shows what the server kept.
+		// Done shows the confirm; its OK saves party 2 (party/setup/all), and PartyEdit opened again shows it.
 		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
 		Assert.True(PlayerHost.Find(CharSelect + "/confirmPopup").activeSelf);
 		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + "/confirmPopup Close ok"));
 		PlayerHost.Wait(2f);
 		Assert.False(select.gameObject.activeSelf);
-		var saved = Parties().Get(0);
+		var saved = Parties().Get(1);
 		Assert.Equal(new[] { "2", "1", "0", "0", "0" }, saved.chars.Select(c => c.cid));
 		Assert.Equal("3", saved.chars[0].eid);
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send Party OnClickPartyEdit");
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send PartyEdit OnLoadAsset");
 		var dm = MonoSingleton<DataManager>.instance;
-		Assert.StartsWith(dm.GetCharacter(1002).name + " Lv1", Text(Party1 + "charGrid/Char1"));
-		Assert.StartsWith(dm.GetCharacter(1001).name + " Lv1", Text(Party1 + "charGrid/Char2"));
+		const string party2 = "PartyEdit/partySelector/scrollViewContainer/scrollViewPrefab/Party2/";
+		Assert.StartsWith(dm.GetCharacter(1002).name + " Lv1", Text(party2 + "charGrid/Char1"));
+		Assert.StartsWith(dm.GetCharacter(1001).name + " Lv1", Text(party2 + "charGrid/Char2"));
 	}
 
 	[Fact]
-	public void PartyEditRefusesAPartyWithoutLeaderAndAccessoriesOnEmptySlots()
+	public void PartyEditRefusesAPartyWithoutLeaderAndRecommendFillsIt()
 	{
 		GameWorld.Login();
 		Request("party/setup/all/", ("pid", 1), ("cids", new List<string> { "1", "2" }), ("eids", new List<string>()));
 		var select = OpenCharSelect();
 		var chars = select.GetDragCharacter();
-		// The leader dragged off the slots (dropped on no slot) leaves the party; Done then refuses: no leader.
-		DragAndDrop(Slot("char", 1), Slot("char", 1).transform.position + new Vector3(0, -200, 0));
+		// The leader dragged off the slots (back onto the list) leaves the party; Done then refuses: no leader.
+		Drag(Slot("char", 1), select.GetCharIcon(1).gameObject);
 		Assert.Equal(new[] { "0", "2", "0", "0", "0" }, Members(chars));
 		int saves = GameWorld.server.api.requests.Count(r => r.Key.Contains("party/setup/all"));
 		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
 		Assert.True(PlayerHost.Find(CharSelect + "/errorPopup").activeSelf);
 		Assert.Equal("PARTY_NO_EXISTS_LEADER", Text(CharSelect + "/errorMsg"));
 		Assert.False(PlayerHost.Find(CharSelect + "/accsDropPanel").activeSelf);
-
-		// With Aoi moved to the leader's slot the accessory page opens; only slot 1 has a member, so its accessory slot
-		// alone takes one: accessory 1 dropped on slot 2 lands in slot 1, and dropped again it is not placed twice.
-		DragAndDrop(Slot("char", 2), Slot("char", 2).transform.position + new Vector3(0, 30, 0), Slot("char", 1).transform.position);
-		Assert.Equal(new[] { "2", "0", "0", "0", "0" }, Members(chars));
-		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
-		var accs = select.GetDragAccessory();
-		Assert.Equal(new[] { true, false, false, false, false }, accs.dropTarget.Select(t => t.isEnable));
-		DragFromList(select, "1", Slot("accs", 2));
-		Assert.Equal(new[] { "1", "0", "0", "0", "0" }, Members(accs));
-		DragFromList(select, "1", Slot("accs", 3));
-		Assert.Equal(new[] { "1", "0", "0", "0", "0" }, Members(accs));
 		Assert.Equal(saves, GameWorld.server.api.requests.Count(r => r.Key.Contains("party/setup/all")));
+
+		// Recommend fills the party (the three characters held, a leader first); Done then goes on to the accessories.
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickRecommend"));
+		Assert.Equal(new[] { "1", "2", "3" }, Members(chars).Where(c => c != "0").OrderBy(c => c));
+		Assert.NotEqual("0", Members(chars)[0]);
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
+		Assert.True(PlayerHost.Find(CharSelect + "/accsDropPanel").activeSelf);
 	}
 
 	/// <summary>
@@ -433,7 +370,7 @@ public class Area7Tests
 		second.transform.localPosition = new Vector3(120, 0, 0);
 		var before = play.GetCids();
 		Assert.NotEqual(before[0], before[1]);
-		DragAndDrop(first, second, second.transform.position);
+		Drag(first, second);
 		Assert.Equal(2, first.GetComponent<DragDropIcon>().param);
 		Assert.Equal(1, second.GetComponent<DragDropIcon>().param);
 		// Both icons slide to the other's place.

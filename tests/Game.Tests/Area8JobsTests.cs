@@ -37,10 +37,7 @@ public class Area8JobsTests
 		MonoSingleton<SceneManager>.instance.GetFooter().OnPressQuest();
 		var quest = Open("Quest").GetComponent<Quest>();
 		PlayerHost.Wait(2f);
-		// The scene file's title animation (one clip), its inga effect hidden until shown, and the loader's onLoad -> OnLoadAsset.
-		Field<SpineUtility>(quest, "ingaSpine").gameObject.SetActive(false);
-		var anim = Field<Animation>(Field<QuestChapterTitle>(quest, "chapterTitle"), "anim");
-		anim.clip = new AnimationClip { name = "title" };
+		// The loader's onLoad -> OnLoadAsset.
 		PlayerHost.Execute("send Quest OnLoadAsset");
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "quest");
 		// Only chapter 1 is open (chapter 2 waits for chapter 1's quests).
@@ -58,60 +55,106 @@ public class Area8JobsTests
 		Assert.Equal("1", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/area").Value["id"].ToString());
 	}
 
-	/// <summary>A chapter's areas (as the world map opens them), with the area popup's next page, the quest list, as the scene file links them.</summary>
-	static QuestArea OpenQuestArea(int chapter)
+	const string Popups = "QuestArea/popupLayer/";
+
+	/// <summary>A chapter's areas (as the world map opens them), its first area tapped and the area popup's go button.</summary>
+	static void OpenQuestList(int chapter)
 	{
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestArea, new QuestData.QuestAreaBootParam(chapter, 0, 0));
-		var area = Open("QuestArea").GetComponent<QuestArea>();
+		Open("QuestArea");
 		PlayerHost.Wait(2f);
 		PlayerHost.Execute("send QuestArea OnLoadAsset");
-		var list = new GameObject("questPopup") { autoAddComponents = true };
-		list.transform.SetParent(area.popupLayer.transform, false);
-		var select = list.GetComponent<QuestPopupQuestSelect>();
-		Field<GameObject>(select, "listPrefab").name = "quest";
-		area.startPopup.next = select;
-		select.prev = area.startPopup;
-		area.GetType().GetField("questPopup", Flags).SetValue(area, select);
-		return area;
+		PlayerHost.Execute("send QuestArea/areaMap/markParent/markPrefab(Clone) OnPressMark");
+		Assert.StartsWith("sent", PlayerHost.Execute("send QuestArea NextPopup " + Popups + "startPopup"));
+		PlayerHost.Wait(0.5f);
 	}
 
-	/// <summary>Quest detail (a quest row's detail button): the server's enemies of the quest fill the popup's enemy slots;
-	/// the reward button turns to the rewards page and back.</summary>
+	/// <summary>From the area's go button: a quest's detail (its chapter and area, its enemies and drops from the server), back
+	/// to the list; the quest chosen, a helper, the party with its members and power, and Done opens the quest run.</summary>
 	[Fact]
 	public void QuestDetailShowsTheQuestsEnemies()
 	{
 		GameWorld.Login();
-		var area = OpenQuestArea(1);
-		area.OnClickArea(area.GetChapterData().areas[0]);
-		// The area popup's go button.
-		area.NextPopup(area.startPopup);
-		PlayerHost.Wait(0.5f);
-		var rows = area.GetComponentsInChildren<QuestSelectItem>(true);
-		Assert.Equal(new[] { 1001, 1002 }, rows.Select(r => r.Data.questId));
-		PlayerHost.Execute("send " + PlayerHost.PathOf(rows[1].gameObject) + "#2 OnClickQuestDetail");
-		var detail = Open("QuestDetail").GetComponent<QuestDetail>();
-		// The popup's three enemy slots (scene file).
-		var popup = Field<QuestDetailPopup>(detail, "normalDetail");
-		var slots = Field<System.Collections.Generic.List<MonsterIcon>>(popup, "monsterIcons");
-		for (int i = 0; i < 3; i++)
-		{
-			var slot = new GameObject("enemy" + i) { autoAddComponents = true };
-			slot.transform.SetParent(popup.transform, false);
-			slots.Add(slot.GetComponent<MonsterIcon>());
-		}
+		OpenQuestList(1);
+		Assert.Equal(new[] { "Quest 1001", "Quest 1002" }, PlayerHost.Find(Popups + "questPopup/scrollView").GetComponentsInChildren<QuestSelectItem>().Select(r => r.Data.name));
+		PlayerHost.Execute("send " + Popups + "questPopup/scrollView/listPrefab#2 OnClickQuestDetail");
+		Open("QuestDetail");
 		PlayerHost.Wait(2f);
 		Assert.Equal("1002", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/detail").Value["qid"].ToString());
-		Assert.True(popup.gameObject.activeSelf);
-		Assert.Equal(SceneId.QuestDetail, MonoSingleton<SceneManager>.instance.CurrentSceneId);
-		// Rewards, then back to the detail (shown again with the slots): one enemy.
-		PlayerHost.Execute("send QuestDetail ShowRewardPopup");
-		Assert.False(popup.gameObject.activeSelf);
-		PlayerHost.Execute("send QuestDetail OnReturn");
-		Assert.True(popup.gameObject.activeSelf);
-		Assert.Equal(new[] { true, false, false }, slots.Select(x => x.gameObject.activeSelf));
+		const string detail = "QuestDetail/normalDetail/";
+		Assert.Equal("Chapter.01 Chapter 1", Text(detail + "chapterNo"));
+		Assert.Equal("Area 1", Text(detail + "areaTitle"));
+		// Quest 1002 ends its area: the road's enemy, the boss, and the item it drops.
+		var popup = PlayerHost.Find(detail.TrimEnd('/')).GetComponent<QuestDetailPopup>();
+		Assert.Equal(new[] { true, false, false }, Field<System.Collections.Generic.List<MonsterIcon>>(popup, "monsterIcons").Select(x => x.gameObject.activeSelf));
+		Assert.True(PlayerHost.Find(detail + "bossIcons").activeSelf);
+		Assert.Single(PlayerHost.Find(detail + "grid").GetComponentsInChildren<MultiTypeIcon>());
 		PlayerHost.Execute("send QuestDetail OnReturn");
 		PlayerHost.Wait(0.5f);
 		Assert.Null(PlayerHost.Find("QuestDetail"));
+
+		PlayerHost.Execute("send " + Popups + "questPopup/scrollView/listPrefab#1 OnClick");
+		// The helpers are the server's other players.
+		var helper = PlayerHost.Find(Popups + "supportPopup/scrollView/userPrefab").GetComponent<QuestSupportUser>().data;
+		Assert.NotEqual(GameWorld.Me().uid.ToString(), helper.uid);
+		PlayerHost.Execute("send " + Popups + "supportPopup/scrollView/userPrefab OnTap");
+		Assert.True(PlayerHost.Find(Popups + "decidePartyPopup").activeSelf);
+		Assert.Equal(helper.name, Text(Popups + "decidePartyPopup/support/nickname"));
+		const string party = Popups + "decidePartyPopup/partySelector/scrollViewContainer/scrollViewPrefab/Party1/";
+		Assert.Equal(Area7Tests.Parties().Get(0).bpt.ToString(), Text(party + "powerLabel"));
+		Assert.StartsWith(MonoSingleton<DataManager>.instance.GetCharacter(1001).name, Text(party + "charGrid/Char1"));
+		PlayerHost.Execute("send " + Popups + "decidePartyPopup OnClickDone");
+		Assert.NotNull(Open("QuestPlay"));
+		var start = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start").Value;
+		Assert.Equal("1001", start["qid"].ToString());
+		Assert.Equal("1", start["pid"].ToString());
+	}
+
+	/// <summary>Event quests (the world map's event button): the area's go lists its quests; a locked one unlocked by its item
+	/// (the held count follows); the timed unlock opens the area for an hour.</summary>
+	[Fact]
+	public void EventQuestsListUnlockByItemAndOpenForATime()
+	{
+		GameWorld.Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false });
+		Open("EventQuestSelect");
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send EventQuestSelect OnLoadAsset");
+		const string e = "EventQuestSelect/";
+		Assert.StartsWith("sent", PlayerHost.Execute("send " + e + "startPopup/scrollView/prefab OnTap"));
+		Assert.Equal("Quest 9002", Text(e + "questPopup/scrollView/listPrefab#2/questName"));
+		Assert.Equal("2", Text(e + "questPopup/necessaryItemNum"));
+		PlayerHost.Execute("send " + e + "questPopup/scrollView/listPrefab#2 OnClickLock");
+		PlayerHost.Execute("send " + e + "unlockConfirmByItemPopup OnClickExecuteUnlockByItem");
+		PlayerHost.Wait(1f);
+		Assert.Equal("1", Text(e + "questPopup/necessaryItemNum"));
+		Assert.Contains(9002, GameWorld.Me().eventUnlocked);
+
+		PlayerHost.Execute("send " + e + "unlockConfirmByItemPopup OnCloseTempUnlockResult");
+		PlayerHost.Execute("send EventQuestSelect OnClickReturn");
+		PlayerHost.Execute("send " + e + "startPopup/scrollView/prefab OnTapLock");
+		PlayerHost.Execute("send " + e + "unlockConfirmPopup OnClickExecuteUnlock");
+		PlayerHost.Wait(1f);
+		Assert.Equal("CMN_REMAIN_HOURS_FORMAT 1", Text(e + "startPopup/scrollView/prefab/endDateLabel"));
+		Assert.Equal("0", Text(e + "startPopup/unlockItemNum"));
+	}
+
+	/// <summary>The quest point recovery popup is one scene opened under two ids (the area's and the special quests'): Close
+	/// removes it either way.</summary>
+	[Fact]
+	public void QuestPointRecoveryClosesWhicheverWayItOpened()
+	{
+		GameWorld.Login();
+		foreach (var id in new[] { SceneId.QuestAreaRecoveryQuestPointPopup, SceneId.QuestAreaRecoveryQuestPoint })
+		{
+			MonoSingleton<SceneManager>.instance.AddScene(id, new QuestAreaRecoveryQuestPointPopup.BootParam { returnBtn = new GameObject("returnBtn"), questId = 1001, data = new System.Collections.Generic.Dictionary<string, object>() });
+			Assert.NotNull(Open(id.ToString()));
+			PlayerHost.Wait(1f);
+			Assert.StartsWith("sent", PlayerHost.Execute("send " + id + " OnClickClose"));
+			PlayerHost.Wait(1f);
+			Assert.Null(PlayerHost.Find(id.ToString()));
+			Assert.DoesNotContain(id, MonoSingleton<SceneManager>.instance.sceneIds);
+		}
 	}
 
 	/// <summary>Starts a quest run on the server as the quest's party popup does (quest/play/start).</summary>
