@@ -89,8 +89,7 @@ public class BattleAnimation : MonoBehaviour
 		actions = direction.actions;
 		foreach (var p in direction.players.Values.Concat(direction.enemies.Values))
 			if (p.mid != 0) loader.Add("char/" + p.mid);
-		EffectAnimation.AddCursorAsset();
-		EffectAnimation.AddTargetAsset();
+		EffectAnimation.AddAssets(direction, loader);
 		if (cutin != null) cutin.AddAssets(direction, loader, sprites);
 	}
 

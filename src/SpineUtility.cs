@@ -21,14 +21,15 @@ public class SpineUtility : MonoBehaviour
 		{
 		}
 
-		/// <summary>A numbered skeleton of a category, e.g. ("char", 1001, "motion") is "char/1001".</summary>
+		/// <summary>A numbered skeleton of a category, e.g. ("char", 1001, "motion") is "char/1001"; a category ending in
+		/// '/' or '_' takes the id as it is: ("effect/", "1") is "effect/1", ("common/cursor_", "1") "common/cursor_1".</summary>
 		public SpineAsset(string category, long id, string objectName) : this(category, id.ToString(), objectName)
 		{
 		}
 
 		public SpineAsset(string category, string id, string objectName)
 		{
-			assetName = category + "/" + id;
+			assetName = category.EndsWith("/") || category.EndsWith("_") ? category + id : category + "/" + id;
 			this.objectName = objectName;
 			name = assetName;
 		}

@@ -127,13 +127,13 @@ namespace GameServer
 			};
 		}
 
-		static Dictionary<string, object> ColBattle(Dictionary<string, object> enemy, bool win)
+		/// <summary>The player's first member against the opponent's leader card (a character).</summary>
+		static Dictionary<string, object> ColBattle(Account a, Dictionary<string, object> enemy, bool win)
 		{
-			return new Dictionary<string, object>
-			{
-				{ "players", new object[0] }, { "enemies", new object[0] }, { "result", win ? 1 : 0 },
-				{ "enemy_info", new Dictionary<string, object> { { "uid", enemy["uid"].ToString() }, { "name", enemy["name"] }, { "rank", enemy["rank"].ToString() }, { "bpt", enemy["bpt"].ToString() }, { "title1", 1 }, { "title2", 0 } } },
-			};
+			var battle = BattleOf(a, enemy.TryGetValue("mid", out var mid) ? Convert.ToInt64(mid) : 1001, win);
+			((Dictionary<string, object>)((object[])battle["enemies"])[0])["type"] = 1;
+			battle["enemy_info"] = new Dictionary<string, object> { { "uid", enemy["uid"].ToString() }, { "name", enemy["name"] }, { "rank", enemy["rank"].ToString() }, { "bpt", enemy["bpt"].ToString() }, { "title1", 1 }, { "title2", 0 } };
+			return battle;
 		}
 
 		bool Area14(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
@@ -221,7 +221,7 @@ namespace GameServer
 					int no = a.colHistory.Count + 1;
 					a.colHistory.Add(new Dictionary<string, object> { { "no", no }, { "win", win ? 1 : 0 }, { "uid", uid }, { "pt", pt }, { "damage", win ? 1200 : 300 }, { "turn", 5 } });
 					res["status"] = 0;
-					res["battle"] = ColBattle(ColOpponent(opp), win);
+					res["battle"] = ColBattle(a, ColOpponent(opp), win);
 					res["win"] = win ? 1 : 0;
 					res["swins"] = a.colSwins;
 					res["navi_id"] = 11;
@@ -252,7 +252,7 @@ namespace GameServer
 					if (h == null) { res["status"] = 1; return true; }
 					var opp = colOpponents.First(o => (long)o[0] == Convert.ToInt64(h["uid"]));
 					res["status"] = 0;
-					res["battle"] = ColBattle(ColOpponent(opp), (int)h["win"] == 1);
+					res["battle"] = ColBattle(a, ColOpponent(opp), (int)h["win"] == 1);
 					return true;
 				}
 				case "colosseum/favorite/update":
@@ -400,7 +400,7 @@ namespace GameServer
 				{
 					var h = a.rateHistory.FirstOrDefault(x => (int)x["no"] == Int(req, "no", 0));
 					res["status"] = h == null ? 1 : 0;
-					if (h != null) res["battle"] = ColBattle((Dictionary<string, object>)h["right"], (int)h["win"] == 1);
+					if (h != null) res["battle"] = ColBattle(a, (Dictionary<string, object>)h["right"], (int)h["win"] == 1);
 					return true;
 				}
 				case "rate/result":
@@ -457,7 +457,7 @@ namespace GameServer
 			a.shPoint += ep;
 			if (win) a.shWins++; else a.shLoses++;
 			res["status"] = 0;
-			res["battle"] = ColBattle(ColOpponent(opp), win);
+			res["battle"] = ColBattle(a, ColOpponent(opp), win);
 			res["win"] = win ? 1 : 0;
 			res["navi_id"] = 11;
 			res["result_type"] = win ? 1 : 0;
@@ -488,7 +488,7 @@ namespace GameServer
 			var info = RateInfo(a);
 			info["change_rate"] = change;
 			info["isplace"] = 0;
-			a.rateResult = new Dictionary<string, object> { { "win", win ? "1" : "0" }, { "replay", ColBattle(right, win) }, { "naviid", 11 }, { "rateinfo", info }, { "vsdata", RateUser(opp) } };
+			a.rateResult = new Dictionary<string, object> { { "win", win ? "1" : "0" }, { "replay", ColBattle(a, right, win) }, { "naviid", 11 }, { "rateinfo", info }, { "vsdata", RateUser(opp) } };
 		}
 
 		/// <summary>The stand-in's players and this account ranked by colosseum wins (opponents count as rank * 2 wins).</summary>

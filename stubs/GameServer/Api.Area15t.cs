@@ -203,7 +203,7 @@ namespace GameServer
 					s.score += pt;
 					s.results[i] = win ? 2 : 1;
 					var enemy = new Dictionary<string, object> { { "uid", r[0] }, { "name", r[1] }, { "rank", r[2] }, { "bpt", r[4] } };
-					var battle = ColBattle(enemy, win);
+					var battle = ColBattle(a, enemy, win);
 					s.history.Add(new Dictionary<string, object> { { "no", s.history.Count + 1 }, { "rival", i }, { "win", win ? 1 : 0 }, { "pt", pt }, { "rectime", TnNow() }, { "battle", battle } });
 					int gran = win ? 200 : 50, exp = win ? 20 : 5;
 					long before = a.exp;

@@ -64,9 +64,9 @@ namespace GameServer
 			return files;
 		}
 
-		/// <summary>A scenario name tells its chapter and area: "A" + 2-digit chapter + 2-digit area + ..., e.g. A10105002 is chapter 1 area 1 (defaults 1).</summary>
-		static int StoryChapter(string name) { int n; return name.Length >= 5 && int.TryParse(name.Substring(2, 2), out n) && n > 0 ? n : 1; }
-		static int StoryArea(string name) { int n; return name.Length >= 7 && int.TryParse(name.Substring(4, 2), out n) && n > 0 ? n : 1; }
+		/// <summary>A scenario name tells its chapter and area: "A" + 2-digit chapter + 2-digit area + ..., e.g. A0102001 is chapter 1 area 2 (defaults 1).</summary>
+		static int StoryChapter(string name) { int n; return name.Length >= 3 && int.TryParse(name.Substring(1, 2), out n) && n > 0 ? n : 1; }
+		static int StoryArea(string name) { int n; return name.Length >= 5 && int.TryParse(name.Substring(3, 2), out n) && n > 0 ? n : 1; }
 
 		/// <summary>A short scenario: two lines of narration, each waiting for a tap.</summary>
 		static Dictionary<string, object> Scenario(string name)
@@ -149,9 +149,10 @@ namespace GameServer
 			int hp = first == null ? 300 : Int(first, "hp", 300), enemyHp = 120;
 			var player = new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "mid", mid }, { "hp", hp }, { "mhp", hp }, { "rarity", 3 }, { "attr", 1 } };
 			var enemy = new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "mid", enemyMid }, { "hp", enemyHp }, { "mhp", enemyHp }, { "type", 2 } };
-			// One blow: the player's for a win, the enemy's for a loss.
-			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 }, { "effect", new Dictionary<string, object> { { "id", 1 } } } }
-				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 }, { "effect", new Dictionary<string, object> { { "id", 1 } } } };
+			// One blow: the player's for a win, the enemy's for a loss; its hit effect (effect/1) shows the damage.
+			var hit = new Dictionary<string, object> { { "id", 1 }, { "spine", "1" }, { "anime", "hit" } };
+			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 }, { "effect", hit } }
+				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 }, { "effect", hit } };
 			var action = new Dictionary<string, object> { { "party", win ? 1 : 0 }, { "src", 1 }, { "turn", 1 }, { "slot_no", -1 }, { "action", new Dictionary<string, object> { { "id", 0 }, { "move", 0 } } }, { "params", new object[] { new Dictionary<string, object> { { "effects", new object[] { target } } } } } };
 			return new Dictionary<string, object> { { "result", win ? 1 : 0 }, { "players", new object[] { player } }, { "enemies", new object[] { enemy } }, { "actions", new object[] { action } }, { "turnnum", 1 } };
 		}

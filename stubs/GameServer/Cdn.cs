@@ -36,13 +36,18 @@ namespace GameServer
 			(@"battle/result/(win|bosswin|enemywin)_\d+", "skeleton", new[] { "win01_in", "win01_loop" }),
 			(@"battle/result/lose_\d+", "skeleton", new[] { "lose01_in", "lose01_loop" }),
 			(@"home_bg/shop_dr_ef(/\d+|fect)", "motion", new[] { "yamishop" }),
+			(@"effect/\d+", "effect", new[] { "hit" }),
 		};
+
+		/// <summary>Events an animation fires half-way: a battle's hit effect takes the hit ("dmg") and shows its number ("num").</summary>
+		static readonly Dictionary<string, string[]> animEvents = new Dictionary<string, string[]> { { "hit", new[] { "dmg", "num" } } };
 
 		/// <summary>Spine JSON of a skeleton with a root bone and the named animations.</summary>
 		static string BlankSkeleton(string[] anims)
 		{
 			const string still = "{\"bones\":{\"root\":{\"rotate\":[{\"time\":0,\"angle\":0},{\"time\":1,\"angle\":0}]}}}";
-			return "{\"skeleton\":{},\"bones\":[{\"name\":\"root\"}],\"animations\":{" + string.Join(",", anims.Select(a => "\"" + a + "\":" + still)) + "}}";
+			return "{\"skeleton\":{},\"bones\":[{\"name\":\"root\"}],\"animations\":{" + string.Join(",", anims.Select(a => "\"" + a + "\":" + (animEvents.TryGetValue(a, out var evs)
+				? still.Substring(0, still.Length - 1) + ",\"events\":[" + string.Join(",", evs.Select(e => "{\"time\":0.5,\"name\":\"" + e + "\"}")) + "]}" : still))) + "}}";
 		}
 
 		public static byte[] Get(string path, out string type)
