@@ -13,8 +13,9 @@ namespace GameServer
 	/// Asset bundles are zip archives (as the AssetBundle stand-in reads them). "filelist" and "atlaslist" hold
 	/// one entry "filelist.txt" (lines "Version:N" and "name,hash,crc,length,preload", as AssetManifest parses);
 	/// "data/master/quest" holds the quest master files (Api.QuestMasterFiles: worldmap.json, chapterN.json);
-	/// a bundle of a Spine skeleton (skeletons) holds the blank skeleton "OBJECT.json"; any other name is a blank
-	/// bundle: a zip with no entries.
+	/// a bundle of a Spine skeleton (skeletons) holds the blank skeleton "OBJECT.json"; a quest's ground
+	/// "quest/playground/playground_N" holds "groundN.prefab", its atlas of the five background strips; any other name is a
+	/// blank bundle: a zip with no entries.
 	/// </summary>
 	public static class Cdn
 	{
@@ -57,6 +58,9 @@ namespace GameServer
 			{
 				if (Regex.IsMatch(bundle, "(^|/)" + sk.bundle + "$")) return Zip(new Dictionary<string, string> { { sk.obj + ".json", BlankSkeleton(sk.anims) } }, out type);
 			}
+			var ground = Regex.Match(bundle, @"quest/playground/playground_(\d+)$");
+			if (ground.Success)
+				return Zip(new Dictionary<string, string> { { "ground" + ground.Groups[1].Value + ".prefab", "{\"UIAtlas\":{\"spriteList\":[" + string.Join(",", Enumerable.Range(0, 5).Select(i => "{\"name\":\"" + i + "\",\"width\":1000,\"height\":200}")) + "]}}" } }, out type);
 			string file = path.Substring(path.LastIndexOf('/') + 1);
 			if (file == "filelist" || file == "atlaslist")
 			{

@@ -88,6 +88,15 @@ namespace Player
 			// issue 25: parties and quest selection
 			// (end of issue 25)
 			// issue 26: quest play, battles and stories
+			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
+			{ "QuestPlayBackGroundLayer.layer", new Part { set = new[] { "TweenPosition.onFinished=@OnFinishedLoop" } } },
+			{ "QuestPlay.chars", new Part { count = 5 } },
+			{ "QuestPlay.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
+			{ "QuestBoss.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
+			{ "QuestBoss.battleLoader", new Part { set = new[] { "onFinish=@OnBattleFinished" } } },
+			{ "Story.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
+			{ "Story.monoText", new Part { set = new[] { "TypewriterEffectEx.onFinished=@FinishedShowMonoText" } } },
+			{ "BattleShip.entryView", new Part { hidden = true } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
 			// (end of issue 27)
@@ -342,7 +351,7 @@ namespace Player
 			if (ft == typeof(GameObject) || ct.IsAssignableFrom(typeof(Transform)))
 			{
 				if (hidden) child.SetActive(false);
-				Set(child, null, part, index);
+				Set(child, null, part, index, keyHost);
 				return ft == typeof(GameObject) ? (object)child : child.transform;
 			}
 			if (!asset)
@@ -354,14 +363,14 @@ namespace Player
 			if (comp == null) return null;
 			// A prefab's Animation holds its clip (scripts play anim.clip.name).
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
-			Set(child, comp, part, index);
+			Set(child, comp, part, index, keyHost);
 			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ct, child, p.keys, field) });
 			return comp;
 		}
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
-		/// component Class (added if missing).</summary>
-		static void Set(GameObject go, Component comp, Part part, int index)
+		/// component Class (added if missing); "=@Method" adds to an EventDelegate list the key's object's handler Method.</summary>
+		static void Set(GameObject go, Component comp, Part part, int index, GameObject keyHost)
 		{
 			if (part == null || part.set == null) return;
 			foreach (var s in part.set)
@@ -379,6 +388,15 @@ namespace Player
 					var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
 					target = go.GetComponent(type) ?? go.AddComponent(type);
 					member = member.Substring(dot + 1);
+				}
+				if (value.StartsWith("@"))
+				{
+					var handler = keyHost.GetComponents(typeof(MonoBehaviour)).First(c => c.GetType().GetMethod(value.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+					var d = new EventDelegate((MonoBehaviour)handler, value.Substring(1));
+					// An argument that is a component is the key's object's own (a holder the scene keeps beside the handler).
+					foreach (var a in d.parameters) if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
+					((List<EventDelegate>)target.GetType().GetField(member).GetValue(target)).Add(d);
+					continue;
 				}
 				for (var t = target.GetType(); t != null; t = t.BaseType)
 				{

@@ -10,7 +10,8 @@ namespace UnityEngine
 	/// <summary>
 	/// An asset bundle stand-in. Its bytes are a zip archive (entries = asset paths and contents); text entries
 	/// (.txt .json .csv .bytes ...) load as TextAsset, .png/.jpg as Texture2D, .prefab and others as blank
-	/// placeholders of the asked type keeping their names. Bytes that are not a zip make an empty bundle.
+	/// placeholders of the asked type keeping their names; a .prefab entry holding {"Component": {"member": value}} is a
+	/// prefab with those components and their serialized values. Bytes that are not a zip make an empty bundle.
 	/// </summary>
 	public class AssetBundle : Object
 	{
@@ -84,7 +85,27 @@ namespace UnityEngine
 				if (data != null) t.LoadImage(data);
 				return t;
 			}
+			if (ext == ".prefab" && data != null && data.Length > 0 && (wantsAny || type == typeof(GameObject))) return Prefab(baseName, data);
 			return AssetFactory.Make(baseName, wantsAny ? typeof(GameObject) : type);
+		}
+
+		static GameObject Prefab(string name, byte[] data)
+		{
+			var go = (GameObject)AssetFactory.Make(name, typeof(GameObject));
+			var options = new System.Text.Json.JsonSerializerOptions { IncludeFields = true };
+			using (var doc = System.Text.Json.JsonDocument.Parse(data))
+				foreach (var c in doc.RootElement.EnumerateObject())
+				{
+					var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c.Name)).First(x => x != null);
+					var comp = go.GetComponent(t) ?? go.AddComponent(t);
+					foreach (var m in c.Value.EnumerateObject())
+					{
+						var p = t.GetProperty(m.Name);
+						if (p != null) p.SetValue(comp, System.Text.Json.JsonSerializer.Deserialize(m.Value.GetRawText(), p.PropertyType, options));
+						else { var f = t.GetField(m.Name); f.SetValue(comp, System.Text.Json.JsonSerializer.Deserialize(m.Value.GetRawText(), f.FieldType, options)); }
+					}
+				}
+			return go;
 		}
 
 		public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
