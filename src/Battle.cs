@@ -55,12 +55,14 @@ public class Battle : MonoBehaviour
 		}
 		loader.Clear();
 		battleAnimation.AddAssets(param, loader);
+		// A battle with no direction (BattleMock's) has no leaders to open with nor turns to end with.
+		if (param.direction == null) { param.opening = null; param.ending = null; }
 		if (param.opening != null)
 		{
 			if (!string.IsNullOrEmpty(param.groundId)) param.opening.SetGround(param.groundId);
 			param.opening.Init(param.type, param.direction, loader, sprites, param.isRecNoName);
 		}
-		if (param.ending != null && param.direction != null) param.ending.AddAssets(param.direction, loader);
+		if (param.ending != null) param.ending.AddAssets(param.direction, loader);
 		loader.onLoad.Clear();
 		EventDelegate.Add(loader.onLoad, OnLoadAssets);
 		loader.Load(true);

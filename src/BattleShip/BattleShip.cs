@@ -114,7 +114,8 @@ namespace BattleShip
 		{
 			type = param == null ? global::BattleShip.BattleShipType.NORMAL : (global::BattleShip.BattleShipType)Convert.ToInt32(param);
 			battleLoader.onFinish.Clear();
-			EventDelegate.Add(battleLoader.onFinish, RequestTop);
+			// After a battle the ship's top opens anew: the main view builds its ranker rows once.
+			EventDelegate.Add(battleLoader.onFinish, () => MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.BattleShip, type));
 			RequestTop();
 		}
 
@@ -128,7 +129,7 @@ namespace BattleShip
 			ProtocolManager.Request(service);
 		}
 
-		/// <summary>Asks for the ship's state again (at the start and after each battle).</summary>
+		/// <summary>Asks for the ship's state (at the start and after the entry).</summary>
 		public void RequestTop()
 		{
 			Request("battleship/", OnReceiveTop);

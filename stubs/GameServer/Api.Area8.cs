@@ -134,6 +134,8 @@ namespace GameServer
 				new Dictionary<string, object> { { "type", 2 }, { "trigger", 0.3 }, { "mid", 5001 } },
 				new Dictionary<string, object> { { "type", 1 }, { "trigger", 0.6 }, { "item", 1 } },
 			};
+			// The boss waits at the road's end.
+			res["bossflg"] = 1;
 			// The background's five layers scroll at these speeds relative to the ground (layer 2).
 			res["layers"] = new[] { 0.2, 0.5, 1.0, 1.5, 2.0 }.Select(r => (object)new Dictionary<string, object> { { "rate", r } }).ToArray();
 			res["player"] = PlayerData(a);

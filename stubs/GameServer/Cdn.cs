@@ -40,15 +40,16 @@ namespace GameServer
 			(@"effect/\d+", "effect", new[] { "hit" }),
 		};
 
-		/// <summary>Events an animation fires half-way: a battle's hit effect takes the hit ("dmg") and shows its number ("num").</summary>
-		static readonly Dictionary<string, string[]> animEvents = new Dictionary<string, string[]> { { "hit", new[] { "dmg", "num" } } };
+		/// <summary>Events an animation fires, spread over its second: a battle's hit effect takes the hit ("dmg") and shows its
+		/// number ("num"); the battle's opening shows its names, hands over to the battle, then loops.</summary>
+		static readonly Dictionary<string, string[]> animEvents = new Dictionary<string, string[]> { { "hit", new[] { "dmg", "num" } }, { "vs_in", new[] { "vs_in", "vs_out", "vs_end" } } };
 
 		/// <summary>Spine JSON of a skeleton with a root bone and the named animations.</summary>
 		static string BlankSkeleton(string[] anims)
 		{
 			const string still = "{\"bones\":{\"root\":{\"rotate\":[{\"time\":0,\"angle\":0},{\"time\":1,\"angle\":0}]}}}";
 			return "{\"skeleton\":{},\"bones\":[{\"name\":\"root\"}],\"animations\":{" + string.Join(",", anims.Select(a => "\"" + a + "\":" + (animEvents.TryGetValue(a, out var evs)
-				? still.Substring(0, still.Length - 1) + ",\"events\":[" + string.Join(",", evs.Select(e => "{\"time\":0.5,\"name\":\"" + e + "\"}")) + "]}" : still))) + "}}";
+				? still.Substring(0, still.Length - 1) + ",\"events\":[" + string.Join(",", evs.Select((e, i) => "{\"time\":" + ((i + 1f) / (evs.Length + 1)).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"name\":\"" + e + "\"}")) + "]}" : still))) + "}}";
 		}
 
 		public static byte[] Get(string path, out string type)

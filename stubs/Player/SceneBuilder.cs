@@ -96,7 +96,15 @@ namespace Player
 			{ "QuestBoss.battleLoader", new Part { set = new[] { "onFinish=@OnBattleFinished" } } },
 			{ "Story.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
 			{ "Story.monoText", new Part { set = new[] { "TypewriterEffectEx.onFinished=@FinishedShowMonoText" } } },
+			{ "BattleLoader.opening", new Part { hidden = true } },
+			{ "BattleLoader.ending", new Part { hidden = true } },
+			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false", "onFinished=@OnFadeIn" } } },
+			{ "BattleEndingDefault.touchSprite", new Part { hidden = true } },
+			{ "QuestContinue.hintView", new Part { hidden = true } },
+			{ "QuestContinue.itemToggle", new Part { set = new[] { "group=1" } } },
+			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
 			{ "BattleShip.entryView", new Part { hidden = true } },
+			{ "BattleMock.battleLoader", new Part { set = new[] { "onFinish=@OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
 			// (end of issue 27)

@@ -114,55 +114,33 @@ public class Area8JobsTests
 		Assert.Null(PlayerHost.Find("QuestDetail"));
 	}
 
-	/// <summary>Starts a quest run on the server as the quest's party popup does (quest/play/start).</summary>
-	static void StartRun(int qid)
-	{
-		bool done = false;
-		var service = new ProtocolService.DefaultService { url = "quest/play/start/" };
-		service.request.param.Add("qid", qid);
-		service.request.param.Add("pid", 1);
-		service.onRecieveResponse += x => done = true;
-		ProtocolManager.Request(service);
-		for (int i = 0; i < 90 && !done; i++) PlayerHost.Frames(1);
-	}
-
-	/// <summary>The boss (QuestPlay opens QuestBoss at the stage's end): the server's boss battle is played by the Battle
-	/// scene, action by action (the blow takes the enemy's HP bar to 0), then the battle's end (the loader's onFinish,
-	/// scene wiring) opens the result.</summary>
+	/// <summary>Battle (the battle ship's, from its party view): the opening names the leaders, the blow's damage shows over
+	/// the side it hit, and the ending holds the turns until a tap, which ends the battle.</summary>
 	[Fact]
-	public void QuestBossPlaysTheBossBattleThenTheResult()
+	public void BattleShowsItsOpeningTheDamageOnTheHitSideAndItsEnding()
 	{
 		GameWorld.Login();
-		StartRun(1001);
-		var boot = new QuestData.QuestBossBootParam { chapterId = 1, questId = 1001, partyId = 1, supportUserId = "0", cids = new System.Collections.Generic.List<string>(), qType = QuestData.QUESTTYPE.NORMAL };
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestBoss, boot);
-		var boss = Open("QuestBoss").GetComponent<QuestBoss>();
-		var battleLoader = Field<BattleLoader>(boss, "battleLoader");
-		battleLoader.onFinish.Add(new EventDelegate(() => boss.OnBattleFinished(null)));
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send QuestBoss OnLoadAsset");
-		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/boss");
-		Assert.Equal("1001", ask.Value["qid"].ToString());
-		var battle = Open("Battle");
-		Assert.NotNull(battle);
-		PlayerHost.Execute("send Battle OnLoadAssets");
-		var anim = Field<BattleAnimation>(battle.GetComponent<Battle>(), "battleAnimation");
-		BattleCharacter enemy = null;
-		for (int i = 0; i < 600 && PlayerHost.Find("QuestResult") == null; i++)
-		{
-			PlayerHost.Frames(1);
-			if (enemy == null && anim.enemies.Count > 0) enemy = anim.enemies[1];
-		}
-		// The boss (5003) took the blow: HP 0 of 120.
-		Assert.Equal(5003, enemy.Data.mid);
-		Assert.Equal(0, enemy.Data.hp);
-		Assert.Equal(120, enemy.Data.mhp);
-		Assert.NotNull(PlayerHost.Find("QuestResult"));
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.BattleShip, BattleShip.BattleShip.BattleShipType.NORMAL);
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("type BattleShip/entryView/areaList Stage 1");
+		PlayerHost.Execute("send BattleShip/entryView OnTapEntryButton");
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send BattleShip OnTapBattleButton");
+		PlayerHost.Execute("send BattleShip/partyView OnTapExecuteBattleButton");
+		Assert.True(GameWorld.WaitFor("BattleShip/battleLoader/opening", 5f));
+		Assert.Equal("Akane", Text("BattleShip/battleLoader/opening/charName"));
+		Assert.True(GameWorld.WaitFor("Battle/battleAnimation/enemyRoot/enemy1/upperPanel/damagePrefab(Clone)", 10f));
+		Assert.Equal("120", Text("Battle/battleAnimation/enemyRoot/enemy1/upperPanel/damagePrefab(Clone)/label"));
+		Assert.Null(PlayerHost.Find("Battle/battleAnimation/playerRoot/player1/upperPanel/damagePrefab(Clone)"));
+		Assert.True(GameWorld.WaitFor("BattleShip/battleLoader/ending/touchSprite", 10f));
+		Assert.Equal("BTL_TURN_FORMAT 1", Text("BattleShip/battleLoader/ending/turnLabel"));
+		PlayerHost.Execute("press BattleShip/battleLoader/ending");
+		PlayerHost.Wait(2f);
 		Assert.Null(PlayerHost.Find("Battle"));
 	}
 
 	/// <summary>Battle ship (My Page's banner): entry on a chosen stage, a battle with the chosen party (one of three a day,
-	/// played by the Battle scene, back to the ship's top), its history, the rewards; with no battle left the battle is refused.</summary>
+	/// played by the Battle scene, back to the ship's top with the ranking the server keeps), its history, the rewards.</summary>
 	[Fact]
 	public void BattleShipEntersFightsAndListsTheHistory()
 	{
@@ -177,15 +155,15 @@ public class Area8JobsTests
 		Assert.Equal("2", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "battleship/entry").Value["aid"].ToString());
 		Assert.True(PlayerHost.Find("BattleShip/mainView").activeSelf);
 		Assert.Equal("CMN_MORE_TIMES_FORMAT 3", Text("BattleShip/mainView/battleRemainLabel"));
+		Assert.Equal("0", Text("BattleShip/mainView/topRankerGrid/prefab/scoreLabel"));
 		PlayerHost.Execute("send BattleShip OnTapBattleButton");
 		PlayerHost.Execute("send BattleShip/partyView OnTapExecuteBattleButton");
-		Assert.NotNull(Open("Battle"));
-		PlayerHost.Execute("send Battle OnLoadAssets");
-		for (int i = 0; i < 900 && PlayerHost.Find("Battle") != null; i++) PlayerHost.Frames(1);
-		Assert.Null(PlayerHost.Find("Battle"));
-		PlayerHost.Wait(1f);
+		Assert.True(GameWorld.WaitFor("BattleShip/battleLoader/ending/touchSprite", 20f));
+		PlayerHost.Execute("press BattleShip/battleLoader/ending");
+		Assert.True(GameWorld.WaitFor("BattleShip/mainView", 5f));
 		Assert.Equal("CMN_MORE_TIMES_FORMAT 2", Text("BattleShip/mainView/battleRemainLabel"));
 		Assert.Equal("100", Text("BattleShip/mainView/myScoreLabel"));
+		Assert.Equal("100", Text("BattleShip/mainView/topRankerGrid/prefab/scoreLabel"));
 		PlayerHost.Execute("send BattleShip OnTapHistoryButton");
 		PlayerHost.Wait(1f);
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "battleship/history");
@@ -195,17 +173,15 @@ public class Area8JobsTests
 		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "battleship/reward");
 	}
 
-	/// <summary>Sudden battle (the debug menu's BattleMock): a battle with no direction ends at once, and the loader's onFinish
-	/// (scene wiring to OnBattleFinish) goes back to My Page.</summary>
+	/// <summary>Sudden battle (the debug menu's BattleMock): a battle with no direction ends at once, and the battle's end goes
+	/// back to My Page.</summary>
 	[Fact]
 	public void BattleMockReturnsToMyPageAtTheBattlesEnd()
 	{
 		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.BattleMock, null);
-		var mock = Open("BattleMock").GetComponent<BattleMock>();
-		mock.battleLoader.onFinish.Add(new EventDelegate(mock, "OnBattleFinish"));
+		Open("BattleMock");
 		for (int i = 0; i < 300 && MonoSingleton<SceneManager>.instance.CurrentSceneId != SceneId.MyPage; i++) PlayerHost.Frames(1);
-		Assert.Equal("test", mock == null ? "test" : mock.battleLoader.groundId);
 		Assert.Equal(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
 		Assert.Null(PlayerHost.Find("Battle"));
 	}

@@ -15,69 +15,63 @@ public class Area8Tests
 		return go == null ? null : go.GetComponent<UILabel>().text;
 	}
 
-	/// <summary>What the story scene's file wires: the loader's onLoad to OnLoadAsset, the mono text's typewriter to
-	/// FinishedShowMonoText, and the header's labels (a serializable block's fields).</summary>
-	static Story WireStory()
+	/// <summary>Opens the story book (My Page's book menu) on its main stories' chapters.</summary>
+	static void OpenStoryBook()
 	{
-		GameObject root = null;
-		for (int i = 0; i < 30 && (root = PlayerHost.Find("Story")) == null; i++) PlayerHost.Frames(1);
-		var story = root.GetComponent<Story>();
-		var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-		var loader = (AssetBundleLoader)typeof(Story).GetField("loader", flags).GetValue(story);
-		loader.onLoad.Add(new EventDelegate(story, "OnLoadAsset"));
-		PlayerHost.Find("Story/monoText").GetComponent<TypewriterEffectEx>().onFinished.Add(new EventDelegate(story, "FinishedShowMonoText"));
-		var header = typeof(Story).GetField("headerUI", flags).GetValue(story);
-		foreach (var f in header.GetType().GetFields())
-		{
-			if (f.GetValue(header) != null) continue;
-			var go = new GameObject(f.Name);
-			go.transform.parent = story.transform;
-			f.SetValue(header, go.AddComponent(f.FieldType));
-		}
-		return story;
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.StoryBook, null);
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send StoryBook/topView OnSelect MainBtn");
+		PlayerHost.Wait(1f);
 	}
 
-	/// <summary>Story: the scenario comes from the server, its lines type out, taps finish a line and go on, and the end hands back.</summary>
+	/// <summary>Story (a story seen, from the story book): the scenario comes from the server under the chapter's header, its
+	/// lines type out, taps finish a line and go on, and the end hands back to the book.</summary>
 	[Fact]
 	public void StoryPlaysTheServersScenarioToTheEnd()
 	{
-		GameWorld.Login();
-		bool finished = false;
-		var param = new StoryData.BootParam { scenarioName = "A10105002", onFinished = () => finished = true };
-		MonoSingleton<SceneManager>.instance.AddScene(SceneId.Story, param);
-		WireStory();
+		GameWorld.Login().storiesSeen.Add("A0102001");
+		OpenStoryBook();
+		PlayerHost.Execute("send StoryBook/captionView/scrollView/itemPrefab OnTap");
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send StoryBook/storyView/scrollView/itemPrefab OnTap");
 		for (int i = 0; i < 90 && string.IsNullOrEmpty(Text("Story/monoText")); i++) PlayerHost.Frames(1);
-		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/').EndsWith("story") && r.Value.ContainsKey("name") && (string)r.Value["name"] == "A10105002");
+		Assert.Equal("A0102001", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "story").Value["name"]);
+		Assert.Equal("Chapter.01", Text("Story/chapterCName"));
+		Assert.Equal("Area 2", Text("Story/areaName"));
 		// The typewriter has shown the first line's start; a tap shows it whole.
-		Assert.StartsWith(Text("Story/monoText"), "Story A10105002: the journey begins.");
-		Assert.NotEqual("Story A10105002: the journey begins.", Text("Story/monoText"));
+		Assert.StartsWith(Text("Story/monoText"), "Story A0102001: the journey begins.");
+		Assert.NotEqual("Story A0102001: the journey begins.", Text("Story/monoText"));
 		PlayerHost.Execute("send Story OnClickBackground");
-		Assert.Equal("Story A10105002: the journey begins.", Text("Story/monoText"));
+		Assert.Equal("Story A0102001: the journey begins.", Text("Story/monoText"));
 		PlayerHost.Execute("send Story OnClickBackground");
 		PlayerHost.Wait(3f);
-		Assert.Equal("Story A10105002: to be continued.", Text("Story/monoText"));
-		Assert.False(finished);
+		Assert.Equal("Story A0102001: to be continued.", Text("Story/monoText"));
 		PlayerHost.Execute("send Story OnClickBackground");
-		Assert.True(finished);
+		PlayerHost.Wait(1f);
+		Assert.Null(PlayerHost.Find("Story"));
+		Assert.True(PlayerHost.Find("StoryBook/storyView").activeInHierarchy);
 	}
 
-	/// <summary>Story book: a story once seen is listed under its chapter (the main stories' counter counts the chapters seen).</summary>
+	/// <summary>Story book: a story once seen is filed under the chapter its name gives ("A" + chapter + area): the main stories'
+	/// counter counts the chapters seen, and a chapter lists its own stories.</summary>
 	[Fact]
 	public void StoryBookListsTheChaptersOfTheStoriesSeen()
 	{
 		GameWorld.Login();
-		MonoSingleton<SceneManager>.instance.AddScene(SceneId.Story, new StoryData.BootParam { scenarioName = "A20105002" });
-		WireStory();
+		// As StoryDebug opens a story.
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.Story, new StoryData.BootParam { scenarioName = "A0201001" });
 		PlayerHost.Wait(2f);
-		// As the world map's story button does.
-		MonoSingleton<SceneManager>.instance.AddScene(SceneId.StoryBook, null);
-		PlayerHost.Wait(1f);
-		PlayerHost.Execute("send StoryBook ShowCaptionView MAINSTORY");
-		PlayerHost.Wait(1f);
+		MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.Story);
+		OpenStoryBook();
 		var caption = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "book/story/caption");
 		Assert.Equal((int)StoryBook.MODE.MAINSTORY, System.Convert.ToInt32(caption.Value["mode"]));
 		// One chapter (2) of the two has a story seen.
 		Assert.Equal("1/2", Text("StoryBook/captionView/numCount"));
+		Assert.Equal("Chapter 2", Text("StoryBook/captionView/scrollView/itemPrefab/nameLabel"));
+		PlayerHost.Execute("send StoryBook/captionView/scrollView/itemPrefab OnTap");
+		PlayerHost.Wait(1f);
+		Assert.Equal("2", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "book/story").Value["id"].ToString());
+		Assert.Equal("Story A0201001", Text("StoryBook/storyView/scrollView/itemPrefab/nameLabel"));
 	}
 
 	[Fact]
@@ -157,42 +151,25 @@ public class Area8Tests
 		Assert.Null(Json.Deserialize("not json"));
 	}
 
-	/// <summary>Opens a quest run as the area's party popup does (QuestPopupConfirm.OnClickDone), wiring what the scene file
-	/// holds: the background's five strips (each tween restarting its strip), the party's five icons, and the ground atlas's strips.</summary>
+	/// <summary>Opens a quest run as the area's party popup does (QuestPopupConfirm.OnClickDone).</summary>
 	static QuestPlay StartQuest(int qid)
 	{
 		var boot = new QuestData.QuestPlayBootParam { chapterId = qid / 1000, questId = qid, partyId = 1, supportUserId = "0", qType = QuestData.QUESTTYPE.NORMAL };
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestPlay, boot);
-		for (int i = 0; i < 60 && PlayerHost.Find("QuestPlay") == null; i++) PlayerHost.Frames(1);
-		var play = PlayerHost.Find("QuestPlay").GetComponent<QuestPlay>();
-		var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-		for (int i = 0; i < 5; i++)
-		{
-			var layer = new GameObject("layer" + i) { autoAddComponents = true };
-			layer.transform.SetParent(play._backGround.transform, false);
-			var strip = layer.GetComponent<QuestPlayBackGroundLayer>();
-			play._backGround.layers.Add(strip);
-			var sprite = (UISprite)typeof(QuestPlayBackGroundLayer).GetField("layer", flags).GetValue(strip);
-			sprite.gameObject.AddComponent<TweenPosition>().onFinished.Add(new EventDelegate(strip, "OnFinishedLoop"));
-			var icon = new GameObject("char" + i) { autoAddComponents = true };
-			icon.transform.SetParent(play.party.transform, false);
-			play.chars.Add(icon.GetComponent<QuestPlayChar>());
-		}
+		PlayerHost.Wait(3f);
+		return PlayerHost.Find("QuestPlay").GetComponent<QuestPlay>();
+	}
+
+	/// <summary>A battle of the run (the scene's battle loader at PATH) played to its ending, which a tap closes.</summary>
+	static void PlayBattle(string loader)
+	{
+		Assert.True(GameWorld.WaitFor(loader + "/ending/touchSprite", 20f));
+		PlayerHost.Execute("press " + loader + "/ending");
 		PlayerHost.Wait(2f);
-		var loader = (AssetBundleLoader)typeof(QuestPlay).GetField("loader", flags).GetValue(play);
-		var ground = loader.LoadObject(QuestPlayBackGround.AssetName(1), QuestPlayBackGround.ObjectName(1)) as GameObject;
-		if (ground != null)
-		{
-			var atlas = ground.GetComponent<UIAtlas>();
-			for (int i = 0; i < 5; i++) atlas.spriteList.Add(new UISpriteData { name = i.ToString(), width = 1000, height = 200 });
-		}
-		// The loader's onLoad, as the scene file wires it.
-		PlayerHost.Execute("send QuestPlay OnLoadAsset");
-		return play;
 	}
 
 	/// <summary>Quest run: started with the server (quest points spent), a battle then an item on the road, each continued
-	/// by a tap, and the result scene with the experience the server gave.</summary>
+	/// by a tap, the boss at the road's end (QuestBoss), and the result with the experience the server gave.</summary>
 	[Fact]
 	public void QuestRunsThroughItsEventsToTheResult()
 	{
@@ -202,18 +179,19 @@ public class Area8Tests
 		var start = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start");
 		Assert.Equal("1001", start.Value["qid"].ToString());
 		Assert.Equal(qpt - 5, MonoSingleton<DataManager>.instance.playerData.qpt);
-		for (int i = 0; i < 4 && PlayerHost.Find("QuestResult") == null; i++)
-		{
-			PlayerHost.Wait(3f);
-			PlayerHost.Execute("send QuestPlay OnClickBackGround");
-		}
-		PlayerHost.Wait(2f);
-		var events = GameWorld.server.api.requests.Skip(seen).Where(r => r.Key.Trim('/') == "quest/play/event").Select(r => r.Value["evno"].ToString()).ToList();
-		Assert.Contains("1", events);
-		Assert.Contains("2", events);
+		PlayBattle("QuestPlay/_questEvent/battleLoader");
+		Assert.Equal("QST_TOTAL_TURN_FORMAT 1", Text("QuestPlay/turnLabel"));
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		PlayerHost.Wait(3f);
+		Assert.Equal("Stamina Potion", Text("QuestPlay/_questEvent/itemName"));
 		Assert.Equal("QST_TOTAL_TURN_FORMAT 2", Text("QuestPlay/turnLabel"));
-		Assert.NotNull(PlayerHost.Find("QuestResult"));
-		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "quest/play/result");
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
+		PlayBattle("QuestBoss/battleLoader");
+		var events = GameWorld.server.api.requests.Skip(seen).Where(r => r.Key.Trim('/') == "quest/play/event").Select(r => r.Value["evno"].ToString());
+		Assert.Equal(new[] { "1", "2" }, events);
+		Assert.Equal("1001", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/boss").Value["qid"].ToString());
+		Assert.True(GameWorld.WaitFor("QuestResult", 5f));
 		Assert.Equal("50", Text("QuestResult/userView/rankupPopup/nextExpLabel"));
 	}
 
@@ -286,43 +264,51 @@ public class Area8Tests
 		Assert.Equal(0, MonoSingleton<DataManager>.instance.playerData.coin);
 	}
 
-	/// <summary>A lost boss (an area's last quest: its boss wins the run's first fight) opens the continue scene: no Stamina Potion held,
-	/// so the item choice is locked and coin chosen; the coin retry (10) wins the boss again and the quest is cleared.</summary>
+	/// <summary>A lost boss (an area's last quest: its boss wins the run's first fight) opens the continue scene: coin chosen,
+	/// the coin retry (10) wins the boss again and the quest is cleared.</summary>
 	[Fact]
 	public void LostBossIsRetriedWithCoinAndTheQuestCleared()
 	{
 		GameWorld.Login();
 		var me = GameWorld.Me();
 		me.questsCleared.Add(1001);
-		Area6Tests.Items(me)[1] = 0;
-		Ask("quest/play/start/", 1002);
+		StartQuest(1002);
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
-		// As QuestPlay opens the boss at the end of the road.
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestBoss, new QuestData.QuestBossBootParam { chapterId = 1, questId = 1002, partyId = 1, supportUserId = "0", cids = new List<string> { "1", "2", "3" } });
-		GameObject root = null;
-		for (int i = 0; i < 60 && (root = PlayerHost.Find("QuestBoss")) == null; i++) PlayerHost.Frames(1);
-		var boss = root.GetComponent<QuestBoss>();
-		// What the scene file wires: the loader's onLoad, and the battle's end to OnBattleFinished with the retry holder.
-		var loader = (AssetBundleLoader)typeof(QuestBoss).GetField("loader", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(boss);
-		loader.onLoad.Add(new EventDelegate(boss, "OnLoadAsset"));
-		var finish = new EventDelegate(boss, "OnBattleFinished");
-		finish.parameters[0].obj = new GameObject("retryParam").AddComponent<QuestRetryParam>();
-		boss.battleLoader.onFinish.Add(finish);
-		for (int i = 0; i < 40 && PlayerHost.Find("QuestContinue") == null; i++) PlayerHost.Wait(0.5f);
-		PlayerHost.Wait(1f);
-		var cont = PlayerHost.Find("QuestContinue").GetComponent<QuestContinue>();
-		Assert.True(cont.itemLock.activeSelf);
-		Assert.True(cont.coinToggle.value);
-		Assert.Equal((coin - 10).ToString("#,0"), cont.afterCoin.text);
-		cont.OnClickContinue();
-		Assert.True(cont.coinContinueConfirmView.activeSelf);
-		cont.OnExecuteCoinContinue();
-		for (int i = 0; i < 40 && PlayerHost.Find("QuestResult") == null; i++) PlayerHost.Wait(0.5f);
+		PlayBattle("QuestPlay/_questEvent/battleLoader");
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		PlayerHost.Wait(3f);
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
+		PlayBattle("QuestBoss/battleLoader");
+		Assert.True(GameWorld.WaitFor("QuestContinue/popup", 5f));
+		Assert.Equal((coin - 10).ToString("#,0"), Text("QuestContinue/afterCoin"));
+		PlayerHost.Execute("click QuestContinue/coinToggle");
+		PlayerHost.Execute("send QuestContinue OnClickContinue");
+		Assert.True(PlayerHost.Find("QuestContinue/coinContinueConfirmView").activeSelf);
+		PlayerHost.Execute("send QuestContinue OnExecuteCoinContinue");
+		PlayBattle("QuestBoss/battleLoader");
+		Assert.True(GameWorld.WaitFor("QuestResult", 5f));
 		Assert.Equal("0", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/retry").Value["type"].ToString());
 		Assert.Equal(coin - 10, MonoSingleton<DataManager>.instance.playerData.coin);
-		Assert.NotNull(PlayerHost.Find("QuestResult"));
 		Assert.Contains(1002, me.questsCleared);
 	}
+
+	/// <summary>The continue scene (as a lost quest battle opens it) refuses a coin retry with less coin than it costs: the shop's
+	/// offer shows instead of the confirmation.</summary>
+	[Fact]
+	public void CoinContinueWithTooLittleCoinOffersTheShop()
+	{
+		GameWorld.Login();
+		MonoSingleton<DataManager>.instance.playerData.coin = 5;
+		MonoSingleton<SceneManager>.instance.AddScene(SceneId.QuestContinue, new Battle.Param());
+		Assert.True(GameWorld.WaitFor("QuestContinue/popup", 5f));
+		PlayerHost.Execute("click QuestContinue/coinToggle");
+		PlayerHost.Execute("send QuestContinue OnClickContinue");
+		Assert.Equal("SHOP_NOT_ENOUGH_COIN", Text("ApplicationManager/gotoShopPopup/descLabel"));
+		Assert.False(PlayerHost.Find("QuestContinue/coinContinueConfirmView").activeSelf);
+		Assert.DoesNotContain(GameWorld.server.api.requests, r => r.Key.Trim('/') == "quest/play/retry");
+	}
+
 	/// <summary>Event quest unlocked by item: the locked second quest names its price (an Awakening Stone); with none held the server
 	/// refuses (not enough), with one it is spent and the quest opens (NEW), as the server keeps for the next run's start.</summary>
 	[Fact]
