@@ -90,7 +90,8 @@ namespace Player
 			// issue 26: quest play, battles and stories
 			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
 			{ "QuestPlayBackGroundLayer.layer", new Part { set = new[] { "TweenPosition.onFinished=@OnFinishedLoop" } } },
-			{ "QuestPlay.chars", new Part { count = 5 } },
+			{ "QuestPlay.chars", new Part { count = 5, parent = "party" } },
+			{ "QuestPlay.support", new Part { parent = "party" } },
 			{ "QuestPlay.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
 			{ "QuestBoss.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
 			{ "QuestBoss.battleLoader", new Part { set = new[] { "onFinish=@OnBattleFinished" } } },

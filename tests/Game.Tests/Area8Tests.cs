@@ -156,7 +156,7 @@ public class Area8Tests
 	{
 		var boot = new QuestData.QuestPlayBootParam { chapterId = qid / 1000, questId = qid, partyId = 1, supportUserId = "0", qType = QuestData.QUESTTYPE.NORMAL };
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestPlay, boot);
-		PlayerHost.Wait(3f);
+		GameWorld.WaitFor("QuestPlay/main", 5f);
 		return PlayerHost.Find("QuestPlay").GetComponent<QuestPlay>();
 	}
 
@@ -300,13 +300,14 @@ public class Area8Tests
 	{
 		GameWorld.Login();
 		MonoSingleton<DataManager>.instance.playerData.coin = 5;
+		int seen = GameWorld.server.api.requests.Count;
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.QuestContinue, new Battle.Param());
 		Assert.True(GameWorld.WaitFor("QuestContinue/popup", 5f));
 		PlayerHost.Execute("click QuestContinue/coinToggle");
 		PlayerHost.Execute("send QuestContinue OnClickContinue");
 		Assert.Equal("SHOP_NOT_ENOUGH_COIN", Text("ApplicationManager/gotoShopPopup/descLabel"));
 		Assert.False(PlayerHost.Find("QuestContinue/coinContinueConfirmView").activeSelf);
-		Assert.DoesNotContain(GameWorld.server.api.requests, r => r.Key.Trim('/') == "quest/play/retry");
+		Assert.DoesNotContain(GameWorld.server.api.requests.Skip(seen), r => r.Key.Trim('/') == "quest/play/retry");
 	}
 
 	/// <summary>Event quest unlocked by item: the locked second quest names its price (an Awakening Stone); with none held the server
