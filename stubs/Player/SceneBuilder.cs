@@ -168,6 +168,24 @@ namespace Player
 			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
 			// issue 26: quest play, battles and stories
+			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
+			{ "QuestPlayBackGroundLayer.layer", new Part { on = new[] { "TweenPosition.onFinished=OnFinishedLoop" } } },
+			{ "QuestPlay.chars", new Part { count = 5, parent = "party" } },
+			{ "QuestPlay.support", new Part { parent = "party" } },
+			{ "QuestPlay.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "QuestBoss.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "QuestBoss.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "Story.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Story.monoText", new Part { on = new[] { "TypewriterEffectEx.onFinished=FinishedShowMonoText" } } },
+			{ "BattleLoader.opening", new Part { hidden = true } },
+			{ "BattleLoader.ending", new Part { hidden = true } },
+			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
+			{ "BattleEndingDefault.touchSprite", new Part { hidden = true } },
+			{ "QuestContinue.hintView", new Part { hidden = true } },
+			{ "QuestContinue.itemToggle", new Part { set = new[] { "group=1" } } },
+			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
+			{ "BattleShip.entryView", new Part { hidden = true } },
+			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
 			// (end of issue 27)
@@ -179,7 +197,6 @@ namespace Player
 			// (end of issue 30)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
-			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
 			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
 			{ "Alert.busyView", new Part { hidden = true } }, { "Alert.cancelView", new Part { hidden = true } },
 			{ "Alert.confirmView", new Part { hidden = true } },
@@ -445,6 +462,7 @@ namespace Player
 			{
 				if (hidden) child.SetActive(false);
 				Set(child, null, part, index);
+				Wire(child, null, part, keyHost, keyOwner);
 				return ft == typeof(GameObject) ? (object)child : child.transform;
 			}
 			if (!asset)
@@ -457,14 +475,7 @@ namespace Player
 			// A prefab's Animation holds its clip (scripts play anim.clip.name).
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
-			if (part != null && part.on != null && keyOwner is MonoBehaviour mb)
-				foreach (var w in part.on)
-				{
-					// The scene file's wiring: the object's event list (a button's onClick, a tween's onFinished, a loader's
-					// onLoad) calls a method of the key's first object.
-					var list = Member(comp, w.Substring(0, w.IndexOf('='))) as List<EventDelegate>;
-					if (list != null) list.Add(new EventDelegate(mb, w.Substring(w.IndexOf('=') + 1)));
-				}
+			Wire(child, comp, part, keyHost, keyOwner);
 			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field) });
 			return ft == typeof(GameObject) ? (object)child : comp;
 		}
@@ -481,15 +492,7 @@ namespace Player
 				var values = s.Substring(eq + 1).Split('|');
 				if (values.Length > 1 && index >= values.Length) continue;
 				var value = values[values.Length == 1 ? 0 : index];
-				object target = comp ?? (object)go;
-				int dot = member.LastIndexOf('.');
-				if (dot > 0)
-				{
-					var cn = member.Substring(0, dot);
-					var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
-					target = go.GetComponent(type) ?? go.AddComponent(type);
-					member = member.Substring(dot + 1);
-				}
+				var target = Target(go, comp, ref member);
 				for (var t = target.GetType(); t != null; t = t.BaseType)
 				{
 					var fi = t.GetField(member, InstanceFields);
@@ -498,6 +501,39 @@ namespace Player
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
 				}
 			}
+		}
+
+		/// <summary>The part's wiring, as the scene file's: "LIST=METHOD" (or "Class.LIST=METHOD" on the object's component
+		/// Class) adds to the object's EventDelegate list (a button's onClick, a tween's onFinished, a loader's onLoad) a call of
+		/// METHOD of the key's first object, or of the component of its object that has it; a component argument is that
+		/// object's own (a holder the scene keeps beside the handler).</summary>
+		static void Wire(GameObject go, object comp, Part part, GameObject keyHost, object keyOwner)
+		{
+			if (part == null || part.on == null) return;
+			const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			foreach (var w in part.on)
+			{
+				int eq = w.IndexOf('=');
+				string member = w.Substring(0, eq), method = w.Substring(eq + 1);
+				var target = Target(go, comp, ref member);
+				var handler = keyOwner is MonoBehaviour mb && mb.GetType().GetMethod(method, any) != null ? mb
+					: (MonoBehaviour)keyHost.GetComponents(typeof(MonoBehaviour)).First(c => c.GetType().GetMethod(method, any) != null);
+				var d = new EventDelegate(handler, method);
+				foreach (var a in d.parameters) if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
+				((List<EventDelegate>)Member(target, member)).Add(d);
+			}
+		}
+
+		/// <summary>What "member" or "Class.member" of a part names: the object's component (or the object), or its component
+		/// Class, added if missing; member is left the plain member name.</summary>
+		static object Target(GameObject go, object comp, ref string member)
+		{
+			int dot = member.LastIndexOf('.');
+			if (dot <= 0) return comp ?? go;
+			var cn = member.Substring(0, dot);
+			var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
+			member = member.Substring(dot + 1);
+			return go.GetComponent(type) ?? go.AddComponent(type);
 		}
 
 		static object Member(object o, string member)
