@@ -270,6 +270,7 @@ namespace GameServer
 						{
 							a.eventTickets -= cost;
 							a.eventTrades[id] = (int)lot["trade_count"] + num;
+							a.shopHistory.Add(History(3, (Dictionary<string, object>)lot["icondata"], num, cost));
 							status = 1;
 						}
 					}

@@ -32,6 +32,9 @@ namespace Player
 			EngineHost.sceneBuilder = SceneBuilder.Build;
 			// Singletons made by the game (MonoSingleton) stand for prefabs: the engine hands them to this filler.
 			EngineHost.prefabFiller = SceneBuilder.Fill;
+			// The store's catalog, as the store console holds the game's products (id -> price in yen).
+			UnityEngine.Purchasing.UnityPurchasing.catalog["stone_10"] = 120m;
+			UnityEngine.Purchasing.UnityPurchasing.catalog["stone_50"] = 600m;
 			var game = SceneBuilder.GameAssembly;
 			foreach (var n in new[] { "SubsystemRegistration", "AfterAssembliesLoaded", "BeforeSplashScreen", "BeforeSceneLoad" })
 				if (Enum.TryParse(n, out RuntimeInitializeLoadType t)) EngineHost.RunInitializeOnLoadMethods(game, t);

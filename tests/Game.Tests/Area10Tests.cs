@@ -117,9 +117,6 @@ public class Area10Tests
 	/// <summary>Opens the currency shop as the shop top's stone button does, taps the first stone, answers the age question.</summary>
 	static GameObject BuyFirstStone()
 	{
-		// The store's catalog, as the Player fills it.
-		UnityEngine.Purchasing.UnityPurchasing.catalog["stone_10"] = 120m;
-		UnityEngine.Purchasing.UnityPurchasing.catalog["stone_50"] = 600m;
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShopCharge, null);
 		PlayerHost.Wait(3f);
 		var rows = PlayerHost.Find("ShopCharge/scrollView").transform;
