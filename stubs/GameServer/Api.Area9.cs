@@ -7,7 +7,7 @@ namespace GameServer
 {
 	public partial class Account
 	{
-		/// <summary>Owned skill books (one of each owned character's skill, three copies, given on first use).</summary>
+		/// <summary>Owned skill books (one of each owned character's skill, four copies, given on first use: with three characters, enough for one alchemy of ten).</summary>
 		public List<Dictionary<string, object>> books;
 		/// <summary>The last character fusion's answer (composition/result reads it again).</summary>
 		public Dictionary<string, object> lastComposition;
@@ -80,6 +80,7 @@ namespace GameServer
 					res["equipments"] = list.Select(e => (object)new Dictionary<string, object>(e)).ToArray();
 					res["maxequipments"] = 100;
 					res["gran"] = a.gran;
+					res["player"] = PlayerData(a);
 					return true;
 				}
 				case "card/alchemy":
@@ -100,6 +101,7 @@ namespace GameServer
 							fused += n;
 						}
 					a.gran += fused * 100;
+					res["player"] = PlayerData(a);
 					res["skillbooks"] = Books(a).Where(b => Convert.ToInt32(b["num"]) > 0).Select(b => (object)new Dictionary<string, object>(b)).ToArray();
 					res["maxskills"] = 100;
 					res["result"] = new Dictionary<string, object>
@@ -147,7 +149,7 @@ namespace GameServer
 				if (a.books.Any(b => Convert.ToInt32(b["skillid"]) == skill)) continue;
 				a.books.Add(new Dictionary<string, object>
 				{
-					{ "cid", "b" + skill }, { "mid", c["mid"] }, { "skillid", skill }, { "num", 3 }, { "rare", c["rare"] }, { "attr", c["attr"] },
+					{ "cid", "b" + skill }, { "mid", c["mid"] }, { "skillid", skill }, { "num", 4 }, { "rare", c["rare"] }, { "attr", c["attr"] },
 					{ "flock", 0 }, { "tid", 0 }, { "table_name", "" }, { "type", 1 },
 				});
 			}
@@ -377,6 +379,7 @@ namespace GameServer
 					res["maxcards"] = 100;
 					res["maxskills"] = 100;
 					res["gran"] = a.gran;
+					res["player"] = PlayerData(a);
 					return true;
 				}
 			}

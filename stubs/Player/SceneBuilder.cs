@@ -18,7 +18,8 @@ namespace Player
 	/// </summary>
 	public static class SceneBuilder
 	{
-		public const int MaxDepth = 6;
+		/// <summary>Levels of objects filled (a [Serializable] object sits on its holder's level).</summary>
+		public const int MaxDepth = 7;
 		public const int MaxObjects = 2000;
 		const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -59,11 +60,12 @@ namespace Player
 		/// <summary>What a scene file holds for one serialized field that no general rule gives.</summary>
 		public class Part
 		{
-			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path).</summary>
+			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a [Serializable]
+			/// class are made and filled; an entry's fields are keyed "Class.field#N.member" too.</summary>
 			public int count;
 			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length).</summary>
 			public string[] names;
-			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
+			/// <summary>The concrete class (full name) that the field or its entries hold ("A|B|...": entry i holds class i).</summary>
 			public string type;
 			/// <summary>The object (each entry) starts inactive: the code shows it when needed.</summary>
 			public bool hidden;
@@ -73,7 +75,7 @@ namespace Player
 			/// <summary>The field refers to the object at this path (as parent's) instead of a new one.</summary>
 			public string link;
 			/// <summary>"member=v0|v1|..." (or "Class.member=..." on the object's component Class, added if missing): entry i
-			/// gets value i, a single value every entry.</summary>
+			/// gets value i, a single value every entry; an event list (onLoad) gets the handler "Class.Method" of an object above.</summary>
 			public string[] set;
 		}
 
@@ -90,6 +92,32 @@ namespace Player
 			// issue 26: quest play, battles and stories
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
+			{ "Composition.contents", new Part {
+				names = new[] { "BASE", "MATERIAL", "CONFIRM", "SKILLCONFIRM", "ACCSCONFIRM", "AWAKECONFIRM", "CHARACTION", "ACCSACTION", "AWAKECHARACTION", "AWAKEACCSACTION", "CHARRESULT", "ACCSRESULT" },
+				type = "CompositionBaseSelect|CompositionMaterialSelect|CompositionConfirm|CompositionSkillConfirm|CompositionAccsConfirm|CompositionAwakeConfirm|CompositionAction|CompositionAccsAction|CompositionAwakeCharaAction|CompositionAwakeAccsAction|CompositionResult|CompositionAccsResult",
+				set = new[] { "content=BASE|MATERIAL|CONFIRM|SKILLCONFIRM|ACCSCONFIRM|AWAKECONFIRM|CHARACTION|ACCSACTION|AWAKECHARACTION|AWAKEACCSACTION|CHARRESULT|ACCSRESULT" } } },
+			{ "Composition.loader", new Part { set = new[] { "onLoad=Composition.OnLoadAsset" } } },
+			{ "CompositionResult.abilities", new Part { count = 3 } },
+			{ "CompositionResult.skills", new Part { count = 3 } },
+			{ "CompositionAbilitySelect.items", new Part { count = 3 } },
+			{ "CompositionAbilitySelect.keptMarks", new Part { count = 3 } },
+			{ "Alchemy.meters", new Part { count = 10 } },
+			{ "Alchemy.loader", new Part { set = new[] { "onLoad=Alchemy.OnLoadAsset" } } },
+			{ "AlchemyResultPopup.loader", new Part { set = new[] { "onLoad=AlchemyResultPopup.OnLoadAsset" } } },
+			{ "Alchemy.rewardPopup", new Part { hidden = true } },
+			{ "Alchemy.confirmPopup", new Part { hidden = true } },
+			{ "Alchemy.resultPopup", new Part { hidden = true } },
+			{ "Alchemy.execButton", new Part { set = new[] { "onTap=Alchemy.OnClickExecute" } } },
+			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } },
+			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "CharacterDisposalConfirmPopup.resultText", new Part { parent = "/resultPopup" } },
+			{ "GachaListItem.buttonInfo", new Part { count = 2 } },
+			{ "GachaListItem.buttonInfo.buttons", new Part { count = 2, set = new[] { "type=Single|Multi" } } },
+			{ "GachaListItem.buttonInfo#2.buttons", new Part { count = 1, set = new[] { "type=Single" } } },
+			{ "GButton.btn", new Part { hidden = true } },
+			{ "GachaDetailIconContainer.icons", new Part { count = 5 } },
+			{ "EventGachaResult.items", new Part { count = 10 } },
+			{ "Shop.gotoButtons", new Part { count = 8, set = new[] { "shopType=COIN|ITEM|PACK|EVENT|GEM|MAGIC_ORE|MEDAL|PIECE" } } },
 			// (end of issue 27)
 			// issue 28: friends, messages, presents and guilds
 			// (end of issue 28)
@@ -188,11 +216,13 @@ namespace Player
 		static List<GameObject> held;
 		static List<Action> later;
 
-		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it.</summary>
-		static List<(string, GameObject)> Keys(Type t, GameObject host, List<(string key, GameObject host)> above, string field)
+		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it (an
+		/// entry's also through "field#N", N from 1).</summary>
+		static List<(string, GameObject)> Keys(Type t, GameObject host, List<(string key, GameObject host)> above, string field, int entry = -1)
 		{
 			var keys = new List<(string, GameObject)>();
 			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host));
+			if (above != null && entry >= 0) foreach (var k in above) keys.Add((k.key + "." + field + "#" + (entry + 1), k.host));
 			for (; t != null && t.Assembly == GameAssembly; t = t.BaseType)
 			{
 				keys.Add((t.Name, host));
@@ -243,7 +273,7 @@ namespace Player
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
 						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
-							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur.GetType(), p.host, p.keys, f.Name) });
+							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur.GetType(), p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
 					{
@@ -273,6 +303,15 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost));
+				// Entries of a [Serializable] class: made with the part's values and filled in turn.
+				else if (IsSerializable(et) && p.depth < MaxDepth)
+					for (int i = 0; i < Entries(part); i++)
+					{
+						var o = Activator.CreateInstance(et, true);
+						Set(null, o, part, i);
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(et).ToArray(), keys = Keys(et, p.host, p.keys, f.Name, i) });
+						items.Add(o);
+					}
 				if (ft.IsArray)
 				{
 					var a = Array.CreateInstance(et, items.Count);
@@ -303,7 +342,7 @@ namespace Player
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var o = Activator.CreateInstance(ft, true);
-				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ft, p.host, p.keys, f.Name) });
+				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(ft).ToArray(), keys = Keys(ft, p.host, p.keys, f.Name) });
 				return o;
 			}
 			return null;
@@ -314,7 +353,9 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
+			// "A|B|...": entry i holds class i.
+			var types = part != null && part.type != null ? part.type.Split('|') : null;
+			var ct = types != null ? GameType(types[Math.Min(index, types.Length - 1)]) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)
@@ -355,13 +396,13 @@ namespace Player
 			// A prefab's Animation holds its clip (scripts play anim.clip.name).
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
-			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ct, child, p.keys, field) });
+			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ct, child, p.keys, field, index) });
 			return comp;
 		}
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
 		/// component Class (added if missing).</summary>
-		static void Set(GameObject go, Component comp, Part part, int index)
+		static void Set(GameObject go, object comp, Part part, int index)
 		{
 			if (part == null || part.set == null) return;
 			foreach (var s in part.set)
@@ -383,11 +424,22 @@ namespace Player
 				for (var t = target.GetType(); t != null; t = t.BaseType)
 				{
 					var fi = t.GetField(member, InstanceFields);
+					// An event list (a loader's onLoad) gets "Class.Method": that handler of the object of Class above.
+					if (fi != null && fi.GetValue(target) is List<EventDelegate> events) { events.Add(Handler(go, value)); break; }
 					if (fi != null) { fi.SetValue(target, Parse(fi.FieldType, value)); break; }
 					var pi = t.GetProperty(member, InstanceFields);
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
 				}
 			}
+		}
+
+		static EventDelegate Handler(GameObject go, string v)
+		{
+			int dot = v.LastIndexOf('.');
+			for (var t = go.transform; t != null; t = t.parent)
+				foreach (var c in t.gameObject.GetComponents(typeof(MonoBehaviour)))
+					if (c.GetType().Name == v.Substring(0, dot)) return new EventDelegate((MonoBehaviour)c, v.Substring(dot + 1));
+			return null;
 		}
 
 		static object Parse(Type t, string v)

@@ -40,9 +40,8 @@ public class Area10Tests
 		PlayerHost.Wait(0.5f);
 		Assert.True(PlayerHost.Find("CharacterTitle/titleShop/titlePurchaseConfirm").activeInHierarchy);
 		Assert.Equal("900", Label("CharacterTitle/titleShop/titlePurchaseConfirm/toMoney"));
-		// The confirm's "yes" button, as the scene file holds it.
-		new GameObject("yes").transform.SetParent(PlayerHost.Find("CharacterTitle/titleShop/titlePurchaseConfirm").transform, false);
-		PlayerHost.Execute("send CharacterTitle/titleShop/titlePurchaseConfirm OnPressButton CharacterTitle/titleShop/titlePurchaseConfirm/yes");
+		// The confirm's "yes" button.
+		PlayerHost.Execute("send CharacterTitle/titleShop/titlePurchaseConfirm OnPressButton yes");
 		PlayerHost.Wait(2f);
 		var buy = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "home/title/purchase");
 		Assert.Equal("2", buy.Value["tid"].ToString());
@@ -505,11 +504,9 @@ public class Area10Tests
 		Assert.Equal("20/20", Label("EventGacha/numLabel"));
 		Assert.Equal("30", Label("EventGacha/ownedLabel"));
 		Assert.False(PlayerHost.Find("EventGacha/gacha10").GetComponent<Commons.LongTap>().isEnabled);
-		// The single draw button, as the scene file names it.
-		new GameObject("1").transform.SetParent(PlayerHost.Find("EventGacha").transform, false);
 		for (int i = 0; i < 3; i++)
 		{
-			PlayerHost.Execute("send EventGacha OnPressButton EventGacha/1");
+			PlayerHost.Execute("send EventGacha OnPressButton 1");
 			Assert.Equal((30 - 10 * i - 10).ToString(), Label("EventGacha/confirmPopup/nextLabel"));
 			PlayerHost.Execute("send EventGacha/confirmPopup Close yes");
 			PlayerHost.Wait(2f);

@@ -167,13 +167,13 @@ public class Area9JobsTests
 		Do("send SkillBookDetail OnPressClose");
 		Do("send " + Salvage + " OnPressButton yes");
 		// setskill kept Fire Slash and Water Shot and made a Guard Up book of a blank one: the books' confirm shows it, and the
-		// Guard Up book used in the fusion (three copies, two left) is back to three.
+		// Guard Up book used in the fusion (four copies, three left) is back to four.
 		var setskill = GameWorld.server.api.requests.Last(r => r.Key.Contains("composition/setskill")).Value;
 		Assert.Equal(new object[] { 2002 }, ((object[])setskill["blanks"]).Select(o => (object)System.Convert.ToInt32(o)).ToArray());
-		Assert.Equal("Water Shot", PlayerHost.Find(Result + "skill2/nameLabel").GetComponent<UILabel>().text);
+		Assert.Equal("Water Shot", PlayerHost.Find(Result + "skills#2/nameLabel").GetComponent<UILabel>().text);
 		Assert.True(PlayerHost.Find(Result + "skillBooktConfirmPopup").activeSelf);
 		Do("send Composition/CHARRESULT OnClickRestart");
-		Assert.Equal(3, Books(root, 2002));
+		Assert.Equal(4, Books(root, 2002));
 	}
 
 	[Fact]
@@ -189,8 +189,6 @@ public class Area9JobsTests
 		Assert.True(PlayerHost.Find(Salvage + "/buyBlankbookButton").activeSelf);
 		Assert.Equal(" 0", PlayerHost.Find(Salvage + "/beforeCount/_numLabel").GetComponent<UILabel>().text);
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
-		// The buy confirm's item icon lies deeper than the scene builder fills: its sprite laid out as the scene file holds it.
-		foreach (var icon in PlayerHost.Find(Salvage).GetComponentsInChildren<ItemIcon>(true)) SceneBuilder.Fill(icon);
 		Do("send " + Salvage + " OnClickBuyBlankbookButton");
 		Assert.True(PlayerHost.Find(Salvage + "/confirm").activeInHierarchy);
 		Do("send " + Salvage + "/confirm OnClickYes");
@@ -200,38 +198,25 @@ public class Area9JobsTests
 		Assert.Equal(coin - 10, MonoSingleton<DataManager>.instance.playerData.coin);
 		Do("send " + Salvage + " OnPressButton yes");
 		Do("send Composition/CHARRESULT OnClickRestart");
-		Assert.Equal(3, Books(root, 2002));
+		Assert.Equal(4, Books(root, 2002));
 	}
 
 	[Fact]
 	public void SkillSelectKeepsTheNewSkillInPlaceOfAnOldOne()
 	{
-		var root = FuseTwoBooks();
-		// The popup's rows (the result's skills: Fire Slash and Water Shot kept in her two slots, Guard Up offered) and
-		// their kept marks, laid out as the scene file holds them.
-		var popup = root.GetComponentInChildren<CompositionAbilitySelect>();
-		var rows = new CompositionResultItem[3];
-		var marks = new GameObject[3];
-		for (int i = 0; i < 3; i++)
-		{
-			rows[i] = new GameObject("row" + i).AddComponent<CompositionResultItem>();
-			rows[i].transform.SetParent(popup.transform, false);
-			SceneBuilder.Fill(rows[i]);
-			marks[i] = new GameObject("kept");
-			marks[i].transform.SetParent(rows[i].transform, false);
-		}
-		GameWorld.Set(popup, "items", rows);
-		GameWorld.Set(popup, "keptMarks", marks);
+		FuseTwoBooks();
 		const string Popup = Result + "skillSelectPopup";
+		// The popup's rows: the result's skills (Fire Slash and Water Shot kept in her two slots, Guard Up offered), each with its kept mark.
+		bool[] Kept() { return Enumerable.Range(1, 3).Select(i => PlayerHost.Find(Popup + "/keptMarks#" + i).activeSelf).ToArray(); }
 		// Both slots taken: Guard Up is not kept; Water Shot let go, OK waits for the free slot; Guard Up takes it.
 		Do("send " + Popup + " Select 2");
-		Assert.Equal("Guard Up", PlayerHost.Find(Popup + "/row2/nameLabel").GetComponent<UILabel>().text);
-		Assert.Equal(new[] { true, true, false }, marks.Select(m => m.activeSelf).ToArray());
+		Assert.Equal("Guard Up", PlayerHost.Find(Popup + "/items#3/nameLabel").GetComponent<UILabel>().text);
+		Assert.Equal(new[] { true, true, false }, Kept());
 		Do("send " + Popup + " Select 1");
 		Do("send " + Popup + " OnClickOK");
 		Assert.True(PlayerHost.Find(Popup).activeSelf);
 		Do("send " + Popup + " Select 2");
-		Assert.Equal(new[] { true, false, true }, marks.Select(m => m.activeSelf).ToArray());
+		Assert.Equal(new[] { true, false, true }, Kept());
 		Do("send " + Popup + " OnClickOK");
 		Do("send " + Result + "skillSelectConfirmPopup OnClickOK");
 		// Water Shot, dropped, is what the warning lists; on (nothing salvaged) setskill keeps Fire Slash and Guard Up.
@@ -241,6 +226,6 @@ public class Area9JobsTests
 		Do("send " + Salvage + " OnPressButton yes");
 		var setskill = GameWorld.server.api.requests.Last(r => r.Key.Contains("composition/setskill")).Value;
 		Assert.Equal(new[] { "2001", "2002" }, ((object[])setskill["skills"]).Select(System.Convert.ToString).ToArray());
-		Assert.Equal("Guard Up", PlayerHost.Find(Result + "skill2/nameLabel").GetComponent<UILabel>().text);
+		Assert.Equal("Guard Up", PlayerHost.Find(Result + "skills#2/nameLabel").GetComponent<UILabel>().text);
 	}
 }

@@ -86,80 +86,39 @@ public class Area9Tests
 	}
 
 	[Fact]
-	public void AlchemyFusesTheChosenBooks()
+	public void AlchemyFusesTenChosenBooksAndIsOffBefore()
 	{
 		GameWorld.Login();
-		var root = Open(SceneId.Alchemy, null);
-		// The colour meters (a serialized list) get their entries as the scene file holds them.
-		typeof(Area6Tests).GetMethod("FillLists", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { root });
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+		PlayerHost.Wait(2f);
+		Do("send Party OnClickAlchemy");
+		PlayerHost.Wait(2f);
+		// Books of four copies each: Water Shot, Fire Slash, Guard Up. Execute is off until the ten meters are full.
+		void Plus(int book, int n) { for (int i = 0; i < n; i++) Do("send Alchemy/bookScrollView/bookPrefab#" + book + "/spinner OnClickPlus"); }
+		Plus(1, 2);
+		Plus(2, 1);
+		Assert.Equal("3/10", Label("Alchemy/countLabel"));
+		PlayerHost.Execute("press Alchemy/execButton");
 		PlayerHost.Wait(1f);
-		var alchemy = root.GetComponent<Alchemy.Alchemy>();
-		Send(alchemy, "OnLoadAsset");
-		var spinner = root.GetComponentsInChildren<Alchemy.AlchemyBook>()[0].GetComponentInChildren<Spinner>();
-		// Two copies of the first book (of three owned) fill two of the ten meters.
-		Send(spinner, "OnClickPlus");
-		Send(spinner, "OnClickPlus");
-		Assert.Equal("2/10", PlayerHost.Find("Alchemy/countLabel").GetComponent<UILabel>().text);
-		Send(alchemy, "OnClickExecute");
-		var confirm = root.GetComponentInChildren<Alchemy.AlchemyConfirmPopup>();
-		Assert.StartsWith("sent", PlayerHost.Execute("send " + PlayerHost.PathOf(confirm.gameObject) + " Close yes"));
+		Assert.False(Shown("Alchemy/confirmPopup"));
+		Plus(1, 2);
+		Plus(2, 2);
+		Plus(3, 3);
+		Assert.Equal("10/10", Label("Alchemy/countLabel"));
+		PlayerHost.Execute("press Alchemy/execButton");
 		PlayerHost.Wait(1f);
-		var result = root.GetComponentInChildren<Alchemy.AlchemyResultPopup>(true);
-		Send(result, "OnLoadAsset");
-		Assert.Contains("200", Text(root, "itemLabel"));
+		Do("send Alchemy/confirmPopup Close yes");
+		Assert.Equal("CMN_GET_ITEMS_FORMAT gran 1000 CMN_ITEM_UNIT", Label("Alchemy/resultPopup/itemLabel"));
+		Assert.Equal(2000, MonoSingleton<DataManager>.instance.playerData.gran);
 	}
 
-	/// <summary>
-	/// Opens the Composition scene from the party menu (Party.OnClickComposition or OnClickAwake). Its scene file holds
-	/// the screens (contents: one of each CompositionContents, its CONTENT set) and wires the loader to OnLoadAsset:
-	/// laid out here as it would.
-	/// </summary>
+	/// <summary>Opens the Composition scene from the party menu (Party.OnClickComposition or OnClickAwake).</summary>
 	static GameObject OpenComposition(string partyButton)
 	{
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = name =>
-		{
-			var root = build(name);
-			if (name != "Composition") return root;
-			var comp = root.GetComponent<Composition>();
-			var screens = new System.Collections.Generic.List<CompositionContents>();
-			var types = new[] { typeof(CompositionBaseSelect), typeof(CompositionMaterialSelect), typeof(CompositionConfirm), typeof(CompositionSkillConfirm),
-				typeof(CompositionAccsConfirm), typeof(CompositionAwakeConfirm), typeof(CompositionAction), typeof(CompositionAccsAction),
-				typeof(CompositionAwakeCharaAction), typeof(CompositionAwakeAccsAction), typeof(CompositionResult), typeof(CompositionAccsResult) };
-			for (int i = 0; i < types.Length; i++)
-			{
-				var go = new GameObject(((CompositionContents.CONTENT)i).ToString());
-				go.transform.SetParent(root.transform, false);
-				var screen = (CompositionContents)go.AddComponent(types[i]);
-				Set(screen, "content", (CompositionContents.CONTENT)i);
-				SceneBuilder.Fill(screen);
-				screens.Add(screen);
-			}
-			Set(comp, "contents", screens);
-			// The result screen's skill and ability slots.
-			foreach (var list in new[] { "abilities", "skills" })
-			{
-				var slots = new System.Collections.Generic.List<CompositionResultItem>();
-				for (int i = 1; i <= 3; i++)
-				{
-					var slot = new GameObject((list == "skills" ? "skill" : "ability") + i).AddComponent<CompositionResultItem>();
-					slot.transform.SetParent(root.transform.Find("CHARRESULT"), false);
-					SceneBuilder.Fill(slot);
-					slots.Add(slot);
-				}
-				Set(screens[(int)CompositionContents.CONTENT.CHARRESULT], list, slots);
-			}
-			root.GetComponentInChildren<AssetBundleLoader>(true).onLoad.Add(new EventDelegate(comp.OnLoadAsset));
-			return root;
-		};
-		try
-		{
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
-			PlayerHost.Wait(2f);
-			Assert.StartsWith("sent", PlayerHost.Execute("send Party " + partyButton));
-			PlayerHost.Wait(2f);
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+		PlayerHost.Wait(2f);
+		Assert.StartsWith("sent", PlayerHost.Execute("send Party " + partyButton));
+		PlayerHost.Wait(2f);
 		return PlayerHost.Find("Composition");
 	}
 
@@ -292,7 +251,7 @@ public class Area9Tests
 		Do("send CharacterDisposal/confirmPopup OnPressYes");
 		Do("send CharacterDisposal OnLoadAsset");
 		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 1 100", Label("CharacterDisposal/charCount"));
-		Assert.Equal("CMN_CHARACTERCHR_DETAIL_SOLD", Label("CharacterDisposal/confirmPopup/resultText"));
+		Assert.Equal("CMN_CHARACTERCHR_DETAIL_SOLD", Label("CharacterDisposal/resultPopup/resultText"));
 		var sold = GameWorld.server.api.requests.Last(r => r.Key.Contains("card/cardsell/execute")).Value;
 		Assert.Equal(500, System.Convert.ToInt32(sold["price"]));
 	}
@@ -301,22 +260,9 @@ public class Area9Tests
 	public void AccessoryDisposalSellsThePickedAccessories()
 	{
 		GameWorld.Login();
-		// The scene file gives the accessory view the screen's one confirm popup (it calls back into the view).
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = name =>
-		{
-			var root = build(name);
-			if (name == "CharacterDisposal")
-				Set(root.GetComponentInChildren<AccessoryDisposal>(true), "confirmPopup", root.transform.Find("confirmPopup").GetComponent<CharacterDisposalConfirmPopup>());
-			return root;
-		};
-		try
-		{
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
-			PlayerHost.Wait(2f);
-			Do("send Party OnClickCharacterDisposal");
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Party, null);
+		PlayerHost.Wait(2f);
+		Do("send Party OnClickCharacterDisposal");
 		Do("send CharacterDisposal OnLoadAsset");
 		Do("send CharacterDisposal OnClickShowAccesoryView");
 		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 3 100", Label("CharacterDisposal/accesoryView/accsCount"));
@@ -328,7 +274,8 @@ public class Area9Tests
 		Do("send CharacterDisposal/accesoryView OnClickSell");
 		Do("send CharacterDisposal/confirmPopup OnPressYes");
 		Assert.Equal("CMN_ITEM_HAVE_FRACTION_FORMAT 1 100", Label("CharacterDisposal/accesoryView/accsCount"));
-		Assert.Equal("CMN_ACCESSORYCHR_DETAIL_SOLD", Label("CharacterDisposal/confirmPopup/resultText"));
+		Assert.Equal("CMN_ACCESSORYCHR_DETAIL_SOLD", Label("CharacterDisposal/resultPopup/resultText"));
+		Assert.Equal(1150, MonoSingleton<DataManager>.instance.playerData.gran);
 	}
 
 	[Fact]
@@ -345,13 +292,13 @@ public class Area9Tests
 		Do("send Composition/CONFIRM OnClickExe");
 		Do("send Composition/SKILLCONFIRM OnClickExe");
 		Do("send Composition/CHARACTION OnClick");
-		Assert.Equal("Fire Slash", Label("Composition/CHARRESULT/skill1/nameLabel"));
-		Assert.Equal("Water Shot", Label("Composition/CHARRESULT/skill2/nameLabel"));
-		Assert.Equal("Vitality", Label("Composition/CHARRESULT/ability1/nameLabel"));
-		// Back to the materials: one copy of the book's three used.
+		Assert.Equal("Fire Slash", Label("Composition/CHARRESULT/skills#1/nameLabel"));
+		Assert.Equal("Water Shot", Label("Composition/CHARRESULT/skills#2/nameLabel"));
+		Assert.Equal("Vitality", Label("Composition/CHARRESULT/abilities#1/nameLabel"));
+		// Back to the materials: one copy of the book's four used.
 		Do("send Composition/CHARRESULT OnClickRestart");
 		var books = root.GetComponent<Composition>().compData.books;
-		Assert.Equal(2, books.First(b => b.skillid == 2003).num);
-		Assert.Equal(3, books.First(b => b.skillid == 2001).num);
+		Assert.Equal(3, books.First(b => b.skillid == 2003).num);
+		Assert.Equal(4, books.First(b => b.skillid == 2001).num);
 	}
 }
