@@ -113,11 +113,10 @@ public class Area10Tests
 		Assert.False(PlayerHost.Find("TreasureDraw/resultView/confirmPopup/main").activeSelf);
 	}
 
-	/// <summary>Opens the currency shop as the shop top's stone button does, taps the first stone, answers the age question.</summary>
+	/// <summary>Opens the currency shop by the shop top's stone button, taps the first stone, answers the age question.</summary>
 	static GameObject BuyFirstStone()
 	{
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShopCharge, null);
-		PlayerHost.Wait(3f);
+		OpenShop(1);
 		var rows = PlayerHost.Find("ShopCharge/scrollView").transform;
 		Assert.True(rows.childCount >= 2);
 		rows.GetChild(0).GetComponent<ShopLineupItem>().OnTapBuyButton();
@@ -195,52 +194,20 @@ public class Area10Tests
 		Assert.True(PlayerHost.Find("Shop/main").activeInHierarchy);
 	}
 
-	/// <summary>What the gacha scene's prefabs hold: the carousel (a scroll view with a centring grid) and the item's button
-	/// layouts (single + multi, single alone), each button a GachaExecuteButton.</summary>
-	static Gacha.Gacha OpenGacha()
+	/// <summary>Opens the gacha from the footer.</summary>
+	static void OpenGacha()
 	{
 		GameWorld.Login();
 		MonoSingleton<SceneManager>.instance.GetFooter().OnPressGacha();
-		GameObject root = null;
-		for (int i = 0; i < 60 && (root = PlayerHost.Find("Gacha")) == null; i++) PlayerHost.Frames(1);
-		var gacha = root.GetComponent<Gacha.Gacha>();
-		var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-		var view = (GameObject)typeof(Gacha.Gacha).GetField("viewPrefab", flags).GetValue(gacha);
-		view.AddComponent<UIPanel>();
-		view.AddComponent<UIScrollView>();
-		var grid = new GameObject("grid");
-		grid.transform.SetParent(view.transform, false);
-		foreach (var t in new[] { typeof(UIGrid), typeof(UIWrapContent), typeof(UICenterOnChild), typeof(SwipeSound) }) grid.AddComponent(t);
-		var item = ((GameObject)typeof(Gacha.Gacha).GetField("itemPrefab", flags).GetValue(gacha)).GetComponent<GachaListItem>();
-		GachaExecuteButton Button(string name)
-		{
-			var go = new GameObject(name) { autoAddComponents = true };
-			go.transform.SetParent(item.transform, false);
-			return go.GetComponent<GachaExecuteButton>();
-		}
-		var single = Button("single");
-		var multi = Button("multi");
-		var layouts = (System.Collections.Generic.List<GachaListItem.GButtonInfo>)typeof(GachaListItem).GetField("buttonInfo", flags).GetValue(item);
-		var both = new GachaListItem.GButtonInfo();
-		both.buttons.Add(new GachaListItem.GButton { type = GachaListItem.GTYPE.Single, btn = single });
-		both.buttons.Add(new GachaListItem.GButton { type = GachaListItem.GTYPE.Multi, btn = multi });
-		var one = new GachaListItem.GButtonInfo();
-		one.buttons.Add(new GachaListItem.GButton { type = GachaListItem.GTYPE.Single, btn = single });
-		layouts.Add(both);
-		layouts.Add(one);
-		// The list is asked again now that the prefabs are whole.
-		PlayerHost.Execute("send Gacha OnRelodeGacha");
 		PlayerHost.Wait(3f);
-		return gacha;
 	}
 
-	const string GachaItems = "Gacha/viewParent/viewPrefab/grid";
+	const string GachaItems = "Gacha/viewParent/viewPrefab";
 
-	/// <summary>Presses a gacha's button (item index in the carousel, "single" or "multi") and executes the confirmed draw.</summary>
+	/// <summary>Presses a gacha's button (item in the carousel, from 1; its button btn#1 single, btn#2 multi) and executes the confirmed draw.</summary>
 	static void Draw(int item, string button)
 	{
-		var row = PlayerHost.Find(GachaItems).transform.GetChild(item);
-		row.Find(button).GetComponent<GachaExecuteButton>().OnPressGacha();
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab#" + item + "/" + button + " OnPressGacha");
 		PlayerHost.Wait(0.5f);
 		PlayerHost.Execute("send Gacha OnClickGachaExecute");
 		PlayerHost.Wait(3f);
@@ -253,8 +220,8 @@ public class Area10Tests
 	{
 		OpenGacha();
 		Assert.Equal(2, PlayerHost.Find(GachaItems).transform.childCount);
-		Assert.Equal("5個", Label(GachaItems + "/itemPrefab/single/specialPrice"));
-		PlayerHost.Execute("send " + GachaItems + "/itemPrefab/single OnPressGacha");
+		Assert.Equal("5個", Label(GachaItems + "/itemPrefab/btn#1/specialPrice"));
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab/btn#1 OnPressGacha");
 		PlayerHost.Wait(0.5f);
 		Assert.Equal("Standard Gacha", Label("Gacha/gachaConfirm/gachaNameLabel"));
 		var coins = PlayerHost.Find("Gacha/gachaConfirm").GetComponentsInChildren<UILabel>().Where(l => l.name == "afterLabel").Select(l => l.text);
@@ -288,10 +255,12 @@ public class Area10Tests
 		PlayerHost.Execute("send " + GachaItems + "/itemPrefab OnPressStamp");
 		PlayerHost.Wait(1f);
 		Assert.Equal("0/5", Label("Gacha/stampView/sheetLabel"));
-		Draw(0, "multi");
+		Draw(1, "btn#2");
 		Assert.Equal("12", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/execute").Value["tid"].ToString());
 		PlayerHost.Execute("send Gacha OnTapMask");
 		PlayerHost.Execute("send Gacha OnEffectSkip");
+		// The ten cards drawn.
+		Assert.Equal(10, PlayerHost.Find("Gacha/resultView/multiView").GetComponentsInChildren<Gacha.GachaCharIcon>().Length);
 		PlayerHost.Execute("send Gacha/resultView OnClickDone");
 		PlayerHost.Wait(3f);
 		Assert.Equal(65, MonoSingleton<DataManager>.instance.playerData.coin);
@@ -309,37 +278,18 @@ public class Area10Tests
 		// The carousel turns to the next gacha (the gran one).
 		PlayerHost.Execute("send Gacha OnClickNextButton");
 		PlayerHost.Wait(1f);
-		Draw(1, "single");
+		Draw(2, "btn");
 		Assert.Equal(400, MonoSingleton<DataManager>.instance.playerData.gran);
 		PlayerHost.Execute("send Gacha OnTapMask");
 		PlayerHost.Execute("send Gacha OnEffectSkip");
 		PlayerHost.Execute("send Gacha/resultView OnClickDone");
 		PlayerHost.Wait(3f);
 		// The list comes back centred on the gacha just drawn (the server's nextgid), now first.
-		Draw(0, "single");
+		Draw(1, "btn");
 		Assert.Equal("600", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/execute").Value["cost_num"].ToString());
 		Assert.True(PlayerHost.Find("Gacha/errorPopup").activeInHierarchy);
 		Assert.Equal("GHA_ERR_NOGRAN", Label("Gacha/errorMsg"));
 		Assert.Equal(400, MonoSingleton<DataManager>.instance.playerData.gran);
-	}
-
-	/// <summary>What GachaDetail's row prefab holds: five icon slots (a character and an accessory icon each).</summary>
-	static void WireGachaDetailRow()
-	{
-		GameObject root = null;
-		for (int i = 0; i < 30 && (root = PlayerHost.Find("GachaDetail")) == null; i++) PlayerHost.Frames(1);
-		var row = ((GameObject)typeof(Gacha.GachaDetail).GetField("itemPrefab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.GetValue(root.GetComponent<Gacha.GachaDetail>())).GetComponent<GachaDetailRareItem>();
-		for (int i = 0; i < 5; i++)
-		{
-			var slot = new GameObject("slot" + i) { autoAddComponents = true };
-			slot.transform.SetParent(row.container.transform, false);
-			var chara = new GameObject("charIcon") { autoAddComponents = true };
-			chara.transform.SetParent(slot.transform, false);
-			var acce = new GameObject("acceIcon") { autoAddComponents = true };
-			acce.transform.SetParent(slot.transform, false);
-			row.container.icons.Add(new GachaDetailIconContainer.DetailIcon { charIcon = chara.GetComponent<CharacterIconBase>(), acceIcon = acce.GetComponent<AccessoryIconBase>() });
-		}
 	}
 
 	/// <summary>GachaDetail (the list item's contents and rates buttons): the server's contents by rarity, then its rates.</summary>
@@ -347,9 +297,7 @@ public class Area10Tests
 	public void GachaDetailShowsContentsThenRates()
 	{
 		OpenGacha();
-		// The contents button (no frames run in between, so the row prefab is whole before the answer comes).
-		PlayerHost.Find(GachaItems + "/itemPrefab").GetComponent<GachaListItem>().OnTapDetail();
-		WireGachaDetailRow();
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab OnTapDetail");
 		PlayerHost.Wait(2f);
 		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/card_list");
 		Assert.Equal("1", ask.Value["gid"].ToString());
@@ -378,23 +326,23 @@ public class Area10Tests
 		PlayerHost.Wait(2f);
 	}
 
-	/// <summary>The shop top's button of that shop type (a GotoShopButton, as the scene file holds it) is tapped.</summary>
-	static void OpenShop(ShopData.SHOPTYPE type)
+	/// <summary>The shop top (the footer's shop button) and its button of a shop: 1 coin (stones), 2 item, 4 event.</summary>
+	static void OpenShop(int button)
 	{
-		GameWorld.Login();
-		var button = new GameObject("shopButton").AddComponent<GotoShopButton>();
-		typeof(GotoShopButton).GetField("shopType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(button, type);
-		button.OnClickGotoShopButton();
+		MonoSingleton<SceneManager>.instance.GetFooter().OnPressShop();
+		PlayerHost.Wait(3f);
+		Assert.StartsWith("pressed", PlayerHost.Execute("press Shop/gotoButtons#" + button));
 		PlayerHost.Wait(3f);
 	}
 
-	static void OpenItemShop() { OpenShop(ShopData.SHOPTYPE.ITEM); }
+	static void OpenItemShop() { GameWorld.Login(); OpenShop(2); }
 
-	/// <summary>Event shop: the event's lots priced in tickets; a trade spends them, the next one with too few is refused.</summary>
+	/// <summary>Event shop: the event's lots priced in tickets; a trade spends them, the next one with too few is refused; the history lists the trade.</summary>
 	[Fact]
-	public void EventShopTradesTicketsThenRefusesWhenTooFew()
+	public void EventShopTradesTicketsThenRefusesWhenTooFewAndKeepsHistory()
 	{
-		OpenShop(ShopData.SHOPTYPE.EVENT);
+		GameWorld.Login();
+		OpenShop(4);
 		Assert.Equal("SHP_EVENTSHOP", Label("ShopEvent/titleLabel"));
 		// The event's banner opens its lots.
 		PlayerHost.Execute("send ShopEvent GoToTradeList 1");
@@ -415,6 +363,10 @@ public class Area10Tests
 		}
 		Assert.StartsWith("SHOP_NOT_ENOUGH_ITEM_FORMAT", Label("ShopEvent/resultPopup/msgLabel"));
 		Assert.Equal("40", Label("ShopEvent/currencyViewer/grid/currency3"));
+		// The event shop's history lists the one trade made.
+		PlayerHost.Execute("send ShopEvent OnClickHistory");
+		PlayerHost.Wait(2f);
+		Assert.StartsWith("Awakening Stone x1 60 ", PlayerHost.Find("ShopHistory/grid").GetComponentsInChildren<UILabel>().Single().text);
 	}
 
 	/// <summary>Shop (ShopBasic): the lineup from the server; an item bought with coin, the coin spent and the result shown.</summary>
@@ -510,6 +462,8 @@ public class Area10Tests
 			Assert.Equal((30 - 10 * i - 10).ToString(), Label("EventGacha/confirmPopup/nextLabel"));
 			PlayerHost.Execute("send EventGacha/confirmPopup Close yes");
 			PlayerHost.Wait(2f);
+			// The prize drawn, in the result's first slot of ten.
+			Assert.Equal(new[] { "x1" }, PlayerHost.Find("EventGacha/resultPopup").GetComponentsInChildren<EventGacha.EventGachaResultItem>().Select(p => p.transform.Find("label").GetComponent<UILabel>().text));
 			PlayerHost.Execute("send EventGacha/resultPopup Close ok");
 			PlayerHost.Wait(2f);
 		}
