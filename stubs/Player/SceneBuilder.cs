@@ -61,7 +61,7 @@ namespace Player
 		public class Part
 		{
 			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a [Serializable]
-			/// class are made and filled; an entry's fields are keyed "Class.field#N.member" too.</summary>
+			/// class are made and filled. An entry's fields are keyed "Class.field#N.member" too.</summary>
 			public int count;
 			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length).</summary>
 			public string[] names;
@@ -72,10 +72,15 @@ namespace Player
 			/// <summary>Built under this object instead of its holder: "/" the scene root, "/a/b" from the scene root, "a/b"
 			/// from the object of the key's first class.</summary>
 			public string parent;
+			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad) calls METHOD of the
+			/// object of the key's first class, as the scene file wires it.</summary>
+			public string[] on;
+			/// <summary>The scene file leaves the field empty, where a rule would make it.</summary>
+			public bool none;
 			/// <summary>The field refers to the object at this path (as parent's) instead of a new one.</summary>
 			public string link;
 			/// <summary>"member=v0|v1|..." (or "Class.member=..." on the object's component Class, added if missing): entry i
-			/// gets value i, a single value every entry; an event list (onLoad) gets the handler "Class.Method" of an object above.</summary>
+			/// gets value i, a single value every entry.</summary>
 			public string[] set;
 		}
 
@@ -96,18 +101,18 @@ namespace Player
 				names = new[] { "BASE", "MATERIAL", "CONFIRM", "SKILLCONFIRM", "ACCSCONFIRM", "AWAKECONFIRM", "CHARACTION", "ACCSACTION", "AWAKECHARACTION", "AWAKEACCSACTION", "CHARRESULT", "ACCSRESULT" },
 				type = "CompositionBaseSelect|CompositionMaterialSelect|CompositionConfirm|CompositionSkillConfirm|CompositionAccsConfirm|CompositionAwakeConfirm|CompositionAction|CompositionAccsAction|CompositionAwakeCharaAction|CompositionAwakeAccsAction|CompositionResult|CompositionAccsResult",
 				set = new[] { "content=BASE|MATERIAL|CONFIRM|SKILLCONFIRM|ACCSCONFIRM|AWAKECONFIRM|CHARACTION|ACCSACTION|AWAKECHARACTION|AWAKEACCSACTION|CHARRESULT|ACCSRESULT" } } },
-			{ "Composition.loader", new Part { set = new[] { "onLoad=Composition.OnLoadAsset" } } },
+			{ "Composition.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			{ "CompositionResult.abilities", new Part { count = 3 } },
 			{ "CompositionResult.skills", new Part { count = 3 } },
 			{ "CompositionAbilitySelect.items", new Part { count = 3 } },
 			{ "CompositionAbilitySelect.keptMarks", new Part { count = 3 } },
 			{ "Alchemy.meters", new Part { count = 10 } },
-			{ "Alchemy.loader", new Part { set = new[] { "onLoad=Alchemy.OnLoadAsset" } } },
-			{ "AlchemyResultPopup.loader", new Part { set = new[] { "onLoad=AlchemyResultPopup.OnLoadAsset" } } },
+			{ "Alchemy.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "AlchemyResultPopup.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			{ "Alchemy.rewardPopup", new Part { hidden = true } },
 			{ "Alchemy.confirmPopup", new Part { hidden = true } },
 			{ "Alchemy.resultPopup", new Part { hidden = true } },
-			{ "Alchemy.execButton", new Part { set = new[] { "onTap=Alchemy.OnClickExecute" } } },
+			{ "Alchemy.execButton", new Part { on = new[] { "onTap=OnClickExecute" } } },
 			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } },
 			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
 			{ "CharacterDisposalConfirmPopup.resultText", new Part { parent = "/resultPopup" } },
@@ -133,6 +138,12 @@ namespace Player
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
 			// (end of issue 30)
+			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
+			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
+			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
+			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
+			{ "Alert.busyView", new Part { hidden = true } }, { "Alert.cancelView", new Part { hidden = true } },
+			{ "Alert.confirmView", new Part { hidden = true } },
 		};
 
 		/// <summary>The MonoBehaviour class the scene's file holds: the one of the table above, else the class named after the
@@ -155,7 +166,7 @@ namespace Player
 			public Type[] path;
 			/// <summary>The keys that name this object in the table: its classes, and field chains from the objects above it,
 			/// each with the object of its first class.</summary>
-			public List<(string key, GameObject host)> keys;
+			public List<(string key, GameObject host, object owner)> keys;
 		}
 
 		/// <summary>Builds scene NAME (inactive); the engine activates it.</summary>
@@ -198,7 +209,7 @@ namespace Player
 		static void Fill(IEnumerable<Component> components, Type[] path)
 		{
 			var queue = new Queue<Pending>();
-			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path, keys = Keys(c.GetType(), c.gameObject, null, null) });
+			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path, keys = Keys(c, c.gameObject, null, null) });
 			int made = 0;
 			var outer = held;
 			var outerLater = later;
@@ -224,31 +235,31 @@ namespace Player
 		static List<GameObject> held;
 		static List<Action> later;
 
-		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it (an
-		/// entry's also through "field#N", N from 1).</summary>
-		static List<(string, GameObject)> Keys(Type t, GameObject host, List<(string key, GameObject host)> above, string field, int entry = -1)
+		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it.</summary>
+		static List<(string, GameObject, object)> Keys(object o, GameObject host, List<(string key, GameObject host, object owner)> above, string field, int entry = -1)
 		{
-			var keys = new List<(string, GameObject)>();
-			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host));
-			if (above != null && entry >= 0) foreach (var k in above) keys.Add((k.key + "." + field + "#" + (entry + 1), k.host));
-			for (; t != null && t.Assembly == GameAssembly; t = t.BaseType)
+			var keys = new List<(string, GameObject, object)>();
+			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host, k.owner));
+			if (above != null && entry >= 0) foreach (var k in above) keys.Add((k.key + "." + field + "#" + (entry + 1), k.host, k.owner));
+			for (var t = o.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
 			{
-				keys.Add((t.Name, host));
-				if (t.FullName != t.Name) keys.Add((t.FullName, host));
+				keys.Add((t.Name, host, o));
+				if (t.FullName != t.Name) keys.Add((t.FullName, host, o));
 			}
 			return keys;
 		}
 
 		/// <summary>The table's part for field f of the pending object (the longest key), with the object of its first class.</summary>
-		static Part PartOf(Pending p, string field, out GameObject keyHost)
+		static Part PartOf(Pending p, string field, out GameObject keyHost, out object keyOwner)
 		{
 			Part best = null;
 			int len = 0;
 			keyHost = null;
+			keyOwner = null;
 			foreach (var k in p.keys)
 			{
 				var key = k.key + "." + field;
-				if (key.Length > len && parts.TryGetValue(key, out var part)) { best = part; len = key.Length; keyHost = k.host; }
+				if (key.Length > len && parts.TryGetValue(key, out var part)) { best = part; len = key.Length; keyHost = k.host; keyOwner = k.owner; }
 			}
 			return best;
 		}
@@ -265,23 +276,23 @@ namespace Player
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					try
 					{
-						var part = PartOf(p, f.Name, out var keyHost);
+						var part = PartOf(p, f.Name, out var keyHost, out var keyOwner);
 						var cur = f.GetValue(p.target);
 						if (cur == null)
 						{
-							var v = MakeValue(f, p, queue, ref made, part, keyHost);
+							var v = MakeValue(f, p, queue, ref made, part, keyHost, keyOwner);
 							if (v != null) f.SetValue(p.target, v);
 						}
 						// A list that its class makes empty still gets the scene's entries.
 						else if (cur is IList l && l.Count == 0 && Entries(part) > 0)
 						{
-							var v = MakeValue(f, p, queue, ref made, part, keyHost);
+							var v = MakeValue(f, p, queue, ref made, part, keyHost, keyOwner);
 							if (cur is Array) f.SetValue(p.target, v);
 							else foreach (var e in (IList)v) l.Add(e);
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
 						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
-							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur.GetType(), p.host, p.keys, f.Name) });
+							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
 					{
@@ -299,10 +310,11 @@ namespace Player
 				&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly == GameAssembly;
 		}
 
-		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost)
+		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost, object keyOwner)
 		{
 			var ft = f.FieldType;
 			if (ft == typeof(string)) return "";
+			if (part != null && part.none) return null;
 			var et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 			if (et != null)
 			{
@@ -310,14 +322,14 @@ namespace Player
 				var items = new List<object>();
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
-						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost));
+						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost, keyOwner));
 				// Entries of a [Serializable] class: made with the part's values and filled in turn.
 				else if (IsSerializable(et) && p.depth < MaxDepth)
 					for (int i = 0; i < Entries(part); i++)
 					{
 						var o = Activator.CreateInstance(et, true);
 						Set(null, o, part, i);
-						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(et).ToArray(), keys = Keys(et, p.host, p.keys, f.Name, i) });
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name, i) });
 						items.Add(o);
 					}
 				if (ft.IsArray)
@@ -344,13 +356,13 @@ namespace Player
 					return null;
 				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
-				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost);
+				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost, keyOwner);
 			}
 			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var o = Activator.CreateInstance(ft, true);
-				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(ft).ToArray(), keys = Keys(ft, p.host, p.keys, f.Name) });
+				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(ft).ToArray(), keys = Keys(o, p.host, p.keys, f.Name) });
 				return o;
 			}
 			return null;
@@ -358,7 +370,7 @@ namespace Player
 
 		/// <summary>One object of a field (or one entry of a list field): a child of the holder named NAME, or a prefab asset
 		/// when the field is named so, with its component, filled in turn.</summary>
-		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost)
+		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
 			// "A|B|...": entry i holds class i.
@@ -404,7 +416,15 @@ namespace Player
 			// A prefab's Animation holds its clip (scripts play anim.clip.name).
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
-			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ct, child, p.keys, field, index) });
+			if (part != null && part.on != null && keyOwner is MonoBehaviour mb)
+				foreach (var w in part.on)
+				{
+					// The scene file's wiring: the object's event list (a button's onClick, a tween's onFinished, a loader's
+					// onLoad) calls a method of the key's first object.
+					var list = Member(comp, w.Substring(0, w.IndexOf('='))) as List<EventDelegate>;
+					if (list != null) list.Add(new EventDelegate(mb, w.Substring(w.IndexOf('=') + 1)));
+				}
+			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field, index) });
 			return comp;
 		}
 
@@ -432,8 +452,6 @@ namespace Player
 				for (var t = target.GetType(); t != null; t = t.BaseType)
 				{
 					var fi = t.GetField(member, InstanceFields);
-					// An event list (a loader's onLoad) gets "Class.Method": that handler of the object of Class above.
-					if (fi != null && fi.GetValue(target) is List<EventDelegate> events) { events.Add(Handler(go, value)); break; }
 					if (fi != null) { fi.SetValue(target, Parse(fi.FieldType, value)); break; }
 					var pi = t.GetProperty(member, InstanceFields);
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
@@ -441,12 +459,15 @@ namespace Player
 			}
 		}
 
-		static EventDelegate Handler(GameObject go, string v)
+		static object Member(object o, string member)
 		{
-			int dot = v.LastIndexOf('.');
-			for (var t = go.transform; t != null; t = t.parent)
-				foreach (var c in t.gameObject.GetComponents(typeof(MonoBehaviour)))
-					if (c.GetType().Name == v.Substring(0, dot)) return new EventDelegate((MonoBehaviour)c, v.Substring(dot + 1));
+			for (var t = o.GetType(); t != null; t = t.BaseType)
+			{
+				var fi = t.GetField(member, InstanceFields);
+				if (fi != null) return fi.GetValue(o);
+				var pi = t.GetProperty(member, InstanceFields);
+				if (pi != null && pi.CanRead) return pi.GetValue(o);
+			}
 			return null;
 		}
 
