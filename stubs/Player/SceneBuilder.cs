@@ -18,7 +18,8 @@ namespace Player
 	/// </summary>
 	public static class SceneBuilder
 	{
-		public const int MaxDepth = 6;
+		/// <summary>Levels of objects filled (a [Serializable] object sits on its holder's level).</summary>
+		public const int MaxDepth = 7;
 		public const int MaxObjects = 2000;
 		const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -60,12 +61,13 @@ namespace Player
 		public class Part
 		{
 			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a
-			/// serializable class are objects whose fields' parts (key "Class.list.field") take the entry's number.</summary>
+			/// serializable class are objects whose fields' parts (key "Class.list.field", or "Class.list#N.field" for entry N)
+			/// take the entry's number.</summary>
 			public int count;
 			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
 			/// serializable entries, entry i's object gets name i.</summary>
 			public string[] names;
-			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
+			/// <summary>The concrete class (full name) that the field or its entries hold ("A|B|...": entry i holds class i).</summary>
 			public string type;
 			/// <summary>The object (each entry) starts inactive: the code shows it when needed.</summary>
 			public bool hidden;
@@ -106,8 +108,7 @@ namespace Player
 			{ "SortMenuCharView.orderToggles", new Part { names = new[] { "asc", "desc" }, set = new[] { "SortMenuOrderButtonType.type=ASC|DESC" } } },
 			{ "SortMenu.guildView", new Part { hidden = true } }, { "SortMenu.bookView", new Part { hidden = true } }, { "SortMenu.alchemyView", new Part { hidden = true } },
 			{ "CharacterIconBase.selectMark", new Part { hidden = true } }, { "AccessoryIconBase.selectMark", new Part { hidden = true } },
-			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } }, { "CharacterDisposal.confirmPopup", new Part { hidden = true } },
-			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "CharacterDisposal.confirmPopup", new Part { hidden = true } },
 			{ "CharacterList.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } },
 			{ "CharacterDetailMultiBooklize.skills", new Part { count = 3 } },
 			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
@@ -188,6 +189,40 @@ namespace Player
 			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
+			{ "Composition.contents", new Part {
+				names = new[] { "BASE", "MATERIAL", "CONFIRM", "SKILLCONFIRM", "ACCSCONFIRM", "AWAKECONFIRM", "CHARACTION", "ACCSACTION", "AWAKECHARACTION", "AWAKEACCSACTION", "CHARRESULT", "ACCSRESULT" },
+				type = "CompositionBaseSelect|CompositionMaterialSelect|CompositionConfirm|CompositionSkillConfirm|CompositionAccsConfirm|CompositionAwakeConfirm|CompositionAction|CompositionAccsAction|CompositionAwakeCharaAction|CompositionAwakeAccsAction|CompositionResult|CompositionAccsResult",
+				set = new[] { "content=BASE|MATERIAL|CONFIRM|SKILLCONFIRM|ACCSCONFIRM|AWAKECONFIRM|CHARACTION|ACCSACTION|AWAKECHARACTION|AWAKEACCSACTION|CHARRESULT|ACCSRESULT" } } },
+			{ "Composition.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "CompositionResult.abilities", new Part { count = 3 } },
+			{ "CompositionResult.skills", new Part { count = 3 } },
+			{ "CompositionAbilitySelect.items", new Part { count = 3 } },
+			{ "CompositionAbilitySelect.keptMarks", new Part { count = 3 } },
+			{ "Alchemy.meters", new Part { count = 10 } },
+			{ "Alchemy.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "AlchemyResultPopup.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Alchemy.rewardPopup", new Part { hidden = true } },
+			{ "Alchemy.confirmPopup", new Part { hidden = true } },
+			{ "Alchemy.resultPopup", new Part { hidden = true } },
+			{ "Alchemy.execButton", new Part { on = new[] { "onTap=OnClickExecute" } } },
+			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } },
+			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "CharacterDisposalConfirmPopup.resultText", new Part { parent = "/resultPopup" } },
+			{ "GachaListItem.buttonInfo", new Part { count = 2 } },
+			{ "GachaListItem.buttonInfo.buttons", new Part { count = 2, set = new[] { "type=Single|Multi" } } },
+			{ "GachaListItem.buttonInfo#2.buttons", new Part { count = 1, set = new[] { "type=Single" } } },
+			{ "GButton.btn", new Part { hidden = true } },
+			{ "GachaResultMulti.charIcons", new Part { count = 10 } },
+			{ "Gacha.viewPrefab", new Part { set = new[] { "UIScrollView.movement=Horizontal" } } },
+			{ "GachaEffect._moviePrefabList", new Part { count = 6 } },
+			{ "GachaEffect._movieMonolithPrefabList", new Part { count = 3 } },
+			{ "GachaEffect._chargePrefabList", new Part { count = 5 } },
+			{ "GachaEffect._revivalPrefabList", new Part { count = 2 } },
+			{ "GachaEffect._charaPrefabList", new Part { count = 5 } },
+			{ "GachaEffect._accessaryPrefabList", new Part { count = 5 } },
+			{ "GachaDetailIconContainer.icons", new Part { count = 5 } },
+			{ "EventGachaResult.items", new Part { count = 10 } },
+			{ "Shop.gotoButtons", new Part { count = 8, set = new[] { "shopType=COIN|ITEM|PACK|EVENT|GEM|MAGIC_ORE|MEDAL|PIECE" } } },
 			// (end of issue 27)
 			// issue 28: friends, messages, presents and guilds
 			// (end of issue 28)
@@ -294,10 +329,11 @@ namespace Player
 		static List<Action> later;
 
 		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it.</summary>
-		static List<(string, GameObject, object)> Keys(object o, GameObject host, List<(string key, GameObject host, object owner)> above, string field)
+		static List<(string, GameObject, object)> Keys(object o, GameObject host, List<(string key, GameObject host, object owner)> above, string field, int entry = -1)
 		{
 			var keys = new List<(string, GameObject, object)>();
 			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host, k.owner));
+			if (above != null && entry >= 0) foreach (var k in above) keys.Add((k.key + "." + field + "#" + (entry + 1), k.host, k.owner));
 			for (var t = o.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
 			{
 				keys.Add((t.Name, host, o));
@@ -351,7 +387,7 @@ namespace Player
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
 						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
-							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
+							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
 					{
@@ -388,7 +424,7 @@ namespace Player
 					{
 						var o = Activator.CreateInstance(et, true);
 						Set(null, o, part, i);
-						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name), index = i });
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name, i), index = i });
 						items.Add(o);
 					}
 				if (ft.IsArray)
@@ -421,7 +457,7 @@ namespace Player
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var o = Activator.CreateInstance(ft, true);
-				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(o, p.host, p.keys, f.Name) });
+				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(ft).ToArray(), keys = Keys(o, p.host, p.keys, f.Name) });
 				return o;
 			}
 			return null;
@@ -432,7 +468,10 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			var ct = part != null && part.type != null ? GameType(part.type) ?? typeof(UIRoot).Assembly.GetType(part.type) ?? ft : ft;
+			// "A|B|...": entry i holds class i (the game's, or a stand-in's).
+			var types = part != null && part.type != null ? part.type.Split('|') : null;
+			var tn = types != null ? types[Math.Min(index, types.Length - 1)] : null;
+			var ct = tn != null ? GameType(tn) ?? typeof(UIRoot).Assembly.GetType(tn) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)
@@ -476,7 +515,7 @@ namespace Player
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
 			Wire(child, comp, part, keyHost, keyOwner);
-			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field) });
+			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field, index) });
 			return ft == typeof(GameObject) ? (object)child : comp;
 		}
 
