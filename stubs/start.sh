@@ -4,6 +4,7 @@
 # Usage: bash stubs/start.sh            (type commands: click PATH, press PATH, send PATH METHOD [ARG], type PATH TEXT, wait S, dump, quit)
 #        bash stubs/start.sh < commands.txt
 #        NO_BUILD=1 skips the build (the last one is run)
+#        bash stubs/start.sh --link 'http://app.gameserver.example/game/campaign?cid=c7&code=SPRING'   (the app opened from a link)
 set -euo pipefail
 cd "$(dirname "$0")/.."
 blog=$(mktemp)
@@ -31,4 +32,4 @@ echo "GameServer on 127.0.0.1:$port (log: $slog)" >&2
 export HTTP_PROXY="http://127.0.0.1:$port" http_proxy="http://127.0.0.1:$port" NO_PROXY="" no_proxy=""
 # The server stand-in keeps accounts only while it runs, so each start begins with no saved account.
 export PLAYER_DATA_DIR=${PLAYER_DATA_DIR:-$(mktemp -d)}
-dotnet stubs/Player/bin/Debug/net10.0/Player.dll
+dotnet stubs/Player/bin/Debug/net10.0/Player.dll "$@"

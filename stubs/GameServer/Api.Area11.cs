@@ -13,7 +13,7 @@ namespace GameServer
 		public long created = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), lastPlay = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		public readonly List<Dictionary<string, object>> presents = new List<Dictionary<string, object>>();
 		public readonly List<Dictionary<string, object>> presentHistory = new List<Dictionary<string, object>>();
-		public bool presentsGiven;
+		public bool presentsGiven, friendAppsSeeded, gachaBonusGiven;
 		/// <summary>Messages not yet read, by sender uid.</summary>
 		public readonly Dictionary<long, int> unread = new Dictionary<long, int>();
 	}
@@ -131,6 +131,13 @@ namespace GameServer
 		bool Area11(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			a.lastPlay = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			if (!a.friendAppsSeeded && url.StartsWith("friend", StringComparison.Ordinal))
+			{
+				// A new player's first friend screen: two of the server's own players have applied (one to approve, one to deny).
+				a.friendAppsSeeded = true;
+				SeedGuilds(a);
+				foreach (var bot in accounts.Values.Where(x => x.acc.StartsWith("GUILDBOT", StringComparison.Ordinal) && x != a).Take(2)) bot.applied.Add(a.uid);
+			}
 			long target = Long(req, "friendid");
 			Account other = target == 0 ? null : ByUid(target);
 			switch (url)
@@ -261,6 +268,15 @@ namespace GameServer
 				}
 			}
 			return false;
+		}
+
+		/// <summary>A player's first gacha draw brings a bonus of two chat stamps (called by the draw, Api.Area10.cs).</summary>
+		void GachaBonus(Account a, Dictionary<string, object> param)
+		{
+			if (a.gachaBonusGiven) return;
+			a.gachaBonusGiven = true;
+			param["addbonus"] = new Dictionary<string, object> { { "items", ((object[])master["chatstamp"]).Cast<Dictionary<string, object>>().Skip(1).Select(s =>
+				(object)new Dictionary<string, object> { { "category", 8 }, { "mid", s["mid"] }, { "num", 1 }, { "name", s["name"] }, { "comment", "x1" } }).ToArray() } };
 		}
 
 		static void MakeFriends(Account a, Account b)

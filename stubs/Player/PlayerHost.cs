@@ -39,6 +39,17 @@ namespace Player
 			EngineHost.RunInitializeOnLoadMethods(game, RuntimeInitializeLoadType.AfterSceneLoad);
 		}
 
+		/// <summary>The link the app is opened with, as the phone hands it: a campaign link's cid and code wait in
+		/// DataManager.campaignData (redeemed by My Page after the login), e.g. http://app.gameserver.example/game/campaign?cid=c7&amp;code=SPRING.</summary>
+		public static void OpenLink(string url)
+		{
+			var q = new Uri(url).Query.TrimStart('?').Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => Uri.UnescapeDataString(p[1]));
+			var dm = SceneBuilder.GameType("MonoSingleton`1").MakeGenericType(SceneBuilder.GameType("DataManager")).GetProperty("instance").GetValue(null);
+			var data = Activator.CreateInstance(SceneBuilder.GameType("DataManager+CampaignData"));
+			foreach (var k in new[] { "cid", "code" }) data.GetType().GetField(k).SetValue(data, q.TryGetValue(k, out var v) ? v : "");
+			dm.GetType().GetField("campaignData").SetValue(dm, data);
+		}
+
 		/// <summary>Runs n frames at once (no real time passes).</summary>
 		public static void Frames(int n)
 		{

@@ -14,6 +14,8 @@ namespace Player
 			string dataDir = Environment.GetEnvironmentVariable("PLAYER_DATA_DIR");
 			if (string.IsNullOrEmpty(dataDir)) dataDir = Path.Combine(Directory.GetCurrentDirectory(), ".persistent");
 			PlayerHost.Start(dataDir);
+			// "--link URL": the app opened from a link (PlayerHost.OpenLink).
+			if (args.Length > 1 && args[0] == "--link") PlayerHost.OpenLink(args[1]);
 			PlayerHost.Frames(PlayerHost.framesPerCommand);
 			if (Console.IsInputRedirected) RunScripted();
 			else RunInteractive();
