@@ -314,7 +314,7 @@ namespace GameServer
 							// A multi draw of the Standard Gacha stamps its card (the stamp's bonus: 10 coin).
 							if (gid == 1 && t[1] == 2 && a.gachaStamps < 5) { a.gachaStamps++; a.coin += 10; }
 							res["param"] = new Dictionary<string, object> { { "cards", cards.ToArray() }, { "gacha_list", GachaList(a) }, { "nextgid", gid } };
-							GachaBonus(a, (Dictionary<string, object>)res["param"]);
+							GachaBonus(a, tid, (Dictionary<string, object>)res["param"]);
 						}
 					}
 					res["status"] = status;

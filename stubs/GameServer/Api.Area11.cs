@@ -13,7 +13,7 @@ namespace GameServer
 		public long created = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), lastPlay = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		public readonly List<Dictionary<string, object>> presents = new List<Dictionary<string, object>>();
 		public readonly List<Dictionary<string, object>> presentHistory = new List<Dictionary<string, object>>();
-		public bool presentsGiven, friendAppsSeeded, gachaBonusGiven;
+		public bool presentsGiven, friendAppsSeeded;
 		/// <summary>Messages not yet read, by sender uid.</summary>
 		public readonly Dictionary<long, int> unread = new Dictionary<long, int>();
 	}
@@ -270,11 +270,10 @@ namespace GameServer
 			return false;
 		}
 
-		/// <summary>A player's first gacha draw brings a bonus of two chat stamps (called by the draw, Api.Area10.cs).</summary>
-		void GachaBonus(Account a, Dictionary<string, object> param)
+		/// <summary>The Standard Gacha's second single draw (table 11) brings a bonus of two chat stamps (called by the draw, Api.Area10.cs).</summary>
+		void GachaBonus(Account a, int tid, Dictionary<string, object> param)
 		{
-			if (a.gachaBonusGiven) return;
-			a.gachaBonusGiven = true;
+			if (tid != 11 || a.gachaDraws[tid] != 2) return;
 			param["addbonus"] = new Dictionary<string, object> { { "items", ((object[])master["chatstamp"]).Cast<Dictionary<string, object>>().Skip(1).Select(s =>
 				(object)new Dictionary<string, object> { { "category", 8 }, { "mid", s["mid"] }, { "num", 1 }, { "name", s["name"] }, { "comment", "x1" } }).ToArray() } };
 		}
