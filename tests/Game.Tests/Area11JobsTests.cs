@@ -7,16 +7,16 @@ using Xunit;
 
 /// <summary>
 /// Area 11 jobs: the campaign present (CampaignPresent), which My Page opens over itself after the login bonuses
-/// when the player came from the title with a campaign code waiting (DataManager.campaignData, set by the app's link).
+/// when the player came from the title with a campaign code waiting (DataManager.campaignData, from the app's link).
 /// </summary>
 [Collection("game")]
 public class Area11JobsTests
 {
-	/// <summary>Boots, puts the campaign code in wait as the link would, and logs in from the title to My Page.</summary>
+	/// <summary>Boots as the app opened from a campaign link (as `start.sh --link` does) and logs in from the title to My Page.</summary>
 	static void LoginWithCode(string code)
 	{
 		GameWorld.Boot();
-		MonoSingleton<DataManager>.instance.campaignData = new DataManager.CampaignData { cid = "c7", code = code };
+		PlayerHost.OpenLink("http://app.gameserver.example/game/campaign?cid=c7&code=" + code);
 		PlayerHost.Execute("send Title StartLogin");
 		PlayerHost.Wait(10f);
 	}
