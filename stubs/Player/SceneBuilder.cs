@@ -75,6 +75,9 @@ namespace Player
 			/// <summary>"member=v0|v1|..." (or "Class.member=..." on the object's component Class, added if missing): entry i
 			/// gets value i, a single value every entry.</summary>
 			public string[] set;
+			/// <summary>Under the key's object (a key "Class" or "Class.field..."): the objects that no field refers to, each
+			/// "NAME=Class" (views a handler is handed, a list's rows), built like a field NAME (its part: key "KEY.NAME").</summary>
+			public string[] children;
 		}
 
 		/// <summary>The scene files' content that no rule gives, by "Class.field" or "Class.field.field..." (a chain of fields
@@ -92,6 +95,24 @@ namespace Player
 			// issue 27: composition, gacha and shops
 			// (end of issue 27)
 			// issue 28: friends, messages, presents and guilds
+			{ "Friend", new Part { children = new[] { "listView=Friend.FriendListView", "searchView=Friend.FriendSearchView", "appView=Friend.FriendAppView",
+				"approvalView=Friend.FriendApprovalView", "listViewTab=UIToggle", "searchViewTab=UIToggle", "appViewTab=UIToggle", "approvalViewTab=UIToggle" } } },
+			{ "Friend.listView", new Part { hidden = true } }, { "Friend.searchView", new Part { hidden = true } },
+			{ "Friend.appView", new Part { hidden = true } }, { "Friend.approvalView", new Part { hidden = true } },
+			{ "Friend.sortPopup", new Part { hidden = true } }, { "FriendListView.popup", new Part { hidden = true } },
+			{ "FriendAppView.cancelPopup", new Part { hidden = true } }, { "FriendSearchView.userId", new Part { set = new[] { "BoxCollider.enabled=true" } } },
+			{ "FriendSortPopup.orderBtns", new Part { names = new[] { "ACC", "DESC" }, set = new[] { "_value=ACC|DESC", "UIToggle.group=1" } } },
+			{ "FriendSortPopup.sortBtns", new Part { names = new[] { "RECORD_DATE", "USER_RANK", "LAST_LOGIN", "USER_CREATED" },
+				set = new[] { "type=RECORD_DATE|USER_RANK|LAST_LOGIN|USER_CREATED", "UIToggle.group=2" } } },
+			{ "ChatRoomPopupPrefab.container", new Part { children = Enumerable.Repeat("item=MessageItem", 8).ToArray() } },
+			{ "PresentBox.Present", new Part { children = new[] { "boxViewTab=UIToggle", "historyViewTab=UIToggle" } } },
+			{ "PresentBox.Present.viewList", new Part { names = new[] { "boxView", "historyView" },
+				set = new[] { "protocolUrl=present/|present/history/", "receiveName=presents|histories", "panelMode=PRESENT|HISTORY" } } },
+			{ "Gacha.GachaResultBonus.icons", new Part { count = 3 } },
+			{ "Guild.GuildHome.topMessages", new Part { count = 3 } },
+			{ "Guild.GuildPopupSearch.popupSearchList", new Part { link = "/popupSearchList" } },
+			{ "Guild.GuildPopupSearchList.popupDetail", new Part { link = "/popupDetail" } },
+			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/" } },
 			// (end of issue 28)
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
 			// (end of issue 29)
@@ -218,6 +239,15 @@ namespace Player
 		/// <summary>Fills the serialized fields, declared by the game's types, of one component or serializable object.</summary>
 		static void FillFields(Pending p, Queue<Pending> queue, ref int made)
 		{
+			Part holder = null;
+			int len = 0;
+			if (p.target is Component) foreach (var k in p.keys) if (k.key.Length > len && parts.TryGetValue(k.key, out var hp) && hp.children != null) { holder = hp; len = k.key.Length; }
+			if (holder != null)
+				foreach (var c in holder.children)
+				{
+					var name = c.Substring(0, c.IndexOf('='));
+					MakeObject(TypeNamed(c.Substring(name.Length + 1)), name, name, p, queue, ref made, PartOf(p, name, out var keyHost), 0, keyHost);
+				}
 			for (var t = p.target.GetType(); t != null && t != typeof(object); t = t.BaseType)
 			{
 				if (t.Assembly != GameAssembly) continue;
@@ -273,6 +303,13 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost));
+				// Entries of [Serializable] objects: their objects are the holder's children, named after their fields.
+				else if (IsSerializable(et) && p.depth < MaxDepth)
+					for (int i = 0; i < Entries(part); i++)
+					{
+						items.Add(Activator.CreateInstance(et, true));
+						queue.Enqueue(new Pending { target = items[i], host = p.host, depth = p.depth + 1, path = p.path.Append(et).ToArray(), keys = Keys(et, p.host, p.keys, f.Name) });
+					}
 				if (ft.IsArray)
 				{
 					var a = Array.CreateInstance(et, items.Count);
@@ -297,6 +334,9 @@ namespace Player
 					return null;
 				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
+				// A component that the object holds itself (set there by the table, e.g. a button's own toggle) is the one.
+				var own = p.target is Component self && self.gameObject == p.host ? p.host.GetComponents(typeof(Component)).FirstOrDefault(c => ft.IsInstanceOfType(c) && c != self && !(c is Transform)) : null;
+				if (own != null) return own;
 				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost);
 			}
 			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
@@ -375,8 +415,7 @@ namespace Player
 				int dot = member.LastIndexOf('.');
 				if (dot > 0)
 				{
-					var cn = member.Substring(0, dot);
-					var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
+					var type = TypeNamed(member.Substring(0, dot));
 					target = go.GetComponent(type) ?? go.AddComponent(type);
 					member = member.Substring(dot + 1);
 				}
@@ -388,6 +427,12 @@ namespace Player
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
 				}
 			}
+		}
+
+		/// <summary>A class by full or simple name: the game's, else the stand-ins' (NGUI, the engine).</summary>
+		static Type TypeNamed(string cn)
+		{
+			return GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
 		}
 
 		static object Parse(Type t, string v)
