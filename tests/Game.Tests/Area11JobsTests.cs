@@ -54,8 +54,7 @@ public class Area11JobsTests
 
 /// <summary>
 /// Area 11, the Friend scene's jobs left: an application cancelled, a friend removed (from the friend's profile, which the
-/// row opens), the list sorted by the sort popup. The tab views, their tab toggles and the sort popup's buttons are scene-file
-/// content, laid out here as the scene file would.
+/// row opens), the list sorted by the sort popup.
 /// </summary>
 [Collection("game")]
 public class Area11JobsFriendTests
@@ -81,24 +80,12 @@ public class Area11JobsFriendTests
 		return other;
 	}
 
-	/// <summary>Opens the Friend scene (as My Page's "Friend" menu does) and one tab of it: the view and its toggle.</summary>
-	static T OpenTab<T>(string name) where T : Friend.FriendView
+	/// <summary>Opens the Friend scene (as My Page's "Friend" menu does) and one tab of it.</summary>
+	static void OpenTab(string name)
 	{
 		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam());
 		PlayerHost.Wait(1);
-		var root = PlayerHost.Find("Friend");
-		var go = new GameObject(name);
-		go.SetActive(false);
-		go.transform.SetParent(root.transform, false);
-		var view = go.AddComponent<T>();
-		Set(view, "parent", root.GetComponent<Friend.Friend>());
-		SceneBuilder.Fill(view);
-		var toggle = new GameObject(name + "Tab").AddComponent<UIToggle>();
-		toggle.transform.SetParent(root.transform, false);
-		toggle.value = true;
-		Assert.StartsWith("sent", PlayerHost.Execute("send Friend OnTabChange Friend/" + name + "Tab Friend/" + name));
-		PlayerHost.Wait(1);
-		return view;
+		Area11FriendTests.Open(name);
 	}
 
 	static List<string> Rows(string view)
@@ -111,7 +98,7 @@ public class Area11JobsFriendTests
 	{
 		var aoi = Area11.OtherPlayer("Aoi");
 		Call("friend/appreq/", MySession, aoi.uid);
-		OpenTab<Friend.FriendAppView>("appView");
+		OpenTab("appView");
 		Assert.Equal(new List<string> { "Aoi" }, Rows("appView"));
 		// The row's cancel button asks first, naming who the application went to; yes withdraws it and reloads the tab.
 		PlayerHost.Execute("send Friend/appView/scrollView/prefabItem OnCancel");
@@ -120,14 +107,14 @@ public class Area11JobsFriendTests
 		PlayerHost.Wait(1);
 		Assert.False(PlayerHost.Find("Friend/appView/cancelPopup").activeSelf);
 		Assert.Empty(Rows("appView"));
-		Assert.Empty((object[])Area11.Call("friend/apprecvlist/", aoi.session, new Dictionary<string, object>())["friendapps"]);
+		Assert.Empty(GameWorld.Me().applied);
 	}
 
 	[Fact]
 	public void RemoveEndsTheFriendshipFromTheFriendsProfile()
 	{
 		var aoi = MakeFriend("Aoi");
-		OpenTab<Friend.FriendListView>("listView");
+		OpenTab("listView");
 		Assert.Equal("FRND_NUM 1/30", Area11.Label("Friend/friendNumFooterLabel"));
 		// The row's detail opens Aoi's profile, whose friend button (a friend: "release") asks first and sends nothing yet.
 		PlayerHost.Execute("send Friend/listView/scrollView/prefabItem/item OnDetail");
@@ -152,29 +139,6 @@ public class Area11JobsFriendTests
 		Assert.Equal("FRND_NUM 0/30", Area11.Label("Friend/friendNumFooterLabel"));
 	}
 
-	/// <summary>The sort popup's buttons as its scene file holds them: ascending/descending, then one a sort key (toggle group 2).</summary>
-	static void SortButtons()
-	{
-		var popup = (Component)Get(PlayerHost.Find("Friend").GetComponent<Friend.Friend>(), "sortPopup");
-		foreach (var (list, type, field, values) in new[] { ("orderBtns", "Commons.SortOrderButton", "_value", new[] { "ACC", "DESC" }),
-			("sortBtns", "Friend.FriendSortType", "type", new[] { "RECORD_DATE", "USER_RANK", "LAST_LOGIN", "USER_CREATED" }) })
-		{
-			foreach (var v in values)
-			{
-				var go = new GameObject(v);
-				go.transform.SetParent(popup.transform, false);
-				// The button's toggle sits on the button itself (OnClickOk reads the button from the active toggle's object).
-				var toggle = go.AddComponent<UIToggle>();
-				var b = go.AddComponent(SceneBuilder.GameType(type));
-				Set(b, "toggle", toggle);
-				SceneBuilder.Fill(b);
-				Set(b, field, System.Enum.Parse(Get(b, field).GetType(), v));
-				if (list == "sortBtns") toggle.group = 2;
-				((System.Collections.IList)Get(popup, list)).Add(b);
-			}
-		}
-	}
-
 	[Fact]
 	public void SortOrdersTheFriendsByTheKeyAndOrderChosen()
 	{
@@ -183,8 +147,7 @@ public class Area11JobsFriendTests
 		var levels = new Dictionary<string, int> { { "Aoi", 12 }, { "Kuro", 30 } };
 		foreach (var acc in ((Dictionary<string, GameServer.Account>)Get(GameWorld.server.api, "accounts")).Values.Where(x => levels.ContainsKey(x.name)))
 			acc.level = levels[acc.name];
-		OpenTab<Friend.FriendListView>("listView");
-		SortButtons();
+		OpenTab("listView");
 		// By rank, highest first.
 		PlayerHost.Execute("send Friend/listView OnClickSortButton");
 		Assert.True(PlayerHost.Find("Friend/sortPopup").activeSelf);
@@ -207,8 +170,7 @@ public class Area11JobsFriendTests
 	{
 		var aoi = Area11.OtherPlayer("Aoi");
 		Call("friend/appreq/", MySession, aoi.uid);
-		OpenTab<Friend.FriendAppView>("appView");
-		SortButtons();
+		OpenTab("appView");
 		PlayerHost.Execute("send Friend/appView OnClickSortButton");
 		Assert.False(PlayerHost.Find("Friend/sortPopup/RECORD_DATE").activeSelf);
 		Assert.True(PlayerHost.Find("Friend/sortPopup/USER_CREATED").activeSelf);

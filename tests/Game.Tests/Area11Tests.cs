@@ -75,12 +75,16 @@ public class Area11Tests
 		var other = Area11.OtherPlayer();
 		SceneManager.instance.AddScene(SceneId.MessageRoom, new MessageRoomData.MessageRoomBootParam { uid = other.uid });
 		PlayerHost.Wait(3);
-		PlayerHost.Execute("type MessageRoom/chatPopup/input Hello there");
-		PlayerHost.Execute("send MessageRoom/chatPopup OnSend");
-		PlayerHost.Wait(2);
+		foreach (var text in new[] { "Hello there", "See you" })
+		{
+			PlayerHost.Execute("type MessageRoom/chatPopup/input " + text);
+			PlayerHost.Execute("send MessageRoom/chatPopup OnSend");
+			PlayerHost.Wait(2);
+		}
 		Assert.Contains(Events, e => e.StartsWith("p message {\"text\":\"Hello there\""));
-		// The room handed it back: the popup laid out the new message, and the input was cleared.
-		Assert.Equal("Hello there", Label("MessageRoom/chatPopup/calcItem/msg"));
+		// The room handed them back: each is a row of the conversation, and the input was cleared.
+		Assert.Equal(new[] { "Hello there", "See you" }, new[] { 1, 2 }.Select(i => Label("MessageRoom/chatPopup/container/item#" + i + "/msg")));
+		Assert.False(PlayerHost.Find("MessageRoom/chatPopup/container/item#3").activeSelf);
 		Assert.Equal("", PlayerHost.Find("MessageRoom/chatPopup/input").GetComponent<UIInputEx>().value);
 		// The other player finds it in the room's history and as one unread message.
 		var room = Call("message/room/", other.session, new Dictionary<string, object> { { "cuid", MyUid.ToString() } });
@@ -156,41 +160,12 @@ public class Area11Tests
 		Assert.Equal("2", PlayerHost.Find("ChatStampDetail/stampSprite").GetComponent<UISprite>().spriteName);
 	}
 
-	/// <summary>
-	/// Opens the present box as My Page's present button does. Its scene file holds the tabs (viewList): the box
-	/// ("present/", list "presents") and the history ("present/history/", list "histories"); laid out here as it would.
-	/// </summary>
+	/// <summary>Opens the present box as My Page's present button does.</summary>
 	static void OpenPresentBox()
 	{
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = name =>
-		{
-			var root = build(name);
-			if (name != "Present") return root;
-			var present = root.GetComponent<PresentBox.Present>();
-			var tabs = new List<PresentBox.PresentScrollView>();
-			foreach (var tab in new[] { new[] { "boxView", "present/", "presents", "NORMAL" }, new[] { "historyView", "present/history/", "histories", "HISTORY" } })
-			{
-				var go = new GameObject(tab[0]);
-				go.transform.SetParent(root.transform, false);
-				var view = go.AddComponent<PresentBox.PresentScrollView>();
-				Set(view, "processRoot", present);
-				Set(view, "protocolUrl", tab[1]);
-				Set(view, "receiveName", tab[2]);
-				Set(view, "panelMode", Enum.Parse(typeof(PresentItem.MODE), tab[3]));
-				SceneBuilder.Fill(view);
-				tabs.Add(view);
-				new GameObject(tab[0] + "Tab").AddComponent<UIToggle>().transform.SetParent(root.transform, false);
-			}
-			Set(present, "viewList", tabs);
-			return root;
-		};
-		try
-		{
-			SceneManager.instance.AddScene(SceneId.Present);
-			PlayerHost.Wait(2);
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		PlayerHost.Execute("send SceneManager ShowHeader true");
+		SceneManager.instance.AddScene(SceneId.Present);
+		PlayerHost.Wait(2);
 	}
 
 	static List<string> Rows(string view)
@@ -208,6 +183,7 @@ public class Area11Tests
 		PlayerHost.Wait(2);
 		Assert.Equal(2, Rows("boxView").Count);
 		Assert.Equal(coin + 50, MonoSingleton<DataManager>.instance.playerData.coin);
+		Assert.Equal((coin + 50).ToString(), Label("SceneManager/header/_coin"));
 		// "Receive all" asks first; yes takes the rest.
 		PlayerHost.Execute("send Present OnClickAllGetButton");
 		PlayerHost.Execute("send Present/confirmPopup OnClickYes");
@@ -251,24 +227,10 @@ public class Area11FriendTests
 
 	static string Label(string path) { return Area11.Label(path); }
 
-	/// <summary>A tab of the Friend scene as its scene file holds it: the view (inactive until its tab is chosen) and the tab's toggle.</summary>
-	static T Tab<T>(string name) where T : Friend.FriendView
+	/// <summary>Taps a tab of the Friend scene (its toggle turns on) and sends the tab's change to the scene, as the toggle does.</summary>
+	internal static void Open(string view)
 	{
-		var root = PlayerHost.Find("Friend");
-		var go = new GameObject(name);
-		go.SetActive(false);
-		go.transform.SetParent(root.transform, false);
-		var view = go.AddComponent<T>();
-		typeof(Friend.FriendView).GetField("parent", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, root.GetComponent<Friend.Friend>());
-		SceneBuilder.Fill(view);
-		var toggle = new GameObject(name + "Tab").AddComponent<UIToggle>();
-		toggle.transform.SetParent(root.transform, false);
-		toggle.value = true;
-		return view;
-	}
-
-	void Open(string view)
-	{
+		PlayerHost.Execute("click Friend/" + view + "Tab");
 		Assert.StartsWith("sent", PlayerHost.Execute("send Friend OnTabChange Friend/" + view + "Tab Friend/" + view));
 		PlayerHost.Wait(1);
 	}
@@ -277,18 +239,17 @@ public class Area11FriendTests
 	public void SearchByIdAppliesAndTheOtherApproves()
 	{
 		var aoi = OtherPlayer("Aoi");
-		int approvals = -1;
-		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam { del = n => approvals = n });
+		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam());
 		PlayerHost.Wait(1);
-		var search = Tab<Friend.FriendSearchView>("searchView");
-		search.userId.gameObject.AddComponent<BoxCollider>();
 		Open("searchView");
+		var search = PlayerHost.Find("Friend/searchView").GetComponent<Friend.FriendSearchView>();
 		// The player's own id (the handover id) is shown to copy and share.
 		Assert.Equal(MyUid.ToString(), search.userId.value);
 		PlayerHost.Execute("type Friend/searchView/searchId " + aoi.uid);
 		PlayerHost.Execute("send Friend/searchView OnSearch");
 		PlayerHost.Wait(1);
-		if (!search.friendApp.activeSelf) PlayerHost.Execute("send Friend/searchView OnLoadAsset");
+		// The loader's onLoad calls OnLoadAsset, as the scene file wires it.
+		PlayerHost.Execute("send Friend/searchView OnLoadAsset");
 		Assert.Equal("Aoi", Label("Friend/searchView/applyItem/item/userName"));
 		PlayerHost.Execute("send Friend/searchView/applyItem OnApply");
 		PlayerHost.Wait(1);
@@ -298,46 +259,38 @@ public class Area11FriendTests
 		PlayerHost.Wait(1);
 		Assert.Equal("FRND_REGISTER_ALREADY", Alert.cautionDesc);
 		// The application waits in the "applied" tab until Aoi approves it.
-		var applied = Tab<Friend.FriendAppView>("appView");
 		Open("appView");
 		Assert.Equal("Aoi", Label("Friend/appView/scrollView/prefabItem/item/userName"));
 		Assert.Equal(0, Convert.ToInt32(Call("friend/appok/", aoi.session, new Dictionary<string, object> { { "friendid", MyUid } })["status"]));
-		var list = Tab<Friend.FriendListView>("listView");
 		Open("listView");
 		Assert.Equal("FRND_NUM 1/30", Label("Friend/friendNumFooterLabel"));
 	}
 
 	[Fact]
-	public void ApprovalsAcceptOneDenyAnotherAndMessageTheFriend()
+	public void TheServersPlayersApplyOneIsApprovedOneDeniedAndTheFriendGetsAGift()
 	{
-		var hikari = OtherPlayer("Hikari");
-		var kuro = OtherPlayer("Kuro");
-		foreach (var o in new[] { hikari, kuro }) Call("friend/appreq/", o.session, new Dictionary<string, object> { { "friendid", MyUid }, { "friendtype", 1 } });
 		int approvals = -1;
 		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam { del = n => approvals = n });
 		PlayerHost.Wait(1);
-		Tab<Friend.FriendApprovalView>("approvalView");
 		Open("approvalView");
 		Assert.Equal(2, PlayerHost.Find("Friend").GetComponent<Friend.Friend>().ApprovalNum);
-		// Rows in the order shown (last login, ascending); approve Hikari's, deny Kuro's.
-		var rows = PlayerHost.Find("Friend/approvalView/scrollView").GetComponentsInChildren<Friend.FriendApprovalItem>(true);
-		var byName = rows.ToDictionary(r => r.transform.Find("item/userName").GetComponent<UILabel>().text);
-		byName["Hikari"].OnApproval();
+		Assert.Equal("Crimson Master", Label("Friend/approvalView/scrollView/prefabItem#1/item/userName"));
+		PlayerHost.Execute("send Friend/approvalView/scrollView/prefabItem#1 OnApproval");
 		PlayerHost.Wait(1);
-		Assert.Equal("HikariFRND_APPROVAL", Alert.cautionDesc);
+		Assert.Equal("Crimson MasterFRND_APPROVAL", Alert.cautionDesc);
 		Assert.Equal(1, approvals);
-		byName["Kuro"].OnDeny();
+		// The list is asked again: Azure's application is the one row left.
+		PlayerHost.Execute("send Friend/approvalView/scrollView/prefabItem#1 OnDeny");
 		PlayerHost.Wait(1);
-		Assert.Equal("KuroFRND_APPLY_DENY", Alert.cautionDesc);
+		Assert.Equal("Azure MasterFRND_APPLY_DENY", Alert.cautionDesc);
 		Assert.Equal(0, approvals);
-		// Denying twice: the application is gone.
-		byName["Kuro"].OnDeny();
-		PlayerHost.Wait(1);
-		Assert.Equal("FRND_APPLY_ERROR", Alert.cautionDesc);
-		Tab<Friend.FriendListView>("listView");
+		Open("approvalView");
 		Open("listView");
 		Assert.Equal("FRND_NUM 1/30", Label("Friend/friendNumFooterLabel"));
-		Assert.Equal("Hikari", Label("Friend/listView/scrollView/prefabItem/item/userName"));
+		Assert.Equal("Crimson Master", Label("Friend/listView/scrollView/prefabItem/item/userName"));
+		// The friend is among whom My Page's item list gives to.
+		var sent = Call("item/sendlist/", MonoSingleton<ProtocolManager>.instance.GetSessionId(), new Dictionary<string, object>());
+		Assert.Equal("Crimson Master", ((Dictionary<object, object>)((object[])sent["send_users"]).Single())["name"]);
 		// The friend's message button opens the room with them, in place of the Friend scene.
 		PlayerHost.Execute("send Friend/listView/scrollView/prefabItem OnMessage");
 		PlayerHost.Wait(2);
@@ -350,7 +303,6 @@ public class Area11FriendTests
 	{
 		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam());
 		PlayerHost.Wait(1);
-		Tab<Friend.FriendListView>("listView");
 		Open("listView");
 		Assert.Equal("FRND_NUM 0/30", Label("Friend/friendNumFooterLabel"));
 		PlayerHost.Execute("send Friend OnTapExpandFriendMaxPopup");

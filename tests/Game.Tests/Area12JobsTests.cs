@@ -11,7 +11,7 @@ using static Area12Tests;
 [Collection("game")]
 public class Area12JobsTests
 {
-	const string M = "GuildHome/guildHomeMenu/masterMenu";
+	const string M = "GuildHome/masterMenu", L = "GuildHome/memberList";
 
 	static int guilds;
 
@@ -42,8 +42,6 @@ public class Area12JobsTests
 	/// <summary>Opens guild entry, as My Page's guild button does; a player in a guild is handed on to its home.</summary>
 	static void EnterHome()
 	{
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = n => n == "GuildHome" ? FillHome(build(n)) : build(n);
 		var before = PlayerHost.Find("GuildHome");
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildEntry);
 		WaitHome(before);
@@ -156,18 +154,18 @@ public class Area12JobsTests
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterMenuSubMaster");
 		// The master is left out of the list of candidates.
-		Assert.Equal(new[] { mika.ToString() }, Rows(M + "/memberList").Select(r => r.data.uid));
-		Tap(M + "/memberList", mika);
-		Assert.Equal("GLD_ASSIGN_SUB_MASTER_CONFIRM", Text(M + "/memberList/designateSubMasterConfirm/labelMsg"));
-		Run("send " + M + "/memberList/designateSubMasterConfirm OnClickOk");
-		Assert.Equal("GLD_ASSIGNED_SUB_MASTER", Text(M + "/memberList/designateSubMasterConfirm/msgDialog/labelMessage"));
-		Assert.Equal(2, Rows(M + "/memberList").Single().data.position);
+		Assert.Equal(new[] { mika.ToString() }, Rows(L).Select(r => r.data.uid));
+		Tap(L, mika);
+		Assert.Equal("GLD_ASSIGN_SUB_MASTER_CONFIRM", Text(L + "/designateSubMasterConfirm/labelMsg"));
+		Run("send " + L + "/designateSubMasterConfirm OnClickOk");
+		Assert.Equal("GLD_ASSIGNED_SUB_MASTER", Text(L + "/designateSubMasterConfirm/msgDialog/labelMessage"));
+		Assert.Equal(2, Rows(L).Single().data.position);
 		// The same row now dismisses him.
-		Run("send " + M + "/memberList/designateSubMasterConfirm OnClickDialogOk");
-		Tap(M + "/memberList", mika);
-		Assert.Equal("GLD_DISMISS_SUB_MASTER_CONFIRM", Text(M + "/memberList/designateSubMasterConfirm/labelMsg"));
-		Run("send " + M + "/memberList/designateSubMasterConfirm OnClickOk");
-		Assert.Equal("GLD_DISMISSED_SUB_MASTER", Text(M + "/memberList/designateSubMasterConfirm/msgDialog/labelMessage"));
+		Run("send " + L + "/designateSubMasterConfirm OnClickDialogOk");
+		Tap(L, mika);
+		Assert.Equal("GLD_DISMISS_SUB_MASTER_CONFIRM", Text(L + "/designateSubMasterConfirm/labelMsg"));
+		Run("send " + L + "/designateSubMasterConfirm OnClickOk");
+		Assert.Equal("GLD_DISMISSED_SUB_MASTER", Text(L + "/designateSubMasterConfirm/msgDialog/labelMessage"));
 		Assert.Equal("0", Sent("guild/submaster")["ctrl_flg"].ToString());
 	}
 
@@ -180,11 +178,11 @@ public class Area12JobsTests
 		Run("send " + M + " OnClickMasterMenuSubMaster");
 		foreach (var uid in ids)
 		{
-			Tap(M + "/memberList", uid);
-			Run("send " + M + "/memberList/designateSubMasterConfirm OnClickOk", "send " + M + "/memberList/designateSubMasterConfirm OnClickDialogOk");
+			Tap(L, uid);
+			Run("send " + L + "/designateSubMasterConfirm OnClickOk", "send " + L + "/designateSubMasterConfirm OnClickDialogOk");
 		}
-		Assert.Equal("GLD_CANT_ASSIGN_SUB_MASTER_MAX", Text(M + "/memberList/designateSubMasterConfirm/msgDialog/labelMessage"));
-		Assert.Equal(new[] { 2, 2, 0 }, ids.Select(u => Rows(M + "/memberList").First(r => r.data.uid == u.ToString()).data.position));
+		Assert.Equal("GLD_CANT_ASSIGN_SUB_MASTER_MAX", Text(L + "/designateSubMasterConfirm/msgDialog/labelMessage"));
+		Assert.Equal(new[] { 2, 2, 0 }, ids.Select(u => Rows(L).First(r => r.data.uid == u.ToString()).data.position));
 	}
 
 	[Fact]
@@ -194,12 +192,12 @@ public class Area12JobsTests
 		long mika = Member("Mika").uid;
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterDelegateMaster");
-		Tap(M + "/memberList", mika);
-		Run("send " + M + "/memberList/delegateMasterConfirm OnClickOk");
-		Assert.Equal("GLD_MASTER_DELEGATED", Text(M + "/memberList/delegateMasterConfirm/msgDialog/labelMessage"));
+		Tap(L, mika);
+		Run("send " + L + "/delegateMasterConfirm OnClickOk");
+		Assert.Equal("GLD_MASTER_DELEGATED", Text(L + "/delegateMasterConfirm/msgDialog/labelMessage"));
 		// OK goes through entry back to the home, where the player is a plain member now.
 		var before = PlayerHost.Find("GuildHome");
-		Run("send " + M + "/memberList/delegateMasterConfirm OnClickDialogOk");
+		Run("send " + L + "/delegateMasterConfirm OnClickDialogOk");
 		WaitHome(before);
 		Assert.False(HomeData.isGuildMaster);
 		Assert.Equal(mika.ToString(), HomeData.guildMasterUID);
@@ -214,13 +212,13 @@ public class Area12JobsTests
 		var mika = Member("Mika");
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterDelegateMaster");
-		Tap(M + "/memberList", mika.uid);
+		Tap(L, mika.uid);
 		// Mika leaves while the confirmation is open.
 		Area11.Call("guild/deletemember/", mika.session, new Dictionary<string, object> { { "uid", 0 } });
-		Run("send " + M + "/memberList/delegateMasterConfirm OnClickOk");
-		Assert.Equal("GLD_NOT_GUILD_MEMBER", Text(M + "/memberList/delegateMasterConfirm/msgDialog/labelMessage"));
-		Run("send " + M + "/memberList/delegateMasterConfirm OnClickDialogOk");
-		Assert.True(PlayerHost.Find(M + "/memberList").activeSelf);
+		Run("send " + L + "/delegateMasterConfirm OnClickOk");
+		Assert.Equal("GLD_NOT_GUILD_MEMBER", Text(L + "/delegateMasterConfirm/msgDialog/labelMessage"));
+		Run("send " + L + "/delegateMasterConfirm OnClickDialogOk");
+		Assert.True(PlayerHost.Find(L).activeSelf);
 		Assert.True(HomeData.isGuildMaster);
 	}
 
@@ -272,8 +270,8 @@ public class Area12JobsTests
 		long rin = Member("Rin", onlyApply: true).uid;
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterMenuApproval");
-		Assert.Equal("GLD_JOIN_APPLY_USER", Text(M + "/memberList/memberCaption"));
-		ProfileGuildButton(M + "/memberList", rin);
+		Assert.Equal("GLD_JOIN_APPLY_USER", Text(L + "/memberCaption"));
+		ProfileGuildButton(L, rin);
 		Assert.Equal("GLD_RECEIVE_APPLY_SUBSCRIPTION", Text("CharacterProfile/guildConfirmPopup/labelMsg"));
 		Run("send CharacterProfile/guildConfirmPopup OnClickOk");
 		Assert.Equal("RinGLD_MEMBER_JOINED", Text("CharacterProfile/guildConfirmPopup/msgDialog/labelMessage"));
@@ -287,7 +285,7 @@ public class Area12JobsTests
 		var rin = Member("Rin", onlyApply: true);
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterMenuApproval");
-		Tap(M + "/memberList", rin.uid);
+		Tap(L, rin.uid);
 		for (int i = 0; i < 50 && MonoSingleton<SceneManager>.instance.CurrentSceneId != SceneId.CharacterProfile; i++) PlayerHost.Wait(1f);
 		Area11.Call("guild/apply/", rin.session, new Dictionary<string, object> { { "gid", HomeData.gid }, { "ctrl_flg", "0" } });
 		Run("send CharacterProfile OnLoadAsset", "send CharacterProfile OnPressGuild", "send CharacterProfile/guildConfirmPopup OnClickOk");
@@ -313,8 +311,6 @@ public class Area12JobsTests
 		OpenMasterMenu();
 		Assert.True(PlayerHost.Find(M).activeSelf);
 		int sent = GameWorld.server.api.requests.Count;
-		// The scene file holds the popups hidden.
-		foreach (var p in new[] { "nameSetting", "guildBreakup", "policySetting" }) PlayerHost.Find(M + "/" + p).SetActive(false);
 		Run("send " + M + " OnClickMasterMenuNameSetting", "send " + M + " OnClickMasterMenuBreakup", "send " + M + " OnClickMasterMenuSubMaster",
 			"send " + M + " OnClickMasterDelegateMaster", "send " + M + " OnClickMasterMenuPolicySetting");
 		Assert.False(PlayerHost.Find(M + "/nameSetting").activeSelf);

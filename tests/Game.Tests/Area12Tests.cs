@@ -81,17 +81,31 @@ public class Area12Tests
 		Run("send GuildEntry OnClickPopupRandamSearch");
 		var rows = PlayerHost.Find("GuildEntry/popupSearchList/grid").GetComponentsInChildren<Guild.GuildSearchList>(true);
 		Assert.True(rows.Length >= 2, string.Join(",", rows.Select(g => g._data.guildName)));
-		Run("press GuildEntry/popupSearchList/grid/guildPrefab",
-			"send GuildEntry/popupSearchList/popupDetail OnClickEntry",
-			"send GuildEntry/popupSearchList/popupDetail/confirmDialog OnTapYes");
-		Assert.Equal("GLD_APPLIED", Text("GuildEntry/popupSearchList/popupDetail/msgDialog/labelMessage"));
+		// The detail hides while its dialogs show, and OK brings it back.
+		Run("press GuildEntry/popupSearchList/grid/guildPrefab", "send GuildEntry/popupDetail OnClickEntry", "send GuildEntry/confirmDialog OnTapYes");
+		Assert.Equal("GLD_APPLIED", Text("GuildEntry/msgDialog/labelMessage"));
+		Assert.True(PlayerHost.Find("GuildEntry/msgDialog").activeInHierarchy);
 		// The same button then withdraws the application.
-		Run("send GuildEntry/popupSearchList/popupDetail/confirmDialog OnTapYes");
-		Assert.Equal("GLD_CANCELED_APPLY", Text("GuildEntry/popupSearchList/popupDetail/msgDialog/labelMessage"));
+		Run("send GuildEntry/msgDialog OnTap", "send GuildEntry/popupDetail OnClickEntry", "send GuildEntry/confirmDialog OnTapYes");
+		Assert.Equal("GLD_CANCELED_APPLY", Text("GuildEntry/msgDialog/labelMessage"));
 		// A guild that already scouted the player takes no application (the server checks it).
+		Run("send GuildEntry/msgDialog OnTap", "send GuildEntry/popupDetail OnClickCancel");
 		PlayerHost.Find("GuildEntry/popupSearchList").GetComponent<Guild.GuildPopupSearchList>().OnClickPopupDetail(rows.First(g => g._data.guildName == "Azure"));
-		Run("send GuildEntry/popupSearchList/popupDetail OnClickEntry", "send GuildEntry/popupSearchList/popupDetail/confirmDialog OnTapYes");
-		Assert.Equal("GLD_IS_INVITE_ALREADY", Text("GuildEntry/popupSearchList/popupDetail/msgDialog/labelMessage"));
+		Run("send GuildEntry/popupDetail OnClickEntry", "send GuildEntry/confirmDialog OnTapYes");
+		Assert.Equal("GLD_IS_INVITE_ALREADY", Text("GuildEntry/msgDialog/labelMessage"));
+	}
+
+	[Fact]
+	public void SearchFindsAGuildByItsCodeOrPolicies()
+	{
+		OpenEntry();
+		Run("send GuildEntry OnClickPopupSearch", "type GuildEntry/popupSaerch/searchId G100001", "send GuildEntry/popupSaerch OnClickPopupSearchList");
+		Assert.False(PlayerHost.Find("GuildEntry/popupSaerch").activeSelf);
+		Assert.Equal(new[] { "Crimson" }, PlayerHost.Find("GuildEntry/popupSearchList/grid").GetComponentsInChildren<Guild.GuildSearchList>().Select(g => g._data.guildName));
+		Run("send GuildEntry/popupSearchList OnClickCancel", "send GuildEntry OnClickPopupSearch", "type GuildEntry/popupSaerch/searchId",
+			"type GuildEntry/popupSaerch/popupListPolicyBattle GLD_POLICY_BATTLE_1", "type GuildEntry/popupSaerch/popupListPolicyChat GLD_POLICY_CHAT_1",
+			"send GuildEntry/popupSaerch OnClickPopupSearchList");
+		Assert.Equal(new[] { "Azure" }, PlayerHost.Find("GuildEntry/popupSearchList/grid").GetComponentsInChildren<Guild.GuildSearchList>().Select(g => g._data.guildName));
 	}
 
 	[Fact]
@@ -121,39 +135,14 @@ public class Area12Tests
 	{
 		OpenEntry();
 		Run("send GuildEntry OnClickPopupScoutSearch", "press GuildEntry/popupScoutList/grid/guildPrefab",
-			"send GuildEntry/popupScoutList/popupDetail onClickJoinBtn", "send GuildEntry/popupScoutList/popupDetail/confirmDialog OnTapYes");
-		Assert.EndsWith("GLD_JOINED", Text("GuildEntry/popupScoutList/popupDetail/msgDialog/labelMessage"));
+			"send GuildEntry/popupDetail onClickJoinBtn", "send GuildEntry/confirmDialog OnTapYes");
+		Assert.EndsWith("GLD_JOINED", Text("GuildEntry/msgDialog/labelMessage"));
 		Assert.Equal("1", GameWorld.server.api.requests.Last(q => q.Key.StartsWith("guild/approvaluser")).Value["ctrl_flg"].ToString());
 	}
-	/// <summary>The parts of GuildHome the scene file holds and the builder leaves out: the top panel's three message slots and
-	/// the labels of dialogs and user panels deeper than the builder goes.</summary>
-	internal static GameObject FillHome(GameObject root)
-	{
-		var home = root.GetComponent<Guild.GuildHome>();
-		for (int i = home.topMessages.Count; i < 3; i++)
-		{
-			var slot = new GameObject("top" + i);
-			slot.transform.SetParent(root.transform, false);
-			var top = slot.AddComponent<Guild.GuildHomeTopMessage>();
-			EngineHost.prefabFiller(top);
-			home.topMessages.Add(top);
-		}
-		foreach (var top in home.topMessages) if (top.icon.GetComponent<BoxCollider>() == null) top.icon.gameObject.AddComponent<BoxCollider>();
-		foreach (var d in root.GetComponentsInChildren<Guild.GuildMessageDialog>(true)) EngineHost.prefabFiller(d);
-		foreach (var u in root.GetComponentsInChildren<Guild.GuildMemberUserInfo>(true))
-		{
-			EngineHost.prefabFiller(u);
-			EngineHost.prefabFiller((Component)GameWorld.Get(u, "titlePrefab"));
-		}
-		return root;
-	}
-
 	/// <summary>Creates guild NAME from entry; entry's reload hands the player over to the guild home.</summary>
 	internal static void OpenHome(string name)
 	{
 		OpenEntry();
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = n => n == "GuildHome" ? FillHome(build(n)) : build(n);
 		Run("send GuildEntry OnClickPopupCreateName", "type GuildEntry/popupCreateName/guildName " + name,
 			"send GuildEntry/popupCreateName OnClickPopupCreatePolicy", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm",
 			"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes",
@@ -167,10 +156,20 @@ public class Area12Tests
 	{
 		OpenHome("Twilight");
 		Assert.Equal("Twilight", Text("GuildHome/guildHomeTop/guildName"));
-		Run("type GuildHome/chatRoom/chatPopup/input hello guild", "send GuildHome/chatRoom/chatPopup OnSend");
-		var top = PlayerHost.Find("GuildHome").GetComponent<Guild.GuildHome>().topMessages[2];
-		for (int i = 0; i < 100 && top.msg.text != "hello guild"; i++) PlayerHost.Wait(1f);
-		Assert.Equal("hello guild", top.msg.text);
+		Run("send GuildHome/guildHomeTop OnClickGuildChat");
+		foreach (var text in new[] { "hello guild", "meet at nine" })
+		{
+			Run("type GuildHome/chatRoom/chatPopup/input " + text, "send GuildHome/chatRoom/chatPopup OnSend");
+			for (int i = 0; i < 100 && Text("GuildHome/topMessages#3/msg") != text; i++) PlayerHost.Wait(1f);
+		}
+		// The newest message fills the last of the top panel's three slots; the room lists both.
+		Assert.Equal(new[] { "hello guild", "meet at nine" }, new[] { 2, 3 }.Select(i => Text("GuildHome/topMessages#" + i + "/msg")));
+		Assert.False(PlayerHost.Find("GuildHome/topMessages#1").activeSelf);
+		Assert.Equal(new[] { "hello guild", "meet at nine" }, new[] { 1, 2 }.Select(i => Text("GuildHome/chatRoom/chatPopup/container/item#" + i + "/msg")));
+		// A banned word is not sent.
+		Run("type GuildHome/chatRoom/chatPopup/input badword here", "send GuildHome/chatRoom/chatPopup OnSend");
+		Assert.Equal("CMN_CANT_SAY_NG_WORD", Alert.cautionDesc);
+		Assert.False(PlayerHost.Find("GuildHome/chatRoom/chatPopup/container/item#3").activeSelf);
 		Run("send GuildHome OnClickGuildMember");
 		Assert.Contains(GameWorld.server.api.requests, q => q.Key.StartsWith("guild/member"));
 	}
@@ -184,10 +183,10 @@ public class Area12Tests
 		Assert.Single(GameWorld.server.api.requests, q => q.Key.StartsWith("guild/receivegift"));
 		Assert.True(PlayerHost.Find("GuildHome/guildHomeTop/dailyGiftPopup").activeInHierarchy);
 		Run("send GuildHome OnClickGuildMenu", "send GuildHome/guildHomeMenu OnClickGuildMasterMenu",
-			"send GuildHome/guildHomeMenu/masterMenu OnClickMasterMenuNoticeSetting",
-			"type GuildHome/guildHomeMenu/masterMenu/noticeSetting/input Meet at nine",
-			"send GuildHome/guildHomeMenu/masterMenu/noticeSetting OnClickRenewNotice");
-		Assert.Equal("GLD_UPDATED", Text("GuildHome/guildHomeMenu/masterMenu/noticeSetting/msgDialog/labelMessage"));
+			"send GuildHome/masterMenu OnClickMasterMenuNoticeSetting",
+			"type GuildHome/masterMenu/noticeSetting/input Meet at nine",
+			"send GuildHome/masterMenu/noticeSetting OnClickRenewNotice");
+		Assert.Equal("GLD_UPDATED", Text("GuildHome/masterMenu/noticeSetting/msgDialog/labelMessage"));
 		// The master can't leave the guild (the server refuses it).
 		Run("send GuildHome/guildHomeMenu OnClickLeaveGuildBtn", "send GuildHome/guildHomeMenu/confirmDialog OnTapYes");
 		Assert.Equal("GLD_CANT_LEAVE_MASTER", Text("GuildHome/guildHomeMenu/msgDialog/labelMessage"));
