@@ -119,7 +119,7 @@ namespace Player
 			{ "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
 			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
 			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
-			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
+			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
 			{ "CharacterTitle.titleList", new Part { hidden = true } }, { "CharacterTitle.titleSelect", new Part { hidden = true } }, { "CharacterTitle.titleShop", new Part { hidden = true } }, { "CharacterTitle.titleConfirm", new Part { hidden = true } }, { "PopupTitleSelect.titleList", new Part { hidden = true } },
 			{ "PopupTitleList.titleDetail", new Part { hidden = true } }, { "PopupTitleList.titleShop", new Part { hidden = true } }, { "PopupTitleList.titleConfirm", new Part { hidden = true } }, { "PopupTitleList.titleSort", new Part { hidden = true } }, { "PopupTitleShop.titleDetail", new Part { hidden = true } }, { "PopupTitleShop.titlePurchaseConfirm", new Part { hidden = true } },
 			{ "PopupTitleShop.titleSort", new Part { hidden = true } }, { "PopupTitlePurchaseConfirm.titlePurchase", new Part { hidden = true } },
