@@ -125,6 +125,9 @@ public class MyPage : MonoBehaviour
 	[SerializeField]
 	private Home.MyPageSubHeader _subHeader;
 
+	[SerializeField]
+	private MyPageShareEventInfo shareEventInfo;
+
 	public GameObject _charInfo;
 
 	[SerializeField]
@@ -664,6 +667,7 @@ public class MyPage : MonoBehaviour
 		}
 
 		_subHeader.OnLoadAsset(loader, imgLoader);
+		shareEventInfo.Init(loader, shareEventInfoData);
 
 		if (favCharData != null)
 		{

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Special login bonus screen, added over My Page when home/ says "sp_loginbonus" 1: shows the
-/// bonus and, when closed, hands on to My Page's next step (the weekly bonus).
+/// bonus that home/ granted (asked of home/sp_loginbonus/) and, when closed, hands on to My Page's
+/// next step (the weekly bonus).
 /// </summary>
 public class SpecialLoginBonus : MonoBehaviour
 {
@@ -19,9 +21,24 @@ public class SpecialLoginBonus : MonoBehaviour
 
 	private BootParam bootParam;
 
+	[SerializeField]
+	private UILabel bonusNameLabel;
+
 	private void OnStartScene(object param)
 	{
 		bootParam = param as BootParam;
+		var service = new ProtocolService.DefaultService();
+		service.url = "home/sp_loginbonus/";
+		service.onRecieveResponse += (response) =>
+		{
+			object obj;
+			if (response.responseObject.param.TryGetValue("bonus", out obj))
+			{
+				var bonus = new BonusData.Item(null, obj as IDictionary<string, object>);
+				bonusNameLabel.text = Localization.Format("CMN_ITEMS_FORMAT", bonus.name, bonus.num);
+			}
+		};
+		ProtocolManager.Request(service);
 	}
 
 	public void OnClickClose()

@@ -12,6 +12,8 @@ namespace GameServer
 		/// <summary>Login bonus days received, and the session that last received them (one bonus a login).</summary>
 		public int loginDays;
 		public string bonusSession;
+		/// <summary>The special login bonus last granted (what SpecialLoginBonus shows), or null.</summary>
+		public Dictionary<string, object> spBonus;
 		/// <summary>The darkness shop's welcome bonus days received and the session that last received one.</summary>
 		public int welcomeDays;
 		public string welcomeSession;
@@ -52,6 +54,8 @@ namespace GameServer
 		static readonly int[][] loginCalendar = { new[] { 3, 50 }, new[] { 4, 100 }, new[] { 3, 100 }, new[] { 4, 200 }, new[] { 3, 150 }, new[] { 4, 300 }, new[] { 3, 200 }, new[] { 4, 400 }, new[] { 3, 300 }, new[] { 3, 500 } };
 		/// <summary>The darkness shop's welcome calendar (category, amount).</summary>
 		static readonly int[][] welcomeCalendar = { new[] { 4, 300 }, new[] { 3, 200 }, new[] { 4, 500 }, new[] { 3, 500 } };
+		/// <summary>The special login bonus (category, amount).</summary>
+		static readonly int[] specialReward = { 3, 1000 };
 		/// <summary>The weekly revolver's slots (category, amount).</summary>
 		static readonly int[][] weeklySlots = { new[] { 3, 100 }, new[] { 4, 500 }, new[] { 3, 300 }, new[] { 4, 1000 }, new[] { 3, 1000 } };
 
@@ -63,8 +67,8 @@ namespace GameServer
 			else a.coin += num;
 		}
 
-		/// <summary>Every home/ carries the protect event's banner info; the first home/ of a login carries the day's login bonus (already granted; today's entry not yet marked
-		/// gotten, as the client plays its getting) and the weekly revolver's slots and the slot it stops on.</summary>
+		/// <summary>Every home/ carries the protect event's banner info and the share event's; the first home/ of a login carries the day's login bonus (already granted; today's entry not yet marked
+		/// gotten, as the client plays its getting), the weekly revolver's slots and the slot it stops on, and the protect event's result (a day of it is decided).</summary>
 		void HomeBonus(Account a, Dictionary<string, object> res)
 		{
 			// The protect event runs: My Page's banner shows today's HP and score.
@@ -81,9 +85,16 @@ namespace GameServer
 			string[] summary = { "type", "val", "scene", "banner_asset", "banner_name", "period", "num" };
 			res["events"] = events.Select(e => (object)e.Where(kv => summary.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value)).ToArray();
 			res["expire"] = 4;
+			res["share_info"] = ShareInfo(a);
 			if (!(dailyBonus || specialBonus) || a.bonusSession == a.session) return;
 			a.bonusSession = a.session;
-			if (specialBonus) res["sp_loginbonus"] = 1;
+			res["protect_result"] = 1;
+			if (specialBonus)
+			{
+				res["sp_loginbonus"] = 1;
+				Grant(a, specialReward[0], specialReward[1]);
+				a.spBonus = new Dictionary<string, object> { { "category", specialReward[0] }, { "type", 0 }, { "mid", 0 }, { "num", specialReward[1] }, { "name", RewardName(specialReward[0], specialReward[1]) } };
+			}
 			if (!dailyBonus) return;
 			int today = a.loginDays % loginCalendar.Length;
 			var bonuses = new List<object>();
@@ -531,6 +542,10 @@ namespace GameServer
 					}
 					return true;
 				}
+				case "home/sp_loginbonus":
+					// The special login bonus that home/ granted.
+					if (a.spBonus != null) res["bonus"] = a.spBonus;
+					return true;
 				case "home/protect/history":
 					res["history"] = ProtectHistory(a).Select(h => (object)h).ToArray();
 					return true;

@@ -16,10 +16,22 @@ namespace GameServer
 		/// <summary>The background ids the debug screen offers for a quest, a battle and a story.</summary>
 		public static readonly int[] debugBackgrounds = { 1, 2, 3 };
 
+		/// <summary>The debug screen's quest (DebugScene.OnPlayQuest): outside the quest map, open to every player, free.</summary>
+		const int DebugQuest = 1010100;
+
 		bool Area17(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{
+				case "quest/play/start":
+				{
+					// Only the debug quest; the others are the quest map's (Area8).
+					if (Int(req, "qid", 0) != DebugQuest) return false;
+					int pid = Int(req, "pid", 1);
+					a.questRun = new Dictionary<string, object> { { "qcid", DebugQuest / 1000 }, { "qid", DebugQuest }, { "pid", pid } };
+					PlayStart(a, DebugQuest, pid, res);
+					return true;
+				}
 				case "colosseum/practice/execute":
 					// The debug screen's practice battle (party pid1): the player's party against a monster, won.
 					foreach (var kv in BattleOf(a, 5001, true)) res[kv.Key] = kv.Value;

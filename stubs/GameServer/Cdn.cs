@@ -19,7 +19,9 @@ namespace GameServer
 	public static class Cdn
 	{
 		public const string Version = "1";
-		static readonly string[] bundles = { "voice/1001_710", "mbag/1", "data/master/quest" };
+		static readonly string[] bundles = new[] { "voice/1001_710", "mbag/1", "data/master/quest" }
+			// Each character's cut-in picture (the debug screen offers only the characters whose bundle the file list holds).
+			.Concat(((object[])Api.master["character"]).Cast<Dictionary<string, object>>().Select(c => "cutin_char/" + c["id"])).ToArray();
 
 		/// <summary>
 		/// Blank Spine skeletons: bundle name (pattern), the skeleton's object name, and the animations the game plays
@@ -36,6 +38,10 @@ namespace GameServer
 			(@"battle/result/(win|bosswin|enemywin)_\d+", "skeleton", new[] { "win01_in", "win01_loop" }),
 			(@"battle/result/lose_\d+", "skeleton", new[] { "lose01_in", "lose01_loop" }),
 			(@"home_bg/shop_dr_ef(/\d+|fect)", "motion", new[] { "yamishop" }),
+			(@"cutin_motion/1", "skeleton", new[] { "cutin_L_1", "cutin_R_1" }),
+			(@"quest/result/clear", "motion", new[] { "clear" }),
+			(@"battle/result/classup", "classup", new[] { "classup" }),
+			(@"common/rankup", "rankup", new[] { "rankup" }),
 		};
 
 		/// <summary>Spine JSON of a skeleton with a root bone and the named animations.</summary>
