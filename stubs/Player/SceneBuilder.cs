@@ -59,11 +59,13 @@ namespace Player
 		/// <summary>What a scene file holds for one serialized field that no general rule gives.</summary>
 		public class Part
 		{
-			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path).</summary>
+			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); of a [Serializable]
+			/// class, its objects.</summary>
 			public int count;
-			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length).</summary>
+			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); a list of assets
+			/// (shaders) holds the assets of these names.</summary>
 			public string[] names;
-			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
+			/// <summary>The concrete class (full name) that the field or its entries hold ("A|B|...": entry i holds the i-th).</summary>
 			public string type;
 			/// <summary>The object (each entry) starts inactive: the code shows it when needed.</summary>
 			public bool hidden;
@@ -96,6 +98,19 @@ namespace Player
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
+			{ "LoginBonus.items", new Part { count = 10, parent = "itemsArea" } },
+			{ "WeeklyBonusRevolver.items", new Part { count = 8, parent = "slotPanel" } },
+			{ "ShareEvent.panels", new Part { count = 3, type = "ShareEvent.ShareEventTop|ShareEvent.ShareEventList|ShareEvent.ShareEventGuild", set = new[] { "content=TOP|LIST|GUILD" } } },
+			{ "ShareEvent.tabs", new Part { names = new[] { "0", "1", "2" } } },
+			{ "EnemyListItem.items", new Part { count = 3 } },
+			{ "Dranonex.topPanel", new Part { type = "Dranonex.DranonexTop" } },
+			{ "DranonexTop.hearts", new Part { count = 3 } },
+			{ "SelectChara.chara", new Part { link = "naviChara/spine" } },
+			{ "SearchGameDataResultListItemPrefab.charIcons", new Part { count = 5 } },
+			{ "SearchGameDataResultListItemPrefab.accsIcons", new Part { count = 5 } },
+			{ "SearchGameData.selectSearchModeButtons", new Part { count = 2, set = new[] { "searchType=MASTER_DATA|USER_DATA" } } },
+			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
+			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
 		};
 
@@ -242,7 +257,7 @@ namespace Player
 							else foreach (var e in (IList)v) l.Add(e);
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
-						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
+						else if (IsSerializable(cur.GetType()) && cur.GetType().Assembly == GameAssembly && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
 							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur.GetType(), p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
@@ -258,7 +273,7 @@ namespace Player
 		static bool IsSerializable(Type ft)
 		{
 			return ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
-				&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly == GameAssembly;
+				&& ft.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost)
@@ -273,6 +288,16 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(et) && part != null && part.names != null)
+					foreach (var n in part.names) items.Add(Resources.Load(n, et));
+				// Entries of a [Serializable] class (a row's slots), each filled in turn.
+				else if (IsSerializable(et) && !p.path.Contains(et) && p.depth < MaxDepth)
+					for (int i = 0; i < Entries(part); i++)
+					{
+						var o = Activator.CreateInstance(et, true);
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(et).ToArray(), keys = Keys(et, p.host, p.keys, f.Name) });
+						items.Add(o);
+					}
 				if (ft.IsArray)
 				{
 					var a = Array.CreateInstance(et, items.Count);
@@ -314,7 +339,8 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
+			var types = part != null && part.type != null ? part.type.Split('|') : null;
+			var ct = types != null ? GameType(types[Math.Min(index, types.Length - 1)]) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)

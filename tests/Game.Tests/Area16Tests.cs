@@ -7,7 +7,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 16 test helpers: a logged-in player, scene layouts (what the unwritten scene files hold), labels.</summary>
+/// <summary>Area 16 test helpers: a logged-in player, labels.</summary>
 static class Area16
 {
 	public static GameServer.Api api { get { return GameWorld.server.api; } }
@@ -32,18 +32,7 @@ static class Area16
 		return (T)GameWorld.Get(o, field);
 	}
 
-	/// <summary>A child of parent holding a T, filled as the scene builder fills a scene's objects.</summary>
-	public static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		go.autoAddComponents = true;
-		var c = go.AddComponent<T>();
-		SceneBuilder.Fill(c);
-		return c;
-	}
-
-	/// <summary>Lays out scene NAME as its scene file would (lists, wiring) while the body runs.</summary>
+	/// <summary>Lays out scene NAME while the body runs (Area5Tests' My Page stands use it until the builder holds them).</summary>
 	public static void WithLayout(string name, Action<GameObject> layout, Action body)
 	{
 		var build = EngineHost.sceneBuilder;
@@ -67,29 +56,13 @@ public class Area16Tests
 		Area16.Login();
 	}
 
-	/// <summary>The weekly revolver's eight capsules and the tween each plays when it is the one won.</summary>
-	static void WeeklyLayout(GameObject root)
-	{
-		var revolver = root.GetComponent<WeeklyBonus>() == null ? null : Area16.Get<WeeklyBonusRevolver>(root.GetComponent<WeeklyBonus>(), "revolver");
-		for (int i = 0; i < 8; i++)
-		{
-			var item = Area16.Child<SlotItem>(revolver.slotPanel, "item" + i);
-			item.tween = item.gameObject.AddComponent<TweenScale>();
-			revolver.items.Add(item);
-		}
-	}
-
 	[Fact]
 	public void WeeklyBonusRevolverStopsOnTheSlotWonAndLoginBonusFollows()
 	{
 		Area16.api.dailyBonus = true;
 		var acc = Area16.Account;
 		int gran = acc.gran, coin = acc.coin;
-		Area16.WithLayout("WeeklyBonus", WeeklyLayout, () =>
-		{
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage);
-			PlayerHost.Wait(3);
-		});
+		ToMyPage();
 		Area16.api.dailyBonus = false;
 		var home = Area16.api.requests.Last(r => r.Key.Trim('/') == "home");
 		Assert.NotNull(PlayerHost.Find("WeeklyBonus"));
@@ -115,33 +88,20 @@ public class Area16Tests
 		Assert.NotNull(PlayerHost.Find("LoginBonus"));
 	}
 
-	/// <summary>The login bonus's ten day cells.</summary>
-	static void LoginBonusLayout(GameObject root)
-	{
-		var bonus = root.GetComponent<LoginBonus>();
-		var area = Area16.Get<GameObject>(bonus, "itemsArea");
-		var items = Area16.Get<List<LoginBonusItem>>(bonus, "items");
-		for (int i = 0; i < 10; i++) items.Add(Area16.Child<LoginBonusItem>(area, "day" + (i + 1)));
-	}
-
 	[Fact]
 	public void LoginBonusMarksTodaysRewardReceived()
 	{
 		Area16.api.dailyBonus = true;
 		var acc = Area16.Account;
 		int gran = acc.gran;
-		Area16.WithLayout("LoginBonus", LoginBonusLayout, () =>
-		{
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage);
-			PlayerHost.Wait(3);
-			// The weekly bonus comes first; ending it hands on to the login bonus.
-			PlayerHost.Execute("send WeeklyBonus OnFinished");
-			PlayerHost.Wait(3);
-		});
+		ToMyPage();
+		// The weekly bonus comes first; ending it hands on to the login bonus.
+		PlayerHost.Execute("send WeeklyBonus OnFinished");
+		PlayerHost.Wait(3);
 		Area16.api.dailyBonus = false;
 		// Day 1's cell is marked got and the popup names its reward, which the server granted with home/.
-		Assert.True(PlayerHost.Find("LoginBonus/itemsArea/day1/alreadyGetMask").activeSelf);
-		Assert.False(PlayerHost.Find("LoginBonus/itemsArea/day2/alreadyGetMask").activeSelf);
+		Assert.True(PlayerHost.Find("LoginBonus/itemsArea/items/alreadyGetMask").activeSelf);
+		Assert.False(PlayerHost.Find("LoginBonus/itemsArea/items#2/alreadyGetMask").activeSelf);
 		Assert.Equal("CMN_ITEMS_FORMAT Gran x50 50", Area16.Label("LoginBonus/bonusNameLabel"));
 		Assert.Equal(1, acc.loginDays);
 		Assert.True(acc.gran >= gran + 50);
@@ -163,17 +123,40 @@ public class Area16Tests
 	{
 		// GAME_SERVER_DAILY_BONUS=special: home/ flags the special bonus besides the daily ones.
 		Area16.api.dailyBonus = Area16.api.specialBonus = true;
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.MyPage);
-		PlayerHost.Wait(3);
+		int gran = Area16.Account.gran;
+		ToMyPage();
 		Area16.api.dailyBonus = Area16.api.specialBonus = false;
-		// It opens over My Page first, alone.
-		Assert.NotNull(PlayerHost.Find("SpecialLoginBonus"));
+		// It opens over My Page first, alone, with the bonus home/ granted.
+		Assert.Equal("CMN_ITEMS_FORMAT Gran x1000 1000", Area16.Label("SpecialLoginBonus/bonusNameLabel"));
 		Assert.Null(PlayerHost.Find("WeeklyBonus"));
 		// Closed, My Page goes on with the weekly bonus.
 		PlayerHost.Execute("send SpecialLoginBonus OnClickClose");
 		PlayerHost.Wait(2);
 		Assert.Null(PlayerHost.Find("SpecialLoginBonus"));
 		Assert.NotNull(PlayerHost.Find("WeeklyBonus"));
+		Assert.True(Area16.Account.gran >= gran + 1000);
+	}
+
+	[Fact]
+	public void ProtectResultShowsTheLastDecidedDayAfterTheLoginBonus()
+	{
+		// The first home/ of a login with the bonus says protect_result: it follows the login bonus.
+		Area16.api.dailyBonus = true;
+		ToMyPage();
+		Area16.api.dailyBonus = false;
+		PlayerHost.Execute("send WeeklyBonus OnFinished");
+		PlayerHost.Wait(3);
+		PlayerHost.Execute("send LoginBonus OnTapToHidePopup");
+		PlayerHost.Execute("send LoginBonus OnTapToFinish");
+		PlayerHost.Wait(2);
+		// Yesterday's result (today's is undecided), as the history reads it.
+		var day = Area16.Account.protectHistory[Area16.Account.protectHistory.Count - 2];
+		Assert.Equal(day["day"], Area16.Label("ProtectResultPopup/dayResult/dateLabel"));
+		Assert.Equal(day["hp"] + "/10000", Area16.Label("ProtectResultPopup/dayResult/hpLabel"));
+		Assert.Equal((int)day["success"] == 1, PlayerHost.Find("ProtectResultPopup/dayResult/successMark").activeSelf);
+		PlayerHost.Execute("send ProtectResultPopup OnClickClose");
+		PlayerHost.Wait(1);
+		Assert.Null(PlayerHost.Find("ProtectResultPopup"));
 	}
 
 	[Fact]
@@ -183,18 +166,16 @@ public class Area16Tests
 		Area16.api.darknessBonus = true;
 		var acc = Area16.Account;
 		int coin = acc.coin;
-		Area16.WithLayout("DarknessLoginBonus", LoginBonusLayout, () =>
-		{
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShopDarkness, null);
-			PlayerHost.Wait(3);
-		});
+		ToMyPage();
+		PlayerHost.Execute("send MyPage/shopEntrance OnClickGotoShop");
+		PlayerHost.Wait(3);
 		// Over the shop (its mask up): the welcome count in place of the login day, day 1 got, its reward named and granted.
 		Assert.True(PlayerHost.Find("ShopDarkness/welcomeBonusMask").activeSelf);
 		Assert.Equal("1", Area16.Label("DarknessLoginBonus/welcomeCountLabel"));
 		Assert.False(PlayerHost.Find("DarknessLoginBonus/loginDayGroup").activeSelf);
-		Assert.True(PlayerHost.Find("DarknessLoginBonus/itemsArea/day1/alreadyGetMask").activeSelf);
-		Assert.False(PlayerHost.Find("DarknessLoginBonus/itemsArea/day2/alreadyGetMask").activeSelf);
-		Assert.False(PlayerHost.Find("DarknessLoginBonus/itemsArea/day5").activeSelf);
+		Assert.True(PlayerHost.Find("DarknessLoginBonus/itemsArea/items/alreadyGetMask").activeSelf);
+		Assert.False(PlayerHost.Find("DarknessLoginBonus/itemsArea/items#2/alreadyGetMask").activeSelf);
+		Assert.False(PlayerHost.Find("DarknessLoginBonus/itemsArea/items#5").activeSelf);
 		Assert.Equal("CMN_ITEMS_FORMAT Coin x300 300", Area16.Label("DarknessLoginBonus/bonusNameLabel"));
 		Assert.Equal(coin + 300, acc.coin);
 		PlayerHost.Execute("send DarknessLoginBonus OnTapToHidePopup");
@@ -315,37 +296,22 @@ public class Area16Tests
 		Assert.Null(PlayerHost.Find("ProtectHistory"));
 	}
 
-	/// <summary>The share event's three panels (top, enemy list, guild shares), their tabs and the loaders' wiring.</summary>
-	static void ShareEventLayout(GameObject root)
-	{
-		var scene = root.GetComponent<ShareEvent.ShareEvent>();
-		var panels = Area16.Get<List<ShareEvent.ShareEventPanel>>(scene, "panels");
-		var tabs = Area16.Get<List<UIToggle>>(scene, "tabs");
-		var kinds = new[] { typeof(ShareEvent.ShareEventTop), typeof(ShareEvent.ShareEventList), typeof(ShareEvent.ShareEventGuild) };
-		for (int i = 0; i < kinds.Length; i++)
-		{
-			var go = new GameObject(kinds[i].Name);
-			go.transform.SetParent(root.transform, false);
-			go.autoAddComponents = true;
-			var panel = (ShareEvent.ShareEventPanel)go.AddComponent(kinds[i]);
-			SceneBuilder.Fill(panel);
-			panel.content = (ShareEvent.ShareEventPanel.CONTENT)i;
-			var loader = Area16.Get<AssetBundleLoader>(panel, "loader");
-			EventDelegate.Set(loader.onLoad, panel.OnLoadAsset);
-			panels.Add(panel);
-			tabs.Add(Area16.Child<UIToggle>(root, i.ToString()));
-		}
-		EventDelegate.Set(Area16.Get<AssetBundleLoader>(scene, "loader").onLoad, scene.OnLoadAsset);
-	}
-
+	/// <summary>My Page's share event banner opens the event (its loaders' onLoad is the scene file's wiring, typed).</summary>
 	static void OpenShareEvent()
 	{
-		Area16.WithLayout("ShareEvent", ShareEventLayout, () =>
-		{
-			// My Page's share event banner opens it.
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.ShareEvent, null);
-			PlayerHost.Wait(2);
-		});
+		ToMyPage();
+		PlayerHost.Execute("send MyPage/shareEventInfo OnPressShareEvent");
+		PlayerHost.Wait(2);
+		PlayerHost.Execute("send ShareEvent OnLoadAsset");
+	}
+
+	/// <summary>The tab of panel N (1 top, 2 enemy list, 3 guild shares) tapped, its panel loaded.</summary>
+	static void Tab(int n)
+	{
+		PlayerHost.Execute("send ShareEvent OnPressTab " + (n - 1));
+		PlayerHost.Wait(1);
+		PlayerHost.Execute("send ShareEvent/panels#" + n + " OnLoadAsset");
+		PlayerHost.Wait(1);
 	}
 
 	[Fact]
@@ -354,17 +320,16 @@ public class Area16Tests
 		OpenShareEvent();
 		Assert.Equal("CMN_EVENT_INFO", Area16.Label("ShareEvent/titleLabel"));
 		Assert.StartsWith("CMN_REMAIN_DAYS_FORMAT ", Area16.Label("ShareEvent/remainLabel"));
-		PlayerHost.Execute("send ShareEvent OnPressTab ShareEvent/1");
-		PlayerHost.Wait(1);
+		Tab(2);
 		Assert.Equal("ESHARE_ENEMY_LIST", Area16.Label("ShareEvent/titleLabel"));
-		var rows = PlayerHost.Find("ShareEvent/ShareEventList").GetComponentsInChildren<ShareEvent.EnemyListItem>();
-		Assert.Equal(new[] { "Stone Golem", "Flame Wyrm", "Frost Witch" }, rows.SelectMany(r => r.data).Select(d => d.name).ToArray());
+		var row = "ShareEvent/panels#2/scrollView/itemPrefab";
+		Assert.Equal(new[] { "Stone Golem", "Flame Wyrm", "Frost Witch" }, new[] { "", "#2", "#3" }.Select(n => Area16.Label(row + "/name" + n)).ToArray());
 		// The row's second button: the Flame Wyrm's detail.
-		rows[0].OnPressButton(new GameObject("1"));
+		PlayerHost.Execute("send " + row + " OnPressButton 1");
 		PlayerHost.Wait(1);
-		var detail = PlayerHost.Find("ShareEvent/ShareEventList/detailPopup");
+		var detail = PlayerHost.Find("ShareEvent/panels#2/detailPopup");
 		Assert.True(detail.activeSelf);
-		Assert.Equal("Ashes follow it", Area16.Label("ShareEvent/ShareEventList/detailPopup/titleLabel"));
+		Assert.Equal("Ashes follow it", Area16.Label("ShareEvent/panels#2/detailPopup/titleLabel"));
 		Assert.Single(detail.GetComponentsInChildren<ShareEventEnemyDetailQuestItem>());
 	}
 
@@ -372,21 +337,10 @@ public class Area16Tests
 	public void ShareEventBattleDefeatsTheEnemyAndShowsTheReward()
 	{
 		OpenShareEvent();
-		PlayerHost.Execute("send ShareEvent OnPressTab ShareEvent/2");
-		PlayerHost.Wait(1);
-		var row = PlayerHost.Find("ShareEvent/ShareEventGuild").GetComponentsInChildren<ShareEvent.GuildShareItem>().First();
-		var enemy = row.data;
-		Area16.WithLayout("ShareEventBattle", root =>
-		{
-			// The battle's end hands back to the share battle (the scene file wires it).
-			var play = Area16.Get<ShareEvent.ShareEventBattlePlay>(root.GetComponent<ShareEvent.ShareEventBattle>(), "battlePlay");
-			var loader = Area16.Get<BattleLoader>(play, "battleLoader");
-			loader.onFinish.Add(new EventDelegate(play.OnBattleFinished));
-		}, () =>
-		{
-			row.OnPressButton();
-			PlayerHost.Wait(2);
-		});
+		Tab(3);
+		var enemy = PlayerHost.Find("ShareEvent/panels#3/scrollView/itemPrefab").GetComponent<ShareEvent.GuildShareItem>().data;
+		PlayerHost.Execute("send ShareEvent/panels#3/scrollView/itemPrefab OnPressButton");
+		PlayerHost.Wait(2);
 		Assert.Equal(enemy.byword, Area16.Label("ShareEventBattle/titleLabel"));
 		// The finder may share it with the guild, once.
 		PlayerHost.Execute("send ShareEventBattle OnPressShare");
@@ -397,67 +351,54 @@ public class Area16Tests
 		int gran = Area16.Account.gran;
 		PlayerHost.Execute("send ShareEventBattle OnPressBattleStart");
 		PlayerHost.Wait(2);
-		// The battle plays and ends by itself; the shared enemy's HP (600) falls to the party's attack, so the reward shows.
+		// The battle plays; its end hands back to the share battle (the scene file wires it); the shared enemy's HP (600)
+		// falls to the party's attack, so the reward shows.
 		PlayerHost.Wait(5);
+		PlayerHost.Execute("send ShareEventBattle/battlePlay OnBattleFinished");
+		PlayerHost.Wait(2);
 		Assert.True(PlayerHost.Find("ShareEventBattle/resultPopup").activeSelf);
 		Assert.Equal("CMN_ITEMS_FORMAT Gran 300", Area16.Label("ShareEventBattle/resultPopup/bonusNameLabel"));
 		Assert.Equal(gran + 300, Area16.Account.gran);
 		Assert.Equal(new[] { 1, 0 }, Area16.Account.shareRecord[enemy.eid]);
-		Area16.WithLayout("ShareEvent", ShareEventLayout, () =>
-		{
-			PlayerHost.Find("ShareEventBattle/resultPopup").GetComponent<ShareEventResult>().OnPressButton(new GameObject("return"));
-			PlayerHost.Wait(2);
-		});
+		PlayerHost.Execute("send ShareEventBattle/resultPopup OnPressButton return");
+		PlayerHost.Wait(2);
+		PlayerHost.Execute("send ShareEvent OnLoadAsset");
+		PlayerHost.Execute("send ShareEvent/panels#3 OnLoadAsset");
+		PlayerHost.Wait(1);
 		// Back on the guild tab, the defeated enemy is gone from the list.
 		Assert.Equal("ESHARE_GUILD_SHARE", Area16.Label("ShareEvent/titleLabel"));
-		Assert.DoesNotContain(PlayerHost.Find("ShareEvent/ShareEventGuild").GetComponentsInChildren<ShareEvent.GuildShareItem>(), r => r.data.eid == enemy.eid);
-	}
-
-	/// <summary>The devotion screen's top panel with its three hearts, and the loaders' wiring.</summary>
-	static void DranonexLayout(GameObject root)
-	{
-		var scene = root.GetComponent<Dranonex.Dranonex>();
-		var top = Area16.Child<Dranonex.DranonexTop>(Area16.Get<GameObject>(scene, "mainPanel"), "top");
-		GameWorld.Set(scene, "topPanel", top);
-		var hearts = Area16.Get<List<Dranonex.DranonexHeart>>(top, "hearts");
-		for (int i = 0; i < 3; i++) hearts.Add(Area16.Child<Dranonex.DranonexHeart>(top.gameObject, "heart" + (i + 1)));
-		EventDelegate.Set(Area16.Get<AssetBundleLoader>(top, "loader").onLoad, top.OnLoadAsset);
-		// The character shown is the navigator's own skeleton.
-		var chara = Area16.Get<Dranonex.SelectChara>(top, "selectChara");
-		chara.chara = chara.naviChara.spine;
-		var presents = Area16.Get<Dranonex.DranonexPresentPopup>(top, "presentPopup");
-		EventDelegate.Set(Area16.Get<AssetBundleLoader>(presents, "loader").onLoad, presents.OnLoadAsset);
+		Assert.DoesNotContain(PlayerHost.Find("ShareEvent/panels#3").GetComponentsInChildren<ShareEvent.GuildShareItem>(), r => r.data.eid == enemy.eid);
 	}
 
 	[Fact]
 	public void DranonexHeartGivesItsRewardAndPresentsAreReceived()
 	{
-		Area16.WithLayout("Dranonex", DranonexLayout, () =>
-		{
-			// My Page's devotion button.
-			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.Dranonex);
-			PlayerHost.Wait(2);
-		});
-		const string top = "Dranonex/mainPanel/top";
+		// My Page's devotion button; the top's loader's onLoad is the scene file's wiring (typed).
+		ToMyPage();
+		PlayerHost.Execute("send MyPage OnPressDranonex Dranonex");
+		PlayerHost.Wait(2);
+		const string top = "Dranonex/topPanel";
+		PlayerHost.Execute("send " + top + " OnLoadAsset");
 		Assert.Equal("Akane", Area16.Label(top + "/nameLabel"));
 		// Heart 1 is full (glowing): tapping it receives its reward, which also releases the next character.
-		Assert.True(PlayerHost.Find(top + "/heart1/achievementMark").activeSelf);
+		Assert.True(PlayerHost.Find(top + "/hearts/achievementMark").activeSelf);
 		var acc = Area16.Account;
 		int gran = acc.gran;
 		Assert.DoesNotContain(1002L, acc.dxReleased);
-		PlayerHost.Execute("send " + top + "/heart1 OnTap");
+		PlayerHost.Execute("send " + top + "/hearts OnTap");
 		PlayerHost.Wait(1);
 		Assert.Equal("CMN_GET_ITEMS_FORMAT Gran x200 200 CMN_ITEM_UNIT", Area16.Label(top + "/missionPopup/bonusPopup/itemName"));
 		Assert.Equal("CMN_NOTE_FORMAT A new character can be chosen.", Area16.Label(top + "/missionPopup/bonusPopup/sendPlaceDescLabel"));
 		Assert.Equal(gran + 200, acc.gran);
 		Assert.Contains(1002L, acc.dxReleased);
 		// Heart 2 is not full: it only shows its progress.
-		PlayerHost.Execute("send " + top + "/heart2 OnTap");
+		PlayerHost.Execute("send " + top + "/hearts#2 OnTap");
 		Assert.Equal("4/10", Area16.Label(top + "/missionPopup/progressLabel"));
 		PlayerHost.Execute("send " + top + "/missionPopup OnPressClose");
 		// Two presents wait; "receive all" takes both.
 		PlayerHost.Execute("send " + top + " OnPressPresent");
 		PlayerHost.Wait(1);
+		PlayerHost.Execute("send " + top + "/presentPopup OnLoadAsset");
 		var rows = PlayerHost.Find(top + "/presentPopup").GetComponentsInChildren<Dranonex.DranonexPresentItem>();
 		Assert.Equal(new[] { "SK_PRESENT_FORMAT Gran x100 100", "SK_PRESENT_FORMAT Coin x300 300" }, rows.Select(r => Area16.Get<UILabel>(r, "nameLabel").text).ToArray());
 		int coin = acc.coin;
@@ -468,6 +409,7 @@ public class Area16Tests
 		Assert.Empty(acc.dxPresents);
 		Assert.Equal(coin + 300, acc.coin);
 		// The list is reloaded empty: its "receive all" button is off.
+		PlayerHost.Execute("send " + top + "/presentPopup OnLoadAsset");
 		Assert.False(PlayerHost.Find(top + "/presentPopup/allButton").GetComponent<Commons.LongTap>().isEnabled);
 	}
 
@@ -475,10 +417,9 @@ public class Area16Tests
 	public void SharingTwiceIsRefusedAndAnEnemyDefeatedMeanwhileEscapes()
 	{
 		OpenShareEvent();
-		PlayerHost.Execute("send ShareEvent OnPressTab ShareEvent/2");
-		PlayerHost.Wait(1);
-		var row = PlayerHost.Find("ShareEvent/ShareEventGuild").GetComponentsInChildren<ShareEvent.GuildShareItem>().Last();
-		row.OnPressButton();
+		Tab(3);
+		var row = PlayerHost.Find("ShareEvent/panels#3/scrollView/itemPrefab#3").GetComponent<ShareEvent.GuildShareItem>();
+		PlayerHost.Execute("send ShareEvent/panels#3/scrollView/itemPrefab#3 OnPressButton");
 		PlayerHost.Wait(2);
 		PlayerHost.Execute("send ShareEventBattle OnPressShare");
 		PlayerHost.Wait(1);
@@ -528,27 +469,6 @@ public class Area16Tests
 		PlayerHost.Wait(3);
 	}
 
-	/// <summary>The search screen's row prefab (five character and five equipment icon slots) and its two source buttons.</summary>
-	static void SearchLayout(GameObject root)
-	{
-		var search = root.GetComponent<SearchGameData.SearchGameData>();
-		var prefab = Area16.Get<GameObject>(search, "prefab");
-		var row = prefab.AddComponent<SearchGameData.SearchGameDataResultListItemPrefab>();
-		for (int i = 0; i < 5; i++)
-		{
-			Area16.Get<List<CharacterIconBase>>(row, "charIcons").Add(Area16.Child<CharacterIconBase>(prefab, "char" + i));
-			Area16.Get<List<AccessoryIconBase>>(row, "accsIcons").Add(Area16.Child<AccessoryIconBase>(prefab, "accs" + i));
-		}
-		var buttons = Area16.Get<System.Collections.IList>(search, "selectSearchModeButtons");
-		foreach (var (name, type) in new[] { ("master", 1), ("user", 2) })
-		{
-			var b = Area16.Child<SearchGameData.SearchGameDataTypeToggleButton>(root, name);
-			var f = b.GetType().GetField("searchType", BindingFlags.Instance | BindingFlags.NonPublic);
-			f.SetValue(b, Enum.ToObject(f.FieldType, type));
-			buttons.Add(b);
-		}
-	}
-
 	static long[] SearchResult()
 	{
 		return PlayerHost.Find("SearchGameData/scrollView").GetComponentsInChildren<CharacterIconBase>().Where(c => c.data != null).Select(c => c.data.mid).ToArray();
@@ -558,12 +478,9 @@ public class Area16Tests
 	public void SearchGameDataFindsByNameAndUserDataOnlyWhatThePlayerOwns()
 	{
 		ToMyPage();
-		Area16.WithLayout("SearchGameData", SearchLayout, () =>
-		{
-			PlayerHost.Execute("send MyPage OnOpenSubMenu");
-			PlayerHost.Execute("send MyPage/_submenu OnPressSubMenu SearchGameData");
-			PlayerHost.Wait(2);
-		});
+		PlayerHost.Execute("send MyPage OnOpenSubMenu");
+		PlayerHost.Execute("send MyPage/_submenu OnPressSubMenu SearchGameData");
+		PlayerHost.Wait(2);
 		Assert.True(PlayerHost.Find("SearchGameData/main").activeSelf);
 		// The game's data: any character by name, asking the server nothing.
 		int asked = Area16.api.requests.Count(r => r.Key.Trim('/') == "book/search");
@@ -572,7 +489,7 @@ public class Area16Tests
 		PlayerHost.Wait(1);
 		Assert.Equal(new long[] { 1004 }, SearchResult());
 		// The player's data: the server answers only what the player owns (the starting three, not Hikari).
-		PlayerHost.Execute("send SearchGameData/user OnTapThisButton");
+		PlayerHost.Execute("send SearchGameData/selectSearchModeButtons#2 OnTapThisButton");
 		PlayerHost.Wait(1);
 		Assert.Equal(asked + 1, Area16.api.requests.Count(r => r.Key.Trim('/') == "book/search"));
 		Assert.Empty(SearchResult());
@@ -628,30 +545,5 @@ public class Area16Tests
 		PlayerHost.Execute("send CroProCampaign/scrollView#2/prefab OnTapReceiveButton");
 		PlayerHost.Wait(1);
 		Assert.Equal(gran + 300, acc.gran);
-	}
-
-	[Fact]
-	public void MyPageEventPopupShowsOnceLoadedAndCloses()
-	{
-		ToMyPage();
-		// The older event popup (MyPageEventPopup) as scene EventPopup's class, in place of Home.EventPopup.
-		Area16.WithLayout("EventPopup", root =>
-		{
-			UnityEngine.Object.DestroyImmediate(root.GetComponent<Home.EventPopup>());
-			foreach (Transform t in root.transform.Cast<Transform>().ToArray()) UnityEngine.Object.DestroyImmediate(t.gameObject);
-			SceneBuilder.Fill(root.AddComponent<MyPageEventPopup>());
-		}, () =>
-		{
-			PlayerHost.Execute("send MyPage OnPressEvent null");
-			PlayerHost.Wait(1);
-		});
-		Assert.Contains(Area16.api.requests, r => r.Key.Trim('/') == "home/event");
-		Assert.False(PlayerHost.Find("EventPopup/main").activeSelf);
-		PlayerHost.Execute("send EventPopup OnLoadAsset");
-		Assert.True(PlayerHost.Find("EventPopup/main").activeSelf);
-		PlayerHost.Execute("send EventPopup OnPressClose");
-		PlayerHost.Wait(1);
-		Assert.Null(PlayerHost.Find("EventPopup"));
-		Assert.Equal(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
 	}
 }

@@ -160,20 +160,9 @@ public class Area17Tests
 	public void DebugCharaBuildsTheChosenCharacterAndPlaysAMotionOfIt()
 	{
 		OpenDebugMenu();
-		// The scene file holds the fade shaders (an empty list stops OnReceiveCharaList at shaderNames[0]); laid out here.
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = name =>
-		{
-			var root = build(name);
-			if (name == "DebugChara") GameWorld.Set(root.GetComponent<DebugChara>(), "shaders", new System.Collections.Generic.List<Shader> { Shader.Find("Fade/Circle"), Shader.Find("Fade/Wipe") });
-			return root;
-		};
-		try
-		{
-			PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#1");
-			PlayerHost.Wait(2f);
-		}
-		finally { EngineHost.sceneBuilder = build; }
+		PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#1");
+		PlayerHost.Wait(2f);
+		// The scene's fade shaders.
 		Assert.Equal(new[] { "Circle", "Wipe" }, PlayerHost.Find("DebugChara/fadeList").GetComponent<UIPopupList>().items);
 		// The loader's onLoad (scene wiring) fills the character list from the server's master ids.
 		PlayerHost.Execute("send DebugChara OnLoadAsset");
@@ -203,7 +192,21 @@ public class Area17Tests
 	}
 
 	[Fact]
-	public void DebugSpinePlaysAnAnimationOfTheChosenSkeletonUntilItCompletes()
+	public void DebugScenesQuestStarts()
+	{
+		OpenDebugMenu();
+		PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#4");
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("type DebugScene/questList 2");
+		PlayerHost.Execute("send DebugScene OnPlayQuest");
+		PlayerHost.Wait(3f);
+		// The debug quest (1010100) is the server's, open and free: the run starts on it.
+		Assert.Equal(1010100, (int)GameWorld.Me().questRun["qid"]);
+		Assert.NotNull(PlayerHost.Find("QuestPlay"));
+	}
+
+	[Fact]
+	public void DebugSpinePlaysEachSkeletonAndAnAnimationUntilItCompletes()
 	{
 		OpenDebugMenu();
 		PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#3");
@@ -212,6 +215,15 @@ public class Area17Tests
 		var list = PlayerHost.Find("DebugSpine/spineList").GetComponent<UIPopupList>().items;
 		Assert.Equal(10, list.Count);
 		Assert.Equal(list.OrderBy(x => x).ToList(), list);
+		var spine = PlayerHost.Find("DebugSpine/spine").GetComponent<SpineUtility>();
+		foreach (var name in list.ToList())
+		{
+			PlayerHost.Execute("type DebugSpine/spineList " + name);
+			PlayerHost.Execute("send DebugSpine OnChangeSpineList");
+			PlayerHost.Wait(1f);
+			PlayerHost.Execute("send DebugSpine OnPlay");
+			Assert.Equal(PlayerHost.Find("DebugSpine/animationList").GetComponent<UIPopupList>().items[0], spine.state.ToString());
+		}
 		PlayerHost.Execute("type DebugSpine/spineList Battle Win");
 		PlayerHost.Execute("send DebugSpine OnChangeSpineList");
 		PlayerHost.Wait(1f);
@@ -220,7 +232,6 @@ public class Area17Tests
 		Assert.Equal(new[] { "win01_in", "win01_loop" }, anims.items);
 		PlayerHost.Execute("type DebugSpine/animationList win01_loop");
 		PlayerHost.Execute("send DebugSpine OnPlay");
-		var spine = PlayerHost.Find("DebugSpine/spine").GetComponent<SpineUtility>();
 		Assert.Equal("win01_loop", spine.state.ToString());
 		// Play stays off until the animation completes.
 		var button = PlayerHost.Find("DebugSpine/button").GetComponent<UIButton>();
