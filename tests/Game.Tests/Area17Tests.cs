@@ -66,8 +66,11 @@ public class Area17Tests
 		Assert.DoesNotContain("sample_short", names);
 		PlayerHost.Execute("send StoryDebug/scrollView/itemPrefab#2 OnTapButton");
 		PlayerHost.Wait(1f);
-		Assert.NotNull(PlayerHost.Find("Story"));
 		Assert.Equal("A0102001", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "story").Value["name"]);
+		// The loader's onLoad (the scene file's wiring) starts it: its first line shows.
+		PlayerHost.Execute("send Story OnLoadAsset");
+		PlayerHost.Wait(3f);
+		Assert.Equal("Story A0102001: the journey begins.", Label("Story/monoText"));
 	}
 
 	[Fact]
