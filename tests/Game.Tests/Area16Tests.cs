@@ -191,17 +191,21 @@ public class Area16Tests
 		Assert.Equal(1, acc.welcomeDays);
 	}
 
-	/// <summary>A survey mission's row of the mission list (enquete 1 of the server stand-in), tapped: it opens the survey.</summary>
-	static MissionListItem OpenSurvey()
+	const string SurveyRow = "Mission/grid/itemPrefab#2";
+
+	/// <summary>My Page's mission list, its normal missions' survey row (enquete 1 of the server stand-in) tapped: it opens the survey.</summary>
+	static void OpenSurvey()
 	{
-		var row = new GameObject("missionRow");
-		row.autoAddComponents = true;
-		var item = row.AddComponent<MissionListItem>();
-		SceneBuilder.Fill(item);
-		item.Init(new MissionListItem.Data(new Dictionary<string, object> { { "name", "Answer the survey" }, { "enqueteid", 1 }, { "rate", 0 }, { "progress", "0/1" } }));
-		PlayerHost.Execute("click missionRow");
+		if (PlayerHost.Find("Mission") == null)
+		{
+			ToMyPage();
+			PlayerHost.Execute("send MyPage OnPressMenu Mission");
+			PlayerHost.Wait(1);
+			PlayerHost.Execute("send Mission OnClickTab 2");
+			PlayerHost.Wait(1);
+		}
+		PlayerHost.Execute("click " + SurveyRow);
 		PlayerHost.Wait(2);
-		return item;
 	}
 
 	static void Choose(string text)
@@ -215,7 +219,7 @@ public class Area16Tests
 	[Fact]
 	public void SurveyAnsweredAndSent()
 	{
-		var item = OpenSurvey();
+		OpenSurvey();
 		Assert.Equal("A short survey about the game: three questions.", Area16.Label("UserEnquete/preConfirmDescLabel"));
 		PlayerHost.Execute("send UserEnquete ClickPreConfirmYesButton");
 		Assert.Equal("Q.1/3", Area16.Label("UserEnquete/answerPage/qNoLabel"));
@@ -236,8 +240,8 @@ public class Area16Tests
 		Assert.Equal(gran + 100, Area16.Account.gran);
 		Assert.Equal("Thank you for answering! 100 gran were sent.", Alert.cautionDesc);
 		// The mission row shows the survey done, and the survey closed.
-		Assert.Equal("100%", Area16.Label("missionRow/rateLabel"));
-		Assert.True(PlayerHost.Find("missionRow/getMark").activeSelf);
+		Assert.Equal("100%", Area16.Label(SurveyRow + "/rateLabel"));
+		Assert.True(PlayerHost.Find(SurveyRow + "/getMark").activeSelf);
 		Assert.Null(PlayerHost.Find("UserEnquete"));
 	}
 
