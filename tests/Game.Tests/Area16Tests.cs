@@ -31,20 +31,6 @@ static class Area16
 	{
 		return (T)GameWorld.Get(o, field);
 	}
-
-	/// <summary>Lays out scene NAME while the body runs (Area5Tests' My Page stands use it until the builder holds them).</summary>
-	public static void WithLayout(string name, Action<GameObject> layout, Action body)
-	{
-		var build = EngineHost.sceneBuilder;
-		EngineHost.sceneBuilder = n =>
-		{
-			var root = build(n);
-			if (n == name) layout(root);
-			return root;
-		};
-		try { body(); }
-		finally { EngineHost.sceneBuilder = build; }
-	}
 }
 
 /// <summary>Area 16 (events, bonuses, campaigns): the jobs through their scenes, against the server stand-in.</summary>
@@ -300,22 +286,19 @@ public class Area16Tests
 		Assert.Null(PlayerHost.Find("ProtectHistory"));
 	}
 
-	/// <summary>My Page's share event banner opens the event (its loaders' onLoad is the scene file's wiring, typed).</summary>
+	/// <summary>My Page's share event banner opens the event.</summary>
 	static void OpenShareEvent()
 	{
 		ToMyPage();
 		PlayerHost.Execute("send MyPage/shareEventInfo OnPressShareEvent");
 		PlayerHost.Wait(2);
-		PlayerHost.Execute("send ShareEvent OnLoadAsset");
 	}
 
-	/// <summary>The tab of panel N (1 top, 2 enemy list, 3 guild shares) tapped, its panel loaded.</summary>
+	/// <summary>The tab of panel N (1 top, 2 enemy list, 3 guild shares) tapped.</summary>
 	static void Tab(int n)
 	{
 		PlayerHost.Execute("send ShareEvent OnPressTab " + (n - 1));
-		PlayerHost.Wait(1);
-		PlayerHost.Execute("send ShareEvent/panels#" + n + " OnLoadAsset");
-		PlayerHost.Wait(1);
+		PlayerHost.Wait(2);
 	}
 
 	[Fact]
@@ -355,20 +338,15 @@ public class Area16Tests
 		int gran = Area16.Account.gran;
 		PlayerHost.Execute("send ShareEventBattle OnPressBattleStart");
 		PlayerHost.Wait(2);
-		// The battle plays; its end hands back to the share battle (the scene file wires it); the shared enemy's HP (600)
-		// falls to the party's attack, so the reward shows.
-		PlayerHost.Wait(5);
-		PlayerHost.Execute("send ShareEventBattle/battlePlay OnBattleFinished");
+		// The battle plays to its ending, tapped; the shared enemy's HP (600) falls to the party's attack, so the reward shows.
+		Assert.True(TapBattleEnding());
 		PlayerHost.Wait(2);
 		Assert.True(PlayerHost.Find("ShareEventBattle/resultPopup").activeSelf);
 		Assert.Equal("CMN_ITEMS_FORMAT Gran 300", Area16.Label("ShareEventBattle/resultPopup/bonusNameLabel"));
 		Assert.Equal(gran + 300, Area16.Account.gran);
 		Assert.Equal(new[] { 1, 0 }, Area16.Account.shareRecord[enemy.eid]);
 		PlayerHost.Execute("send ShareEventBattle/resultPopup OnPressButton return");
-		PlayerHost.Wait(2);
-		PlayerHost.Execute("send ShareEvent OnLoadAsset");
-		PlayerHost.Execute("send ShareEvent/panels#3 OnLoadAsset");
-		PlayerHost.Wait(1);
+		PlayerHost.Wait(3);
 		// Back on the guild tab, the defeated enemy is gone from the list.
 		Assert.Equal("ESHARE_GUILD_SHARE", Area16.Label("ShareEvent/titleLabel"));
 		Assert.DoesNotContain(PlayerHost.Find("ShareEvent/panels#3").GetComponentsInChildren<ShareEvent.GuildShareItem>(), r => r.data.eid == enemy.eid);
@@ -377,12 +355,11 @@ public class Area16Tests
 	[Fact]
 	public void DranonexHeartGivesItsRewardAndPresentsAreReceived()
 	{
-		// My Page's devotion button; the top's loader's onLoad is the scene file's wiring (typed).
+		// My Page's devotion button.
 		ToMyPage();
 		PlayerHost.Execute("send MyPage OnPressDranonex Dranonex");
 		PlayerHost.Wait(2);
 		const string top = "Dranonex/topPanel";
-		PlayerHost.Execute("send " + top + " OnLoadAsset");
 		Assert.Equal("Akane", Area16.Label(top + "/nameLabel"));
 		// Heart 1 is full (glowing): tapping it receives its reward, which also releases the next character.
 		Assert.True(PlayerHost.Find(top + "/hearts/achievementMark").activeSelf);
@@ -402,7 +379,6 @@ public class Area16Tests
 		// Two presents wait; "receive all" takes both.
 		PlayerHost.Execute("send " + top + " OnPressPresent");
 		PlayerHost.Wait(1);
-		PlayerHost.Execute("send " + top + "/presentPopup OnLoadAsset");
 		var rows = PlayerHost.Find(top + "/presentPopup").GetComponentsInChildren<Dranonex.DranonexPresentItem>();
 		Assert.Equal(new[] { "SK_PRESENT_FORMAT Gran x100 100", "SK_PRESENT_FORMAT Coin x300 300" }, rows.Select(r => Area16.Get<UILabel>(r, "nameLabel").text).ToArray());
 		int coin = acc.coin;
@@ -413,7 +389,6 @@ public class Area16Tests
 		Assert.Empty(acc.dxPresents);
 		Assert.Equal(coin + 300, acc.coin);
 		// The list is reloaded empty: its "receive all" button is off.
-		PlayerHost.Execute("send " + top + "/presentPopup OnLoadAsset");
 		Assert.False(PlayerHost.Find(top + "/presentPopup/allButton").GetComponent<Commons.LongTap>().isEnabled);
 	}
 
