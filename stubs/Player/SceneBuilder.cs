@@ -65,7 +65,7 @@ namespace Player
 			/// take the entry's number.</summary>
 			public int count;
 			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
-			/// serializable entries, entry i's object gets name i.</summary>
+			/// serializable entries, entry i's object gets name i; a list of assets (shaders) holds the assets of these names.</summary>
 			public string[] names;
 			/// <summary>The concrete class (full name) that the field or its entries hold ("A|B|...": entry i holds class i).</summary>
 			public string type;
@@ -256,6 +256,22 @@ namespace Player
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
+			{ "LoginBonus.items", new Part { count = 10, parent = "itemsArea" } },
+			{ "WeeklyBonusRevolver.items", new Part { count = 8, parent = "slotPanel" } },
+			{ "ShareEvent.panels", new Part { count = 3, type = "ShareEvent.ShareEventTop|ShareEvent.ShareEventList|ShareEvent.ShareEventGuild", set = new[] { "content=TOP|LIST|GUILD" } } },
+			{ "ShareEvent.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } }, { "ShareEventPanel.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "ShareEventBattlePlay.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "ShareEvent.tabs", new Part { names = new[] { "0", "1", "2" } } },
+			{ "EnemyListItem.items", new Part { count = 3 } },
+			{ "Dranonex.topPanel", new Part { type = "Dranonex.DranonexTop" } },
+			{ "DranonexTop.hearts", new Part { count = 3 } },
+			{ "DranonexTop.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } }, { "DranonexPresentPopup.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "SelectChara.chara", new Part { link = "naviChara/spine" } },
+			{ "SearchGameDataResultListItemPrefab.charIcons", new Part { count = 5 } },
+			{ "SearchGameDataResultListItemPrefab.accsIcons", new Part { count = 5 } },
+			{ "SearchGameData.selectSearchModeButtons", new Part { count = 2, set = new[] { "searchType=MASTER_DATA|USER_DATA" } } },
+			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
+			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
@@ -422,7 +438,7 @@ namespace Player
 							else foreach (var e in (IList)v) l.Add(e);
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
-						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
+						else if (IsSerializable(cur.GetType()) && cur.GetType().Assembly == GameAssembly && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
 							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
@@ -438,7 +454,7 @@ namespace Player
 		static bool IsSerializable(Type ft)
 		{
 			return ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
-				&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly == GameAssembly;
+				&& ft.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost, object keyOwner)
@@ -454,6 +470,8 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost, keyOwner));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(et) && part != null && part.names != null)
+					foreach (var n in part.names) items.Add(Resources.Load(n, et));
 				// Entries of serializable objects (a row's parts), filled in turn; entry i's fields take their parts' i-th names and values.
 				else if (IsSerializable(et) && p.depth < MaxDepth && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 					for (int i = 0; i < Entries(part); i++)
