@@ -102,6 +102,7 @@ namespace Player
 				type = "CompositionBaseSelect|CompositionMaterialSelect|CompositionConfirm|CompositionSkillConfirm|CompositionAccsConfirm|CompositionAwakeConfirm|CompositionAction|CompositionAccsAction|CompositionAwakeCharaAction|CompositionAwakeAccsAction|CompositionResult|CompositionAccsResult",
 				set = new[] { "content=BASE|MATERIAL|CONFIRM|SKILLCONFIRM|ACCSCONFIRM|AWAKECONFIRM|CHARACTION|ACCSACTION|AWAKECHARACTION|AWAKEACCSACTION|CHARRESULT|ACCSRESULT" } } },
 			{ "Composition.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Composition.exeError", new Part { hidden = true } },
 			{ "CompositionResult.abilities", new Part { count = 3 } },
 			{ "CompositionResult.skills", new Part { count = 3 } },
 			{ "CompositionAbilitySelect.items", new Part { count = 3 } },
