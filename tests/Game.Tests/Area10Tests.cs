@@ -194,10 +194,11 @@ public class Area10Tests
 		Assert.True(PlayerHost.Find("Shop/main").activeInHierarchy);
 	}
 
-	/// <summary>Opens the gacha from the footer.</summary>
+	/// <summary>Opens the gacha from the footer (shown, as My Page's scene shows it).</summary>
 	static void OpenGacha()
 	{
 		GameWorld.Login();
+		MonoSingleton<SceneManager>.instance.ShowFooter(false);
 		MonoSingleton<SceneManager>.instance.GetFooter().OnPressGacha();
 		PlayerHost.Wait(3f);
 	}
