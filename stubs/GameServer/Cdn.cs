@@ -13,8 +13,9 @@ namespace GameServer
 	/// Asset bundles are zip archives (as the AssetBundle stand-in reads them). "filelist" and "atlaslist" hold
 	/// one entry "filelist.txt" (lines "Version:N" and "name,hash,crc,length,preload", as AssetManifest parses);
 	/// "data/master/quest" holds the quest master files (Api.QuestMasterFiles: worldmap.json, chapterN.json);
-	/// a bundle of a Spine skeleton (skeletons) holds the blank skeleton "OBJECT.json"; any other name is a blank
-	/// bundle: a zip with no entries.
+	/// a bundle of a Spine skeleton (skeletons) holds the blank skeleton "OBJECT.json"; a quest's ground
+	/// "quest/playground/playground_N" holds "groundN.prefab", its atlas of the five background strips; any other name is a
+	/// blank bundle: a zip with no entries.
 	/// </summary>
 	public static class Cdn
 	{
@@ -32,23 +33,23 @@ namespace GameServer
 			(@"quest/play_cursor_\d+", "motion", new[] { "quest_move", "quest_move_touch" }),
 			(@"common/char_bg_effect_\d+", "motion", new[] { "fire", "water", "tree", "light", "dark", "god" }
 				.SelectMany(a => new[] { "N", "R", "SR", "SSR", "UR", "GOD", "SGOD" }.SelectMany(r => new[] { r, r + "+" }).Select(r => "detail_" + a + "_" + r)).ToArray()),
-			(@"battle_start/\d+", "skeleton", new[] { "vs_in:vs_in@0,vs_out@0.8,vs_end@1", "vs_loop" }),
+			(@"battle_start/\d+", "skeleton", new[] { "vs_in", "vs_loop" }),
 			(@"battle/result/(win|bosswin|enemywin)_\d+", "skeleton", new[] { "win01_in", "win01_loop" }),
 			(@"battle/result/lose_\d+", "skeleton", new[] { "lose01_in", "lose01_loop" }),
 			(@"home_bg/shop_dr_ef(/\d+|fect)", "motion", new[] { "yamishop" }),
+			(@"effect/\d+", "effect", new[] { "hit" }),
 		};
 
-		/// <summary>Spine JSON of a skeleton with a root bone and the named animations; "NAME:EVENT@TIME,..." is an animation
-		/// with the events the game waits for.</summary>
+		/// <summary>Events an animation fires, spread over its second: a battle's hit effect takes the hit ("dmg") and shows its
+		/// number ("num"); the battle's opening shows its names, hands over to the battle, then loops.</summary>
+		static readonly Dictionary<string, string[]> animEvents = new Dictionary<string, string[]> { { "hit", new[] { "dmg", "num" } }, { "vs_in", new[] { "vs_in", "vs_out", "vs_end" } } };
+
+		/// <summary>Spine JSON of a skeleton with a root bone and the named animations.</summary>
 		static string BlankSkeleton(string[] anims)
 		{
-			const string still = "\"bones\":{\"root\":{\"rotate\":[{\"time\":0,\"angle\":0},{\"time\":1,\"angle\":0}]}}";
-			return "{\"skeleton\":{},\"bones\":[{\"name\":\"root\"}],\"animations\":{" + string.Join(",", anims.Select(a =>
-			{
-				var p = a.Split(':');
-				var events = p.Length == 1 ? "" : ",\"events\":[" + string.Join(",", p[1].Split(',').Select(e => "{\"time\":" + e.Split('@')[1] + ",\"name\":\"" + e.Split('@')[0] + "\"}")) + "]";
-				return "\"" + p[0] + "\":{" + still + events + "}";
-			})) + "}}";
+			const string still = "{\"bones\":{\"root\":{\"rotate\":[{\"time\":0,\"angle\":0},{\"time\":1,\"angle\":0}]}}}";
+			return "{\"skeleton\":{},\"bones\":[{\"name\":\"root\"}],\"animations\":{" + string.Join(",", anims.Select(a => "\"" + a + "\":" + (animEvents.TryGetValue(a, out var evs)
+				? still.Substring(0, still.Length - 1) + ",\"events\":[" + string.Join(",", evs.Select((e, i) => "{\"time\":" + ((i + 1f) / (evs.Length + 1)).ToString(System.Globalization.CultureInfo.InvariantCulture) + ",\"name\":\"" + e + "\"}")) + "]}" : still))) + "}}";
 		}
 
 		public static byte[] Get(string path, out string type)
@@ -58,6 +59,9 @@ namespace GameServer
 			{
 				if (Regex.IsMatch(bundle, "(^|/)" + sk.bundle + "$")) return Zip(new Dictionary<string, string> { { sk.obj + ".json", BlankSkeleton(sk.anims) } }, out type);
 			}
+			var ground = Regex.Match(bundle, @"quest/playground/playground_(\d+)$");
+			if (ground.Success)
+				return Zip(new Dictionary<string, string> { { "ground" + ground.Groups[1].Value + ".prefab", "{\"UIAtlas\":{\"spriteList\":[" + string.Join(",", Enumerable.Range(0, 5).Select(i => "{\"name\":\"" + i + "\",\"width\":1000,\"height\":200}")) + "]}}" } }, out type);
 			string file = path.Substring(path.LastIndexOf('/') + 1);
 			if (file == "filelist" || file == "atlaslist")
 			{

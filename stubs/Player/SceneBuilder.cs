@@ -60,10 +60,12 @@ namespace Player
 		/// <summary>What a scene file holds for one serialized field that no general rule gives.</summary>
 		public class Part
 		{
-			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a [Serializable]
-			/// class are made and filled. An entry's fields are keyed "Class.field#N.member" too.</summary>
+			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a
+			/// serializable class are objects whose fields' parts (key "Class.list.field", or "Class.list#N.field" for entry N)
+			/// take the entry's number.</summary>
 			public int count;
-			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length).</summary>
+			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
+			/// serializable entries, entry i's object gets name i.</summary>
 			public string[] names;
 			/// <summary>The concrete class (full name) that the field or its entries hold ("A|B|...": entry i holds class i).</summary>
 			public string type;
@@ -82,6 +84,9 @@ namespace Player
 			/// <summary>"member=v0|v1|..." (or "Class.member=..." on the object's component Class, added if missing): entry i
 			/// gets value i, a single value every entry.</summary>
 			public string[] set;
+			/// <summary>Under the key's object (a key "Class" or "Class.field..."): the objects that no field refers to, each
+			/// "NAME=Class" (views a handler is handed, a list's rows), built like a field NAME (its part: key "KEY.NAME").</summary>
+			public string[] children;
 		}
 
 		/// <summary>The scene files' content that no rule gives, by "Class.field" or "Class.field.field..." (a chain of fields
@@ -89,12 +94,102 @@ namespace Player
 		static readonly Dictionary<string, Part> parts = new Dictionary<string, Part>
 		{
 			// issue 23: My Page and the home screens
+			{ "MyPage.characters", new Part { count = 3, set = new[] { "index=0|1|2" } } },
+			{ "MyPage.characters.chara", new Part { names = new[] { "chara0", "chara1", "chara2" }, parent = "_chara" } },
+			{ "Announce.toggles", new Part { count = 3, set = new[] { "genre=ANNOUNCEMENT|MAINTENANCE|PLAYGUIDE" } } },
+			{ "Announce.toggles.root", new Part { names = new[] { "newsTab", "mainteTab", "guideTab" } } },
+			{ "ConfigPopup.soundToggles", new Part { names = new[] { "4", "5" } } },
+			{ "ConfigPopup.notifyToggles", new Part { names = new[] { "12" } } },
+			{ "ConfigPopup.volumeBar", new Part { names = new[] { "1", "2", "3" } } },
+			{ "ConfigPopup.noticeLabel", new Part { hidden = true } },
+			{ "Tips.scrollView", new Part { parent = "main" } },
+			{ "Tips.centerOnChild", new Part { parent = "main/scrollView" } },
+			{ "Tips.togglePrefab", new Part { set = new[] { "UIToggle.group=23" } } },
 			// (end of issue 23)
 			// issue 24: characters, accessories, skills and items
+			{ "SortMenuCharView.sortToggles", new Part { names = new[] { "rare", "level", "hp", "atk", "def", "agi", "awake", "created", "name" }, set = new[] { "SortMenuButtonType.type=RARE|LEVEL|HP|OFFENSE|DEFENSE|AGILITY|AWAKE|CREATED|NAME" } } },
+			{ "SortMenuCharView.orderToggles", new Part { names = new[] { "asc", "desc" }, set = new[] { "SortMenuOrderButtonType.type=ASC|DESC" } } },
+			{ "SortMenu.guildView", new Part { hidden = true } }, { "SortMenu.bookView", new Part { hidden = true } }, { "SortMenu.alchemyView", new Part { hidden = true } },
+			{ "CharacterIconBase.selectMark", new Part { hidden = true } }, { "AccessoryIconBase.selectMark", new Part { hidden = true } },
+			{ "CharacterDisposal.confirmPopup", new Part { hidden = true } },
+			{ "CharacterList.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } },
+			{ "CharacterDetailMultiBooklize.skills", new Part { count = 3 } },
+			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
+			{ "CharacterDetailSkillPlate.selected", new Part { hidden = true } },
+			{ "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
+			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
+			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
+			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
+			{ "CharacterTitle.titleList", new Part { hidden = true } }, { "CharacterTitle.titleSelect", new Part { hidden = true } }, { "CharacterTitle.titleShop", new Part { hidden = true } }, { "CharacterTitle.titleConfirm", new Part { hidden = true } }, { "PopupTitleSelect.titleList", new Part { hidden = true } },
+			{ "PopupTitleList.titleDetail", new Part { hidden = true } }, { "PopupTitleList.titleShop", new Part { hidden = true } }, { "PopupTitleList.titleConfirm", new Part { hidden = true } }, { "PopupTitleList.titleSort", new Part { hidden = true } }, { "PopupTitleShop.titleDetail", new Part { hidden = true } }, { "PopupTitleShop.titlePurchaseConfirm", new Part { hidden = true } },
+			{ "PopupTitleShop.titleSort", new Part { hidden = true } }, { "PopupTitlePurchaseConfirm.titlePurchase", new Part { hidden = true } },
+			{ "AcceDetailSkillPanel.awakeToggleButtons", new Part { names = new[] { "0", "1", "2", "3", "4" } } },
+			{ "SkillDetailAbilityView.toggleBtnList", new Part { names = new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" } } },
 			// (end of issue 24)
 			// issue 25: parties and quest selection
+			// The member picker: five slots a row (dragged onto), the list's pages of icons (pulled up out of a page).
+			{ "PartyEditCharSelect.charIcon.dropTarget", new Part { count = 5, type = "PartyDropCharacter", parent = "charDropPanel" } },
+			{ "PartyEditCharSelect.accsIcon.dropTarget", new Part { count = 5, type = "PartyDropAccessory", parent = "accsDropPanel" } },
+			{ "PartyEditCharSelect.charDropPanel", new Part { set = new[] { "UIGrid.cellWidth=120" } } },
+			{ "PartyEditCharSelect.accsDropPanel", new Part { set = new[] { "UIGrid.cellWidth=120" } } },
+			{ "PartyEditCharSelect.charPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
+			{ "PartyEditCharSelect.accsPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
+			{ "PartyEditCharSelect.charPanelPrefab.icons", new Part { count = 4, type = "CharacterIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
+			{ "PartyEditCharSelect.accsPanelPrefab.icons", new Part { count = 4, type = "AccessoryIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
+			// A party selector's scroll bar drives its scroll view (a scene object that its parties are made from, one a page).
+			{ "PartySelector.scrollViewPrefab", new Part { type = "UIScrollView", set = new[] { "UIPanel.clipping=SoftClip", "UIGrid.cellWidth=1200" } } },
+			{ "PartySelector.scrollViewPrefab.horizontalScrollBar", new Part { link = "scrollBar" } },
+			// The world map's inga effect shows when the code plays it.
+			{ "Quest.ingaSpine", new Part { hidden = true } },
+			// A quest area's popups, in its popup layer, each shown in turn: area -> quests -> helpers -> party.
+			{ "QuestArea.startPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.questPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.supportPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.decidePartyPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.startPopup.next", new Part { link = "popupLayer/questPopup" } },
+			{ "QuestArea.questPopup.prev", new Part { link = "popupLayer/startPopup" } },
+			{ "QuestArea.questPopup.next", new Part { link = "popupLayer/supportPopup" } },
+			{ "QuestArea.supportPopup.prev", new Part { link = "popupLayer/questPopup" } },
+			{ "QuestArea.supportPopup.next", new Part { link = "popupLayer/decidePartyPopup" } },
+			{ "QuestArea.decidePartyPopup.prev", new Part { link = "popupLayer/supportPopup" } },
+			// A quest's detail: its enemies and its boss.
+			{ "QuestDetailPopup.monsterIcons", new Part { count = 3 } },
+			{ "QuestDetailPopup.bossIcons", new Part { count = 1 } },
+			// The event quests' popups: areas -> quests -> helpers -> party (shown when chosen); the unlock popups update them.
+			{ "EventQuestArea.questPopup", new Part { hidden = true } },
+			{ "EventQuestArea.decidePartyPopup", new Part { hidden = true } },
+			{ "EventQuestArea.startPopup.next", new Part { link = "questPopup" } },
+			{ "EventQuestArea.questPopup.prev", new Part { link = "startPopup" } },
+			{ "EventQuestArea.questPopup.next", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.supportPopup.prev", new Part { link = "questPopup" } },
+			{ "EventQuestArea.supportPopup.next", new Part { link = "decidePartyPopup" } },
+			{ "EventQuestArea.decidePartyPopup.prev", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.unlockConfirmPopup", new Part { hidden = true } },
+			{ "EventQuestArea.unlockConfirmByItemPopup", new Part { hidden = true } },
+			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
+			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
 			// issue 26: quest play, battles and stories
+			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
+			{ "QuestPlayBackGroundLayer.layer", new Part { on = new[] { "TweenPosition.onFinished=OnFinishedLoop" } } },
+			{ "QuestPlay.chars", new Part { count = 5, parent = "party" } },
+			{ "QuestPlay.support", new Part { parent = "party" } },
+			{ "QuestPlay.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "QuestBoss.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "QuestBoss.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "Story.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Story.monoText", new Part { on = new[] { "TypewriterEffectEx.onFinished=FinishedShowMonoText" } } },
+			{ "BattleLoader.opening", new Part { hidden = true } },
+			{ "BattleLoader.ending", new Part { hidden = true } },
+			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
+			{ "BattleEndingDefault.touchSprite", new Part { hidden = true } },
+			{ "QuestContinue.hintView", new Part { hidden = true } },
+			{ "QuestContinue.itemToggle", new Part { set = new[] { "group=1" } } },
+			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
+			{ "BattleShip.entryView", new Part { hidden = true } },
+			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
 			{ "Composition.contents", new Part {
@@ -137,6 +232,30 @@ namespace Player
 			{ "Shop.gotoButtons", new Part { count = 8, set = new[] { "shopType=COIN|ITEM|PACK|EVENT|GEM|MAGIC_ORE|MEDAL|PIECE" } } },
 			// (end of issue 27)
 			// issue 28: friends, messages, presents and guilds
+			{ "Friend", new Part { children = new[] { "listView=Friend.FriendListView", "searchView=Friend.FriendSearchView", "appView=Friend.FriendAppView",
+				"approvalView=Friend.FriendApprovalView", "listViewTab=UIToggle", "searchViewTab=UIToggle", "appViewTab=UIToggle", "approvalViewTab=UIToggle" } } },
+			{ "Friend.listView", new Part { hidden = true } }, { "Friend.searchView", new Part { hidden = true } },
+			{ "Friend.appView", new Part { hidden = true } }, { "Friend.approvalView", new Part { hidden = true } },
+			{ "Friend.sortPopup", new Part { hidden = true } }, { "FriendListView.popup", new Part { hidden = true } },
+			{ "FriendAppView.cancelPopup", new Part { hidden = true } }, { "FriendSearchView.userId", new Part { set = new[] { "BoxCollider.enabled=true" } } },
+			{ "FriendSortPopup.orderBtns", new Part { names = new[] { "ACC", "DESC" }, set = new[] { "_value=ACC|DESC", "UIToggle.group=1" } } },
+			{ "FriendSortPopup.sortBtns", new Part { names = new[] { "RECORD_DATE", "USER_RANK", "LAST_LOGIN", "USER_CREATED" },
+				set = new[] { "type=RECORD_DATE|USER_RANK|LAST_LOGIN|USER_CREATED", "UIToggle.group=2" } } },
+			{ "ChatRoomPopupPrefab.container", new Part { children = Enumerable.Repeat("item=MessageItem", 8).ToArray() } },
+			{ "PresentBox.Present", new Part { children = new[] { "boxViewTab=UIToggle", "historyViewTab=UIToggle" } } },
+			{ "PresentBox.Present.confirmPopup", new Part { hidden = true } }, { "PresentBox.Present.sortPopup", new Part { hidden = true } },
+			{ "PresentBox.Present.limitHavePopup", new Part { hidden = true } }, { "PresentBox.Present.packOpenPopup", new Part { hidden = true } },
+			{ "PresentBox.PresentScrollView._sortMenu", new Part { link = "/sortPopup" } }, { "PresentBox.PresentScrollView.sellPopup", new Part { hidden = true } },
+			{ "PresentBox.Present.viewList", new Part { names = new[] { "boxView", "historyView" },
+				set = new[] { "protocolUrl=present/|present/history/", "receiveName=presents|histories", "panelMode=PRESENT|HISTORY" } } },
+			{ "Gacha.GachaResultBonus.icons", new Part { count = 3 } },
+			{ "Guild.GuildHome.topMessages", new Part { count = 3 } }, { "Guild.GuildHome.chatRoom", new Part { hidden = true } },
+			{ "Guild.GuildHomeTop.chatRoom", new Part { link = "/chatRoom" } }, { "Guild.GuildHomeMenu.guildHome", new Part { link = "/guildHomeTop" } },
+			{ "Guild.GuildPopupSearch.popupSearchList", new Part { link = "/popupSearchList" } },
+			{ "Guild.GuildPopupSearchList.popupDetail", new Part { link = "/popupDetail" } }, { "Guild.GuildEntry.msgDialog", new Part { hidden = true } },
+			{ "Guild.GuildPopupDetail.confirmDialog", new Part { parent = "/", hidden = true } }, { "Guild.GuildPopupDetail.msgDialog", new Part { parent = "/", hidden = true } },
+			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/" } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
+			{ "Guild.GuildHomeMasterMenu.guildBreakup", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.memberList", new Part { link = "/memberList" } }, { "Guild.GuildHomeMasterMenu.policySetting", new Part { hidden = true } },
 			// (end of issue 28)
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
 			// (end of issue 29)
@@ -144,7 +263,6 @@ namespace Player
 			// (end of issue 30)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
-			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
 			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
 			{ "Alert.busyView", new Part { hidden = true } }, { "Alert.cancelView", new Part { hidden = true } },
 			{ "Alert.confirmView", new Part { hidden = true } },
@@ -171,6 +289,8 @@ namespace Player
 			/// <summary>The keys that name this object in the table: its classes, and field chains from the objects above it,
 			/// each with the object of its first class.</summary>
 			public List<(string key, GameObject host, object owner)> keys;
+			/// <summary>An entry of a list of serializable objects: its number, for the names and values of its fields' parts.</summary>
+			public int index;
 		}
 
 		/// <summary>Builds scene NAME (inactive); the engine activates it.</summary>
@@ -271,11 +391,22 @@ namespace Player
 		/// <summary>Fills the serialized fields, declared by the game's types, of one component or serializable object.</summary>
 		static void FillFields(Pending p, Queue<Pending> queue, ref int made)
 		{
+			Part holder = null;
+			int len = 0;
+			if (p.target is Component) foreach (var k in p.keys) if (k.key.Length > len && parts.TryGetValue(k.key, out var hp) && hp.children != null) { holder = hp; len = k.key.Length; }
+			if (holder != null)
+				foreach (var c in holder.children)
+				{
+					var name = c.Substring(0, c.IndexOf('='));
+					MakeObject(TypeNamed(c.Substring(name.Length + 1)), name, name, p, queue, ref made, PartOf(p, name, out var keyHost, out var keyOwner), 0, keyHost, keyOwner);
+				}
 			for (var t = p.target.GetType(); t != null && t != typeof(object); t = t.BaseType)
 			{
-				if (t.Assembly != GameAssembly) continue;
+				bool own = t.Assembly == GameAssembly;
 				foreach (var f in t.GetFields(InstanceFields))
 				{
+					// A stand-in's (NGUI's) fields: only those the table names.
+					if (!own && PartOf(p, f.Name, out _, out _) == null) continue;
 					if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					try
@@ -327,13 +458,13 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost, keyOwner));
-				// Entries of a [Serializable] class: made with the part's values and filled in turn.
-				else if (IsSerializable(et) && p.depth < MaxDepth)
+				// Entries of serializable objects (a row's parts), filled in turn; entry i's fields take their parts' i-th names and values.
+				else if (IsSerializable(et) && p.depth < MaxDepth && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 					for (int i = 0; i < Entries(part); i++)
 					{
 						var o = Activator.CreateInstance(et, true);
 						Set(null, o, part, i);
-						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name, i) });
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name, i), index = i });
 						items.Add(o);
 					}
 				if (ft.IsArray)
@@ -360,7 +491,10 @@ namespace Player
 					return null;
 				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
-				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost, keyOwner);
+				// A component that the object holds itself (set there by the table, e.g. a button's own toggle) is the one.
+				var own = p.target is Component self && self.gameObject == p.host ? p.host.GetComponents(typeof(Component)).FirstOrDefault(c => ft.IsInstanceOfType(c) && c != self && !(c is Transform)) : null;
+				if (own != null) return own;
+				return MakeObject(ft, part != null && part.names != null ? part.names[p.index] : f.Name, f.Name, p, queue, ref made, part, p.index, keyHost, keyOwner);
 			}
 			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -377,9 +511,10 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			// "A|B|...": entry i holds class i.
+			// "A|B|...": entry i holds class i (the game's, or a stand-in's).
 			var types = part != null && part.type != null ? part.type.Split('|') : null;
-			var ct = types != null ? GameType(types[Math.Min(index, types.Length - 1)]) ?? ft : ft;
+			var tn = types != null ? types[Math.Min(index, types.Length - 1)] : null;
+			var ct = tn != null ? GameType(tn) ?? typeof(UIRoot).Assembly.GetType(tn) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)
@@ -404,10 +539,12 @@ namespace Player
 					if (to != null) child.transform.SetParent(to.transform, false);
 					else Debug.LogWarning("Scene builder: " + field + ": no object " + part.parent);
 				});
-			if (ft == typeof(GameObject) || ct.IsAssignableFrom(typeof(Transform)))
+			// A GameObject field with a type holds a prefab of that component (filled as a component field's).
+			if (ft == typeof(GameObject) && ct == ft || ct.IsAssignableFrom(typeof(Transform)))
 			{
 				if (hidden) child.SetActive(false);
 				Set(child, null, part, index);
+				Wire(child, null, part, keyHost, keyOwner);
 				return ft == typeof(GameObject) ? (object)child : child.transform;
 			}
 			if (!asset)
@@ -420,16 +557,9 @@ namespace Player
 			// A prefab's Animation holds its clip (scripts play anim.clip.name).
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
-			if (part != null && part.on != null && keyOwner is MonoBehaviour mb)
-				foreach (var w in part.on)
-				{
-					// The scene file's wiring: the object's event list (a button's onClick, a tween's onFinished, a loader's
-					// onLoad) calls a method of the key's first object.
-					var list = Member(comp, w.Substring(0, w.IndexOf('='))) as List<EventDelegate>;
-					if (list != null) list.Add(new EventDelegate(mb, w.Substring(w.IndexOf('=') + 1)));
-				}
+			Wire(child, comp, part, keyHost, keyOwner);
 			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field, index) });
-			return comp;
+			return ft == typeof(GameObject) ? (object)child : comp;
 		}
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
@@ -444,15 +574,7 @@ namespace Player
 				var values = s.Substring(eq + 1).Split('|');
 				if (values.Length > 1 && index >= values.Length) continue;
 				var value = values[values.Length == 1 ? 0 : index];
-				object target = comp ?? (object)go;
-				int dot = member.LastIndexOf('.');
-				if (dot > 0)
-				{
-					var cn = member.Substring(0, dot);
-					var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
-					target = go.GetComponent(type) ?? go.AddComponent(type);
-					member = member.Substring(dot + 1);
-				}
+				var target = Target(go, comp, ref member);
 				for (var t = target.GetType(); t != null; t = t.BaseType)
 				{
 					var fi = t.GetField(member, InstanceFields);
@@ -461,6 +583,44 @@ namespace Player
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
 				}
 			}
+		}
+
+		/// <summary>A class by full or simple name: the game's, else the stand-ins' (NGUI, the engine).</summary>
+		static Type TypeNamed(string cn)
+		{
+			return GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
+		}
+
+		/// <summary>The part's wiring, as the scene file's: "LIST=METHOD" (or "Class.LIST=METHOD" on the object's component
+		/// Class) adds to the object's EventDelegate list (a button's onClick, a tween's onFinished, a loader's onLoad) a call of
+		/// METHOD of the key's first object, or of the component of its object that has it; a component argument is that
+		/// object's own (a holder the scene keeps beside the handler).</summary>
+		static void Wire(GameObject go, object comp, Part part, GameObject keyHost, object keyOwner)
+		{
+			if (part == null || part.on == null) return;
+			const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			foreach (var w in part.on)
+			{
+				int eq = w.IndexOf('=');
+				string member = w.Substring(0, eq), method = w.Substring(eq + 1);
+				var target = Target(go, comp, ref member);
+				var handler = keyOwner is MonoBehaviour mb && mb.GetType().GetMethod(method, any) != null ? mb
+					: (MonoBehaviour)keyHost.GetComponents(typeof(MonoBehaviour)).First(c => c.GetType().GetMethod(method, any) != null);
+				var d = new EventDelegate(handler, method);
+				foreach (var a in d.parameters) if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
+				((List<EventDelegate>)Member(target, member)).Add(d);
+			}
+		}
+
+		/// <summary>What "member" or "Class.member" of a part names: the object's component (or the object), or its component
+		/// Class, added if missing; member is left the plain member name.</summary>
+		static object Target(GameObject go, object comp, ref string member)
+		{
+			int dot = member.LastIndexOf('.');
+			if (dot <= 0) return comp ?? go;
+			var type = TypeNamed(member.Substring(0, dot));
+			member = member.Substring(dot + 1);
+			return go.GetComponent(type) ?? go.AddComponent(type);
 		}
 
 		static object Member(object o, string member)
