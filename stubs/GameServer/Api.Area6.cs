@@ -42,8 +42,8 @@ namespace GameServer
 					card["max_offense"] = card["offense"];
 					card["max_defense"] = card["defense"];
 					card["max_agility"] = card["agility"];
-					int slot = 1;
-					card["pskills"] = ((object[])c["pskills"]).Select(id => (object)new Dictionary<string, object> { { "skid", id }, { "slot", slot }, { "use_flg", slot++ == 1 ? 1 : 0 } }).ToArray();
+					int slot = 1, used = c.TryGetValue("pskill_used", out var u) ? Convert.ToInt32(u) : 1;
+					card["pskills"] = ((object[])c["pskills"]).Select(id => (object)new Dictionary<string, object> { { "skid", id }, { "slot", slot }, { "use_flg", slot++ == used ? 1 : 0 } }).ToArray();
 					// The latent skill (master usk1): locked until unlocked with stones, then used unless switched off.
 					int usk = Convert.ToInt32(Record("character", "id", Convert.ToInt64(c["mid"]))["usk1"]);
 					string cid = c["cid"].ToString();
