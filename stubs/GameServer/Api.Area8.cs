@@ -64,9 +64,9 @@ namespace GameServer
 			return files;
 		}
 
-		/// <summary>A scenario name tells its chapter and area: "A" + 2-digit chapter + 2-digit area + ..., e.g. A10105002 is chapter 1 area 1 (defaults 1).</summary>
-		static int StoryChapter(string name) { int n; return name.Length >= 5 && int.TryParse(name.Substring(2, 2), out n) && n > 0 ? n : 1; }
-		static int StoryArea(string name) { int n; return name.Length >= 7 && int.TryParse(name.Substring(4, 2), out n) && n > 0 ? n : 1; }
+		/// <summary>A scenario name tells its chapter and area: "A" + 2-digit chapter + 2-digit area + ..., e.g. A0102001 is chapter 1 area 2 (defaults 1).</summary>
+		static int StoryChapter(string name) { int n; return name.Length >= 3 && int.TryParse(name.Substring(1, 2), out n) && n > 0 ? n : 1; }
+		static int StoryArea(string name) { int n; return name.Length >= 5 && int.TryParse(name.Substring(3, 2), out n) && n > 0 ? n : 1; }
 
 		/// <summary>A short scenario: two lines of narration, each waiting for a tap.</summary>
 		static Dictionary<string, object> Scenario(string name)
@@ -134,6 +134,8 @@ namespace GameServer
 				new Dictionary<string, object> { { "type", 2 }, { "trigger", 0.3 }, { "mid", 5001 } },
 				new Dictionary<string, object> { { "type", 1 }, { "trigger", 0.6 }, { "item", 1 } },
 			};
+			// The boss waits at the road's end.
+			res["bossflg"] = 1;
 			// The background's five layers scroll at these speeds relative to the ground (layer 2).
 			res["layers"] = new[] { 0.2, 0.5, 1.0, 1.5, 2.0 }.Select(r => (object)new Dictionary<string, object> { { "rate", r } }).ToArray();
 			res["player"] = PlayerData(a);
@@ -149,9 +151,10 @@ namespace GameServer
 			int hp = first == null ? 300 : Int(first, "hp", 300), enemyHp = 120;
 			var player = new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "mid", mid }, { "hp", hp }, { "mhp", hp }, { "rarity", 3 }, { "attr", 1 } };
 			var enemy = new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "mid", enemyMid }, { "hp", enemyHp }, { "mhp", enemyHp }, { "type", 2 } };
-			// One blow: the player's for a win, the enemy's for a loss.
-			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 }, { "effect", new Dictionary<string, object> { { "id", 1 } } } }
-				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 }, { "effect", new Dictionary<string, object> { { "id", 1 } } } };
+			// One blow: the player's for a win, the enemy's for a loss; its hit effect (effect/1) shows the damage.
+			var hit = new Dictionary<string, object> { { "id", 1 }, { "spine", "1" }, { "anime", "hit" } };
+			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 }, { "effect", hit } }
+				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 }, { "effect", hit } };
 			var action = new Dictionary<string, object> { { "party", win ? 1 : 0 }, { "src", 1 }, { "turn", 1 }, { "slot_no", -1 }, { "action", new Dictionary<string, object> { { "id", 0 }, { "move", 0 } } }, { "params", new object[] { new Dictionary<string, object> { { "effects", new object[] { target } } } } } };
 			return new Dictionary<string, object> { { "result", win ? 1 : 0 }, { "players", new object[] { player } }, { "enemies", new object[] { enemy } }, { "actions", new object[] { action } }, { "turnnum", 1 } };
 		}
@@ -193,8 +196,8 @@ namespace GameServer
 					}
 					res["chapter"] = new Dictionary<string, object> { { "id", id }, { "mapid", id }, { "ncid", 1 }, { "ncoffset", 0 }, { "clear", 0 }, { "comp", 0 }, { "compmax", questMap[id - 1].Sum(x => x.Length) } };
 					res["areas"] = areas.ToArray();
-					res["users"] = new object[0];
-					res["parties"] = a.parties.Cast<object>().ToArray();
+					res["users"] = Helpers(a);
+					res["parties"] = a.parties.Select(p => (object)PartyRow(a, p)).ToArray();
 					res["lastusepid"] = a.lastQuestPid;
 					return true;
 				}
@@ -212,8 +215,8 @@ namespace GameServer
 					res["unlock_item_num"] = a.eventUnlockItems;
 					res["unlock_minutes"] = EventOpenMinutes;
 					res["user_item_info_list"] = new object[] { new Dictionary<string, object> { { "item_mid", 4 }, { "user_item_num", Items(a).TryGetValue(4, out var stones) ? stones : 0 } } };
-					res["users"] = new object[0];
-					res["parties"] = a.parties.Cast<object>().ToArray();
+					res["users"] = Helpers(a);
+					res["parties"] = a.parties.Select(p => (object)PartyRow(a, p)).ToArray();
 					res["lastusepid"] = a.lastQuestPid;
 					return true;
 				}
@@ -380,12 +383,22 @@ namespace GameServer
 				case "quest/detail":
 				{
 					int qid = Int(req, "qid", 0);
+					// The quest's chapter and area (as the master names them), and what its run meets: the road's battle (5001,
+					// dropping the run's item), the boss (5003) after an area's last quest, and the item found on the road.
+					int c = qid / 1000, ai = Array.FindIndex(c == EventChapter ? eventMap[0] : c >= 1 && c <= questMap.Length ? questMap[c - 1] : new int[0][], ar => ar.Contains(qid));
 					res["quest_id"] = qid;
-					res["qc_id"] = qid / 1000;
+					res["qc_id"] = c;
+					res["qc_no"] = "Chapter." + c.ToString("00");
+					res["qc_capt"] = res["qc_name"] = "Chapter " + c;
+					res["qa_id"] = c * 100 + ai + 1;
+					res["qa_name"] = "Area " + (ai + 1);
 					res["clear_num"] = a.questsCleared.Contains(qid) ? 1 : 0;
-					res["enemies"] = new object[] { new Dictionary<string, object> { { "mid", 5001 }, { "attr", 1 }, { "acquired", 0 }, { "drops", new object[0] } } };
-					res["boss"] = new object[0];
-					res["drops"] = new object[0];
+					var drop = new Dictionary<string, object> { { "category", 1 }, { "mid", 1 }, { "num", 1 }, { "name", "Stamina Potion" } };
+					Func<long, object> enemy = mid => new Dictionary<string, object> { { "mid", mid }, { "attr", Record("monster", "id", mid)["attr"] }, { "acquired", a.questsCleared.Contains(qid) ? 1 : 0 }, { "drops", new object[] { drop } } };
+					bool last = (c == EventChapter ? eventMap : questMap).SelectMany(x => x).Any(ar => ar.Last() == qid);
+					res["enemies"] = new[] { enemy(5001) };
+					res["boss"] = last ? new[] { enemy(5003) } : new object[0];
+					res["drops"] = new object[] { drop };
 					return true;
 				}
 				case "quest/play/start":

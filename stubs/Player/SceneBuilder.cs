@@ -127,8 +127,69 @@ namespace Player
 			{ "SkillDetailAbilityView.toggleBtnList", new Part { names = new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" } } },
 			// (end of issue 24)
 			// issue 25: parties and quest selection
+			// The member picker: five slots a row (dragged onto), the list's pages of icons (pulled up out of a page).
+			{ "PartyEditCharSelect.charIcon.dropTarget", new Part { count = 5, type = "PartyDropCharacter", parent = "charDropPanel" } },
+			{ "PartyEditCharSelect.accsIcon.dropTarget", new Part { count = 5, type = "PartyDropAccessory", parent = "accsDropPanel" } },
+			{ "PartyEditCharSelect.charDropPanel", new Part { set = new[] { "UIGrid.cellWidth=120" } } },
+			{ "PartyEditCharSelect.accsDropPanel", new Part { set = new[] { "UIGrid.cellWidth=120" } } },
+			{ "PartyEditCharSelect.charPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
+			{ "PartyEditCharSelect.accsPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
+			{ "PartyEditCharSelect.charPanelPrefab.icons", new Part { count = 4, type = "CharacterIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
+			{ "PartyEditCharSelect.accsPanelPrefab.icons", new Part { count = 4, type = "AccessoryIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
+			// A party selector's scroll bar drives its scroll view (a scene object that its parties are made from, one a page).
+			{ "PartySelector.scrollViewPrefab", new Part { type = "UIScrollView", set = new[] { "UIPanel.clipping=SoftClip", "UIGrid.cellWidth=1200" } } },
+			{ "PartySelector.scrollViewPrefab.horizontalScrollBar", new Part { link = "scrollBar" } },
+			// The world map's inga effect shows when the code plays it.
+			{ "Quest.ingaSpine", new Part { hidden = true } },
+			// A quest area's popups, in its popup layer, each shown in turn: area -> quests -> helpers -> party.
+			{ "QuestArea.startPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.questPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.supportPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.decidePartyPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.startPopup.next", new Part { link = "popupLayer/questPopup" } },
+			{ "QuestArea.questPopup.prev", new Part { link = "popupLayer/startPopup" } },
+			{ "QuestArea.questPopup.next", new Part { link = "popupLayer/supportPopup" } },
+			{ "QuestArea.supportPopup.prev", new Part { link = "popupLayer/questPopup" } },
+			{ "QuestArea.supportPopup.next", new Part { link = "popupLayer/decidePartyPopup" } },
+			{ "QuestArea.decidePartyPopup.prev", new Part { link = "popupLayer/supportPopup" } },
+			// A quest's detail: its enemies and its boss.
+			{ "QuestDetailPopup.monsterIcons", new Part { count = 3 } },
+			{ "QuestDetailPopup.bossIcons", new Part { count = 1 } },
+			// The event quests' popups: areas -> quests -> helpers -> party (shown when chosen); the unlock popups update them.
+			{ "EventQuestArea.questPopup", new Part { hidden = true } },
+			{ "EventQuestArea.decidePartyPopup", new Part { hidden = true } },
+			{ "EventQuestArea.startPopup.next", new Part { link = "questPopup" } },
+			{ "EventQuestArea.questPopup.prev", new Part { link = "startPopup" } },
+			{ "EventQuestArea.questPopup.next", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.supportPopup.prev", new Part { link = "questPopup" } },
+			{ "EventQuestArea.supportPopup.next", new Part { link = "decidePartyPopup" } },
+			{ "EventQuestArea.decidePartyPopup.prev", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.unlockConfirmPopup", new Part { hidden = true } },
+			{ "EventQuestArea.unlockConfirmByItemPopup", new Part { hidden = true } },
+			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
+			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
 			// issue 26: quest play, battles and stories
+			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
+			{ "QuestPlayBackGroundLayer.layer", new Part { on = new[] { "TweenPosition.onFinished=OnFinishedLoop" } } },
+			{ "QuestPlay.chars", new Part { count = 5, parent = "party" } },
+			{ "QuestPlay.support", new Part { parent = "party" } },
+			{ "QuestPlay.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "QuestBoss.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "QuestBoss.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "Story.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Story.monoText", new Part { on = new[] { "TypewriterEffectEx.onFinished=FinishedShowMonoText" } } },
+			{ "BattleLoader.opening", new Part { hidden = true } },
+			{ "BattleLoader.ending", new Part { hidden = true } },
+			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
+			{ "BattleEndingDefault.touchSprite", new Part { hidden = true } },
+			{ "QuestContinue.hintView", new Part { hidden = true } },
+			{ "QuestContinue.itemToggle", new Part { set = new[] { "group=1" } } },
+			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
+			{ "BattleShip.entryView", new Part { hidden = true } },
+			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
 			// (end of issue 27)
@@ -140,7 +201,6 @@ namespace Player
 			// (end of issue 30)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
-			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
 			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
 			{ "Alert.busyView", new Part { hidden = true } }, { "Alert.cancelView", new Part { hidden = true } },
 			{ "Alert.confirmView", new Part { hidden = true } },
@@ -270,9 +330,11 @@ namespace Player
 		{
 			for (var t = p.target.GetType(); t != null && t != typeof(object); t = t.BaseType)
 			{
-				if (t.Assembly != GameAssembly) continue;
+				bool own = t.Assembly == GameAssembly;
 				foreach (var f in t.GetFields(InstanceFields))
 				{
+					// A stand-in's (NGUI's) fields: only those the table names.
+					if (!own && PartOf(p, f.Name, out _, out _) == null) continue;
 					if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					try
@@ -374,7 +436,7 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
+			var ct = part != null && part.type != null ? GameType(part.type) ?? typeof(UIRoot).Assembly.GetType(part.type) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)
@@ -399,10 +461,12 @@ namespace Player
 					if (to != null) child.transform.SetParent(to.transform, false);
 					else Debug.LogWarning("Scene builder: " + field + ": no object " + part.parent);
 				});
-			if (ft == typeof(GameObject) || ct.IsAssignableFrom(typeof(Transform)))
+			// A GameObject field with a type holds a prefab of that component (filled as a component field's).
+			if (ft == typeof(GameObject) && ct == ft || ct.IsAssignableFrom(typeof(Transform)))
 			{
 				if (hidden) child.SetActive(false);
 				Set(child, null, part, index);
+				Wire(child, null, part, keyHost, keyOwner);
 				return ft == typeof(GameObject) ? (object)child : child.transform;
 			}
 			if (!asset)
@@ -415,16 +479,9 @@ namespace Player
 			// A prefab's Animation holds its clip (scripts play anim.clip.name).
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
-			if (part != null && part.on != null && keyOwner is MonoBehaviour mb)
-				foreach (var w in part.on)
-				{
-					// The scene file's wiring: the object's event list (a button's onClick, a tween's onFinished, a loader's
-					// onLoad) calls a method of the key's first object.
-					var list = Member(comp, w.Substring(0, w.IndexOf('='))) as List<EventDelegate>;
-					if (list != null) list.Add(new EventDelegate(mb, w.Substring(w.IndexOf('=') + 1)));
-				}
+			Wire(child, comp, part, keyHost, keyOwner);
 			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field) });
-			return comp;
+			return ft == typeof(GameObject) ? (object)child : comp;
 		}
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
@@ -439,15 +496,7 @@ namespace Player
 				var values = s.Substring(eq + 1).Split('|');
 				if (values.Length > 1 && index >= values.Length) continue;
 				var value = values[values.Length == 1 ? 0 : index];
-				object target = comp ?? (object)go;
-				int dot = member.LastIndexOf('.');
-				if (dot > 0)
-				{
-					var cn = member.Substring(0, dot);
-					var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
-					target = go.GetComponent(type) ?? go.AddComponent(type);
-					member = member.Substring(dot + 1);
-				}
+				var target = Target(go, comp, ref member);
 				for (var t = target.GetType(); t != null; t = t.BaseType)
 				{
 					var fi = t.GetField(member, InstanceFields);
@@ -456,6 +505,39 @@ namespace Player
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
 				}
 			}
+		}
+
+		/// <summary>The part's wiring, as the scene file's: "LIST=METHOD" (or "Class.LIST=METHOD" on the object's component
+		/// Class) adds to the object's EventDelegate list (a button's onClick, a tween's onFinished, a loader's onLoad) a call of
+		/// METHOD of the key's first object, or of the component of its object that has it; a component argument is that
+		/// object's own (a holder the scene keeps beside the handler).</summary>
+		static void Wire(GameObject go, object comp, Part part, GameObject keyHost, object keyOwner)
+		{
+			if (part == null || part.on == null) return;
+			const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			foreach (var w in part.on)
+			{
+				int eq = w.IndexOf('=');
+				string member = w.Substring(0, eq), method = w.Substring(eq + 1);
+				var target = Target(go, comp, ref member);
+				var handler = keyOwner is MonoBehaviour mb && mb.GetType().GetMethod(method, any) != null ? mb
+					: (MonoBehaviour)keyHost.GetComponents(typeof(MonoBehaviour)).First(c => c.GetType().GetMethod(method, any) != null);
+				var d = new EventDelegate(handler, method);
+				foreach (var a in d.parameters) if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
+				((List<EventDelegate>)Member(target, member)).Add(d);
+			}
+		}
+
+		/// <summary>What "member" or "Class.member" of a part names: the object's component (or the object), or its component
+		/// Class, added if missing; member is left the plain member name.</summary>
+		static object Target(GameObject go, object comp, ref string member)
+		{
+			int dot = member.LastIndexOf('.');
+			if (dot <= 0) return comp ?? go;
+			var cn = member.Substring(0, dot);
+			var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
+			member = member.Substring(dot + 1);
+			return go.GetComponent(type) ?? go.AddComponent(type);
 		}
 
 		static object Member(object o, string member)
