@@ -145,6 +145,24 @@ public class Area6JobsTests
 		Assert.Null(PlayerHost.Find("ItemDetail"));
 	}
 
+	/// <summary>My Page's present button: the icon of an item present opens its detail; a coin present's takes no tap.</summary>
+	[Fact]
+	public void ItemDetailShowsTheItemOfAPresent()
+	{
+		GameWorld.Login();
+		Do("send MyPage OnPressBox box");
+		string rows = "Present/boxView/view/itemPrefab";
+		Assert.Equal("Stamina Potion", Text(rows + "#3/_name"));
+		Do("send " + rows + "#3/_icon OnTap");
+		Do("send ItemDetail OnLoadAsset");
+		Assert.Equal("Stamina Potion", Text("ItemDetail/nameLabel"));
+		Do("send ItemDetail OnClickCancel");
+		Assert.Null(PlayerHost.Find("ItemDetail"));
+		Assert.Equal("Coin", Text(rows + "#1/_name"));
+		Do("send " + rows + "#1/_icon OnTap");
+		Assert.Null(PlayerHost.Find("ItemDetail"));
+	}
+
 	[Fact]
 	public void MultiSkillDetailShowsTheMultiSkillOfAnAlchemyReward()
 	{
