@@ -18,7 +18,8 @@ namespace Player
 	/// </summary>
 	public static class SceneBuilder
 	{
-		public const int MaxDepth = 6;
+		/// <summary>Levels of objects filled (a [Serializable] object sits on its holder's level).</summary>
+		public const int MaxDepth = 7;
 		public const int MaxObjects = 2000;
 		const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -60,12 +61,13 @@ namespace Player
 		public class Part
 		{
 			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a
-			/// serializable class are objects whose fields' parts (key "Class.list.field") take the entry's number.</summary>
+			/// serializable class are objects whose fields' parts (key "Class.list.field", or "Class.list#N.field" for entry N)
+			/// take the entry's number.</summary>
 			public int count;
 			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
-			/// serializable entries, entry i's object gets name i.</summary>
+			/// serializable entries, entry i's object gets name i; a list of assets (shaders) holds the assets of these names.</summary>
 			public string[] names;
-			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
+			/// <summary>The concrete class (full name) that the field or its entries hold ("A|B|...": entry i holds class i).</summary>
 			public string type;
 			/// <summary>The object (each entry) starts inactive: the code shows it when needed.</summary>
 			public bool hidden;
@@ -82,6 +84,9 @@ namespace Player
 			/// <summary>"member=v0|v1|..." (or "Class.member=..." on the object's component Class, added if missing): entry i
 			/// gets value i, a single value every entry.</summary>
 			public string[] set;
+			/// <summary>Under the key's object (a key "Class" or "Class.field..."): the objects that no field refers to, each
+			/// "NAME=Class" (views a handler is handed, a list's rows), built like a field NAME (its part: key "KEY.NAME").</summary>
+			public string[] children;
 		}
 
 		/// <summary>The scene files' content that no rule gives, by "Class.field" or "Class.field.field..." (a chain of fields
@@ -106,8 +111,7 @@ namespace Player
 			{ "SortMenuCharView.orderToggles", new Part { names = new[] { "asc", "desc" }, set = new[] { "SortMenuOrderButtonType.type=ASC|DESC" } } },
 			{ "SortMenu.guildView", new Part { hidden = true } }, { "SortMenu.bookView", new Part { hidden = true } }, { "SortMenu.alchemyView", new Part { hidden = true } },
 			{ "CharacterIconBase.selectMark", new Part { hidden = true } }, { "AccessoryIconBase.selectMark", new Part { hidden = true } },
-			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } }, { "CharacterDisposal.confirmPopup", new Part { hidden = true } },
-			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "CharacterDisposal.confirmPopup", new Part { hidden = true } },
 			{ "CharacterList.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } },
 			{ "CharacterDetailMultiBooklize.skills", new Part { count = 3 } },
 			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
@@ -115,7 +119,7 @@ namespace Player
 			{ "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
 			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
 			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
-			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
+			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
 			{ "CharacterTitle.titleList", new Part { hidden = true } }, { "CharacterTitle.titleSelect", new Part { hidden = true } }, { "CharacterTitle.titleShop", new Part { hidden = true } }, { "CharacterTitle.titleConfirm", new Part { hidden = true } }, { "PopupTitleSelect.titleList", new Part { hidden = true } },
 			{ "PopupTitleList.titleDetail", new Part { hidden = true } }, { "PopupTitleList.titleShop", new Part { hidden = true } }, { "PopupTitleList.titleConfirm", new Part { hidden = true } }, { "PopupTitleList.titleSort", new Part { hidden = true } }, { "PopupTitleShop.titleDetail", new Part { hidden = true } }, { "PopupTitleShop.titlePurchaseConfirm", new Part { hidden = true } },
 			{ "PopupTitleShop.titleSort", new Part { hidden = true } }, { "PopupTitlePurchaseConfirm.titlePurchase", new Part { hidden = true } },
@@ -188,12 +192,90 @@ namespace Player
 			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
+			{ "Composition.contents", new Part {
+				names = new[] { "BASE", "MATERIAL", "CONFIRM", "SKILLCONFIRM", "ACCSCONFIRM", "AWAKECONFIRM", "CHARACTION", "ACCSACTION", "AWAKECHARACTION", "AWAKEACCSACTION", "CHARRESULT", "ACCSRESULT" },
+				type = "CompositionBaseSelect|CompositionMaterialSelect|CompositionConfirm|CompositionSkillConfirm|CompositionAccsConfirm|CompositionAwakeConfirm|CompositionAction|CompositionAccsAction|CompositionAwakeCharaAction|CompositionAwakeAccsAction|CompositionResult|CompositionAccsResult",
+				set = new[] { "content=BASE|MATERIAL|CONFIRM|SKILLCONFIRM|ACCSCONFIRM|AWAKECONFIRM|CHARACTION|ACCSACTION|AWAKECHARACTION|AWAKEACCSACTION|CHARRESULT|ACCSRESULT" } } },
+			{ "Composition.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Composition.exeError", new Part { hidden = true } },
+			{ "CompositionResult.abilities", new Part { count = 3 } },
+			{ "CompositionResult.skills", new Part { count = 3 } },
+			{ "CompositionAbilitySelect.items", new Part { count = 3 } },
+			{ "CompositionAbilitySelect.keptMarks", new Part { count = 3 } },
+			{ "Alchemy.meters", new Part { count = 10 } },
+			{ "Alchemy.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "AlchemyResultPopup.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Alchemy.rewardPopup", new Part { hidden = true } },
+			{ "Alchemy.confirmPopup", new Part { hidden = true } },
+			{ "Alchemy.resultPopup", new Part { hidden = true } },
+			{ "Alchemy.execButton", new Part { on = new[] { "onTap=OnClickExecute" } } },
+			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } },
+			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "CharacterDisposalConfirmPopup.resultText", new Part { parent = "/resultPopup" } },
+			{ "GachaListItem.buttonInfo", new Part { count = 2 } },
+			{ "GachaListItem.buttonInfo.buttons", new Part { count = 2, set = new[] { "type=Single|Multi" } } },
+			{ "GachaListItem.buttonInfo#2.buttons", new Part { count = 1, set = new[] { "type=Single" } } },
+			{ "GButton.btn", new Part { hidden = true } },
+			{ "Gacha.resultView", new Part { hidden = true } },
+			{ "Gacha.errorPopup", new Part { hidden = true } },
+			{ "Gacha.tapMask", new Part { hidden = true } }, { "Gacha.touchMark", new Part { hidden = true } },
+			{ "GachaResultMulti.charIcons", new Part { count = 10 } },
+			{ "Gacha.viewPrefab", new Part { set = new[] { "UIScrollView.movement=Horizontal" } } },
+			{ "GachaEffect._moviePrefabList", new Part { count = 6 } },
+			{ "GachaEffect._movieMonolithPrefabList", new Part { count = 3 } },
+			{ "GachaEffect._chargePrefabList", new Part { count = 5 } },
+			{ "GachaEffect._revivalPrefabList", new Part { count = 2 } },
+			{ "GachaEffect._charaPrefabList", new Part { count = 5 } },
+			{ "GachaEffect._accessaryPrefabList", new Part { count = 5 } },
+			{ "GachaDetailIconContainer.icons", new Part { count = 5 } },
+			{ "EventGachaResult.items", new Part { count = 10 } },
+			{ "Shop.gotoButtons", new Part { count = 8, set = new[] { "shopType=COIN|ITEM|PACK|EVENT|GEM|MAGIC_ORE|MEDAL|PIECE" } } },
 			// (end of issue 27)
 			// issue 28: friends, messages, presents and guilds
+			{ "Friend", new Part { children = new[] { "listView=Friend.FriendListView", "searchView=Friend.FriendSearchView", "appView=Friend.FriendAppView",
+				"approvalView=Friend.FriendApprovalView", "listViewTab=UIToggle", "searchViewTab=UIToggle", "appViewTab=UIToggle", "approvalViewTab=UIToggle" } } },
+			{ "Friend.listView", new Part { hidden = true } }, { "Friend.searchView", new Part { hidden = true } },
+			{ "Friend.appView", new Part { hidden = true } }, { "Friend.approvalView", new Part { hidden = true } },
+			{ "Friend.sortPopup", new Part { hidden = true } }, { "FriendListView.popup", new Part { hidden = true } },
+			{ "FriendAppView.cancelPopup", new Part { hidden = true } }, { "FriendSearchView.userId", new Part { set = new[] { "BoxCollider.enabled=true" } } },
+			{ "FriendSortPopup.orderBtns", new Part { names = new[] { "ACC", "DESC" }, set = new[] { "_value=ACC|DESC", "UIToggle.group=1" } } },
+			{ "FriendSortPopup.sortBtns", new Part { names = new[] { "RECORD_DATE", "USER_RANK", "LAST_LOGIN", "USER_CREATED" },
+				set = new[] { "type=RECORD_DATE|USER_RANK|LAST_LOGIN|USER_CREATED", "UIToggle.group=2" } } },
+			{ "ChatRoomPopupPrefab.container", new Part { children = Enumerable.Repeat("item=MessageItem", 8).ToArray() } },
+			{ "PresentBox.Present", new Part { children = new[] { "boxViewTab=UIToggle", "historyViewTab=UIToggle" } } },
+			{ "PresentBox.Present.confirmPopup", new Part { hidden = true } }, { "PresentBox.Present.sortPopup", new Part { hidden = true } },
+			{ "PresentBox.Present.limitHavePopup", new Part { hidden = true } }, { "PresentBox.Present.packOpenPopup", new Part { hidden = true } },
+			{ "PresentBox.PresentScrollView._sortMenu", new Part { link = "/sortPopup" } }, { "PresentBox.PresentScrollView.sellPopup", new Part { hidden = true } },
+			{ "PresentBox.Present.viewList", new Part { names = new[] { "boxView", "historyView" },
+				set = new[] { "protocolUrl=present/|present/history/", "receiveName=presents|histories", "panelMode=PRESENT|HISTORY" } } },
+			{ "Gacha.GachaResultBonus.icons", new Part { count = 3 } },
+			{ "Guild.GuildHome.topMessages", new Part { count = 3 } }, { "Guild.GuildHome.chatRoom", new Part { hidden = true } },
+			{ "Guild.GuildHomeTop.chatRoom", new Part { link = "/chatRoom" } }, { "Guild.GuildHomeMenu.guildHome", new Part { link = "/guildHomeTop" } },
+			{ "Guild.GuildPopupSearch.popupSearchList", new Part { link = "/popupSearchList" } },
+			{ "Guild.GuildPopupSearchList.popupDetail", new Part { link = "/popupDetail" } }, { "Guild.GuildEntry.msgDialog", new Part { hidden = true } },
+			{ "Guild.GuildPopupDetail.confirmDialog", new Part { parent = "/", hidden = true } }, { "Guild.GuildPopupDetail.msgDialog", new Part { parent = "/", hidden = true } },
+			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/" } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
+			{ "Guild.GuildHomeMasterMenu.guildBreakup", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.memberList", new Part { link = "/memberList" } }, { "Guild.GuildHomeMasterMenu.policySetting", new Part { hidden = true } },
 			// (end of issue 28)
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
+			{ "LoginBonus.items", new Part { count = 10, parent = "itemsArea" } },
+			{ "WeeklyBonusRevolver.items", new Part { count = 8, parent = "slotPanel" } },
+			{ "ShareEvent.panels", new Part { count = 3, type = "ShareEvent.ShareEventTop|ShareEvent.ShareEventList|ShareEvent.ShareEventGuild", set = new[] { "content=TOP|LIST|GUILD" } } },
+			{ "ShareEvent.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } }, { "ShareEventPanel.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "ShareEventBattlePlay.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "ShareEvent.tabs", new Part { names = new[] { "0", "1", "2" } } },
+			{ "EnemyListItem.items", new Part { count = 3 } },
+			{ "Dranonex.topPanel", new Part { type = "Dranonex.DranonexTop" } },
+			{ "DranonexTop.hearts", new Part { count = 3 } },
+			{ "DranonexTop.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } }, { "DranonexPresentPopup.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "SelectChara.chara", new Part { link = "naviChara/spine" } },
+			{ "SearchGameDataResultListItemPrefab.charIcons", new Part { count = 5 } },
+			{ "SearchGameDataResultListItemPrefab.accsIcons", new Part { count = 5 } },
+			{ "SearchGameData.selectSearchModeButtons", new Part { count = 2, set = new[] { "searchType=MASTER_DATA|USER_DATA" } } },
+			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
+			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
@@ -294,10 +376,11 @@ namespace Player
 		static List<Action> later;
 
 		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it.</summary>
-		static List<(string, GameObject, object)> Keys(object o, GameObject host, List<(string key, GameObject host, object owner)> above, string field)
+		static List<(string, GameObject, object)> Keys(object o, GameObject host, List<(string key, GameObject host, object owner)> above, string field, int entry = -1)
 		{
 			var keys = new List<(string, GameObject, object)>();
 			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host, k.owner));
+			if (above != null && entry >= 0) foreach (var k in above) keys.Add((k.key + "." + field + "#" + (entry + 1), k.host, k.owner));
 			for (var t = o.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
 			{
 				keys.Add((t.Name, host, o));
@@ -324,6 +407,15 @@ namespace Player
 		/// <summary>Fills the serialized fields, declared by the game's types, of one component or serializable object.</summary>
 		static void FillFields(Pending p, Queue<Pending> queue, ref int made)
 		{
+			Part holder = null;
+			int len = 0;
+			if (p.target is Component) foreach (var k in p.keys) if (k.key.Length > len && parts.TryGetValue(k.key, out var hp) && hp.children != null) { holder = hp; len = k.key.Length; }
+			if (holder != null)
+				foreach (var c in holder.children)
+				{
+					var name = c.Substring(0, c.IndexOf('='));
+					MakeObject(TypeNamed(c.Substring(name.Length + 1)), name, name, p, queue, ref made, PartOf(p, name, out var keyHost, out var keyOwner), 0, keyHost, keyOwner);
+				}
 			for (var t = p.target.GetType(); t != null && t != typeof(object); t = t.BaseType)
 			{
 				bool own = t.Assembly == GameAssembly;
@@ -350,8 +442,8 @@ namespace Player
 							else foreach (var e in (IList)v) l.Add(e);
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
-						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
-							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
+						else if (IsSerializable(cur.GetType()) && cur.GetType().Assembly == GameAssembly && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
+							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
 					{
@@ -366,7 +458,7 @@ namespace Player
 		static bool IsSerializable(Type ft)
 		{
 			return ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
-				&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly == GameAssembly;
+				&& ft.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost, object keyOwner)
@@ -382,13 +474,15 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost, keyOwner));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(et) && part != null && part.names != null)
+					foreach (var n in part.names) items.Add(Resources.Load(n, et));
 				// Entries of serializable objects (a row's parts), filled in turn; entry i's fields take their parts' i-th names and values.
 				else if (IsSerializable(et) && p.depth < MaxDepth && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 					for (int i = 0; i < Entries(part); i++)
 					{
 						var o = Activator.CreateInstance(et, true);
 						Set(null, o, part, i);
-						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name), index = i });
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name, i), index = i });
 						items.Add(o);
 					}
 				if (ft.IsArray)
@@ -415,13 +509,16 @@ namespace Player
 					return null;
 				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
+				// A component that the object holds itself (set there by the table, e.g. a button's own toggle) is the one.
+				var own = p.target is Component self && self.gameObject == p.host ? p.host.GetComponents(typeof(Component)).FirstOrDefault(c => ft.IsInstanceOfType(c) && c != self && !(c is Transform)) : null;
+				if (own != null) return own;
 				return MakeObject(ft, part != null && part.names != null ? part.names[p.index] : f.Name, f.Name, p, queue, ref made, part, p.index, keyHost, keyOwner);
 			}
 			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var o = Activator.CreateInstance(ft, true);
-				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(o, p.host, p.keys, f.Name) });
+				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth, path = p.path.Append(ft).ToArray(), keys = Keys(o, p.host, p.keys, f.Name) });
 				return o;
 			}
 			return null;
@@ -432,7 +529,10 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			var ct = part != null && part.type != null ? GameType(part.type) ?? typeof(UIRoot).Assembly.GetType(part.type) ?? ft : ft;
+			// "A|B|...": entry i holds class i (the game's, or a stand-in's).
+			var types = part != null && part.type != null ? part.type.Split('|') : null;
+			var tn = types != null ? types[Math.Min(index, types.Length - 1)] : null;
+			var ct = tn != null ? GameType(tn) ?? typeof(UIRoot).Assembly.GetType(tn) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)
@@ -476,7 +576,7 @@ namespace Player
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
 			Set(child, comp, part, index);
 			Wire(child, comp, part, keyHost, keyOwner);
-			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field) });
+			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field, index) });
 			return ft == typeof(GameObject) ? (object)child : comp;
 		}
 
@@ -501,6 +601,12 @@ namespace Player
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
 				}
 			}
+		}
+
+		/// <summary>A class by full or simple name: the game's, else the stand-ins' (NGUI, the engine).</summary>
+		static Type TypeNamed(string cn)
+		{
+			return GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
 		}
 
 		/// <summary>The part's wiring, as the scene file's: "LIST=METHOD" (or "Class.LIST=METHOD" on the object's component
@@ -530,8 +636,7 @@ namespace Player
 		{
 			int dot = member.LastIndexOf('.');
 			if (dot <= 0) return comp ?? go;
-			var cn = member.Substring(0, dot);
-			var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
+			var type = TypeNamed(member.Substring(0, dot));
 			member = member.Substring(dot + 1);
 			return go.GetComponent(type) ?? go.AddComponent(type);
 		}
