@@ -143,7 +143,7 @@ public class Area15Tests
 			MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildEntry);
 			Until(() => Active("GuildEntry/main"));
 			Run("send GuildEntry OnClickPopupScoutSearch", "press GuildEntry/popupScoutList/grid/guildPrefab",
-				"send GuildEntry/popupScoutList/popupDetail onClickJoinBtn", "send GuildEntry/popupScoutList/popupDetail/confirmDialog OnTapYes");
+				"send GuildEntry/popupDetail onClickJoinBtn", "send GuildEntry/confirmDialog OnTapYes");
 		}
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.FreeBattle, new FreeBattle.BootParam(content));
 		Until(() => Active(content == FreeBattle.BattlePanel.CONTENT.GUILD ? "FreeBattle/guild" : "FreeBattle/battalion"));
