@@ -309,10 +309,10 @@ namespace GameServer
 					return true;
 				}
 				case "freebattle/choice/history":
-					// The latest first, in the colosseum's history rows (left: the player, right: the opponent).
+					// The latest first, in the colosseum's history rows (left: the player, right: the opponent; rectime: minutes ago).
 					res["history"] = Enumerable.Reverse(a.freeHistory).Select(h => (object)new Dictionary<string, object>
 					{
-						{ "no", h["no"] }, { "win", h["win"] }, { "pickup", 0 }, { "rate", 0 }, { "total_damage", 0 }, { "total_turn", 1 }, { "rectime", h["rectime"] },
+						{ "no", h["no"] }, { "win", h["win"] }, { "pickup", 0 }, { "rate", 0 }, { "total_damage", 0 }, { "total_turn", 1 }, { "rectime", (Now() - (long)h["rectime"]) / 60 },
 						{ "group_name", string.Empty }, { "left", ColSelf(a) }, { "right", ColSelf(GuildUser((long)h["uid"])) },
 					}).ToArray();
 					return true;

@@ -302,7 +302,7 @@ namespace Player
 			{ "FreeBattle.FreeBattleBattalionEntry.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			{ "FreeBattle.FreeBattleBattalionResult.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			{ "FreeBattle.FreeBattlePlay.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
-			{ "Tournament.TournamentBattle.battleResult", new Part { parent = "/" } }, { "Tournament.BattleResult.loader", new Part { on = new[] { "onLoad=OnLoadAssets" } } },
+			{ "Tournament.TournamentBattle.battleResult", new Part { parent = "/", hidden = true } }, { "Tournament.BattleResult.loader", new Part { on = new[] { "onLoad=OnLoadAssets" } } },
 			{ "Tournament.TournamentBattleHistory.buttons", new Part { names = new[] { "1", "2", "3", "4" } } },
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
