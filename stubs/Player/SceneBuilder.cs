@@ -197,6 +197,7 @@ namespace Player
 				"approvalView=Friend.FriendApprovalView", "listViewTab=UIToggle", "searchViewTab=UIToggle", "appViewTab=UIToggle", "approvalViewTab=UIToggle" } } },
 			{ "Friend.listView", new Part { hidden = true } }, { "Friend.searchView", new Part { hidden = true } },
 			{ "Friend.appView", new Part { hidden = true } }, { "Friend.approvalView", new Part { hidden = true } },
+			{ "FriendSearchView.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } }, { "MessageList.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			{ "Friend.sortPopup", new Part { hidden = true } }, { "FriendListView.popup", new Part { hidden = true } },
 			{ "FriendAppView.cancelPopup", new Part { hidden = true } }, { "FriendSearchView.userId", new Part { set = new[] { "BoxCollider.enabled=true" } } },
 			{ "FriendSortPopup.orderBtns", new Part { names = new[] { "ACC", "DESC" }, set = new[] { "_value=ACC|DESC", "UIToggle.group=1" } } },

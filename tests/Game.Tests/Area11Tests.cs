@@ -111,8 +111,6 @@ public class Area11Tests
 		int read = 0;
 		SceneManager.instance.AddScene(SceneId.MessageList, new MessageList.BootParam { del = () => read++ });
 		PlayerHost.Wait(2);
-		// The scene file wires the loader's onLoad to OnLoadAsset; typed here when the Player does not.
-		if (!PlayerHost.Find("MessageList/main").activeSelf) PlayerHost.Execute("send MessageList OnLoadAsset");
 		Assert.Equal("Aoi", Label("MessageList/scrollView/prefabItem/item/userName"));
 		// Tapping the row opens the room with its history and counts the unread message read.
 		PlayerHost.Execute("send MessageList/scrollView/prefabItem OnClickMessage");
@@ -248,8 +246,6 @@ public class Area11FriendTests
 		PlayerHost.Execute("type Friend/searchView/searchId " + aoi.uid);
 		PlayerHost.Execute("send Friend/searchView OnSearch");
 		PlayerHost.Wait(1);
-		// The loader's onLoad calls OnLoadAsset, as the scene file wires it.
-		PlayerHost.Execute("send Friend/searchView OnLoadAsset");
 		Assert.Equal("Aoi", Label("Friend/searchView/applyItem/item/userName"));
 		PlayerHost.Execute("send Friend/searchView/applyItem OnApply");
 		PlayerHost.Wait(1);
