@@ -7,7 +7,8 @@ using Xunit;
 
 /// <summary>
 /// Area 11 jobs: the campaign present (CampaignPresent), which My Page opens over itself after the login bonuses
-/// when the player came from the title with a campaign code waiting (DataManager.campaignData, from the app's link).
+/// when the player came from the title with a campaign code waiting (DataManager.campaignData, from the app's link);
+/// a chat stamp's detail from a gacha bonus.
 /// </summary>
 [Collection("game")]
 public class Area11JobsTests
@@ -40,6 +41,28 @@ public class Area11JobsTests
 		Assert.StartsWith("sent", PlayerHost.Execute("send CampaignPresent OnClose"));
 		PlayerHost.Wait(1f);
 		Assert.Null(PlayerHost.Find("CampaignPresent"));
+	}
+
+	/// <summary>The Standard Gacha's second single draw brings a bonus of two chat stamps; a stamp's icon opens its detail.</summary>
+	[Fact]
+	public void AGachaBonusStampOpensItsDetail()
+	{
+		GameWorld.Login();
+		MonoSingleton<SceneManager>.instance.GetFooter().OnPressGacha();
+		PlayerHost.Wait(3f);
+		for (int i = 0; i < 2; i++)
+			foreach (var line in new[] { "send Gacha/viewParent/viewPrefab/itemPrefab/btn#1 OnPressGacha", "send Gacha OnClickGachaExecute", "send Gacha OnTapMask", "send Gacha OnEffectSkip", "send Gacha/resultView OnClickDone" })
+			{
+				PlayerHost.Execute(line);
+				PlayerHost.Wait(3f);
+			}
+		// Done shows the bonus: two icons, the third slot hidden.
+		Assert.True(PlayerHost.Find("Gacha/resultView/bonusView").activeInHierarchy);
+		Assert.False(PlayerHost.Find("Gacha/resultView/bonusView/icon#3").activeSelf);
+		PlayerHost.Execute("send Gacha/resultView/bonusView/icon#2 OnTap");
+		PlayerHost.Wait(1f);
+		Assert.Equal("stamp_ok", Area11.Label("ChatStampDetail/nameLabel"));
+		Assert.Equal("3", PlayerHost.Find("ChatStampDetail/stampSprite").GetComponent<UISprite>().spriteName);
 	}
 
 	[Fact]

@@ -146,18 +146,6 @@ public class Area11Tests
 		Assert.Equal("Invitation code: " + MyUid, SocialConnector.shared[before].Key);
 	}
 
-	[Fact]
-	public void StampDetailShowsTheStampsName()
-	{
-		// As a gacha result's stamp icon opens it (ChatStampDetail.BootParam is internal to the game).
-		var param = Activator.CreateInstance(typeof(SceneManager).Assembly.GetType("ChatStampDetail+BootParam"),
-			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { 2L }, null);
-		SceneManager.instance.AddScene(SceneId.ChatStampDetail, param);
-		PlayerHost.Wait(1);
-		Assert.Equal("stamp_thanks", Label("ChatStampDetail/nameLabel"));
-		Assert.Equal("2", PlayerHost.Find("ChatStampDetail/stampSprite").GetComponent<UISprite>().spriteName);
-	}
-
 	/// <summary>Opens the present box as My Page's present button does.</summary>
 	static void OpenPresentBox()
 	{
