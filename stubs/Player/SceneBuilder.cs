@@ -65,7 +65,7 @@ namespace Player
 			/// take the entry's number.</summary>
 			public int count;
 			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
-			/// serializable entries, entry i's object gets name i.</summary>
+			/// serializable entries, entry i's object gets name i; a list of assets (shaders) holds the assets of these names.</summary>
 			public string[] names;
 			/// <summary>The concrete class (full name) that the field or its entries hold ("A|B|...": entry i holds class i).</summary>
 			public string type;
@@ -119,7 +119,7 @@ namespace Player
 			{ "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
 			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
 			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
-			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
+			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
 			{ "CharacterTitle.titleList", new Part { hidden = true } }, { "CharacterTitle.titleSelect", new Part { hidden = true } }, { "CharacterTitle.titleShop", new Part { hidden = true } }, { "CharacterTitle.titleConfirm", new Part { hidden = true } }, { "PopupTitleSelect.titleList", new Part { hidden = true } },
 			{ "PopupTitleList.titleDetail", new Part { hidden = true } }, { "PopupTitleList.titleShop", new Part { hidden = true } }, { "PopupTitleList.titleConfirm", new Part { hidden = true } }, { "PopupTitleList.titleSort", new Part { hidden = true } }, { "PopupTitleShop.titleDetail", new Part { hidden = true } }, { "PopupTitleShop.titlePurchaseConfirm", new Part { hidden = true } },
 			{ "PopupTitleShop.titleSort", new Part { hidden = true } }, { "PopupTitlePurchaseConfirm.titlePurchase", new Part { hidden = true } },
@@ -197,6 +197,7 @@ namespace Player
 				type = "CompositionBaseSelect|CompositionMaterialSelect|CompositionConfirm|CompositionSkillConfirm|CompositionAccsConfirm|CompositionAwakeConfirm|CompositionAction|CompositionAccsAction|CompositionAwakeCharaAction|CompositionAwakeAccsAction|CompositionResult|CompositionAccsResult",
 				set = new[] { "content=BASE|MATERIAL|CONFIRM|SKILLCONFIRM|ACCSCONFIRM|AWAKECONFIRM|CHARACTION|ACCSACTION|AWAKECHARACTION|AWAKEACCSACTION|CHARRESULT|ACCSRESULT" } } },
 			{ "Composition.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Composition.exeError", new Part { hidden = true } },
 			{ "CompositionResult.abilities", new Part { count = 3 } },
 			{ "CompositionResult.skills", new Part { count = 3 } },
 			{ "CompositionAbilitySelect.items", new Part { count = 3 } },
@@ -215,6 +216,9 @@ namespace Player
 			{ "GachaListItem.buttonInfo.buttons", new Part { count = 2, set = new[] { "type=Single|Multi" } } },
 			{ "GachaListItem.buttonInfo#2.buttons", new Part { count = 1, set = new[] { "type=Single" } } },
 			{ "GButton.btn", new Part { hidden = true } },
+			{ "Gacha.resultView", new Part { hidden = true } },
+			{ "Gacha.errorPopup", new Part { hidden = true } },
+			{ "Gacha.tapMask", new Part { hidden = true } }, { "Gacha.touchMark", new Part { hidden = true } },
 			{ "GachaResultMulti.charIcons", new Part { count = 10 } },
 			{ "Gacha.viewPrefab", new Part { set = new[] { "UIScrollView.movement=Horizontal" } } },
 			{ "GachaEffect._moviePrefabList", new Part { count = 6 } },
@@ -257,6 +261,22 @@ namespace Player
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
+			{ "LoginBonus.items", new Part { count = 10, parent = "itemsArea" } },
+			{ "WeeklyBonusRevolver.items", new Part { count = 8, parent = "slotPanel" } },
+			{ "ShareEvent.panels", new Part { count = 3, type = "ShareEvent.ShareEventTop|ShareEvent.ShareEventList|ShareEvent.ShareEventGuild", set = new[] { "content=TOP|LIST|GUILD" } } },
+			{ "ShareEvent.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } }, { "ShareEventPanel.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "ShareEventBattlePlay.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "ShareEvent.tabs", new Part { names = new[] { "0", "1", "2" } } },
+			{ "EnemyListItem.items", new Part { count = 3 } },
+			{ "Dranonex.topPanel", new Part { type = "Dranonex.DranonexTop" } },
+			{ "DranonexTop.hearts", new Part { count = 3 } },
+			{ "DranonexTop.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } }, { "DranonexPresentPopup.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "SelectChara.chara", new Part { link = "naviChara/spine" } },
+			{ "SearchGameDataResultListItemPrefab.charIcons", new Part { count = 5 } },
+			{ "SearchGameDataResultListItemPrefab.accsIcons", new Part { count = 5 } },
+			{ "SearchGameData.selectSearchModeButtons", new Part { count = 2, set = new[] { "searchType=MASTER_DATA|USER_DATA" } } },
+			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
+			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
@@ -423,7 +443,7 @@ namespace Player
 							else foreach (var e in (IList)v) l.Add(e);
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
-						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
+						else if (IsSerializable(cur.GetType()) && cur.GetType().Assembly == GameAssembly && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
 							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
@@ -439,7 +459,7 @@ namespace Player
 		static bool IsSerializable(Type ft)
 		{
 			return ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
-				&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly == GameAssembly;
+				&& ft.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost, object keyOwner)
@@ -455,6 +475,8 @@ namespace Player
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
 						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost, keyOwner));
+				else if (typeof(UnityEngine.Object).IsAssignableFrom(et) && part != null && part.names != null)
+					foreach (var n in part.names) items.Add(Resources.Load(n, et));
 				// Entries of serializable objects (a row's parts), filled in turn; entry i's fields take their parts' i-th names and values.
 				else if (IsSerializable(et) && p.depth < MaxDepth && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 					for (int i = 0; i < Entries(part); i++)
