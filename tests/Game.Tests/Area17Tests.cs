@@ -67,8 +67,7 @@ public class Area17Tests
 		PlayerHost.Execute("send StoryDebug/scrollView/itemPrefab#2 OnTapButton");
 		PlayerHost.Wait(1f);
 		Assert.Equal("A0102001", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "story").Value["name"]);
-		// The loader's onLoad (the scene file's wiring) starts it: its first line shows.
-		PlayerHost.Execute("send Story OnLoadAsset");
+		// The loader's onLoad (wired as the scene file does) starts it: its first line shows.
 		PlayerHost.Wait(3f);
 		Assert.Equal("Story A0102001: the journey begins.", Label("Story/monoText"));
 	}
