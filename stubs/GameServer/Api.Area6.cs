@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 6: characters, accessories, skills and items): card/* (booklize, blank books, latent skills too), equipment/*, item/*, home/profile/*, book/*.
+// Stand-in for the game server (area 6: characters, accessories, skills and items): card/* (booklize, blank books, latent skills, an alchemy table's rewards too), equipment/*, item/*, home/profile/*, book/*.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -187,6 +187,12 @@ namespace GameServer
 						.Where(m => new[] { "sk1", "sk2", "sk3", "psk1" }.Any(k => Convert.ToInt32(m[k]) == id)).Select(m => m["id"]).ToArray();
 					res["evos"] = new object[0];
 					res["abilis"] = new object[0];
+					// The material characters that raise it in a fusion: those whose master lists a skill of its group.
+					var groups = ((object[])master["skill"]).Cast<Dictionary<string, object>>().ToDictionary(k => Convert.ToInt32(k["id"]), k => Convert.ToInt32(k["grp"]));
+					int grp = groups.TryGetValue(id, out var g) ? g : -1;
+					res["evo_materials"] = ((object[])master["character"]).Cast<Dictionary<string, object>>()
+						.Where(m => new[] { "sk1", "sk2", "sk3", "psk1" }.Any(k => groups.TryGetValue(Convert.ToInt32(m[k]), out var h) && h == grp))
+						.Select(m => (object)new Dictionary<string, object> { { "mid", m["id"] }, { "rare", m["rare"] }, { "attr", m["attr"] } }).ToArray();
 					return true;
 				}
 				case "equipment":
@@ -308,6 +314,18 @@ namespace GameServer
 				case "home/profile/favorite":
 					if (a.chars.Any(c => c["cid"].ToString() == Str(req, "cid"))) a.favcid = Str(req, "cid");
 					return true;
+				case "card/alchemy/detail":
+				{
+					// An alchemy table's rewards by stars: the gran a fused copy gives, the master's items, its multi skills.
+					Func<int, string, IEnumerable<object>, object> tier = (stars, name, bonuses) => new Dictionary<string, object> { { "stars", stars }, { "name", name }, { "bonuses", bonuses.ToArray() } };
+					res["bonus_list"] = new[]
+					{
+						tier(1, "1 star", new object[] { new Dictionary<string, object> { { "category", 3 }, { "type", 0 }, { "mid", 0 }, { "num", 100 }, { "name", "Gran" } } }),
+						tier(2, "2 stars", ((object[])master["item"]).Cast<Dictionary<string, object>>().Take(2).Select(i => (object)new Dictionary<string, object> { { "category", 1 }, { "type", 0 }, { "mid", i["id"] }, { "num", 1 }, { "name", i["name"] } })),
+						tier(3, "3 stars", ((object[])master["multiskill"]).Cast<Dictionary<string, object>>().Select(s => (object)new Dictionary<string, object> { { "category", 9 }, { "type", 0 }, { "mid", s["msid"] }, { "num", 1 }, { "name", s["name"] } })),
+					};
+					return true;
+				}
 			}
 			return false;
 		}

@@ -59,9 +59,11 @@ namespace Player
 		/// <summary>What a scene file holds for one serialized field that no general rule gives.</summary>
 		public class Part
 		{
-			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path).</summary>
+			/// <summary>A list's or array's entries: children named after the field (NAME#N in a typed path); entries of a
+			/// serializable class are objects whose fields' parts (key "Class.list.field") take the entry's number.</summary>
 			public int count;
-			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length).</summary>
+			/// <summary>The entries' names, where a handler reads the tapped one's name (count = names.Length); on a field of
+			/// serializable entries, entry i's object gets name i.</summary>
 			public string[] names;
 			/// <summary>The concrete class (full name) that the field or its entries hold.</summary>
 			public string type;
@@ -70,6 +72,11 @@ namespace Player
 			/// <summary>Built under this object instead of its holder: "/" the scene root, "/a/b" from the scene root, "a/b"
 			/// from the object of the key's first class.</summary>
 			public string parent;
+			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad) calls METHOD of the
+			/// object of the key's first class, as the scene file wires it.</summary>
+			public string[] on;
+			/// <summary>The scene file leaves the field empty, where a rule would make it.</summary>
+			public bool none;
 			/// <summary>The field refers to the object at this path (as parent's) instead of a new one.</summary>
 			public string link;
 			/// <summary>"member=v0|v1|..." (or "Class.member=..." on the object's component Class, added if missing): entry i
@@ -82,30 +89,57 @@ namespace Player
 		static readonly Dictionary<string, Part> parts = new Dictionary<string, Part>
 		{
 			// issue 23: My Page and the home screens
+			{ "MyPage.characters", new Part { count = 3, set = new[] { "index=0|1|2" } } },
+			{ "MyPage.characters.chara", new Part { names = new[] { "chara0", "chara1", "chara2" }, parent = "_chara" } },
+			{ "Announce.toggles", new Part { count = 3, set = new[] { "genre=ANNOUNCEMENT|MAINTENANCE|PLAYGUIDE" } } },
+			{ "Announce.toggles.root", new Part { names = new[] { "newsTab", "mainteTab", "guideTab" } } },
+			{ "ConfigPopup.soundToggles", new Part { names = new[] { "4", "5" } } },
+			{ "ConfigPopup.notifyToggles", new Part { names = new[] { "12" } } },
+			{ "ConfigPopup.volumeBar", new Part { names = new[] { "1", "2", "3" } } },
+			{ "ConfigPopup.noticeLabel", new Part { hidden = true } },
+			{ "Tips.scrollView", new Part { parent = "main" } },
+			{ "Tips.centerOnChild", new Part { parent = "main/scrollView" } },
+			{ "Tips.togglePrefab", new Part { set = new[] { "UIToggle.group=23" } } },
 			// (end of issue 23)
 			// issue 24: characters, accessories, skills and items
+			{ "SortMenuCharView.sortToggles", new Part { names = new[] { "rare", "level", "hp", "atk", "def", "agi", "awake", "created", "name" }, set = new[] { "SortMenuButtonType.type=RARE|LEVEL|HP|OFFENSE|DEFENSE|AGILITY|AWAKE|CREATED|NAME" } } },
+			{ "SortMenuCharView.orderToggles", new Part { names = new[] { "asc", "desc" }, set = new[] { "SortMenuOrderButtonType.type=ASC|DESC" } } },
+			{ "SortMenu.guildView", new Part { hidden = true } }, { "SortMenu.bookView", new Part { hidden = true } }, { "SortMenu.alchemyView", new Part { hidden = true } },
+			{ "CharacterIconBase.selectMark", new Part { hidden = true } }, { "AccessoryIconBase.selectMark", new Part { hidden = true } },
+			{ "AccessoryDisposal.confirmPopup", new Part { link = "/confirmPopup" } }, { "CharacterDisposal.confirmPopup", new Part { hidden = true } },
+			{ "CharacterDisposalConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "CharacterList.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } },
+			{ "CharacterDetailMultiBooklize.skills", new Part { count = 3 } },
+			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
+			{ "CharacterDetailSkillPlate.selected", new Part { hidden = true } },
+			{ "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
+			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
+			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
+			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } }, { "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "CharacterProfile.removeConfirmPopup", new Part { hidden = true } },
+			{ "CharacterTitle.titleList", new Part { hidden = true } }, { "CharacterTitle.titleSelect", new Part { hidden = true } }, { "CharacterTitle.titleShop", new Part { hidden = true } }, { "CharacterTitle.titleConfirm", new Part { hidden = true } }, { "PopupTitleSelect.titleList", new Part { hidden = true } },
+			{ "PopupTitleList.titleDetail", new Part { hidden = true } }, { "PopupTitleList.titleShop", new Part { hidden = true } }, { "PopupTitleList.titleConfirm", new Part { hidden = true } }, { "PopupTitleList.titleSort", new Part { hidden = true } }, { "PopupTitleShop.titleDetail", new Part { hidden = true } }, { "PopupTitleShop.titlePurchaseConfirm", new Part { hidden = true } },
+			{ "PopupTitleShop.titleSort", new Part { hidden = true } }, { "PopupTitlePurchaseConfirm.titlePurchase", new Part { hidden = true } },
+			{ "AcceDetailSkillPanel.awakeToggleButtons", new Part { names = new[] { "0", "1", "2", "3", "4" } } },
+			{ "SkillDetailAbilityView.toggleBtnList", new Part { names = new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" } } },
 			// (end of issue 24)
 			// issue 25: parties and quest selection
 			// (end of issue 25)
 			// issue 26: quest play, battles and stories
 			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
-			{ "QuestPlayBackGroundLayer.layer", new Part { set = new[] { "TweenPosition.onFinished=@OnFinishedLoop" } } },
+			{ "QuestPlayBackGroundLayer.layer", new Part { on = new[] { "TweenPosition.onFinished=OnFinishedLoop" } } },
 			{ "QuestPlay.chars", new Part { count = 5, parent = "party" } },
 			{ "QuestPlay.support", new Part { parent = "party" } },
-			{ "QuestPlay.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
-			{ "QuestBoss.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
-			{ "QuestBoss.battleLoader", new Part { set = new[] { "onFinish=@OnBattleFinished" } } },
-			{ "Story.loader", new Part { set = new[] { "onLoad=@OnLoadAsset" } } },
-			{ "Story.monoText", new Part { set = new[] { "TypewriterEffectEx.onFinished=@FinishedShowMonoText" } } },
-			{ "BattleLoader.opening", new Part { hidden = true } },
-			{ "BattleLoader.ending", new Part { hidden = true } },
-			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false", "onFinished=@OnFadeIn" } } },
+			{ "QuestPlay.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "QuestBoss.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "QuestBoss.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "Story.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			{ "Story.monoText", new Part { on = new[] { "TypewriterEffectEx.onFinished=FinishedShowMonoText" } } },
+			{ "BattleLoader.opening", new Part { hidden = true } }, { "BattleLoader.ending", new Part { hidden = true } },
 			{ "BattleEndingDefault.touchSprite", new Part { hidden = true } },
 			{ "QuestContinue.hintView", new Part { hidden = true } },
 			{ "QuestContinue.itemToggle", new Part { set = new[] { "group=1" } } },
 			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
 			{ "BattleShip.entryView", new Part { hidden = true } },
-			{ "BattleMock.battleLoader", new Part { set = new[] { "onFinish=@OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
 			// (end of issue 27)
@@ -115,6 +149,12 @@ namespace Player
 			// (end of issue 29)
 			// issue 30: login bonuses, events and debug screens
 			// (end of issue 30)
+			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
+			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
+			{ "BattleEndingDefault.mainPanel", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFadeIn" } } },
+			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
+			{ "Alert.busyView", new Part { hidden = true } }, { "Alert.cancelView", new Part { hidden = true } },
+			{ "Alert.confirmView", new Part { hidden = true } },
 		};
 
 		/// <summary>The MonoBehaviour class the scene's file holds: the one of the table above, else the class named after the
@@ -137,7 +177,9 @@ namespace Player
 			public Type[] path;
 			/// <summary>The keys that name this object in the table: its classes, and field chains from the objects above it,
 			/// each with the object of its first class.</summary>
-			public List<(string key, GameObject host)> keys;
+			public List<(string key, GameObject host, object owner)> keys;
+			/// <summary>An entry of a list of serializable objects: its number, for the names and values of its fields' parts.</summary>
+			public int index;
 		}
 
 		/// <summary>Builds scene NAME (inactive); the engine activates it.</summary>
@@ -180,7 +222,7 @@ namespace Player
 		static void Fill(IEnumerable<Component> components, Type[] path)
 		{
 			var queue = new Queue<Pending>();
-			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path, keys = Keys(c.GetType(), c.gameObject, null, null) });
+			foreach (var c in components) queue.Enqueue(new Pending { target = c, host = c.gameObject, depth = 0, path = path, keys = Keys(c, c.gameObject, null, null) });
 			int made = 0;
 			var outer = held;
 			var outerLater = later;
@@ -207,28 +249,29 @@ namespace Player
 		static List<Action> later;
 
 		/// <summary>The keys naming an object of type t: its classes' names, and the chains of fields that lead to it.</summary>
-		static List<(string, GameObject)> Keys(Type t, GameObject host, List<(string key, GameObject host)> above, string field)
+		static List<(string, GameObject, object)> Keys(object o, GameObject host, List<(string key, GameObject host, object owner)> above, string field)
 		{
-			var keys = new List<(string, GameObject)>();
-			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host));
-			for (; t != null && t.Assembly == GameAssembly; t = t.BaseType)
+			var keys = new List<(string, GameObject, object)>();
+			if (above != null) foreach (var k in above) keys.Add((k.key + "." + field, k.host, k.owner));
+			for (var t = o.GetType(); t != null && t.Assembly == GameAssembly; t = t.BaseType)
 			{
-				keys.Add((t.Name, host));
-				if (t.FullName != t.Name) keys.Add((t.FullName, host));
+				keys.Add((t.Name, host, o));
+				if (t.FullName != t.Name) keys.Add((t.FullName, host, o));
 			}
 			return keys;
 		}
 
 		/// <summary>The table's part for field f of the pending object (the longest key), with the object of its first class.</summary>
-		static Part PartOf(Pending p, string field, out GameObject keyHost)
+		static Part PartOf(Pending p, string field, out GameObject keyHost, out object keyOwner)
 		{
 			Part best = null;
 			int len = 0;
 			keyHost = null;
+			keyOwner = null;
 			foreach (var k in p.keys)
 			{
 				var key = k.key + "." + field;
-				if (key.Length > len && parts.TryGetValue(key, out var part)) { best = part; len = key.Length; keyHost = k.host; }
+				if (key.Length > len && parts.TryGetValue(key, out var part)) { best = part; len = key.Length; keyHost = k.host; keyOwner = k.owner; }
 			}
 			return best;
 		}
@@ -245,23 +288,23 @@ namespace Player
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					try
 					{
-						var part = PartOf(p, f.Name, out var keyHost);
+						var part = PartOf(p, f.Name, out var keyHost, out var keyOwner);
 						var cur = f.GetValue(p.target);
 						if (cur == null)
 						{
-							var v = MakeValue(f, p, queue, ref made, part, keyHost);
+							var v = MakeValue(f, p, queue, ref made, part, keyHost, keyOwner);
 							if (v != null) f.SetValue(p.target, v);
 						}
 						// A list that its class makes empty still gets the scene's entries.
 						else if (cur is IList l && l.Count == 0 && Entries(part) > 0)
 						{
-							var v = MakeValue(f, p, queue, ref made, part, keyHost);
+							var v = MakeValue(f, p, queue, ref made, part, keyHost, keyOwner);
 							if (cur is Array) f.SetValue(p.target, v);
 							else foreach (var e in (IList)v) l.Add(e);
 						}
 						// A serializable object that its class makes itself holds the scene's values too.
 						else if (IsSerializable(cur.GetType()) && !p.path.Contains(cur.GetType()) && p.depth < MaxDepth)
-							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur.GetType(), p.host, p.keys, f.Name) });
+							queue.Enqueue(new Pending { target = cur, host = p.host, depth = p.depth + 1, path = p.path.Append(cur.GetType()).ToArray(), keys = Keys(cur, p.host, p.keys, f.Name) });
 					}
 					catch (Exception e)
 					{
@@ -279,10 +322,11 @@ namespace Player
 				&& ft.IsDefined(typeof(SerializableAttribute), false) && ft.Assembly == GameAssembly;
 		}
 
-		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost)
+		static object MakeValue(FieldInfo f, Pending p, Queue<Pending> queue, ref int made, Part part, GameObject keyHost, object keyOwner)
 		{
 			var ft = f.FieldType;
 			if (ft == typeof(string)) return "";
+			if (part != null && part.none) return null;
 			var et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
 			if (et != null)
 			{
@@ -290,7 +334,16 @@ namespace Player
 				var items = new List<object>();
 				if (et == typeof(GameObject) || typeof(Component).IsAssignableFrom(et))
 					for (int i = 0; i < Entries(part); i++)
-						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost));
+						items.Add(MakeObject(et, part.names != null ? part.names[i] : f.Name, f.Name, p, queue, ref made, part, i, keyHost, keyOwner));
+				// Entries of serializable objects (a row's parts), filled in turn; entry i's fields take their parts' i-th names and values.
+				else if (IsSerializable(et) && p.depth < MaxDepth && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					for (int i = 0; i < Entries(part); i++)
+					{
+						var o = Activator.CreateInstance(et, true);
+						Set(null, o, part, i);
+						queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(et).ToArray(), keys = Keys(o, p.host, p.keys, f.Name), index = i });
+						items.Add(o);
+					}
 				if (ft.IsArray)
 				{
 					var a = Array.CreateInstance(et, items.Count);
@@ -315,13 +368,13 @@ namespace Player
 					return null;
 				}
 				if (ft != typeof(GameObject) && p.path.Contains(ft)) return FindUp(p.host, ft, p.target);
-				return MakeObject(ft, f.Name, f.Name, p, queue, ref made, part, 0, keyHost);
+				return MakeObject(ft, part != null && part.names != null ? part.names[p.index] : f.Name, f.Name, p, queue, ref made, part, p.index, keyHost, keyOwner);
 			}
 			if (IsSerializable(ft) && !p.path.Contains(ft) && p.depth < MaxDepth
 				&& ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var o = Activator.CreateInstance(ft, true);
-				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ft, p.host, p.keys, f.Name) });
+				queue.Enqueue(new Pending { target = o, host = p.host, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(o, p.host, p.keys, f.Name) });
 				return o;
 			}
 			return null;
@@ -329,7 +382,7 @@ namespace Player
 
 		/// <summary>One object of a field (or one entry of a list field): a child of the holder named NAME, or a prefab asset
 		/// when the field is named so, with its component, filled in turn.</summary>
-		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost)
+		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
 			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
@@ -360,7 +413,7 @@ namespace Player
 			if (ft == typeof(GameObject) || ct.IsAssignableFrom(typeof(Transform)))
 			{
 				if (hidden) child.SetActive(false);
-				Set(child, null, part, index, keyHost);
+				Set(child, null, part, index);
 				return ft == typeof(GameObject) ? (object)child : child.transform;
 			}
 			if (!asset)
@@ -372,14 +425,26 @@ namespace Player
 			if (comp == null) return null;
 			// A prefab's Animation holds its clip (scripts play anim.clip.name).
 			if (comp is Animation anim && anim.clip == null) anim.clip = new AnimationClip { name = field };
-			Set(child, comp, part, index, keyHost);
-			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(ct, child, p.keys, field) });
+			Set(child, comp, part, index);
+			if (part != null && part.on != null && keyOwner is MonoBehaviour mb)
+				foreach (var w in part.on)
+				{
+					// The scene file's wiring: the object's event list (a button's onClick, a tween's onFinished, a loader's
+					// onLoad; "Class.LIST" a list of its component Class) calls a method of the key's first object, whose
+					// component arguments are that object's own.
+					var list = w.Substring(0, w.IndexOf('='));
+					int dot = list.LastIndexOf('.');
+					var d = new EventDelegate(mb, w.Substring(w.IndexOf('=') + 1));
+					foreach (var a in d.parameters) if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = mb.GetComponent(a.expectedType) ?? mb.gameObject.AddComponent(a.expectedType);
+					(Member(dot < 0 ? comp : ComponentOf(child, list.Substring(0, dot)), list.Substring(dot + 1)) as List<EventDelegate>)?.Add(d);
+				}
+			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field) });
 			return comp;
 		}
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
-		/// component Class (added if missing); "=@Method" adds to an EventDelegate list the key's object's handler Method.</summary>
-		static void Set(GameObject go, Component comp, Part part, int index, GameObject keyHost)
+		/// component Class (added if missing).</summary>
+		static void Set(GameObject go, object comp, Part part, int index)
 		{
 			if (part == null || part.set == null) return;
 			foreach (var s in part.set)
@@ -393,19 +458,8 @@ namespace Player
 				int dot = member.LastIndexOf('.');
 				if (dot > 0)
 				{
-					var cn = member.Substring(0, dot);
-					var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
-					target = go.GetComponent(type) ?? go.AddComponent(type);
+					target = ComponentOf(go, member.Substring(0, dot));
 					member = member.Substring(dot + 1);
-				}
-				if (value.StartsWith("@"))
-				{
-					var handler = keyHost.GetComponents(typeof(MonoBehaviour)).First(c => c.GetType().GetMethod(value.Substring(1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
-					var d = new EventDelegate((MonoBehaviour)handler, value.Substring(1));
-					// An argument that is a component is the key's object's own (a holder the scene keeps beside the handler).
-					foreach (var a in d.parameters) if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
-					((List<EventDelegate>)target.GetType().GetField(member).GetValue(target)).Add(d);
-					continue;
 				}
 				for (var t = target.GetType(); t != null; t = t.BaseType)
 				{
@@ -415,6 +469,25 @@ namespace Player
 					if (pi != null && pi.CanWrite) { pi.SetValue(target, Parse(pi.PropertyType, value)); break; }
 				}
 			}
+		}
+
+		/// <summary>The object's component of class CN (the game's, NGUI's), added if missing.</summary>
+		static Component ComponentOf(GameObject go, string cn)
+		{
+			var type = GameType(cn) ?? GameTypes.FirstOrDefault(x => x.Name == cn) ?? typeof(UIRoot).Assembly.GetTypes().FirstOrDefault(x => x.Name == cn || x.FullName == cn);
+			return go.GetComponent(type) ?? go.AddComponent(type);
+		}
+
+		static object Member(object o, string member)
+		{
+			for (var t = o.GetType(); t != null; t = t.BaseType)
+			{
+				var fi = t.GetField(member, InstanceFields);
+				if (fi != null) return fi.GetValue(o);
+				var pi = t.GetProperty(member, InstanceFields);
+				if (pi != null && pi.CanRead) return pi.GetValue(o);
+			}
+			return null;
 		}
 
 		static object Parse(Type t, string v)
