@@ -123,6 +123,49 @@ namespace Player
 			{ "SkillDetailAbilityView.toggleBtnList", new Part { names = new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" } } },
 			// (end of issue 24)
 			// issue 25: parties and quest selection
+			// The member picker: five slots a row (dragged onto), the list's pages of icons (pulled up out of a page).
+			{ "PartyEditCharSelect.charIcon.dropTarget", new Part { count = 5, type = "PartyDropCharacter", parent = "charDropPanel" } },
+			{ "PartyEditCharSelect.accsIcon.dropTarget", new Part { count = 5, type = "PartyDropAccessory", parent = "accsDropPanel" } },
+			{ "PartyEditCharSelect.charDropPanel", new Part { set = new[] { "UIGrid.cellWidth=120" } } },
+			{ "PartyEditCharSelect.accsDropPanel", new Part { set = new[] { "UIGrid.cellWidth=120" } } },
+			{ "PartyEditCharSelect.charPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
+			{ "PartyEditCharSelect.accsPanelPrefab", new Part { type = "IconDragPanel", set = new[] { "UIGrid.arrangement=Vertical", "UIGrid.cellHeight=120" } } },
+			{ "PartyEditCharSelect.charPanelPrefab.icons", new Part { count = 4, type = "CharacterIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
+			{ "PartyEditCharSelect.accsPanelPrefab.icons", new Part { count = 4, type = "AccessoryIcon", set = new[] { "IconDragObject.enabled=true", "Commons.LongTap.enabled=true" } } },
+			// A party selector's scroll bar drives its scroll view (a scene object that its parties are made from, one a page).
+			{ "PartySelector.scrollViewPrefab", new Part { type = "UIScrollView", set = new[] { "UIPanel.clipping=SoftClip", "UIGrid.cellWidth=1200" } } },
+			{ "PartySelector.scrollViewPrefab.horizontalScrollBar", new Part { link = "scrollBar" } },
+			// The world map's inga effect shows when the code plays it.
+			{ "Quest.ingaSpine", new Part { hidden = true } },
+			// A quest area's popups, in its popup layer, each shown in turn: area -> quests -> helpers -> party.
+			{ "QuestArea.startPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.questPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.supportPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.decidePartyPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.startPopup.next", new Part { link = "popupLayer/questPopup" } },
+			{ "QuestArea.questPopup.prev", new Part { link = "popupLayer/startPopup" } },
+			{ "QuestArea.questPopup.next", new Part { link = "popupLayer/supportPopup" } },
+			{ "QuestArea.supportPopup.prev", new Part { link = "popupLayer/questPopup" } },
+			{ "QuestArea.supportPopup.next", new Part { link = "popupLayer/decidePartyPopup" } },
+			{ "QuestArea.decidePartyPopup.prev", new Part { link = "popupLayer/supportPopup" } },
+			// A quest's detail: its enemies and its boss.
+			{ "QuestDetailPopup.monsterIcons", new Part { count = 3 } },
+			{ "QuestDetailPopup.bossIcons", new Part { count = 1 } },
+			// The event quests' popups: areas -> quests -> helpers -> party (shown when chosen); the unlock popups update them.
+			{ "EventQuestArea.questPopup", new Part { hidden = true } },
+			{ "EventQuestArea.decidePartyPopup", new Part { hidden = true } },
+			{ "EventQuestArea.startPopup.next", new Part { link = "questPopup" } },
+			{ "EventQuestArea.questPopup.prev", new Part { link = "startPopup" } },
+			{ "EventQuestArea.questPopup.next", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.supportPopup.prev", new Part { link = "questPopup" } },
+			{ "EventQuestArea.supportPopup.next", new Part { link = "decidePartyPopup" } },
+			{ "EventQuestArea.decidePartyPopup.prev", new Part { link = "supportPopup" } },
+			{ "EventQuestArea.unlockConfirmPopup", new Part { hidden = true } },
+			{ "EventQuestArea.unlockConfirmByItemPopup", new Part { hidden = true } },
+			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { hidden = true } },
+			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
+			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
 			// issue 26: quest play, battles and stories
 			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
@@ -281,9 +324,11 @@ namespace Player
 		{
 			for (var t = p.target.GetType(); t != null && t != typeof(object); t = t.BaseType)
 			{
-				if (t.Assembly != GameAssembly) continue;
+				bool own = t.Assembly == GameAssembly;
 				foreach (var f in t.GetFields(InstanceFields))
 				{
+					// A stand-in's (NGUI's) fields: only those the table names.
+					if (!own && PartOf(p, f.Name, out _, out _) == null) continue;
 					if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
 					try
@@ -385,7 +430,7 @@ namespace Player
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
-			var ct = part != null && part.type != null ? GameType(part.type) ?? ft : ft;
+			var ct = part != null && part.type != null ? GameType(part.type) ?? typeof(UIRoot).Assembly.GetType(part.type) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)
@@ -410,7 +455,8 @@ namespace Player
 					if (to != null) child.transform.SetParent(to.transform, false);
 					else Debug.LogWarning("Scene builder: " + field + ": no object " + part.parent);
 				});
-			if (ft == typeof(GameObject) || ct.IsAssignableFrom(typeof(Transform)))
+			// A GameObject field with a type holds a prefab of that component (filled as a component field's).
+			if (ft == typeof(GameObject) && ct == ft || ct.IsAssignableFrom(typeof(Transform)))
 			{
 				if (hidden) child.SetActive(false);
 				Set(child, null, part, index);
@@ -439,7 +485,7 @@ namespace Player
 					(Member(dot < 0 ? comp : ComponentOf(child, list.Substring(0, dot)), list.Substring(dot + 1)) as List<EventDelegate>)?.Add(d);
 				}
 			queue.Enqueue(new Pending { target = comp, host = child, depth = p.depth + 1, path = p.path.Append(ft).ToArray(), keys = Keys(comp, child, p.keys, field) });
-			return comp;
+			return ft == typeof(GameObject) ? (object)child : comp;
 		}
 
 		/// <summary>The part's values on the object (entry index): "member=v" on its component, "Class.member=v" on its
