@@ -182,6 +182,7 @@ namespace Player
 			{ "QuestContinue.hintView", new Part { hidden = true } },
 			{ "QuestContinue.itemToggle", new Part { set = new[] { "group=1" } } },
 			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
+			{ "QuestResultUserView.rewardInfo.slider", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnRankExpProgressFinished" } } },
 			{ "BattleShip.entryView", new Part { hidden = true } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
