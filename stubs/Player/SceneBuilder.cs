@@ -184,6 +184,7 @@ namespace Player
 			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
 			{ "QuestResultUserView.rewardInfo.slider", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnRankExpProgressFinished" } } },
 			{ "BattleShip.entryView", new Part { hidden = true } },
+			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
 			// (end of issue 27)
