@@ -184,6 +184,8 @@ namespace Player
 			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
 			{ "QuestResultUserView.rewardInfo.slider", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnRankExpProgressFinished" } } },
 			{ "BattleShip.entryView", new Part { hidden = true } },
+			{ "BattleShip.partyView.mainView", new Part { link = "mainView" } }, { "BattleShip.partyView.navi", new Part { link = "navi" } },
+			{ "BattleShip.historyView.mainView", new Part { link = "mainView" } }, { "BattleShip.historyView.navi", new Part { link = "navi" } },
 			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
