@@ -72,8 +72,8 @@ namespace Player
 			/// <summary>Built under this object instead of its holder: "/" the scene root, "/a/b" from the scene root, "a/b"
 			/// from the object of the key's first class.</summary>
 			public string parent;
-			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad) calls METHOD of the
-			/// object of the key's first class, as the scene file wires it.</summary>
+			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad; "Class.LIST" that of its
+			/// component Class) calls METHOD of the object of the key's first class, as the scene file wires it.</summary>
 			public string[] on;
 			/// <summary>The scene file leaves the field empty, where a rule would make it.</summary>
 			public bool none;

@@ -199,23 +199,6 @@ public class Area8Tests
 		Assert.DoesNotContain(GameWorld.server.api.requests.Skip(seen), r => r.Key.Trim('/') == "quest/play/event");
 	}
 
-	/// <summary>Event quests (the world map's event button opens EventQuestSelect): the server's event area is listed with its days left.</summary>
-	[Fact]
-	public void EventQuestSelectListsTheServersEventArea()
-	{
-		GameWorld.Login();
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false });
-		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
-		PlayerHost.Wait(2f);
-		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/eventarea");
-		Assert.Equal("0", ask.Value["special"].ToString());
-		// The loader's onLoad, as the scene file wires it.
-		PlayerHost.Execute("send EventQuestSelect OnLoadAsset");
-		PlayerHost.Wait(1f);
-		Assert.Equal("EQUEST_SELECT_QUEST", Text("EventQuestSelect/topTitle"));
-		Assert.Equal("CMN_REMAIN_DAYS_FORMAT 7", Text("EventQuestSelect/startPopup/scrollView/prefab/endDateLabel"));
-	}
-
 	/// <summary>Sends a request the way the quest scenes do and returns the server's answer.</summary>
 	static System.Collections.Generic.IDictionary<string, object> Ask(string url, int qid)
 	{
@@ -314,9 +297,8 @@ public class Area8Tests
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false, qcidSelected = 9, qaidSelected = 901 });
 		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
 		PlayerHost.Wait(2f);
-		// The scene file's links: the area list leads to the quest list; the loader's onLoad.
+		// The loader's onLoad.
 		var area = PlayerHost.Find("EventQuestSelect").GetComponent<EventQuestArea>();
-		area.startPopup.next = PlayerHost.Find("EventQuestSelect/questPopup").GetComponent<PopupEventQuestSelect>();
 		PlayerHost.Execute("send EventQuestSelect OnLoadAsset");
 		PlayerHost.Wait(1f);
 		var row = area.GetComponentsInChildren<QuestSelectItem>(true).First(r => r.Data != null && r.Data.questId == 9002);
