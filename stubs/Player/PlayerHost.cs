@@ -32,11 +32,25 @@ namespace Player
 			EngineHost.sceneBuilder = SceneBuilder.Build;
 			// Singletons made by the game (MonoSingleton) stand for prefabs: the engine hands them to this filler.
 			EngineHost.prefabFiller = SceneBuilder.Fill;
+			// The store's catalog, as the store console holds the game's products (id -> price in yen).
+			UnityEngine.Purchasing.UnityPurchasing.catalog["stone_10"] = 120m;
+			UnityEngine.Purchasing.UnityPurchasing.catalog["stone_50"] = 600m;
 			var game = SceneBuilder.GameAssembly;
 			foreach (var n in new[] { "SubsystemRegistration", "AfterAssembliesLoaded", "BeforeSplashScreen", "BeforeSceneLoad" })
 				if (Enum.TryParse(n, out RuntimeInitializeLoadType t)) EngineHost.RunInitializeOnLoadMethods(game, t);
 			if (firstScene != null) Protect(() => EngineHost.LoadScene(firstScene, false));
 			EngineHost.RunInitializeOnLoadMethods(game, RuntimeInitializeLoadType.AfterSceneLoad);
+		}
+
+		/// <summary>The link the app is opened with, as the phone hands it: a campaign link's cid and code wait in
+		/// DataManager.campaignData (redeemed by My Page after the login), e.g. http://app.gameserver.example/game/campaign?cid=c7&amp;code=SPRING.</summary>
+		public static void OpenLink(string url)
+		{
+			var q = new Uri(url).Query.TrimStart('?').Split('&').Select(p => p.Split('=')).Where(p => p.Length == 2).ToDictionary(p => p[0], p => Uri.UnescapeDataString(p[1]));
+			var dm = SceneBuilder.GameType("MonoSingleton`1").MakeGenericType(SceneBuilder.GameType("DataManager")).GetProperty("instance").GetValue(null);
+			var data = Activator.CreateInstance(SceneBuilder.GameType("DataManager+CampaignData"));
+			foreach (var k in new[] { "cid", "code" }) data.GetType().GetField(k).SetValue(data, q.TryGetValue(k, out var v) ? v : "");
+			dm.GetType().GetField("campaignData").SetValue(dm, data);
 		}
 
 		/// <summary>Runs n frames at once (no real time passes).</summary>
