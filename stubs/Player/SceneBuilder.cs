@@ -460,7 +460,7 @@ namespace Player
 
 		static bool IsSerializable(Type ft)
 		{
-			return ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
+			return ft.IsClass && ft != typeof(object) && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
 				&& ft.IsDefined(typeof(SerializableAttribute), false);
 		}
 
