@@ -74,8 +74,8 @@ namespace Player
 			/// <summary>Built under this object instead of its holder: "/" the scene root, "/a/b" from the scene root, "a/b"
 			/// from the object of the key's first class.</summary>
 			public string parent;
-			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad) calls METHOD of the
-			/// object of the key's first class, as the scene file wires it.</summary>
+			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad; "Class.LIST" that of its
+			/// component Class) calls METHOD of the object of the key's first class, as the scene file wires it.</summary>
 			public string[] on;
 			/// <summary>The scene file leaves the field empty, where a rule would make it.</summary>
 			public bool none;
@@ -192,7 +192,10 @@ namespace Player
 			{ "QuestContinue.hintView", new Part { hidden = true } },
 			{ "QuestContinue.itemToggle", new Part { set = new[] { "group=1" } } },
 			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
+			{ "QuestResultUserView.rewardInfo.slider", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnRankExpProgressFinished" } } },
 			{ "BattleShip.entryView", new Part { hidden = true } },
+			{ "BattleShip.partyView.mainView", new Part { link = "mainView" } }, { "BattleShip.partyView.navi", new Part { link = "navi" } },
+			{ "BattleShip.historyView.mainView", new Part { link = "mainView" } }, { "BattleShip.historyView.navi", new Part { link = "navi" } },
 			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
@@ -462,7 +465,7 @@ namespace Player
 
 		static bool IsSerializable(Type ft)
 		{
-			return ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
+			return ft.IsClass && ft != typeof(object) && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
 				&& ft.IsDefined(typeof(SerializableAttribute), false);
 		}
 

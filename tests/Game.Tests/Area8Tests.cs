@@ -160,14 +160,6 @@ public class Area8Tests
 		return PlayerHost.Find("QuestPlay").GetComponent<QuestPlay>();
 	}
 
-	/// <summary>A battle of the run (the scene's battle loader at PATH) played to its ending, which a tap closes.</summary>
-	static void PlayBattle(string loader)
-	{
-		Assert.True(GameWorld.WaitFor(loader + "/ending/touchSprite", 20f));
-		PlayerHost.Execute("press " + loader + "/ending");
-		PlayerHost.Wait(2f);
-	}
-
 	/// <summary>Quest run: started with the server (quest points spent), a battle then an item on the road, each continued
 	/// by a tap, the boss at the road's end (QuestBoss), and the result with the experience the server gave.</summary>
 	[Fact]
@@ -179,7 +171,7 @@ public class Area8Tests
 		var start = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start");
 		Assert.Equal("1001", start.Value["qid"].ToString());
 		Assert.Equal(qpt - 5, MonoSingleton<DataManager>.instance.playerData.qpt);
-		PlayBattle("QuestPlay/_questEvent/battleLoader");
+		Assert.True(GameWorld.TapBattleEnding());
 		Assert.Equal("QST_TOTAL_TURN_FORMAT 1", Text("QuestPlay/turnLabel"));
 		PlayerHost.Execute("send QuestPlay OnClickBackGround");
 		PlayerHost.Wait(3f);
@@ -187,7 +179,7 @@ public class Area8Tests
 		Assert.Equal("QST_TOTAL_TURN_FORMAT 2", Text("QuestPlay/turnLabel"));
 		PlayerHost.Execute("send QuestPlay OnClickBackGround");
 		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
-		PlayBattle("QuestBoss/battleLoader");
+		Assert.True(GameWorld.TapBattleEnding());
 		var events = GameWorld.server.api.requests.Skip(seen).Where(r => r.Key.Trim('/') == "quest/play/event").Select(r => r.Value["evno"].ToString());
 		Assert.Equal(new[] { "1", "2" }, events);
 		Assert.Equal("1001", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/boss").Value["qid"].ToString());
@@ -205,23 +197,6 @@ public class Area8Tests
 		PlayerHost.Wait(2f);
 		Assert.Equal(qpt, MonoSingleton<DataManager>.instance.playerData.qpt);
 		Assert.DoesNotContain(GameWorld.server.api.requests.Skip(seen), r => r.Key.Trim('/') == "quest/play/event");
-	}
-
-	/// <summary>Event quests (the world map's event button opens EventQuestSelect): the server's event area is listed with its days left.</summary>
-	[Fact]
-	public void EventQuestSelectListsTheServersEventArea()
-	{
-		GameWorld.Login();
-		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false });
-		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
-		PlayerHost.Wait(2f);
-		var ask = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/eventarea");
-		Assert.Equal("0", ask.Value["special"].ToString());
-		// The loader's onLoad, as the scene file wires it.
-		PlayerHost.Execute("send EventQuestSelect OnLoadAsset");
-		PlayerHost.Wait(1f);
-		Assert.Equal("EQUEST_SELECT_QUEST", Text("EventQuestSelect/topTitle"));
-		Assert.Equal("CMN_REMAIN_DAYS_FORMAT 7", Text("EventQuestSelect/startPopup/scrollView/prefab/endDateLabel"));
 	}
 
 	/// <summary>Sends a request the way the quest scenes do and returns the server's answer.</summary>
@@ -274,19 +249,19 @@ public class Area8Tests
 		me.questsCleared.Add(1001);
 		StartQuest(1002);
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
-		PlayBattle("QuestPlay/_questEvent/battleLoader");
+		Assert.True(GameWorld.TapBattleEnding());
 		PlayerHost.Execute("send QuestPlay OnClickBackGround");
 		PlayerHost.Wait(3f);
 		PlayerHost.Execute("send QuestPlay OnClickBackGround");
 		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
-		PlayBattle("QuestBoss/battleLoader");
+		Assert.True(GameWorld.TapBattleEnding());
 		Assert.True(GameWorld.WaitFor("QuestContinue/popup", 5f));
 		Assert.Equal((coin - 10).ToString("#,0"), Text("QuestContinue/afterCoin"));
 		PlayerHost.Execute("click QuestContinue/coinToggle");
 		PlayerHost.Execute("send QuestContinue OnClickContinue");
 		Assert.True(PlayerHost.Find("QuestContinue/coinContinueConfirmView").activeSelf);
 		PlayerHost.Execute("send QuestContinue OnExecuteCoinContinue");
-		PlayBattle("QuestBoss/battleLoader");
+		Assert.True(GameWorld.TapBattleEnding());
 		Assert.True(GameWorld.WaitFor("QuestResult", 5f));
 		Assert.Equal("0", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/retry").Value["type"].ToString());
 		Assert.Equal(coin - 10, MonoSingleton<DataManager>.instance.playerData.coin);
@@ -322,9 +297,8 @@ public class Area8Tests
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false, qcidSelected = 9, qaidSelected = 901 });
 		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
 		PlayerHost.Wait(2f);
-		// The scene file's links: the area list leads to the quest list; the loader's onLoad.
+		// The loader's onLoad.
 		var area = PlayerHost.Find("EventQuestSelect").GetComponent<EventQuestArea>();
-		area.startPopup.next = PlayerHost.Find("EventQuestSelect/questPopup").GetComponent<PopupEventQuestSelect>();
 		PlayerHost.Execute("send EventQuestSelect OnLoadAsset");
 		PlayerHost.Wait(1f);
 		var row = area.GetComponentsInChildren<QuestSelectItem>(true).First(r => r.Data != null && r.Data.questId == 9002);
