@@ -264,6 +264,7 @@ namespace Player
 			{ "Guild.GuildPopupDetail.confirmDialog", new Part { parent = "/", hidden = true } }, { "Guild.GuildPopupDetail.msgDialog", new Part { parent = "/", hidden = true } },
 			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/" } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
 			{ "Guild.GuildHomeMasterMenu.guildBreakup", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.memberList", new Part { link = "/memberList" } }, { "Guild.GuildHomeMasterMenu.policySetting", new Part { hidden = true } },
+			{ "Guild.GuildPopupCreateName.warning", new Part { on = new[] { "onFinished=OnFinishTween" } } },
 			// (end of issue 28)
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
 			// (end of issue 29)

@@ -112,9 +112,6 @@ public class Area12Tests
 	public void EntryCreatesAGuildWithItsNameAndPolicies()
 	{
 		OpenEntry();
-		// The scene file wires the warning's fade to the popup's OnFinishTween.
-		var namePopup = PlayerHost.Find("GuildEntry/popupCreateName").GetComponent<Guild.GuildPopupCreateName>();
-		PlayerHost.Find("GuildEntry/popupCreateName/warning").GetComponent<TweenAlpha>().onFinished.Add(new EventDelegate(namePopup, "OnFinishTween"));
 		Run("send GuildEntry OnClickPopupCreateName", "send GuildEntry/popupCreateName OnClickPopupCreatePolicy");
 		// An empty name is not taken: the warning shows and the policy step stays closed.
 		Assert.Equal("GLD_NAME_NOTHING2", Text("GuildEntry/popupCreateName/warnLabel"));
