@@ -380,9 +380,10 @@ public class Area7Tests
 		var after = new[] { before[1], before[0] }.Concat(before.Skip(2)).ToList();
 		Assert.Equal(after, play.GetCids());
 		int seen = GameWorld.server.api.requests.Count;
-		// The run goes on at a tap (as after the first event) to the next one.
-		for (int i = 0; i < 6 && !GameWorld.server.api.requests.Skip(seen).Any(r => r.Key.Trim('/') == "quest/play/event"); i++)
+		// The run goes on (past the first event's battle, its ending tapped) at a tap to the next one.
+		for (int i = 0; i < 20 && !GameWorld.server.api.requests.Skip(seen).Any(r => r.Key.Trim('/') == "quest/play/event"); i++)
 		{
+			PlayerHost.Execute("press QuestPlay/_questEvent/battleLoader/ending");
 			PlayerHost.Execute("send QuestPlay OnClickBackGround");
 			PlayerHost.Wait(1f);
 		}
