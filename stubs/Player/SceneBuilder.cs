@@ -162,8 +162,11 @@ namespace Player
 			{ "EventQuestArea.decidePartyPopup.prev", new Part { link = "supportPopup" } },
 			{ "EventQuestArea.unlockConfirmPopup", new Part { hidden = true } },
 			{ "EventQuestArea.unlockConfirmByItemPopup", new Part { hidden = true } },
-			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { hidden = true } },
-			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { hidden = true } },
+			// Their results show while they hide: each result popup (#1 the timed unlock's, #2 the item's) holds its text.
+			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "EventQuestUnlockConfirmPopup.resultDesc", new Part { parent = "/resultPopup#1" } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultDesc", new Part { parent = "/resultPopup#2" } },
 			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
 			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
