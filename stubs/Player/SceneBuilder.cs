@@ -142,6 +142,8 @@ namespace Player
 			{ "QuestArea.questPopup", new Part { parent = "popupLayer", hidden = true } },
 			{ "QuestArea.supportPopup", new Part { parent = "popupLayer", hidden = true } },
 			{ "QuestArea.decidePartyPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.startPopup.prev", new Part { none = true } },
+			{ "QuestArea.decidePartyPopup.next", new Part { none = true } },
 			{ "QuestArea.startPopup.next", new Part { link = "popupLayer/questPopup" } },
 			{ "QuestArea.questPopup.prev", new Part { link = "popupLayer/startPopup" } },
 			{ "QuestArea.questPopup.next", new Part { link = "popupLayer/supportPopup" } },
@@ -154,6 +156,8 @@ namespace Player
 			// The event quests' popups: areas -> quests -> helpers -> party (shown when chosen); the unlock popups update them.
 			{ "EventQuestArea.questPopup", new Part { hidden = true } },
 			{ "EventQuestArea.decidePartyPopup", new Part { hidden = true } },
+			{ "EventQuestArea.startPopup.prev", new Part { none = true } },
+			{ "EventQuestArea.decidePartyPopup.next", new Part { none = true } },
 			{ "EventQuestArea.startPopup.next", new Part { link = "questPopup" } },
 			{ "EventQuestArea.questPopup.prev", new Part { link = "startPopup" } },
 			{ "EventQuestArea.questPopup.next", new Part { link = "supportPopup" } },
