@@ -150,6 +150,8 @@ namespace Player
 			{ "QuestArea.questPopup", new Part { parent = "popupLayer", hidden = true } },
 			{ "QuestArea.supportPopup", new Part { parent = "popupLayer", hidden = true } },
 			{ "QuestArea.decidePartyPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.startPopup.prev", new Part { none = true } },
+			{ "QuestArea.decidePartyPopup.next", new Part { none = true } },
 			{ "QuestArea.startPopup.next", new Part { link = "popupLayer/questPopup" } },
 			{ "QuestArea.questPopup.prev", new Part { link = "popupLayer/startPopup" } },
 			{ "QuestArea.questPopup.next", new Part { link = "popupLayer/supportPopup" } },
@@ -162,6 +164,8 @@ namespace Player
 			// The event quests' popups: areas -> quests -> helpers -> party (shown when chosen); the unlock popups update them.
 			{ "EventQuestArea.questPopup", new Part { hidden = true } },
 			{ "EventQuestArea.decidePartyPopup", new Part { hidden = true } },
+			{ "EventQuestArea.startPopup.prev", new Part { none = true } },
+			{ "EventQuestArea.decidePartyPopup.next", new Part { none = true } },
 			{ "EventQuestArea.startPopup.next", new Part { link = "questPopup" } },
 			{ "EventQuestArea.questPopup.prev", new Part { link = "startPopup" } },
 			{ "EventQuestArea.questPopup.next", new Part { link = "supportPopup" } },
@@ -170,8 +174,11 @@ namespace Player
 			{ "EventQuestArea.decidePartyPopup.prev", new Part { link = "supportPopup" } },
 			{ "EventQuestArea.unlockConfirmPopup", new Part { hidden = true } },
 			{ "EventQuestArea.unlockConfirmByItemPopup", new Part { hidden = true } },
-			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { hidden = true } },
-			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { hidden = true } },
+			// Their results show while they hide: each result popup (#1 the timed unlock's, #2 the item's) holds its text.
+			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "EventQuestUnlockConfirmPopup.resultDesc", new Part { parent = "/resultPopup#1" } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultDesc", new Part { parent = "/resultPopup#2" } },
 			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
 			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
