@@ -74,8 +74,8 @@ namespace Player
 			/// <summary>Built under this object instead of its holder: "/" the scene root, "/a/b" from the scene root, "a/b"
 			/// from the object of the key's first class.</summary>
 			public string parent;
-			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad) calls METHOD of the
-			/// object of the key's first class, as the scene file wires it.</summary>
+			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad; "Class.LIST" that of its
+			/// component Class) calls METHOD of the object of the key's first class, as the scene file wires it.</summary>
 			public string[] on;
 			/// <summary>The scene file leaves the field empty, where a rule would make it.</summary>
 			public bool none;
@@ -150,6 +150,8 @@ namespace Player
 			{ "QuestArea.questPopup", new Part { parent = "popupLayer", hidden = true } },
 			{ "QuestArea.supportPopup", new Part { parent = "popupLayer", hidden = true } },
 			{ "QuestArea.decidePartyPopup", new Part { parent = "popupLayer", hidden = true } },
+			{ "QuestArea.startPopup.prev", new Part { none = true } },
+			{ "QuestArea.decidePartyPopup.next", new Part { none = true } },
 			{ "QuestArea.startPopup.next", new Part { link = "popupLayer/questPopup" } },
 			{ "QuestArea.questPopup.prev", new Part { link = "popupLayer/startPopup" } },
 			{ "QuestArea.questPopup.next", new Part { link = "popupLayer/supportPopup" } },
@@ -162,6 +164,8 @@ namespace Player
 			// The event quests' popups: areas -> quests -> helpers -> party (shown when chosen); the unlock popups update them.
 			{ "EventQuestArea.questPopup", new Part { hidden = true } },
 			{ "EventQuestArea.decidePartyPopup", new Part { hidden = true } },
+			{ "EventQuestArea.startPopup.prev", new Part { none = true } },
+			{ "EventQuestArea.decidePartyPopup.next", new Part { none = true } },
 			{ "EventQuestArea.startPopup.next", new Part { link = "questPopup" } },
 			{ "EventQuestArea.questPopup.prev", new Part { link = "startPopup" } },
 			{ "EventQuestArea.questPopup.next", new Part { link = "supportPopup" } },
@@ -170,8 +174,11 @@ namespace Player
 			{ "EventQuestArea.decidePartyPopup.prev", new Part { link = "supportPopup" } },
 			{ "EventQuestArea.unlockConfirmPopup", new Part { hidden = true } },
 			{ "EventQuestArea.unlockConfirmByItemPopup", new Part { hidden = true } },
-			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { hidden = true } },
-			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { hidden = true } },
+			// Their results show while they hide: each result popup (#1 the timed unlock's, #2 the item's) holds its text.
+			{ "EventQuestUnlockConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultPopup", new Part { parent = "/", hidden = true } },
+			{ "EventQuestUnlockConfirmPopup.resultDesc", new Part { parent = "/resultPopup#1" } },
+			{ "EventQuestUnlockByItemConfirmPopup.resultDesc", new Part { parent = "/resultPopup#2" } },
 			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
 			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
 			// (end of issue 25)
@@ -192,7 +199,10 @@ namespace Player
 			{ "QuestContinue.hintView", new Part { hidden = true } },
 			{ "QuestContinue.itemToggle", new Part { set = new[] { "group=1" } } },
 			{ "QuestContinue.coinToggle", new Part { set = new[] { "group=1" } } },
+			{ "QuestResultUserView.rewardInfo.slider", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnRankExpProgressFinished" } } },
 			{ "BattleShip.entryView", new Part { hidden = true } },
+			{ "BattleShip.partyView.mainView", new Part { link = "mainView" } }, { "BattleShip.partyView.navi", new Part { link = "navi" } },
+			{ "BattleShip.historyView.mainView", new Part { link = "mainView" } }, { "BattleShip.historyView.navi", new Part { link = "navi" } },
 			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
 			// (end of issue 26)
 			// issue 27: composition, gacha and shops
@@ -240,6 +250,7 @@ namespace Player
 				"approvalView=Friend.FriendApprovalView", "listViewTab=UIToggle", "searchViewTab=UIToggle", "appViewTab=UIToggle", "approvalViewTab=UIToggle" } } },
 			{ "Friend.listView", new Part { hidden = true } }, { "Friend.searchView", new Part { hidden = true } },
 			{ "Friend.appView", new Part { hidden = true } }, { "Friend.approvalView", new Part { hidden = true } },
+			{ "FriendSearchView.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } }, { "MessageList.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			{ "Friend.sortPopup", new Part { hidden = true } }, { "FriendListView.popup", new Part { hidden = true } },
 			{ "FriendAppView.cancelPopup", new Part { hidden = true } }, { "FriendSearchView.userId", new Part { set = new[] { "BoxCollider.enabled=true" } } },
 			{ "FriendSortPopup.orderBtns", new Part { names = new[] { "ACC", "DESC" }, set = new[] { "_value=ACC|DESC", "UIToggle.group=1" } } },
@@ -260,6 +271,7 @@ namespace Player
 			{ "Guild.GuildPopupDetail.confirmDialog", new Part { parent = "/", hidden = true } }, { "Guild.GuildPopupDetail.msgDialog", new Part { parent = "/", hidden = true } },
 			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/" } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
 			{ "Guild.GuildHomeMasterMenu.guildBreakup", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.memberList", new Part { link = "/memberList" } }, { "Guild.GuildHomeMasterMenu.policySetting", new Part { hidden = true } },
+			{ "Guild.GuildPopupCreateName.warning", new Part { on = new[] { "onFinished=OnFinishTween" } } },
 			// (end of issue 28)
 			// issue 29: guild battles, colosseum, rankings, multi and free battles
 			{ "RateBattle.RateBattle.panels", new Part { names = new[] { "home", "history" }, type = "RateBattle.RateBattleHome|RateBattle.RateBattleHistory", set = new[] { "content=HOME|HISTORY" } } },
@@ -503,7 +515,7 @@ namespace Player
 
 		static bool IsSerializable(Type ft)
 		{
-			return ft.IsClass && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
+			return ft.IsClass && ft != typeof(object) && !ft.IsAbstract && !typeof(Delegate).IsAssignableFrom(ft) && !typeof(UnityEngine.Object).IsAssignableFrom(ft)
 				&& ft.IsDefined(typeof(SerializableAttribute), false);
 		}
 

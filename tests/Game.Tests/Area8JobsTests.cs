@@ -201,8 +201,7 @@ public class Area8JobsTests
 		Assert.Equal("0", Text("BattleShip/mainView/topRankerGrid/prefab/scoreLabel"));
 		PlayerHost.Execute("send BattleShip OnTapBattleButton");
 		PlayerHost.Execute("send BattleShip/partyView OnTapExecuteBattleButton");
-		Assert.True(GameWorld.WaitFor("BattleShip/battleLoader/ending/touchSprite", 20f));
-		PlayerHost.Execute("press BattleShip/battleLoader/ending");
+		Assert.True(GameWorld.TapBattleEnding());
 		Assert.True(GameWorld.WaitFor("BattleShip/mainView", 5f));
 		Assert.Equal("CMN_MORE_TIMES_FORMAT 2", Text("BattleShip/mainView/battleRemainLabel"));
 		Assert.Equal("100", Text("BattleShip/mainView/myScoreLabel"));
