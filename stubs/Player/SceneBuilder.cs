@@ -185,7 +185,7 @@ namespace Player
 			// issue 26: quest play, battles and stories
 			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
 			{ "QuestPlayBackGroundLayer.layer", new Part { on = new[] { "TweenPosition.onFinished=OnFinishedLoop" } } },
-			{ "QuestPlay.chars", new Part { count = 5, parent = "party" } },
+			{ "QuestPlay.chars", new Part { count = 5, parent = "party", set = new[] { "Transform.localPosition=0,0,0|120,0,0|240,0,0|360,0,0|480,0,0" } } },
 			{ "QuestPlay.support", new Part { parent = "party" } },
 			{ "QuestPlay.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			{ "QuestBoss.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
@@ -590,7 +590,7 @@ namespace Player
 			// "A|B|...": entry i holds class i (the game's, or a stand-in's).
 			var types = part != null && part.type != null ? part.type.Split('|') : null;
 			var tn = types != null ? types[Math.Min(index, types.Length - 1)] : null;
-			var ct = tn != null ? GameType(tn) ?? typeof(UIRoot).Assembly.GetType(tn) ?? ft : ft;
+			var ct = tn != null ? TypeNamed(tn) ?? ft : ft;
 			// A prefab's tween is one of NGUI's concrete tweens: an alpha tween stands for the abstract UITweener.
 			if (ct == typeof(UITweener)) ct = typeof(TweenAlpha);
 			if (ct.IsAbstract && ct.Assembly == GameAssembly)
@@ -715,6 +715,7 @@ namespace Player
 		{
 			if (t == typeof(string) || t == typeof(object)) return v;
 			if (t.IsEnum) return Enum.Parse(t, v, true);
+			if (t == typeof(Vector3)) { var xyz = v.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray(); return new Vector3(xyz[0], xyz[1], xyz[2]); }
 			return Convert.ChangeType(v, Nullable.GetUnderlyingType(t) ?? t, System.Globalization.CultureInfo.InvariantCulture);
 		}
 

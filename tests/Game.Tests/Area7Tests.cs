@@ -366,8 +366,8 @@ public class Area7Tests
 		GameWorld.Login();
 		var play = (QuestPlay)typeof(Area8Tests).GetMethod("StartQuest", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { 1001 });
 		GameObject first = play.chars[0].gameObject, second = play.chars[1].gameObject;
-		// The scene's icons stand in a row (laid out here 120 apart).
-		second.transform.localPosition = new Vector3(120, 0, 0);
+		// The scene's icons stand in a row, 120 apart.
+		Assert.Equal(new Vector3(120, 0, 0), second.transform.localPosition);
 		var before = play.GetCids();
 		Assert.NotEqual(before[0], before[1]);
 		Drag(first, second);
