@@ -175,7 +175,12 @@ namespace GameServer
 				case "friend/appok":
 					res["status"] = other == null || !other.applied.Contains(a.uid) ? 1
 						: a.friends.Count >= a.friendLimit ? 2 : other.friends.Count >= other.friendLimit ? 3 : 0;
-					if ((int)res["status"] == 0) MakeFriends(a, other);
+					if ((int)res["status"] != 0) return true;
+					MakeFriends(a, other);
+					// The server's own players greet the friend who approved them with one message, unread until the room is read.
+					if (other.acc.StartsWith("GUILDBOT", StringComparison.Ordinal))
+						OnChatMessage(RoomKey(a.uid, other.uid), new Dictionary<string, string> { { "uid", other.uid.ToString() }, { "text", "Thanks for approving, " + a.name + "!" },
+							{ "date", DateTime.Now.ToString("yyyy-M-d H:m:s", System.Globalization.CultureInfo.InvariantCulture) } });
 					return true;
 				case "friend/appng":
 					res["status"] = other != null && other.applied.Remove(a.uid) ? 0 : 1;

@@ -274,14 +274,14 @@ public class Area5Tests
 			"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes" })
 			Assert.DoesNotContain("error", PlayerHost.Execute(line));
 		PlayerHost.Wait(1f);
-		// Another player applies to be a friend and one message waits unread.
-		var me = GameWorld.Me();
-		var others = ((Dictionary<string, GameServer.Account>)GameWorld.Get(GameWorld.server.api, "accounts")).Values.Where(a => a.uid != me.uid).ToList();
-		others[0].applied.Add(me.uid);
-		me.unread[others[1].uid] = 1;
 		PlayerHost.Execute("send SceneManager ShowFooter true");
 		PlayerHost.Execute("send SceneManager/footer OnPressHome");
 		PlayerHost.Wait(4f);
+		// Two of the server's players apply to be friends; the one approved greets with a message, the other still waits.
+		foreach (var line in new[] { "send MyPage OnOpenSubMenu", "send MyPage/_submenu OnPressSubMenu Friend", "wait 2", "click Friend/approvalViewTab",
+			"send Friend OnTabChange Friend/approvalViewTab Friend/approvalView", "wait 1", "send Friend/approvalView/scrollView/prefabItem#1 OnApproval", "wait 1",
+			"send SceneManager/footer OnPressHome", "wait 4" })
+			PlayerHost.Execute(line);
 		Assert.Equal("Dawn", Label("MyPage/guildNameLabel"));
 		PlayerHost.Execute("send MyPage OnOpenSubMenu");
 		Assert.Equal("1", Label("MyPage/_submenu/friendApprovalNum/_label"));
