@@ -46,7 +46,10 @@ namespace GameServer
 		{
 			new object[] { 1, "Standard Gacha", new[] { new[] { 11, 1, 4, 5, 1 }, new[] { 12, 2, 4, 45, 10 } } },
 			new object[] { 2, "Gran Gacha", new[] { new[] { 21, 1, 3, 600, 1 } } },
+			new object[] { SelectGid, "Select Gacha", new[] { new[] { 31, 1, 3, 600, 1 } } },
 		};
+		// The select gacha: its draw gives the character picked (gacha/select), none while none is picked.
+		const int SelectGid = 3;
 
 		/// <summary>A character's draw weight out of GachaTotal: the rarer (higher rare), the lighter.</summary>
 		static int GachaWeight(Dictionary<string, object> c) { return 500 / Math.Max(1, Convert.ToInt32(c["rare"]) / 10); }
@@ -55,7 +58,7 @@ namespace GameServer
 
 		static object[] GachaList(Account a)
 		{
-			return gachas.Select(g => (object)new Dictionary<string, object>
+			return gachas.Select(g => (object)new Dictionary<string, object>(SelectBoard(a, (int)g[0]))
 			{
 				{ "gid", g[0] }, { "gname", g[1] }, { "ratebtn", 1 }, { "stamp", (int)g[0] == 1 ? 1 : 0 }, { "preconfirm", 0 }, { "coin_url_format", "http://app.gameserver.example/game/static/{0}.png" },
 				{ "table_list", ((int[][])g[2]).Select(t => (object)new Dictionary<string, object>
@@ -64,6 +67,14 @@ namespace GameServer
 						{ "cost_num", t[3] }, { "num", a.gachaDraws.TryGetValue(t[0], out var n) ? n + 1 : 1 }, { "limit_num", 0 }, { "info_text", t[4] + " card(s) a draw" },
 					}).ToArray() },
 			}).ToArray();
+		}
+
+		/// <summary>The select gacha's board (selgacha): the character picked, mid 0 while none is.</summary>
+		static Dictionary<string, object> SelectBoard(Account a, int gid)
+		{
+			var d = new Dictionary<string, object>();
+			if (gid == SelectGid) d["selgacha"] = new Dictionary<string, object> { { "category", 2 }, { "mid", a.gachaSelect.TryGetValue(gid, out var mid) ? mid : 0 } };
+			return d;
 		}
 
 		/// <summary>The stamp card: five squares, each 10 coin, checked as stamped; a full card offers its reset.</summary>
@@ -88,7 +99,7 @@ namespace GameServer
 				{ "id", id }, { "cid", id.ToString() }, { "mid", m["id"] }, { "rare", m["rare"] }, { "attr", m["attr"] },
 				{ "level", 1 }, { "maxlevel", m["mlv"] }, { "levelmax", m["mlv"] }, { "hp", m["hp"] }, { "offense", m["atk"] },
 				{ "defense", m["def"] }, { "agility", m["agi"] }, { "awake", 0 }, { "skslot", 1 }, { "created", id },
-				{ "skills", new object[] { m["sk1"] } }, { "pskills", Convert.ToInt32(m["psk1"]) == 0 ? new object[0] : new object[] { m["psk1"] } },
+				{ "skills", new object[] { m["sk1"] } }, { "pskills", Abilities(m) },
 			};
 			a.chars.Add(c);
 			return c;
@@ -293,7 +304,7 @@ namespace GameServer
 					var g = gachas.FirstOrDefault(x => (int)x[0] == gid);
 					var t = g == null ? null : ((int[][])g[2]).FirstOrDefault(x => x[0] == tid);
 					int status = 0;
-					if (t == null) status = 6;
+					if (t == null || gid == SelectGid && !a.gachaSelect.ContainsKey(gid)) status = 6;
 					else
 					{
 						int cost = t[3] * repeat;
@@ -307,7 +318,7 @@ namespace GameServer
 							for (int i = 0; i < t[4] * repeat; i++)
 							{
 								int roll = random.Next(GachaTotal());
-								var m = GachaChars().First(c => (roll -= GachaWeight(c)) < 0);
+								var m = gid == SelectGid ? GachaChars().First(c => Convert.ToInt64(c["id"]) == a.gachaSelect[gid]) : GachaChars().First(c => (roll -= GachaWeight(c)) < 0);
 								bool isNew = !a.chars.Any(c => Convert.ToInt64(c["mid"]) == Convert.ToInt64(m["id"]));
 								var c = GachaChar(a, m);
 								cards.Add(new Dictionary<string, object> { { "category", 2 }, { "mid", m["id"] }, { "cid", c["cid"] }, { "fnew", isNew ? 1 : 0 }, { "seed", 1 }, { "frame", 0 } });

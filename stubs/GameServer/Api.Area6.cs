@@ -350,10 +350,16 @@ namespace GameServer
 			return new Dictionary<string, object> { { "category", 1 }, { "type", m["type"] }, { "mid", m["id"] }, { "num", Blanks(a, type) }, { "name", m["name"] } };
 		}
 
-		/// <summary>An ability: a skill some master character has as its psk1.</summary>
+		/// <summary>An ability: a skill some master character has as its psk1 (or psk2).</summary>
 		static bool IsAbility(int skid)
 		{
-			return ((object[])master["character"]).Cast<Dictionary<string, object>>().Any(m => Convert.ToInt32(m["psk1"]) == skid);
+			return ((object[])master["character"]).Cast<Dictionary<string, object>>().Any(m => Abilities(m).Any(id => Convert.ToInt32(id) == skid));
+		}
+
+		/// <summary>A new character's ability stock: its master psk1 and the seeded psk2 (the server's own key), those set.</summary>
+		static object[] Abilities(Dictionary<string, object> m)
+		{
+			return new[] { "psk1", "psk2" }.Where(k => m.TryGetValue(k, out var v) && Convert.ToInt32(v) != 0).Select(k => m[k]).ToArray();
 		}
 
 		static List<int> IntList(Dictionary<string, object> d, string key)

@@ -238,7 +238,7 @@ namespace GameServer
 					{ "id", n }, { "cid", n.ToString() }, { "mid", mid }, { "rare", m["rare"] }, { "attr", m["attr"] },
 					{ "level", 1 }, { "maxlevel", m["mlv"] }, { "levelmax", m["mlv"] }, { "hp", m["hp"] }, { "offense", m["atk"] },
 					{ "defense", m["def"] }, { "agility", m["agi"] }, { "awake", 0 }, { "skslot", 1 }, { "created", n },
-					{ "skills", new object[] { m["sk1"] } }, { "pskills", Convert.ToInt32(m["psk1"]) == 0 ? new object[0] : new object[] { m["psk1"] } },
+					{ "skills", new object[] { m["sk1"] } }, { "pskills", Abilities(m) },
 				});
 				n++;
 			}

@@ -116,6 +116,7 @@ namespace Player
 			{ "CharacterDetailMultiBooklize.skills", new Part { count = 3 } },
 			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
 			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
+			{ "CharacterDetailViewSkill.abilis", new Part { count = 3 } },
 			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
 			{ "CharacterDetailSkillPlate.selected", new Part { hidden = true } }, { "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
 			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } },

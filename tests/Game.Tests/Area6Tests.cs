@@ -151,21 +151,28 @@ public class Area6Tests
 		Assert.Equal("ACCE_DISPO_LUMP_RELEASE_FORMAT 1 25", Text("CharacterDisposal/selectedCount"));
 	}
 
-	/// <summary>The skill tab's ability button opens AbilityStock with the character's abilities; the one in use, picked again, sends nothing.</summary>
+	/// <summary>AbilityStock: Aoi's other ability, picked, is set (card/pskillset) and marked in the detail; the one in use, picked again, sends nothing.</summary>
 	[Fact]
-	public void AbilityStockShowsTheCharactersAbilities()
+	public void AbilityStockSetsThePickedAbility()
 	{
 		GameWorld.Login();
-		OpenDetail("1");
+		OpenDetail("2");
 		Do("send CharacterDetail/viewSkill OnTapAbilitySelect");
 		PlayerHost.Wait(1f);
-		Assert.Contains(GameWorld.server.api.requests, r => r.Key.Trim('/') == "card/carddetail" && r.Value["cid"].ToString() == "1");
 		Assert.Equal("Vitality", Text("AbilityStock/abilitySelect/abilis#1/name"));
-		Assert.False(Shown("AbilityStock/abilitySelect/abilis#2/name"));
-		Assert.Equal("HP up 10%.", Text("AbilityStock/abilitySelect/selectedDesc"));
-		Do("send AbilityStock/abilitySelect/abilis#1 OnTap");
+		Assert.Equal("Power Up", Text("AbilityStock/abilitySelect/abilis#2/name"));
+		Do("send AbilityStock/abilitySelect/abilis#2 OnTap");
+		Assert.Equal("Attack up 10%.", Text("AbilityStock/abilitySelect/selectedDesc"));
 		Do("send AbilityStock/abilitySelect OnTapDone");
-		Assert.DoesNotContain(GameWorld.server.api.requests, r => r.Key.Trim('/') == "card/pskillset");
+		PlayerHost.Wait(1f);
+		Assert.Equal("2", GameWorld.server.api.requests.Single(r => r.Key.Trim('/') == "card/pskillset").Value["cid"].ToString());
+		Assert.True(Shown("CharacterDetail/viewSkill/abilis#2/selected"));
+		Assert.False(Shown("CharacterDetail/viewSkill/abilis#1/selected"));
+		Do("send CharacterDetail/viewSkill OnTapAbilitySelect");
+		PlayerHost.Wait(1f);
+		Do("send AbilityStock/abilitySelect/abilis#2 OnTap");
+		Do("send AbilityStock/abilitySelect OnTapDone");
+		Assert.Single(GameWorld.server.api.requests, r => r.Key.Trim('/') == "card/pskillset");
 		Assert.Null(PlayerHost.Find("AbilityStock"));
 	}
 
