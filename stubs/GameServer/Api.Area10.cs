@@ -46,7 +46,7 @@ namespace GameServer
 		{
 			new object[] { 1, "Standard Gacha", new[] { new[] { 11, 1, 4, 5, 1 }, new[] { 12, 2, 4, 45, 10 } } },
 			new object[] { 2, "Gran Gacha", new[] { new[] { 21, 1, 3, 600, 1 } } },
-			new object[] { SelectGid, "Select Gacha", new[] { new[] { 31, 1, 3, 600, 1 } } },
+			new object[] { SelectGid, "Select Gacha", new[] { new[] { 31, 1, 4, 5, 1 } } },
 		};
 		// The select gacha: its draw gives the character picked (gacha/select), none while none is picked.
 		const int SelectGid = 3;

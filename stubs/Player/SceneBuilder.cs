@@ -117,6 +117,8 @@ namespace Player
 			{ "CharacterDetailMultiBooklize.abilis", new Part { count = 3 } },
 			{ "CharacterDetailAbilitySelect.abilis", new Part { count = 5 } },
 			{ "CharacterDetailViewSkill.abilis", new Part { count = 3 } },
+			{ "GachaListItem.bgMultiButtonInfo.buttons", new Part { count = 2, set = new[] { "type=Single|Multi" } } },
+			{ "GachaListItem.selectBoard", new Part { hidden = true } },
 			{ "CharacterDetailViewBase.skillInfo", new Part { link = "/skillInfo" } },
 			{ "CharacterDetailSkillPlate.selected", new Part { hidden = true } }, { "CharacterDetailSkillPlate.disable", new Part { hidden = true } },
 			{ "CharacterProfile.nameEditPopup", new Part { hidden = true } }, { "CharacterProfile.commentEditPopup", new Part { hidden = true } },

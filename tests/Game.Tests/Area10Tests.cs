@@ -220,7 +220,7 @@ public class Area10Tests
 	public void GachaDrawSpendsCoinAndShowsTheCard()
 	{
 		OpenGacha();
-		Assert.Equal(2, PlayerHost.Find(GachaItems).transform.childCount);
+		Assert.Equal(3, PlayerHost.Find(GachaItems).transform.childCount);
 		Assert.Equal("5個", Label(GachaItems + "/itemPrefab/btn#1/specialPrice"));
 		PlayerHost.Execute("send " + GachaItems + "/itemPrefab/btn#1 OnPressGacha");
 		PlayerHost.Wait(0.5f);
@@ -269,6 +269,27 @@ public class Area10Tests
 		PlayerHost.Wait(1f);
 		Assert.Equal("1/5", Label("Gacha/stampView/sheetLabel"));
 		Assert.Equal("Stamp card", Label("Gacha/stampView/headLabel"));
+	}
+
+	/// <summary>Select gacha: a draw before a pick is refused (its caution popup); Hikari, picked in its detail, is the card drawn.</summary>
+	[Fact]
+	public void SelectGachaDrawsThePickedCharacter()
+	{
+		OpenGacha();
+		PlayerHost.Execute("send Gacha OnClickNextButton");
+		PlayerHost.Execute("send Gacha OnClickNextButton");
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab#3/btn OnPressGacha");
+		Assert.Equal("GACHA_EXECUTE_SELECT_CARD_FORMAT CMN_CHARACTER", Label("Gacha/selectErrorPopuplabel"));
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab#3 OnTapSelect");
+		PlayerHost.Wait(3f);
+		PlayerHost.Execute("send GachaDetail/selectScrollView/itemPrefab#1/container/charIcon OnTap");
+		PlayerHost.Execute("send GachaDetail OnTapDone");
+		PlayerHost.Wait(3f);
+		Assert.Null(PlayerHost.Find("GachaDetail"));
+		Draw(3, "btn");
+		Assert.Equal("1004", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/execute").Value["selmid"].ToString());
+		Assert.Contains(GameWorld.Me().chars, c => c["mid"].ToString() == "1004");
 	}
 
 	/// <summary>A draw with too little gran is refused: the error popup says so and nothing is spent.</summary>
