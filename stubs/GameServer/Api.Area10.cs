@@ -299,7 +299,7 @@ namespace GameServer
 					return true;
 				case "gacha/execute":
 				{
-					// status (GachaData.EXESTATUS): 0 ok, 1 too little gran, 2 too little coin, 6 table unknown (changed).
+					// status (GachaData.EXESTATUS): 0 ok, 1 too little gran, 2 too little coin, 6 table unknown (changed) or no pick made.
 					int gid = Int(req, "gid", 0), tid = Int(req, "tid", 0), repeat = Math.Max(1, Int(req, "repeat", 1));
 					var g = gachas.FirstOrDefault(x => (int)x[0] == gid);
 					var t = g == null ? null : ((int[][])g[2]).FirstOrDefault(x => x[0] == tid);
