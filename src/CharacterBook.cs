@@ -155,7 +155,6 @@ public class CharacterBook : PopupParentInterface
   }
 
   public void OnSelect (CharacterIcon icon) {
-    if (icon.IsDisable ()) return;
     CharacterDetailData.BootParam param = new CharacterDetailData.BootParam ();
     param.parent = this;
     param.mid = icon.data.mid;

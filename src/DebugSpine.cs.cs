@@ -206,15 +206,6 @@ public class DebugSpine : MonoBehaviour
 		{
 		}
 
-		public override void AddAsset(AssetBundleLoader loader)
-		{
-			base.AddAsset(loader);
-
-			// The two sides show chars' cut-ins, which need not be among the master's characters loaded above.
-			foreach( var v in chars)
-				loader.Add("cutin_char/" + v);
-		}
-
 		public override Spine.TrackEntry StartAnimation(AssetBundleLoader loader, SpineUtility spine, string anim, List<UIScrollablePopupList> optionLists)
 		{
 			var chara = optionLists[0].value;

@@ -109,7 +109,7 @@ public class Area6Tests
 		Assert.Equal(new long[] { 1001, 1002, 1003 }, icons.Where(i => i.gameObject.activeSelf).Select(i => i.data.mid).OrderBy(m => m));
 	}
 
-	/// <summary>My Page's book menu: the characters not owned are covered and their icons open no detail; an owned one's does.</summary>
+	/// <summary>My Page's book menu: the characters not owned are covered; an owned one's icon opens its detail.</summary>
 	[Fact]
 	public void CharacterBookCoversTheCharactersNotOwned()
 	{
@@ -122,9 +122,6 @@ public class Area6Tests
 		Assert.Equal(all, icons.Count);
 		var covered = icons.Where(i => i.transform.Find("iconBase/disableCover").gameObject.activeSelf).ToList();
 		Assert.Equal(new long[] { 1004, 1005 }, covered.Select(i => i.data.mid).OrderBy(m => m));
-		covered[0].OnTap();
-		PlayerHost.Wait(1f);
-		Assert.Null(PlayerHost.Find("CharacterDetail"));
 		icons.First(i => i.data.mid == 1001).OnTap();
 		PlayerHost.Wait(1f);
 		Assert.NotNull(PlayerHost.Find("CharacterDetail"));
