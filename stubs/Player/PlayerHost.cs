@@ -85,7 +85,8 @@ namespace Player
 			return null;
 		}
 
-		static Transform Child(Transform t, string name)
+		/// <summary>The child of that name (an active one first); "NAME#N" the Nth child of that name (from 1).</summary>
+		internal static Transform Child(Transform t, string name)
 		{
 			// "NAME#N": the Nth child of that name (from 1), for rows made from one prefab.
 			int hash = name.LastIndexOf('#'), nth;

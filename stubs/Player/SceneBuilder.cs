@@ -722,22 +722,14 @@ namespace Player
 			return Convert.ChangeType(v, Nullable.GetUnderlyingType(t) ?? t, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>The object at PATH: "/" the scene root, "/a/b" from the scene root, "a/b" from the given object; a segment
-		/// NAME#N is the Nth child of that name.</summary>
+		/// <summary>The object at PATH: "/" the scene root, "/a/b" from the scene root, "a/b" from the given object; each segment
+		/// as in a typed path (PlayerHost.Child: NAME#N the Nth child of that name).</summary>
 		static GameObject Resolve(string path, GameObject from)
 		{
 			var t = from.transform;
 			if (path.StartsWith("/")) while (t.parent != null) t = t.parent;
 			foreach (var seg in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				int hash = seg.LastIndexOf('#'), nth = 1;
-				var n = hash > 0 && int.TryParse(seg.Substring(hash + 1), out nth) ? seg.Substring(0, hash) : seg;
-				if (hash <= 0 || n == seg) nth = 1;
-				Transform next = null;
-				for (int i = 0; i < t.childCount && next == null; i++) if (t.GetChild(i).name == n && --nth == 0) next = t.GetChild(i);
-				if (next == null) return null;
-				t = next;
-			}
+				if ((t = PlayerHost.Child(t, seg)) == null) return null;
 			return t.gameObject;
 		}
 
