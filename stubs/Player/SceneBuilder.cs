@@ -132,6 +132,9 @@ namespace Player
 			{ "PopupTitlePurchaseConfirm.titlePurchase", new Part { hidden = true } },
 			{ "AcceDetailSkillPanel.awakeToggleButtons", new Part { names = new[] { "0", "1", "2", "3", "4" } } },
 			{ "SkillDetailAbilityView.toggleBtnList", new Part { names = new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "10" } } },
+			// A character list's rows (five icons each) scroll down inside its scroll view (CharacterSelect looks for them there).
+			{ "UIScrollCharacterIcon.scrollView", new Part { set = new[] { "movement=Vertical" } } },
+			{ "UIScrollCharacterIcon.scrollContent", new Part { parent = "scrollView" } },
 			// (end of issue 24)
 			// issue 25: parties and quest selection
 			// The member picker: five slots a row (dragged onto), the list's pages of icons (pulled up out of a page).

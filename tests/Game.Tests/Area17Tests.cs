@@ -218,8 +218,7 @@ public class Area17Tests
 		Assert.Equal(10, list.Count);
 		Assert.Equal(list.OrderBy(x => x).ToList(), list);
 		var spine = PlayerHost.Find("DebugSpine/spine").GetComponent<SpineUtility>();
-		// Battle Start shows the cut-ins of its own fixed character ids, which the server stand-in's master doesn't hold.
-		foreach (var name in list.Where(n => n != "Battle Start").ToList())
+		foreach (var name in list)
 		{
 			PlayerHost.Execute("type DebugSpine/spineList " + name);
 			PlayerHost.Execute("send DebugSpine OnChangeSpineList");

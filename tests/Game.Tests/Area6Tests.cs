@@ -105,7 +105,7 @@ public class Area6Tests
 		PlayerHost.Wait(2f);
 		PlayerHost.Execute("send CharacterSelect OnLoadAsset");
 		Assert.Equal("3/100", Text("CharacterSelect/charCount"));
-		var icons = PlayerHost.Find("CharacterSelect/scrollIcon/scrollContent/line00").GetComponent<CharacterIconContainer>().icons;
+		var icons = PlayerHost.Find("CharacterSelect/scrollIcon/scrollView/scrollContent/line00").GetComponent<CharacterIconContainer>().icons;
 		Assert.Equal(new long[] { 1001, 1002, 1003 }, icons.Where(i => i.gameObject.activeSelf).Select(i => i.data.mid).OrderBy(m => m));
 	}
 
@@ -118,10 +118,10 @@ public class Area6Tests
 		Do("send CharacterBook OnLoadAsset");
 		int all = MonoSingleton<DataManager>.instance.AllCharacterList().Count();
 		Assert.Equal("3/" + all, Text("CharacterBook/numCount"));
-		var icons = PlayerHost.Find("CharacterBook/scrollIcon/scrollContent").GetComponentsInChildren<CharacterIcon>().ToList();
+		var icons = PlayerHost.Find("CharacterBook/scrollIcon/scrollView/scrollContent").GetComponentsInChildren<CharacterIcon>().ToList();
 		Assert.Equal(all, icons.Count);
 		var covered = icons.Where(i => i.transform.Find("iconBase/disableCover").gameObject.activeSelf).ToList();
-		Assert.Equal(new long[] { 1004, 1005 }, covered.Select(i => i.data.mid).OrderBy(m => m));
+		Assert.Equal(icons.Select(i => i.data.mid).Except(new long[] { 1001, 1002, 1003 }).OrderBy(m => m), covered.Select(i => i.data.mid).OrderBy(m => m));
 		icons.First(i => i.data.mid == 1001).OnTap();
 		PlayerHost.Wait(1f);
 		Assert.NotNull(PlayerHost.Find("CharacterDetail"));
