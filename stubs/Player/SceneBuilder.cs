@@ -341,6 +341,9 @@ namespace Player
 			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
 			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
+			// issue 37: the character book's filter and the gacha confirm's balances
+			{ "CharacterBook.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } }, { "CharacterBook.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			// (end of issue 37)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
 			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },

@@ -115,7 +115,6 @@ public class Area6Tests
 	{
 		GameWorld.Login();
 		Do("send MyPage/_submenu OnPressBookMenu CharacterBook");
-		Do("send CharacterBook OnLoadAsset");
 		int all = MonoSingleton<DataManager>.instance.AllCharacterList().Count();
 		Assert.Equal("3/" + all, Text("CharacterBook/numCount"));
 		var icons = PlayerHost.Find("CharacterBook/scrollIcon/scrollView/scrollContent").GetComponentsInChildren<CharacterIcon>().ToList();
@@ -125,6 +124,21 @@ public class Area6Tests
 		icons.First(i => i.data.mid == 1001).OnTap();
 		PlayerHost.Wait(1f);
 		Assert.NotNull(PlayerHost.Find("CharacterDetail"));
+	}
+
+	/// <summary>The book's water filter lists its water characters, owned (Aoi) and not (Shizuku, Nami); off, all again.</summary>
+	[Fact]
+	public void CharacterBookFiltersByAttribute()
+	{
+		GameWorld.Login();
+		Do("send MyPage/_submenu OnPressBookMenu CharacterBook");
+		Func<List<long>> shown = () => PlayerHost.Find("CharacterBook/scrollIcon/scrollView/scrollContent").GetComponentsInChildren<CharacterIcon>().Select(i => i.data.mid).OrderBy(m => m).ToList();
+		Assert.StartsWith("clicked", PlayerHost.Execute("click CharacterBook/2"));
+		Do("send CharacterBook OnValueChange");
+		Assert.Equal(new long[] { 1002, 212000030, 212000040 }, shown());
+		Assert.StartsWith("clicked", PlayerHost.Execute("click CharacterBook/2"));
+		Do("send CharacterBook OnValueChange");
+		Assert.Equal(MonoSingleton<DataManager>.instance.AllCharacterList().Count(), shown().Count);
 	}
 
 	/// <summary>The party menu's sale: a character locked in lock mode is covered and can't be picked; another one can.</summary>
