@@ -78,9 +78,9 @@ namespace Gacha
             // Re-lays out the table after the label text changes so rows fit their new sizes.
             labelTable.Reposition();
 
-            // A payType other than COIN or ITEM hides both views and updates no wallet.
+            // COIN shows the coin view; every other pay type (ITEM, GRAN) the normal view, whose wallet the else branch fills.
             coinCostView.SetActive( data.payType == GachaData.PAYTYPE.COIN );
-            normalCostView.SetActive( data.payType == GachaData.PAYTYPE.ITEM );
+            normalCostView.SetActive( data.payType != GachaData.PAYTYPE.COIN );
             if( data.payType == GachaData.PAYTYPE.COIN )
             {
                 int consumePaidCoin;

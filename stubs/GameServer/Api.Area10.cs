@@ -65,6 +65,7 @@ namespace GameServer
 					{
 						{ "tid", t[0] }, { "gacha_type", t[1] }, { "cost_category", t[2] }, { "cost_id", 0 }, { "cost_name", t[2] == 4 ? "coin" : "gran" },
 						{ "cost_num", t[3] }, { "num", a.gachaDraws.TryGetValue(t[0], out var n) ? n + 1 : 1 }, { "limit_num", 0 }, { "info_text", t[4] + " card(s) a draw" },
+						{ "have_num", t[2] == 4 ? a.coin : a.gran },
 					}).ToArray() },
 			}).ToArray();
 		}

@@ -343,6 +343,14 @@ namespace Player
 			// (end of issue 30)
 			// issue 37: the character book's filter and the gacha confirm's balances
 			{ "CharacterBook.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } }, { "CharacterBook.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
+			// The confirm's wallets sit in the view that the code shows by pay type; a bonus icon's count sits on its icon.
+			{ "Gacha.GachaConfirm.normalWallet.beforeLabel", new Part { parent = "normalCostView" } }, { "Gacha.GachaConfirm.normalWallet.afterLabel", new Part { parent = "normalCostView" } },
+			{ "Gacha.GachaConfirm.normalWallet.unitTexture1", new Part { parent = "normalCostView" } }, { "Gacha.GachaConfirm.normalWallet.unitTexture2", new Part { parent = "normalCostView" } },
+			{ "Gacha.GachaConfirm.paidCoinWallet.beforeLabel", new Part { parent = "coinCostView" } }, { "Gacha.GachaConfirm.paidCoinWallet.afterLabel", new Part { parent = "coinCostView" } },
+			{ "Gacha.GachaConfirm.paidCoinWallet.unitTexture1", new Part { parent = "coinCostView" } }, { "Gacha.GachaConfirm.paidCoinWallet.unitTexture2", new Part { parent = "coinCostView" } },
+			{ "Gacha.GachaConfirm.freeCoinWallet.beforeLabel", new Part { parent = "coinCostView" } }, { "Gacha.GachaConfirm.freeCoinWallet.afterLabel", new Part { parent = "coinCostView" } },
+			{ "Gacha.GachaConfirm.freeCoinWallet.unitTexture1", new Part { parent = "coinCostView" } }, { "Gacha.GachaConfirm.freeCoinWallet.unitTexture2", new Part { parent = "coinCostView" } },
+			{ "Gacha.GachaConfirm.coinCostDescLabel", new Part { parent = "coinCostView" } },
 			// (end of issue 37)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },

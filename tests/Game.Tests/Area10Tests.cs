@@ -248,6 +248,25 @@ public class Area10Tests
 		Assert.True(PlayerHost.Find(GachaItems).activeInHierarchy);
 	}
 
+	/// <summary>The confirm shows the balance of the gacha's own currency, in the view of its pay type: a coin gacha coin
+	/// 100 -> 95 (the free coin's wallet, after the paid one), the Gran Gacha gran 1,000 -> 400; the other view hidden.</summary>
+	[Fact]
+	public void GachaConfirmShowsTheBalanceOfItsCurrency()
+	{
+		OpenGacha();
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab/btn#1 OnPressGacha");
+		PlayerHost.Wait(0.5f);
+		Assert.Equal(new[] { true, false }, new[] { "coinCostView", "normalCostView" }.Select(v => PlayerHost.Find("Gacha/gachaConfirm/" + v).activeInHierarchy));
+		Assert.Equal(new[] { "100", "95" }, new[] { Label("Gacha/gachaConfirm/coinCostView/beforeLabel#2"), Label("Gacha/gachaConfirm/coinCostView/afterLabel#2") });
+		PlayerHost.Execute("send Gacha CloseGachaConfirm");
+		PlayerHost.Execute("send Gacha OnClickNextButton");
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send " + GachaItems + "/itemPrefab#2/btn OnPressGacha");
+		PlayerHost.Wait(0.5f);
+		Assert.Equal(new[] { false, true }, new[] { "coinCostView", "normalCostView" }.Select(v => PlayerHost.Find("Gacha/gachaConfirm/" + v).activeInHierarchy));
+		Assert.Equal(new[] { "1,000", "400" }, new[] { Label("Gacha/gachaConfirm/normalCostView/beforeLabel"), Label("Gacha/gachaConfirm/normalCostView/afterLabel") });
+	}
+
 	/// <summary>Stamp card: a multi draw of ten (45 coin) stamps the Standard Gacha's card, and its square's bonus (10 coin) is given.</summary>
 	[Fact]
 	public void GachaMultiDrawStampsTheCard()
