@@ -351,6 +351,8 @@ namespace Player
 			{ "Gacha.GachaConfirm.freeCoinWallet.beforeLabel", new Part { parent = "coinCostView" } }, { "Gacha.GachaConfirm.freeCoinWallet.afterLabel", new Part { parent = "coinCostView" } },
 			{ "Gacha.GachaConfirm.freeCoinWallet.unitTexture1", new Part { parent = "coinCostView" } }, { "Gacha.GachaConfirm.freeCoinWallet.unitTexture2", new Part { parent = "coinCostView" } },
 			{ "Gacha.GachaConfirm.coinCostDescLabel", new Part { parent = "coinCostView" } },
+			{ "Gacha.GachaResultBonus.icons#1.numLabel", new Part { parent = "icon#1" } }, { "Gacha.GachaResultBonus.icons#2.numLabel", new Part { parent = "icon#2" } },
+			{ "Gacha.GachaResultBonus.icons#3.numLabel", new Part { parent = "icon#3" } },
 			// (end of issue 37)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },

@@ -59,6 +59,8 @@ public class Area11JobsTests
 		// Done shows the bonus: two icons, the third slot hidden.
 		Assert.True(PlayerHost.Find("Gacha/resultView/bonusView").activeInHierarchy);
 		Assert.False(PlayerHost.Find("Gacha/resultView/bonusView/icon#3").activeSelf);
+		// The hidden slot's count label is not shown (it sits on its icon).
+		Assert.Equal(new[] { "x1", "x1" }, PlayerHost.Find("Gacha/resultView/bonusView").GetComponentsInChildren<UILabel>().Where(l => l.name == "numLabel" && l.gameObject.activeInHierarchy).Select(l => l.text));
 		PlayerHost.Execute("send Gacha/resultView/bonusView/icon#2 OnTap");
 		PlayerHost.Wait(1f);
 		Assert.Equal("stamp_ok", Area11.Label("ChatStampDetail/nameLabel"));
