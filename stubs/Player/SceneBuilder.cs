@@ -353,6 +353,10 @@ namespace Player
 			{ "Gacha.GachaConfirm.coinCostDescLabel", new Part { parent = "coinCostView" } },
 			{ "Gacha.GachaResultBonus.icons#1.numLabel", new Part { parent = "icon#1" } }, { "Gacha.GachaResultBonus.icons#2.numLabel", new Part { parent = "icon#2" } },
 			{ "Gacha.GachaResultBonus.icons#3.numLabel", new Part { parent = "icon#3" } },
+			// The gacha's popups start hidden: each shows when the code opens it.
+			{ "Gacha.gachaConfirm", new Part { hidden = true } }, { "Gacha.gachaRepeatConfirm", new Part { hidden = true } },
+			{ "Gacha.maintePopup", new Part { hidden = true } }, { "Gacha.selectErrorPopup", new Part { hidden = true } },
+			{ "Gacha.effectSkip", new Part { hidden = true } }, { "Gacha.gachaAfterAction", new Part { hidden = true } },
 			// (end of issue 37)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
