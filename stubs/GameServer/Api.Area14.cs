@@ -128,7 +128,7 @@ namespace GameServer
 		}
 
 		/// <summary>The player's first member against the opponent's leader card (a character).</summary>
-		static Dictionary<string, object> ColBattle(Account a, Dictionary<string, object> enemy, bool win)
+		Dictionary<string, object> ColBattle(Account a, Dictionary<string, object> enemy, bool win)
 		{
 			var battle = BattleOf(a, enemy.TryGetValue("mid", out var mid) ? Convert.ToInt64(mid) : 1001, win);
 			((Dictionary<string, object>)((object[])battle["enemies"])[0])["type"] = 1;

@@ -141,8 +141,8 @@ namespace GameServer
 			res["player"] = PlayerData(a);
 		}
 
-		/// <summary>The account's first party member and a monster, as the two sides of a battle.</summary>
-		static Dictionary<string, object> BattleOf(Account a, long enemyMid, bool win)
+		/// <summary>The account's first party member and a monster, as the two sides of a battle; the player's side: name, rank, titles and that party's power.</summary>
+		Dictionary<string, object> BattleOf(Account a, long enemyMid, bool win)
 		{
 			var party = a.parties.FirstOrDefault();
 			object chars;
@@ -156,7 +156,8 @@ namespace GameServer
 			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 }, { "effect", hit } }
 				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 }, { "effect", hit } };
 			var action = new Dictionary<string, object> { { "party", win ? 1 : 0 }, { "src", 1 }, { "turn", 1 }, { "slot_no", -1 }, { "action", new Dictionary<string, object> { { "id", 0 }, { "move", 0 } } }, { "params", new object[] { new Dictionary<string, object> { { "effects", new object[] { target } } } } } };
-			return new Dictionary<string, object> { { "result", win ? 1 : 0 }, { "players", new object[] { player } }, { "enemies", new object[] { enemy } }, { "actions", new object[] { action } }, { "turnnum", 1 } };
+			var info = new Dictionary<string, object> { { "uid", a.uid.ToString() }, { "name", a.name }, { "rank", a.level.ToString() }, { "bpt", party == null ? "0" : PartyRow(a, party)["bpt"].ToString() }, { "title1", a.title1 }, { "title2", a.title2 } };
+			return new Dictionary<string, object> { { "result", win ? 1 : 0 }, { "players", new object[] { player } }, { "enemies", new object[] { enemy } }, { "actions", new object[] { action } }, { "turnnum", 1 }, { "player_info", info } };
 		}
 
 		bool Area8(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)

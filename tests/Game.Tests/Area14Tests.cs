@@ -105,6 +105,19 @@ public class Area14SceneTests
 		Assert.Equal("1", Text("Colosseum/recordPopup/winCount"));
 	}
 
+	/// <summary>A colosseum fight's opening shows the player's side as the server's battle names it: her name and her party's power.</summary>
+	[Fact]
+	public void FightOpeningShowsThePlayersNameAndPartyPower()
+	{
+		OpenColosseum();
+		GameWorld.Me().name = "Hana";
+		Player.PlayerHost.Execute("send Colosseum OnClickRandomEntry");
+		Assert.True(WaitFor("BattleMulti/battleLoader/opening", 10f));
+		Assert.Equal("Hana", Text("BattleMulti/battleLoader/opening/userName#1"));
+		Assert.Equal("CMN_POWER " + Area7Tests.Parties().Get(0).bpt, Text("BattleMulti/battleLoader/opening/userPower#1"));
+		Assert.Equal("Rival A", Text("BattleMulti/battleLoader/opening/userName#2"));
+	}
+
 	[Fact]
 	public void TicketsAreBoughtUntilTheCoinsRunOutThenTheShopIsOffered()
 	{
