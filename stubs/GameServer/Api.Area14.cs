@@ -335,9 +335,11 @@ namespace GameServer
 				{
 					// The colosseum wins ranking of the stand-in's players and this one, for the asked category and term.
 					var users = RankingUsers(a);
-					var day = new Dictionary<string, object> { { "year", Int(req, "year", 2026) }, { "month", Int(req, "month", 1) } };
+					// Year and month 0 ask for the current term; the terms kept are this month's.
+					var today = new Dictionary<string, object> { { "year", DateTime.Now.Year }, { "month", DateTime.Now.Month } };
+					var day = Int(req, "year", 0) == 0 ? today : new Dictionary<string, object> { { "year", Int(req, "year", 0) }, { "month", Int(req, "month", 1) } };
 					res["category"] = Int(req, "category", 1); res["type"] = Int(req, "type", 1); res["sub_type"] = Str(req, "sub_type") ?? "0"; res["sub_name"] = string.Empty;
-					res["today"] = day; res["select_day"] = day; res["term_list"] = new object[] { day };
+					res["today"] = today; res["select_day"] = day; res["term_list"] = new object[] { today };
 					res["type_list"] = new object[0]; res["event_list"] = new object[0];
 					res["my_data"] = users.Cast<Dictionary<string, object>>().First(u => u["uid"].ToString() == a.uid.ToString());
 					res["user_list"] = users.ToArray();

@@ -258,6 +258,30 @@ public class Area14JobTests
 		Assert.True(WaitFor("Colosseum/main", 5f));
 	}
 
+	/// <summary>The arena's ranking (its panel shown once loaded): the weekly tab asks for that term and lists its rankers under
+	/// this month; Close removes the ranking and leaves the arena.</summary>
+	[Fact]
+	public void ColosseumRankingWeeklyTabListsItsRankersAndCloseReturnsToTheArena()
+	{
+		GameWorld.Login();
+		Player.PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickColosseum");
+		Assert.True(WaitFor("Colosseum/main", 10f));
+		Player.PlayerHost.Execute("send Colosseum OnClickRanking");
+		Assert.True(WaitFor("RankingCommon/detailPanel", 5f));
+		const string tab = "RankingCommon/detailPanel/root/1";
+		Player.PlayerHost.Execute("click " + tab);
+		Player.PlayerHost.Execute("send RankingCommon/detailPanel OnValueChange " + tab);
+		Player.PlayerHost.Wait(2f);
+		var sent = GameWorld.server.api.requests.Last(r => r.Key.StartsWith("ranking/category/detail")).Value;
+		Assert.Equal(((int)Ranking.TERMTYPE.WEEKLY).ToString(), sent["term"].ToString());
+		Assert.Equal(new[] { "Rival C", "Rival B", "Rival A", string.Empty }, Names(Player.PlayerHost.Find("RankingCommon/detailPanel")));
+		Assert.Equal("CMN_YEAR_MONTH_FORMAT " + DateTime.Now.Year + " " + DateTime.Now.Month, Text("RankingCommon/detailPanel/pagerLabel"));
+		Player.PlayerHost.Execute("send RankingCommon/detailPanel Close");
+		Player.PlayerHost.Wait(1f);
+		Assert.Null(Player.PlayerHost.Find("RankingCommon"));
+		Assert.True(Player.PlayerHost.Find("Colosseum/main").activeInHierarchy);
+	}
+
 	/// <summary>An event's ranking inside the guild (as the guild's event list opens it): the guild's one member, the player.</summary>
 	[Fact]
 	public void GuildEventRankingListsTheGuildsMembers()
