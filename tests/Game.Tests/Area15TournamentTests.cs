@@ -56,8 +56,8 @@ public class Area15TournamentTests
 	{
 		Type("send Tournament/battle OnPressBattle", "wait 3");
 		Assert.True(GameWorld.TapBattleEnding());
-		// The scene file wires the battle loader's onFinish to the battle player.
-		Type("send Tournament/battlePlay OnBattleFinished", "wait 2");
+		// The battle loader's end (the scene's wiring) leads to the result.
+		Type("wait 2");
 	}
 
 	[Fact]
@@ -90,6 +90,7 @@ public class Area15TournamentTests
 		Enter(1);
 		Home();
 		Battle();
+		Assert.True(Active("Tournament/battleResult"));
 		// The main party (2285 battle points) beats Rival A (100): 100 win + 30 alive + 22 hp + 5 turn points.
 		Assert.Equal("+100", Label("Tournament/battleResult/winPt"));
 		Assert.Equal("157pt", Label("Tournament/battleResult/totlaPoint"));
