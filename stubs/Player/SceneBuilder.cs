@@ -341,7 +341,7 @@ namespace Player
 			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
 			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
-			// issue 35: battles and rankings: the ranking's panels and term tabs, the tournament's battle end
+			// issue 35: battles and rankings: the ranking's panels and term tabs, the tournament's battle end, the arena's popups
 			{ "Ranking.CommonRanking.commonPanel", new Part { hidden = true } }, { "Ranking.CommonRanking.detailPanel", new Part { hidden = true } },
 			{ "Ranking.CommonRanking.favoritePanel", new Part { hidden = true } }, { "Ranking.CommonRanking.skillPanel", new Part { hidden = true } },
 			{ "Ranking.CommonRanking.mydataPanel", new Part { hidden = true } }, { "Ranking.CommonRanking.eventPanel", new Part { hidden = true } },
@@ -350,6 +350,14 @@ namespace Player
 			{ "Ranking.CommonSubtype.detailPopup", new Part { hidden = true } },
 			{ "Ranking.CommonRankingDetail.colosseumView.toggles", new Part { names = new[] { "0", "1", "2", "3", "4" }, parent = "root#1", set = new[] { "group=35" } } },
 			{ "Tournament.TournamentBattlePlay.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "Colosseum.popupBase", new Part { hidden = true } }, { "Colosseum.recordPopup", new Part { hidden = true } },
+			{ "Colosseum.shinouRecordPopup", new Part { hidden = true } }, { "Colosseum.buyConfirmPopup", new Part { hidden = true } },
+			{ "Colosseum.ticketInfoPopup", new Part { hidden = true } }, { "Colosseum.noticePopup", new Part { hidden = true } },
+			{ "ColosseumBattleList.favoritePopup", new Part { hidden = true } }, { "ColosseumPopupFavoriteBattleRecord.popupBase", new Part { hidden = true } },
+			{ "ColosseumPopupFavoriteBattleRecord.deleteConfirm", new Part { hidden = true } }, { "ColosseumPopupFavoriteBattleRecord.recordConfrim", new Part { hidden = true } },
+			{ "ColosseumPopupFavoriteBattleRecord.result", new Part { hidden = true } },
+			{ "ColosseumPopupFavoriteBattleRecord.resultSuccess", new Part { parent = "result", hidden = true } },
+			{ "ColosseumPopupFavoriteBattleRecord.resultFailuerDupulicated", new Part { parent = "result", hidden = true } },
 			// (end of issue 35)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },

@@ -98,7 +98,8 @@ public class Area14SceneTests
 		Player.PlayerHost.Wait(1f);
 		Assert.Equal("2", Text("Colosseum/ticketInfo/_ticket_count"));
 		Assert.Equal("30/100", Text("Colosseum/classInfo/pointLabel"));
-		// The record keeps the win.
+		// The record keeps the win; its popup shows from its button.
+		Assert.False(Player.PlayerHost.Find("Colosseum/recordPopup").activeSelf);
 		Player.PlayerHost.Execute("send Colosseum OnClickRecord");
 		Player.PlayerHost.Wait(1f);
 		Assert.True(Player.PlayerHost.Find("Colosseum/recordPopup").activeInHierarchy);
@@ -122,6 +123,7 @@ public class Area14SceneTests
 	public void TicketsAreBoughtUntilTheCoinsRunOutThenTheShopIsOffered()
 	{
 		OpenColosseum();
+		Assert.False(Player.PlayerHost.Find("Colosseum/buyConfirmPopup").activeSelf);
 		Player.PlayerHost.Execute("send Colosseum ShowBuyConfirmPopup");
 		Assert.True(Player.PlayerHost.Find("Colosseum/buyConfirmPopup").activeSelf);
 		// 100 coins buy 20 tickets at 5 each.
@@ -175,14 +177,20 @@ public class Area14SceneTests
 		Player.PlayerHost.Wait(1f);
 		var colosseum = Player.PlayerHost.Find("Colosseum");
 		var item = colosseum.GetComponentsInChildren<ColosseumHistoryItem>().First(i => i.data != null && !i.data.spacer);
+		var record = colosseum.GetComponentInChildren<ColosseumPopupFavoriteBattleRecord>(true);
+		Assert.False(record.gameObject.activeSelf);
 		item.OnPressButton();
 		Assert.True(TapBattleEnding());
-		var record = colosseum.GetComponentInChildren<ColosseumPopupFavoriteBattleRecord>(true);
 		var shown = typeof(ColosseumPopupFavoriteBattleRecord).GetField("item", BindingFlags.Instance | BindingFlags.NonPublic);
 		for (int i = 0; i < 40 && shown.GetValue(record) == null; i++) Player.PlayerHost.Wait(0.5f);
 		Assert.Same(item, shown.GetValue(record));
+		// The popup shows its record prompt only; its result (with the success message) after the record.
+		Assert.True(Player.PlayerHost.Find("Colosseum/battleList/favoritePopup/recordConfrim").activeInHierarchy);
+		Assert.False(Player.PlayerHost.Find("Colosseum/battleList/favoritePopup/result").activeSelf);
 		record.OnClickPublicRecord();
 		Player.PlayerHost.Wait(1f);
+		Assert.True(Player.PlayerHost.Find("Colosseum/battleList/favoritePopup/result/resultSuccess").activeInHierarchy);
+		Assert.False(Player.PlayerHost.Find("Colosseum/battleList/favoritePopup/result/resultFailuerDupulicated").activeSelf);
 		// The player's profile lists it in its favourite battles; deleting empties the slot.
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterProfile);
 		Assert.True(WaitFor("CharacterProfile", 5f));
