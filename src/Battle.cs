@@ -107,6 +107,8 @@ public class Battle : MonoBehaviour
 			MonoSingleton<SceneManager>.instance.AddScene(SceneId.QuestContinue, param);
 			return;
 		}
+		// The opening (its loop) goes with the battle.
+		if (param.opening != null) param.opening.Stop();
 		MonoSingleton<SceneManager>.instance.RemoveScene(SceneId.Battle);
 		if (param.loader != null) param.loader.OnBattleFinish();
 	}
