@@ -128,7 +128,7 @@ namespace GameServer
 		}
 
 		/// <summary>The player's first member against the opponent's leader card (a character).</summary>
-		static Dictionary<string, object> ColBattle(Account a, Dictionary<string, object> enemy, bool win)
+		Dictionary<string, object> ColBattle(Account a, Dictionary<string, object> enemy, bool win)
 		{
 			var battle = BattleOf(a, enemy.TryGetValue("mid", out var mid) ? Convert.ToInt64(mid) : 1001, win);
 			((Dictionary<string, object>)((object[])battle["enemies"])[0])["type"] = 1;
@@ -335,9 +335,11 @@ namespace GameServer
 				{
 					// The colosseum wins ranking of the stand-in's players and this one, for the asked category and term.
 					var users = RankingUsers(a);
-					var day = new Dictionary<string, object> { { "year", Int(req, "year", 2026) }, { "month", Int(req, "month", 1) } };
+					// Year and month 0 ask for the current term; the terms kept are this month's.
+					var today = new Dictionary<string, object> { { "year", DateTime.Now.Year }, { "month", DateTime.Now.Month } };
+					var day = Int(req, "year", 0) == 0 ? today : new Dictionary<string, object> { { "year", Int(req, "year", 0) }, { "month", Int(req, "month", 1) } };
 					res["category"] = Int(req, "category", 1); res["type"] = Int(req, "type", 1); res["sub_type"] = Str(req, "sub_type") ?? "0"; res["sub_name"] = string.Empty;
-					res["today"] = day; res["select_day"] = day; res["term_list"] = new object[] { day };
+					res["today"] = today; res["select_day"] = day; res["term_list"] = new object[] { today };
 					res["type_list"] = new object[0]; res["event_list"] = new object[0];
 					res["my_data"] = users.Cast<Dictionary<string, object>>().First(u => u["uid"].ToString() == a.uid.ToString());
 					res["user_list"] = users.ToArray();

@@ -341,6 +341,24 @@ namespace Player
 			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
 			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
+			// issue 35: battles and rankings: the ranking's panels and term tabs, the tournament's battle end, the arena's popups
+			{ "Ranking.CommonRanking.commonPanel", new Part { hidden = true } }, { "Ranking.CommonRanking.detailPanel", new Part { hidden = true } },
+			{ "Ranking.CommonRanking.favoritePanel", new Part { hidden = true } }, { "Ranking.CommonRanking.skillPanel", new Part { hidden = true } },
+			{ "Ranking.CommonRanking.mydataPanel", new Part { hidden = true } }, { "Ranking.CommonRanking.eventPanel", new Part { hidden = true } },
+			{ "Ranking.CommonRanking.guildInsidePanel", new Part { hidden = true } }, { "Ranking.CommonRanking.battleShipRookiePanel", new Part { hidden = true } },
+			{ "Ranking.CommonRankingTop.subtypePopup", new Part { hidden = true } }, { "Ranking.CommonRankingTop.detailPopup", new Part { hidden = true } },
+			{ "Ranking.CommonSubtype.detailPopup", new Part { hidden = true } },
+			{ "Ranking.CommonRankingDetail.colosseumView.toggles", new Part { names = new[] { "0", "1", "2", "3", "4" }, parent = "root#1", set = new[] { "group=35" } } },
+			{ "Tournament.TournamentBattlePlay.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
+			{ "Colosseum.popupBase", new Part { hidden = true } }, { "Colosseum.recordPopup", new Part { hidden = true } },
+			{ "Colosseum.shinouRecordPopup", new Part { hidden = true } }, { "Colosseum.buyConfirmPopup", new Part { hidden = true } },
+			{ "Colosseum.ticketInfoPopup", new Part { hidden = true } }, { "Colosseum.noticePopup", new Part { hidden = true } },
+			{ "ColosseumBattleList.favoritePopup", new Part { hidden = true } }, { "ColosseumPopupFavoriteBattleRecord.popupBase", new Part { hidden = true } },
+			{ "ColosseumPopupFavoriteBattleRecord.deleteConfirm", new Part { hidden = true } }, { "ColosseumPopupFavoriteBattleRecord.recordConfrim", new Part { hidden = true } },
+			{ "ColosseumPopupFavoriteBattleRecord.result", new Part { hidden = true } },
+			{ "ColosseumPopupFavoriteBattleRecord.resultSuccess", new Part { parent = "result", hidden = true } },
+			{ "ColosseumPopupFavoriteBattleRecord.resultFailuerDupulicated", new Part { parent = "result", hidden = true } },
+			// (end of issue 35)
 			// issue 37: the character book's filter and the gacha confirm's balances
 			{ "CharacterBook.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } }, { "CharacterBook.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			// The confirm's wallets sit in the view that the code shows by pay type; a bonus icon's count sits on its icon.

@@ -98,17 +98,32 @@ public class Area14SceneTests
 		Player.PlayerHost.Wait(1f);
 		Assert.Equal("2", Text("Colosseum/ticketInfo/_ticket_count"));
 		Assert.Equal("30/100", Text("Colosseum/classInfo/pointLabel"));
-		// The record keeps the win.
+		// The record keeps the win; its popup shows from its button.
+		Assert.False(Player.PlayerHost.Find("Colosseum/recordPopup").activeSelf);
 		Player.PlayerHost.Execute("send Colosseum OnClickRecord");
 		Player.PlayerHost.Wait(1f);
 		Assert.True(Player.PlayerHost.Find("Colosseum/recordPopup").activeInHierarchy);
 		Assert.Equal("1", Text("Colosseum/recordPopup/winCount"));
 	}
 
+	/// <summary>A colosseum fight's opening shows the player's side as the server's battle names it: her name and her party's power.</summary>
+	[Fact]
+	public void FightOpeningShowsThePlayersNameAndPartyPower()
+	{
+		OpenColosseum();
+		GameWorld.Me().name = "Hana";
+		Player.PlayerHost.Execute("send Colosseum OnClickRandomEntry");
+		Assert.True(WaitFor("BattleMulti/battleLoader/opening", 10f));
+		Assert.Equal("Hana", Text("BattleMulti/battleLoader/opening/userName#1"));
+		Assert.Equal("CMN_POWER " + Area7Tests.Parties().Get(0).bpt, Text("BattleMulti/battleLoader/opening/userPower#1"));
+		Assert.Equal("Rival A", Text("BattleMulti/battleLoader/opening/userName#2"));
+	}
+
 	[Fact]
 	public void TicketsAreBoughtUntilTheCoinsRunOutThenTheShopIsOffered()
 	{
 		OpenColosseum();
+		Assert.False(Player.PlayerHost.Find("Colosseum/buyConfirmPopup").activeSelf);
 		Player.PlayerHost.Execute("send Colosseum ShowBuyConfirmPopup");
 		Assert.True(Player.PlayerHost.Find("Colosseum/buyConfirmPopup").activeSelf);
 		// 100 coins buy 20 tickets at 5 each.
@@ -162,14 +177,20 @@ public class Area14SceneTests
 		Player.PlayerHost.Wait(1f);
 		var colosseum = Player.PlayerHost.Find("Colosseum");
 		var item = colosseum.GetComponentsInChildren<ColosseumHistoryItem>().First(i => i.data != null && !i.data.spacer);
+		var record = colosseum.GetComponentInChildren<ColosseumPopupFavoriteBattleRecord>(true);
+		Assert.False(record.gameObject.activeSelf);
 		item.OnPressButton();
 		Assert.True(TapBattleEnding());
-		var record = colosseum.GetComponentInChildren<ColosseumPopupFavoriteBattleRecord>(true);
 		var shown = typeof(ColosseumPopupFavoriteBattleRecord).GetField("item", BindingFlags.Instance | BindingFlags.NonPublic);
 		for (int i = 0; i < 40 && shown.GetValue(record) == null; i++) Player.PlayerHost.Wait(0.5f);
 		Assert.Same(item, shown.GetValue(record));
+		// The popup shows its record prompt only; its result (with the success message) after the record.
+		Assert.True(Player.PlayerHost.Find("Colosseum/battleList/favoritePopup/recordConfrim").activeInHierarchy);
+		Assert.False(Player.PlayerHost.Find("Colosseum/battleList/favoritePopup/result").activeSelf);
 		record.OnClickPublicRecord();
 		Player.PlayerHost.Wait(1f);
+		Assert.True(Player.PlayerHost.Find("Colosseum/battleList/favoritePopup/result/resultSuccess").activeInHierarchy);
+		Assert.False(Player.PlayerHost.Find("Colosseum/battleList/favoritePopup/result/resultFailuerDupulicated").activeSelf);
 		// The player's profile lists it in its favourite battles; deleting empties the slot.
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.CharacterProfile);
 		Assert.True(WaitFor("CharacterProfile", 5f));
@@ -243,6 +264,30 @@ public class Area14JobTests
 		Assert.Equal(((int)Ranking.RANKCATEGORY.ROOKIE).ToString(), sent["category"].ToString());
 		Player.PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickColosseum");
 		Assert.True(WaitFor("Colosseum/main", 5f));
+	}
+
+	/// <summary>The arena's ranking (its panel shown once loaded): the weekly tab asks for that term and lists its rankers under
+	/// this month; Close removes the ranking and leaves the arena.</summary>
+	[Fact]
+	public void ColosseumRankingWeeklyTabListsItsRankersAndCloseReturnsToTheArena()
+	{
+		GameWorld.Login();
+		Player.PlayerHost.Execute("send MyPage/_subHeader/rookieRankingMenu OnClickColosseum");
+		Assert.True(WaitFor("Colosseum/main", 10f));
+		Player.PlayerHost.Execute("send Colosseum OnClickRanking");
+		Assert.True(WaitFor("RankingCommon/detailPanel", 5f));
+		const string tab = "RankingCommon/detailPanel/root/1";
+		Player.PlayerHost.Execute("click " + tab);
+		Player.PlayerHost.Execute("send RankingCommon/detailPanel OnValueChange " + tab);
+		Player.PlayerHost.Wait(2f);
+		var sent = GameWorld.server.api.requests.Last(r => r.Key.StartsWith("ranking/category/detail")).Value;
+		Assert.Equal(((int)Ranking.TERMTYPE.WEEKLY).ToString(), sent["term"].ToString());
+		Assert.Equal(new[] { "Rival C", "Rival B", "Rival A", string.Empty }, Names(Player.PlayerHost.Find("RankingCommon/detailPanel")));
+		Assert.Equal("CMN_YEAR_MONTH_FORMAT " + DateTime.Now.Year + " " + DateTime.Now.Month, Text("RankingCommon/detailPanel/pagerLabel"));
+		Player.PlayerHost.Execute("send RankingCommon/detailPanel Close");
+		Player.PlayerHost.Wait(1f);
+		Assert.Null(Player.PlayerHost.Find("RankingCommon"));
+		Assert.True(Player.PlayerHost.Find("Colosseum/main").activeInHierarchy);
 	}
 
 	/// <summary>An event's ranking inside the guild (as the guild's event list opens it): the guild's one member, the player.</summary>
