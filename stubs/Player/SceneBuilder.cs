@@ -75,7 +75,8 @@ namespace Player
 			/// from the object of the key's first class.</summary>
 			public string parent;
 			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad; "Class.LIST" that of its
-			/// component Class) calls METHOD of the object of the key's first class, as the scene file wires it.</summary>
+			/// component Class) calls METHOD of the object of the key's first class, as the scene file wires it; "LIST=METHOD A B":
+			/// its arguments are the objects at paths A, B (as parent's).</summary>
 			public string[] on;
 			/// <summary>The scene file leaves the field empty, where a rule would make it.</summary>
 			public bool none;
@@ -97,7 +98,7 @@ namespace Player
 			{ "MyPage.characters", new Part { count = 3, set = new[] { "index=0|1|2" } } },
 			{ "MyPage.characters.chara", new Part { names = new[] { "chara0", "chara1", "chara2" }, parent = "_chara" } },
 			{ "Announce.toggles", new Part { count = 3, set = new[] { "genre=ANNOUNCEMENT|MAINTENANCE|PLAYGUIDE" } } },
-			{ "Announce.toggles.root", new Part { names = new[] { "newsTab", "mainteTab", "guideTab" } } },
+			{ "Announce.toggles.root", new Part { names = new[] { "newsTab", "mainteTab", "guideTab" }, set = new[] { "UIToggle.group=37" } } },
 			{ "ConfigPopup.soundToggles", new Part { names = new[] { "4", "5" } } },
 			{ "ConfigPopup.notifyToggles", new Part { names = new[] { "12" } } },
 			{ "ConfigPopup.volumeBar", new Part { names = new[] { "1", "2", "3" } } },
@@ -341,6 +342,12 @@ namespace Player
 			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
 			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
+			// issue 36: friends' tabs one at a time, the unread marks, the guild master menu's results, guild panels shown from their buttons
+			{ "Friend.listViewTab", new Part { set = new[] { "group=36", "startsActive=true" }, on = new[] { "onChange=OnTabChange listViewTab listView" } } },
+			{ "Friend.searchViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange searchViewTab searchView" } } },
+			{ "Friend.appViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange appViewTab appView" } } },
+			{ "Friend.approvalViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange approvalViewTab approvalView" } } },
+			// (end of issue 36)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
 			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
@@ -675,8 +682,8 @@ namespace Player
 
 		/// <summary>The part's wiring, as the scene file's: "LIST=METHOD" (or "Class.LIST=METHOD" on the object's component
 		/// Class) adds to the object's EventDelegate list (a button's onClick, a tween's onFinished, a loader's onLoad) a call of
-		/// METHOD of the key's first object, or of the component of its object that has it; a component argument is that
-		/// object's own (a holder the scene keeps beside the handler).</summary>
+		/// METHOD of the key's first object, or of the component of its object that has it; an argument is the object at the
+		/// path the part names after METHOD, else a component argument is that object's own (a holder the scene keeps beside the handler).</summary>
 		static void Wire(GameObject go, object comp, Part part, GameObject keyHost, object keyOwner)
 		{
 			if (part == null || part.on == null) return;
@@ -684,12 +691,19 @@ namespace Player
 			foreach (var w in part.on)
 			{
 				int eq = w.IndexOf('=');
-				string member = w.Substring(0, eq), method = w.Substring(eq + 1);
+				var args = w.Substring(eq + 1).Split(' ');
+				string member = w.Substring(0, eq), method = args[0];
 				var target = Target(go, comp, ref member);
 				var handler = keyOwner is MonoBehaviour mb && mb.GetType().GetMethod(method, any) != null ? mb
 					: (MonoBehaviour)keyHost.GetComponents(typeof(MonoBehaviour)).First(c => c.GetType().GetMethod(method, any) != null);
 				var d = new EventDelegate(handler, method);
-				foreach (var a in d.parameters) if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
+				for (int i = 0; i < d.parameters.Length; i++)
+				{
+					var a = d.parameters[i];
+					// An argument named by path: that object (or its component of the argument's type), once every object is there.
+					if (i + 1 < args.Length) { var path = args[i + 1]; later.Add(() => { var o = Resolve(path, keyHost); a.obj = o == null || a.expectedType == typeof(GameObject) ? (UnityEngine.Object)o : o.GetComponent(a.expectedType); }); }
+					else if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
+				}
 				((List<EventDelegate>)Member(target, member)).Add(d);
 			}
 		}

@@ -213,12 +213,25 @@ public class Area11FriendTests
 
 	static string Label(string path) { return Area11.Label(path); }
 
-	/// <summary>Taps a tab of the Friend scene (its toggle turns on) and sends the tab's change to the scene, as the toggle does.</summary>
+	/// <summary>Taps a tab of the Friend scene: its toggle turns on, the one on before turns off, and each tells the scene.</summary>
 	internal static void Open(string view)
 	{
-		PlayerHost.Execute("click Friend/" + view + "Tab");
-		Assert.StartsWith("sent", PlayerHost.Execute("send Friend OnTabChange Friend/" + view + "Tab Friend/" + view));
+		Assert.StartsWith("clicked", PlayerHost.Execute("click Friend/" + view + "Tab"));
 		PlayerHost.Wait(1);
+	}
+
+	[Fact]
+	public void OneTabAndItsViewAtATime()
+	{
+		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam());
+		PlayerHost.Wait(1);
+		var views = new[] { "listView", "searchView", "appView", "approvalView" };
+		bool[] Shown() => views.Select(v => PlayerHost.Find("Friend/" + v).activeSelf).ToArray();
+		// The scene opens on the friend list; another tab hides it.
+		Assert.Equal(new[] { true, false, false, false }, Shown());
+		Open("approvalView");
+		Assert.Equal(new[] { false, false, false, true }, Shown());
+		Assert.Equal(new[] { false, false, false, true }, views.Select(v => PlayerHost.Find("Friend/" + v + "Tab").GetComponent<UIToggle>().value));
 	}
 
 	[Fact]

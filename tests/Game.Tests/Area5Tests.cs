@@ -293,12 +293,16 @@ public class Area5Tests
 	{
 		ToMyPage();
 		string[] Titles() => PlayerHost.Find("Announce/itemTable").GetComponentsInChildren<UILabel>().Where(l => l.name == "titleLabel").Select(l => l.text).ToArray();
+		PlayerHost.Execute("click Announce/mainteTab");
 		PlayerHost.Execute("send Announce OnChangeGenre Announce/mainteTab");
 		PlayerHost.Wait(1f);
 		Assert.Equal(new[] { "Maintenance 1", "Maintenance 2" }, Titles());
+		PlayerHost.Execute("click Announce/guideTab");
 		PlayerHost.Execute("send Announce OnChangeGenre Announce/guideTab");
 		PlayerHost.Wait(1f);
 		Assert.Equal(new[] { "How to play 1", "How to play 2" }, Titles());
+		// One tab is on at a time.
+		Assert.Equal(new[] { false, false, true }, new[] { "newsTab", "mainteTab", "guideTab" }.Select(t => PlayerHost.Find("Announce/" + t).GetComponent<UIToggle>().value));
 		Assert.Equal("2", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "announce").Value["genre"].ToString());
 		// What is no tab falls back to the news.
 		PlayerHost.Execute("send Announce OnChangeGenre Announce/pager");
