@@ -347,6 +347,8 @@ namespace Player
 			{ "Friend.searchViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange searchViewTab searchView" } } },
 			{ "Friend.appViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange appViewTab appView" } } },
 			{ "Friend.approvalViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange approvalViewTab approvalView" } } },
+			{ "UnreadMessageItem", new Part { children = new[] { "noticeNum=NoticeNumPrefab" } } }, { "UnreadMessageItem.noticeNumPrefab", new Part { link = "noticeNum" } },
+			{ "Guild.GuildHomeTop", new Part { children = new[] { "messageNoticeNum=NoticeNumPrefab" } } }, { "Guild.GuildHomeTop.messageNoticeNumPrefab", new Part { link = "messageNoticeNum" } },
 			// (end of issue 36)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },

@@ -235,6 +235,30 @@ public class Area11FriendTests
 	}
 
 	[Fact]
+	public void AnApprovedPlayersGreetingIsMarkedUntilItsRoomIsRead()
+	{
+		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam());
+		PlayerHost.Wait(1);
+		Open("approvalView");
+		PlayerHost.Execute("send Friend/approvalView/scrollView/prefabItem#1 OnApproval");
+		PlayerHost.Wait(1);
+		PlayerHost.Execute("send Friend OnClose");
+		const string row = "MessageList/scrollView/prefabItem";
+		SceneManager.instance.AddScene(SceneId.MessageList, new MessageList.BootParam());
+		PlayerHost.Wait(2);
+		Assert.Equal("Crimson Master", Label(row + "/item/userName"));
+		Assert.Equal("!", Label(row + "/noticeNum/_label"));
+		Assert.True(PlayerHost.Find(row + "/noticeNum/_sprite").activeInHierarchy);
+		// Once the room is read, the row bears no mark.
+		PlayerHost.Execute("send " + row + " OnClickMessage");
+		PlayerHost.Wait(2);
+		PlayerHost.Execute("send MessageRoom OnClose");
+		SceneManager.instance.AddScene(SceneId.MessageList, new MessageList.BootParam());
+		PlayerHost.Wait(2);
+		Assert.False(PlayerHost.Find(row + "/noticeNum/_sprite").activeSelf);
+	}
+
+	[Fact]
 	public void SearchByIdAppliesAndTheOtherApproves()
 	{
 		var aoi = OtherPlayer("Aoi");

@@ -40,7 +40,7 @@ public class Area12JobsTests
 	}
 
 	/// <summary>Opens guild entry, as My Page's guild button does; a player in a guild is handed on to its home.</summary>
-	static void EnterHome()
+	internal static void EnterHome()
 	{
 		var before = PlayerHost.Find("GuildHome");
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.GuildEntry);

@@ -169,6 +169,12 @@ public class Area12Tests
 		Assert.False(PlayerHost.Find("GuildHome/chatRoom/chatPopup/container/item#3").activeSelf);
 		Run("send GuildHome OnClickGuildMember");
 		Assert.Contains(GameWorld.server.api.requests, q => q.Key.StartsWith("guild/member"));
+		// Back at the home, the top marks the guild's chat count; opening the chat clears the mark.
+		Area12JobsTests.EnterHome();
+		Assert.Equal("2", Text("GuildHome/guildHomeTop/messageNoticeNum/_label"));
+		Assert.True(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeInHierarchy);
+		Run("send GuildHome/guildHomeTop OnClickGuildChat");
+		Assert.False(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeSelf);
 	}
 
 	[Fact]
