@@ -71,6 +71,30 @@ public class Area12JobsTests
 		PlayerHost.Wait(2f);
 	}
 
+	/// <summary>The master menu's results show: the rename's and the notice's messages, the invite search's fields and rows;
+	/// its return shows the guild menu again.</summary>
+	[Fact]
+	public void MasterMenusResultsShowAndItsReturnShowsTheGuildMenu()
+	{
+		OpenHome(NewName());
+		OpenMasterMenu();
+		bool Shown(string path) => PlayerHost.Find(path).activeInHierarchy;
+		Run("send " + M + " OnClickMasterMenuNameSetting", "type " + M + "/nameSetting/guildName Sunrise", "send " + M + "/nameSetting OnClickModifyName");
+		Assert.True(Shown(M + "/nameSettingDialog"));
+		Assert.Equal("GLD_NAME_CHANGED", Text(M + "/nameSettingDialog/labelMessage"));
+		Run("send " + M + "/nameSettingDialog OnTap", "send " + M + " OnClickMasterMenuNoticeSetting",
+			"type " + M + "/noticeSetting/input Meet at nine", "send " + M + "/noticeSetting OnClickRenewNotice");
+		Assert.True(Shown(M + "/noticeSettingDialog"));
+		Assert.Equal("GLD_UPDATED", Text(M + "/noticeSettingDialog/labelMessage"));
+		Run("send " + M + "/noticeSettingDialog OnTap", "send " + M + " OnClickMasterMenuInviteUser");
+		Assert.True(Shown("GuildHome/searchUser/rankMin") && Shown("GuildHome/searchUser/rankMax"));
+		Run("type GuildHome/searchUser/rankMin 5", "type GuildHome/searchUser/rankMax 5", "send GuildHome/searchUser OnClickSearch");
+		Assert.Contains(Rows("GuildHome/userList"), r => r.data.name == "Kai" && r.gameObject.activeInHierarchy);
+		Run("send GuildHome/userList OnClickCancel", "send GuildHome/searchUser OnClickCancel", "send " + M + " OnClickReturn");
+		Assert.True(Shown("GuildHome/guildHomeMenu"));
+		Assert.False(Shown(M));
+	}
+
 	[Fact]
 	public void MasterChangesThePolicies()
 	{
@@ -79,7 +103,7 @@ public class Area12JobsTests
 		Run("send " + M + " OnClickMasterMenuPolicySetting",
 			"type " + M + "/policySetting/popupListPolicyBattle " + GuildData.GuildPolicyData.policyBattleText[2],
 			"send " + M + "/policySetting OnClickModifyPolicy");
-		Assert.Equal("GLD_UPDATED", Text(M + "/policySetting/msgDialog/labelMessage"));
+		Assert.Equal("GLD_UPDATED", Text(M + "/policySettingDialog/labelMessage"));
 		Assert.Equal(2, Convert.ToInt32(Sent("guild/modifyinfo")["policybtl"]));
 		Assert.Equal(2, HomeData.policy.policyBattle);
 	}
@@ -90,12 +114,12 @@ public class Area12JobsTests
 		OpenHome(NewName());
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterMenuNameSetting", "type " + M + "/nameSetting/guildName Haven", "send " + M + "/nameSetting OnClickModifyName");
-		Assert.Equal("GLD_NAME_CHANGED", Text(M + "/nameSetting/msgDialog/labelMessage"));
+		Assert.Equal("GLD_NAME_CHANGED", Text(M + "/nameSettingDialog/labelMessage"));
 		Assert.Equal("Haven", HomeData.guildName);
 		// Another guild's name is refused by the server.
 		Run("send " + M + "/nameSetting OnClickDialogOk", "send " + M + " OnClickMasterMenuNameSetting",
 			"type " + M + "/nameSetting/guildName Crimson", "send " + M + "/nameSetting OnClickModifyName");
-		Assert.Equal("GLD_NAME_ALREADY_USED", Text(M + "/nameSetting/msgDialog/labelMessage"));
+		Assert.Equal("GLD_NAME_ALREADY_USED", Text(M + "/nameSettingDialog/labelMessage"));
 		Assert.Equal("Haven", HomeData.guildName);
 	}
 
@@ -120,7 +144,7 @@ public class Area12JobsTests
 		OpenHome(NewName());
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterMenuBreakup", "send " + M + "/guildBreakup OnClickOk");
-		Assert.Equal("GLD_BROKE_UP", Text(M + "/guildBreakup/msgDialog/labelMessage"));
+		Assert.Equal("GLD_BROKE_UP", Text(M + "/breakupDialog/labelMessage"));
 		Run("send " + M + "/guildBreakup OnClickDialogOk");
 		for (int i = 0; i < 100 && !(PlayerHost.Find("GuildEntry/main")?.activeInHierarchy ?? false); i++) PlayerHost.Wait(1f);
 		Assert.True(PlayerHost.Find("GuildEntry/main").activeInHierarchy);
@@ -133,7 +157,7 @@ public class Area12JobsTests
 		Member("Mika");
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterMenuBreakup", "send " + M + "/guildBreakup OnClickOk");
-		Assert.Equal("GLD_CANT_BREAKUP_REST_MEMBER", Text(M + "/guildBreakup/msgDialog/labelMessage"));
+		Assert.Equal("GLD_CANT_BREAKUP_REST_MEMBER", Text(M + "/breakupDialog/labelMessage"));
 		Run("send " + M + "/guildBreakup OnClickDialogOk");
 		Assert.Equal(SceneId.GuildHome, MonoSingleton<SceneManager>.instance.CurrentSceneId);
 	}
@@ -156,16 +180,16 @@ public class Area12JobsTests
 		// The master is left out of the list of candidates.
 		Assert.Equal(new[] { mika.ToString() }, Rows(L).Select(r => r.data.uid));
 		Tap(L, mika);
-		Assert.Equal("GLD_ASSIGN_SUB_MASTER_CONFIRM", Text(L + "/designateSubMasterConfirm/labelMsg"));
-		Run("send " + L + "/designateSubMasterConfirm OnClickOk");
-		Assert.Equal("GLD_ASSIGNED_SUB_MASTER", Text(L + "/designateSubMasterConfirm/msgDialog/labelMessage"));
+		Assert.Equal("GLD_ASSIGN_SUB_MASTER_CONFIRM", Text("GuildHome/designateSubMasterConfirm/labelMsg"));
+		Run("send " + "GuildHome/designateSubMasterConfirm OnClickOk");
+		Assert.Equal("GLD_ASSIGNED_SUB_MASTER", Text("GuildHome/designateSubMasterDialog/labelMessage"));
 		Assert.Equal(2, Rows(L).Single().data.position);
 		// The same row now dismisses him.
-		Run("send " + L + "/designateSubMasterConfirm OnClickDialogOk");
+		Run("send " + "GuildHome/designateSubMasterConfirm OnClickDialogOk");
 		Tap(L, mika);
-		Assert.Equal("GLD_DISMISS_SUB_MASTER_CONFIRM", Text(L + "/designateSubMasterConfirm/labelMsg"));
-		Run("send " + L + "/designateSubMasterConfirm OnClickOk");
-		Assert.Equal("GLD_DISMISSED_SUB_MASTER", Text(L + "/designateSubMasterConfirm/msgDialog/labelMessage"));
+		Assert.Equal("GLD_DISMISS_SUB_MASTER_CONFIRM", Text("GuildHome/designateSubMasterConfirm/labelMsg"));
+		Run("send " + "GuildHome/designateSubMasterConfirm OnClickOk");
+		Assert.Equal("GLD_DISMISSED_SUB_MASTER", Text("GuildHome/designateSubMasterDialog/labelMessage"));
 		Assert.Equal("0", Sent("guild/submaster")["ctrl_flg"].ToString());
 	}
 
@@ -179,9 +203,9 @@ public class Area12JobsTests
 		foreach (var uid in ids)
 		{
 			Tap(L, uid);
-			Run("send " + L + "/designateSubMasterConfirm OnClickOk", "send " + L + "/designateSubMasterConfirm OnClickDialogOk");
+			Run("send " + "GuildHome/designateSubMasterConfirm OnClickOk", "send " + "GuildHome/designateSubMasterConfirm OnClickDialogOk");
 		}
-		Assert.Equal("GLD_CANT_ASSIGN_SUB_MASTER_MAX", Text(L + "/designateSubMasterConfirm/msgDialog/labelMessage"));
+		Assert.Equal("GLD_CANT_ASSIGN_SUB_MASTER_MAX", Text("GuildHome/designateSubMasterDialog/labelMessage"));
 		Assert.Equal(new[] { 2, 2, 0 }, ids.Select(u => Rows(L).First(r => r.data.uid == u.ToString()).data.position));
 	}
 
@@ -193,11 +217,11 @@ public class Area12JobsTests
 		OpenMasterMenu();
 		Run("send " + M + " OnClickMasterDelegateMaster");
 		Tap(L, mika);
-		Run("send " + L + "/delegateMasterConfirm OnClickOk");
-		Assert.Equal("GLD_MASTER_DELEGATED", Text(L + "/delegateMasterConfirm/msgDialog/labelMessage"));
+		Run("send " + "GuildHome/delegateMasterConfirm OnClickOk");
+		Assert.Equal("GLD_MASTER_DELEGATED", Text("GuildHome/delegateMasterDialog/labelMessage"));
 		// OK goes through entry back to the home, where the player is a plain member now.
 		var before = PlayerHost.Find("GuildHome");
-		Run("send " + L + "/delegateMasterConfirm OnClickDialogOk");
+		Run("send " + "GuildHome/delegateMasterConfirm OnClickDialogOk");
 		WaitHome(before);
 		Assert.False(HomeData.isGuildMaster);
 		Assert.Equal(mika.ToString(), HomeData.guildMasterUID);
@@ -215,9 +239,9 @@ public class Area12JobsTests
 		Tap(L, mika.uid);
 		// Mika leaves while the confirmation is open.
 		Area11.Call("guild/deletemember/", mika.session, new Dictionary<string, object> { { "uid", 0 } });
-		Run("send " + L + "/delegateMasterConfirm OnClickOk");
-		Assert.Equal("GLD_NOT_GUILD_MEMBER", Text(L + "/delegateMasterConfirm/msgDialog/labelMessage"));
-		Run("send " + L + "/delegateMasterConfirm OnClickDialogOk");
+		Run("send " + "GuildHome/delegateMasterConfirm OnClickOk");
+		Assert.Equal("GLD_NOT_GUILD_MEMBER", Text("GuildHome/delegateMasterDialog/labelMessage"));
+		Run("send " + "GuildHome/delegateMasterConfirm OnClickDialogOk");
 		Assert.True(PlayerHost.Find(L).activeSelf);
 		Assert.True(HomeData.isGuildMaster);
 	}
@@ -230,12 +254,12 @@ public class Area12JobsTests
 		GameWorld.Account(noa.uid).level = 77;
 		OpenMasterMenu();
 		// A range typed the wrong way round is searched the right way round.
-		Run("send " + M + " OnClickMasterMenuInviteUser", "type " + M + "/searchUser/rankMin 78", "type " + M + "/searchUser/rankMax 76",
-			"send " + M + "/searchUser OnClickSearch");
+		Run("send " + M + " OnClickMasterMenuInviteUser", "type " + "GuildHome/searchUser/rankMin 78", "type " + "GuildHome/searchUser/rankMax 76",
+			"send " + "GuildHome/searchUser OnClickSearch");
 		var sent = Sent("guild/member");
 		Assert.Equal(new[] { 4, 76, 78 }, new[] { "type", "lvmin", "lvmax" }.Select(k => Convert.ToInt32(sent[k])));
-		Assert.Equal(new[] { "Noa" }, Rows(M + "/userList").Select(r => r.data.name));
-		ProfileGuildButton(M + "/userList", noa.uid);
+		Assert.Equal(new[] { "Noa" }, Rows("GuildHome/userList").Select(r => r.data.name));
+		ProfileGuildButton("GuildHome/userList", noa.uid);
 		Assert.Equal("GLD_SOLICITATION", Text("CharacterProfile/guildConfirmPopup/labelMsg"));
 		Run("send CharacterProfile/guildConfirmPopup OnClickOk");
 		Assert.Equal("GLD_INVITED", Text("CharacterProfile/guildConfirmPopup/msgDialog/labelMessage"));
@@ -245,7 +269,7 @@ public class Area12JobsTests
 		Assert.Contains(scouts, g => ((Dictionary<object, object>)g)["gname"].ToString() == HomeData.guildName);
 		// His profile, opened again, withdraws the scout.
 		Run("send CharacterProfile/guildConfirmPopup OnClickDialogOk", "send CharacterProfile OnClose");
-		ProfileGuildButton(M + "/userList", noa.uid);
+		ProfileGuildButton("GuildHome/userList", noa.uid);
 		Assert.Equal("GLD_CANCEL_SCOUT_CONFIRM", Text("CharacterProfile/guildConfirmPopup/labelMsg"));
 		Run("send CharacterProfile/guildConfirmPopup OnClickOk");
 		Assert.Equal("GLD_CANCELED_SCOUT", Text("CharacterProfile/guildConfirmPopup/msgDialog/labelMessage"));
@@ -258,9 +282,9 @@ public class Area12JobsTests
 		OpenHome(NewName());
 		OpenMasterMenu();
 		int sent = GameWorld.server.api.requests.Count;
-		Run("send " + M + " OnClickMasterMenuInviteUser", "type " + M + "/searchUser/rankMin ten", "send " + M + "/searchUser OnClickSearch");
+		Run("send " + M + " OnClickMasterMenuInviteUser", "type " + "GuildHome/searchUser/rankMin ten", "send " + "GuildHome/searchUser OnClickSearch");
 		Assert.DoesNotContain(GameWorld.server.api.requests.Skip(sent), q => q.Key.StartsWith("guild/member"));
-		Assert.True(PlayerHost.Find(M + "/searchUser").activeSelf);
+		Assert.True(PlayerHost.Find("GuildHome/searchUser").activeSelf);
 	}
 
 	[Fact]

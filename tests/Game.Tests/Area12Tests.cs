@@ -189,7 +189,7 @@ public class Area12Tests
 			"send GuildHome/masterMenu OnClickMasterMenuNoticeSetting",
 			"type GuildHome/masterMenu/noticeSetting/input Meet at nine",
 			"send GuildHome/masterMenu/noticeSetting OnClickRenewNotice");
-		Assert.Equal("GLD_UPDATED", Text("GuildHome/masterMenu/noticeSetting/msgDialog/labelMessage"));
+		Assert.Equal("GLD_UPDATED", Text("GuildHome/masterMenu/noticeSettingDialog/labelMessage"));
 		// The master can't leave the guild (the server refuses it).
 		Run("send GuildHome/guildHomeMenu OnClickLeaveGuildBtn", "send GuildHome/guildHomeMenu/confirmDialog OnTapYes");
 		Assert.Equal("GLD_CANT_LEAVE_MASTER", Text("GuildHome/guildHomeMenu/msgDialog/labelMessage"));
