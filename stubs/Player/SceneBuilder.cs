@@ -276,7 +276,7 @@ namespace Player
 			{ "Guild.GuildPopupSearch.popupSearchList", new Part { link = "/popupSearchList" } },
 			{ "Guild.GuildPopupSearchList.popupDetail", new Part { link = "/popupDetail" } }, { "Guild.GuildEntry.msgDialog", new Part { hidden = true } },
 			{ "Guild.GuildPopupDetail.confirmDialog", new Part { parent = "/", hidden = true } }, { "Guild.GuildPopupDetail.msgDialog", new Part { parent = "/", hidden = true } },
-			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/" } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
+			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/", hidden = true } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
 			{ "Guild.GuildHomeMasterMenu.guildBreakup", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.memberList", new Part { link = "/memberList" } }, { "Guild.GuildHomeMasterMenu.policySetting", new Part { hidden = true } },
 			{ "Guild.GuildPopupCreateName.warning", new Part { on = new[] { "onFinished=OnFinishTween" } } },
 			// (end of issue 28)
@@ -363,6 +363,15 @@ namespace Player
 			{ "Guild.GuildHomeApprovalConfirm.msgDialog", new Part { names = new[] { "approvalDialog" }, parent = "/", hidden = true } },
 			{ "Guild.GuildHomeDelegateMaster.msgDialog", new Part { names = new[] { "delegateMasterDialog" }, parent = "/", hidden = true } },
 			{ "Guild.GuildHomeMasterMenu.noticeSetting", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.msgDialog", new Part { hidden = true } },
+			{ "Guild.GuildHome.guildHomeMenu", new Part { hidden = true } }, { "Guild.GuildHome.memberList", new Part { hidden = true } },
+			{ "Guild.GuildHome.eventView", new Part { hidden = true } }, { "Guild.GuildHome.tournamentRewardPopup", new Part { hidden = true } },
+			{ "Guild.GuildHomeTop.dailyGiftPopup", new Part { hidden = true } },
+			{ "Guild.GuildHomeMenu.confirmDialog", new Part { hidden = true } }, { "Guild.GuildHomeMenu.msgDialog", new Part { hidden = true } },
+			{ "Guild.GuildHomeMenu.tournamentRewardPopup", new Part { hidden = true } },
+			{ "Guild.GuildEntry.popupBase", new Part { hidden = true } }, { "Guild.GuildEntry.popupSearchList", new Part { hidden = true } },
+			{ "Guild.GuildEntry.popupScoutList", new Part { hidden = true } }, { "Guild.GuildEntry.popupDetail", new Part { hidden = true } },
+			{ "Guild.GuildEntry.popupCreatePolicy", new Part { hidden = true } }, { "Guild.GuildEntry.popupCreateConfirm", new Part { hidden = true } },
+			{ "Guild.GuildPopupSearchList.msgDialog", new Part { hidden = true } }, { "Guild.GuildPopupCreateConfirm.confirmDialog", new Part { hidden = true } },
 			// (end of issue 36)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },

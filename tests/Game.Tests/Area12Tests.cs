@@ -136,6 +136,29 @@ public class Area12Tests
 		Assert.EndsWith("GLD_JOINED", Text("GuildEntry/msgDialog/labelMessage"));
 		Assert.Equal("1", GameWorld.server.api.requests.Last(q => q.Key.StartsWith("guild/approvaluser")).Value["ctrl_flg"].ToString());
 	}
+
+	/// <summary>Entry and home open with their panels hidden, each shows from its button; a member gets no master menu.</summary>
+	[Fact]
+	public void PanelsShowFromTheirButtonsTheMasterMenuToTheMasterAlone()
+	{
+		OpenEntry();
+		bool Shown(string path) => PlayerHost.Find(path).activeInHierarchy;
+		Assert.DoesNotContain(new[] { "popupBase", "popupSearchList", "popupScoutList", "popupDetail", "popupCreateName", "popupCreatePolicy", "popupCreateConfirm", "msgDialog" }, p => Shown("GuildEntry/" + p));
+		Run("send GuildEntry OnClickPopupScoutSearch");
+		Assert.True(Shown("GuildEntry/popupScoutList"));
+		Assert.False(Shown("GuildEntry/popupScoutList/msgDialog"));
+		Run("press GuildEntry/popupScoutList/grid/guildPrefab", "send GuildEntry/popupDetail onClickJoinBtn", "send GuildEntry/confirmDialog OnTapYes", "send GuildEntry/msgDialog OnTap");
+		for (int i = 0; i < 200 && !(PlayerHost.Find("GuildHome/main")?.activeInHierarchy ?? false); i++) PlayerHost.Wait(1f);
+		Assert.DoesNotContain(new[] { "guildHomeMenu", "memberList", "eventView", "masterMenu", "tournamentRewardPopup", "guildHomeTop/dailyGiftPopup" }, p => Shown("GuildHome/" + p));
+		Run("send GuildHome OnClickGuildMember");
+		Assert.True(Shown("GuildHome/memberList"));
+		Assert.False(Shown("GuildHome/designateSubMasterConfirm"));
+		Run("send GuildHome/memberList OnClickCancel", "send GuildHome OnClickGuildMenu", "send GuildHome/guildHomeMenu OnClickGuildMasterMenu");
+		Assert.True(Shown("GuildHome/guildHomeMenu"));
+		Assert.False(Shown("GuildHome/guildHomeMenu/masterMenuBtn"));
+		Assert.False(Shown("GuildHome/masterMenu"));
+	}
+
 	/// <summary>Creates guild NAME from entry; entry's reload hands the player over to the guild home.</summary>
 	internal static void OpenHome(string name)
 	{
