@@ -75,7 +75,8 @@ namespace Player
 			/// from the object of the key's first class.</summary>
 			public string parent;
 			/// <summary>"LIST=METHOD": the object's EventDelegate list LIST (onClick, onFinished, onLoad; "Class.LIST" that of its
-			/// component Class) calls METHOD of the object of the key's first class, as the scene file wires it.</summary>
+			/// component Class) calls METHOD of the object of the key's first class, as the scene file wires it; "LIST=METHOD A B":
+			/// its arguments are the objects at paths A, B (as parent's).</summary>
 			public string[] on;
 			/// <summary>The scene file leaves the field empty, where a rule would make it.</summary>
 			public bool none;
@@ -97,7 +98,7 @@ namespace Player
 			{ "MyPage.characters", new Part { count = 3, set = new[] { "index=0|1|2" } } },
 			{ "MyPage.characters.chara", new Part { names = new[] { "chara0", "chara1", "chara2" }, parent = "_chara" } },
 			{ "Announce.toggles", new Part { count = 3, set = new[] { "genre=ANNOUNCEMENT|MAINTENANCE|PLAYGUIDE" } } },
-			{ "Announce.toggles.root", new Part { names = new[] { "newsTab", "mainteTab", "guideTab" } } },
+			{ "Announce.toggles.root", new Part { names = new[] { "newsTab", "mainteTab", "guideTab" }, set = new[] { "UIToggle.group=37" } } },
 			{ "ConfigPopup.soundToggles", new Part { names = new[] { "4", "5" } } },
 			{ "ConfigPopup.notifyToggles", new Part { names = new[] { "12" } } },
 			{ "ConfigPopup.volumeBar", new Part { names = new[] { "1", "2", "3" } } },
@@ -275,7 +276,7 @@ namespace Player
 			{ "Guild.GuildPopupSearch.popupSearchList", new Part { link = "/popupSearchList" } },
 			{ "Guild.GuildPopupSearchList.popupDetail", new Part { link = "/popupDetail" } }, { "Guild.GuildEntry.msgDialog", new Part { hidden = true } },
 			{ "Guild.GuildPopupDetail.confirmDialog", new Part { parent = "/", hidden = true } }, { "Guild.GuildPopupDetail.msgDialog", new Part { parent = "/", hidden = true } },
-			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/" } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
+			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/", hidden = true } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
 			{ "Guild.GuildHomeMasterMenu.guildBreakup", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.memberList", new Part { link = "/memberList" } }, { "Guild.GuildHomeMasterMenu.policySetting", new Part { hidden = true } },
 			{ "Guild.GuildPopupCreateName.warning", new Part { on = new[] { "onFinished=OnFinishTween" } } },
 			// (end of issue 28)
@@ -359,6 +360,37 @@ namespace Player
 			{ "ColosseumPopupFavoriteBattleRecord.resultSuccess", new Part { parent = "result", hidden = true } },
 			{ "ColosseumPopupFavoriteBattleRecord.resultFailuerDupulicated", new Part { parent = "result", hidden = true } },
 			// (end of issue 35)
+			// issue 36: friends' tabs one at a time, the unread marks, the guild master menu's results, guild panels shown from their buttons
+			{ "Friend.listViewTab", new Part { set = new[] { "group=36", "startsActive=true" }, on = new[] { "onChange=OnTabChange listViewTab listView" } } },
+			{ "Friend.searchViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange searchViewTab searchView" } } },
+			{ "Friend.appViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange appViewTab appView" } } },
+			{ "Friend.approvalViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange approvalViewTab approvalView" } } },
+			{ "UnreadMessageItem", new Part { children = new[] { "noticeNum=NoticeNumPrefab" } } }, { "UnreadMessageItem.noticeNumPrefab", new Part { link = "noticeNum" } },
+			{ "Guild.GuildHomeTop", new Part { children = new[] { "messageNoticeNum=NoticeNumPrefab" } } }, { "Guild.GuildHomeTop.messageNoticeNumPrefab", new Part { link = "messageNoticeNum" } },
+			{ "Guild.GuildHomeNameSettingPopup.msgDialog", new Part { names = new[] { "nameSettingDialog" }, parent = "/masterMenu", hidden = true } },
+			{ "Guild.GuildHomeNoticeSettingPopup.msgDialog", new Part { names = new[] { "noticeSettingDialog" }, parent = "/masterMenu", hidden = true } },
+			{ "Guild.GuildHomePolicySettingPopup.msgDialog", new Part { names = new[] { "policySettingDialog" }, parent = "/masterMenu", hidden = true } },
+			{ "Guild.GuildHomeBreakup.msgDialog", new Part { names = new[] { "breakupDialog" }, parent = "/masterMenu", hidden = true } },
+			{ "Guild.GuildHomeMasterMenu.searchUser", new Part { parent = "/", hidden = true } }, { "Guild.GuildHomeMasterMenu.userList", new Part { parent = "/", hidden = true } },
+			{ "Guild.GuildHomeMasterMenu.normalMenu", new Part { link = "/guildHomeMenu" } },
+			{ "Guild.GuildHomeMenu.guildInfo", new Part { parent = "/", hidden = true } }, { "Guild.GuildHomeInfomation.normalMenu", new Part { link = "/guildHomeMenu" } },
+			{ "Guild.GuildHomeMemberList.designateSubMasterConfirm", new Part { parent = "/", hidden = true } }, { "Guild.GuildHomeMemberList.inviteConfirm", new Part { parent = "/", hidden = true } },
+			{ "Guild.GuildHomeMemberList.approvalConfirm", new Part { parent = "/", hidden = true } }, { "Guild.GuildHomeMemberList.delegateMasterConfirm", new Part { parent = "/", hidden = true } },
+			{ "Guild.GuildHomeDesignateSubMaster.msgDialog", new Part { names = new[] { "designateSubMasterDialog" }, parent = "/", hidden = true } },
+			{ "Guild.GuildHomeInviteConfirm.msgDialog", new Part { names = new[] { "inviteDialog" }, parent = "/", hidden = true } },
+			{ "Guild.GuildHomeApprovalConfirm.msgDialog", new Part { names = new[] { "approvalDialog" }, parent = "/", hidden = true } },
+			{ "Guild.GuildHomeDelegateMaster.msgDialog", new Part { names = new[] { "delegateMasterDialog" }, parent = "/", hidden = true } },
+			{ "Guild.GuildHomeMasterMenu.noticeSetting", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.msgDialog", new Part { hidden = true } },
+			{ "Guild.GuildHome.guildHomeMenu", new Part { hidden = true } }, { "Guild.GuildHome.memberList", new Part { hidden = true } },
+			{ "Guild.GuildHome.eventView", new Part { hidden = true } }, { "Guild.GuildHome.tournamentRewardPopup", new Part { hidden = true } },
+			{ "Guild.GuildHomeTop.dailyGiftPopup", new Part { hidden = true } },
+			{ "Guild.GuildHomeMenu.confirmDialog", new Part { hidden = true } }, { "Guild.GuildHomeMenu.msgDialog", new Part { hidden = true } },
+			{ "Guild.GuildHomeMenu.tournamentRewardPopup", new Part { hidden = true } },
+			{ "Guild.GuildEntry.popupBase", new Part { hidden = true } }, { "Guild.GuildEntry.popupSearchList", new Part { hidden = true } },
+			{ "Guild.GuildEntry.popupScoutList", new Part { hidden = true } }, { "Guild.GuildEntry.popupDetail", new Part { hidden = true } },
+			{ "Guild.GuildEntry.popupCreatePolicy", new Part { hidden = true } }, { "Guild.GuildEntry.popupCreateConfirm", new Part { hidden = true } },
+			{ "Guild.GuildPopupSearchList.msgDialog", new Part { hidden = true } }, { "Guild.GuildPopupCreateConfirm.confirmDialog", new Part { hidden = true } },
+			// (end of issue 36)
 			// issue 37: the character book's filter and the gacha confirm's balances
 			{ "CharacterBook.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } }, { "CharacterBook.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			// The confirm's wallets sit in the view that the code shows by pay type; a bonus icon's count sits on its icon.
@@ -710,8 +742,8 @@ namespace Player
 
 		/// <summary>The part's wiring, as the scene file's: "LIST=METHOD" (or "Class.LIST=METHOD" on the object's component
 		/// Class) adds to the object's EventDelegate list (a button's onClick, a tween's onFinished, a loader's onLoad) a call of
-		/// METHOD of the key's first object, or of the component of its object that has it; a component argument is that
-		/// object's own (a holder the scene keeps beside the handler).</summary>
+		/// METHOD of the key's first object, or of the component of its object that has it; an argument is the object at the
+		/// path the part names after METHOD, else a component argument is that object's own (a holder the scene keeps beside the handler).</summary>
 		static void Wire(GameObject go, object comp, Part part, GameObject keyHost, object keyOwner)
 		{
 			if (part == null || part.on == null) return;
@@ -719,12 +751,19 @@ namespace Player
 			foreach (var w in part.on)
 			{
 				int eq = w.IndexOf('=');
-				string member = w.Substring(0, eq), method = w.Substring(eq + 1);
+				var args = w.Substring(eq + 1).Split(' ');
+				string member = w.Substring(0, eq), method = args[0];
 				var target = Target(go, comp, ref member);
 				var handler = keyOwner is MonoBehaviour mb && mb.GetType().GetMethod(method, any) != null ? mb
 					: (MonoBehaviour)keyHost.GetComponents(typeof(MonoBehaviour)).First(c => c.GetType().GetMethod(method, any) != null);
 				var d = new EventDelegate(handler, method);
-				foreach (var a in d.parameters) if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
+				for (int i = 0; i < d.parameters.Length; i++)
+				{
+					var a = d.parameters[i];
+					// An argument named by path: that object (or its component of the argument's type), once every object is there.
+					if (i + 1 < args.Length) { var path = args[i + 1]; later.Add(() => { var o = Resolve(path, keyHost); a.obj = o == null || a.expectedType == typeof(GameObject) ? (UnityEngine.Object)o : o.GetComponent(a.expectedType); }); }
+					else if (typeof(Component).IsAssignableFrom(a.expectedType)) a.obj = keyHost.GetComponent(a.expectedType) ?? keyHost.AddComponent(a.expectedType);
+				}
 				((List<EventDelegate>)Member(target, member)).Add(d);
 			}
 		}
