@@ -26,6 +26,8 @@ namespace GameServer
 		public int[] policy = new int[4];
 		public readonly List<long> subs = new List<long>(), members = new List<long>(), applicants = new List<long>(), scouts = new List<long>();
 		public readonly List<Dictionary<string, object>> chat = new List<Dictionary<string, object>>();
+		/// <summary>How many of the chat's messages each member had when the member last read it ("g reset unread").</summary>
+		public readonly Dictionary<long, int> read = new Dictionary<long, int>();
 	}
 
 	public partial class Api
@@ -119,7 +121,7 @@ namespace GameServer
 			{
 				{ "gid", g.gid.ToString() }, { "gcode", g.code }, { "glv", g.level }, { "exp", g.exp }, { "nextlv", 100 * g.level }, { "gname", g.name },
 				{ "created", g.created }, { "policyprm", g.policy[0] }, { "policybtl", g.policy[1] }, { "policytens", g.policy[2] }, { "policychat", g.policy[3] },
-				{ "membermax", GuildMemberMax }, { "apply_cnt", g.applicants.Count }, { "msg", g.msg }, { "msgtime", g.msgTime }, { "chat_cnt", g.chat.Count },
+				{ "membermax", GuildMemberMax }, { "apply_cnt", g.applicants.Count }, { "msg", g.msg }, { "msgtime", g.msgTime }, { "chat_cnt", g.chat.Count - g.read.GetValueOrDefault(a.uid) },
 				{ "gmaster", new Dictionary<string, object> { { "mname", master.name }, { "mid", fav["mid"] }, { "uid", master.uid.ToString() } } },
 				{ "favcard", members.Select(u => (object)GuildMemberMap(a, u, g)).ToArray() },
 				{ "member", members.Select(u => (object)GuildMemberMap(a, u, g)).ToArray() },
@@ -202,6 +204,18 @@ namespace GameServer
 				msg.TryGetValue("date", out date);
 				msg.TryGetValue("uid", out uid);
 				g.chat.Add(new Dictionary<string, object> { { "uid", long.Parse(uid ?? "0") }, { "msg", text ?? string.Empty }, { "date", date ?? string.Empty } });
+			}
+		}
+
+		/// <summary>The member uid has read the guild's chat (room "g:GID") up to its last message.</summary>
+		public void OnGuildChatRead(string room, string uid)
+		{
+			long gid, u;
+			if (room == null || !room.StartsWith("g:", StringComparison.Ordinal) || !long.TryParse(room.Substring(2), out gid) || !long.TryParse(uid, out u)) return;
+			lock (gate)
+			{
+				GuildRoom g;
+				if (guilds.TryGetValue(gid, out g)) g.read[u] = g.chat.Count;
 			}
 		}
 

@@ -17,7 +17,8 @@ namespace GameServer
 	/// client sends them: "g connected" {uid, gid}, "mb connected" {uid, host_uid}, "p connected" / "p lconnected"
 	/// {uid, cuid} join the room of that key and are answered "PREFIX connected"; "PREFIX message" {text, stamp}
 	/// goes to everyone in the room (the sender too) as "PREFIX message" {uid, text, stamp, date};
-	/// "PREFIX disconnect" leaves the room. Other events are only logged.
+	/// "PREFIX reset unread" hands the room and the member on (onRead); "PREFIX disconnect" leaves the room. Other events
+	/// are only logged.
 	/// </summary>
 	public class Chat
 	{
@@ -35,6 +36,8 @@ namespace GameServer
 		public int pingInterval = 25000;
 		/// <summary>Called with the room and each message passed on (the server keeps personal chats' logs).</summary>
 		public Action<string, Dictionary<string, string>> onMessage;
+		/// <summary>"PREFIX reset unread": the room (key) and uid of the member who has read its messages.</summary>
+		public Action<string, string> onRead;
 
 		public void Serve(Stream stream, Dictionary<string, string> headers, Uri uri)
 		{
@@ -150,6 +153,10 @@ namespace GameServer
 				lock (gate) room = clients.Where(x => x.room == c.room).ToArray();
 				foreach (var x in room) Emit(x, prefix + " message", outgoing);
 				if (onMessage != null) onMessage(c.room, outgoing);
+			}
+			else if (what == "reset unread" && c.room != null)
+			{
+				if (onRead != null) onRead(c.room, c.uid);
 			}
 			else if (what == "disconnect")
 			{

@@ -25,6 +25,7 @@ namespace GameServer
 		{
 			chat.onMessage = api.OnChatMessage;
 			chat.onMessage += api.OnGuildChat;
+			chat.onRead = api.OnGuildChatRead;
 		}
 
 		public void Start(int port = 0)

@@ -192,11 +192,15 @@ public class Area12Tests
 		Assert.False(PlayerHost.Find("GuildHome/chatRoom/chatPopup/container/item#3").activeSelf);
 		Run("send GuildHome OnClickGuildMember");
 		Assert.Contains(GameWorld.server.api.requests, q => q.Key.StartsWith("guild/member"));
-		// Back at the home, the top marks the guild's chat count; opening the chat clears the mark.
+		// Back at the home, the top marks the guild's unread chat count; opening the chat clears the mark, and once
+		// the chat is closed (read) the next home marks none.
 		Area12JobsTests.EnterHome();
 		Assert.Equal("2", Text("GuildHome/guildHomeTop/messageNoticeNum/_label"));
 		Assert.True(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeInHierarchy);
 		Run("send GuildHome/guildHomeTop OnClickGuildChat");
+		Assert.False(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeSelf);
+		Run("send GuildHome/chatRoom/chatPopup OnClickCancelButton");
+		Area12JobsTests.EnterHome();
 		Assert.False(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeSelf);
 	}
 
