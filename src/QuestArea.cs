@@ -596,15 +596,15 @@ public class QuestArea : MonoBehaviour
 			e.target = this;
 			e.methodName = "OnHideFinished";
 			// The hidden popup is handed to OnHideFinished, which deactivates it once its tween
-			// ends.
+			// ends; one-shot, as the same tween shows that popup again later.
 			e.parameters[0].obj = hide;
-			EventDelegate.Add( t2.onFinished, e );
+			EventDelegate.Add( t2.onFinished, e, true );
 			t2.ResetToBeginning();
 			t2.PlayForward();
 		}
 
 		if( t != null ){
-			// Adds to the show tween, which NGUI clears after it fires; OnChangePopup advances the
+			// Adds to the show tween, which NGUI keeps (added once); OnChangePopup advances the
 			// tutorial step.
 			EventDelegate.Add( t.onFinished, OnChangePopup );
 			t.ResetToBeginning();

@@ -110,6 +110,28 @@ public class Area8JobsTests
 		Assert.Equal("1", start["pid"].ToString());
 	}
 
+	/// <summary>The area's popups a second time: Return from the helper popup steps back to the quest list, and after a tap
+	/// outside, Area 2's mark and go list its own quests.</summary>
+	[Fact]
+	public void QuestAreaPopupsShowAgainAfterReturnAndCancel()
+	{
+		GameWorld.Login();
+		OpenQuestList(1);
+		PlayerHost.Execute("click " + Popups + "questPopup/scrollView/listPrefab#1");
+		PlayerHost.Wait(0.5f);
+		PlayerHost.Execute("send QuestArea OnClickReturn");
+		PlayerHost.Wait(0.5f);
+		Assert.True(PlayerHost.Find(Popups + "questPopup").activeInHierarchy);
+		Assert.False(PlayerHost.Find(Popups + "supportPopup").activeSelf);
+		PlayerHost.Execute("send QuestArea OnClickCancel");
+		PlayerHost.Execute("send QuestArea/areaMap/markParent/markPrefab(Clone)#2 OnPressMark");
+		PlayerHost.Execute("send QuestArea NextPopup " + Popups + "startPopup");
+		PlayerHost.Wait(0.5f);
+		Assert.True(PlayerHost.Find(Popups + "questPopup").activeInHierarchy);
+		Assert.Equal("Quest 1003", Text(Popups + "questPopup/scrollView/listPrefab#1/questName"));
+		Assert.Equal("Quest 1004", Text(Popups + "questPopup/scrollView/listPrefab#2/questName"));
+	}
+
 	/// <summary>Event quests (the world map's event button): the area's go lists its quests; a locked one unlocked by its item
 	/// (the held count follows); the timed unlock opens the area for an hour.</summary>
 	[Fact]
