@@ -38,6 +38,55 @@ namespace GameServer
 
 		static int QuestCost(int qid) { return qid / 1000 == EventChapter ? 5 : 5 * (qid / 1000); }
 
+		/// <summary>The helper of uid as the helper list offers it (quest/area's users), null for none ("0") or one not offered.</summary>
+		Dictionary<string, object> HelperOf(Account a, string uid)
+		{
+			return string.IsNullOrEmpty(uid) || uid == "0" ? null : Helpers(a).Cast<Dictionary<string, object>>().FirstOrDefault(h => Str(h, "uid") == uid);
+		}
+
+		/// <summary>
+		/// The run's party members' experience (card_info, one per slot, empty slots blank): each gains gain, kept with the level
+		/// it reaches (master charalevel); card_info_friend: the same members' second bar, with no gain here.
+		/// </summary>
+		void CardResults(Account a, int pid, int gain, Dictionary<string, object> res)
+		{
+			var party = a.parties.FirstOrDefault(p => Int(p, "pid", 0) == pid) ?? a.parties.FirstOrDefault();
+			object slots;
+			var info = new List<object>();
+			var friend = new List<object>();
+			foreach (Dictionary<string, object> slot in ((System.Collections.IEnumerable)(party != null && PartyRow(a, party).TryGetValue("chars", out slots) ? slots : new object[0])).Cast<object>())
+			{
+				var c = a.chars.FirstOrDefault(x => x["cid"].ToString() == Str(slot, "cid"));
+				if (c == null) { info.Add(new Dictionary<string, object>()); friend.Add(new Dictionary<string, object>()); continue; }
+				int max = Int(c, "maxlevel", 1), before = Int(c, "exp", 0), after = before + gain;
+				c["exp"] = after;
+				c["level"] = LevelOf(after, max);
+				Func<int, int, int, Dictionary<string, object>> row = (exp, exp2, got) =>
+				{
+					int lv = LevelOf(exp, max), lv2 = LevelOf(exp2, max);
+					return new Dictionary<string, object> { { "max_level", max }, { "prev_level", lv }, { "next_level", lv2 }, { "get_exp", got },
+						{ "prev_exp", exp - LevelExp(lv) }, { "prev_exp_max", LevelSpan(lv, max) }, { "next_exp", exp2 - LevelExp(lv2) }, { "next_exp_max", LevelSpan(lv2, max) } };
+				};
+				info.Add(row(before, after, gain));
+				friend.Add(row(after, after, 0));
+			}
+			res["card_info"] = info.ToArray();
+			res["card_info_friend"] = friend.ToArray();
+			res["card_get_exp"] = gain;
+		}
+
+		/// <summary>The experience a level starts at (master charalevel), and what it takes to the next (0 at maxlevel or the table's end).</summary>
+		static int LevelExp(int level)
+		{
+			return ((object[])master["charalevel"]).Cast<Dictionary<string, object>>().Where(r => Convert.ToInt32(r["level"]) <= level).Select(r => Convert.ToInt32(r["exp"])).DefaultIfEmpty(0).Max();
+		}
+
+		static int LevelSpan(int level, int maxlevel)
+		{
+			var next = ((object[])master["charalevel"]).Cast<Dictionary<string, object>>().FirstOrDefault(r => Convert.ToInt32(r["level"]) == level + 1);
+			return level >= maxlevel || next == null ? 0 : Convert.ToInt32(next["exp"]) - LevelExp(level);
+		}
+
 		/// <summary>
 		/// The quest master files of the CDN's bundle "data/master/quest" (entry name -> JSON text), from the quest map:
 		/// worldmap.json (chapters by id) and chapterN.json (the chapter's areas and their quests, by id).
@@ -138,6 +187,9 @@ namespace GameServer
 			res["bossflg"] = 1;
 			// The background's five layers scroll at these speeds relative to the ground (layer 2).
 			res["layers"] = new[] { 0.2, 0.5, 1.0, 1.5, 2.0 }.Select(r => (object)new Dictionary<string, object> { { "rate", r } }).ToArray();
+			// The helper chosen for the run (its uid, as quest/play/start had it).
+			var helper = a.questRun == null ? null : HelperOf(a, Str(a.questRun, "uid"));
+			if (helper != null) res["support"] = helper;
 			res["player"] = PlayerData(a);
 		}
 
@@ -318,12 +370,16 @@ namespace GameServer
 				case "quest/play/result":
 				case "tutorial/quest/play/result":
 				{
-					// The run ends: its quest counts as cleared (unless retired), experience is given.
+					// The run ends: its quest counts as cleared (unless retired), experience is given to the player (a rank up at
+					// expmax) and to the run's party; the run's helper is named.
 					if (a.questRun != null && Int(req, "retire", 0) == 0) a.questsCleared.Add(Int(a.questRun, "qid", 0));
+					var helper = a.questRun == null ? null : HelperOf(a, Str(a.questRun, "uid"));
+					if (helper != null) res["support"] = helper;
+					CardResults(a, a.questRun == null ? a.lastQuestPid : Int(a.questRun, "pid", 1), 30, res);
 					a.questRun = null;
-					a.exp += 50;
-					res["user_info"] = new Dictionary<string, object> { { "exp", 50 }, { "prev_level", a.level }, { "next_level", a.level }, { "prev_exp", (int)a.exp - 50 }, { "next_exp", (int)a.exp }, { "next_exp_max", (int)a.expmax }, { "prev_exp_max", (int)a.expmax } };
-					res["card_get_exp"] = 30;
+					var info = ColUserResult(a, 50);
+					info["exp"] = 50;
+					res["user_info"] = info;
 					res["player"] = PlayerData(a);
 					return true;
 				}
@@ -413,7 +469,7 @@ namespace GameServer
 					}
 					a.qpt -= QuestCost(qid);
 					a.lastQuestPid = pid;
-					a.questRun = new Dictionary<string, object> { { "qcid", qid / 1000 }, { "qid", qid }, { "pid", pid } };
+					a.questRun = new Dictionary<string, object> { { "qcid", qid / 1000 }, { "qid", qid }, { "pid", pid }, { "uid", Str(req, "uid") ?? "0" } };
 					PlayStart(a, qid, pid, res);
 					return true;
 				}

@@ -341,6 +341,18 @@ namespace Player
 			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
 			{ "DebugSpine.optionLists", new Part { count = 2 } },
 			// (end of issue 30)
+			// issue 34: quests: the result's rank-up popup (shown on a rank up), its helper's card in the helper's group, the party's
+			// exp rows (one a party slot; their bars played by the code, a row's numbers shown when it has a character), the masks
+			{ "QuestResultUserView.rankupPopup", new Part { hidden = true } },
+			{ "QuestResultUserView.supportUser", new Part { parent = "supportData" } },
+			{ "QuestResultUserView.expItems", new Part { count = 5 } },
+			{ "QuestResultExpItem.param", new Part { hidden = true } },
+			{ "QuestResultExpItem.slider", new Part { parent = "param", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnProgressFinished" } } },
+			{ "QuestResultExpItem.friendSlider", new Part { parent = "param", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnFriendProgressFinished" } } },
+			{ "QuestResultExpItem.getExpLabel", new Part { parent = "param" } }, { "QuestResultExpItem.nextExpLabel", new Part { parent = "param" } },
+			{ "QuestResultExpItem.levelLabel", new Part { parent = "param" } }, { "QuestResultExpItem.friendLabel", new Part { parent = "param" } },
+			{ "QuestResultUserView.mask", new Part { hidden = true } }, { "QuestResultUserView.skipMask", new Part { hidden = true } },
+			// (end of issue 34)
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
 			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },

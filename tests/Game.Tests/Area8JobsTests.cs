@@ -132,6 +132,31 @@ public class Area8JobsTests
 		Assert.Equal("Quest 1004", Text(Popups + "questPopup/scrollView/listPrefab#2/questName"));
 	}
 
+	/// <summary>The helper chosen in the area's popups joins the run (its slot shows the helper's card) and the result names it.</summary>
+	[Fact]
+	public void QuestHelperChosenJoinsTheRunAndTheResult()
+	{
+		GameWorld.Login();
+		OpenQuestList(1);
+		PlayerHost.Execute("click " + Popups + "questPopup/scrollView/listPrefab#1");
+		var helper = PlayerHost.Find(Popups + "supportPopup/scrollView/userPrefab").GetComponent<QuestSupportUser>().data;
+		PlayerHost.Execute("send " + Popups + "supportPopup/scrollView/userPrefab OnTap");
+		PlayerHost.Execute("send " + Popups + "decidePartyPopup OnClickDone");
+		Assert.True(GameWorld.WaitFor("QuestPlay/main", 10f));
+		Assert.Equal(helper.uid, GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start").Value["uid"].ToString());
+		Assert.Equal(helper.hp + "/" + helper.hp, Text("QuestPlay/party/support/hpLabel"));
+		Assert.True(GameWorld.TapBattleEnding());
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		PlayerHost.Wait(3f);
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
+		Assert.True(GameWorld.TapBattleEnding());
+		Assert.True(GameWorld.WaitFor("QuestResult/userView", 5f));
+		Assert.True(PlayerHost.Find("QuestResult/userView/supportData").activeSelf);
+		Assert.False(PlayerHost.Find("QuestResult/userView/NoSupportLabel").activeSelf);
+		Assert.Equal(helper.name, Text("QuestResult/userView/supportData/supportUser/nickname"));
+	}
+
 	/// <summary>Event quests (the world map's event button): the area's go lists its quests; a locked one unlocked by its item
 	/// (the held count follows); the timed unlock opens the area for an hour.</summary>
 	[Fact]

@@ -183,8 +183,36 @@ public class Area8Tests
 		var events = GameWorld.server.api.requests.Skip(seen).Where(r => r.Key.Trim('/') == "quest/play/event").Select(r => r.Value["evno"].ToString());
 		Assert.Equal(new[] { "1", "2" }, events);
 		Assert.Equal("1001", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/boss").Value["qid"].ToString());
-		Assert.True(GameWorld.WaitFor("QuestResult", 5f));
+		Assert.True(GameWorld.WaitFor("QuestResult/userView", 5f));
 		Assert.Equal("50", Text("QuestResult/userView/rankupPopup/nextExpLabel"));
+		// The view's appearing animation starts the rank bar: the exp gained, then each party member's row (its level and the
+		// exp it got); no rank up, so no rank-up popup; no helper was taken.
+		PlayerHost.Execute("send QuestResult/userView StartRankExpProgress");
+		PlayerHost.Wait(3f);
+		Assert.Equal("+50", Text("QuestResult/userView/exp"));
+		Assert.Equal("1", Text("QuestResult/userView/rank"));
+		Assert.False(PlayerHost.Find("QuestResult/userView/rankupPopup").activeSelf);
+		Assert.Equal(new[] { "+30", "+30", "+30" }, Enumerable.Range(1, 3).Select(i => Text("QuestResult/userView/expItems#" + i + "/param/getExpLabel")));
+		Assert.Equal("1", Text("QuestResult/userView/expItems#1/param/levelLabel"));
+		Assert.False(PlayerHost.Find("QuestResult/userView/expItems#4/param").activeSelf);
+		Assert.True(PlayerHost.Find("QuestResult/userView/NoSupportLabel").activeSelf);
+		Assert.False(PlayerHost.Find("QuestResult/userView/supportData").activeSelf);
+	}
+
+	/// <summary>A result that reaches the next rank (the server's expmax) shows the rank-up popup, before and after; a tap closes it.</summary>
+	[Fact]
+	public void QuestResultShowsTheRankUpPopupOnARankUp()
+	{
+		GameWorld.Login().exp = 60;
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.QuestResult, new QuestData.QuestResultBootParam());
+		Assert.True(GameWorld.WaitFor("QuestResult/userView", 5f));
+		PlayerHost.Execute("send QuestResult/userView StartRankExpProgress");
+		Assert.True(GameWorld.WaitFor("QuestResult/userView/rankupPopup", 5f));
+		Assert.Equal("1", Text("QuestResult/userView/rankupPopup/before"));
+		Assert.Equal("2", Text("QuestResult/userView/rankupPopup/after"));
+		Assert.Equal("2", Text("QuestResult/userView/rank"));
+		PlayerHost.Execute("send QuestResult/userView/rankupPopup OnClick");
+		Assert.False(PlayerHost.Find("QuestResult/userView/rankupPopup").activeSelf);
 	}
 
 	/// <summary>A quest still locked (chapter 2 before chapter 1 is cleared) is refused by the server: no run starts.</summary>
