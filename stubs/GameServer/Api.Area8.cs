@@ -455,6 +455,8 @@ namespace GameServer
 					res["enemies"] = new[] { enemy(5001) };
 					res["boss"] = last ? new[] { enemy(5003) } : new object[0];
 					res["drops"] = new object[] { drop };
+					// Its rewards page (the drops, and how often it was cleared) is open to every quest.
+					res["show_reward"] = 1;
 					return true;
 				}
 				case "quest/play/start":
