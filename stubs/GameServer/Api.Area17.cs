@@ -27,9 +27,12 @@ namespace GameServer
 				{
 					// Only the debug quest; the others are the quest map's (Area8).
 					if (Int(req, "qid", 0) != DebugQuest) return false;
-					int pid = Int(req, "pid", 1);
-					a.questRun = new Dictionary<string, object> { { "qcid", DebugQuest / 1000 }, { "qid", DebugQuest }, { "pid", pid } };
+					// Its chapter is the one the debug screen names (qcid), and it plays on the background picked (gid).
+					int pid = Int(req, "pid", 1), qcid = Int(req, "qcid", 1);
+					a.questRun = new Dictionary<string, object> { { "qcid", qcid }, { "qid", DebugQuest }, { "pid", pid }, { "uid", Str(req, "uid") ?? "0" } };
 					PlayStart(a, DebugQuest, pid, res);
+					res["qcid"] = res["qcno"] = qcid;
+					res["gid"] = Int(req, "gid", 1);
 					return true;
 				}
 				case "colosseum/practice/execute":

@@ -202,9 +202,13 @@ public class Area17Tests
 		PlayerHost.Execute("type DebugScene/questList 2");
 		PlayerHost.Execute("send DebugScene OnPlayQuest");
 		PlayerHost.Wait(3f);
-		// The debug quest (1010100) is the server's, open and free: the run starts on it.
+		// The debug quest (1010100) is the server's, open and free: the run starts on it, in the chapter the screen names
+		// (its master file loaded) and on the background picked.
 		Assert.Equal(1010100, (int)GameWorld.Me().questRun["qid"]);
-		Assert.NotNull(PlayerHost.Find("QuestPlay"));
+		Assert.True(GameWorld.WaitFor("QuestPlay/main", 5f));
+		var play = PlayerHost.Find("QuestPlay").GetComponent<QuestPlay>().playData;
+		Assert.Equal(1, play.master.id);
+		Assert.Equal(2, play.groundId);
 	}
 
 	[Fact]
