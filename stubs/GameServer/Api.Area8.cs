@@ -21,6 +21,8 @@ namespace GameServer
 		public readonly HashSet<int> eventUnlocked = new HashSet<int>();
 		public readonly Dictionary<int, long> eventOpenUntil = new Dictionary<int, long>();
 		public int eventUnlockItems = 1;
+		/// <summary>When (unix seconds) the quest point now coming back began to (the last request's time while full).</summary>
+		public long qptTick;
 	}
 
 	public partial class Api
@@ -37,6 +39,26 @@ namespace GameServer
 		const int EventChapter = 9;
 
 		static int QuestCost(int qid) { return qid / 1000 == EventChapter ? 5 : 5 * (qid / 1000); }
+
+		/// <summary>Seconds for one quest point to come back (home's qpt_rec_sec, which the header counts by).</summary>
+		const int QptRecSec = 300;
+
+		/// <summary>Quest points spent come back one each QptRecSec, counted from qptTick; run before each request.</summary>
+		static void QptRecover(Account a)
+		{
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			if (a.qpt >= a.qptmax || a.qptTick == 0) { a.qptTick = now; return; }
+			long n = (now - a.qptTick) / QptRecSec;
+			if (n <= 0) return;
+			a.qpt = (int)Math.Min(a.qptmax, a.qpt + n);
+			a.qptTick = a.qpt >= a.qptmax ? now : a.qptTick + n * QptRecSec;
+		}
+
+		/// <summary>When (unix seconds) the quest points are full again, 0 when they are: the player's "rectime".</summary>
+		static long QptRecTime(Account a)
+		{
+			return a.qpt >= a.qptmax ? 0 : a.qptTick + (long)(a.qptmax - a.qpt) * QptRecSec;
+		}
 
 		/// <summary>The helper of uid as the helper list offers it (quest/area's users), null for none ("0") or one not offered.</summary>
 		Dictionary<string, object> HelperOf(Account a, string uid)

@@ -142,6 +142,7 @@ namespace GameServer
 						status = 2;
 						break;
 					}
+					QptRecover(a);
 					if (!Player(url, a, req, res) && !Areas(url, a, req, res))
 					{
 						unserved.Add(url);
@@ -281,7 +282,7 @@ namespace GameServer
 			res["unreadcnt"] = 0;
 			res["announce_cnt"] = Unread(a, 0) + Unread(a, 1) + Unread(a, 2);
 			res["miko_present_cnt"] = 0;
-			res["qpt_rec_sec"] = 300;
+			res["qpt_rec_sec"] = QptRecSec;
 			if (debug) res["debug"] = 1;
 			res["player"] = PlayerData(a);
 		}
@@ -291,7 +292,7 @@ namespace GameServer
 			return new Dictionary<string, object>
 			{
 				{ "uid", a.uid.ToString() }, { "name", a.name }, { "level", a.level }, { "exp", a.exp }, { "expmax", a.expmax },
-				{ "coin", a.coin }, { "gran", a.gran }, { "qpt", a.qpt }, { "qptmax", a.qptmax }, { "rectime", 0 },
+				{ "coin", a.coin }, { "gran", a.gran }, { "qpt", a.qpt }, { "qptmax", a.qptmax }, { "rectime", QptRecTime(a) },
 				{ "title1", a.title1 }, { "title2", a.title2 }, { "naviid", a.naviid }, { "tutorial", a.tutorial },
 			};
 		}

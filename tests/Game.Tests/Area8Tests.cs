@@ -240,6 +240,25 @@ public class Area8Tests
 		return answer;
 	}
 
+	/// <summary>The header's quest points are the server's: four runs started leave 0 (the server's rectime tells when they are
+	/// full again), and a point's time passed brings one back, on the server as in the header's count.</summary>
+	[Fact]
+	public void HeaderQuestPointsFollowTheServers()
+	{
+		var me = GameWorld.Login();
+		PlayerHost.Execute("send SceneManager ShowHeader true");
+		for (int i = 0; i < 4; i++) Ask("quest/play/start/", 1001);
+		PlayerHost.Wait(1.5f);
+		Assert.Equal("0", Text("SceneManager/header/_questpVal"));
+		Assert.Equal(0, me.qpt);
+		me.qptTick -= 300;
+		Ask("user/status/", 0);
+		PlayerHost.Wait(1.5f);
+		Assert.Equal(1, me.qpt);
+		Assert.Equal("1", Text("SceneManager/header/_questpVal"));
+		Assert.Equal(1, MonoSingleton<DataManager>.instance.playerData.qpt);
+	}
+
 	/// <summary>Quest points run short: the area's last check answers what recovers them, the recovery popup (as the party popup
 	/// opens it) lists coin first, and 100 coin refill the quest points.</summary>
 	[Fact]
