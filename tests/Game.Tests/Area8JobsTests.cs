@@ -110,6 +110,69 @@ public class Area8JobsTests
 		Assert.Equal("1", start["pid"].ToString());
 	}
 
+	/// <summary>The area's popups a second time: Return from the helper popup steps back to the quest list, and after a tap
+	/// outside, Area 2's mark and go list its own quests.</summary>
+	[Fact]
+	public void QuestAreaPopupsShowAgainAfterReturnAndCancel()
+	{
+		GameWorld.Login();
+		OpenQuestList(1);
+		PlayerHost.Execute("click " + Popups + "questPopup/scrollView/listPrefab#1");
+		PlayerHost.Wait(0.5f);
+		PlayerHost.Execute("send QuestArea OnClickReturn");
+		PlayerHost.Wait(0.5f);
+		Assert.True(PlayerHost.Find(Popups + "questPopup").activeInHierarchy);
+		Assert.False(PlayerHost.Find(Popups + "supportPopup").activeSelf);
+		PlayerHost.Execute("send QuestArea OnClickCancel");
+		PlayerHost.Execute("send QuestArea/areaMap/markParent/markPrefab(Clone)#2 OnPressMark");
+		PlayerHost.Execute("send QuestArea NextPopup " + Popups + "startPopup");
+		PlayerHost.Wait(0.5f);
+		Assert.True(PlayerHost.Find(Popups + "questPopup").activeInHierarchy);
+		Assert.Equal("Quest 1003", Text(Popups + "questPopup/scrollView/listPrefab#1/questName"));
+		Assert.Equal("Quest 1004", Text(Popups + "questPopup/scrollView/listPrefab#2/questName"));
+	}
+
+	/// <summary>A quest's detail offers its rewards page (the server's show_reward), which lists its drops and the times cleared.</summary>
+	[Fact]
+	public void QuestDetailOpensItsRewardsPage()
+	{
+		GameWorld.Login().questsCleared.Add(1001);
+		OpenQuestList(1);
+		PlayerHost.Execute("send " + Popups + "questPopup/scrollView/listPrefab#1 OnClickQuestDetail");
+		Assert.True(GameWorld.WaitFor("QuestDetail/normalDetail", 5f));
+		Assert.True(PlayerHost.Find("QuestDetail/normalDetail/showRewardButton").activeSelf);
+		PlayerHost.Execute("send QuestDetail ShowRewardPopup");
+		Assert.True(PlayerHost.Find("QuestDetail/rewardPopup").activeInHierarchy);
+		Assert.False(PlayerHost.Find("QuestDetail/normalDetail").activeSelf);
+		Assert.Single(PlayerHost.Find("QuestDetail/rewardPopup/grid").GetComponentsInChildren<MultiTypeIcon>());
+		Assert.Equal("1", Text("QuestDetail/rewardPopup/clearNum"));
+	}
+
+	/// <summary>The helper chosen in the area's popups joins the run (its slot shows the helper's card) and the result names it.</summary>
+	[Fact]
+	public void QuestHelperChosenJoinsTheRunAndTheResult()
+	{
+		GameWorld.Login();
+		OpenQuestList(1);
+		PlayerHost.Execute("click " + Popups + "questPopup/scrollView/listPrefab#1");
+		var helper = PlayerHost.Find(Popups + "supportPopup/scrollView/userPrefab").GetComponent<QuestSupportUser>().data;
+		PlayerHost.Execute("send " + Popups + "supportPopup/scrollView/userPrefab OnTap");
+		PlayerHost.Execute("send " + Popups + "decidePartyPopup OnClickDone");
+		Assert.True(GameWorld.WaitFor("QuestPlay/main", 10f));
+		Assert.Equal(helper.uid, GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start").Value["uid"].ToString());
+		Assert.Equal(helper.hp + "/" + helper.hp, Text("QuestPlay/party/support/hpLabel"));
+		Assert.True(GameWorld.TapBattleEnding());
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		PlayerHost.Wait(3f);
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
+		Assert.True(GameWorld.TapBattleEnding());
+		Assert.True(GameWorld.WaitFor("QuestResult/userView", 5f));
+		Assert.True(PlayerHost.Find("QuestResult/userView/supportData").activeSelf);
+		Assert.False(PlayerHost.Find("QuestResult/userView/NoSupportLabel").activeSelf);
+		Assert.Equal(helper.name, Text("QuestResult/userView/supportData/supportUser/nickname"));
+	}
+
 	/// <summary>Event quests (the world map's event button): the area's go lists its quests; a locked one unlocked by its item
 	/// (the held count follows); the timed unlock opens the area for an hour.</summary>
 	[Fact]
