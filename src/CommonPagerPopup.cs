@@ -20,7 +20,7 @@ public class CommonPagerPopup : UIPopup
 		{
 			var row = NGUITools.AddChild(grid.gameObject, itemPrefab);
 			row.name = i.ToString();
-			row.GetComponentInChildren<UILabel>().text = this.labels[i];
+			row.GetComponentInChildren<UILabel>(true).text = this.labels[i];
 		}
 		grid.Reposition();
 		base.Show(callback);

@@ -371,6 +371,7 @@ namespace Player
 			{ "ColosseumPopupFavoriteBattleRecord.result", new Part { hidden = true } },
 			{ "ColosseumPopupFavoriteBattleRecord.resultSuccess", new Part { parent = "result", hidden = true } },
 			{ "ColosseumPopupFavoriteBattleRecord.resultFailuerDupulicated", new Part { parent = "result", hidden = true } },
+			{ "Ranking.RankingPopup.pagerInfo.pagerPopup", new Part { hidden = true } },
 			// (end of issue 35)
 			// issue 36: friends' tabs one at a time, the unread marks, the guild master menu's results, guild panels shown from their buttons
 			{ "Friend.listViewTab", new Part { set = new[] { "group=36", "startsActive=true" }, on = new[] { "onChange=OnTabChange listViewTab listView" } } },

@@ -284,6 +284,10 @@ public class Area14JobTests
 		Assert.Equal(((int)Ranking.TERMTYPE.WEEKLY).ToString(), sent["term"].ToString());
 		Assert.Equal(new[] { "Rival C", "Rival B", "Rival A", string.Empty }, Names(Player.PlayerHost.Find("RankingCommon/detailPanel")));
 		Assert.Equal("CMN_YEAR_MONTH_FORMAT " + DateTime.Now.Year + " " + DateTime.Now.Month, Text("RankingCommon/detailPanel/pagerLabel"));
+		// The month pager shows from its button alone and lists the terms.
+		Assert.False(Player.PlayerHost.Find("RankingCommon/detailPanel/pagerPopup").activeSelf);
+		Player.PlayerHost.Execute("send RankingCommon/detailPanel OnPressPager");
+		Assert.Equal(Text("RankingCommon/detailPanel/pagerLabel"), Text("RankingCommon/detailPanel/pagerPopup/grid/0"));
 		Player.PlayerHost.Execute("send RankingCommon/detailPanel Close");
 		Player.PlayerHost.Wait(1f);
 		Assert.Null(Player.PlayerHost.Find("RankingCommon"));
