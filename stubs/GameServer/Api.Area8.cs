@@ -60,10 +60,13 @@ namespace GameServer
 			return a.qpt >= a.qptmax ? 0 : a.qptTick + (long)(a.qptmax - a.qpt) * QptRecSec;
 		}
 
-		/// <summary>The helper of uid as the helper list offers it (quest/area's users), null for none ("0") or one not offered.</summary>
-		Dictionary<string, object> HelperOf(Account a, string uid)
+		/// <summary>The run's helper (its uid, as quest/play/start had it) as the helper list offers it (quest/area's users), answered
+		/// as "support"; none for no run, no helper ("0") or one not offered.</summary>
+		void RunHelper(Account a, Dictionary<string, object> res)
 		{
-			return string.IsNullOrEmpty(uid) || uid == "0" ? null : Helpers(a).Cast<Dictionary<string, object>>().FirstOrDefault(h => Str(h, "uid") == uid);
+			var uid = a.questRun == null ? null : Str(a.questRun, "uid");
+			var helper = string.IsNullOrEmpty(uid) || uid == "0" ? null : Helpers(a).Cast<Dictionary<string, object>>().FirstOrDefault(h => Str(h, "uid") == uid);
+			if (helper != null) res["support"] = helper;
 		}
 
 		/// <summary>
@@ -209,9 +212,7 @@ namespace GameServer
 			res["bossflg"] = 1;
 			// The background's five layers scroll at these speeds relative to the ground (layer 2).
 			res["layers"] = new[] { 0.2, 0.5, 1.0, 1.5, 2.0 }.Select(r => (object)new Dictionary<string, object> { { "rate", r } }).ToArray();
-			// The helper chosen for the run (its uid, as quest/play/start had it).
-			var helper = a.questRun == null ? null : HelperOf(a, Str(a.questRun, "uid"));
-			if (helper != null) res["support"] = helper;
+			RunHelper(a, res);
 			res["player"] = PlayerData(a);
 		}
 
@@ -396,8 +397,7 @@ namespace GameServer
 					// The run ends: its quest counts as cleared (unless retired), experience is given to the player (a rank up at
 					// expmax) and to the run's party; the run's helper is named.
 					if (a.questRun != null && Int(req, "retire", 0) == 0) a.questsCleared.Add(Int(a.questRun, "qid", 0));
-					var helper = a.questRun == null ? null : HelperOf(a, Str(a.questRun, "uid"));
-					if (helper != null) res["support"] = helper;
+					RunHelper(a, res);
 					CardResults(a, a.questRun == null ? a.lastQuestPid : Int(a.questRun, "pid", 1), 30, res);
 					a.questRun = null;
 					var info = ColUserResult(a, 50);

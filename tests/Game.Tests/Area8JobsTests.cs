@@ -161,12 +161,7 @@ public class Area8JobsTests
 		Assert.True(GameWorld.WaitFor("QuestPlay/main", 10f));
 		Assert.Equal(helper.uid, GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start").Value["uid"].ToString());
 		Assert.Equal(helper.hp + "/" + helper.hp, Text("QuestPlay/party/support/hpLabel"));
-		Assert.True(GameWorld.TapBattleEnding());
-		PlayerHost.Execute("send QuestPlay OnClickBackGround");
-		PlayerHost.Wait(3f);
-		PlayerHost.Execute("send QuestPlay OnClickBackGround");
-		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
-		Assert.True(GameWorld.TapBattleEnding());
+		Area8Tests.PlayToTheBoss();
 		Assert.True(GameWorld.WaitFor("QuestResult/userView", 5f));
 		Assert.True(PlayerHost.Find("QuestResult/userView/supportData").activeSelf);
 		Assert.False(PlayerHost.Find("QuestResult/userView/NoSupportLabel").activeSelf);

@@ -215,6 +215,18 @@ public class Area8Tests
 		Assert.False(PlayerHost.Find("QuestResult/userView/rankupPopup").activeSelf);
 	}
 
+	/// <summary>Plays a started run to its end: the road's battle (its ending tapped) and item, each continued by a tap, then the
+	/// boss's battle (QuestBoss), its ending tapped.</summary>
+	internal static void PlayToTheBoss()
+	{
+		Assert.True(GameWorld.TapBattleEnding());
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		PlayerHost.Wait(3f);
+		PlayerHost.Execute("send QuestPlay OnClickBackGround");
+		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
+		Assert.True(GameWorld.TapBattleEnding());
+	}
+
 	/// <summary>A quest still locked (chapter 2 before chapter 1 is cleared) is refused by the server: no run starts.</summary>
 	[Fact]
 	public void LockedQuestIsRefused()
@@ -296,12 +308,7 @@ public class Area8Tests
 		me.questsCleared.Add(1001);
 		StartQuest(1002);
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
-		Assert.True(GameWorld.TapBattleEnding());
-		PlayerHost.Execute("send QuestPlay OnClickBackGround");
-		PlayerHost.Wait(3f);
-		PlayerHost.Execute("send QuestPlay OnClickBackGround");
-		Assert.True(GameWorld.WaitFor("QuestBoss", 10f));
-		Assert.True(GameWorld.TapBattleEnding());
+		PlayToTheBoss();
 		Assert.True(GameWorld.WaitFor("QuestContinue/popup", 5f));
 		Assert.Equal((coin - 10).ToString("#,0"), Text("QuestContinue/afterCoin"));
 		PlayerHost.Execute("click QuestContinue/coinToggle");
