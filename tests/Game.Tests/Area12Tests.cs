@@ -148,7 +148,7 @@ public class Area12Tests
 		Assert.True(Shown("GuildEntry/popupScoutList"));
 		Assert.False(Shown("GuildEntry/popupScoutList/msgDialog"));
 		Run("press GuildEntry/popupScoutList/grid/guildPrefab", "send GuildEntry/popupDetail onClickJoinBtn", "send GuildEntry/confirmDialog OnTapYes", "send GuildEntry/msgDialog OnTap");
-		for (int i = 0; i < 200 && !(PlayerHost.Find("GuildHome/main")?.activeInHierarchy ?? false); i++) PlayerHost.Wait(1f);
+		Assert.True(GameWorld.WaitFor("GuildHome/main", 200f));
 		Assert.DoesNotContain(new[] { "guildHomeMenu", "memberList", "eventView", "masterMenu", "tournamentRewardPopup", "guildHomeTop/dailyGiftPopup" }, p => Shown("GuildHome/" + p));
 		Run("send GuildHome OnClickGuildMember");
 		Assert.True(Shown("GuildHome/memberList"));
