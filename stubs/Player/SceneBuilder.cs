@@ -69,7 +69,8 @@ namespace Player
 			public string[] names;
 			/// <summary>The concrete class (full name) that the field or its entries hold ("A|B|...": entry i holds class i).</summary>
 			public string type;
-			/// <summary>The object (each entry) starts inactive: the code shows it when needed.</summary>
+			/// <summary>The object (each entry) starts inactive: the code shows it when needed; under a key that is a class alone,
+			/// every object of that class.</summary>
 			public bool hidden;
 			/// <summary>Built under this object instead of its holder: "/" the scene root, "/a/b" from the scene root, "a/b"
 			/// from the object of the key's first class.</summary>
@@ -421,6 +422,10 @@ namespace Player
 			{ "Gacha.maintePopup", new Part { hidden = true } }, { "Gacha.selectErrorPopup", new Part { hidden = true } },
 			{ "Gacha.effectSkip", new Part { hidden = true } }, { "Gacha.gachaAfterAction", new Part { hidden = true } },
 			// (end of issue 37)
+			// Held the same way in every scene: a first guide shows from its scene's start; a long tap's mask covers it only while
+			// the code disables it; a badge's count sits on its badge.
+			{ "TutorialGuide", new Part { hidden = true } }, { "Commons.LongTap.mask", new Part { hidden = true } },
+			{ "NoticeNumPrefab._label", new Part { parent = "_sprite" } },
 			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
 			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
@@ -693,7 +698,7 @@ namespace Player
 			if (!asset) child.transform.SetParent(p.host.transform, false);
 			child.autoAddComponents = true;
 			made++;
-			bool hidden = part != null && part.hidden;
+			bool hidden = part != null && part.hidden || parts.TryGetValue(ct.FullName, out var byClass) && byClass.hidden;
 			if (part != null && part.parent != null && !asset)
 				later.Add(() =>
 				{
