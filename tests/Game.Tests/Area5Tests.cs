@@ -92,7 +92,7 @@ public class Area5Tests
 		// The news genre with unread topics comes first, newest first, five a page.
 		Assert.Equal("News 1", Label("Announce/itemTable/itemPrefab/titleLabel"));
 		Assert.Equal(5, PlayerHost.Find("Announce/itemTable").transform.childCount);
-		Assert.Equal("7", Label("Announce/UnreadNum_Announce/_label"));
+		Assert.Equal("7", Label("Announce/UnreadNum_Announce/_sprite/_label"));
 		Assert.Equal("1/2", Label("Announce/pager/countLabel"));
 		PlayerHost.Execute("send Announce/itemTable/itemPrefab OnTap");
 		PlayerHost.Wait(1f);
@@ -100,7 +100,7 @@ public class Area5Tests
 		var web = PlayerHost.Find("AnnounceWebView/webViewObject").GetComponent<WebViewObject>();
 		Assert.Equal("https://app.gameserver.example/game/static/announce_1.html", web.url);
 		Assert.Equal("n1", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "announce/read").Value["nid"]);
-		Assert.Equal("6", Label("Announce/UnreadNum_Announce/_label"));
+		Assert.Equal("6", Label("Announce/UnreadNum_Announce/_sprite/_label"));
 		Assert.False(PlayerHost.Find("Announce/itemTable/itemPrefab/newMark").activeSelf);
 		// Closing both returns to My Page.
 		PlayerHost.Execute("send AnnounceWebView OnClickCancel");
@@ -284,8 +284,8 @@ public class Area5Tests
 			PlayerHost.Execute(line);
 		Assert.Equal("Dawn", Label("MyPage/guildNameLabel"));
 		PlayerHost.Execute("send MyPage OnOpenSubMenu");
-		Assert.Equal("1", Label("MyPage/_submenu/friendApprovalNum/_label"));
-		Assert.Equal("1", Label("MyPage/_submenu/messageNoticeNum/_label"));
+		Assert.Equal("1", Label("MyPage/_submenu/friendApprovalNum/_sprite/_label"));
+		Assert.Equal("1", Label("MyPage/_submenu/messageNoticeNum/_sprite/_label"));
 	}
 
 	[Fact]
