@@ -422,6 +422,37 @@ namespace Player
 			{ "Gacha.maintePopup", new Part { hidden = true } }, { "Gacha.selectErrorPopup", new Part { hidden = true } },
 			{ "Gacha.effectSkip", new Part { hidden = true } }, { "Gacha.gachaAfterAction", new Part { hidden = true } },
 			// (end of issue 37)
+			// issue 41: parties, quests and play: popups, masks and panels shown from their buttons; labels inside the views that show them
+			{ "Party.convertPopup", new Part { hidden = true } }, { "Party.confirmPopup", new Part { hidden = true } },
+			{ "Party.convertScrollView", new Part { parent = "convertPopup" } }, { "Party.convertMessage", new Part { parent = "convertPopup/convertScrollView" } },
+			{ "Party.confirmMessage", new Part { parent = "confirmPopup" } },
+			{ "PartyEdit.charSelect", new Part { hidden = true } }, { "PartyEdit.nameEdit", new Part { hidden = true } }, { "PartyEdit.notMaxMember", new Part { hidden = true } },
+			{ "PartyPn.charSelect", new Part { hidden = true } }, { "PartyPn.nameEdit", new Part { hidden = true } }, { "PartyPn.notMaxMember", new Part { hidden = true } },
+			{ "PartyPn.partyLoader", new Part { hidden = true } },
+			{ "PartyEditCharSelect.pagerPopup", new Part { hidden = true } }, { "PartyEditCharSelect.confirmPopup", new Part { hidden = true } },
+			{ "PartyEditCharSelect.errorPopup", new Part { hidden = true } }, { "PartyEditCharSelect.errorMsg", new Part { parent = "errorPopup" } },
+			// A member's skills panel shows while they are pressed; its slide back hides it.
+			{ "PartyEditSkillPanel", new Part { hidden = true } }, { "PartyEditSkillPanel.tweenPos", new Part { on = new[] { "onFinished=OnFinishedTween" } } },
+			{ "Commons.PartySelector.pageToggleObject", new Part { set = new[] { "UIToggle.group=41" } } },
+			// The party expansion's views (#1 the confirm's, #2 the success's) hold their figures.
+			{ "PartyExpandLimit.successResultView.baseObject", new Part { hidden = true } },
+			{ "PartyExpandLimit.confirmView.confirmDesc", new Part { parent = "baseObject#1" } }, { "PartyExpandLimit.confirmView.beforeStone", new Part { parent = "baseObject#1" } },
+			{ "PartyExpandLimit.confirmView.afterStone", new Part { parent = "baseObject#1" } },
+			{ "PartyExpandLimit.successResultView.successResultDesc", new Part { parent = "baseObject#2" } }, { "PartyExpandLimit.successResultView.beforeLimit", new Part { parent = "baseObject#2" } },
+			{ "PartyExpandLimit.successResultView.afterLimit", new Part { parent = "baseObject#2" } }, { "PartyExpandLimit.successResultView.enableExpand", new Part { parent = "baseObject#2" } },
+			{ "PartyExpandLimit.successResultView.disableExpand", new Part { parent = "baseObject#2" } },
+			{ "Quest.uiMask", new Part { hidden = true } }, { "Quest.chapterTitle", new Part { hidden = true } },
+			{ "Quest.eventQuestEventNowLabel", new Part { parent = "eventQuestEventNow" } }, { "Quest.specialQuestEventNowLabel", new Part { parent = "specialQuestEventNow" } },
+			{ "QuestArea.popupLayer", new Part { hidden = true } }, { "QuestArea.detailMask", new Part { hidden = true } },
+			{ "QuestAreaDetailSwitch.hideDetailSprite", new Part { hidden = true } },
+			{ "QuestAreaDetailSwitch.showDetailLabel", new Part { parent = "showDetailSprite" } }, { "QuestAreaDetailSwitch.hideDetailLabel", new Part { parent = "hideDetailSprite" } },
+			{ "QuestPlay.autoButton", new Part { hidden = true } }, { "QuestPlay.autoButtonLabel", new Part { parent = "autoButton" } },
+			{ "QuestPlay.autoModeMask", new Part { hidden = true } }, { "QuestPlay._screenMask", new Part { hidden = true } },
+			{ "QuestPlay._bossFlash", new Part { hidden = true, on = new[] { "onFinished=OnEndBossFlash" } } },
+			{ "QuestContinue.beforeItem", new Part { parent = "itemContinueConfirmView" } }, { "QuestContinue.afterItem", new Part { parent = "itemContinueConfirmView" } },
+			{ "QuestContinue.beforeCoin", new Part { parent = "coinContinueConfirmView" } }, { "QuestContinue.afterCoin", new Part { parent = "coinContinueConfirmView" } },
+			{ "Story.skipConfirm", new Part { hidden = true } },
+			// (end of issue 41)
 			// Held the same way in every scene: a first guide shows from its scene's start; a long tap's mask covers it only while
 			// the code disables it; a badge's count sits on its badge.
 			{ "TutorialGuide", new Part { hidden = true } }, { "Commons.LongTap.mask", new Part { hidden = true } },

@@ -206,19 +206,19 @@ public class Area7Tests
 		OpenPartyEdit();
 		PlayerHost.Execute("send PartyEdit OnTapPartyExpand");
 		PlayerHost.Wait(1f);
-		Assert.Equal("100", Text("PartyExpandLimit/beforeStone"));
-		Assert.Equal("70", Text("PartyExpandLimit/afterStone"));
+		Assert.Equal("100", Text("PartyExpandLimit/baseObject#1/beforeStone"));
+		Assert.Equal("70", Text("PartyExpandLimit/baseObject#1/afterStone"));
 		PlayerHost.Execute("send PartyExpandLimit ExecExpand");
 		PlayerHost.Wait(1f);
-		Assert.Equal("2", Text("PartyExpandLimit/beforeLimit"));
-		Assert.Equal("3", Text("PartyExpandLimit/afterLimit"));
+		Assert.Equal("2", Text("PartyExpandLimit/baseObject#2/beforeLimit"));
+		Assert.Equal("3", Text("PartyExpandLimit/baseObject#2/afterLimit"));
 		for (int i = 0; i < 3; i++)
 		{
 			PlayerHost.Execute("send PartyExpandLimit ExecExpand");
 			PlayerHost.Wait(1f);
 		}
 		// 100 buys three slots at 30; the fourth try is refused and offers the shop.
-		Assert.Equal("5", Text("PartyExpandLimit/afterLimit"));
+		Assert.Equal("5", Text("PartyExpandLimit/baseObject#2/afterLimit"));
 		Assert.Equal(5, Parties().parties.Count(p => !p.is_empty));
 		var shop = MonoSingleton<ApplicationManager>.instance.gotoShopPopup;
 		Assert.True(shop.gameObject.activeSelf);
@@ -344,7 +344,7 @@ public class Area7Tests
 		int saves = GameWorld.server.api.requests.Count(r => r.Key.Contains("party/setup/all"));
 		Assert.StartsWith("sent", PlayerHost.Execute("send " + CharSelect + " OnClickDone"));
 		Assert.True(PlayerHost.Find(CharSelect + "/errorPopup").activeSelf);
-		Assert.Equal("PARTY_NO_EXISTS_LEADER", Text(CharSelect + "/errorMsg"));
+		Assert.Equal("PARTY_NO_EXISTS_LEADER", Text(CharSelect + "/errorPopup/errorMsg"));
 		Assert.False(PlayerHost.Find(CharSelect + "/accsDropPanel").activeSelf);
 		Assert.Equal(saves, GameWorld.server.api.requests.Count(r => r.Key.Contains("party/setup/all")));
 

@@ -310,7 +310,7 @@ public class Area8Tests
 		int coin = MonoSingleton<DataManager>.instance.playerData.coin;
 		PlayToTheBoss();
 		Assert.True(GameWorld.WaitFor("QuestContinue/popup", 5f));
-		Assert.Equal((coin - 10).ToString("#,0"), Text("QuestContinue/afterCoin"));
+		Assert.Equal((coin - 10).ToString("#,0"), Text("QuestContinue/coinContinueConfirmView/afterCoin"));
 		PlayerHost.Execute("click QuestContinue/coinToggle");
 		PlayerHost.Execute("send QuestContinue OnClickContinue");
 		Assert.True(PlayerHost.Find("QuestContinue/coinContinueConfirmView").activeSelf);
