@@ -70,7 +70,7 @@ namespace GameServer
 					return true;
 				case "debug/open/quest/area":
 					// Every quest counts as cleared, so every area is open.
-					foreach (int qid in questMap.SelectMany(c => c.SelectMany(ar => ar))) a.questsCleared.Add(qid);
+					foreach (int qid in questMap.SelectMany(c => c.SelectMany(ar => ar))) if (!a.questsCleared.Contains(qid)) a.questsCleared.Add(qid);
 					return true;
 			}
 			return false;

@@ -7,8 +7,8 @@ namespace GameServer
 {
 	public partial class Account
 	{
-		/// <summary>Quest ids this account cleared (a run started and finished).</summary>
-		public readonly HashSet<int> questsCleared = new HashSet<int>();
+		/// <summary>Quest ids this account cleared (a run started and finished), each with how many times.</summary>
+		public readonly QuestClears questsCleared = new QuestClears();
 		/// <summary>The quest run in progress (its qcid, qid, pid), null when none.</summary>
 		public Dictionary<string, object> questRun;
 		public int lastQuestPid = 1;
@@ -23,6 +23,19 @@ namespace GameServer
 		public int eventUnlockItems = 1;
 		/// <summary>When (unix seconds) the quest point now coming back began to (the last request's time while full).</summary>
 		public long qptTick;
+	}
+
+	/// <summary>The quests cleared: each one's count of clears (Add counts one more).</summary>
+	public class QuestClears : IEnumerable<int>
+	{
+		readonly Dictionary<int, int> counts = new Dictionary<int, int>();
+		public void Add(int qid) { counts[qid] = Times(qid) + 1; }
+		public bool Contains(int qid) { return counts.ContainsKey(qid); }
+		public int Times(int qid) { return counts.TryGetValue(qid, out var n) ? n : 0; }
+		public int Count { get { return counts.Count; } }
+		public void Clear() { counts.Clear(); }
+		public IEnumerator<int> GetEnumerator() { return counts.Keys.GetEnumerator(); }
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
 	}
 
 	public partial class Api
@@ -216,12 +229,12 @@ namespace GameServer
 			res["player"] = PlayerData(a);
 		}
 
-		/// <summary>The account's first party member and a monster, as the two sides of a battle; the player's side: name, rank, titles and that party's power.</summary>
-		Dictionary<string, object> BattleOf(Account a, long enemyMid, bool win)
+		/// <summary>The leader of party pid (none: the account's first party) and a monster, as the two sides of a battle; the player's side: name, rank, titles and that party's power.</summary>
+		Dictionary<string, object> BattleOf(Account a, long enemyMid, bool win, int pid = 0)
 		{
-			var party = a.parties.FirstOrDefault();
-			object chars;
-			var first = party != null && party.TryGetValue("chars", out chars) ? ((System.Collections.IEnumerable)chars).Cast<object>().FirstOrDefault() as Dictionary<string, object> : null;
+			var p = a.parties.FirstOrDefault(x => Int(x, "pid", 0) == pid) ?? a.parties.FirstOrDefault();
+			var party = p == null ? null : PartyRow(a, p);
+			var first = party == null ? null : ((object[])party["chars"]).Cast<Dictionary<string, object>>().FirstOrDefault(c => c["cid"].ToString() != "0");
 			long mid = first == null ? 1001 : Int(first, "mid", 1001);
 			int hp = first == null ? 300 : Int(first, "hp", 300), enemyHp = 120;
 			var player = new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "mid", mid }, { "hp", hp }, { "mhp", hp }, { "rarity", 3 }, { "attr", 1 } };
@@ -231,7 +244,7 @@ namespace GameServer
 			var target = win ? new Dictionary<string, object> { { "party", 0 }, { "index", 1 }, { "value", enemyHp }, { "type", 1 }, { "hp", 0 }, { "effect", hit } }
 				: new Dictionary<string, object> { { "party", 1 }, { "index", 1 }, { "value", hp }, { "type", 1 }, { "hp", 0 }, { "effect", hit } };
 			var action = new Dictionary<string, object> { { "party", win ? 1 : 0 }, { "src", 1 }, { "turn", 1 }, { "slot_no", -1 }, { "action", new Dictionary<string, object> { { "id", 0 }, { "move", 0 } } }, { "params", new object[] { new Dictionary<string, object> { { "effects", new object[] { target } } } } } };
-			var info = new Dictionary<string, object> { { "uid", a.uid.ToString() }, { "name", a.name }, { "rank", a.level.ToString() }, { "bpt", party == null ? "0" : PartyRow(a, party)["bpt"].ToString() }, { "title1", a.title1 }, { "title2", a.title2 } };
+			var info = new Dictionary<string, object> { { "uid", a.uid.ToString() }, { "name", a.name }, { "rank", a.level.ToString() }, { "bpt", party == null ? "0" : party["bpt"].ToString() }, { "title1", a.title1 }, { "title2", a.title2 } };
 			return new Dictionary<string, object> { { "result", win ? 1 : 0 }, { "players", new object[] { player } }, { "enemies", new object[] { enemy } }, { "actions", new object[] { action } }, { "turnnum", 1 }, { "player_info", info } };
 		}
 
@@ -370,7 +383,7 @@ namespace GameServer
 					if (a.questRun == null) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
 					int evno = Int(req, "evno", 1);
 					a.questRun["evno"] = evno;
-					if (evno == 1) res["battle"] = BattleOf(a, 5001, true);
+					if (evno == 1) res["battle"] = BattleOf(a, 5001, true, Int(a.questRun, "pid", 1));
 					else res["drop"] = new Dictionary<string, object> { { "mid", 1 }, { "name", "Stamina Potion" }, { "num", 1 } };
 					a.gran += 10;
 					res["quest_info"] = new Dictionary<string, object> { { "evno", evno + 1 }, { "turn", evno }, { "gran", 10 }, { "drop_num", evno - 1 } };
@@ -387,7 +400,7 @@ namespace GameServer
 					int qid = a.questRun == null ? 1001 : Int(a.questRun, "qid", 1001);
 					res["qcid"] = qid / 1000; res["qcno"] = qid / 1000; res["qid"] = qid;
 					bool lost = BossWins(a, qid);
-					res["battle"] = BattleOf(a, 5003, !lost);
+					res["battle"] = BattleOf(a, 5003, !lost, a.questRun == null ? 0 : Int(a.questRun, "pid", 1));
 					res["next"] = lost ? 2 : 0;
 					return true;
 				}
@@ -471,7 +484,7 @@ namespace GameServer
 					res["qc_capt"] = res["qc_name"] = "Chapter " + c;
 					res["qa_id"] = c * 100 + ai + 1;
 					res["qa_name"] = "Area " + (ai + 1);
-					res["clear_num"] = a.questsCleared.Contains(qid) ? 1 : 0;
+					res["clear_num"] = a.questsCleared.Times(qid);
 					var drop = new Dictionary<string, object> { { "category", 1 }, { "mid", 1 }, { "num", 1 }, { "name", "Stamina Potion" } };
 					Func<long, object> enemy = mid => new Dictionary<string, object> { { "mid", mid }, { "attr", Record("monster", "id", mid)["attr"] }, { "acquired", a.questsCleared.Contains(qid) ? 1 : 0 }, { "drops", new object[] { drop } } };
 					bool last = (c == EventChapter ? eventMap : questMap).SelectMany(x => x).Any(ar => ar.Last() == qid);
@@ -526,7 +539,7 @@ namespace GameServer
 					if (a.questRun == null || held < cost) { res["header"] = new Dictionary<string, object> { { "status", 1 } }; return true; }
 					if (type == 0) a.coin -= cost; else if (type == 1) Items(a)[1] = held - cost;
 					a.questRun["retried"] = 1;
-					res["battle"] = BattleOf(a, 5003, true);
+					res["battle"] = BattleOf(a, 5003, true, Int(a.questRun, "pid", 1));
 					res["next"] = 0;
 					res["player"] = PlayerData(a);
 					return true;

@@ -132,11 +132,13 @@ public class Area8JobsTests
 		Assert.Equal("Quest 1004", Text(Popups + "questPopup/scrollView/listPrefab#2/questName"));
 	}
 
-	/// <summary>A quest's detail offers its rewards page (the server's show_reward), which lists its drops and the times cleared.</summary>
+	/// <summary>A quest's detail offers its rewards page (the server's show_reward), which lists its drops and the times cleared (twice).</summary>
 	[Fact]
 	public void QuestDetailOpensItsRewardsPage()
 	{
-		GameWorld.Login().questsCleared.Add(1001);
+		var me = GameWorld.Login();
+		me.questsCleared.Add(1001);
+		me.questsCleared.Add(1001);
 		OpenQuestList(1);
 		PlayerHost.Execute("send " + Popups + "questPopup/scrollView/listPrefab#1 OnClickQuestDetail");
 		Assert.True(GameWorld.WaitFor("QuestDetail/normalDetail", 5f));
@@ -145,7 +147,7 @@ public class Area8JobsTests
 		Assert.True(PlayerHost.Find("QuestDetail/rewardPopup").activeInHierarchy);
 		Assert.False(PlayerHost.Find("QuestDetail/normalDetail").activeSelf);
 		Assert.Single(PlayerHost.Find("QuestDetail/rewardPopup/grid").GetComponentsInChildren<MultiTypeIcon>());
-		Assert.Equal("1", Text("QuestDetail/rewardPopup/clearNum"));
+		Assert.Equal("2", Text("QuestDetail/rewardPopup/clearNum"));
 	}
 
 	/// <summary>The helper chosen in the area's popups joins the run (its slot shows the helper's card) and the result names it.</summary>
