@@ -215,6 +215,8 @@ public class UILocalize : MonoBehaviour
 	}
 
 	void OnEnable() { OnLocalize(); }
+	// As NGUI's, also at its first frame: a key set in the frame it is shown shows its text.
+	void Start() { OnLocalize(); }
 
 	void OnLocalize()
 	{
