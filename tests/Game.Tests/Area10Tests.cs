@@ -92,10 +92,10 @@ public class Area10Tests
 		int gran = MonoSingleton<DataManager>.instance.playerData.gran;
 		PlayerHost.Execute("send TreasureDraw/resultView OnTapReceive");
 		PlayerHost.Wait(2f);
-		Assert.Equal("1000", Label("TreasureDraw/resultView/confirmPopup/totalLabel"));
+		Assert.Equal("1000", Label("TreasureDraw/resultView/confirmPopup/main/labelTable/totalLabel"));
 		PlayerHost.Execute("send TreasureDraw/resultView/confirmPopup OnTapDone");
 		PlayerHost.Wait(2f);
-		Assert.Equal("Received 1000 gran.", Label("TreasureDraw/resultView/confirmPopup/prizeLabel"));
+		Assert.Equal("Received 1000 gran.", Label("TreasureDraw/resultView/confirmPopup/prizePop/prizeScrollView/prizeLabel"));
 		Assert.Equal(gran + 1000, MonoSingleton<DataManager>.instance.playerData.gran);
 	}
 
@@ -122,7 +122,7 @@ public class Area10Tests
 		rows.GetChild(0).GetComponent<ShopLineupItem>().OnTapBuyButton();
 		PlayerHost.Wait(0.5f);
 		PlayerHost.Execute("send ShopCharge/ageConfigPopup OnClickConfigUnlimit");
-		PlayerHost.Execute("send ShopCharge/ageConfigPopup/ageConfirmPopup OnClickYes");
+		PlayerHost.Execute("send ShopCharge/ageConfirmPopup OnClickYes");
 		PlayerHost.Wait(2f);
 		return PlayerHost.Find("ShopCharge/resultPopup");
 	}
@@ -227,6 +227,8 @@ public class Area10Tests
 		Assert.Equal("Standard Gacha", Label("Gacha/gachaConfirm/gachaNameLabel"));
 		var coins = PlayerHost.Find("Gacha/gachaConfirm").GetComponentsInChildren<UILabel>().Where(l => l.name == "afterLabel").Select(l => l.text);
 		Assert.Contains("95", coins);
+		// The first confirm shows its rule text (the key, as no text is held).
+		Assert.Equal("CMN_COIN_CONSUMPTION_REGULATION_1", Label("Gacha/gachaConfirm/coinCostView/coinCostDescLabel"));
 		PlayerHost.Execute("send Gacha OnClickGachaExecute");
 		PlayerHost.Wait(3f);
 		var draw = GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/execute");
@@ -299,10 +301,10 @@ public class Area10Tests
 		PlayerHost.Execute("send Gacha OnClickNextButton");
 		PlayerHost.Wait(1f);
 		PlayerHost.Execute("send " + GachaItems + "/itemPrefab#3/btn OnPressGacha");
-		Assert.Equal("GACHA_EXECUTE_SELECT_CARD_FORMAT CMN_CHARACTER", Label("Gacha/selectErrorPopuplabel"));
+		Assert.Equal("GACHA_EXECUTE_SELECT_CARD_FORMAT CMN_CHARACTER", Label("Gacha/selectErrorPopup/selectErrorPopuplabel"));
 		PlayerHost.Execute("send " + GachaItems + "/itemPrefab#3 OnTapSelect");
 		PlayerHost.Wait(3f);
-		PlayerHost.Execute("send GachaDetail/selectScrollView/itemPrefab#1/container/charIcon OnTap");
+		PlayerHost.Execute("send GachaDetail/selectView/selectScrollView/itemPrefab#1/container/charIcon OnTap");
 		PlayerHost.Execute("send GachaDetail OnTapDone");
 		PlayerHost.Wait(3f);
 		Assert.Null(PlayerHost.Find("GachaDetail"));
@@ -329,7 +331,7 @@ public class Area10Tests
 		Draw(1, "btn");
 		Assert.Equal("600", GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "gacha/execute").Value["cost_num"].ToString());
 		Assert.True(PlayerHost.Find("Gacha/errorPopup").activeInHierarchy);
-		Assert.Equal("GHA_ERR_NOGRAN", Label("Gacha/errorMsg"));
+		Assert.Equal("GHA_ERR_NOGRAN", Label("Gacha/errorPopup/errorMsg"));
 		Assert.Equal(400, MonoSingleton<DataManager>.instance.playerData.gran);
 	}
 
@@ -344,8 +346,8 @@ public class Area10Tests
 		Assert.Equal("1", ask.Value["gid"].ToString());
 		Assert.Equal("GACHA_CONTENTS", Label("GachaDetail/titleLabel"));
 		// One row at least per rarity of the four the server lists.
-		Assert.True(PlayerHost.Find("GachaDetail/scrollView").transform.childCount >= 4);
-		var shown = PlayerHost.Find("GachaDetail/scrollView").GetComponentsInChildren<CharacterIconBase>().Where(i => i.data != null).Select(i => i.data.mid).ToList();
+		Assert.True(PlayerHost.Find("GachaDetail/contentsView/scrollView").transform.childCount >= 4);
+		var shown = PlayerHost.Find("GachaDetail/contentsView/scrollView").GetComponentsInChildren<CharacterIconBase>().Where(i => i.data != null).Select(i => i.data.mid).ToList();
 		Assert.Contains(1004L, shown);
 		Assert.Contains(1005L, shown);
 		PlayerHost.Execute("send GachaDetail OnClickCancel");
@@ -354,7 +356,7 @@ public class Area10Tests
 		PlayerHost.Execute("send " + GachaItems + "/itemPrefab OnTapRate");
 		PlayerHost.Wait(2f);
 		Assert.Equal("GACHA_PERCENTAGE", Label("GachaDetail/titleLabel"));
-		Assert.True(PlayerHost.Find("GachaDetail/scrollContent").transform.childCount > 0);
+		Assert.True(PlayerHost.Find("GachaDetail/baseObject/scrollView/scrollContent").transform.childCount > 0);
 	}
 
 	/// <summary>Opens the item shop as the shop top's item button (a GotoShopButton of type ITEM) does, and buys the row's item.</summary>
@@ -472,7 +474,7 @@ public class Area10Tests
 			PlayerHost.Execute("send MysteryBag OnPressPurchase");
 			PlayerHost.Execute("send MysteryBag/confirmPopup Close yes");
 			PlayerHost.Wait(2f);
-			Assert.StartsWith("MYPG_BAG_BOUGHT_FORMAT", Label("MysteryBag/resultLabel"));
+			Assert.StartsWith("MYPG_BAG_BOUGHT_FORMAT", Label("MysteryBag/resultPopup/resultLabel"));
 			PlayerHost.Execute("send MysteryBag/resultPopup Close ok");
 			PlayerHost.Wait(2f);
 			PlayerHost.Execute("send MysteryBag OnLoadAsset");
@@ -482,8 +484,8 @@ public class Area10Tests
 		// Two of the four boxes are gone.
 		Assert.Equal(2, titles.Sum(t => int.Parse(t.Substring(t.LastIndexOf('(') + 1, 1))));
 		PlayerHost.Execute("send MysteryBag OnPressPurchase");
-		Assert.Equal("-20", Label("MysteryBag/confirmAfterCoin"));
-		Assert.False(PlayerHost.Find("MysteryBag/confirmPurchaseButton").GetComponent<Commons.LongTap>().isEnabled);
+		Assert.Equal("-20", Label("MysteryBag/confirmPopup/confirmAfterCoin"));
+		Assert.False(PlayerHost.Find("MysteryBag/confirmPopup/confirmPurchaseButton").GetComponent<Commons.LongTap>().isEnabled);
 	}
 
 	/// <summary>Event gacha (the home's event popup opens it with the event id): the box's prizes left and the tokens held; single draws
