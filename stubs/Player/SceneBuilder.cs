@@ -471,6 +471,7 @@ namespace Player
 			{ "Tournament.TournamentHome.pastRankingPopup", new Part { hidden = true } }, { "Tournament.TournamentBattle.eventPopup", new Part { hidden = true } },
 			{ "Tournament.BattleResult.pointInfo.winLabel", new Part { parent = "winPanel" } }, { "Tournament.BattleResult.pointInfo.winPt", new Part { parent = "winPanel" } },
 			{ "Tournament.BattleResult.expInfo.gran", new Part { parent = "expPanel" } }, { "Tournament.BattleResult.expInfo.nextExp", new Part { parent = "expPanel" } },
+			{ "Tournament.BattleResult.expInfo.rank", new Part { parent = "expPanel" } }, { "Tournament.BattleResult.expInfo.exp", new Part { parent = "expPanel" } },
 			{ "Tournament.BattleResult.expInfo.getExp", new Part { parent = "expPanel" } },
 			{ "MultiBattle.MultiBattleHome.levelUpPopup", new Part { hidden = true } },
 			{ "MultiBattle.MultiBattleHome.prevLevel", new Part { parent = "levelUpPopup" } }, { "MultiBattle.MultiBattleHome.nextLevel", new Part { parent = "levelUpPopup" } },

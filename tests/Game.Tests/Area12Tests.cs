@@ -120,7 +120,7 @@ public class Area12Tests
 		Run("type GuildEntry/popupCreateName/guildName Daybreak", "send GuildEntry/popupCreateName OnClickPopupCreatePolicy",
 			"type GuildEntry/popupCreatePolicy/popupListPolicyChat GLD_POLICY_CHAT_2", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm");
 		Assert.Equal("Daybreak", Text("GuildEntry/popupCreateConfirm/guildName"));
-		Run("send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes");
+		Run("send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/createConfirmDialog OnTapYes");
 		Assert.Equal("GLD_SETUP_DONE", Text("GuildEntry/msgDialog/labelMessage"));
 		var sent = GameWorld.server.api.requests.Last(q => q.Key.StartsWith("guild/create")).Value;
 		Assert.Equal("Daybreak", sent["name"]);
@@ -165,7 +165,7 @@ public class Area12Tests
 		OpenEntry();
 		Run("send GuildEntry OnClickPopupCreateName", "type GuildEntry/popupCreateName/guildName " + name,
 			"send GuildEntry/popupCreateName OnClickPopupCreatePolicy", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm",
-			"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes",
+			"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/createConfirmDialog OnTapYes",
 			"send GuildEntry/msgDialog OnTap");
 		for (int i = 0; i < 200 && !(PlayerHost.Find("GuildHome/main")?.activeInHierarchy ?? false); i++) PlayerHost.Wait(1f);
 		Assert.Equal(SceneId.GuildHome, MonoSingleton<SceneManager>.instance.CurrentSceneId);

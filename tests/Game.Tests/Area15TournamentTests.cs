@@ -79,8 +79,8 @@ public class Area15TournamentTests
 	{
 		Enter(3);
 		Assert.True(Active("Tournament/entry/popupBase"));
-		Assert.Equal("TNMT_AREA_FORMAT Masters", Label("Tournament/entry/areaNameLabel"));
-		Assert.Equal("Player level 30 or higher", Label("Tournament/entry/enrtyQualificationLabel"));
+		Assert.Equal("TNMT_AREA_FORMAT Masters", Label("Tournament/entry/popupBase/areaNameLabel"));
+		Assert.Equal("Player level 30 or higher", Label("Tournament/entry/popupBase/enrtyQualificationLabel"));
 		Assert.False(Active("Tournament/home"));
 	}
 
@@ -92,7 +92,7 @@ public class Area15TournamentTests
 		Battle();
 		Assert.True(Active("Tournament/battleResult"));
 		// The main party (2285 battle points) beats Rival A (100): 100 win + 30 alive + 22 hp + 5 turn points.
-		Assert.Equal("+100", Label("Tournament/battleResult/winPt"));
+		Assert.Equal("+100", Label("Tournament/battleResult/winPanel/winPt"));
 		Assert.Equal("157pt", Label("Tournament/battleResult/totlaPoint"));
 		Type("send Tournament/battleResult OnClickDone", "wait 2");
 		Home();

@@ -271,7 +271,7 @@ public class Area5Tests
 		PlayerHost.Wait(3f);
 		foreach (var line in new[] { "send GuildEntry OnClickPopupCreateName", "type GuildEntry/popupCreateName/guildName Dawn",
 			"send GuildEntry/popupCreateName OnClickPopupCreatePolicy", "send GuildEntry/popupCreatePolicy OnClickPopupCreateConfirm",
-			"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/popupCreateConfirm/confirmDialog OnTapYes" })
+			"send GuildEntry/popupCreateConfirm OnClickPopupCreateGuild", "send GuildEntry/createConfirmDialog OnTapYes" })
 			Assert.DoesNotContain("error", PlayerHost.Execute(line));
 		PlayerHost.Wait(1f);
 		PlayerHost.Execute("send SceneManager ShowFooter true");
