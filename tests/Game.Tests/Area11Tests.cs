@@ -247,7 +247,7 @@ public class Area11FriendTests
 		SceneManager.instance.AddScene(SceneId.MessageList, new MessageList.BootParam());
 		PlayerHost.Wait(2);
 		Assert.Equal("Crimson Master", Label(row + "/item/userName"));
-		Assert.Equal("!", Label(row + "/noticeNum/_label"));
+		Assert.Equal("!", Label(row + "/noticeNum/_sprite/_label"));
 		Assert.True(PlayerHost.Find(row + "/noticeNum/_sprite").activeInHierarchy);
 		// Once the room is read, the row bears no mark.
 		PlayerHost.Execute("send " + row + " OnClickMessage");

@@ -195,7 +195,7 @@ public class Area12Tests
 		// Back at the home, the top marks the guild's unread chat count; opening the chat clears the mark, and once
 		// the chat is closed (read) the next home marks none.
 		Area12JobsTests.EnterHome();
-		Assert.Equal("2", Text("GuildHome/guildHomeTop/messageNoticeNum/_label"));
+		Assert.Equal("2", Text("GuildHome/guildHomeTop/messageNoticeNum/_sprite/_label"));
 		Assert.True(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeInHierarchy);
 		Run("send GuildHome/guildHomeTop OnClickGuildChat");
 		Assert.False(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeSelf);

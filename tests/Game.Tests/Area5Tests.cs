@@ -284,8 +284,8 @@ public class Area5Tests
 			PlayerHost.Execute(line);
 		Assert.Equal("Dawn", Label("MyPage/guildNameLabel"));
 		PlayerHost.Execute("send MyPage OnOpenSubMenu");
-		Assert.Equal("1", Label("MyPage/_submenu/friendApprovalNum/_label"));
-		Assert.Equal("1", Label("MyPage/_submenu/messageNoticeNum/_label"));
+		Assert.Equal("1", Label("MyPage/_submenu/friendApprovalNum/_sprite/_label"));
+		Assert.Equal("1", Label("MyPage/_submenu/messageNoticeNum/_sprite/_label"));
 	}
 
 	[Fact]
