@@ -196,7 +196,7 @@ public class Area16Tests
 
 	static void Choose(string text)
 	{
-		var option = PlayerHost.Find("UserEnquete/answerPage/selectField").GetComponentsInChildren<UILabel>().First(l => l.text == text);
+		var option = PlayerHost.Find("UserEnquete/mainPopup/answerPage/selectField").GetComponentsInChildren<UILabel>().First(l => l.text == text);
 		// Rows share one name, so the tap goes to the row's toggle itself.
 		option.transform.parent.GetComponentInChildren<UIToggle>().gameObject.SendMessage("OnClick");
 		PlayerHost.Frames(5);
@@ -206,19 +206,19 @@ public class Area16Tests
 	public void SurveyAnsweredAndSent()
 	{
 		OpenSurvey();
-		Assert.Equal("A short survey about the game: three questions.", Area16.Label("UserEnquete/preConfirmDescLabel"));
+		Assert.Equal("A short survey about the game: three questions.", Area16.Label("UserEnquete/preConfirmPopup/preConfirmDescLabel"));
 		PlayerHost.Execute("send UserEnquete ClickPreConfirmYesButton");
-		Assert.Equal("Q.1/3", Area16.Label("UserEnquete/answerPage/qNoLabel"));
+		Assert.Equal("Q.1/3", Area16.Label("UserEnquete/mainPopup/answerPage/qNoLabel"));
 		Choose("Every week");
 		PlayerHost.Execute("send UserEnquete SetNextQuestion");
-		Assert.Equal("Which modes do you like?", Area16.Label("UserEnquete/answerPage/qDescLabel"));
+		Assert.Equal("Which modes do you like?", Area16.Label("UserEnquete/mainPopup/answerPage/qDescLabel"));
 		Choose("Quests");
 		Choose("Guild battles");
 		PlayerHost.Execute("send UserEnquete SetNextQuestion");
-		PlayerHost.Execute("type UserEnquete/answerPage/textField/input More events \"please\"");
+		PlayerHost.Execute("type UserEnquete/mainPopup/answerPage/textField/input More events \"please\"");
 		PlayerHost.Execute("send UserEnquete SetNextQuestion");
 		// The summary is shown; next sends.
-		Assert.False(PlayerHost.Find("UserEnquete/answerPage").activeSelf);
+		Assert.False(PlayerHost.Find("UserEnquete/mainPopup/answerPage").activeSelf);
 		int gran = Area16.Account.gran;
 		PlayerHost.Execute("send UserEnquete SetNextQuestion");
 		PlayerHost.Wait(2);
@@ -240,12 +240,12 @@ public class Area16Tests
 		Alert.cautionDesc = null;
 		PlayerHost.Execute("send UserEnquete SetNextQuestion");
 		Assert.Equal("UENQ_NOANSWER_STATE", Alert.cautionDesc);
-		Assert.Equal("Q.1/3", Area16.Label("UserEnquete/answerPage/qNoLabel"));
+		Assert.Equal("Q.1/3", Area16.Label("UserEnquete/mainPopup/answerPage/qNoLabel"));
 		// An answer longer than the text question's limit (40) is refused too.
 		Choose("Every day");
 		PlayerHost.Execute("send UserEnquete SetNextQuestion");
 		PlayerHost.Execute("send UserEnquete SetNextQuestion");
-		PlayerHost.Execute("type UserEnquete/answerPage/textField/input " + new string('a', 41));
+		PlayerHost.Execute("type UserEnquete/mainPopup/answerPage/textField/input " + new string('a', 41));
 		PlayerHost.Execute("send UserEnquete SetNextQuestion");
 		Assert.Equal("UENQ_TEXT_LIMIT_FORMAT 40 41", Alert.cautionDesc);
 		Assert.Equal(sent, Area16.api.requests.Count(r => r.Key.Trim('/') == "home/enquete/answer"));

@@ -61,7 +61,7 @@ public class Area5Tests
 
 		PlayerHost.Execute("type TutorialNickname/nickname \"\"");
 		PlayerHost.Execute("send TutorialNickname OnClickDone");
-		Assert.Equal("TTRL_NOT_INPUT_NAME", PlayerHost.Find("TutorialNickname/warnLabel").GetComponent<UILabel>().text);
+		Assert.Equal("TTRL_NOT_INPUT_NAME", PlayerHost.Find("TutorialNickname/warning/warnLabel").GetComponent<UILabel>().text);
 		PlayerHost.Wait(2f);
 		Assert.Equal(sent, NameRequests());
 		Assert.NotEqual(SceneId.MyPage, MonoSingleton<SceneManager>.instance.CurrentSceneId);
@@ -249,18 +249,18 @@ public class Area5Tests
 		// Tapping one shows its status in place of the sub header.
 		PlayerHost.Execute("click MyPage/_chara/chara1");
 		var name = MonoSingleton<DataManager>.instance.GetCharacter(1002).name;
-		Assert.Equal(name, Label("MyPage/_chardata/_name"));
-		Assert.Equal("1", Label("MyPage/_chardata/_level"));
-		Assert.Equal(my.characters[1].chara.data.hp.ToString(), Label("MyPage/_chardata/_hp"));
+		Assert.Equal(name, Label("MyPage/_charInfo/_chardata/_name"));
+		Assert.Equal("1", Label("MyPage/_charInfo/_chardata/_level"));
+		Assert.Equal(my.characters[1].chara.data.hp.ToString(), Label("MyPage/_charInfo/_chardata/_hp"));
 		Assert.True(my._charInfo.activeSelf);
 		Assert.False(PlayerHost.Find("MyPage/_subHeader").activeSelf);
 		// Another is refused while one is selected; once deselected it shows.
 		PlayerHost.Execute("click MyPage/_chara/chara2");
-		Assert.Equal(name, Label("MyPage/_chardata/_name"));
+		Assert.Equal(name, Label("MyPage/_charInfo/_chardata/_name"));
 		PlayerHost.Execute("send MyPage DeselectCharacter");
 		Assert.False(my._charInfo.activeSelf);
 		PlayerHost.Execute("click MyPage/_chara/chara2");
-		Assert.Equal(MonoSingleton<DataManager>.instance.GetCharacter(1003).name, Label("MyPage/_chardata/_name"));
+		Assert.Equal(MonoSingleton<DataManager>.instance.GetCharacter(1003).name, Label("MyPage/_charInfo/_chardata/_name"));
 	}
 
 	[Fact]
