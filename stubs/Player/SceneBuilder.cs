@@ -449,7 +449,6 @@ namespace Player
 			{ "Footer.partyCapt.obj", new Part { hidden = true } }, { "Footer.shopCapt.obj", new Part { hidden = true } }, { "Footer.gachaCapt.obj", new Part { hidden = true } },
 			{ "Footer.homeCapt.label", new Part { parent = "obj#1" } }, { "Footer.questCapt.label", new Part { parent = "obj#2" } }, { "Footer.battleCapt.label", new Part { parent = "obj#3" } },
 			{ "Footer.partyCapt.label", new Part { parent = "obj#4" } }, { "Footer.shopCapt.label", new Part { parent = "obj#5" } }, { "Footer.gachaCapt.label", new Part { parent = "obj#6" } },
-			{ "CharacterProfile.guildConfirmPopup", new Part { hidden = true } },
 			{ "CharacterDetail.skillInfo", new Part { hidden = true } }, { "CharacterDetailViewSkill.skillDetailInfo", new Part { hidden = true } },
 			{ "CharacterDetailViewSkill.multiBooklizePopup", new Part { hidden = true } }, { "CharacterDetail.unlockPopup", new Part { hidden = true } },
 			// The accessory's level-reset popups (myself#1 confirm, #2 result, #3 go to the list) and their masks show from
