@@ -89,6 +89,9 @@ namespace Player
 			/// <summary>Under the key's object (a key "Class" or "Class.field..."): the objects that no field refers to, each
 			/// "NAME=Class" (views a handler is handed, a list's rows), built like a field NAME (its part: key "KEY.NAME").</summary>
 			public string[] children;
+			/// <summary>The field refers to a prefab asset (outside the scene, never awoken; the code shows its copies), as a field
+			/// named like a prefab does.</summary>
+			public bool asset;
 		}
 
 		/// <summary>The scene files' content that no rule gives, by "Class.field" or "Class.field.field..." (a chain of fields
@@ -500,7 +503,7 @@ namespace Player
 			{ "Composition.evoCheckPopup", new Part { hidden = true } }, { "ChangeRarity.messagePop", new Part { hidden = true } },
 			{ "SkillBookDetail.rewardPopup", new Part { hidden = true } },
 			{ "Gacha.actionView", new Part { hidden = true } }, { "Gacha.rateView", new Part { hidden = true } }, { "Gacha.stampView", new Part { hidden = true } },
-			{ "GachaStamp.resetPopup", new Part { hidden = true } }, { "Gacha.pageToggleObject", new Part { set = new[] { "UIToggle.group=42" } } },
+			{ "GachaStamp.resetPopup", new Part { hidden = true } },
 			{ "Gacha.errorMsg", new Part { parent = "errorPopup" } }, { "Gacha.selectErrorPopuplabel", new Part { parent = "selectErrorPopup" } },
 			{ "GachaListItem.gachaInfoBoard", new Part { hidden = true } },
 			{ "GachaListItem.tickets.num", new Part { parent = "container#1" } }, { "GachaListItem.tickets.currency", new Part { parent = "container#1" } },
@@ -597,6 +600,10 @@ namespace Player
 			{ "MultiBattle.MultiBattleHome.prevLevel", new Part { parent = "levelUpPopup" } }, { "MultiBattle.MultiBattleHome.nextLevel", new Part { parent = "levelUpPopup" } },
 			{ "PopupFavoriteBattle.DeleteConfirm", new Part { hidden = true } }, { "PopupFavoriteBattle.Deletebattle", new Part { parent = "DeleteConfirm" } },
 			// (end of issue 43)
+			// issue 46, part 4: the gacha's page toggle and draw effect are prefab assets the code copies (Gacha.cs:311, :853)
+			{ "Gacha.pageToggleObject", new Part { set = new[] { "UIToggle.group=42" }, asset = true } },
+			{ "Gacha.gachaEffectObject", new Part { asset = true } },
+			// (end of issue 46, part 4)
 			// Held the same way in every scene: a first guide shows from its scene's start; a long tap's mask covers it only while
 			// the code disables it; a badge's count sits on its badge.
 			{ "TutorialGuide", new Part { hidden = true } }, { "Commons.LongTap.mask", new Part { hidden = true } },
@@ -849,7 +856,7 @@ namespace Player
 		}
 
 		/// <summary>One object of a field (or one entry of a list field): a child of the holder named NAME, or a prefab asset
-		/// when the field is named so, with its component, filled in turn.</summary>
+		/// when the field is named so (or its part marks it), with its component, filled in turn.</summary>
 		static object MakeObject(Type ft, string name, string field, Pending p, Queue<Pending> queue, ref int made, Part part, int index, GameObject keyHost, object keyOwner)
 		{
 			if (p.depth >= MaxDepth || made >= MaxObjects) return null;
@@ -867,8 +874,8 @@ namespace Player
 			}
 			if (ct.IsAbstract || ct.IsInterface || ct.ContainsGenericParameters) return null;
 			if (ct == typeof(MonoBehaviour) || ct == typeof(Behaviour)) return null;
-			// A field named like a prefab refers to a prefab asset (outside the scene, never awoken); others to a child.
-			bool asset = field.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+			// A field named like a prefab (or so marked) refers to a prefab asset (outside the scene, never awoken); others to a child.
+			bool asset = part != null && part.asset || field.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 			var child = asset ? EngineHost.CreatePrefab(name) : new GameObject(name);
 			if (!asset) child.transform.SetParent(p.host.transform, false);
 			child.autoAddComponents = true;
