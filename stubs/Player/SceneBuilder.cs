@@ -597,6 +597,13 @@ namespace Player
 			{ "MultiBattle.MultiBattleHome.prevLevel", new Part { parent = "levelUpPopup" } }, { "MultiBattle.MultiBattleHome.nextLevel", new Part { parent = "levelUpPopup" } },
 			{ "PopupFavoriteBattle.DeleteConfirm", new Part { hidden = true } }, { "PopupFavoriteBattle.Deletebattle", new Part { parent = "DeleteConfirm" } },
 			// (end of issue 43)
+			// issue 46, part 1: the quest area's detail slide (an Animation it plays) unlocks its switch when it ends; the tournament
+			// home's unused battle result and the party screen's mask start hidden; the present box opens on its box tab, one tab on at a time
+			{ "QuestArea.detailAnim", new Part { set = new[] { "Animation.enabled=true" }, on = new[] { "onFinished=OnFinishDetailAnimation" } } },
+			{ "Tournament.TournamentHome.battleResult", new Part { hidden = true } }, { "Tournament.TournamentBattle.maskPanel", new Part { hidden = true } },
+			{ "PresentBox.Present.boxViewTab", new Part { set = new[] { "group=46", "startsActive=true" } } },
+			{ "PresentBox.Present.historyViewTab", new Part { set = new[] { "group=46" } } },
+			// (end of issue 46, part 1)
 			// Held the same way in every scene: a first guide shows from its scene's start; a long tap's mask covers it only while
 			// the code disables it; a badge's count sits on its badge.
 			{ "TutorialGuide", new Part { hidden = true } }, { "Commons.LongTap.mask", new Part { hidden = true } },
