@@ -600,6 +600,13 @@ namespace Player
 			{ "MultiBattle.MultiBattleHome.prevLevel", new Part { parent = "levelUpPopup" } }, { "MultiBattle.MultiBattleHome.nextLevel", new Part { parent = "levelUpPopup" } },
 			{ "PopupFavoriteBattle.DeleteConfirm", new Part { hidden = true } }, { "PopupFavoriteBattle.Deletebattle", new Part { parent = "DeleteConfirm" } },
 			// (end of issue 43)
+			// issue 46, part 1: the quest area's detail slide (an Animation it plays) unlocks its switch when it ends; the tournament
+			// home's unused battle result and the party screen's mask start hidden; the present box opens on its box tab, one tab on at a time
+			{ "QuestArea.detailAnim", new Part { set = new[] { "Animation.enabled=true" }, on = new[] { "onFinished=OnFinishDetailAnimation" } } },
+			{ "Tournament.TournamentHome.battleResult", new Part { hidden = true } }, { "Tournament.TournamentBattle.maskPanel", new Part { hidden = true } },
+			{ "PresentBox.Present.boxViewTab", new Part { set = new[] { "group=46", "startsActive=true" } } },
+			{ "PresentBox.Present.historyViewTab", new Part { set = new[] { "group=46" } } },
+			// (end of issue 46, part 1)
 			// issue 46, part 4: the gacha's page toggle and draw effect are prefab assets the code copies (Gacha.cs:311, :853)
 			{ "Gacha.pageToggleObject", new Part { set = new[] { "UIToggle.group=42" }, asset = true } },
 			{ "Gacha.gachaEffectObject", new Part { asset = true } },
