@@ -597,6 +597,21 @@ namespace Player
 			{ "MultiBattle.MultiBattleHome.prevLevel", new Part { parent = "levelUpPopup" } }, { "MultiBattle.MultiBattleHome.nextLevel", new Part { parent = "levelUpPopup" } },
 			{ "PopupFavoriteBattle.DeleteConfirm", new Part { hidden = true } }, { "PopupFavoriteBattle.Deletebattle", new Part { parent = "DeleteConfirm" } },
 			// (end of issue 43)
+			// issue 46, part 2: the arena result's rank bar and money count end into the rank-up; its party's slots under charaPanel
+			// The money count's and the rank bar's ends step the rank (ColosseumResultMainView.cs:1119, :1161), then the rank-up (:1193).
+			{ "ColosseumResultMainView.rewardInfo.money", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnMoneyProgressFinished" } } },
+			{ "ColosseumResultMainView.rewardInfo.slider", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnRnakExpProgressFinished" } } },
+			// One slot a party place (:551-568); a slot's bar and labels sit in its information, which SHINOU mode hides (:705);
+			// each bar's end hands its slot to OnExpProgressFinished (:1398).
+			{ "ColosseumResultMainView.expItems", new Part { count = 5, parent = "charaPanel" } },
+			{ "ColosseumExpItem.getExpLabel", new Part { parent = "infomation" } }, { "ColosseumExpItem.expLabel", new Part { parent = "infomation" } },
+			{ "ColosseumExpItem.levelLabel", new Part { parent = "infomation" } },
+			{ "ColosseumResultMainView.expItems#1.slider", new Part { parent = "charaPanel/expItems#1/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#1" } } },
+			{ "ColosseumResultMainView.expItems#2.slider", new Part { parent = "charaPanel/expItems#2/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#2" } } },
+			{ "ColosseumResultMainView.expItems#3.slider", new Part { parent = "charaPanel/expItems#3/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#3" } } },
+			{ "ColosseumResultMainView.expItems#4.slider", new Part { parent = "charaPanel/expItems#4/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#4" } } },
+			{ "ColosseumResultMainView.expItems#5.slider", new Part { parent = "charaPanel/expItems#5/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#5" } } },
+			// (end of issue 46, part 2)
 			// Held the same way in every scene: a first guide shows from its scene's start; a long tap's mask covers it only while
 			// the code disables it; a badge's count sits on its badge.
 			{ "TutorialGuide", new Part { hidden = true } }, { "Commons.LongTap.mask", new Part { hidden = true } },
