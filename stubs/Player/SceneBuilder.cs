@@ -607,6 +607,21 @@ namespace Player
 			{ "PresentBox.Present.boxViewTab", new Part { set = new[] { "group=46", "startsActive=true" } } },
 			{ "PresentBox.Present.historyViewTab", new Part { set = new[] { "group=46" } } },
 			// (end of issue 46, part 1)
+			// issue 46, part 2: the arena result's rank bar and money count end into the rank-up; its party's slots under charaPanel
+			// The money count's and the rank bar's ends step the rank (ColosseumResultMainView.cs:1119, :1161), then the rank-up (:1193).
+			{ "ColosseumResultMainView.rewardInfo.money", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnMoneyProgressFinished" } } },
+			{ "ColosseumResultMainView.rewardInfo.slider", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnRnakExpProgressFinished" } } },
+			// One slot a party place (:551-568); a slot's bar and labels sit in its information, which SHINOU mode hides (:705);
+			// each bar's end hands its slot to OnExpProgressFinished (:1398).
+			{ "ColosseumResultMainView.expItems", new Part { count = 5, parent = "charaPanel" } },
+			{ "ColosseumExpItem.getExpLabel", new Part { parent = "infomation" } }, { "ColosseumExpItem.expLabel", new Part { parent = "infomation" } },
+			{ "ColosseumExpItem.levelLabel", new Part { parent = "infomation" } },
+			{ "ColosseumResultMainView.expItems#1.slider", new Part { parent = "charaPanel/expItems#1/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#1" } } },
+			{ "ColosseumResultMainView.expItems#2.slider", new Part { parent = "charaPanel/expItems#2/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#2" } } },
+			{ "ColosseumResultMainView.expItems#3.slider", new Part { parent = "charaPanel/expItems#3/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#3" } } },
+			{ "ColosseumResultMainView.expItems#4.slider", new Part { parent = "charaPanel/expItems#4/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#4" } } },
+			{ "ColosseumResultMainView.expItems#5.slider", new Part { parent = "charaPanel/expItems#5/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#5" } } },
+			// (end of issue 46, part 2)
 			// issue 46, part 4: the gacha's page toggle and draw effect are prefab assets the code copies (Gacha.cs:311, :853)
 			{ "Gacha.pageToggleObject", new Part { set = new[] { "UIToggle.group=42" }, asset = true } },
 			{ "Gacha.gachaEffectObject", new Part { asset = true } },
