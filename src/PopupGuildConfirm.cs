@@ -48,32 +48,32 @@ public class PopupGuildConfirm : UIPopup {
 		switch((GuildProfileCtrlStatus)data.ctrlType){
 		case GuildProfileCtrlStatus.CTRL_INVITE:
 			labelMsg.text = Localization.Get("GLD_SOLICITATION");
-			btnOk.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_YES");
-			btnCancel.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_NO");
+			btnOk.GetComponentInChildren<UILabel>(true).text = Localization.Get("CMN_YES");
+			btnCancel.GetComponentInChildren<UILabel>(true).text = Localization.Get("CMN_NO");
 			break;
 		case GuildProfileCtrlStatus.CTRL_APPROVAL:
 			labelMsg.text = Localization.Get("GLD_RECEIVE_APPLY_SUBSCRIPTION");
-			btnOk.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_APPROVAL");
-			btnCancel.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_REJECTION");
+			btnOk.GetComponentInChildren<UILabel>(true).text = Localization.Get("CMN_APPROVAL");
+			btnCancel.GetComponentInChildren<UILabel>(true).text = Localization.Get("CMN_REJECTION");
 			break;
 		case GuildProfileCtrlStatus.CTRL_DROP:
 			labelMsg.text = Localization.Get("GLD_DROP_CONFIRM");
-			btnOk.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_YES");
-			btnCancel.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_NO");
+			btnOk.GetComponentInChildren<UILabel>(true).text = Localization.Get("CMN_YES");
+			btnCancel.GetComponentInChildren<UILabel>(true).text = Localization.Get("CMN_NO");
 			break;
 		case GuildProfileCtrlStatus.CTRL_CANCEL:
 			labelMsg.text = Localization.Get("GLD_CANCEL_SCOUT_CONFIRM");
-			btnOk.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_YES");
-			btnCancel.GetComponentInChildren<UILabel>().text = Localization.Get("CMN_NO");
+			btnOk.GetComponentInChildren<UILabel>(true).text = Localization.Get("CMN_YES");
+			btnCancel.GetComponentInChildren<UILabel>(true).text = Localization.Get("CMN_NO");
 			break;
 		default :
 			return;
 		} 
 
 		if(data.bookMark == 0){
-			spriteBookmark.GetComponentInChildren<UILabel>().text = Localization.Get("GLD_ADD_FAVORITE");
+			spriteBookmark.GetComponentInChildren<UILabel>(true).text = Localization.Get("GLD_ADD_FAVORITE");
 		}else{
-			spriteBookmark.GetComponentInChildren<UILabel>().text = Localization.Get("GLD_REMOVE_FAVORITE");
+			spriteBookmark.GetComponentInChildren<UILabel>(true).text = Localization.Get("GLD_REMOVE_FAVORITE");
 		}
 
 		userInfo.Init(asset, user, fav, friend);

@@ -597,6 +597,12 @@ namespace Player
 			{ "MultiBattle.MultiBattleHome.prevLevel", new Part { parent = "levelUpPopup" } }, { "MultiBattle.MultiBattleHome.nextLevel", new Part { parent = "levelUpPopup" } },
 			{ "PopupFavoriteBattle.DeleteConfirm", new Part { hidden = true } }, { "PopupFavoriteBattle.Deletebattle", new Part { parent = "DeleteConfirm" } },
 			// (end of issue 43)
+			// issue 46, part 3: the profile's guild confirm, and its result dialog, show only from its guild button (CharacterProfile.cs:559,
+			// PopupGuildConfirm.cs:94, :225); its buttons' and bookmark's labels sit under them (PopupGuildConfirm.cs:50-77)
+			{ "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "PopupGuildConfirm.msgDialog", new Part { hidden = true } },
+			{ "PopupGuildConfirm.btnOk", new Part { children = new[] { "label=UILabel" } } }, { "PopupGuildConfirm.btnCancel", new Part { children = new[] { "label=UILabel" } } },
+			{ "PopupGuildConfirm.spriteBookmark", new Part { children = new[] { "label=UILabel" } } },
+			// (end of issue 46, part 3)
 			// Held the same way in every scene: a first guide shows from its scene's start; a long tap's mask covers it only while
 			// the code disables it; a badge's count sits on its badge.
 			{ "TutorialGuide", new Part { hidden = true } }, { "Commons.LongTap.mask", new Part { hidden = true } },
