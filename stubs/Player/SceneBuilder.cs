@@ -598,9 +598,10 @@ namespace Player
 			{ "PopupFavoriteBattle.DeleteConfirm", new Part { hidden = true } }, { "PopupFavoriteBattle.Deletebattle", new Part { parent = "DeleteConfirm" } },
 			// (end of issue 43)
 			// issue 46, part 3: the profile's guild confirm, and its result dialog, show only from its guild button (CharacterProfile.cs:559,
-			// PopupGuildConfirm.cs:94, :225); its buttons' and bookmark's labels sit under them (PopupGuildConfirm.cs:50-77)
+			// PopupGuildConfirm.cs:94, :225); its buttons' and bookmark's labels sit under them (PopupGuildConfirm.cs:50-77); its OK button is
+			// named as the profile's callback compares it, to read the profile again after an action (CharacterProfile.cs:564, PopupGuildConfirm.cs:393)
 			{ "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "PopupGuildConfirm.msgDialog", new Part { hidden = true } },
-			{ "PopupGuildConfirm.btnOk", new Part { children = new[] { "label=UILabel" } } }, { "PopupGuildConfirm.btnCancel", new Part { children = new[] { "label=UILabel" } } },
+			{ "PopupGuildConfirm.btnOk", new Part { names = new[] { "OkBtn" }, children = new[] { "label=UILabel" } } }, { "PopupGuildConfirm.btnCancel", new Part { children = new[] { "label=UILabel" } } },
 			{ "PopupGuildConfirm.spriteBookmark", new Part { children = new[] { "label=UILabel" } } },
 			// (end of issue 46, part 3)
 			// Held the same way in every scene: a first guide shows from its scene's start; a long tap's mask covers it only while
