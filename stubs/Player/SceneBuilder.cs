@@ -622,6 +622,13 @@ namespace Player
 			{ "ColosseumResultMainView.expItems#4.slider", new Part { parent = "charaPanel/expItems#4/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#4" } } },
 			{ "ColosseumResultMainView.expItems#5.slider", new Part { parent = "charaPanel/expItems#5/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#5" } } },
 			// (end of issue 46, part 2)
+			// issue 46, part 3: the profile's guild confirm, and its result dialog, show only from its guild button (CharacterProfile.cs:559,
+			// PopupGuildConfirm.cs:94, :225); its buttons' and bookmark's labels sit under them (PopupGuildConfirm.cs:50-77); its OK button is
+			// named as the profile's callback compares it, to read the profile again after an action (CharacterProfile.cs:564, PopupGuildConfirm.cs:393)
+			{ "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "PopupGuildConfirm.msgDialog", new Part { hidden = true } },
+			{ "PopupGuildConfirm.btnOk", new Part { names = new[] { "OkBtn" }, children = new[] { "label=UILabel" } } }, { "PopupGuildConfirm.btnCancel", new Part { children = new[] { "label=UILabel" } } },
+			{ "PopupGuildConfirm.spriteBookmark", new Part { children = new[] { "label=UILabel" } } },
+			// (end of issue 46, part 3)
 			// issue 46, part 4: the gacha's page toggle and draw effect are prefab assets the code copies (Gacha.cs:311, :853)
 			{ "Gacha.pageToggleObject", new Part { set = new[] { "UIToggle.group=42" }, asset = true } },
 			{ "Gacha.gachaEffectObject", new Part { asset = true } },
