@@ -62,6 +62,7 @@ public class UserRankup : ColosseumEffectBase
 	/// <summary>Tap to close.</summary>
 	public void OnClick()
 	{
+		Hide();
 		Finish();
 	}
 }

@@ -196,6 +196,7 @@ public class Area14ShinouAndRankTests
 		rankup.onFinished += () => closed = true;
 		rankup.OnClick();
 		Assert.True(closed);
+		Assert.False(rankup.gameObject.activeSelf);
 		Player.PlayerHost.Execute("send ColosseumResult OnResultDone");
 		Assert.True(WaitFor("Colosseum/main", 10f));
 		Player.PlayerHost.Wait(1f);
