@@ -422,12 +422,12 @@ public class AccessoryDisposal : PopupParentInterface
 			scrollIcon.ClearAll();
 			foreach (var acc in listData.acceList)
 			{
-				acc.sortDispParam = acc.getSecondName(sortStatus.sortType);
+				acc.sortDispParam = acc.getSecondName(result.sortType);
 				acc.UpdateState();
 				// Locked items and items whose status is not ENABLE are disabled. They cannot be
 				// selected by tap or by rarity.
 				acc.disable = acc.status != AccessoryIconBase.STATUS.NONE || acc.flock > 0;
-				acc.sortDispParam = acc.getSecondName(sortStatus.sortType);
+				acc.sortDispParam = acc.getSecondName(result.sortType);
 				scrollIcon.AddIconData(acc);
 			}
 
@@ -446,7 +446,7 @@ public class AccessoryDisposal : PopupParentInterface
 
 			foreach (var iconFrame in scrollIcon.GetComponentsInChildren<AccessoryIcon>())
 			{
-				if (!string.IsNullOrEmpty(iconFrame.data.sortDispParam))
+				if (iconFrame.data != null && !string.IsNullOrEmpty(iconFrame.data.sortDispParam))
 				{
 					iconFrame.SetSecondName(iconFrame.data.sortDispParam);
 				}
