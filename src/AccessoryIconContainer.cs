@@ -104,8 +104,11 @@ public class AccessoryIconContainer : MonoBehaviour
             // An icon is active only if its row has data at that index. With a null lineData,
             // every icon is hidden.
             icon.gameObject.SetActive(SetIconData(icon, lineData, i, iconAsset));
-            // The awake-mark flag is applied even to icons that were just hidden.
-            icon.enableAwakeMark = lineData.isEnableAwakeMark;
+            // When a row is given, the awake-mark flag is applied even to icons that were just hidden.
+            if (lineData != null)
+            {
+                icon.enableAwakeMark = lineData.isEnableAwakeMark;
+            }
         }
     }
 
