@@ -34,7 +34,7 @@ public class ApplicationPlugin
 				case APPTYPE.LINE:
 					using(var uri = new AndroidJavaClass ("android.net.Uri")) {
 						intent.Call<AndroidJavaObject>("setAction", "android.intent.action.VIEW");
-						var uriString = string.Format("http://line.naver.jp/R/msg/text/{0}", text);
+						var uriString = string.Format("http://line.naver.jp/R/msg/text/{0}", uri.CallStatic<string>("encode", text));
 						intent.Call<AndroidJavaObject>("setData", uri.CallStatic<AndroidJavaObject>("parse", uriString));
 						activity.Call("startActivity", intent);
 					}
