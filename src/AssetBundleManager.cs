@@ -46,6 +46,7 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager> {
         isCancel = false;
         isAlert = false;
         errorCount = 0;
+        bundleSet = null;
         return UnloadAllAssets();
     }
     #endregion
@@ -205,8 +206,8 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager> {
     }
     public bool IsExist(string name) {
         if (manifest == null) return false;
-        // The lowercase name set is built on first use and is never rebuilt. Reset replaces the
-        // manifest but does not clear this set.
+        // The lowercase name set is built on first use. Reset clears it so that it is rebuilt
+        // from the next manifest.
         if (bundleSet == null) {
             bundleSet = new HashSet<string>();
             foreach (string fname in manifest.GetAllAssetBundles()) {
@@ -426,7 +427,9 @@ public class AssetBundleManager : MonoSingleton<AssetBundleManager> {
             {
                 // This replaces the placeholder with the real bundle. The entry is tagged with the
                 // scene that is current when the bundle arrives.
-                AddAssetBundle(loader, assetNames[i++], b, isAutoUnload);
+                string bname = assetNames[i++];
+                if (b == null) { bundles.Remove(bname); continue; }
+                AddAssetBundle(loader, bname, b, isAutoUnload);
             }
         }, () =>
         {
