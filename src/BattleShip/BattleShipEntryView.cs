@@ -74,6 +74,9 @@ namespace BattleShip
 				if(beforeSecond == second)
 				{
 					descLabel.text = Localization.Format("BTLSHP_IN_SESSION_FORMAT", shipTypeName);
+					timeViewer.gameObject.SetActive(false);
+					descViewer.gameObject.SetActive(true);
+					labelTable.Reposition();
 					isTimeShowing = false;
 					return;
 				}
