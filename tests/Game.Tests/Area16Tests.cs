@@ -525,4 +525,30 @@ public class Area16Tests
 		PlayerHost.Wait(1);
 		Assert.Equal(gran + 300, acc.gran);
 	}
+
+	[Fact]
+	public void CroProCampaignEntryForAnotherGameLeavesNoLoadingOverTheScreen()
+	{
+		Area16.api.debug = true;
+		try
+		{
+			ToMyPage();
+			PlayerHost.Execute("send MyPage OnOpenSubMenu");
+			PlayerHost.Execute("send MyPage/_submenu ShowDebugMenu");
+			PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#13");
+			PlayerHost.Wait(2);
+		}
+		finally { Area16.api.debug = false; }
+		PlayerHost.Execute("send CroProCampaign OnTapForOtherGameButton");
+		PlayerHost.Execute("send CroProCampaign/scrollView/prefab OnTapThis");
+		PlayerHost.Wait(2);
+		var loading = Area16.Get<Loading>(MonoSingleton<SceneManager>.instance, "loading");
+		Assert.False(loading.gameObject.activeSelf);
+		// The entry answered with no message to show: the screen is free again at once.
+		Area16.api.failOnce["cropro/entry"] = new KeyValuePair<int, Dictionary<string, object>>(0, new Dictionary<string, object>());
+		PlayerHost.Execute("send CroProCampaign OnTapRecordButton");
+		PlayerHost.Wait(1);
+		Assert.Contains("cropro/entry", Area16.api.requests.Select(r => r.Key.Trim('/')));
+		Assert.False(loading.gameObject.activeSelf);
+	}
 }

@@ -478,6 +478,9 @@ namespace Campaign.CroPro
 
 						MonoSingleton<SceneManager>.instance.AddScene(SceneId.Alert);
 					}
+
+					// ローディングを閉じる.
+					MonoSingleton<SceneManager>.instance.HideLoading();
 				};
 
 				request.isLoading = false;
@@ -541,6 +544,9 @@ namespace Campaign.CroPro
 
 					MonoSingleton<SceneManager>.instance.AddScene(SceneId.Alert);
 				}
+
+				// ローディングを閉じる.
+				MonoSingleton<SceneManager>.instance.HideLoading();
 			};
 
 			request.isLoading = false;
