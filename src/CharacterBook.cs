@@ -262,6 +262,7 @@ public class CharacterBook : PopupParentInterface
       sortStatus = result;
       // 再生成用に前回のタイプを保持しておく
       beforeSortType = result.sortType;
+      beforeOrderType = result.orderType;
       // ソートボタン名前変更
       sortButtonLabel.text = SortMenu.Utility.getSortString (result);
 
