@@ -198,7 +198,7 @@ public class CharacterDisposal : PopupParentInterface {
             return;
         }
 
-        foreach (CompositionData.Char item in itemData)
+        foreach (CompositionData.Char item in listData.charList)
         {
             item.select = 0;
         }
