@@ -686,6 +686,7 @@ public class Colosseum : MonoBehaviour
 		// The shown page is placed at its start position before activation so it does not flash at
 		// the centre for a frame.
 		show.gameObject.transform.localPosition = show.from;
+		show.onFinished.RemoveAll(d => d.target == this && d.methodName == "OnFinishedHide");
 		show.gameObject.SetActive(true);
 
 		hide.from = Vector3.zero;
