@@ -238,9 +238,11 @@ public class ColosseumNavi : MonoBehaviour
         {
             MonoSingleton<SoundManager>.instance.StopVoice();
 
-            onFinishedVoice.Invoke();
+            var call = onFinishedVoice;
 
             onFinishedVoice = null;
+
+            call.Invoke();
         }
     }
 
@@ -296,9 +298,11 @@ public class ColosseumNavi : MonoBehaviour
         {
             if (!MonoSingleton<SoundManager>.instance.IsPlayingVoice())
             {
-                onFinishedVoice();
+                var call = onFinishedVoice;
 
                 onFinishedVoice = null;
+
+                call();
             }
         }
     }
