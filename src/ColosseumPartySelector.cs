@@ -134,9 +134,12 @@ public class ColosseumPartySelector : MonoBehaviour
         {
             var party = obj.GetComponent<ColosseumParty>();
             currentParty = party;
-            // Overwrites the card's index with the paging position, which may differ from the
-            // card's real slot if the user dragged instead of paging.
-            currentParty.index = positionindex;
+            // After the first settle, syncs the paging position to the centred card's slot, so
+            // paging continues from a card reached by dragging.
+            if (positionset)
+            {
+                positionindex = currentParty.index;
+            }
 
             if (currentParty.data != null)
             {
@@ -161,8 +164,7 @@ public class ColosseumPartySelector : MonoBehaviour
         // exactly; later drags are not corrected.
         if (!positionset)
         {
-            // Dereferences currentParty, so the first OnFinished must come after an OnCenter.
-            int pos = currentParty.index;
+            int pos = positionindex;
             centerOnChild.CenterOn(questParties[pos].gameObject.transform);
             positionset = true;
         }
