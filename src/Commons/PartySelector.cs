@@ -368,6 +368,10 @@ namespace Commons
 			// 更新通知
 			foreach (var party in parties)
 			{
+				if (party.Data == null)
+				{
+					continue;
+				}
 				// Every party holding this character is updated, but only its first copy in each
 				// party.
 				foreach (var chara in party.Data.chars)
