@@ -46,6 +46,13 @@ public class CompositionAction : CompositionContents
 				iconAsset.AddLoadMasterId(mat.mid);
 			}
 		}
+		foreach (var book in confirmData.books)
+		{
+			if(book.mid != 0)
+			{
+				iconAsset.AddLoadMasterId(book.mid);
+			}
+		}
 		AddSE(loader, seids);
 	}
 
