@@ -200,9 +200,9 @@ public class CompositionDirection : MonoBehaviour {
     for (int i = 0; i < data.skills.Count && i < skills.Count; i++) {
       CompositionExecute.Skill_and_New s = data.skills[i];
       skills[i].SetSkill(s);
-      // Slots below minSlot show as already active. Newly opened slots start locked and are
-      // activated by the ActiveSlot events.
-      if (i < minSlot) skills[i].Active();
+      // Slots below index minSlot - 1 show as already active. Newly opened slots start locked and
+      // are activated by the ActiveSlot events.
+      if (i < minSlot - 1) skills[i].Active();
       else skills[i].Deactive();
       if (s.type == 1) isSkillEvo = true;
       else if (s.type == 2) isSkillInherit = true;
@@ -259,8 +259,7 @@ public class CompositionDirection : MonoBehaviour {
   }
 
   public void Hide() {
-    // Uses minSlot - 1 as the upper bound, so it resets one slot fewer than the count Play
-    // activated.
+    // Uses minSlot - 1 as the upper bound, the same count of slots that Play activated.
     for (int i = 0; i < minSlot - 1; i++)
       skills[i].Deactive();
     NGUITools.SetActive(this.gameObject, false);
