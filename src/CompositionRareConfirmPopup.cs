@@ -205,7 +205,7 @@ public class CompositionRareConfirmPopup : MonoBehaviour {
 			}
 
 			// レア素材の確認.
-			rareCheckFlg = materials.Where( s => s.rare > borderRarityAccs ).FirstOrDefault() != null;
+			rareCheckFlg = materials.Where( s => s.rare >= borderRarityAccs ).FirstOrDefault() != null;
 
 			// スキルブックは覚醒素材に乗らないので覚醒素材チェックはベース 通常 キャラ 覚醒にするのみ
 			awakeCheckFlg = (awakeMode == Composition.AWAKE.OFF && materials.Where( s => s.mid == baseAccs.mid ).FirstOrDefault() != null );
