@@ -264,6 +264,9 @@ public class DebugChara : MonoBehaviour {
 					if( dict.TryGetValue("json", out v) ) {
 						texinfo.json = v.ToString();
 					}
+					if( dict.TryGetValue("scale", out v) ) {
+						texinfo.scale = v.ToString();
+					}
 					if( dict.TryGetValue("texs", out v) ) {
 						var data2 = v as object[];
 						foreach(var obj2 in data2) {
