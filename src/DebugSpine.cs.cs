@@ -233,7 +233,7 @@ public class DebugSpine : MonoBehaviour
 		public override List<string> OptionList( int idx)
 		{
 			if( idx == 0 || idx == 1)
-				return chars;
+				return chars.Where( c => sortedList.Contains(c)).ToList();
 			return null;
 		}
 
@@ -242,7 +242,7 @@ public class DebugSpine : MonoBehaviour
 			// The two option lists start on different characters, the first and second entries of
 			// chars.
 			if( idx == 0)	return 0;
-            if( idx == 1) return 1;
+            if( idx == 1) return OptionList(1).Count > 1 ? 1 : 0;
 			return 0;
 		}
 	}
