@@ -182,7 +182,7 @@ public class DragDropIcon : UIDragDropItem
             EventDelegate.Execute(icon.onMove);
 
             icon.panel.depth = this.baseDepth + 1;
-            this.Move(transform.localPosition, icon.transform.localPosition);
+            this.Move(transform.localPosition, icon.tween.enabled ? icon.tween.to : icon.transform.localPosition);
             // The partner goes to this icon's home, not its current spot, so an icon released
             // mid-move still lands on a slot.
             icon.Move(icon.transform.localPosition, this.basePos);
