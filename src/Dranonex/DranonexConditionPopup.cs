@@ -25,6 +25,8 @@ namespace Dranonex
 			conditionLabel.text = info.condition;
 			messageLabel.text = Localization.Format("SK_CONDITION_MSG_FORMAT", info.name);
 
+			base.Show(callback);
+
 			this.gameObject.SetActive(true);
 		}
 
