@@ -56,9 +56,9 @@ namespace Dranonex
 
 		public void OnShowReady()
 		{
-			// When there is no previous panel, or it is this panel, nothing is hidden and the
-			// panel opens straight away.
-			if (from != null && from != this)
+			// When there is no previous panel, it is this panel, or it is already inactive, nothing
+			// is hidden and the panel opens straight away.
+			if (from != null && from != this && from.gameObject.activeSelf)
 			{
 				from.Hide(OnHide);
 			}
