@@ -315,9 +315,9 @@ public class EventQuestArea : MonoBehaviour
 
 	public void OnClickReturn()
 	{
-		// Return leaves the scene only from the area list; from any other popup it slides back to
-		// prev.
-		if (currentPopup == startPopup)
+		// Return leaves the scene from the area list or when no popup is current; from any other
+		// popup it slides back to prev.
+		if (currentPopup == startPopup || currentPopup == null)
 		{
 			//戻る
 			OnReturnQuestTop();
@@ -330,7 +330,7 @@ public class EventQuestArea : MonoBehaviour
 
 	public void OnClickCancel()
 	{
-		// After this, currentPopup is null, and OnClickReturn would then dereference null.
+		// After this, currentPopup is null, and OnClickReturn then leaves the scene.
 		if (currentPopup != null)
 		{
 			currentPopup.gameObject.SetActive(false);

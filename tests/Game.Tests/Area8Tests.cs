@@ -377,4 +377,20 @@ public class Area8Tests
 		Assert.Equal(0, Area6Tests.Items(me)[4]);
 		Assert.Contains(9002, me.eventUnlocked);
 	}
+
+	/// <summary>Return after the event quest's popup was cancelled leaves for the quest top.</summary>
+	[Fact]
+	public void EventQuestReturnAfterCancelLeavesForTheQuestTop()
+	{
+		GameWorld.Login();
+		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false });
+		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
+		PlayerHost.Wait(2f);
+		PlayerHost.Execute("send EventQuestSelect OnLoadAsset");
+		PlayerHost.Wait(1f);
+		PlayerHost.Execute("send EventQuestSelect OnClickCancel");
+		PlayerHost.Execute("send EventQuestSelect OnClickReturn");
+		for (int i = 0; i < 60 && MonoSingleton<SceneManager>.instance.CurrentSceneId != SceneId.Quest; i++) PlayerHost.Frames(1);
+		Assert.Equal(SceneId.Quest, MonoSingleton<SceneManager>.instance.CurrentSceneId);
+	}
 }
