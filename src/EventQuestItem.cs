@@ -109,13 +109,14 @@ public class EventQuestItem : MonoBehaviour
 		}
 
 		// 開催予定時刻系
+		bool isFinished = area.enddate != 0 && endDate < serverDate;
 		if (!isReleased && area.releasedate != 0) {
 			if (releaseDate <= serverDate) {
 				// 開催予定時刻を過ぎていたらロックマスクはずしを明示し開催予定ラベルを消去
-				lockMask.SetActive(false);
+				lockMask.SetActive(isFinished);
 				endDateLabelBg.gameObject.SetActive(!lockMask.activeSelf);
 				isReleased = true;
-				releaseDateLabel.text = string.Empty;
+				if (!isFinished) releaseDateLabel.text = string.Empty;
 			} else {
 				// 開催予定時刻が過ぎていない場合、残り時間ラベルを更新
 				TimeSpan span = releaseDate - serverDate;
@@ -127,7 +128,7 @@ public class EventQuestItem : MonoBehaviour
 					releaseDateLabel.text = Localization.Format("EQUEST_OPEN_MINUTES_FORMAT", Math.Max(span.Minutes, 1));
 				}
 			}
-		} else {
+		} else if (!isFinished) {
 			releaseDateLabel.text = string.Empty;
 		}
 
