@@ -118,9 +118,10 @@ public class EventQuestPartySelector : MonoBehaviour
 		{
 			var bn = obj.GetComponent<BattalionContainer>();
 			currentParty = bn;
-			// The centred card takes positionindex, which is stale when it was centred by a drag
-			// or a toggle tap.
-			currentParty.index = positionindex;
+			// After the first centring pass, positionindex follows the centred card so the
+			// next/prev buttons step from it.
+			if (positionset)
+				positionindex = currentParty.index;
 			currentName.text = currentParty.GetName();
 			currentBpt.text = currentParty.GetBpt().ToString();
 			if (onChange != null)
