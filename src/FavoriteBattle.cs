@@ -53,9 +53,9 @@ public class FavoriteBattle : MonoBehaviour
             return;
         }
 
-        // The uid check reads data.player before the null test below, so a registered record whose
-        // user_list held no entry for the requested uid throws here.
-        if (data.player.uid != MonoSingleton<DataManager>.instance.playerData.uid)//自分ではないならスイッチは反映されず削除、公開不可
+        // A registered record whose user_list held no entry for the requested uid has no player,
+        // so it is treated as not the user's own.
+        if (data.player == null || data.player.uid != MonoSingleton<DataManager>.instance.playerData.uid)//自分ではないならスイッチは反映されず削除、公開不可
         {
             this.releaseBtn.gameObject.SetActive(false);
             this.deleteBtn.gameObject.SetActive(false);
