@@ -407,6 +407,7 @@ namespace FreeBattle
                 // other non-zero status throws.
                 if(status == 2)
                 {
+                    MonoSingleton<SceneManager>.instance.HideLoading();
                     errorPopup.Show(Localization.Get("BTL_PARTY_NOT_EXISTS"), OnErrorPopupClosed);
                 }
                 else if(status != 0)
