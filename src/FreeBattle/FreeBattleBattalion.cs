@@ -281,7 +281,11 @@ namespace FreeBattle
             battleCount = 0;
             resultData = new ResultRata(service.responseObject.param);
 
-            BattleStart();
+            if( !BattleStart() )
+            {
+                mainPanel.SetActive( true );
+                maskPanel.SetActive( false );
+            }
         }
 
         /// <summary>
