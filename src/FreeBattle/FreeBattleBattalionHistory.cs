@@ -43,6 +43,7 @@ namespace FreeBattle
         private CharacterIconAsset iconAsset;
         private List<ColosseumData.HistoryData> histories = new List<ColosseumData.HistoryData>();
         private ColosseumHistoryItem currentItem;
+        private ColosseumData.HistoryData currentData;
         private BattleData.BattleDirection battleDirection;
         REPLAYMODE replayMode;
         ColosseumData.MyData myData;
@@ -167,7 +168,7 @@ namespace FreeBattle
             }
             // Tapping the same item again reuses the downloaded battle data instead of requesting
             // it again.
-            if( currentItem == item && battleDirection != null )
+            if( currentItem == item && currentData == item.data && battleDirection != null )
             {
                 battleLoader.BattleStart( battleDirection, 0, 0, false, false,false );
             }
@@ -177,6 +178,7 @@ namespace FreeBattle
                 // attached to this one.
                 battleDirection = null;
                 currentItem = item;
+                currentData = item.data;
                 DefaultService protocol = new DefaultService();
                 protocol.url = "freebattle/battalion/history/replay/";
                 protocol.request.param.Add( "no", item.data.no.ToString() );
