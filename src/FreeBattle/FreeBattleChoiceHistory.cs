@@ -25,6 +25,7 @@ namespace FreeBattle
         private CharacterIconAsset iconAsset;
         private List<ColosseumData.HistoryData> histories = new List<ColosseumData.HistoryData>();
         private ColosseumHistoryItem currentItem;
+        private ColosseumData.HistoryData currentData;
         private BattleData.BattleDirection battleDirection;
         ColosseumData.MyData myData;
 
@@ -142,7 +143,7 @@ namespace FreeBattle
             }
             // Tapping the same item again reuses the downloaded battle data instead of requesting
             // it again.
-            if( currentItem == item && battleDirection != null )
+            if( currentItem == item && currentData == item.data && battleDirection != null )
             {
                 battleLoader.BattleStart( battleDirection, 0, 0, false, false,false );
             }
@@ -150,6 +151,7 @@ namespace FreeBattle
             {
                 battleDirection = null;
                 currentItem = item;
+                currentData = item.data;
                 DefaultService protocol = new DefaultService();
                 protocol.url = "freebattle/choice/history/replay/";
                 protocol.request.param.Add( "no", item.data.no.ToString() );
