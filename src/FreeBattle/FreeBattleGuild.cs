@@ -226,9 +226,9 @@ namespace FreeBattle
             {
                 pid1  = battleData.party_list[hostSelctIndex].pid.ToString();
             }
-            // Assumes a member lookup has already filled chgrUser. Nothing here checks it for
-            // null.
-            uid2 = guildUserData.chgrUser.favorite.uid;
+            // Assumes a member lookup has already run. A missing chgrUser leaves uid2 empty, so
+            // no request is sent.
+            uid2 = guildUserData.chgrUser != null ? guildUserData.chgrUser.favorite.uid : string.Empty;
             if (chgrSelctIndex >= 0 && chgrSelctIndex < guildUserData.party_list.Count)
             {
                 pid2  = guildUserData.party_list[chgrSelctIndex].pid.ToString();
@@ -263,6 +263,7 @@ namespace FreeBattle
                 switch (status)
                 {
                     case 3: // ユーザーが非存在
+                        SceneManager.instance.HideLoading(0.0f, false);
                         errorPopup.Show(Localization.Get("BTL_USER_NOT_EXISTS"), OnErrorPopupClosed);
                         break;
                     case 0: // 正常

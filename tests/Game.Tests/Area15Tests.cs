@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Player;
 using UnityEngine;
@@ -182,6 +183,22 @@ public class Area15Tests
 		rows[0].OnPressButton();
 		Until(() => PlayerHost.Find("Battle") != null);
 		Assert.Equal("1", GameWorld.server.api.requests.Last(q => q.Key.Trim('/') == "freebattle/choice/history/replay").Value["no"].ToString());
+	}
+
+	[Fact]
+	public void AGuildDuelWithAMemberWhoLeftShowsTheErrorAndHidesTheLoading()
+	{
+		OpenFree(true);
+		Run("send FreeBattle/guild OnPressSelect");
+		PlayerHost.Find("FreeBattle/guild/selectMemberPopup").GetComponentsInChildren<FreeBattle.GuildMember>().First(m => m.data.name == "Azure Master").OnPressButton();
+		Until(() => Active("FreeBattle/guild/battlePanel"));
+		// The server answers that the chosen member is gone.
+		GameWorld.server.api.failOnce["freebattle/guild/battle"] = new KeyValuePair<int, Dictionary<string, object>>(0, new Dictionary<string, object> { { "status", 3 } });
+		Run("send FreeBattle/guild OnPressBattle");
+		PlayerHost.Wait(2f);
+		Assert.True(Active("FreeBattle/guild/errorPopup"));
+		Assert.Equal("BTL_USER_NOT_EXISTS", Text("FreeBattle/guild/errorPopup/msgLabel"));
+		Assert.False(MonoSingleton<SceneManager>.instance.isLoadingActive);
 	}
 
 	[Fact]
