@@ -59,11 +59,13 @@ namespace FreeBattle
         private int                     partySelectIndex;
 
         private bool                    disableButton;
+        private bool                    exiting;
 
         public override bool IsReady()
         {
             // Stops any running poll before the new room data arrives.
             checkTime           = 0.0f;
+            exiting             = false;
             battleButton.gameObject.SetActive(true);
             nextButton.gameObject.SetActive(false);
             hostInfo.winAnim.gameObject.SetActive(false);
@@ -163,6 +165,10 @@ namespace FreeBattle
         // リクエスト受信
         public void OnReceiveProtocol(ProtocolService.ProtocolServiceBase service)
         {
+            if (exiting)
+            {
+                return;
+            }
             // Every room reply, from entering or polling, replaces roomData and reloads both icons
             // before the screen refreshes.
             roomData = new BattleRoomData(service.responseObject.param);
@@ -483,6 +489,8 @@ namespace FreeBattle
         {
             if (obj != null && obj.ToString() == "yes")
             {
+                checkTime                               = 0.0f;
+                exiting                                 = true;
                 ProtocolService.DefaultService  service = new ProtocolService.DefaultService();
                 service.url                             = "freebattle/room/exit/";
                 service.onRecieveResponse               += OnReceiveExitProtocol;
