@@ -78,8 +78,9 @@ public class FriendListView : FriendView {
 			var item = NGUITools.AddChild (container.gameObject, prefabItem);
 
 			FriendListItem friendItem = item.GetComponent<FriendListItem> ();
-			// Only onMessage is set here; removal goes through the popup.
+			// onMessage opens the chat; onRemoveRequest opens the removal popup.
 			friendItem.onMessage = OnMessage;
+			friendItem.onRemoveRequest = OnRemoveRequest;
 			
 			OnInitializeItem (item, 0, i);
 		}
