@@ -177,9 +177,8 @@ public class GachaDetail : MonoBehaviour
 	private void InitSelectDetail()
 	{
 		selectView.SetActive(true);
-		// Reads selected.category before the null check below, so select mode needs "selected" in
-		// the response.
-		var category = Localization.Get(detailData.selected.category == BonusData.ITEMCATEGORY.CARD ? "CMN_CHARACTER" : "CMN_ACCESSORY");
+		// Without "selected" in the response, the accessory wording is used.
+		var category = Localization.Get(detailData.selected != null && detailData.selected.category == BonusData.ITEMCATEGORY.CARD ? "CMN_CHARACTER" : "CMN_ACCESSORY");
 		titleLabel.text = Localization.Format("GACHA_SELECT_CARD_FORMAT", category);
 		selectHeaderLabel.text = Localization.Format("GACHA_CHOOSING_CARD_FORMAT_2", category);
 
