@@ -120,6 +120,8 @@ public class GachaBillbord : MonoBehaviour {
 
 	//メッセージを更新
 	private void UpdateMessage() {
+		CancelInvoke("OnTweenFinished");
+		tween.enabled = false;
 		// Read before the label text changes, so scrolling compares against the visible clip
 		// width.
 		var width = panel.width;
