@@ -230,7 +230,7 @@ public class GachaListItem : MonoBehaviour
 				switch(gBtn.type) {
 				case GTYPE.Single:
 					t = gTables[GTYPE.Single];
-					if(data.bonusGacha != null) {
+					if(data.bonusGacha != null && t != null) {
 						// Overwrites the shared table's price with the bonus price and drops its
 						// popup text, so the data object itself changes.
 						t.priceNow = data.bonusGacha.aftr;
@@ -240,7 +240,7 @@ public class GachaListItem : MonoBehaviour
 
 				case GTYPE.Multi:
 					t = gTables[GTYPE.Multi];
-					if(data.bonusGacha != null) {
+					if(data.bonusGacha != null && t != null) {
 						t.priceNow = data.bonusGacha.aftr;
 						t.popup_text = null;
 					}
