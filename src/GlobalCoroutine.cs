@@ -15,7 +15,7 @@ public class GlobalCoroutine : MonoBehaviour {
 	}
 
 	IEnumerator Do(IEnumerator src) {
-		while (src.MoveNext()) yield return null;
+		while (src.MoveNext()) yield return src.Current;
 		Destroy(gameObject);
 	}
 
