@@ -227,6 +227,10 @@ namespace Guild
                     // Each entry is parsed once for the NG check and again for the kept list.
                     this.chatRoom.UpdateMessages(this.messages = (messageParam as object[]).Where(o => !MonoSingleton<DataManager>.instance.FindNGWord(new MessageRoomData.MessageData(o as IDictionary<string, object>).msg)).Select(o => new MessageRoomData.MessageData(o as IDictionary<string, object>)).ToList());
                 }
+                else
+                {
+                    this.chatRoom.UpdateMessages(this.messages = new List<MessageRoomData.MessageData>());
+                }
 
                 var pos = 0.0f;
 
