@@ -118,14 +118,15 @@ namespace Guild
                 permStatus = int.Parse(resValue.ToString());
             }
 
-            // A non-zero status leads only to the guild top; the dialog gets no new text and is
-            // not activated here.
+            // A non-zero status leads only to the guild top; the dialog is shown and its OK
+            // moves there.
             if (status != 0)
             {
                 eventDelegate = new EventDelegate(this, "OnClickDialogOkToEntry");
                 this.msgDialog.onOkBtn.Add(eventDelegate);
                 this.msgDialog.Init(Localization.Get("GLD_MASTER_DELEGATE"),
                                     Localization.Get("GLD_IS_DROPPED"));
+                this.msgDialog.gameObject.SetActive(true);
             }
             else
             {

@@ -247,6 +247,25 @@ public class Area12JobsTests
 	}
 
 	[Fact]
+	public void HandingOverAfterBeingDroppedShowsTheDialogThatLeadsToEntry()
+	{
+		OpenHome(NewName());
+		long mika = Member("Mika").uid;
+		OpenMasterMenu();
+		Run("send " + M + " OnClickMasterDelegateMaster");
+		Tap(L, mika);
+		// The server answers that the player is no longer in the guild.
+		GameWorld.server.api.failOnce["guild/delegateauth"] = new KeyValuePair<int, Dictionary<string, object>>(0, new Dictionary<string, object> { { "status", 1 } });
+		Run("send " + "GuildHome/delegateMasterConfirm OnClickOk");
+		Assert.True(PlayerHost.Find("GuildHome/delegateMasterDialog").activeInHierarchy);
+		Assert.Equal("GLD_IS_DROPPED", Text("GuildHome/delegateMasterDialog/labelMessage"));
+		// Its OK goes through entry, which hands the player on to the home again.
+		var before = PlayerHost.Find("GuildHome");
+		Run("send " + "GuildHome/delegateMasterDialog OnTap");
+		WaitHome(before);
+	}
+
+	[Fact]
 	public void MasterScoutsAPlayerFoundByRank()
 	{
 		OpenHome(NewName());
