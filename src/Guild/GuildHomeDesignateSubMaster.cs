@@ -124,14 +124,14 @@ namespace Guild
                 positionStatus = int.Parse(resValue.ToString());
             }
 
-            // A non-zero status only sets up the jump to the guild top; the dialog is not
-            // activated in this branch.
+            // A non-zero status sets up the jump to the guild top and shows the dialog.
             if (status != 0)
             {
                 eventDelegate = new EventDelegate(this, "OnClickDialogOkToEntry");
                 this.msgDialog.onOkBtn.Add(eventDelegate);
                 this.msgDialog.Init(Localization.Get("GLD_ASSIGN_SUB_MASTER"),
                                     Localization.Get("GLD_IS_DROPPED"));
+                this.msgDialog.gameObject.SetActive(true);
             }
             else
             {
