@@ -139,12 +139,14 @@ namespace Guild
                 invStatus = int.Parse(resValue.ToString());
             }
 
-            // A non-zero status only sets up the jump to the guild top; the dialog is not given
-            // new text or activated here.
+            // A non-zero status shows an error dialog whose OK button jumps to the guild top.
             if (status != 0)
             {
                 eventDelegate = new EventDelegate(this, "OnClickDialogOkToEntry");
                 this.msgDialog.onOkBtn.Add(eventDelegate);
+                this.msgDialog.Init(Localization.Get("GLD_INVITE"),
+                                    Localization.Get("GLD_IS_DROPPED"));
+                this.msgDialog.gameObject.SetActive(true);
             }
             else
             {
@@ -240,12 +242,15 @@ namespace Guild
                 favStatus = int.Parse(resValue.ToString());
             }
 
-            // As with invites, a non-zero status only sets up the jump to the guild top and shows
-            // no dialog.
+            // As with invites, a non-zero status shows an error dialog whose OK button jumps to
+            // the guild top.
             if (status != 0)
             {
                 eventDelegate = new EventDelegate(this, "OnClickDialogOkToEntry");
                 this.msgDialog.onOkBtn.Add(eventDelegate);
+                this.msgDialog.Init(Localization.Get("GLD_FAVORITE"),
+                                    Localization.Get("GLD_IS_DROPPED"));
+                this.msgDialog.gameObject.SetActive(true);
             }
             else
             {
