@@ -137,8 +137,9 @@ namespace Guild
     {
       if (this.onFinishedVoice == null || MonoSingleton<SoundManager>.instance.IsPlayingVoice())
         return;
-      this.onFinishedVoice();
+      GuildNavi.OnFinishedCallback finishedVoice = this.onFinishedVoice;
       this.onFinishedVoice = (GuildNavi.OnFinishedCallback) null;
+      finishedVoice();
     }
 
     public delegate void OnFinishedCallback();
