@@ -263,8 +263,8 @@ public class GuildBattle : MonoBehaviour
 			foreach (BattleLog item in battleLog)
 			{
 				// Four pixels of spacing are added to each row. The first row's centre is at half
-				// its height and each later row sits lower by its own height; e.g. heights 40 and
-				// 60 give positions 20 and -20.
+				// its height and each later row sits lower by half the previous row's height plus
+				// half its own; e.g. heights 40 and 60 give positions 20 and -30.
 				int height = itemPrefab.CalcHeight(item.text) + 4;
 				ListItem li = new ListItem(item.time, item.text);
 				if (first == true)
@@ -272,9 +272,13 @@ public class GuildBattle : MonoBehaviour
 					pos = height / 2.0f;
 					first = false;
 				}
+				else
+				{
+					pos -= height / 2.0f;
+				}
 				li.size = height;
 				li.pos = pos;
-				pos -= height;
+				pos -= height / 2.0f;
 				listItems.Add(li);
 			}
 			// Restores the scroll position saved before a refresh, so new log lines do not jump
