@@ -30,7 +30,7 @@ namespace GuildBattle {
 			// At most five slot entries are kept; chain slots beyond the fifth are ignored.
 			for(int i=0; i<5; i++) {
 				if(i < chain.slots.Count) {
-					this.slotdata.Add(new SlotData(chain.slots[i]));
+					this.slotdata.Add(!string.IsNullOrEmpty(chain.slots[i]) ? new SlotData(chain.slots[i]) : null);
 				}
 			}
 			// chain.index is range-checked against items only after loading, in OnLoadAsset.
