@@ -126,17 +126,16 @@ namespace GuildBattle
 					}
 				}
 			}
-			// When the chain timer runs out, the effect panel is swapped out as well, not just the
-			// chain labels.
+			// When the chain timer runs out, the chain labels are hidden.
 			if(this.guildData.chain != 0) {
 				// チェイン
 				float rem = this.guildData.GetChainRemain();
 				if(rem > 0) {
 					SetRemain(chRemainLabel, rem, Localization.Get("GLD_REMAIN_CHAIN"));
 				} else {
-					if(enablePanel.activeSelf) {
-						enablePanel.gameObject.SetActive(false);
-						disablePanel.gameObject.SetActive(true);
+					if(chainLabel.gameObject.activeSelf) {
+						chainLabel.gameObject.SetActive(false);
+						chRemainLabel.gameObject.SetActive(false);
 					}
 				}
 			}
