@@ -113,7 +113,7 @@ namespace GuildBattle
             }
             
             // The opponent leader's icon is loaded only when enemy data exists and the leader slot
-            // is not empty. SetEnemyInfo still reads enemyData without a null check.
+            // is not empty. SetEnemyInfo hides the opponent panel when enemyData is null.
             if(this.enemyData != null && this.enemyData.leader_data.mid != 0)
             {
                 this.charAsset.AddLoadMasterId(this.enemyData.leader_data.mid);
@@ -198,7 +198,11 @@ namespace GuildBattle
 
         private void SetEnemyInfo()       
         {
-            this.enemyInfo.panel.gameObject.SetActive(true);
+            this.enemyInfo.panel.gameObject.SetActive(this.enemyData != null);
+            if (this.enemyData == null)
+            {
+                return;
+            }
             this.enemyInfo.name.text = enemyData.name;
             this.enemyInfo.rank.text = enemyData.rank;
             // user_title
