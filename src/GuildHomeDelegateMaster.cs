@@ -98,6 +98,7 @@ public class GuildHomeDelegateMaster : MonoBehaviour {
 			ev = new EventDelegate(this, "OnClickDialogOkToEntry");
 			msgDialog.onOkBtn.Add(ev);
 			msgDialog.Init("マスター権委譲", "ギルドより除名されました");
+			msgDialog.gameObject.SetActive(true);
 		}//脱退済みでなければ
 		else{
 			ev = new EventDelegate(this, "OnClickDialogOk");
