@@ -108,6 +108,7 @@ public class GuildHomeDesignateSubMaster : MonoBehaviour {
 			ev = new EventDelegate(this, "OnClickDialogOkToEntry");
 			msgDialog.onOkBtn.Add(ev);
 			msgDialog.Init("サブマスター任命", "ギルドより除名されました");
+			msgDialog.gameObject.SetActive(true);
 		}//脱退済みでなければ
 		else{
 			ev = new EventDelegate(this, "OnClickDialogOk");
