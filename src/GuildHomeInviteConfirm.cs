@@ -127,12 +127,13 @@ public class GuildHomeInviteConfirm : MonoBehaviour {
 			invstatus = int.Parse(val.ToString());
 		}
 
-		// Any nonzero status takes the removed-from-guild route. No message text is set here, so
-		// the dialog keeps its last text and is not activated in this branch.
+		// Any nonzero status takes the removed-from-guild route.
 		if (retcode != 0) {
 			// ギルドより除名通知
 			ed = new EventDelegate(this, "OnClickDialogOkToEntry");
 			msgDialog.onOkBtn.Add(ed);
+			msgDialog.Init("メンバー勧誘", "ギルドから除名されました");
+			msgDialog.gameObject.SetActive(true);
 		}
 		else {
 			ed = new EventDelegate(this, "OnClickDialogOk");
@@ -218,6 +219,8 @@ public class GuildHomeInviteConfirm : MonoBehaviour {
 			// ギルドより除名通知
 			ed = new EventDelegate(this, "OnClickDialogOkToEntry");
 			msgDialog.onOkBtn.Add(ed);
+			msgDialog.Init("お気に入り", "ギルドから除名されました");
+			msgDialog.gameObject.SetActive(true);
 		}
 		else {
 			ed = new EventDelegate(this, "OnClickDialogOk");
