@@ -88,9 +88,8 @@ public class GuildHomeMemberList : MonoBehaviour
         // Must run before the switch, because the INVITE and APPLY cases write into sortStatus and
         // would fail on a null result on first use.
         InitSortParam();
-        // Resets the attribute filter and direction on every open; sortOrderStatus.SortType stays
-        // NONE unless a case below sets it, so a list that is not INVITE or APPLY is shown in
-        // server order even when a saved sort exists.
+        // Resets the attribute filter and direction on every open; the sort type and direction are
+        // then taken from sortStatus after the switch below, so a saved sort is applied to the rows.
         this.sortOrderStatus.init();
         this.listType = type;
 
@@ -164,6 +163,7 @@ public class GuildHomeMemberList : MonoBehaviour
         // the text derived from sortStatus, which InitSortParam loaded from PlayerPrefs and the
         // INVITE and APPLY cases then forced to LAST_LOGIN.
         labelSortBtn.text = SortMenu.Utility.getSortString(this.sortStatus);
+        ApplySortStatus(this.sortStatus);
         this.loaders = loaders;
         members = data.guildMembers;
         homeData = data;
@@ -194,6 +194,29 @@ public class GuildHomeMemberList : MonoBehaviour
         // so each scene that hosts this list keeps its own choice.
         this.sortStatus.guildType = (SortMenu.GUILD_TYPE)PlayerPrefs.GetInt(this.sortKey, 1);
         this.sortStatus.orderType = (SortMenu.ORDER_TYPE)PlayerPrefs.GetInt(this.orderKey, 1);
+    }
+
+    private void ApplySortStatus(SortMenu.Result result)
+    {
+        switch (result.guildType)
+        {
+            case SortMenu.GUILD_TYPE.JOIN_DATE:
+                this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.JOINED_DATE;
+                break;
+            case SortMenu.GUILD_TYPE.LAST_LOGIN:
+                this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.LAST_LOGIN;
+                break;
+            case SortMenu.GUILD_TYPE.USER_RANK:
+                this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.USER_RANK;
+                break;
+            case SortMenu.GUILD_TYPE.USER_POWER:
+                this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.USER_POWER;
+                break;
+            default:
+                this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.NONE;
+                break;
+        }
+        this.sortOrderStatus.isAsc = result.orderType != SortMenu.ORDER_TYPE.DESC;
     }
 
     public void SaveSortParam()
