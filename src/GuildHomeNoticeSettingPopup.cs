@@ -60,12 +60,12 @@ public class GuildHomeNoticeSettingPopup : MonoBehaviour
             permStatus = int.Parse(tmp.ToString());
         }
 
-        // A non-zero status only registers the entry handler; the dialog keeps whatever title and
-        // text it had before.
+        // A non-zero status registers the entry handler and shows the removed-from-guild message.
         if (status != 0)
         {
             var msgOkBtn = new EventDelegate(this, "OnClickDialogOkToEntry");
             msgDialog.onOkBtn.Add(msgOkBtn);
+            msgDialog.Init("連絡板更新", "ギルドより除名されました");
         }
         else
         {
