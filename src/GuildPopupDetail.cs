@@ -509,7 +509,7 @@ public class GuildPopupDetail : GuildPopup
 
 	/// <summary>
 	/// Shows the joined message only when the response holds a positive gid. Otherwise no dialog
-	/// opens, and this view, already hidden by the click handler, stays hidden.
+	/// opens, and this view, already hidden by the click handler, is shown again.
 	/// </summary>
 	public void JoinedGuild(System.Collections.Generic.IDictionary<string, object>data, string caption, string funcName)
 	{
@@ -535,6 +535,10 @@ public class GuildPopupDetail : GuildPopup
 
 			msgDialog.Init( caption, "ギルド" + guildName + "に\n加入しました" );
 			msgDialog.gameObject.SetActive( true );
+		}
+		else
+		{
+			gameObject.SetActive( true );
 		}
 	}
 
