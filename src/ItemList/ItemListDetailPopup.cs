@@ -11,6 +11,7 @@ namespace ItemList {
 		/// <summary>
 		/// Each view switches a single group object on or off.
 		/// </summary>
+		[Serializable]
 		private class BaseView {
 			[SerializeField] private GameObject baseGroup;
 			public virtual void Show() {
@@ -60,7 +61,7 @@ namespace ItemList {
 				label1.text = Localization.Format("ITEM_RECOVER_QUESTPT_FORMAT",
 					item.name, Environment.NewLine, item.ef_val);
 				label2.text = Localization.Format("ITEM_RECOVER_QUESTPT_CHANGE_FORMAT",
-					item.num, (item.num - beforNum), Environment.NewLine, beforeQpt, (beforeQpt + item.ef_val));
+					item.num, (item.num - beforNum), Environment.NewLine, beforeQpt, Mathf.Min(beforeQpt + item.ef_val, MonoSingleton<DataManager>.instance.playerData.qptmax));
 				base.Show();
 			}
 		}
@@ -70,13 +71,14 @@ namespace ItemList {
 			[SerializeField] private UILabel     label;
 			[SerializeField] private GameObject  remain;
 			[SerializeField] private GameObject  noRemain;
+			[NonSerialized] public int beforeQpt;
 
 			public void Show(ItemListData.Item item, bool is_enable, int afterNum) {
-				// Player data must already hold the updated quest points, because the old value is
-				// rebuilt as qpt - ef_val.
+				// Player data must already hold the updated quest points; the old value is the
+				// one captured when the item was used.
 				int qpt  = MonoSingleton<DataManager>.instance.playerData.qpt;
 				label.text = Localization.Format("ITEM_RECOVER_QUESTPT_CHANGE_FORMAT",
-					item.num, afterNum, Environment.NewLine, (qpt - item.ef_val), qpt);
+					item.num, afterNum, Environment.NewLine, beforeQpt, qpt);
 				remain.SetActive(is_enable);
 				noRemain.SetActive(!is_enable);
 				base.Show();
@@ -125,6 +127,7 @@ namespace ItemList {
 		//結果表示
 		public void ShowResult(bool is_enable, int remains) {
 			confirmView.Hide();
+			resultView.beforeQpt = beforeQpt;
 			resultView.Show(data, is_enable, remains);
 		}
 	}

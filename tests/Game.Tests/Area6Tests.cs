@@ -209,6 +209,24 @@ public class Area6Tests
 		Assert.Equal(before + 3, GameWorld.server.api.requests.Count(r => r.Key.Trim('/') == "item/use"));
 	}
 
+	[Fact]
+	public void ItemUseShowsQuestPointsUpToTheCapAndThePointsBefore()
+	{
+		GameWorld.Login();
+		var root = Open(SceneId.ItemList, null);
+		PlayerHost.Wait(2f);
+		int qpt = MonoSingleton<DataManager>.instance.playerData.qpt, max = MonoSingleton<DataManager>.instance.playerData.qptmax;
+		var row = root.GetComponentsInChildren<UILabel>(true).First(l => l.name == "_name" && l.text == "Stamina Potion").transform.parent.gameObject;
+		row.SendMessage("OnTap");
+		PlayerHost.Execute("send ItemList/detailPopup OnClickConfirm");
+		// The potion restores all quest points: the confirmation shows them refilled to the cap, not beyond it.
+		Assert.EndsWith(qpt + " " + max, Text("ItemList/detailPopup/label2"));
+		PlayerHost.Execute("send ItemList/detailPopup OnClickUse");
+		PlayerHost.Wait(1f);
+		// The result shows the points the player had before the use.
+		Assert.EndsWith(qpt + " " + MonoSingleton<DataManager>.instance.playerData.qpt, Text("ItemList/detailPopup/label"));
+	}
+
 	/// <summary>My Page's "MyChar" menu opens the player's own profile (its loader's onLoad is wired in the scene file, so it is sent).</summary>
 	static void OpenOwnProfile()
 	{
