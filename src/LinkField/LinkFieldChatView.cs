@@ -28,6 +28,7 @@ namespace LinkField
         }
         private LinkFieldData data;
         private bool isPending = false;
+        private string pendingText = null;
         /// <summary>
         /// Fallback item height used before any message has been measured; OnRealIndex and
         /// OnRealItemPos assume the same 99999 step.
@@ -95,7 +96,7 @@ namespace LinkField
                     if (isPending)
                     {
                         isPending = false;
-                        OnSend();
+                        OnSendActual(pendingText);
                     }
                 });
             
@@ -302,6 +303,7 @@ namespace LinkField
                     chatLogPopup.ClearInput();
                 },
                 connectionFailureCallback:() => {
+                    pendingText = text;
                     isPending = true;
                 }
             );
