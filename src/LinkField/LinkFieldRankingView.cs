@@ -13,6 +13,8 @@ namespace LinkField
 
 		// 周回数
 		private int before_days;
+		// 周回数を受け取り済みか
+		private bool hasBeforeDays;
 
 		// 周回ランキングのリスト
 		private List<LinkFieldRankingPrefab.Data> rankingDataList = new List<LinkFieldRankingPrefab.Data>();
@@ -35,12 +37,16 @@ namespace LinkField
 				int day = int.Parse(o.ToString());
 				// The same day count as last time just re-shows the cached list, with no parse and
 				// no load.
-				if (day == before_days)
+				if (hasBeforeDays && day == before_days)
 				{
 					SetActive(true);
 					return;
 				}
-				else before_days = day;
+				else
+				{
+					before_days = day;
+					hasBeforeDays = true;
+				}
 			}
 
 			// ランキング
