@@ -765,6 +765,7 @@ public class LoginBonus : MonoBehaviour
 
 	public void OnFinishedMikoSpeak()
 	{
+		SkipMask.SetActive(false);
 		// This is registered before Init starts the mark, so it runs once the mark has flown onto
 		// today's cell.
 		EventDelegate.Add(AnimatedGetMark.position.onFinished, delegate
@@ -788,18 +789,25 @@ public class LoginBonus : MonoBehaviour
 		getPopup.Show(data);
 		todayGetItem.GetMaskShowWhenSkip();
 		// roop_now is the 1-based block of ten that today's claim lands in, and roop_last is the
-		// number of full blocks in the data. With 19 gotten and 30 entries, roop_now = 2 and
-		// roop_last = 3.
+		// number of blocks in the data, counting a partial last block. With 19 gotten and 30
+		// entries, roop_now = 2 and roop_last = 3.
 		int roop_now = itemDatas.Count((LoginBonusItem.Data i) => i.isGotten) / 10 + 1;
-		int roop_last = itemDatas.Count / 10;
+		int roop_last = (itemDatas.Count + 9) / 10;
 		// This runs only when today's claim is the last slot of a block (gotten % 10 == 9) and a
-		// later block exists. The grid is then refilled with the next ten entries while the popup
-		// covers it. It assumes the next block holds a full ten data entries.
+		// later block exists. The grid is then refilled with the next entries while the popup
+		// covers it, and cells past the end of the data are hidden.
 		if (roop_last != roop_now && itemDatas.Count((LoginBonusItem.Data i) => i.isGotten) % 10 == 9)
 		{
 			for (int i = 0; i < 10; i++)
 			{
-				yield return StartCoroutine(ResetIcons(i, i + roop_now * 10));
+				if (i + roop_now * 10 < itemDatas.Count)
+				{
+					yield return StartCoroutine(ResetIcons(i, i + roop_now * 10));
+				}
+				else
+				{
+					items[i].gameObject.SetActive(false);
+				}
 			}
 		}
 		yield return new WaitForSeconds(1f);
