@@ -31,7 +31,7 @@ namespace MultiBattle
 		float checkInterval = CHECKTIMEPERIOD;	// ステータス照会間隔
 		/// <summary>
 		/// Absolute Time.time at which the next poll fires. Zero pauses polling, so every request
-		/// clears it, and only OnActive re-arms it.
+		/// clears it, and OnActive or the invite response re-arms it.
 		/// </summary>
 		float checkTime;	
 		CharacterIconAsset iconAsset;
@@ -342,8 +342,14 @@ namespace MultiBattle
 			returnCode = info.rcode;
 
 			if(returnCode != RCODE.SUCCESS) { 
-				MultiBattlePopup.ShowAlert(info.err_info, OnCloseAlert);
+				MultiBattlePopup.ShowAlert(info.err_info, OnCloseInviteAlert);
+			} else {
+				checkTime = Time.time + checkInterval;
 			}
+		}
+		void OnCloseInviteAlert(object o)
+		{
+			checkTime = Time.time + checkInterval;
 		}
 		void OnCloseSelectParty(object o)
 		{
