@@ -187,6 +187,7 @@ namespace MultiBattle
 			// The status is replaced even on an error code, so later reloads use the server's
 			// latest state.
 			this.roomStatus = info.status;
+			this.lastCheckTime = Time.time;
 			if (this.returnCode == RCODE.NONE)
 			{
 				this.Reload();
