@@ -76,7 +76,7 @@ namespace MultiBattle
         private List<int> stampAtlasAssetIds = new List<int>();
         private List<long> myOwnStampMids = new List<long>();
 
-        private IEnumerable<long> actualUseStampMids;
+        private IEnumerable<long> actualUseStampMids = Enumerable.Empty<long>();
 
         private RoomStatus data
         {
@@ -350,13 +350,13 @@ namespace MultiBattle
 
             panels.ForEach(p =>
             {
-                if (p.depth > panelDepthAdjust)
+                if (p.depth >= panelDepthAdjust)
                 {
                     p.depth -= panelDepthAdjust;
                 }
             });
 
-            if (parentPanel.depth > panelDepthAdjust)
+            if (parentPanel.depth >= panelDepthAdjust)
             {
                 parentPanel.depth -= panelDepthAdjust;
             }
