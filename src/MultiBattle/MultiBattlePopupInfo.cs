@@ -173,6 +173,9 @@ namespace MultiBattle {
 			loader.Clear();
 			foreach (var d in contents) {
 				foreach (var c in d.chars) {
+					if (c.chara == null || c.chara.mid == 0) {
+						continue;
+					}
 					if (c.chara.isMonster) {
 						monsterAsset.AddLoadMasterId(c.chara.mid);
 					}
@@ -294,9 +297,16 @@ namespace MultiBattle {
 		/// キャラアイコン押下
 		/// </summary>
 		private void OnClickIcon(MultiCharaIcon icon) {
-			// The icon's name is the character slot, which CenterOn treats as a position in the
+			// The icon's name is the character slot, which is mapped to its position in the
 			// items list.
-			CenterOn(int.Parse(icon.name));
+			CenterOn(ItemPosition(int.Parse(icon.name)));
+		}
+
+		/// <summary>
+		/// Position in the items list of the item for the given character slot, or -1.
+		/// </summary>
+		private int ItemPosition(int slot) {
+			return items.FindIndex(x => x.index == slot);
 		}
 
 		/// <summary>
@@ -323,10 +333,11 @@ namespace MultiBattle {
 				// Centering on an object that is not a skill item keeps the old currentIndex but
 				// still refreshes the icons and arrows.
 				UpdateSelectIcon();
-				leftButton.SetActive(currentIndex != 0);
+				int pos = ItemPosition(currentIndex);
+				leftButton.SetActive(pos > 0);
 				// The arrows hide at the ends, for example with 3 items the right arrow hides at
 				// index 2.
-				rightButton.SetActive(currentIndex < items.Count - 1);
+				rightButton.SetActive(pos < items.Count - 1);
 			}
 		}
 
@@ -348,11 +359,12 @@ namespace MultiBattle {
 		/// 矢印ボタン押下
 		/// </summary>
 		public void OnPressArrow(GameObject go) {
+			int pos = ItemPosition(currentIndex);
 			if (go.name == "right") {
-				CenterOn(currentIndex + 1);
+				CenterOn(pos + 1);
 			}
 			else if (go.name == "left") {
-				CenterOn(currentIndex - 1);
+				CenterOn(pos - 1);
 			}
 		}
 
