@@ -8,6 +8,11 @@ public class MutliFingersScreenTouch : MonoBehaviour {
 		EasyTouch.On_TouchStart += On_TouchStart;
 	}
 	
+	// Unsubscribe from event while disabled
+	void OnDisable(){
+		EasyTouch.On_TouchStart -= On_TouchStart;
+	}
+	
 	// Unsbscribe fo event
 	void OnDestroy(){
 		EasyTouch.On_TouchStart -= On_TouchStart;
