@@ -66,6 +66,7 @@ public class PartyDropIcon : MonoBehaviour {
 	protected bool _isEnable = true;
 	protected UICamera.MouseOrTouch _touch;
 	protected Vector3 _touchPos = Vector3.zero;
+	private bool _isDragging;
 
 	// メソッド
 	public virtual object GetData() { return null; }
@@ -161,6 +162,7 @@ public class PartyDropIcon : MonoBehaviour {
 	private void OnPress( bool isDown ) {
 		if( isDown ) {
 			_touch = UICamera.currentTouch;
+			_isDragging = false;
 			_touchPos = UICamera.currentCamera.ScreenToWorldPoint( UICamera.lastEventPosition );
 		} else {
 			_touch = null;
@@ -169,7 +171,10 @@ public class PartyDropIcon : MonoBehaviour {
 
 	// ドラッグ開始時
 	private void OnDrag( Vector2 delta ) {
-		OnLongTapIcon();
+		if( !_isDragging ) {
+			_isDragging = true;
+			OnLongTapIcon();
+		}
 	}
 
 
