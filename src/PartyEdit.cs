@@ -185,6 +185,7 @@ public class PartyEdit : PopupParentInterface
 
 		// Everything queued above loads in a single batch, and OnLoadAsset is then expected to
 		// run.
+		EventDelegate.Set(loader.onLoad, OnLoadAsset);
 		loader.Load();
 	}
 
@@ -594,9 +595,10 @@ public class PartyEdit : PopupParentInterface
 
 		object outValue;
 		// When the server returns a message, it means the setup was rejected. The alert is shown
-		// and nothing is updated. Loading is not hidden on this path, because OnLoadUpdateAsset
-		// never runs.
+		// and nothing is updated. Loading is hidden here, because OnLoadUpdateAsset
+		// never runs on this path.
 		if( dic.TryGetValue("message", out outValue) ) {
+			MonoSingleton<SceneManager>.instance.HideLoading();
 			Alert.cautionDesc = outValue.ToString();
 			MonoSingleton<SceneManager>.instance.AddScene( SceneId.Alert );
 			return;
