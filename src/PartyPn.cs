@@ -342,6 +342,7 @@ public class PartyPn : MonoBehaviour
 		if (source.TryGetValue("message", out value))
 		{
 			Alert.cautionDesc = value.ToString();
+			MonoSingleton<SceneManager>.instance.HideLoading();
 			MonoSingleton<SceneManager>.instance.AddScene(SceneId.Alert, null);
 			return;
 		}
