@@ -32,8 +32,8 @@ namespace PresentBox
 			// Selected only when the given list contains this button's rarity; a null list means
 			// none selected.
 			this.toggle.Set(rares != null && rares.Any(r => r == this.rare), true);
-			// Tapping is allowed only when no preset list was given.
-			this.col.enabled = (rares == null);
+			// Tapping is always allowed so the user can change the filter.
+			this.col.enabled = true;
 			this.isInited = true;
 		}
 	}
