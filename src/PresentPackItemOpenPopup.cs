@@ -10,9 +10,10 @@ using System.Collections.Generic;
 public class PresentPackItemOpenPopup : MonoBehaviour
 {
     /// <summary>
-    /// BaseView has no Serializable attribute, but each derived view does, which lets its baseGroup
+    /// BaseView and each derived view carry the Serializable attribute, which lets baseGroup
     /// be set in the inspector.
     /// </summary>
+    [Serializable]
     class BaseView
     {
         [SerializeField]
