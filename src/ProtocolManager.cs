@@ -865,8 +865,8 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
         // Each request takes a ticket and waits until it reaches the head, so only one request is
         // in flight at a time and they run in call order.
         _waitQueue.Enqueue(taskKey);
-        // Every exit path reaches OnFinishRequest, which dequeues the head; cancelling or skipping
-        // while still waiting therefore removes another request's ticket.
+        // A request cancelled or skipped while still waiting removes only its own ticket; every
+        // other exit path reaches OnFinishRequest, which dequeues the head.
         while (_waitQueue.Peek() != taskKey)
         {
             if (disableAllRequest)
@@ -885,6 +885,15 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
                 cancelled = true;
                 break;
             }
+        }
+        if ((skipRequest || cancelled) && _waitQueue.Peek() != taskKey)
+        {
+            RemoveWaitTicket(taskKey);
+            if (service.isLoading)
+            {
+                MonoSingleton<SceneManager>.instance.HideLoading(0.0f);
+            }
+            yield break;
         }
         taskKey = null;
 
@@ -1137,6 +1146,19 @@ public class ProtocolManager : MonoSingleton<ProtocolManager>
         }
         // Removes the queue head, assuming this request owned it.
         _waitQueue.Dequeue();
+    }
+
+    private void RemoveWaitTicket(object key)
+    {
+        int count = _waitQueue.Count;
+        for (int i = 0; i < count; i++)
+        {
+            object item = _waitQueue.Dequeue();
+            if (item != key)
+            {
+                _waitQueue.Enqueue(item);
+            }
+        }
     }
 
     public void EnableAllRequest()
