@@ -724,6 +724,7 @@ public class QuestArea : MonoBehaviour
 		if( currentPopup != null ) {
 			currentPopup.gameObject.SetActive( false );
 			currentPopup = null;
+			( detailSwitch.gameObject.GetComponent<BoxCollider>() ).enabled = true;
 		}
 	}
 

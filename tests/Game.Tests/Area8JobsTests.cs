@@ -132,6 +132,17 @@ public class Area8JobsTests
 		Assert.Equal("Quest 1004", Text(Popups + "questPopup/scrollView/listPrefab#2/questName"));
 	}
 
+	/// <summary>A tap outside the area's popups closes them and lets the detail panel be dragged open again.</summary>
+	[Fact]
+	public void QuestAreaCancelLetsTheDetailPanelBeDraggedAgain()
+	{
+		GameWorld.Login();
+		OpenQuestList(1);
+		Assert.False(PlayerHost.Find("QuestArea/detailSwitch").GetComponent<BoxCollider>().enabled);
+		PlayerHost.Execute("send QuestArea OnClickCancel");
+		Assert.True(PlayerHost.Find("QuestArea/detailSwitch").GetComponent<BoxCollider>().enabled);
+	}
+
 	/// <summary>A quest's detail offers its rewards page (the server's show_reward), which lists its drops and the times cleared (twice).</summary>
 	[Fact]
 	public void QuestDetailOpensItsRewardsPage()
