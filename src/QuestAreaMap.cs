@@ -125,6 +125,7 @@ public class QuestAreaMap : MonoBehaviour
 		// DestroyChildren takes effect later, so children are detached now to keep old markers out
 		// of the new layout.
 		markParent.transform.DetachChildren();
+		areaMarks.Clear();
 
 		QuestAreaMark.AreaCursorResource cursorResource;
 		if( chapter.isSurprise ){
