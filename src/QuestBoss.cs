@@ -130,6 +130,9 @@ public class QuestBoss : MonoBehaviour {
 			// auto play; with NONE the battle is skipped and the end flow runs.
 			if(bootParam.retryInfo != null) {
 				if(bootParam.retryInfo.retrystatus != RETRYTYPE.NONE) {
+					main.gameObject.SetActive(true);
+					SceneManager.instance.HideSpineLoading();
+					SceneManager.instance.HideLoading(0.0f);
 					battleLoader.autoSkip = bootParam.autoSkip;
 					battleLoader.BattleContinue(new BattleData.BattleDirection(new Dictionary<string, object>()), 0.0f, 0.0f, true, bootParam.retryInfo.retrystatus == RETRYTYPE.AUTO);
 				}
