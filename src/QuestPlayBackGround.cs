@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 public class QuestPlayBackGround : MonoBehaviour
 {
@@ -22,9 +23,9 @@ public class QuestPlayBackGround : MonoBehaviour
 			}
 
 			name = list[0];
-			x = float.Parse(list[1]);
-			y = float.Parse(list[2]);
-			scale = float.Parse(list[3]);
+			x = float.Parse(list[1], CultureInfo.InvariantCulture);
+			y = float.Parse(list[2], CultureInfo.InvariantCulture);
+			scale = float.Parse(list[3], CultureInfo.InvariantCulture);
 		}
 	}
 
