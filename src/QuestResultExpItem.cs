@@ -180,12 +180,12 @@ public class QuestResultExpItem : MonoBehaviour {
 	/// </summary>
 	public void OnProgressFinished() {
 		if (!UpdateProgress(slider)) {
-			if (friendInfo == null) return;
+			if (prev_level < next_level) levelLabel.text = next_level.ToString();
 
 			// The partner bar runs only if the partner gained experience or levels;
 			// SetProgressInfo overwrites the shared level and exp fields with the partner's
 			// values.
-			if (friendInfo.prev_exp < friendInfo.next_exp || friendInfo.prev_level < friendInfo.next_level) {
+			if (friendInfo != null && (friendInfo.prev_exp < friendInfo.next_exp || friendInfo.prev_level < friendInfo.next_level)) {
 				SetProgressInfo(friendInfo, friendSlider);
 				OnFriendProgressFinished();
 			} else {

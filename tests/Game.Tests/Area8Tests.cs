@@ -199,6 +199,19 @@ public class Area8Tests
 		Assert.False(PlayerHost.Find("QuestResult/userView/supportData").activeSelf);
 	}
 
+	/// <summary>A run with no helper: once a member's exp bar has run, its row shows the exp left to its next level.</summary>
+	[Fact]
+	public void QuestResultWithoutHelperShowsTheExpToTheNextLevel()
+	{
+		GameWorld.Login();
+		StartQuest(1001);
+		PlayToTheBoss();
+		Assert.True(GameWorld.WaitFor("QuestResult/userView", 5f));
+		PlayerHost.Execute("send QuestResult/userView StartRankExpProgress");
+		PlayerHost.Wait(3f);
+		Assert.True(PlayerHost.Find("QuestResult/userView/expItems#1/param/nextExpLabel").activeSelf);
+	}
+
 	/// <summary>A result that reaches the next rank (the server's expmax) shows the rank-up popup, before and after; a tap closes it.</summary>
 	[Fact]
 	public void QuestResultShowsTheRankUpPopupOnARankUp()
