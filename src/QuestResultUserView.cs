@@ -324,10 +324,12 @@ public class QuestResultUserView : MonoBehaviour
     rewardInfo.slider.enabled = false;
     rewardInfo.rankexp.gameObject.SetActive( true );
     rewardInfo.rankexp.text = ((long)Mathf.Clamp( (float)(rewardInfo.next_exp_max - rewardInfo.next_exp), 0, (float)int.MaxValue )).ToString();
+    rewardInfo.rank.text = rewardInfo.next_level.ToString();
 
     // Cleared so that further taps do nothing until the next stage sets a handler.
     onSkip = null;
 
+    CancelInvoke( "OnRankExpProgressEnd" );
     OnRankExpProgressEnd();
   }
 
