@@ -197,7 +197,7 @@ public class QuestWorldMap : MonoBehaviour
 			// The callback goes on the position tween only when no scale tween will run; otherwise
 			// the scale tween carries it, so it fires once.
 			if(transform.localScale.x == scaleMax && callback != null)
-				EventDelegate.Add(tp.onFinished, callback);
+				EventDelegate.Add(tp.onFinished, callback, true);
 			tp.ResetToBeginning();
 			tp.PlayForward();
 			moveTweenCount++;
@@ -212,11 +212,18 @@ public class QuestWorldMap : MonoBehaviour
 			ts.duration = duration;
 			ts.method = method;
 			if(callback != null)
-				EventDelegate.Add(ts.onFinished, callback);
+				EventDelegate.Add(ts.onFinished, callback, true);
 			ts.ResetToBeginning();
 			ts.PlayForward();
 			ResizeLimit(scaleMax);
 			moveTweenCount++;
+		}
+
+		if(moveTweenCount == 0)
+		{
+			OnEndMove();
+			if(callback != null)
+				callback();
 		}
 	}
 
