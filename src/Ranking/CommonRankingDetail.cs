@@ -357,7 +357,7 @@ namespace Ranking
 
 				if (currentView.banner != null)
 				{
-					if(isRookie)
+					if(isRookie && string.IsNullOrEmpty(detailData.banner.url))
 					{
 						currentView.banner.mainTexture = loader.LoadObject ("common/notice/rookie_ranking_banner", "rookie_ranking_banner.png") as Texture2D;
 						currentView.banner.MakePixelPerfect();
