@@ -68,6 +68,7 @@ namespace Ranking
 			this.callback = callback;
 
 			// Each open starts on the monthly tab, whatever tab was last shown.
+			beforeToggle = activeToggle;
 			activeToggle = 0;
 			Reload();
 		}
