@@ -84,7 +84,7 @@ namespace RateBattle
 			}
 		}
 		UIPanel parentPanel;
-		IEnumerable<long> actualUseStampMids;
+		IEnumerable<long> actualUseStampMids = Enumerable.Empty<long> ();
 		ChatStampUtility stampUtility;
 
 		AudioClip se;
@@ -135,8 +135,8 @@ namespace RateBattle
 				se = loader.LoadObject (seAssetName, seFileName) as AudioClip;
 				UpdateRoomStatus (data);
 
-				// actualUseStampMids is null unless the room status carried owned stamps, so Take
-				// would throw without them.
+				// actualUseStampMids is empty unless the room status carried owned stamps, so Take
+				// yields no buttons without them.
 				this.latestUseStamps.Init (stampUtility, this.actualUseStampMids.Take (4), this.SendStamp);
 				this.chatManager.Connect ();
 				// hide list
