@@ -42,6 +42,7 @@ namespace RateBattle
 		private static int CACHECOUNT = 8;
 		private CharacterIconAsset iconAsset;
 		private RateBattleHistoryItem currentItem;
+		private ColosseumData.HistoryData currentHistory;
 
 		[Serializable]
 		public class ButtonInfo
@@ -213,13 +214,14 @@ namespace RateBattle
 			if(item == null) return;
 
 			//再度再生で詳細を造る
-			if(this.currentItem == item && this.battleDirection != null)
+			if(this.currentItem == item && this.currentHistory == item.data && this.battleDirection != null)
 			{
 				this.ExecuteBattle(this.battleDirection);
 			}
 			else
 			{
 				this.currentItem = item;
+				this.currentHistory = item.data;
 				// Cleared so a reply for a different item is not cached under the previous one.
 				this.battleDirection = null;
 
