@@ -114,7 +114,7 @@ namespace SearchGameData {
 			var allSkillList = MonoSingleton<DataManager>.instance.AllSkill2List()
 				.Where( sk => {
 					// A skill passes if its name contains every keyword; otherwise each keyword
-					// must appear in at least one info value. For example, with keywords "fire"
+					// must appear in the name or in at least one info value. For example, with keywords "fire"
 					// and "heal", a skill named "Fire Bolt" whose info mentions "heal" still
 					// matches.
 					bool found = false;
@@ -127,7 +127,7 @@ namespace SearchGameData {
 					}
 					if( found ) {
 						foreach( var text in texts ) {
-							bool find = true;
+							bool find = sname.IndexOf( text ) == -1;
 							foreach( var item in sk.info.Values ) {
 								if( item.ToLower().IndexOf( text ) != -1 ) {
 									find = false;
