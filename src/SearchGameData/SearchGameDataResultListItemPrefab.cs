@@ -21,7 +21,7 @@ namespace SearchGameData {
 				this.accsAsset = new AccessoryIconAsset( loader );
 			}
 
-			// Slots past the end of datas are left as they were, so a shorter array can leave
+			// Slots past the end of datas are hidden, so a shorter array leaves no
 			// icons from an earlier row visible.
 			for( var i = 0; i < 5; i++ ) {
 				if( i < datas.Length ) {
@@ -61,6 +61,9 @@ namespace SearchGameData {
 						this.charIcons[ i ].gameObject.SetActive( false );
 						this.accsIcons[ i ].gameObject.SetActive( false );
 					}
+				} else {
+					this.charIcons[ i ].gameObject.SetActive( false );
+					this.accsIcons[ i ].gameObject.SetActive( false );
 				}
 			}
 		}
