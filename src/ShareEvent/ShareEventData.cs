@@ -377,9 +377,8 @@ namespace ShareEvent
                 }
             }
             if (data.TryGetValue("cpvoice", out value)){
-                // loaders is dereferenced here without a null check, so cpvoice data requires
-                // loaders to be passed.
-                this.campaignVoice = new CampaignVoice(value as IDictionary<string, object>, loaders.loader);
+                // Without loaders the voice is parsed with no loader, so its asset is not queued.
+                this.campaignVoice = new CampaignVoice(value as IDictionary<string, object>, loaders != null ? loaders.loader : null);
             }
         }
     }
