@@ -254,7 +254,7 @@ namespace Shop {
 					
 					// This repeats the filter from GoToTradeList so the current view reflects the
 					// updated lots.
-					if ( this.selectedEvid < 1 ) {
+					if ( this.selectedEvid < 1 || this.selectedData == this.lineupData ) {
 						this.selectedData = this.lineupData;
 						this.selectedEvid = this.eventShopData.eventBanners[0].evid;
 					} else {
