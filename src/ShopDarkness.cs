@@ -439,6 +439,7 @@ public class ShopDarkness : MonoBehaviour
 				loader.onLoad.Clear();
 				resultPopup.onClose = HidePopup;
 				ShowPopup(resultPopup.gameObject);
+				OnLoadCache();
 				// This includes inactive rows. Each row is re-bound by its shopId, and a row with
 				// no match in lineupData keeps its old data.
 				ShopLineupItem[] componentsInChildren = scrollView.GetComponentsInChildren<ShopLineupItem>(true);
