@@ -178,8 +178,8 @@ public class ShopEvent : MonoBehaviour
 		// At most 5 item rows are created and recycled.
 		this.SetScrollView (this.itemScrollView, this.itemPrefab, this.selectedData, OnInitializeShopItem, 5);
 
-		// Currency is taken from the first row's tradeId, so an empty selection throws here.
-		var eventCurrency = eventShopData.currency.FirstOrDefault(c => { return c.mid == this.selectedData[0].tradeId; });
+		// Currency is taken from the first row's tradeId; an empty selection finds no currency.
+		var eventCurrency = this.selectedData.Count == 0 ? null : eventShopData.currency.FirstOrDefault(c => { return c.mid == this.selectedData[0].tradeId; });
 		if (eventCurrency != null) {
 			currency.SetIcon(this.imageLoader, eventCurrency.url);
 			currency.num = eventCurrency.num;
