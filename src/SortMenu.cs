@@ -286,6 +286,9 @@ public class SortMenu : MonoBehaviour
 		equipmentView.Hide();
 		skillView.Hide();
 		abilityView.Hide();
+		guildView.Hide();
+		bookView.Hide();
+		alchemyView.Hide();
 		// ITEM has no case here: no panel is shown, but main is still activated below.
 		switch (bootParam.initStatus.mode)
 		{
