@@ -30,10 +30,16 @@ public class StoryActiveBoard : MonoBehaviour
 		else {
 			// Returns null once the pool is empty and no hidden board is free to reuse.
 			if( boards.Count == 0 ) {
-				return null;
+				if( empty == null ) {
+					return null;
+				}
+				currentBoard = empty;
+				empty = null;
 			}
-			currentBoard = boards[ 0 ];
-			boards.RemoveAt( 0 );
+			else {
+				currentBoard = boards[ 0 ];
+				boards.RemoveAt( 0 );
+			}
 		}
 
 		if( empty != null ) {
