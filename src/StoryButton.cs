@@ -49,8 +49,8 @@ public class StoryButton : MonoBehaviour
 
 	public void OnClick()
 	{
-		if( isShow ) {
-			// The callback runs after half a second, and again for every click within that time.
+		if( isShow && !IsInvoking( "DelayOnClick" ) ) {
+			// The callback runs after half a second; further clicks within that time are ignored.
 			Invoke( "DelayOnClick", 0.5f );
 		}
 	}
