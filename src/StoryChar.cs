@@ -118,6 +118,7 @@ public class StoryChar : MonoBehaviour
         // With the tween never started and no time, the character appears at once; otherwise it
         // fades from its current alpha, which also resumes a half-finished hide.
         if (!this.tweenAlpha.enabled && cmd.time == 0) {
+            this.tweenAlpha.Sample(1f, true);
             return;
         }
         this.tweenAlpha.duration = cmd.time;
