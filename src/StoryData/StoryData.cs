@@ -227,14 +227,14 @@ namespace StoryData
         }
 
         /// <summary>
-        /// Empty or null gives 0; malformed text throws, and float.Parse follows the current
-        /// culture's decimal separator.
+        /// Empty or null gives 0; malformed text throws, and float.Parse uses the invariant
+        /// culture's '.' decimal separator.
         /// </summary>
         public float ToFloat(string data)
         {
             float val = 0.0f;
             if (!string.IsNullOrEmpty(data)) {
-                val = float.Parse(data);
+                val = float.Parse(data, System.Globalization.CultureInfo.InvariantCulture);
             }
             return val;
         }
