@@ -59,6 +59,11 @@ public class StrengthAccesory : MonoBehaviour {
 		StartCoroutine(CreateCard(_delayTime));
 	}
 
+	private void OnDestroy()
+	{
+		StrengthAccesoryEvent.__sendEventDelegate -= ReceiveEvent;
+	}
+
 	IEnumerator CreateCard(float delayTime)
 	{		
 		GameObject sliderObj = EmitEffectPrefab(_sliderPrefab, 0, 0);
