@@ -88,6 +88,8 @@ public class StrengthMixed : MonoBehaviour {
 
 	private Coroutine _A_PartCoroutine;
 
+	private Coroutine _expGaugeCoroutine;
+
 	private bool _expSkipFlag;
 
 	/// <summary>
@@ -101,6 +103,11 @@ public class StrengthMixed : MonoBehaviour {
 		_skipObjectList = new List<GameObject>();
 
 		_A_PartCoroutine = StartCoroutine(EmitAPart());
+	}
+
+	private void OnDestroy()
+	{
+		StrengthMixedEffectEvent.__sendEventDelegate -= ReceiveEvent;
 	}
 
 	/// <summary>
@@ -122,6 +129,9 @@ public class StrengthMixed : MonoBehaviour {
 		_skipObjectList = new List<GameObject>();
 
 		StopCoroutine (_A_PartCoroutine);
+		if (_expGaugeCoroutine != null) {
+			StopCoroutine (_expGaugeCoroutine);
+		}
 
 		StartCoroutine (EmitA2Part ());
 	}
@@ -166,8 +176,10 @@ public class StrengthMixed : MonoBehaviour {
 
 		EmitEffectPrefab (_extendRhombusPrefab, 2f);
 
-		yield return StartCoroutine(EXPGuageEffect(_fromLevel, _toLevel, _fromExpPercent, _toExpPercent));
+		_expGaugeCoroutine = StartCoroutine(EXPGuageEffect(_fromLevel, _toLevel, _fromExpPercent, _toExpPercent));
+		yield return _expGaugeCoroutine;
 
+		_expSkipFlag = true;
 		StartCoroutine (EmitA2Part ());
 	}
 

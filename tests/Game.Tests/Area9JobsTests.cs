@@ -70,6 +70,29 @@ public class Area9JobsTests
 		Assert.True(PlayerHost.Find("Composition/CHARRESULT").activeInHierarchy);
 	}
 
+	/// <summary>The gauge skipped while it counts: no level is counted after the skip, and the effect still ends on the tap.</summary>
+	[Fact]
+	public void CharacterStrengtheningSkippedDuringTheGaugeCountsNoFurther()
+	{
+		var root = Open();
+		Do("send Composition/BASE/iconRoot/1 OnTap");
+		Do("send Composition/MATERIAL/iconRoot/2 OnTap");
+		Do("send Composition/MATERIAL OnClickOK");
+		Do("send Composition/MATERIAL OnClickConfirmOK");
+		Do("send Composition/CONFIRM OnClickExe");
+		Assert.StartsWith("sent", PlayerHost.Execute("send Composition/SKILLCONFIRM OnClickExe"));
+		var action = root.GetComponentInChildren<CompositionAction>();
+		var mixed = root.GetComponentInChildren<StrengthMixed>();
+		for (int i = 0; i < 30 * 20 && mixed._levelBaseText.text != "Lv. 2"; i++) PlayerHost.Frames(1);
+		Assert.Equal("Lv. 2", mixed._levelBaseText.text);
+		mixed.SkipExpPart();
+		var seen = PlayUntilTouch(action.touchSprite, () => mixed._levelBaseText);
+		Assert.Equal(new[] { "Lv. 2" }, seen);
+		Assert.True(mixed._levelBaseText == null);
+		Do("send Composition/CHARACTION OnClick");
+		Assert.True(PlayerHost.Find("Composition/CHARRESULT").activeInHierarchy);
+	}
+
 	[Fact]
 	public void AccessoryStrengtheningRingsBothMaterialsAndFillsTheGauge()
 	{
