@@ -280,12 +280,12 @@ public class Title : MonoBehaviour
 	/// </summary>
 	public void OnPressHandoverExecute()
 	{
-		// Starts Login directly and does not set startLogin, so repeated presses can start
-		// overlapping logins.
-		if (!string.IsNullOrEmpty (handoverId.value) &&
+		// Starts Login directly and sets startLogin, so repeated presses start only one login.
+		if (!startLogin && !string.IsNullOrEmpty (handoverId.value) &&
 			!string.IsNullOrEmpty (handoverPass.value)) {
 
 			// ログイン処理開始
+			startLogin = true;
 			StartCoroutine (Login (handoverId.value, handoverPass.value));
 		}
 	}
@@ -315,6 +315,7 @@ public class Title : MonoBehaviour
 
 				ShowMessage (Localization.Get ("TITLE_HANDOVER_INVALID"));
 				MonoSingleton<SceneManager>.instance.HideLoading ();
+				startLogin = false;
 				yield break;
 			} else {
 				// それ以外はネットワークエラー

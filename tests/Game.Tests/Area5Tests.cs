@@ -47,6 +47,28 @@ public class Area5Tests
 		Assert.Equal("Hana", req.Value["name"]);
 	}
 
+	/// <summary>Handover on a new device: the id and password typed in the title's handover view; a second press while the
+	/// first login runs starts no other, and the account taken over reaches My Page.</summary>
+	[Fact]
+	public void HandoverPressedTwiceTakesOverTheAccountOnce()
+	{
+		var me = GameWorld.Login();
+		me.hoid = "H" + me.uid;
+		me.hopass = "pass1";
+		GameWorld.Boot();
+		int changes = Requests("auth/change_user"), logins = Requests("auth/direct_auth");
+		PlayerHost.Execute("send Title OnPressHandover");
+		PlayerHost.Execute("type Title/handoverView/handoverId " + me.hoid);
+		PlayerHost.Execute("type Title/handoverView/handoverPass pass1");
+		PlayerHost.Execute("send Title OnPressHandoverExecute");
+		PlayerHost.Execute("send Title OnPressHandoverExecute");
+		PlayerHost.Wait(5f);
+		Assert.Equal(changes + 1, Requests("auth/change_user"));
+		Assert.Equal(logins + 1, Requests("auth/direct_auth"));
+		Assert.Equal(me.acc, MonoSingleton<DataManager>.instance.acc);
+		Assert.True(PlayerHost.Find("MyPage").activeSelf);
+	}
+
 	[Fact]
 	public void NgWordOrEmptyNicknameIsRefused()
 	{
