@@ -28,6 +28,7 @@ namespace Tournament
 			if (!string.IsNullOrEmpty(data.confirmMessage))
 			{
 				message.text = data.confirmMessage;
+				message.gameObject.SetActive(true);
 				areaConfirmLabel.gameObject.SetActive(false);
 			}
 			else if (selectedArea != null)
