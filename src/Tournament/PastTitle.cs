@@ -27,7 +27,7 @@ namespace Tournament
 
 		/// <summary>
 		/// Keys are display strings, so an area whose name matches the entry-filter label or
-		/// another area's name makes Add throw a duplicate key error.
+		/// another area's name is not added again.
 		/// </summary>
 		private Dictionary<string, FILTERTYPE> listItems = new Dictionary<string, FILTERTYPE>();
 		private string currentFilter = string.Empty;
@@ -63,7 +63,10 @@ namespace Tournament
 			listItems.Add(Localization.Get("TNMT_ENTRY_RECORD_ONLY"), FILTERTYPE.ENTRY);
 			foreach (PastHistoryAreaData area in historyData.area_list)
 			{
-				listItems.Add(area.name, FILTERTYPE.AREA);
+				if (!listItems.ContainsKey(area.name))
+				{
+					listItems.Add(area.name, FILTERTYPE.AREA);
+				}
 			}
 			popupList.items = new List<string>(listItems.Keys);
 			popupList.value = popupList.items[0];
