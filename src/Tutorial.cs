@@ -303,6 +303,9 @@ public class Tutorial : MonoBehaviour
 
 	IEnumerator CoStartMovie()
 	{
+		// A preload still in progress is waited for before the file is checked.
+		while(!string.IsNullOrEmpty(movieFilePath) && !movieAvailable) yield return null;
+
 		// Movie playback is skipped when the preload never ran or failed, and the tutorial still
 		// advances.
 		if(!string.IsNullOrEmpty(movieFilePath) && System.IO.File.Exists(movieFilePath))
