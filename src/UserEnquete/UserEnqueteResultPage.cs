@@ -31,6 +31,7 @@ namespace UserEnquete
             // Rows and borders are rebuilt from scratch; a border goes between rows, so n
             // questions give n-1 borders.
             NGUITools.DestroyChildren(this.table.transform);
+            this.listitems.Clear();
             var isFirst = true;
             foreach (var question in questionList.OrderBy(q => q.question_no)) {
                 if (isFirst) {
@@ -42,8 +43,7 @@ namespace UserEnquete
                 var obj = NGUITools.AddChild(this.table.gameObject, this.prefab);
                 var script = obj.GetComponent<UserEnqueteResultAnswerPrefab>();
                 script.Init(question);
-                // listitems is never cleared here, so calling Init twice leaves stale entries that
-                // FirstOrDefault may match first.
+                // listitems is cleared above, so it holds only the rows built by this call.
                 listitems.Add(script);
             }
         }
