@@ -412,6 +412,7 @@ public class SkillBook : PopupParentInterface
       this.scrollPlate.ResetPosition();
       this.sortStatus = result;
       beforeSortType = result.sortType;
+      beforeOrderType = result.orderType;
 
       this.sortButtonLabel.text = SortMenu.Utility.getSortString(result);
 
