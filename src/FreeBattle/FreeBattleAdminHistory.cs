@@ -35,6 +35,7 @@ namespace FreeBattle
         private ColosseumData.BattleListData listData;
         private CharacterIconAsset iconAsset;
         private ColosseumHistoryItem currentItem;
+        private ColosseumData.HistoryData currentData;
         private BattleData.BattleDirection battleDirection;
 
         private ColosseumData.MyData myData;
@@ -179,7 +180,7 @@ namespace FreeBattle
             }
             
             // Pressing the same item again replays the cached battle without another request.
-            if(currentItem == item && battleDirection != null)
+            if(currentItem == item && currentData == item.data && battleDirection != null)
             {
                 battleLoader.BattleStart(battleDirection);
             }
@@ -189,6 +190,7 @@ namespace FreeBattle
                 // previous battle while the request is pending.
                 battleDirection = null;
                 currentItem = item;
+                currentData = item.data;
 
                 // 選手データ読み込み
                 ProtocolService.DefaultService service = new ProtocolService.DefaultService();
