@@ -152,8 +152,9 @@ public class GuildNavi : MonoBehaviour
         // callback fires at once.
         if (onFinishedVoice != null && !MonoSingleton<SoundManager>.instance.IsPlayingVoice())
         {
-            onFinishedVoice();
+            OnFinishedCallback finishedVoice = onFinishedVoice;
             onFinishedVoice = null;
+            finishedVoice();
         }
     }
 }
