@@ -89,8 +89,8 @@ namespace Guild
 			// Loads the saved sort first so the INVITE and APPLY cases below can override the menu
 			// result with LAST_LOGIN.
 			InitSortParam();
-			// Resets to NONE, so a remembered sort only changes the label; rows keep server order
-			// until a sort is picked in this session.
+			// Resets to NONE; the remembered sort is applied after the switch below, so the rows
+			// follow the label.
 			sortOrderStatus.init();
 			listType = type;
 
@@ -154,6 +154,7 @@ namespace Guild
 
 			// 現在のソート状況を表示する
 			labelSortBtn.text = SortMenu.Utility.getSortString(sortStatus);
+			ApplySortStatus(sortStatus);
 
 			this.loaders = loaders;
 			// The list object is shared with homeData, not copied, so removing or editing members
@@ -176,6 +177,29 @@ namespace Guild
 			// ソートの初期設定はプレイヤー保存値から取る
 			sortStatus.guildType = (SortMenu.GUILD_TYPE)PlayerPrefs.GetInt(sortKey, 1);
 			sortStatus.orderType = (SortMenu.ORDER_TYPE)PlayerPrefs.GetInt(orderKey, 1);
+		}
+
+		private void ApplySortStatus(SortMenu.Result result)
+		{
+			switch (result.guildType)
+			{
+			case SortMenu.GUILD_TYPE.JOIN_DATE:
+				sortOrderStatus.SortType = GuildMemberSortType.JOINED_DATE;
+				break;
+			case SortMenu.GUILD_TYPE.LAST_LOGIN:
+				sortOrderStatus.SortType = GuildMemberSortType.LAST_LOGIN;
+				break;
+			case SortMenu.GUILD_TYPE.USER_RANK:
+				sortOrderStatus.SortType = GuildMemberSortType.USER_RANK;
+				break;
+			case SortMenu.GUILD_TYPE.USER_POWER:
+				sortOrderStatus.SortType = GuildMemberSortType.USER_POWER;
+				break;
+			default:
+				sortOrderStatus.SortType = GuildMemberSortType.NONE;
+				break;
+			}
+			sortOrderStatus.isAsc = result.orderType != SortMenu.ORDER_TYPE.DESC;
 		}
 
 		public void SaveSortParam()
