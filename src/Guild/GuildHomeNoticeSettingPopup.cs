@@ -77,6 +77,7 @@ namespace Guild
 			{
 				EventDelegate ev = new EventDelegate( this, "OnClickDialogOkToEntry" );
 				msgDialog.onOkBtn.Add( ev );
+				msgDialog.Init( Localization.Get("GLD_COMMU_BOARD_UPDATE") , Localization.Get("GLD_IS_DROPPED") );
 			}
 			else
 			{
