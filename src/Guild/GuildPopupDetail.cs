@@ -158,8 +158,8 @@ namespace Guild
 				favStatus = int.Parse(output.ToString());
 			}
 
-			// JoinedGuild only opens a dialog when the response carries gid > 0. Otherwise nothing
-			// is shown and this popup stays hidden.
+			// JoinedGuild only opens a dialog when the response carries gid > 0. Otherwise this
+			// popup is shown again.
 			if (guildMaster != 0) {
 				JoinedGuild(data , Localization.Get("GLD_CANDIDATE") , "OnClickDialogOkToHome");
 				return;
@@ -447,8 +447,8 @@ namespace Guild
 		}
 
 		/// <summary>
-		/// Shows the "already in club X" message with funcName as the OK handler. Nothing happens
-		/// when gid is missing or not above 0.
+		/// Shows the "already in club X" message with funcName as the OK handler. When gid is
+		/// missing or not above 0, this popup, hidden by the click handler, is shown again.
 		/// </summary>
 		public void JoinedGuild (IDictionary<string, object> data , string caption , string funcName)
 		{
@@ -469,6 +469,8 @@ namespace Guild
 				msgDialog.onOkBtn.Add (onOk);
 				msgDialog.Init (caption, Localization.Get ("CMN_GUILD_S") + gname + Localization.Get ("GLD_JOINED"));
 				msgDialog.gameObject.SetActive (true);
+			} else {
+				gameObject.SetActive (true);
 			}
 		}
 
