@@ -50,6 +50,7 @@ namespace Guild
         private List<MessageRoomData.MessageData> messages;
 
         private bool isPending;
+        private string pendingText;
 
         /// <summary>
         /// The main panel stays hidden until the chat history arrives in RequestChatLog. The event
@@ -142,7 +143,7 @@ namespace Guild
                 if (this.isPending)
                 {
                     this.isPending = false;
-                    this.chatRoom.OnSend();
+                    this.OnSendActual(this.pendingText);
                 }
             });
             this.chatManager.SetEventCallback("g message", x => {
@@ -342,6 +343,7 @@ namespace Guild
                 this.chatRoom.ClearInput();
             }, () =>
             {
+                this.pendingText = text;
                 this.isPending = true;
             });
 
