@@ -36,6 +36,7 @@ public class MessageRoom : MonoBehaviour
 
     /// <summary>接続待ちフラグ</summary>
     bool isPending = false;
+    string pendingText;
 
     /// <summary>デフォルトサイズ</summary>
     const int defaultSize = 99999;
@@ -106,7 +107,7 @@ public class MessageRoom : MonoBehaviour
             if( isPending )
             {
                 isPending = false;
-                chatPopup.OnSend( );
+                OnSendActual( pendingText );
             }
         } );
 
@@ -255,6 +256,7 @@ public class MessageRoom : MonoBehaviour
             }
             , () =>
             {
+                pendingText = text;
                 isPending = true;
             }
         );     
