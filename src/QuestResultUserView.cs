@@ -469,6 +469,7 @@ public class QuestResultUserView : MonoBehaviour
       // Remaining exp to the next rank, floored at 0 and capped at int.MaxValue. With next_exp_max
       // 1000 and next_exp 750 this shows 250.
       rewardInfo.rankexp.text = ((long)Mathf.Clamp( (float)(rewardInfo.next_exp_max - rewardInfo.next_exp), 0, (float)int.MaxValue )).ToString();
+      rewardInfo.rank.text = rewardInfo.next_level.ToString();
       Invoke( "OnRankExpProgressEnd", 0.5f );
     }
     else
