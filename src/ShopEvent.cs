@@ -241,7 +241,7 @@ public class ShopEvent : MonoBehaviour
 				{
 					this.lineupData.Add(new ShopData.LineupItem(loaders, data as IDictionary<string, object>, ShopData.SHOPTYPE.EVENT));
 				}
-				if (this.selectedEvid < 1) {
+				if (this.selectedEvid < 1 || this.selectedData == this.lineupData) {
 					this.selectedData = this.lineupData;
 					this.selectedEvid = eventShopData.eventBanners[0].evid;
 				} else {
