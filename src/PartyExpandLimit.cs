@@ -133,6 +133,7 @@ public class PartyExpandLimit : MonoBehaviour
 	}
 
 	//各ビュー各
+	[System.Serializable]
 	class BaseView
 	{
 		[SerializeField] GameObject baseObject;
