@@ -101,6 +101,7 @@ public class ItemListDetailPopup : MonoBehaviour
 	}
   
 	// ビュー
+	[System.Serializable]
 	class BaseView
 	{
 		[SerializeField]
