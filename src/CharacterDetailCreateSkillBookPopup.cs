@@ -67,6 +67,7 @@ public class CharacterDetailCreateSkillBookPopup : MonoBehaviour
 		}
 	}
 
+	[Serializable]
 	private class BaseView
 	{
 		[SerializeField]
