@@ -106,6 +106,7 @@ namespace PresentBox
 			}
 		}
 
+		[System.Serializable]
 		private class BaseView
 		{
 			[SerializeField] private GameObject baseGroup;
