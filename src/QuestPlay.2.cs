@@ -1069,6 +1069,7 @@ public class QuestPlay : MonoBehaviour
             // The list and queue are cleared together so event ids, taken from the list count,
             // restart at 0.
             eventQue.Clear();
+            this.beforeCount = 0;
             foreach( var iv in param as object[] )
             {
                 var ev = new QuestData.PlayEvent( loaders, iv as IDictionary<string, object>, playData.events.Count );
