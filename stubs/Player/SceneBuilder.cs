@@ -98,7 +98,7 @@ namespace Player
 		/// from an object of Class: one instance); the longest key wins.</summary>
 		static readonly Dictionary<string, Part> parts = new Dictionary<string, Part>
 		{
-			// issue 23: My Page and the home screens
+			// My Page and the home screens
 			{ "MyPage.characters", new Part { count = 3, set = new[] { "index=0|1|2" } } },
 			{ "MyPage.characters.chara", new Part { names = new[] { "chara0", "chara1", "chara2" }, parent = "_chara" } },
 			{ "Announce.toggles", new Part { count = 3, set = new[] { "genre=ANNOUNCEMENT|MAINTENANCE|PLAYGUIDE" } } },
@@ -110,8 +110,8 @@ namespace Player
 			{ "Tips.scrollView", new Part { parent = "main" } },
 			{ "Tips.centerOnChild", new Part { parent = "main/scrollView" } },
 			{ "Tips.togglePrefab", new Part { set = new[] { "UIToggle.group=23" } } },
-			// (end of issue 23)
-			// issue 24: characters, accessories, skills and items
+			// (end of My Page and the home screens)
+			// Characters, accessories, skills and items
 			{ "SortMenuCharView.sortToggles", new Part { names = new[] { "rare", "level", "hp", "atk", "def", "agi", "awake", "created", "name" }, set = new[] { "SortMenuButtonType.type=RARE|LEVEL|HP|OFFENSE|DEFENSE|AGILITY|AWAKE|CREATED|NAME" } } },
 			{ "SortMenuCharView.orderToggles", new Part { names = new[] { "asc", "desc" }, set = new[] { "SortMenuOrderButtonType.type=ASC|DESC" } } },
 			{ "SortMenu.guildView", new Part { hidden = true } }, { "SortMenu.bookView", new Part { hidden = true } }, { "SortMenu.alchemyView", new Part { hidden = true } },
@@ -140,8 +140,8 @@ namespace Player
 			// A character list's rows (five icons each) scroll down inside its scroll view (CharacterSelect looks for them there).
 			{ "UIScrollCharacterIcon.scrollView", new Part { set = new[] { "movement=Vertical" } } },
 			{ "UIScrollCharacterIcon.scrollContent", new Part { parent = "scrollView" } },
-			// (end of issue 24)
-			// issue 25: parties and quest selection
+			// (end of characters, accessories, skills and items)
+			// Parties and quest selection
 			// The member picker: five slots a row (dragged onto), the list's pages of icons (pulled up out of a page).
 			{ "PartyEditCharSelect.charIcon.dropTarget", new Part { count = 5, type = "PartyDropCharacter", parent = "charDropPanel" } },
 			{ "PartyEditCharSelect.accsIcon.dropTarget", new Part { count = 5, type = "PartyDropAccessory", parent = "accsDropPanel" } },
@@ -192,8 +192,8 @@ namespace Player
 			{ "EventQuestUnlockByItemConfirmPopup.resultDesc", new Part { parent = "/resultPopup#2" } },
 			{ "EventQuestArea.unlockConfirmByItemPopup.selectPopup", new Part { link = "questPopup" } },
 			{ "EventQuestArea.unlockConfirmPopup.topPopup", new Part { link = "startPopup" } },
-			// (end of issue 25)
-			// issue 26: quest play, battles and stories
+			// (end of parties and quest selection)
+			// Quest play, battles and stories
 			{ "QuestPlayBackGround.layers", new Part { count = 5 } },
 			{ "QuestPlayBackGroundLayer.layer", new Part { on = new[] { "TweenPosition.onFinished=OnFinishedLoop" } } },
 			{ "QuestPlay.chars", new Part { count = 5, parent = "party", set = new[] { "Transform.localPosition=0,0,0|120,0,0|240,0,0|360,0,0|480,0,0" } } },
@@ -215,8 +215,8 @@ namespace Player
 			{ "BattleShip.partyView.mainView", new Part { link = "mainView" } }, { "BattleShip.partyView.navi", new Part { link = "navi" } },
 			{ "BattleShip.historyView.mainView", new Part { link = "mainView" } }, { "BattleShip.historyView.navi", new Part { link = "navi" } },
 			{ "BattleMock.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinish" } } },
-			// (end of issue 26)
-			// issue 27: composition, gacha and shops
+			// (end of quest play, battles and stories)
+			// Composition, gacha and shops
 			{ "Composition.contents", new Part {
 				names = new[] { "BASE", "MATERIAL", "CONFIRM", "SKILLCONFIRM", "ACCSCONFIRM", "AWAKECONFIRM", "CHARACTION", "ACCSACTION", "AWAKECHARACTION", "AWAKEACCSACTION", "CHARRESULT", "ACCSRESULT" },
 				type = "CompositionBaseSelect|CompositionMaterialSelect|CompositionConfirm|CompositionSkillConfirm|CompositionAccsConfirm|CompositionAwakeConfirm|CompositionAction|CompositionAccsAction|CompositionAwakeCharaAction|CompositionAwakeAccsAction|CompositionResult|CompositionAccsResult",
@@ -255,8 +255,8 @@ namespace Player
 			{ "GachaDetailIconContainer.icons", new Part { count = 5 } },
 			{ "EventGachaResult.items", new Part { count = 10 } },
 			{ "Shop.gotoButtons", new Part { count = 8, set = new[] { "shopType=COIN|ITEM|PACK|EVENT|GEM|MAGIC_ORE|MEDAL|PIECE" } } },
-			// (end of issue 27)
-			// issue 28: friends, messages, presents and guilds
+			// (end of composition, gacha and shops)
+			// Friends, messages, presents and guilds
 			{ "Friend", new Part { children = new[] { "listView=Friend.FriendListView", "searchView=Friend.FriendSearchView", "appView=Friend.FriendAppView",
 				"approvalView=Friend.FriendApprovalView", "listViewTab=UIToggle", "searchViewTab=UIToggle", "appViewTab=UIToggle", "approvalViewTab=UIToggle" } } },
 			{ "Friend.listView", new Part { hidden = true } }, { "Friend.searchView", new Part { hidden = true } },
@@ -283,8 +283,8 @@ namespace Player
 			{ "Guild.GuildHomeMenu.masterMenu", new Part { parent = "/", hidden = true } }, { "Guild.GuildHomeMasterMenu.nameSetting", new Part { hidden = true } },
 			{ "Guild.GuildHomeMasterMenu.guildBreakup", new Part { hidden = true } }, { "Guild.GuildHomeMasterMenu.memberList", new Part { link = "/memberList" } }, { "Guild.GuildHomeMasterMenu.policySetting", new Part { hidden = true } },
 			{ "Guild.GuildPopupCreateName.warning", new Part { on = new[] { "onFinished=OnFinishTween" } } },
-			// (end of issue 28)
-			// issue 29: guild battles, colosseum, rankings, multi and free battles
+			// (end of friends, messages, presents and guilds)
+			// Guild battles, colosseum, rankings, multi and free battles
 			{ "RateBattle.RateBattle.panels", new Part { names = new[] { "home", "history" }, type = "RateBattle.RateBattleHome|RateBattle.RateBattleHistory", set = new[] { "content=HOME|HISTORY" } } },
 			{ "RateBattle.RateBattleHome.users", new Part { count = 3 } },
 			{ "Ranking.Ranking.mainPanel", new Part { type = "Ranking.RankingTop" } },
@@ -327,8 +327,8 @@ namespace Player
 			{ "FreeBattle.FreeBattlePlay.battleLoader", new Part { on = new[] { "onFinish=OnBattleFinished" } } },
 			{ "Tournament.TournamentBattle.battleResult", new Part { parent = "/", hidden = true } }, { "Tournament.BattleResult.loader", new Part { on = new[] { "onLoad=OnLoadAssets" } } },
 			{ "Tournament.TournamentBattleHistory.buttons", new Part { names = new[] { "1", "2", "3", "4" } } },
-			// (end of issue 29)
-			// issue 30: login bonuses, events and debug screens
+			// (end of guild battles, colosseum, rankings, multi and free battles)
+			// Login bonuses, events and debug screens
 			{ "LoginBonus.items", new Part { count = 10, parent = "itemsArea" } },
 			{ "WeeklyBonusRevolver.items", new Part { count = 8, parent = "slotPanel" } },
 			{ "ShareEvent.panels", new Part { count = 3, type = "ShareEvent.ShareEventTop|ShareEvent.ShareEventList|ShareEvent.ShareEventGuild", set = new[] { "content=TOP|LIST|GUILD" } } },
@@ -345,8 +345,8 @@ namespace Player
 			{ "SearchGameData.selectSearchModeButtons", new Part { count = 2, set = new[] { "searchType=MASTER_DATA|USER_DATA" } } },
 			{ "DebugChara.shaders", new Part { names = new[] { "Fade/Circle", "Fade/Wipe" } } },
 			{ "DebugSpine.optionLists", new Part { count = 2 } },
-			// (end of issue 30)
-			// issue 34: quests: the result's rank-up popup (shown on a rank up), its helper's card in the helper's group, the party's
+			// (end of login bonuses, events and debug screens)
+			// Quests: the result's rank-up popup (shown on a rank up), its helper's card in the helper's group, the party's
 			// exp rows (one a party slot; their bars played by the code, a row's numbers shown when it has a character), the masks
 			{ "QuestResultUserView.rankupPopup", new Part { hidden = true } },
 			{ "QuestResultUserView.supportUser", new Part { parent = "supportData" } },
@@ -357,8 +357,8 @@ namespace Player
 			{ "QuestResultExpItem.getExpLabel", new Part { parent = "param" } }, { "QuestResultExpItem.nextExpLabel", new Part { parent = "param" } },
 			{ "QuestResultExpItem.levelLabel", new Part { parent = "param" } }, { "QuestResultExpItem.friendLabel", new Part { parent = "param" } },
 			{ "QuestResultUserView.mask", new Part { hidden = true } }, { "QuestResultUserView.skipMask", new Part { hidden = true } },
-			// (end of issue 34)
-			// issue 35: battles and rankings: the ranking's panels and term tabs, the tournament's battle end, the arena's popups
+			// (end of quests: the result's popup, helper and exp rows)
+			// Battles and rankings: the ranking's panels and term tabs, the tournament's battle end, the arena's popups
 			{ "Ranking.CommonRanking.commonPanel", new Part { hidden = true } }, { "Ranking.CommonRanking.detailPanel", new Part { hidden = true } },
 			{ "Ranking.CommonRanking.favoritePanel", new Part { hidden = true } }, { "Ranking.CommonRanking.skillPanel", new Part { hidden = true } },
 			{ "Ranking.CommonRanking.mydataPanel", new Part { hidden = true } }, { "Ranking.CommonRanking.eventPanel", new Part { hidden = true } },
@@ -376,8 +376,8 @@ namespace Player
 			{ "ColosseumPopupFavoriteBattleRecord.resultSuccess", new Part { parent = "result", hidden = true } },
 			{ "ColosseumPopupFavoriteBattleRecord.resultFailuerDupulicated", new Part { parent = "result", hidden = true } },
 			{ "Ranking.RankingPopup.pagerInfo.pagerPopup", new Part { hidden = true } },
-			// (end of issue 35)
-			// issue 36: friends' tabs one at a time, the unread marks, the guild master menu's results, guild panels shown from their buttons
+			// (end of battles and rankings: panels, term tabs and popups)
+			// Friends' tabs one at a time, the unread marks, the guild master menu's results, guild panels shown from their buttons
 			{ "Friend.listViewTab", new Part { set = new[] { "group=36", "startsActive=true" }, on = new[] { "onChange=OnTabChange listViewTab listView" } } },
 			{ "Friend.searchViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange searchViewTab searchView" } } },
 			{ "Friend.appViewTab", new Part { set = new[] { "group=36" }, on = new[] { "onChange=OnTabChange appViewTab appView" } } },
@@ -407,8 +407,8 @@ namespace Player
 			{ "Guild.GuildEntry.popupScoutList", new Part { hidden = true } }, { "Guild.GuildEntry.popupDetail", new Part { hidden = true } },
 			{ "Guild.GuildEntry.popupCreatePolicy", new Part { hidden = true } }, { "Guild.GuildEntry.popupCreateConfirm", new Part { hidden = true } },
 			{ "Guild.GuildPopupSearchList.msgDialog", new Part { hidden = true } }, { "Guild.GuildPopupCreateConfirm.confirmDialog", new Part { names = new[] { "createConfirmDialog" }, parent = "/", hidden = true } },
-			// (end of issue 36)
-			// issue 37: the character book's filter and the gacha confirm's balances
+			// (end of friends' tabs, unread marks and guild panels)
+			// The character book's filter and the gacha confirm's balances
 			{ "CharacterBook.toggles", new Part { names = new[] { "1", "2", "3", "4", "5" } } }, { "CharacterBook.loader", new Part { on = new[] { "onLoad=OnLoadAsset" } } },
 			// The confirm's wallets sit in the view that the code shows by pay type; a bonus icon's count sits on its icon.
 			{ "Gacha.GachaConfirm.normalWallet.beforeLabel", new Part { parent = "normalCostView" } }, { "Gacha.GachaConfirm.normalWallet.afterLabel", new Part { parent = "normalCostView" } },
@@ -424,8 +424,8 @@ namespace Player
 			{ "Gacha.gachaConfirm", new Part { hidden = true } }, { "Gacha.gachaRepeatConfirm", new Part { hidden = true } },
 			{ "Gacha.maintePopup", new Part { hidden = true } }, { "Gacha.selectErrorPopup", new Part { hidden = true } },
 			{ "Gacha.effectSkip", new Part { hidden = true } }, { "Gacha.gachaAfterAction", new Part { hidden = true } },
-			// (end of issue 37)
-			// issue 40: title, start and home scenes, their header and footer, the character scenes: what the code shows from a
+			// (end of the character book's filter and the gacha confirm's balances)
+			// Title, start and home scenes, their header and footer, the character scenes: what the code shows from a
 			// button or an answer starts hidden; labels the code fills for a hidden part sit in it; a tween's end is wired
 			{ "TutorialNickname.warning", new Part { hidden = true, on = new[] { "onFinished=OnFinishTween" } } }, { "TutorialNickname.warnLabel", new Part { parent = "warning" } },
 			{ "Title.menu", new Part { hidden = true } }, { "Title.initView", new Part { hidden = true } }, { "Title.handoverView", new Part { hidden = true } },
@@ -467,8 +467,8 @@ namespace Player
 			{ "UserEnquete.answerPage", new Part { parent = "mainPopup" } }, { "UserEnquete.prevNormalLabel", new Part { parent = "mainPopup" } },
 			{ "UserEnquete.prevCancelLabel", new Part { parent = "mainPopup" } }, { "UserEnquete.nextNormalLabel", new Part { parent = "mainPopup" } },
 			{ "UserEnquete.nextFinishLabel", new Part { parent = "mainPopup" } }, { "UserEnquete.nextSendLabel", new Part { parent = "mainPopup" } },
-			// (end of issue 40)
-			// issue 41: parties, quests and play: popups, masks and panels shown from their buttons; labels inside the views that show them
+			// (end of title, start, home and character scenes: hidden parts)
+			// Parties, quests and play: popups, masks and panels shown from their buttons; labels inside the views that show them
 			{ "Party.convertPopup", new Part { hidden = true } }, { "Party.confirmPopup", new Part { hidden = true } },
 			{ "Party.convertScrollView", new Part { parent = "convertPopup" } }, { "Party.convertMessage", new Part { parent = "convertPopup/convertScrollView" } },
 			{ "Party.confirmMessage", new Part { parent = "confirmPopup" } },
@@ -498,8 +498,8 @@ namespace Player
 			{ "QuestContinue.beforeItem", new Part { parent = "itemContinueConfirmView" } }, { "QuestContinue.afterItem", new Part { parent = "itemContinueConfirmView" } },
 			{ "QuestContinue.beforeCoin", new Part { parent = "coinContinueConfirmView" } }, { "QuestContinue.afterCoin", new Part { parent = "coinContinueConfirmView" } },
 			{ "Story.skipConfirm", new Part { hidden = true } },
-			// (end of issue 41)
-			// issue 42: composition, gacha, shops and events: popups, masks and views that the code shows from a button or an answer
+			// (end of parties, quests and play: hidden parts)
+			// Composition, gacha, shops and events: popups, masks and views that the code shows from a button or an answer
 			{ "Composition.evoCheckPopup", new Part { hidden = true } }, { "ChangeRarity.messagePop", new Part { hidden = true } },
 			{ "SkillBookDetail.rewardPopup", new Part { hidden = true } },
 			{ "Gacha.actionView", new Part { hidden = true } }, { "Gacha.rateView", new Part { hidden = true } }, { "Gacha.stampView", new Part { hidden = true } },
@@ -544,8 +544,8 @@ namespace Player
 			{ "DranonexTop.presentPopup", new Part { hidden = true } }, { "DranonexTop.profilePopup", new Part { hidden = true } }, { "DranonexTop.openingMask", new Part { hidden = true } },
 			{ "ShareEvent.hintPanel", new Part { hidden = true } },
 			{ "LoginBonus.eventTitle", new Part { hidden = true } }, { "LoginBonus.longspanNormalTitle", new Part { hidden = true } },
-			// (end of issue 42)
-			// issue 43: friends, guilds and versus: popups, masks and panels hidden until their code shows them; labels that the code
+			// (end of composition, gacha, shops and events: hidden parts)
+			// Friends, guilds and versus: popups, masks and panels hidden until their code shows them; labels that the code
 			// fills while it hides their panel sit in that panel; the opening animations' ends that the code waits for are wired
 			{ "Colosseum.openingAnim", new Part { on = new[] { "onFinished=OnFinishedOpening" } } },
 			{ "Colosseum.bonusInfoBtn", new Part { hidden = true } }, { "Colosseum.treasureDrawBanner", new Part { hidden = true } },
@@ -599,15 +599,15 @@ namespace Player
 			{ "MultiBattle.MultiBattleHome.levelUpPopup", new Part { hidden = true } },
 			{ "MultiBattle.MultiBattleHome.prevLevel", new Part { parent = "levelUpPopup" } }, { "MultiBattle.MultiBattleHome.nextLevel", new Part { parent = "levelUpPopup" } },
 			{ "PopupFavoriteBattle.DeleteConfirm", new Part { hidden = true } }, { "PopupFavoriteBattle.Deletebattle", new Part { parent = "DeleteConfirm" } },
-			// (end of issue 43)
-			// issue 46, part 1: the quest area's detail slide (an Animation it plays) unlocks its switch when it ends; the tournament
+			// (end of friends, guilds and versus: hidden parts)
+			// The quest area's detail slide (an Animation it plays) unlocks its switch when it ends; the tournament
 			// home's unused battle result and the party screen's mask start hidden; the present box opens on its box tab, one tab on at a time
 			{ "QuestArea.detailAnim", new Part { set = new[] { "Animation.enabled=true" }, on = new[] { "onFinished=OnFinishDetailAnimation" } } },
 			{ "Tournament.TournamentHome.battleResult", new Part { hidden = true } }, { "Tournament.TournamentBattle.maskPanel", new Part { hidden = true } },
 			{ "PresentBox.Present.boxViewTab", new Part { set = new[] { "group=46", "startsActive=true" } } },
 			{ "PresentBox.Present.historyViewTab", new Part { set = new[] { "group=46" } } },
-			// (end of issue 46, part 1)
-			// issue 46, part 2: the arena result's rank bar and money count end into the rank-up; its party's slots under charaPanel
+			// (end of the quest area's slide, the tournament's result, the party's mask and the present box's tabs)
+			// The arena result's rank bar and money count end into the rank-up; its party's slots under charaPanel
 			// The money count's and the rank bar's ends step the rank (ColosseumResultMainView.cs:1119, :1161), then the rank-up (:1193).
 			{ "ColosseumResultMainView.rewardInfo.money", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnMoneyProgressFinished" } } },
 			{ "ColosseumResultMainView.rewardInfo.slider", new Part { set = new[] { "enabled=false" }, on = new[] { "onFinished=OnRnakExpProgressFinished" } } },
@@ -621,23 +621,23 @@ namespace Player
 			{ "ColosseumResultMainView.expItems#3.slider", new Part { parent = "charaPanel/expItems#3/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#3" } } },
 			{ "ColosseumResultMainView.expItems#4.slider", new Part { parent = "charaPanel/expItems#4/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#4" } } },
 			{ "ColosseumResultMainView.expItems#5.slider", new Part { parent = "charaPanel/expItems#5/infomation", set = new[] { "enabled=false" }, on = new[] { "onFinished=OnExpProgressFinished charaPanel/expItems#5" } } },
-			// (end of issue 46, part 2)
-			// issue 46, part 3: the profile's guild confirm, and its result dialog, show only from its guild button (CharacterProfile.cs:559,
+			// (end of the arena result's rank bar, money count and party slots)
+			// The profile's guild confirm, and its result dialog, show only from its guild button (CharacterProfile.cs:559,
 			// PopupGuildConfirm.cs:94, :225); its buttons' and bookmark's labels sit under them (PopupGuildConfirm.cs:50-77); its OK button is
 			// named as the profile's callback compares it, to read the profile again after an action (CharacterProfile.cs:564, PopupGuildConfirm.cs:393)
 			{ "CharacterProfile.guildConfirmPopup", new Part { hidden = true } }, { "PopupGuildConfirm.msgDialog", new Part { hidden = true } },
 			{ "PopupGuildConfirm.btnOk", new Part { names = new[] { "OkBtn" }, children = new[] { "label=UILabel" } } }, { "PopupGuildConfirm.btnCancel", new Part { children = new[] { "label=UILabel" } } },
 			{ "PopupGuildConfirm.spriteBookmark", new Part { children = new[] { "label=UILabel" } } },
-			// (end of issue 46, part 3)
-			// issue 46, part 4: the gacha's page toggle and draw effect are prefab assets the code copies (Gacha.cs:311, :853)
+			// (end of the profile's guild confirm)
+			// The gacha's page toggle and draw effect are prefab assets the code copies (Gacha.cs:311, :853)
 			{ "Gacha.pageToggleObject", new Part { set = new[] { "UIToggle.group=42" }, asset = true } },
 			{ "Gacha.gachaEffectObject", new Part { asset = true } },
-			// (end of issue 46, part 4)
+			// (end of the gacha's page toggle and draw effect)
 			// Held the same way in every scene: a first guide shows from its scene's start; a long tap's mask covers it only while
 			// the code disables it; a badge's count sits on its badge.
 			{ "TutorialGuide", new Part { hidden = true } }, { "Commons.LongTap.mask", new Part { hidden = true } },
 			{ "NoticeNumPrefab._label", new Part { parent = "_sprite" } },
-			// issue 22: views the code shows when needed; the debug battle (no direction) plays no opening or ending
+			// Views the code shows when needed; the debug battle (no direction) plays no opening or ending
 			{ "BattleMock.battleLoader.opening", new Part { none = true } }, { "BattleMock.battleLoader.ending", new Part { none = true } },
 			{ "Alert.invalidDataVersionView", new Part { hidden = true } }, { "Alert.dataLoadErrorView", new Part { hidden = true } },
 			{ "Alert.busyView", new Part { hidden = true } }, { "Alert.cancelView", new Part { hidden = true } },
