@@ -143,7 +143,7 @@ namespace GameServer
 						break;
 					}
 					QptRecover(a);
-					if (!Player(url, a, req, res) && !Areas(url, a, req, res))
+					if (!Player(url, a, req, res) && !Topics(url, a, req, res))
 					{
 						unserved.Add(url);
 						Console.WriteLine("GameServer: not served yet: " + url);
@@ -156,19 +156,17 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The urls of each area's file (Api.AREA.cs): every method named Area* with the signature of Player,
-		/// asked in turn; false when none serves the url.
+		/// The urls of the topic files (Api.News.cs, Api.Quests.cs, ...): each file's method asked in turn, in this order;
+		/// false when none serves the url. The order counts: Friends notes the player's last play on every url that
+		/// reaches it, and Debug takes the debug quest's quest/play/start before Quests.
 		/// </summary>
-		static readonly System.Reflection.MethodInfo[] areaMethods = typeof(Api).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-			.Where(m => m.Name.StartsWith("Area") && m.Name != "Areas" && m.ReturnType == typeof(bool)).ToArray();
-
-		bool Areas(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Topics(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
-			foreach (var m in areaMethods)
-			{
-				if ((bool)m.Invoke(this, new object[] { url, a, req, res })) return true;
-			}
-			return false;
+			return GachaAndShops(url, a, req, res) || Friends(url, a, req, res) || Guilds(url, a, req, res)
+				|| GuildBattles(url, a, req, res) || ColosseumAndRankings(url, a, req, res) || MultiAndFreeBattles(url, a, req, res)
+				|| Tournaments(url, a, req, res) || EventsAndBonuses(url, a, req, res) || Debug(url, a, req, res)
+				|| News(url, a, req, res) || Characters(url, a, req, res) || Parties(url, a, req, res) || Quests(url, a, req, res)
+				|| RarityChangeAndAlchemy(url, a, req, res) || Composition(url, a, req, res);
 		}
 
 		/// <summary>The urls of a logged-in player. False when the url is not served.</summary>

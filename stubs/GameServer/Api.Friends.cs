@@ -128,7 +128,7 @@ namespace GameServer
 			};
 		}
 
-		bool Area11(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Friends(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			a.lastPlay = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			if (!a.friendAppsSeeded && url.StartsWith("friend", StringComparison.Ordinal))

@@ -219,7 +219,7 @@ namespace GameServer
 			}
 		}
 
-		bool Area12(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Guilds(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			if (url != "guild" && !url.StartsWith("guild/", StringComparison.Ordinal)) return false;
 			SeedGuilds(a);

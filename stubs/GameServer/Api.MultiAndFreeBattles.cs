@@ -198,7 +198,7 @@ namespace GameServer
 		Dictionary<string, object> BattalionOf(Account u)
 		{
 			var r = new Dictionary<string, object>();
-			Area7("party/battalion", u, new Dictionary<string, object>(), r);
+			Parties("party/battalion", u, new Dictionary<string, object>(), r);
 			return (Dictionary<string, object>)((object[])r["bnparties"])[0];
 		}
 
@@ -275,7 +275,7 @@ namespace GameServer
 					res["voice"] = new Dictionary<string, object>();
 					return true;
 				case "freebattle/battalion/entry":
-					Area7("party/battalion", a, req, res);
+					Parties("party/battalion", a, req, res);
 					res["lastusepgid"] = a.freeBattalionPgid;
 					return true;
 				case "freebattle/battalion/battle":
@@ -325,7 +325,7 @@ namespace GameServer
 			return false;
 		}
 
-		bool Area15(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool MultiAndFreeBattles(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			if (url == "freebattle" || url.StartsWith("freebattle/", StringComparison.Ordinal)) return FreeBattle(url, a, req, res);
 			if (url != "multibattle" && !url.StartsWith("multibattle/", StringComparison.Ordinal)) return false;

@@ -18,7 +18,7 @@ namespace GameServer
 
 	public partial class Api
 	{
-		bool Area6(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Characters(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{

@@ -19,7 +19,7 @@ namespace GameServer
 		/// <summary>The debug screen's quest (DebugScene.OnPlayQuest): outside the quest map, open to every player, free.</summary>
 		const int DebugQuest = 1010100;
 
-		bool Area17(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Debug(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{

@@ -17,7 +17,7 @@ namespace GameServer
 	{
 		const int ExpandPrice = 30, PartySlots = 5, PartyLimitMax = 10;
 
-		bool Area7(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Parties(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{

@@ -111,7 +111,7 @@ namespace GameServer
 			return a.chars.Take(PartySlots).Select(c => (object)new Dictionary<string, object> { { "mid", c["mid"] }, { "attr", c["attr"] }, { "rare", c["rare"] }, { "awake", c["awake"] } }).ToArray();
 		}
 
-		bool Area13(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool GuildBattles(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			if (url.StartsWith("guildbattle/", StringComparison.Ordinal)) return GuildBattle(url, a, req, res);
 			if (url.StartsWith("linkfield/", StringComparison.Ordinal)) return LinkField(url, a, req, res);

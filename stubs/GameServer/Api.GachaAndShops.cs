@@ -173,7 +173,7 @@ namespace GameServer
 				{ "price", price }, { "tradetime", DateTime.UtcNow.ToString("yyyy/MM/dd HH:mm") } };
 		}
 
-		bool Area10(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool GachaAndShops(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{

@@ -136,7 +136,7 @@ namespace GameServer
 			return battle;
 		}
 
-		bool Area14(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool ColosseumAndRankings(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{
@@ -192,7 +192,7 @@ namespace GameServer
 					{
 						// The SHINOU entry: the account's battalion and the event's tickets.
 						var bn = new Dictionary<string, object>();
-						Area7("party/battalion", a, new Dictionary<string, object>(), bn);
+						Parties("party/battalion", a, new Dictionary<string, object>(), bn);
 						res["bnparties"] = bn["bnparties"];
 						res["lastusepgid"] = 1;
 						res["ticket_num"] = a.shTickets;

@@ -19,7 +19,7 @@ namespace GameServer
 		static long GodUpItem { get { return Convert.ToInt64(((Dictionary<string, object>)((object[])master["item"])[0])["id"]); } }
 		const int MAX_RARE = 50, RARE_STEP = 10;
 
-		bool Area9(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool RarityChangeAndAlchemy(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{
@@ -190,7 +190,7 @@ namespace GameServer
 		const int AwakePrice = 600, CoinPerMaterial = 10, BookPrice = 100;
 		enum Exe { OK, NOGRAN, NOCOIN, NOBASE, NOMATERIAL, OVERMATERIAL, NOITEM, SAME_MATERIAL }
 
-		bool Area9Composition(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Composition(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			bool equip = url.StartsWith("composition/equip/"), awake = url.Contains("/awake");
 			switch (url)

@@ -151,7 +151,7 @@ namespace GameServer
 			return new Dictionary<string, object> { { "area", TnArea(area, s) }, { "my_data", me }, { "user_list", rows.Cast<object>().ToArray() } };
 		}
 
-		bool Area15t(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Tournaments(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			if (!url.StartsWith("tournament")) return false;
 			var s = TnState(a, req);

@@ -248,7 +248,7 @@ namespace GameServer
 			return new Dictionary<string, object> { { "result", win ? 1 : 0 }, { "players", new object[] { player } }, { "enemies", new object[] { enemy } }, { "actions", new object[] { action } }, { "turnnum", 1 }, { "player_info", info } };
 		}
 
-		bool Area8(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool Quests(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{

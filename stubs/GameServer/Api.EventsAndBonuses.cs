@@ -306,7 +306,7 @@ namespace GameServer
 				{ "title", "Shine orb arena" }, { "info", "Battalion battles for event points" }, { "bt_sprite", "btn_go" }, { "bt_label", "To the arena" } },
 		};
 
-		bool Area16(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool EventsAndBonuses(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{

@@ -123,7 +123,7 @@ namespace GameServer
 			res["unread_guide"] = Unread(a, 2);
 		}
 
-		bool Area5(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
+		bool News(string url, Account a, Dictionary<string, object> req, Dictionary<string, object> res)
 		{
 			switch (url)
 			{
