@@ -5,13 +5,13 @@ using Xunit;
 
 /// <summary>Area 17 (debug scenes): the debug menu of My Page's sub menu, on a server that turns debug mode on.</summary>
 [Collection("game")]
-public class Area17Tests
+public class DebugTests
 {
 	/// <summary>My Page with its sub menu's debug menu open (debug mode as the server's home answer sets it).</summary>
 	static void OpenDebugMenu()
 	{
 		GameWorld.server.api.debug = true;
-		try { Area5Tests.ToMyPage(); }
+		try { MyPageTests.ToMyPage(); }
 		finally { GameWorld.server.api.debug = false; }
 		PlayerHost.Execute("send Announce OnClickCancel");
 		PlayerHost.Execute("send MyPage OnOpenSubMenu");
@@ -45,7 +45,7 @@ public class Area17Tests
 	[Fact]
 	public void WithoutDebugModeTheDebugMenuStaysShut()
 	{
-		Area5Tests.ToMyPage();
+		MyPageTests.ToMyPage();
 		PlayerHost.Execute("send Announce OnClickCancel");
 		PlayerHost.Execute("send MyPage OnOpenSubMenu");
 		Assert.False(PlayerHost.Find("MyPage/_submenu/debugMenuBtn").activeSelf);
@@ -98,7 +98,7 @@ public class Area17Tests
 	[Fact]
 	public void AccessoryDetailOpenedByTheGachaDetailsNameShowsAndClosesItself()
 	{
-		Area5Tests.ToMyPage();
+		MyPageTests.ToMyPage();
 		// GachaDetail opens a prize accessory of the master table as SceneId.AccessoryDetail.
 		MonoSingleton<SceneManager>.instance.AddScene(SceneId.AccessoryDetail, new AcceDetail.BootParam { mid = 3001, isMaster = true });
 		PlayerHost.Wait(3f);
@@ -111,7 +111,7 @@ public class Area17Tests
 	[Fact]
 	public void ConfirmShowsTheShopsErrorCodeAndClosesItself()
 	{
-		Area5Tests.ToMyPage();
+		MyPageTests.ToMyPage();
 		// ShopCharge refuses a purchase priced at zero before asking the store.
 		var service = new ProtocolService.DefaultService();
 		service.errorCode = ErrorCode.SHOP_COST_MONEY_ZERO.ToText();
@@ -126,7 +126,7 @@ public class Area17Tests
 	[Fact]
 	public void FootersBattleButtonOpensTheBattleMenuWhichOpensTheRateBattle()
 	{
-		Area5Tests.ToMyPage();
+		MyPageTests.ToMyPage();
 		MonoSingleton<SceneManager>.instance.GetFooter().OnPressBattle();
 		PlayerHost.Wait(2f);
 		Assert.Equal(SceneId.BattleTop, MonoSingleton<SceneManager>.instance.CurrentSceneId);
@@ -138,7 +138,7 @@ public class Area17Tests
 	[Fact]
 	public void SubMenusAccessoryBookListsTheAccessoriesAndOpensAnOwnedOne()
 	{
-		Area5Tests.ToMyPage();
+		MyPageTests.ToMyPage();
 		PlayerHost.Execute("send Announce OnClickCancel");
 		PlayerHost.Execute("send MyPage OnOpenSubMenu");
 		var button = new GameObject("AcceBook");

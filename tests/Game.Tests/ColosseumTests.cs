@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>Area 14 (colosseum, rate battles, rankings): the rules the colosseum's jobs rest on.</summary>
 [Collection("Engine")]
-public class Area14Tests
+public class ColosseumTests
 {
 	/// <summary>A component as its prefab holds it, filled by the scene builder.</summary>
 	static T Make<T>() where T : Component
@@ -62,7 +62,7 @@ public class Area14Tests
 
 /// <summary>Area 14: the colosseum as the program opens it (My Page's rookie ranking block), its battle, result and tickets.</summary>
 [Collection("game")]
-public class Area14SceneTests
+public class ColosseumSceneTests
 {
 	static string Text(string path)
 	{
@@ -115,7 +115,7 @@ public class Area14SceneTests
 		Player.PlayerHost.Execute("send Colosseum OnClickRandomEntry");
 		Assert.True(WaitFor("BattleMulti/battleLoader/opening", 10f));
 		Assert.Equal("Hana", Text("BattleMulti/battleLoader/opening/userName#1"));
-		Assert.Equal("CMN_POWER " + Area7Tests.Parties().Get(0).bpt, Text("BattleMulti/battleLoader/opening/userPower#1"));
+		Assert.Equal("CMN_POWER " + PartyTests.Parties().Get(0).bpt, Text("BattleMulti/battleLoader/opening/userPower#1"));
 		Assert.Equal("Rival A", Text("BattleMulti/battleLoader/opening/userName#2"));
 	}
 
@@ -219,7 +219,7 @@ public class Area14SceneTests
 
 /// <summary>Area 14: rankings and rate battles, as the program opens them.</summary>
 [Collection("game")]
-public class Area14JobTests
+public class RankingAndRateBattleTests
 {
 	static string Text(string path)
 	{

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Area 11 test helpers: a new logged-in player, other players made on the server, labels.</summary>
-static class Area11
+static class FriendHelpers
 {
 	public static GameServer.Server server { get { return GameWorld.server; } }
 
@@ -49,30 +49,30 @@ static class Area11
 
 /// <summary>Area 11 (friends, messages, chat, presents): the jobs through their scenes, against the server stand-in.</summary>
 [Collection("game")]
-public class Area11Tests
+public class FriendTests
 {
 	readonly GameServer.Server server = GameWorld.server;
 	readonly int seen;
 
-	public Area11Tests()
+	public FriendTests()
 	{
-		Area11.Login();
+		FriendHelpers.Login();
 		seen = server.chat.events.Count;
 	}
 
 	/// <summary>The chat events the server got during this test.</summary>
 	List<string> Events { get { lock (server.chat.events) return server.chat.events.Skip(seen).ToList(); } }
 
-	static long MyUid { get { return Area11.MyUid; } }
+	static long MyUid { get { return FriendHelpers.MyUid; } }
 
-	static Dictionary<string, object> Call(string url, string session, Dictionary<string, object> req) { return Area11.Call(url, session, req); }
+	static Dictionary<string, object> Call(string url, string session, Dictionary<string, object> req) { return FriendHelpers.Call(url, session, req); }
 
-	static string Label(string path) { return Area11.Label(path); }
+	static string Label(string path) { return FriendHelpers.Label(path); }
 
 	[Fact]
 	public void ChatMessageComesBackThroughTheRoom()
 	{
-		var other = Area11.OtherPlayer();
+		var other = FriendHelpers.OtherPlayer();
 		SceneManager.instance.AddScene(SceneId.MessageRoom, new MessageRoomData.MessageRoomBootParam { uid = other.uid });
 		PlayerHost.Wait(3);
 		foreach (var text in new[] { "Hello there", "See you" })
@@ -106,7 +106,7 @@ public class Area11Tests
 	[Fact]
 	public void MessageListShowsWhoWroteAndOpensTheRoom()
 	{
-		var other = Area11.OtherPlayer("Aoi");
+		var other = FriendHelpers.OtherPlayer("Aoi");
 		OtherSays(other.uid, "Hi from Aoi");
 		int read = 0;
 		SceneManager.instance.AddScene(SceneId.MessageList, new MessageList.BootParam { del = () => read++ });
@@ -123,7 +123,7 @@ public class Area11Tests
 	[Fact]
 	public void NgWordIsNotSent()
 	{
-		var other = Area11.OtherPlayer();
+		var other = FriendHelpers.OtherPlayer();
 		SceneManager.instance.AddScene(SceneId.MessageRoom, new MessageRoomData.MessageRoomBootParam { uid = other.uid });
 		PlayerHost.Wait(3);
 		PlayerHost.Execute("type MessageRoom/chatPopup/input you cheat");
@@ -198,20 +198,20 @@ public class Area11Tests
 
 [Collection("game")]
 /// <summary>Area 11: the Friend scene's jobs (search, apply, approve, deny, the list and its message button).</summary>
-public class Area11FriendTests
+public class FriendSceneTests
 {
-	public Area11FriendTests()
+	public FriendSceneTests()
 	{
-		Area11.Login();
+		FriendHelpers.Login();
 	}
 
-	static long MyUid { get { return Area11.MyUid; } }
+	static long MyUid { get { return FriendHelpers.MyUid; } }
 
-	static Dictionary<string, object> Call(string url, string session, Dictionary<string, object> req) { return Area11.Call(url, session, req); }
+	static Dictionary<string, object> Call(string url, string session, Dictionary<string, object> req) { return FriendHelpers.Call(url, session, req); }
 
-	static (long uid, string session) OtherPlayer(string name) { return Area11.OtherPlayer(name); }
+	static (long uid, string session) OtherPlayer(string name) { return FriendHelpers.OtherPlayer(name); }
 
-	static string Label(string path) { return Area11.Label(path); }
+	static string Label(string path) { return FriendHelpers.Label(path); }
 
 	/// <summary>Taps a tab of the Friend scene: its toggle turns on, the one on before turns off, and each tells the scene.</summary>
 	internal static void Open(string view)

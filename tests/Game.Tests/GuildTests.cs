@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>Area 12 (guilds): the rules the guild jobs rest on.</summary>
 [Collection("game")]
-public class Area12Tests
+public class GuildTests
 {
 	[Fact]
 	public void PolicyTextsMapBackToTheirValues()
@@ -194,13 +194,13 @@ public class Area12Tests
 		Assert.Contains(GameWorld.server.api.requests, q => q.Key.StartsWith("guild/member"));
 		// Back at the home, the top marks the guild's unread chat count; opening the chat clears the mark, and once
 		// the chat is closed (read) the next home marks none.
-		Area12JobsTests.EnterHome();
+		GuildJobsTests.EnterHome();
 		Assert.Equal("2", Text("GuildHome/guildHomeTop/messageNoticeNum/_sprite/_label"));
 		Assert.True(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeInHierarchy);
 		Run("send GuildHome/guildHomeTop OnClickGuildChat");
 		Assert.False(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeSelf);
 		Run("send GuildHome/chatRoom/chatPopup OnClickCancelButton");
-		Area12JobsTests.EnterHome();
+		GuildJobsTests.EnterHome();
 		Assert.False(PlayerHost.Find("GuildHome/guildHomeTop/messageNoticeNum/_sprite").activeSelf);
 	}
 

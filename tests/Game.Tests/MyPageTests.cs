@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>Area 5 (My Page): the start path a new player types, from the title to My Page, and the nickname's checks.</summary>
 [Collection("game")]
-public class Area5Tests
+public class MyPageTests
 {
 	/// <summary>New account: tap the title, choose to skip the tutorial, start; ends on the nickname screen.</summary>
 	static void StartToNickname()

@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>Area 8's jobs with no test of their own before: the world map, a quest's detail, the boss, a battle, the battle ship.</summary>
 [Collection("game")]
-public class Area8JobsTests
+public class QuestJobsTests
 {
 	const BindingFlags Flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
@@ -101,7 +101,7 @@ public class Area8JobsTests
 		Assert.True(PlayerHost.Find(Popups + "decidePartyPopup").activeSelf);
 		Assert.Equal(helper.name, Text(Popups + "decidePartyPopup/support/nickname"));
 		const string party = Popups + "decidePartyPopup/partySelector/scrollViewContainer/scrollViewPrefab/Party1/";
-		Assert.Equal(Area7Tests.Parties().Get(0).bpt.ToString(), Text(party + "powerLabel"));
+		Assert.Equal(PartyTests.Parties().Get(0).bpt.ToString(), Text(party + "powerLabel"));
 		Assert.StartsWith(MonoSingleton<DataManager>.instance.GetCharacter(1001).name, Text(party + "charGrid/Char1"));
 		PlayerHost.Execute("send " + Popups + "decidePartyPopup OnClickDone");
 		Assert.NotNull(Open("QuestPlay"));
@@ -174,7 +174,7 @@ public class Area8JobsTests
 		Assert.True(GameWorld.WaitFor("QuestPlay/main", 10f));
 		Assert.Equal(helper.uid, GameWorld.server.api.requests.Last(r => r.Key.Trim('/') == "quest/play/start").Value["uid"].ToString());
 		Assert.Equal(helper.hp + "/" + helper.hp, Text("QuestPlay/party/support/hpLabel"));
-		Area8Tests.PlayToTheBoss();
+		QuestTests.PlayToTheBoss();
 		Assert.True(GameWorld.WaitFor("QuestResult/userView", 5f));
 		Assert.True(PlayerHost.Find("QuestResult/userView/supportData").activeSelf);
 		Assert.False(PlayerHost.Find("QuestResult/userView/NoSupportLabel").activeSelf);

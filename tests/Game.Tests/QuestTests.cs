@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>Area 8 (quests, battles, story): the story scene as the program opens it, and the rules the jobs rest on.</summary>
 [Collection("game")]
-public class Area8Tests
+public class QuestTests
 {
 	static string Text(string path)
 	{
@@ -359,7 +359,7 @@ public class Area8Tests
 	{
 		GameWorld.Login();
 		var me = GameWorld.Me();
-		Area6Tests.Items(me)[4] = 0;
+		CharacterTests.Items(me)[4] = 0;
 		// The event area picked (as on coming back to it): its quest list opens.
 		MonoSingleton<SceneManager>.instance.ChangeScene(SceneId.EventQuestSelect, new EventQuestBootParam { isSpecialQuest = false, qcidSelected = 9, qaidSelected = 901 });
 		for (int i = 0; i < 60 && PlayerHost.Find("EventQuestSelect") == null; i++) PlayerHost.Frames(1);
@@ -381,13 +381,13 @@ public class Area8Tests
 		Assert.Equal("EQUEST_UNLOCK_BY_ITEM_NOT_ENOUGH", result.text);
 		Assert.DoesNotContain(9002, me.eventUnlocked);
 		popup.OnCloseTempUnlockResult();
-		Area6Tests.Items(me)[4] = 1;
+		CharacterTests.Items(me)[4] = 1;
 		row.OnClickLock();
 		popup.OnClickExecuteUnlockByItem();
 		PlayerHost.Wait(1f);
 		Assert.Equal("EQUEST_UNLOCK_QUEST_BY_ITEM", result.text);
 		Assert.Equal(QuestData.Quest.STATUS.NEW, quest.status);
-		Assert.Equal(0, Area6Tests.Items(me)[4]);
+		Assert.Equal(0, CharacterTests.Items(me)[4]);
 		Assert.Contains(9002, me.eventUnlocked);
 	}
 

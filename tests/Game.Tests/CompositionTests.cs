@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>Area 9 (composition, alchemy, rarity change, selling): its scenes after login, as SceneManager opens them.</summary>
 [Collection("game")]
-public class Area9Tests
+public class CompositionTests
 {
 	static GameObject Open(SceneId id, object param)
 	{

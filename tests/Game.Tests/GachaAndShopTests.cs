@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>Area 10 (gacha, shop, titles and lotteries): its scenes after login, as the program opens them.</summary>
 [Collection("game")]
-public class Area10Tests
+public class GachaAndShopTests
 {
 	static GameObject Open(SceneId id, object param = null)
 	{

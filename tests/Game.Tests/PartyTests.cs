@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>Area 7 (parties): the party name popup and the requests the party screens rest on, after login.</summary>
 [Collection("game")]
-public class Area7Tests
+public class PartyTests
 {
 	/// <summary>Sends one request as the party screens do and returns the answer's param.</summary>
 	static IDictionary<string, object> Request(string url, params (string, object)[] param)
@@ -364,7 +364,7 @@ public class Area7Tests
 	public void QuestPartyIconsSwapPlacesByDragAndDropAndTheEventSendsTheNewOrder()
 	{
 		GameWorld.Login();
-		var play = (QuestPlay)typeof(Area8Tests).GetMethod("StartQuest", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { 1001 });
+		var play = (QuestPlay)typeof(QuestTests).GetMethod("StartQuest", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { 1001 });
 		GameObject first = play.chars[0].gameObject, second = play.chars[1].gameObject;
 		// The scene's icons stand in a row, 120 apart.
 		Assert.Equal(new Vector3(120, 0, 0), second.transform.localPosition);

@@ -5,11 +5,11 @@ using System.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
-using static Area15Tests;
+using static MultiAndFreeBattleTests;
 
 /// <summary>Area 15, inside a multi battle room: the waiting room's order swap, the room's stamps and the abilities.</summary>
 [Collection("game")]
-public class Area15JobsTests
+public class MultiAndFreeBattleJobsTests
 {
 	static readonly Type ChatStamp = typeof(SceneManager).Assembly.GetType("MultiBattle.MultiBattleChatStamp");
 
@@ -28,10 +28,10 @@ public class Area15JobsTests
 	/// <summary>Another player joins the room from their own client, and gets ready.</summary>
 	static (long uid, string session) Joins(MultiBattle.MultiBattle scene, string name)
 	{
-		var other = Area11.OtherPlayer(name);
+		var other = FriendHelpers.OtherPlayer(name);
 		var room = new Dictionary<string, object> { { "roomid", scene.roomStatus.roomid.ToString() } };
-		Assert.Equal("0", Area11.Call("multibattle/room/entry/", other.session, room)["rcode"].ToString());
-		Area11.Call("multibattle/ready/", other.session, room);
+		Assert.Equal("0", FriendHelpers.Call("multibattle/room/entry/", other.session, room)["rcode"].ToString());
+		FriendHelpers.Call("multibattle/ready/", other.session, room);
 		return other;
 	}
 
@@ -53,14 +53,14 @@ public class Area15JobsTests
 		var scene = OpenRoom();
 		var aoi = Joins(scene, "Aoi");
 		Match();
-		Assert.Equal(new[] { Area11.MyUid, aoi.uid }, new[] { Slot(0), Slot(1) });
+		Assert.Equal(new[] { FriendHelpers.MyUid, aoi.uid }, new[] { Slot(0), Slot(1) });
 		int seen = GameWorld.server.api.requests.Count;
 		Run("send MultiBattle/battleWait OnPressButton change");
 		Assert.True(Active("MultiBattle/battleWait/partySwap/swapPanel"));
 		Run("send MultiBattle/battleWait/partySwap OnPressSlot 0", "send MultiBattle/battleWait/partySwap OnPressSlot 1");
 		Assert.False(Active("MultiBattle/battleWait/partySwap/swapPanel"));
 		Until(() => Text("MultiBattle/battleWait/0/player/nameLabel") == "Aoi");
-		Assert.Equal(new[] { aoi.uid, Area11.MyUid }, new[] { Slot(0), Slot(1) });
+		Assert.Equal(new[] { aoi.uid, FriendHelpers.MyUid }, new[] { Slot(0), Slot(1) });
 		var sent = GameWorld.server.api.requests.Skip(seen).Single(q => q.Key.Trim('/') == "multibattle/order").Value;
 		Assert.Equal(("1", "2"), (sent["before"].ToString(), sent["after"].ToString()));
 	}
@@ -97,14 +97,14 @@ public class Area15JobsTests
 	{
 		OpenHome();
 		// Ren makes a public room; the player finds it and joins; Ren matches it.
-		var ren = Area11.OtherPlayer("Ren");
-		var made = Area11.Call("multibattle/room/create/", ren.session, new Dictionary<string, object> { { "name", "Ren's room" }, { "areaid", "1" }, { "level", "1" }, { "type", "2" } });
+		var ren = FriendHelpers.OtherPlayer("Ren");
+		var made = FriendHelpers.Call("multibattle/room/create/", ren.session, new Dictionary<string, object> { { "name", "Ren's room" }, { "areaid", "1" }, { "level", "1" }, { "type", "2" } });
 		string roomid = ((Dictionary<object, object>)made["status"])["roomid"].ToString();
 		Run("send MultiBattle/home OnPressButton any", "send MultiBattle/roomSelect OnPressButton find");
 		Until(() => Active("MultiBattle/roomFind"));
 		PlayerHost.Find("MultiBattle/roomFind").GetComponentsInChildren<MultiBattle.MultiBattleRoomItem>().First(r => r.data.roomid.ToString() == roomid).OnPressButton();
 		Until(() => Active("MultiBattle/battleReady"));
-		Area11.Call("multibattle/matching/", ren.session, new Dictionary<string, object> { { "roomid", roomid } });
+		FriendHelpers.Call("multibattle/matching/", ren.session, new Dictionary<string, object> { { "roomid", roomid } });
 		// The room's next status takes the guest to the waiting room, where the order change (and the start) are the owner's.
 		Until(() => Active("MultiBattle/battleWait") && Text("MultiBattle/battleWait/0/player/nameLabel") == "Ren");
 		Assert.False(((Commons.LongTap)GameWorld.Get(PlayerHost.Find("MultiBattle/battleWait").GetComponent<MultiBattle.MultiBattleBattleWait>(), "changeButton")).isEnabled);

@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>Area 13 (guild battles and the link field): the jobs through their scenes, against the server stand-in.</summary>
 [Collection("game")]
-public class Area13Tests
+public class GuildBattleTests
 {
 	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 	readonly GameServer.Api api = GameWorld.server.api;

@@ -7,9 +7,9 @@ using Xunit;
 
 /// <summary>Area 15 (tournaments): the Tournament scene's jobs, opened as FreeBattle opens it, against the server stand-in.</summary>
 [Collection("game")]
-public class Area15TournamentTests
+public class TournamentTests
 {
-	public Area15TournamentTests()
+	public TournamentTests()
 	{
 		GameWorld.Boot();
 		MonoSingleton<DataManager>.instance.InitAccount();

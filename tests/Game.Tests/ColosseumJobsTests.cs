@@ -9,7 +9,7 @@ using static GameWorld;
 /// colosseum battle; the server keeps the points, classes, ranks and the event's tickets and challenges.
 /// </summary>
 [Collection("game")]
-public class Area14ShinouAndRankTests
+public class ColosseumShinouAndRankTests
 {
 	static string Text(object owner, string field)
 	{

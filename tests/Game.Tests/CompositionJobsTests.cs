@@ -10,14 +10,14 @@ using Xunit;
 /// StrengthCard materials), played by the composition's action screens as the Composition scene opens them.
 /// </summary>
 [Collection("game")]
-public class Area9JobsTests
+public class CompositionJobsTests
 {
-	/// <summary>Logs in and opens Composition from the party menu, laid out as in Area9Tests.</summary>
+	/// <summary>Logs in and opens Composition from the party menu, laid out as in CompositionTests.</summary>
 	static GameObject Open()
 	{
 		const BindingFlags f = BindingFlags.Static | BindingFlags.NonPublic;
 		GameWorld.Login();
-		return (GameObject)typeof(Area9Tests).GetMethod("OpenComposition", f).Invoke(null, new object[] { "OnClickComposition" });
+		return (GameObject)typeof(CompositionTests).GetMethod("OpenComposition", f).Invoke(null, new object[] { "OnClickComposition" });
 	}
 
 	static void Do(string line)
@@ -137,9 +137,9 @@ public class Area9JobsTests
 		{
 			var parts = r.Split('?');
 			var param = parts[1].Split('&').Select(kv => kv.Split('=')).Select(kv => (kv[0], (object)kv[1])).ToArray();
-			typeof(Area7Tests).GetMethod("Request", f).Invoke(null, new object[] { parts[0], param });
+			typeof(PartyTests).GetMethod("Request", f).Invoke(null, new object[] { parts[0], param });
 		}
-		var root = (GameObject)typeof(Area9Tests).GetMethod("OpenComposition", f).Invoke(null, new object[] { "OnClickComposition" });
+		var root = (GameObject)typeof(CompositionTests).GetMethod("OpenComposition", f).Invoke(null, new object[] { "OnClickComposition" });
 		Do("send Composition/BASE/iconRoot/1 OnTap");
 		Do("send Composition/MATERIAL OnClickBook");
 		Do("send Composition/MATERIAL OnClickSkillPlus 1");

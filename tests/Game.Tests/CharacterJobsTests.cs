@@ -9,7 +9,7 @@ using Xunit;
 
 /// <summary>Area 6: the character list, a character's detail, a skill's detail and an item's detail, as the program opens them.</summary>
 [Collection("game")]
-public class Area6JobsTests
+public class CharacterJobsTests
 {
 	static string Text(string path)
 	{
@@ -192,7 +192,7 @@ public class Area6JobsTests
 	public void ItemListGivesAGiftItemToAFriend()
 	{
 		GameWorld.Login();
-		var aoi = Area11.OtherPlayer("Aoi");
+		var aoi = FriendHelpers.OtherPlayer("Aoi");
 		GameWorld.Me().friends.Add(aoi.uid);
 		var gift = OpenGift();
 		string path = PlayerHost.PathOf(gift.gameObject);
@@ -216,7 +216,7 @@ public class Area6JobsTests
 		var present = GameWorld.Account(aoi.uid).presents.Last();
 		Assert.Equal("3", present["mid"].ToString());
 		Assert.Equal("2", present["num"].ToString());
-		Assert.Equal(0, Area6Tests.Items(GameWorld.Me())[3]);
+		Assert.Equal(0, CharacterTests.Items(GameWorld.Me())[3]);
 		// The list is asked again: the tickets are gone from it.
 		Assert.Equal("5", Text("ItemList/numLabel"));
 	}

@@ -11,7 +11,7 @@ using Xunit;
 /// a chat stamp's detail from a gacha bonus.
 /// </summary>
 [Collection("game")]
-public class Area11JobsTests
+public class FriendJobsTests
 {
 	/// <summary>Boots as the app opened from a campaign link (as `start.sh --link` does) and logs in from the title to My Page.</summary>
 	static void LoginWithCode(string code)
@@ -63,7 +63,7 @@ public class Area11JobsTests
 		Assert.Equal(new[] { "x1", "x1" }, PlayerHost.Find("Gacha/resultView/bonusView").GetComponentsInChildren<UILabel>().Where(l => l.name == "numLabel" && l.gameObject.activeInHierarchy).Select(l => l.text));
 		PlayerHost.Execute("send Gacha/resultView/bonusView/icon#2 OnTap");
 		PlayerHost.Wait(1f);
-		Assert.Equal("stamp_ok", Area11.Label("ChatStampDetail/nameLabel"));
+		Assert.Equal("stamp_ok", FriendHelpers.Label("ChatStampDetail/nameLabel"));
 		Assert.Equal("3", PlayerHost.Find("ChatStampDetail/stampSprite").GetComponent<UISprite>().spriteName);
 	}
 
@@ -82,25 +82,25 @@ public class Area11JobsTests
 /// row opens), the list sorted by the sort popup.
 /// </summary>
 [Collection("game")]
-public class Area11JobsFriendTests
+public class FriendSceneJobsTests
 {
-	public Area11JobsFriendTests()
+	public FriendSceneJobsTests()
 	{
-		Area11.Login();
+		FriendHelpers.Login();
 	}
 
 	static string MySession { get { return MonoSingleton<ProtocolManager>.instance.GetSessionId(); } }
 
 	static Dictionary<string, object> Call(string url, string session, object friendid)
 	{
-		return Area11.Call(url, session, new Dictionary<string, object> { { "friendid", friendid }, { "friendtype", 1 } });
+		return FriendHelpers.Call(url, session, new Dictionary<string, object> { { "friendid", friendid }, { "friendtype", 1 } });
 	}
 
 	/// <summary>A friend of the player: they applied, the player approved (as the approval tab does).</summary>
 	static (long uid, string session) MakeFriend(string name)
 	{
-		var other = Area11.OtherPlayer(name);
-		Call("friend/appreq/", other.session, Area11.MyUid);
+		var other = FriendHelpers.OtherPlayer(name);
+		Call("friend/appreq/", other.session, FriendHelpers.MyUid);
 		Call("friend/appok/", MySession, other.uid);
 		return other;
 	}
@@ -110,7 +110,7 @@ public class Area11JobsFriendTests
 	{
 		SceneManager.instance.AddScene(SceneId.Friend, new Friend.Friend.BootParam());
 		PlayerHost.Wait(1);
-		Area11FriendTests.Open(name);
+		FriendSceneTests.Open(name);
 	}
 
 	static List<string> Rows(string view)
@@ -121,13 +121,13 @@ public class Area11JobsFriendTests
 	[Fact]
 	public void CancelWithdrawsTheApplicationSent()
 	{
-		var aoi = Area11.OtherPlayer("Aoi");
+		var aoi = FriendHelpers.OtherPlayer("Aoi");
 		Call("friend/appreq/", MySession, aoi.uid);
 		OpenTab("appView");
 		Assert.Equal(new List<string> { "Aoi" }, Rows("appView"));
 		// The row's cancel button asks first, naming who the application went to; yes withdraws it and reloads the tab.
 		PlayerHost.Execute("send Friend/appView/scrollView/prefabItem OnCancel");
-		Assert.Equal("AoiFRND_APPLY_CANCEL", Area11.Label("Friend/appView/cancelPopup/descLabel"));
+		Assert.Equal("AoiFRND_APPLY_CANCEL", FriendHelpers.Label("Friend/appView/cancelPopup/descLabel"));
 		PlayerHost.Execute("send Friend/appView/cancelPopup OnYes");
 		PlayerHost.Wait(1);
 		Assert.False(PlayerHost.Find("Friend/appView/cancelPopup").activeSelf);
@@ -140,11 +140,11 @@ public class Area11JobsFriendTests
 	{
 		var aoi = MakeFriend("Aoi");
 		OpenTab("listView");
-		Assert.Equal("FRND_NUM 1/30", Area11.Label("Friend/friendNumFooterLabel"));
+		Assert.Equal("FRND_NUM 1/30", FriendHelpers.Label("Friend/friendNumFooterLabel"));
 		// The row's detail opens Aoi's profile, whose friend button (a friend: "release") asks first and sends nothing yet.
 		PlayerHost.Execute("send Friend/listView/scrollView/prefabItem/item OnDetail");
 		PlayerHost.Wait(1);
-		Assert.Equal("FRND_RELEASE", Area11.Label("CharacterProfile/friendBtnLabel"));
+		Assert.Equal("FRND_RELEASE", FriendHelpers.Label("CharacterProfile/friendBtnLabel"));
 		int sent = GameWorld.server.api.requests.Count;
 		PlayerHost.Execute("send CharacterProfile OnPressFriend");
 		Assert.True(PlayerHost.Find("CharacterProfile/removeConfirmPopup").activeSelf);
@@ -153,15 +153,15 @@ public class Area11JobsFriendTests
 		PlayerHost.Wait(1);
 		Assert.Equal("FRND_CANCELED_REGISTER", Alert.cautionDesc);
 		Assert.False(PlayerHost.Find("CharacterProfile/removeConfirmPopup").activeSelf);
-		Assert.Equal("FRND_REQUEST", Area11.Label("CharacterProfile/friendBtnLabel"));
-		Assert.Empty((object[])Area11.Call("friend/", aoi.session, new Dictionary<string, object>())["friends"]);
+		Assert.Equal("FRND_REQUEST", FriendHelpers.Label("CharacterProfile/friendBtnLabel"));
+		Assert.Empty((object[])FriendHelpers.Call("friend/", aoi.session, new Dictionary<string, object>())["friends"]);
 		// Back on the list (the profile closed, the tab chosen again): no friend left.
 		PlayerHost.Execute("send Alert OnPressClose");
 		PlayerHost.Execute("send CharacterProfile OnClose");
 		PlayerHost.Execute("send Friend OnTabChange Friend/listViewTab Friend/listView");
 		PlayerHost.Wait(1);
 		Assert.Empty(Rows("listView"));
-		Assert.Equal("FRND_NUM 0/30", Area11.Label("Friend/friendNumFooterLabel"));
+		Assert.Equal("FRND_NUM 0/30", FriendHelpers.Label("Friend/friendNumFooterLabel"));
 	}
 
 	[Fact]
@@ -181,7 +181,7 @@ public class Area11JobsFriendTests
 		PlayerHost.Execute("send Friend/sortPopup OnClickOk");
 		Assert.False(PlayerHost.Find("Friend/sortPopup").activeSelf);
 		Assert.Equal(new List<string> { "Kuro", "Aoi" }, Rows("listView"));
-		Assert.Equal("FRND_SORT_RANKFRND_SORT_DESC_ORDER", Area11.Label("Friend/listView/sortButtonLabel"));
+		Assert.Equal("FRND_SORT_RANKFRND_SORT_DESC_ORDER", FriendHelpers.Label("Friend/listView/sortButtonLabel"));
 		// The popup opens on the choice made; ascending turns the list round.
 		PlayerHost.Execute("send Friend/listView OnClickSortButton");
 		Assert.True(PlayerHost.Find("Friend/sortPopup/USER_RANK").GetComponent<UIToggle>().value);
@@ -193,7 +193,7 @@ public class Area11JobsFriendTests
 	[Fact]
 	public void TheRecordDateIsNoSortKeyBeforeFriendship()
 	{
-		var aoi = Area11.OtherPlayer("Aoi");
+		var aoi = FriendHelpers.OtherPlayer("Aoi");
 		Call("friend/appreq/", MySession, aoi.uid);
 		OpenTab("appView");
 		PlayerHost.Execute("send Friend/appView OnClickSortButton");

@@ -4,12 +4,12 @@ using System.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
-using static Area12Tests;
+using static GuildTests;
 
 /// <summary>Area 12 (guilds): GuildHome's master menu (policies, name, sub masters, handover, invitations, applications,
 /// breakup), opened as the guild menu's master button opens it, against the server stand-in.</summary>
 [Collection("game")]
-public class Area12JobsTests
+public class GuildJobsTests
 {
 	const string M = "GuildHome/masterMenu", L = "GuildHome/memberList";
 
@@ -33,9 +33,9 @@ public class Area12JobsTests
 	/// onlyApply, was taken in by the master.</summary>
 	static (long uid, string session) Member(string name, bool onlyApply = false)
 	{
-		var other = Area11.OtherPlayer(name);
-		Area11.Call("guild/apply/", other.session, new Dictionary<string, object> { { "gid", HomeData.gid }, { "ctrl_flg", "1" } });
-		if (!onlyApply) Area11.Call("guild/approval/", Session, new Dictionary<string, object> { { "uid", other.uid.ToString() }, { "ctrl_flg", "1" } });
+		var other = FriendHelpers.OtherPlayer(name);
+		FriendHelpers.Call("guild/apply/", other.session, new Dictionary<string, object> { { "gid", HomeData.gid }, { "ctrl_flg", "1" } });
+		if (!onlyApply) FriendHelpers.Call("guild/approval/", Session, new Dictionary<string, object> { { "uid", other.uid.ToString() }, { "ctrl_flg", "1" } });
 		return other;
 	}
 
@@ -238,7 +238,7 @@ public class Area12JobsTests
 		Run("send " + M + " OnClickMasterDelegateMaster");
 		Tap(L, mika.uid);
 		// Mika leaves while the confirmation is open.
-		Area11.Call("guild/deletemember/", mika.session, new Dictionary<string, object> { { "uid", 0 } });
+		FriendHelpers.Call("guild/deletemember/", mika.session, new Dictionary<string, object> { { "uid", 0 } });
 		Run("send " + "GuildHome/delegateMasterConfirm OnClickOk");
 		Assert.Equal("GLD_NOT_GUILD_MEMBER", Text("GuildHome/delegateMasterDialog/labelMessage"));
 		Run("send " + "GuildHome/delegateMasterConfirm OnClickDialogOk");
@@ -269,7 +269,7 @@ public class Area12JobsTests
 	public void MasterScoutsAPlayerFoundByRank()
 	{
 		OpenHome(NewName());
-		var noa = Area11.OtherPlayer("Noa");
+		var noa = FriendHelpers.OtherPlayer("Noa");
 		GameWorld.Account(noa.uid).level = 77;
 		OpenMasterMenu();
 		// A range typed the wrong way round is searched the right way round.
@@ -284,7 +284,7 @@ public class Area12JobsTests
 		Assert.Equal("GLD_INVITED", Text("CharacterProfile/guildConfirmPopup/msgDialog/labelMessage"));
 		Assert.Equal(noa.uid.ToString(), Sent("guild/invite")["uid"].ToString());
 		// Noa finds the guild among the guilds that scouted him.
-		var scouts = (object[])Area11.Call("guild/search/", noa.session, new Dictionary<string, object> { { "fav_flg", 2 } })["guild_list"];
+		var scouts = (object[])FriendHelpers.Call("guild/search/", noa.session, new Dictionary<string, object> { { "fav_flg", 2 } })["guild_list"];
 		Assert.Contains(scouts, g => ((Dictionary<object, object>)g)["gname"].ToString() == HomeData.guildName);
 		// His profile, opened again, withdraws the scout.
 		Run("send CharacterProfile/guildConfirmPopup OnClickDialogOk", "send CharacterProfile OnClose");
@@ -330,7 +330,7 @@ public class Area12JobsTests
 		Run("send " + M + " OnClickMasterMenuApproval");
 		Tap(L, rin.uid);
 		for (int i = 0; i < 50 && MonoSingleton<SceneManager>.instance.CurrentSceneId != SceneId.CharacterProfile; i++) PlayerHost.Wait(1f);
-		Area11.Call("guild/apply/", rin.session, new Dictionary<string, object> { { "gid", HomeData.gid }, { "ctrl_flg", "0" } });
+		FriendHelpers.Call("guild/apply/", rin.session, new Dictionary<string, object> { { "gid", HomeData.gid }, { "ctrl_flg", "0" } });
 		Run("send CharacterProfile OnLoadAsset", "send CharacterProfile OnPressGuild", "send CharacterProfile/guildConfirmPopup OnClickOk");
 		Assert.Equal("GLD_APPLY_CANCELD", Text("CharacterProfile/guildConfirmPopup/msgDialog/labelMessage"));
 		Assert.Equal(0L, GameWorld.Account(rin.uid).gid);
@@ -343,13 +343,13 @@ public class Area12JobsTests
 		Run("send Title StartLogin");
 		PlayerHost.Wait(10f);
 		// Sora's guild takes the player in and makes him a sub master.
-		var sora = Area11.OtherPlayer("Sora");
-		Area11.Call("guild/create/", sora.session, new Dictionary<string, object> { { "name", "Sora" + sora.uid } });
-		string id = ((Dictionary<object, object>)Area11.Call("guild/", sora.session, new Dictionary<string, object>())["guildinfo"])["gid"].ToString();
-		Area11.Call("guild/apply/", Session, new Dictionary<string, object> { { "gid", id }, { "ctrl_flg", "1" } });
+		var sora = FriendHelpers.OtherPlayer("Sora");
+		FriendHelpers.Call("guild/create/", sora.session, new Dictionary<string, object> { { "name", "Sora" + sora.uid } });
+		string id = ((Dictionary<object, object>)FriendHelpers.Call("guild/", sora.session, new Dictionary<string, object>())["guildinfo"])["gid"].ToString();
+		FriendHelpers.Call("guild/apply/", Session, new Dictionary<string, object> { { "gid", id }, { "ctrl_flg", "1" } });
 		string me = MonoSingleton<DataManager>.instance.playerData.uid;
-		Area11.Call("guild/approval/", sora.session, new Dictionary<string, object> { { "uid", me }, { "ctrl_flg", "1" } });
-		Area11.Call("guild/submaster/", sora.session, new Dictionary<string, object> { { "uid", me }, { "ctrl_flg", "1" } });
+		FriendHelpers.Call("guild/approval/", sora.session, new Dictionary<string, object> { { "uid", me }, { "ctrl_flg", "1" } });
+		FriendHelpers.Call("guild/submaster/", sora.session, new Dictionary<string, object> { { "uid", me }, { "ctrl_flg", "1" } });
 		EnterHome();
 		OpenMasterMenu();
 		Assert.True(PlayerHost.Find(M).activeSelf);
@@ -361,7 +361,7 @@ public class Area12JobsTests
 		Assert.True(PlayerHost.Find(M + "/policySetting").activeSelf);
 		Assert.DoesNotContain(GameWorld.server.api.requests.Skip(sent), q => q.Key.StartsWith("guild/member"));
 		// Dismissed, the player is a plain member: the master button does nothing.
-		Area11.Call("guild/submaster/", sora.session, new Dictionary<string, object> { { "uid", me }, { "ctrl_flg", "0" } });
+		FriendHelpers.Call("guild/submaster/", sora.session, new Dictionary<string, object> { { "uid", me }, { "ctrl_flg", "0" } });
 		EnterHome();
 		Run("send GuildHome OnClickGuildMenu", "send GuildHome/guildHomeMenu OnClickGuildMasterMenu");
 		Assert.False(PlayerHost.Find(M).activeSelf);

@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>Area 6 (characters, accessories, skills, items): its scenes after login, as SceneManager opens them.</summary>
 [Collection("game")]
-public class Area6Tests
+public class CharacterTests
 {
 	/// <summary>Opens a scene and steps frames until its root is built.</summary>
 	static GameObject Open(SceneId id, object param)
@@ -433,7 +433,7 @@ public class Area6Tests
 
 /// <summary>Area 6: the rules its views rest on.</summary>
 [Collection("Engine")]
-public class Area6RuleTests
+public class CharacterRuleTests
 {
 	[Fact]
 	public void AtlasNamesFollowAttributeAndRarity()

@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>Area 15 (multi battles, free battles): the jobs through their scenes, then the rules they rest on.</summary>
 [Collection("game")]
-public class Area15Tests
+public class MultiAndFreeBattleTests
 {
 	internal static string Text(string path) { return PlayerHost.Find(path).GetComponent<UILabel>().text; }
 
