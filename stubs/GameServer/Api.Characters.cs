@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 6: characters, accessories, skills and items): card/* (booklize, blank books, latent skills, an alchemy table's rewards too), equipment/*, item/*, home/profile/*, book/*.
+// Stand-in for the game server's character, accessory, skill and item urls: card/* (booklize, blank books, latent skills, an alchemy table's rewards too), equipment/*, item/*, home/profile/*, book/*.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the game server's colosseum, rate battle and ranking urls (area 14): the arena's top, tickets, entries, battles, records and favourites; rate battles; rankings.
+// Stand-in for the game server's colosseum, rate battle and ranking urls: the arena's top, tickets, entries, battles, records and favourites; rate battles; rankings.
 using System;
 using System.Collections.Generic;
 using System.Linq;

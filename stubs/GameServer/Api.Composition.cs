@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 9: composition, alchemy, rarity change and selling): card/cardgodup*, equipment/godup*, equipment/selllist, equipment/sell, card/alchemy*, card/skilllock, card/skilldetail, book/skill, composition/* (characters and accessories, awakening), card/cardsell*.
+// Stand-in for the game server's composition, alchemy, rarity change and selling urls: card/cardgodup*, equipment/godup*, equipment/selllist, equipment/sell, card/alchemy*, card/skilllock, card/skilldetail, book/skill, composition/* (characters and accessories, awakening), card/cardsell*.
 using System;
 using System.Collections.Generic;
 using System.Linq;

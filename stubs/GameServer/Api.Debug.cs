@@ -1,4 +1,4 @@
-// Stand-in for the game server's debug urls (area 17: the debug menu of My Page and the debug scenes).
+// Stand-in for the game server's debug urls (the debug menu of My Page and the debug scenes).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +25,7 @@ namespace GameServer
 			{
 				case "quest/play/start":
 				{
-					// Only the debug quest; the others are the quest map's (Area8).
+					// Only the debug quest; the others are the quest map's (Quests, Api.Quests.cs).
 					if (Int(req, "qid", 0) != DebugQuest) return false;
 					// Its chapter is the one the debug screen names (qcid), and it plays on the background picked (gid).
 					int pid = Int(req, "pid", 1), qcid = Int(req, "qcid", 1);

@@ -1,4 +1,4 @@
-// Stand-in for the game server's event, bonus and survey urls (area 16): the daily and weekly login bonuses handed with
+// Stand-in for the game server's event, bonus and survey urls: the daily and weekly login bonuses handed with
 // home/, the protect (defence) event and its history, the share event (shared enemies), the devotion feature (dranonex),
 // the surveys (home/enquete), the data search (book/search) and the cross-promotion campaign (cropro).
 using System;

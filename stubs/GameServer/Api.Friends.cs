@@ -1,4 +1,4 @@
-// Stand-in for the game server's friend, message, present, invitation and item-gift urls (area 11).
+// Stand-in for the game server's friend, message, present, invitation and item-gift urls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -275,7 +275,7 @@ namespace GameServer
 			return false;
 		}
 
-		/// <summary>The Standard Gacha's second single draw (table 11) brings a bonus of two chat stamps (called by the draw, Api.Area10.cs).</summary>
+		/// <summary>The Standard Gacha's second single draw (table 11) brings a bonus of two chat stamps (called by the draw, Api.GachaAndShops.cs).</summary>
 		void GachaBonus(Account a, int tid, Dictionary<string, object> param)
 		{
 			if (tid != 11 || a.gachaDraws[tid] != 2) return;

@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 10: gacha, shop, titles and lotteries): gacha/*, shop/*, shop/stone/*, shop/event/*, shop/darkness, shop/luckybox/*, event/itembox/*, home/title/*, colosseum/treasure/*.
+// Stand-in for the game server's gacha, shop, title and lottery urls: gacha/*, shop/*, shop/stone/*, shop/event/*, shop/darkness, shop/luckybox/*, event/itembox/*, home/title/*, colosseum/treasure/*.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the game server's guild battle and link field urls (area 13): guilds' points, chains, effects and
+// Stand-in for the game server's guild battle and link field urls: guilds' points, chains, effects and
 // parties' cool times kept for the session; the link field's grid, battles, results and member settings.
 using System;
 using System.Collections.Generic;

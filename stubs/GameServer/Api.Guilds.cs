@@ -1,4 +1,4 @@
-// Stand-in for the game server's guild urls (area 12): guilds made, searched, applied to, scouted, run by their master.
+// Stand-in for the game server's guild urls: guilds made, searched, applied to, scouted, run by their master.
 using System;
 using System.Collections.Generic;
 using System.Linq;

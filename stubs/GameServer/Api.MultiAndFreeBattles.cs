@@ -1,4 +1,4 @@
-// Stand-in for the game server's multi battle and free battle urls (area 15): areas, rooms made, listed, joined and left.
+// Stand-in for the game server's multi battle and free battle urls: areas, rooms made, listed, joined and left.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the game server's news urls (area 5: announce/, announce/read/, announce/url/) and its error answers (Alert).
+// Stand-in for the game server's news urls (announce/, announce/read/, announce/url/) and its error answers (Alert).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the game server (area 7: parties): party/*, tutorial/party/*, shop/expand/*; the helpers offered for a quest.
+// Stand-in for the game server's party urls: party/*, tutorial/party/*, shop/expand/*; the helpers offered for a quest.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the game server's quest urls (area 8): the world map, a chapter's areas and quests, a quest's detail, a quest run (start, restart, a lost boss's continue and retry), event quest unlocks.
+// Stand-in for the game server's quest urls: the world map, a chapter's areas and quests, a quest's detail, a quest run (start, restart, a lost boss's continue and retry), event quest unlocks.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the game server's tournament urls (area 15, tournaments): the tournament's data, the entry, battles (confirm,
+// Stand-in for the game server's tournament urls: the tournament's data, the entry, battles (confirm,
 // execute, replay), the battle list, histories, the current and past rankings, rewards and closed (guild) tournaments.
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 6: the character list, a character's detail, a skill's detail and an item's detail, as the program opens them.</summary>
+/// <summary>The character list, a character's detail, a skill's detail and an item's detail, as the program opens them.</summary>
 [Collection("game")]
 public class CharacterJobsTests
 {

@@ -6,7 +6,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 6 (characters, accessories, skills, items): its scenes after login, as SceneManager opens them.</summary>
+/// <summary>Characters, accessories, skills, items: their scenes after login, as SceneManager opens them.</summary>
 [Collection("game")]
 public class CharacterTests
 {
@@ -431,7 +431,7 @@ public class CharacterTests
 	}
 }
 
-/// <summary>Area 6: the rules its views rest on.</summary>
+/// <summary>Characters, accessories, skills, items: the rules their views rest on.</summary>
 [Collection("Engine")]
 public class CharacterRuleTests
 {

@@ -5,7 +5,7 @@ using Xunit;
 using static GameWorld;
 
 /// <summary>
-/// Area 14: the colosseum's SHINOU (battalion event) mode as the event popup opens it, and the class and rank ups of a
+/// The colosseum's SHINOU (battalion event) mode as the event popup opens it, and the class and rank ups of a
 /// colosseum battle; the server keeps the points, classes, ranks and the event's tickets and challenges.
 /// </summary>
 [Collection("game")]

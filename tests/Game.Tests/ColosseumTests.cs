@@ -6,7 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 14 (colosseum, rate battles, rankings): the rules the colosseum's jobs rest on.</summary>
+/// <summary>Colosseum, rate battles, rankings: the rules the colosseum's jobs rest on.</summary>
 [Collection("Engine")]
 public class ColosseumTests
 {
@@ -60,7 +60,7 @@ public class ColosseumTests
 	}
 }
 
-/// <summary>Area 14: the colosseum as the program opens it (My Page's rookie ranking block), its battle, result and tickets.</summary>
+/// <summary>The colosseum as the program opens it (My Page's rookie ranking block), its battle, result and tickets.</summary>
 [Collection("game")]
 public class ColosseumSceneTests
 {
@@ -217,7 +217,7 @@ public class ColosseumSceneTests
 	}
 }
 
-/// <summary>Area 14: rankings and rate battles, as the program opens them.</summary>
+/// <summary>Rankings and rate battles, as the program opens them.</summary>
 [Collection("game")]
 public class RankingAndRateBattleTests
 {

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Area 9 jobs: the strengthening shown (StrengthMixed for characters, StrengthAccesory for accessories, their
+/// Composition jobs: the strengthening shown (StrengthMixed for characters, StrengthAccesory for accessories, their
 /// StrengthCard materials), played by the composition's action screens as the Composition scene opens them.
 /// </summary>
 [Collection("game")]

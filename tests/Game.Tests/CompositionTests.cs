@@ -4,7 +4,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 9 (composition, alchemy, rarity change, selling): its scenes after login, as SceneManager opens them.</summary>
+/// <summary>Composition, alchemy, rarity change, selling: their scenes after login, as SceneManager opens them.</summary>
 [Collection("game")]
 public class CompositionTests
 {

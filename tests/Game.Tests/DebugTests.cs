@@ -3,7 +3,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 17 (debug scenes): the debug menu of My Page's sub menu, on a server that turns debug mode on.</summary>
+/// <summary>Debug scenes: the debug menu of My Page's sub menu, on a server that turns debug mode on.</summary>
 [Collection("game")]
 public class DebugTests
 {

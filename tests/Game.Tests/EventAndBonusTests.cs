@@ -7,7 +7,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 16 test helpers: a logged-in player, labels.</summary>
+/// <summary>Test helpers of the event and bonus tests: a logged-in player, labels.</summary>
 static class EventAndBonusHelpers
 {
 	public static GameServer.Api api { get { return GameWorld.server.api; } }
@@ -33,7 +33,7 @@ static class EventAndBonusHelpers
 	}
 }
 
-/// <summary>Area 16 (events, bonuses, campaigns): the jobs through their scenes, against the server stand-in.</summary>
+/// <summary>Events, bonuses, campaigns: the jobs through their scenes, against the server stand-in.</summary>
 [Collection("game")]
 public class EventAndBonusTests
 {

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Area 11 jobs: the campaign present (CampaignPresent), which My Page opens over itself after the login bonuses
+/// Friend, present and stamp jobs: the campaign present (CampaignPresent), which My Page opens over itself after the login bonuses
 /// when the player came from the title with a campaign code waiting (DataManager.campaignData, from the app's link);
 /// a chat stamp's detail from a gacha bonus.
 /// </summary>
@@ -78,7 +78,7 @@ public class FriendJobsTests
 }
 
 /// <summary>
-/// Area 11, the Friend scene's jobs left: an application cancelled, a friend removed (from the friend's profile, which the
+/// The Friend scene's jobs left: an application cancelled, a friend removed (from the friend's profile, which the
 /// row opens), the list sorted by the sort popup.
 /// </summary>
 [Collection("game")]

@@ -8,7 +8,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 11 test helpers: a new logged-in player, other players made on the server, labels.</summary>
+/// <summary>Helpers of the friend tests, used by others too: a new logged-in player, other players made on the server, labels.</summary>
 static class FriendHelpers
 {
 	public static GameServer.Server server { get { return GameWorld.server; } }
@@ -47,7 +47,7 @@ static class FriendHelpers
 	}
 }
 
-/// <summary>Area 11 (friends, messages, chat, presents): the jobs through their scenes, against the server stand-in.</summary>
+/// <summary>Friends, messages, chat, presents: the jobs through their scenes, against the server stand-in.</summary>
 [Collection("game")]
 public class FriendTests
 {
@@ -197,7 +197,7 @@ public class FriendTests
 }
 
 [Collection("game")]
-/// <summary>Area 11: the Friend scene's jobs (search, apply, approve, deny, the list and its message button).</summary>
+/// <summary>The Friend scene's jobs (search, apply, approve, deny, the list and its message button).</summary>
 public class FriendSceneTests
 {
 	public FriendSceneTests()

@@ -3,7 +3,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 10 (gacha, shop, titles and lotteries): its scenes after login, as the program opens them.</summary>
+/// <summary>Gacha, shop, titles and lotteries: their scenes after login, as the program opens them.</summary>
 [Collection("game")]
 public class GachaAndShopTests
 {

@@ -6,7 +6,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 13 (guild battles and the link field): the jobs through their scenes, against the server stand-in.</summary>
+/// <summary>Guild battles and the link field: the jobs through their scenes, against the server stand-in.</summary>
 [Collection("game")]
 public class GuildBattleTests
 {

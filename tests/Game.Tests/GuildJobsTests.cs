@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static GuildTests;
 
-/// <summary>Area 12 (guilds): GuildHome's master menu (policies, name, sub masters, handover, invitations, applications,
+/// <summary>Guilds: GuildHome's master menu (policies, name, sub masters, handover, invitations, applications,
 /// breakup), opened as the guild menu's master button opens it, against the server stand-in.</summary>
 [Collection("game")]
 public class GuildJobsTests

@@ -5,7 +5,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 12 (guilds): the rules the guild jobs rest on.</summary>
+/// <summary>Guilds: the rules the guild jobs rest on.</summary>
 [Collection("game")]
 public class GuildTests
 {

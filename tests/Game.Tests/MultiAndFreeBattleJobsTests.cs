@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static MultiAndFreeBattleTests;
 
-/// <summary>Area 15, inside a multi battle room: the waiting room's order swap, the room's stamps and the abilities.</summary>
+/// <summary>Inside a multi battle room: the waiting room's order swap, the room's stamps and the abilities.</summary>
 [Collection("game")]
 public class MultiAndFreeBattleJobsTests
 {

@@ -5,7 +5,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 15 (multi battles, free battles): the jobs through their scenes, then the rules they rest on.</summary>
+/// <summary>Multi battles and free battles: the jobs through their scenes, then the rules they rest on.</summary>
 [Collection("game")]
 public class MultiAndFreeBattleTests
 {

@@ -4,7 +4,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 5 (My Page): the start path a new player types, from the title to My Page, and the nickname's checks.</summary>
+/// <summary>My Page: the start path a new player types, from the title to My Page, and the nickname's checks.</summary>
 [Collection("game")]
 public class MyPageTests
 {

@@ -4,7 +4,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 7 (parties): the party name popup and the requests the party screens rest on, after login.</summary>
+/// <summary>Parties: the party name popup and the requests the party screens rest on, after login.</summary>
 [Collection("game")]
 public class PartyTests
 {

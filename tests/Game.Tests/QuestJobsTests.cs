@@ -4,7 +4,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 8's jobs with no test of their own before: the world map, a quest's detail, the boss, a battle, the battle ship.</summary>
+/// <summary>The quest jobs with no test of their own before: the world map, a quest's detail, the boss, a battle, the battle ship.</summary>
 [Collection("game")]
 public class QuestJobsTests
 {

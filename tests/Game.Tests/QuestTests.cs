@@ -5,7 +5,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 8 (quests, battles, story): the story scene as the program opens it, and the rules the jobs rest on.</summary>
+/// <summary>Quests, battles, story: the story scene as the program opens it, and the rules the jobs rest on.</summary>
 [Collection("game")]
 public class QuestTests
 {

@@ -5,7 +5,7 @@ using Player;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area 15 (tournaments): the Tournament scene's jobs, opened as FreeBattle opens it, against the server stand-in.</summary>
+/// <summary>Tournaments: the Tournament scene's jobs, opened as FreeBattle opens it, against the server stand-in.</summary>
 [Collection("game")]
 public class TournamentTests
 {
