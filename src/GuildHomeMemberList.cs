@@ -608,37 +608,7 @@ public class GuildHomeMemberList : MonoBehaviour
         {
             // Only four sort types map here; any other choice falls back to NONE, which leaves the
             // list unsorted.
-            switch (result.guildType)
-            {
-                case SortMenu.GUILD_TYPE.JOIN_DATE:
-                    this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.JOINED_DATE;
-                    break;
-                case SortMenu.GUILD_TYPE.LAST_LOGIN:
-                    this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.LAST_LOGIN;
-                    break;
-                case SortMenu.GUILD_TYPE.USER_RANK:
-                    this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.USER_RANK;
-                    break;
-                case SortMenu.GUILD_TYPE.USER_POWER:
-                    this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.USER_POWER;
-                    break;
-                default:
-                    this.sortOrderStatus.SortType = GuildData.GuildMemberSortType.NONE;
-                    break;
-            }
-
-            switch (result.orderType)
-            {
-                case SortMenu.ORDER_TYPE.ASC:
-                    this.sortOrderStatus.isAsc = true;
-                    break;
-                case SortMenu.ORDER_TYPE.DESC:
-                    this.sortOrderStatus.isAsc = false;
-                    break;
-                default:
-                    this.sortOrderStatus.isAsc = true;
-                    break;
-            }
+            ApplySortStatus(result);
             // The result is saved only when one was chosen; the sort menu scene is removed even
             // when result is null.
             this.sortStatus = result;

@@ -439,37 +439,7 @@ namespace Guild
 			{
 				// Sort types the menu may offer but this list does not handle fall back to NONE,
 				// which is server order.
-				switch (result.guildType)
-				{
-				case SortMenu.GUILD_TYPE.JOIN_DATE:
-					sortOrderStatus.SortType = GuildMemberSortType.JOINED_DATE;
-					break;
-				case SortMenu.GUILD_TYPE.LAST_LOGIN:
-					sortOrderStatus.SortType = GuildMemberSortType.LAST_LOGIN;
-					break;
-				case SortMenu.GUILD_TYPE.USER_RANK:
-					sortOrderStatus.SortType = GuildMemberSortType.USER_RANK;
-					break;
-				case SortMenu.GUILD_TYPE.USER_POWER:
-					sortOrderStatus.SortType = GuildMemberSortType.USER_POWER;
-					break;
-				default:
-					sortOrderStatus.SortType = GuildMemberSortType.NONE;
-					break;
-				}
-
-				switch (result.orderType)
-				{
-				case SortMenu.ORDER_TYPE.ASC:
-					sortOrderStatus.isAsc = true;
-					break;
-				case SortMenu.ORDER_TYPE.DESC:
-					sortOrderStatus.isAsc = false;
-					break;
-				default:
-					sortOrderStatus.isAsc = true;
-					break;
-				}
+				ApplySortStatus(result);
 
 				// 前画面で使えるように
 				this.sortStatus = result;
