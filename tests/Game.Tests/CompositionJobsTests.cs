@@ -40,17 +40,22 @@ public class CompositionJobsTests
 		return seen;
 	}
 
-	[Fact]
-	public void CharacterStrengtheningCountsTheLevelsUpThenWaitsForATap()
+	/// <summary>Base 1 (Akane) eats 2 (Aoi): Lv1 -> Lv5, as the server's composition/exe answers.</summary>
+	static void StrengthenAkaneWithAoi()
 	{
-		var root = Open();
-		// Base 1 (Akane) eats 2 (Aoi): Lv1 -> Lv5, as the server's composition/exe answers.
 		Do("send Composition/BASE/iconRoot/1 OnTap");
 		Do("send Composition/MATERIAL/iconRoot/2 OnTap");
 		Do("send Composition/MATERIAL OnClickOK");
 		Do("send Composition/MATERIAL OnClickConfirmOK");
 		Do("send Composition/CONFIRM OnClickExe");
 		Assert.StartsWith("sent", PlayerHost.Execute("send Composition/SKILLCONFIRM OnClickExe"));
+	}
+
+	[Fact]
+	public void CharacterStrengtheningCountsTheLevelsUpThenWaitsForATap()
+	{
+		var root = Open();
+		StrengthenAkaneWithAoi();
 		var action = root.GetComponentInChildren<CompositionAction>();
 		var mixed = root.GetComponentInChildren<StrengthMixed>();
 		Assert.NotNull(mixed);
@@ -75,12 +80,7 @@ public class CompositionJobsTests
 	public void CharacterStrengtheningSkippedDuringTheGaugeCountsNoFurther()
 	{
 		var root = Open();
-		Do("send Composition/BASE/iconRoot/1 OnTap");
-		Do("send Composition/MATERIAL/iconRoot/2 OnTap");
-		Do("send Composition/MATERIAL OnClickOK");
-		Do("send Composition/MATERIAL OnClickConfirmOK");
-		Do("send Composition/CONFIRM OnClickExe");
-		Assert.StartsWith("sent", PlayerHost.Execute("send Composition/SKILLCONFIRM OnClickExe"));
+		StrengthenAkaneWithAoi();
 		var action = root.GetComponentInChildren<CompositionAction>();
 		var mixed = root.GetComponentInChildren<StrengthMixed>();
 		for (int i = 0; i < 30 * 20 && mixed._levelBaseText.text != "Lv. 2"; i++) PlayerHost.Frames(1);

@@ -484,8 +484,8 @@ public class EventAndBonusTests
 		Assert.Equal(new long[] { 1002 }, SearchResult());
 	}
 
-	[Fact]
-	public void CroProCampaignIsEnteredAndItsMissionRewardReceivedOnce()
+	/// <summary>My Page's debug menu, its last entry: the cross-promotion.</summary>
+	static void OpenCroProCampaign()
 	{
 		EventAndBonusHelpers.api.debug = true;
 		try
@@ -498,6 +498,12 @@ public class EventAndBonusTests
 			PlayerHost.Wait(2);
 		}
 		finally { EventAndBonusHelpers.api.debug = false; }
+	}
+
+	[Fact]
+	public void CroProCampaignIsEnteredAndItsMissionRewardReceivedOnce()
+	{
+		OpenCroProCampaign();
 		Assert.True(PlayerHost.Find("CroProCampaign/main").activeSelf);
 		PlayerHost.Execute("send CroProCampaign/scrollView/prefab OnTapThis");
 		PlayerHost.Wait(2);
@@ -529,16 +535,7 @@ public class EventAndBonusTests
 	[Fact]
 	public void CroProCampaignEntryForAnotherGameLeavesNoLoadingOverTheScreen()
 	{
-		EventAndBonusHelpers.api.debug = true;
-		try
-		{
-			ToMyPage();
-			PlayerHost.Execute("send MyPage OnOpenSubMenu");
-			PlayerHost.Execute("send MyPage/_submenu ShowDebugMenu");
-			PlayerHost.Execute("click MyPage/_submenu/debugMenuTable/debugMenuItemPrefab#13");
-			PlayerHost.Wait(2);
-		}
-		finally { EventAndBonusHelpers.api.debug = false; }
+		OpenCroProCampaign();
 		PlayerHost.Execute("send CroProCampaign OnTapForOtherGameButton");
 		PlayerHost.Execute("send CroProCampaign/scrollView/prefab OnTapThis");
 		PlayerHost.Wait(2);
