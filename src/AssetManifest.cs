@@ -44,10 +44,10 @@ public class AssetManifest {
         Add(bundle);
     }
     /// <summary>
-    /// forcePreload is not passed on, so this constructor never marks entries as preload.
+    /// forcePreload marks every entry read from the text as preload.
     /// </summary>
     public AssetManifest(string text, bool forcePreload = false) {
-        Add(text, false);
+        Add(text, forcePreload);
     }
 
     public void Add(AssetBundle bundle) {
