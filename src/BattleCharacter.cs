@@ -1266,16 +1266,8 @@ public class BattleCharacter : MonoBehaviour
 
         SpineChara character = (SpineChara)info.anim;
 
-        // SetMotion goes through RegistEvent, which already fires cmp when there is no entry. This
-        // branch calls cmp a second time in that case, with this method's param.
-        Spine.TrackEntry entry = SetMotion(CHRANIM.TRANS_IN, false, evt, cmp);
-        if (entry == null)
-        {
-            if (cmp != null)
-            {
-                cmp(this, ANIMTYPE.CHARACTER, param);
-            }
-        }
+        // SetMotion goes through RegistEvent, which fires cmp at once when there is no entry.
+        SetMotion(CHRANIM.TRANS_IN, false, evt, cmp);
 
         return true;
     }

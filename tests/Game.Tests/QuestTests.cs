@@ -117,6 +117,20 @@ public class QuestTests
 		Assert.Equal(120, target.value);
 	}
 
+	/// <summary>A transformation whose motion can't be set (no skeleton built) reports its end once, so the battle moves on once.</summary>
+	[Fact]
+	public void TransformationWithoutAMotionCompletesOnce()
+	{
+		EngineHost.ResetAll();
+		var go = new GameObject("chara");
+		var chara = go.AddComponent<BattleCharacter>();
+		chara.character = go.AddComponent<SpineChara>();
+		chara.animations.Add(new BattleCharacter.AnimInfo { anim = chara.character });
+		int completes = 0;
+		chara.PlayTransEffect(null, null, (c, type, param) => completes++);
+		Assert.Equal(1, completes);
+	}
+
 	/// <summary>Animation completion drives battles and stories: a one-shot ends once its length has passed, then the queued one plays.</summary>
 	[Fact]
 	public void SpineAnimationCompletesThenPlaysTheQueuedOne()
