@@ -84,6 +84,11 @@ namespace Friend
 			friendListItem.Init(sort, sortedList[realIdx], charIconAsset);
 			friendListItem.onMessage = OnMessage;
 			friendListItem.onCallComeback = OnCallComeback;
+			friendListItem.onRemoveRequest = user =>
+			{
+				popup.user = user;
+				popup.Show();
+			};
 		}
 		
 		private void OnMessage(FriendUser user)

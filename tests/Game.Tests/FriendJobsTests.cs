@@ -165,6 +165,22 @@ public class FriendSceneJobsTests
 	}
 
 	[Fact]
+	public void TheRowsRemoveButtonAsksThenEndsTheFriendship()
+	{
+		var aoi = MakeFriend("Aoi");
+		OpenTab("listView");
+		// The row's remove button asks first, naming the friend; yes removes them and reloads the list.
+		PlayerHost.Execute("send Friend/listView/scrollView/prefabItem OnRemove");
+		Assert.True(PlayerHost.Find("Friend/listView/popup").activeSelf);
+		Assert.Equal("AoiFRND_CANCEL", FriendHelpers.Label("Friend/listView/popup/descLabel"));
+		PlayerHost.Execute("send Friend/listView/popup OnYes");
+		PlayerHost.Wait(1);
+		Assert.False(PlayerHost.Find("Friend/listView/popup").activeSelf);
+		Assert.Empty(Rows("listView"));
+		Assert.Empty((object[])FriendHelpers.Call("friend/", aoi.session, new Dictionary<string, object>())["friends"]);
+	}
+
+	[Fact]
 	public void SortOrdersTheFriendsByTheKeyAndOrderChosen()
 	{
 		MakeFriend("Aoi");
