@@ -40,8 +40,7 @@ namespace Tournament
 				areaConfirmLabel.text = Localization.Format("TNMT_AREA_SELECT_CONFIRM", selectedArea.name);
 			}
 
-			// Passes tdata, not the data argument, so the base shows whatever tdata already holds.
-			base.Show(tdata, callback);
+			base.Show(data, callback);
 		}
 
 		/// <summary>
