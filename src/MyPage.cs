@@ -1289,8 +1289,8 @@ public class MyPage : MonoBehaviour
 
 	public void InvitationCheck(object dummy = null)
 	{
-		// The invitation request is sent only while an inviter id is stored. It is cleared after
-		// the alert, so the alert appears once.
+		// The invitation request is sent only while an inviter id is stored. It is cleared once the
+		// server answers, with or without an alert, so the alert appears once.
 		if (string.IsNullOrEmpty(DataManager.instance.invitaterHoid)) return;
 
 		var service = new ProtocolService.DefaultService();
@@ -1300,13 +1300,13 @@ public class MyPage : MonoBehaviour
 		{
 			var resultParams = response.responseObject.param;
 			object work;
+			SceneManager.instance.HideLoading();
 			if (resultParams.TryGetValue("format", out work))
 			{
 				Alert.cautionDesc = string.Format(work.ToString(), Environment.NewLine);
-				SceneManager.instance.HideLoading();
 				SceneManager.instance.AddScene(SceneId.Alert);
-				DataManager.instance.invitaterHoid = null;
 			}
+			DataManager.instance.invitaterHoid = null;
 		};
 		service.isLoading = false;
 		ProtocolManager.Request(service);

@@ -444,4 +444,19 @@ public class MyPageTests
 		PlayerHost.Execute("send CommonWebView OnClickClose");
 		Assert.Null(PlayerHost.Find("CommonWebView"));
 	}
+
+	[Fact]
+	public void InvitationAnsweredWithoutAMessageFreesTheScreen()
+	{
+		ToMyPage();
+		// Opened from a friend's invitation link: the inviter's id waits until My Page sends it after the news.
+		MonoSingleton<DataManager>.instance.invitaterHoid = "1";
+		var sent = Requests("invitation/access");
+		PlayerHost.Execute("send Announce OnClickCancel");
+		PlayerHost.Wait(1f);
+		// The server's answer holds no message: no alert, but the loading goes and the id is not kept to send again.
+		Assert.True(Requests("invitation/access") > sent);
+		Assert.False(MonoSingleton<SceneManager>.instance.isLoadingActive);
+		Assert.Null(MonoSingleton<DataManager>.instance.invitaterHoid);
+	}
 }
