@@ -313,7 +313,7 @@ public class PresentScrollView : MonoBehaviour
         List<PresentData.Item> source = this.itemsOrg;
         List<PresentData.Item> sorted = null;
 
-        if (this.SortOrder == PresentOrderType.ORDER.NORMAL)
+        if (this.SortOrder == PresentOrderType.ORDER.ACC)
         {
             switch (this.SortType)
             {
